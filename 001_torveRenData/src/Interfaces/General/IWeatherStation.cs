@@ -1,0 +1,35 @@
+using _torveRen.Common.Domain;
+
+namespace _torveRen.Data.Interfaces.General;
+
+public interface IWeatherStation
+{
+    /// <summary>
+    /// Type defaults to General.
+    /// </summary>
+    public WeatherStation Insert(string userId, int cityId, string city, string state,
+        float latitude, float longitude, EWeatherStationType type = EWeatherStationType.General);
+
+    /// <summary>
+    /// Separate insert for OpenWeather stations, taking no city id.
+    /// </summary>
+    public WeatherStation InsertOpenWeather(string userId, string city, string state,
+        float latitude, float longitude);
+
+    public void Delete(string weatherStationId);
+
+    /// <summary>
+    /// Defaults to active General stations; passing null as type drops the type filter.
+    /// </summary>
+    public List<WeatherStation> GetAll(string userId, bool isActive = true,
+        EWeatherStationType? type = EWeatherStationType.General);
+
+    public List<WeatherStation> GetAll(string userId, string city, string state);
+
+    /// <summary>
+    /// Null type, the default, returns active stations of all types.
+    /// </summary>
+    public List<WeatherStation> GetAllActive(EWeatherStationType? type = null);
+
+    public WeatherStation? Get(string weatherStationId);
+}

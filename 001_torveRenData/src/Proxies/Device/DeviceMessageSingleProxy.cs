@@ -1,0 +1,123 @@
+using _torveRen.Common.Data.Device;
+using _torveRen.Common.Domain;
+using _torveRen.Common.Enumerator.Telemetry;
+using _torveRen.Common.Utilities;
+using _torveRen.Data.Framework.Context;
+using _torveRen.Data.Interfaces.Device;
+using MongoDB.Bson;
+using MongoDB.Driver;
+using System.Collections.Generic;
+using System.Linq;
+
+namespace _torveRen.Data.Proxies.Device
+{
+    public class DeviceMessageSingleProxy : MongoBaseNew<DeviceMessageSingle>, IDeviceMessageSingle
+    {
+        public DeviceMessageSingleProxy() : base(collectionPerCompany: false, sensitive: true, collectionPerAccount: true)
+        {
+        }
+
+        public DeviceMessageSingle Get(string deviceId)
+        {
+            return MongoFirstOrDefault(mongoFilter.Eq(x => x.DeviceId, ObjectId.Parse(deviceId)));
+        }
+
+        /// <summary>
+        /// Upserts the latest-position document for one device. deviceId must parse as an ObjectId,
+        /// and ObjectId.Parse throws on bad input.
+        /// </summary>
+        public void Save(string deviceId, DeviceMessage deviceMessage, bool doForceUpdate = false, bool processControlAreas = false, DeviceAreaTypeStatus areaTypeStatus = null, bool forceRemoveAreaTypeStatus = false)
+        {
+            List<UpdateDefinition<DeviceMessageSingle>> updates =
+            [
+                mongoUpdate.Set(x => x.DeviceId, deviceMessage.DeviceId),
+                mongoUpdate.Set(x => x.DeviceMessageId, deviceMessage.Id),
+                mongoUpdate.Set(x => x.Gps, deviceMessage.Gps),
+                mongoUpdate.Set(x => x.PositionDateTime, deviceMessage.PositionDateTime),
+                mongoUpdate.Set(x => x.Location, deviceMessage.Location),
+                mongoUpdate.Set(x => x.Events, deviceMessage.Events),
+                mongoUpdate.Set(x => x.Driver, deviceMessage.Driver),
+                mongoUpdate.Set(x => x.Flag, deviceMessage.Flag),
+                mongoUpdate.Set(x => x.Telemetry, deviceMessage.Telemetry),
+                mongoUpdate.Set(x => x.SequenceNumber, deviceMessage.SequenceNumber),
+            ];
+
+            if (processControlAreas)
+            {
+                updates.Add(mongoUpdate.Set(x => x.Area, deviceMessage.Area));
+                // A forced removal wins over a supplied status and stores an empty
+                // DeviceAreaTypeStatus rather than unsetting the field. With neither set, the
+                // stored status is left as it is.
+                if (areaTypeStatus != null && !forceRemoveAreaTypeStatus)
+                {
+                    updates.Add(mongoUpdate.Set(x => x.AreaTypeStatus, areaTypeStatus));
+                }
+                else
+                {
+                    if (forceRemoveAreaTypeStatus)
+                    {
+                        updates.Add(mongoUpdate.Set(x => x.AreaTypeStatus, new DeviceAreaTypeStatus()));
+                    }
+                }
+            }
+
+            // A null Macro leaves the last stored macro in place instead of clearing it.
+            if (deviceMessage.Macro is not null)
+            {
+                updates.Add(mongoUpdate.Set(x => x.Macro, deviceMessage.Macro));
+            }
+
+            List<FilterDefinition<DeviceMessageSingle>> filters =
+            [
+                mongoFilter.Eq(x => x.DeviceId, ObjectId.Parse(deviceId))
+            ];
+
+            // Unless forced, a stored report is replaced only by a strictly newer
+            // PositionDateTime, so late or duplicate reports change nothing. A forced update skips
+            // that check only while the report is under 5 minutes old; e.g. a report 3 minutes old
+            // overwrites even a newer stored one, one 6 minutes old does not.
+            if (!doForceUpdate || (DateTimeUtil.UtcNow.Subtract(deviceMessage.PositionDateTime).TotalMinutes >= 5))
+            {
+                filters.Add(mongoFilter.Lt(x => x.PositionDateTime, deviceMessage.PositionDateTime));
+            }
+
+            // Upsert pairs with the date filter: when a document exists but is newer, the filter
+            // misses and the upsert may try to insert a second document for the same DeviceId.
+            MongoUpdate(mongoFilter.And(filters), mongoUpdate.Combine(updates), new UpdateOptions { IsUpsert = true });
+        }
+
+        public void UpdateLocation(string deviceMessageId, LocationNew location)
+        {
+            MongoUpdate(mongoFilter.Eq(x => x.DeviceMessageId, ObjectId.Parse(deviceMessageId)), mongoUpdate.Set(x => x.Location, location));
+        }
+
+        /// <summary>
+        /// Writes the sequence number with no date check, creating the document if missing.
+        /// </summary>
+        public void UpdateMemoryIndex(string deviceId, long? memoryIndex)
+        {
+            MongoUpdate(mongoFilter.Eq(x => x.DeviceId, ObjectId.Parse(deviceId)), mongoUpdate.Set(x => (long)x.SequenceNumber, memoryIndex), new UpdateOptions { IsUpsert = true });
+        }
+
+        public IEnumerable<DeviceMessageData> GetSimple(List<string> devicesId)
+        {
+            // Drops null or empty ids in place, so the caller's list is changed. Any other id that
+            // is not an ObjectId still throws.
+            devicesId.RemoveAll(string.IsNullOrEmpty);
+
+            return MongoList(mongoFilter.In(x => x.DeviceId, devicesId.Select(ObjectId.Parse))).Select(
+                    message => new DeviceMessageData
+                    {
+                        Id = message.DeviceMessageId.ToString(),
+                        DeviceId = message.DeviceId.ToString(),
+                        IsMoving = message.Flag.Moving.GetValueOrDefault(),
+                        IsOnline = message.Network.Online,
+                        CreationTime = message.PositionDateTime,
+                        IgnitionOn = message.Flag.Ignition.GetValueOrDefault(),
+                        Gps = message.Gps,
+                        Telemetry = message.Telemetry
+                    }
+                );
+        }
+    }
+}

@@ -1,0 +1,91 @@
+using System.Collections.Generic;
+using System.Linq;
+using _torveRen.Common.Domain;
+using _torveRen.Common.Enumerator;
+using _torveRen.Common.Utilities;
+using _torveRen.Data.Framework.Context;
+using _torveRen.Data.Interfaces.Device;
+using MongoDB.Bson;
+using MongoDB.Driver.Builders;
+
+namespace _torveRen.Data.Proxies.Device
+{
+    public class DeviceMetricTelemetryProxy : MongoBase<DeviceMetricTelemetry, MongoSecondary>, IDeviceMetricTelemetry
+    {
+        public List<DeviceMetricTelemetry> GetAll(string deviceId, Interval interval)
+        {
+            // The range is inclusive at both ends, and sorting happens in memory after the query,
+            // so results arrive ordered by DateTime ascending.
+            return MongoSelect(
+                Query.And(
+                    Query.EQ(PropertyName(x => x.DeviceId, false),
+                        ObjectId.Parse(deviceId)),
+                    Query.And(Query.GTE(PropertyName(x => x.DateTime, false), interval.Start),
+                        Query.LTE(PropertyName(x => x.DateTime, false), interval.End))))
+                .ToArray().OrderBy(x => x.DateTime).ToList();
+        }
+
+        /// <summary>
+        /// Collapses every record in the interval into one summary; the detail readings of all
+        /// records are flattened into its Parameters list.
+        /// </summary>
+        public DeviceMetricTelemetry GetAllParameters(string deviceId, Interval interval)
+        {
+            var deviceMetricTelemetries = GetAll(deviceId, interval);
+
+            // Must run before the flattening below, since the summaries are built from the
+            // parameters this step leaves on each record.
+            deviceMetricTelemetries = deviceMetricTelemetries.SendSomeDataToParameters();
+
+            var parameters = deviceMetricTelemetries.SelectMany(x => x.Parameters)
+                .ToList();
+            
+            // Average throws on an empty sequence, so if no reading is MovingWithSprayingAndWork
+            // with positive Rpm or Speed, building this summary fails.
+            var response = new DeviceMetricTelemetry
+            {
+                Parameters = new List<DeviceMetricTelemetryParameter>(),
+                HourmeterEngine = deviceMetricTelemetries.Sum(x => x.HourmeterEngine),
+                HourmeterWorked = deviceMetricTelemetries.Sum(x => x.HourmeterWorked),
+                HourmeterEngineMoving = parameters.Where(x =>
+                        x.Status != EnumPositionStatus.Stopped &&
+                        x.Status != EnumPositionStatus.StoppedEngineOn &&
+                        x.Status != EnumPositionStatus.InternalOperations)
+                    .Sum(x => x.TimeElapsed) / 60,
+                HourmeterEngineStopped = parameters.Where(x => x.Status == EnumPositionStatus.StoppedEngineOn)
+                    .Sum(x => x.TimeElapsed) / 60,
+                HourmeterDisplacement =
+                    parameters.Where(x => x.Status == EnumPositionStatus.MovingWithoutSpraying).Sum(x => x.TimeElapsed) /
+                    60,
+                HourmeterDisplacementInArea = parameters.Where(x =>
+                        x.Status == EnumPositionStatus.MovingWithoutSpraying && x.AreaId != null)
+                    .Sum(x => x.TimeElapsed) / 60,
+                HourmeterDisplacementOutArea = parameters.Where(x =>
+                        x.Status == EnumPositionStatus.MovingWithoutSpraying && x.AreaId == null)
+                    .Sum(x => x.TimeElapsed) / 60,
+                HourmeterManeuver = parameters.Where(x => x.Status == EnumPositionStatus.Idle)
+                    .Sum(x => x.TimeElapsed) / 60,
+                HourmeterStoppedOff = parameters.Where(x => x.Status == EnumPositionStatus.Stopped)
+                    .Sum(x => x.TimeElapsed) / 60,
+                HourmeterSyrupSupply = parameters.Where(x => x.Status == EnumPositionStatus.InternalOperations)
+                    .Sum(x => x.TimeElapsed) / 60,
+                Odometer = parameters.Where(x => x.OdometerRelative > 0).Sum(x => x.OdometerRelative),
+                RpmWorking = parameters.Where(x =>
+                    x.Rpm > 0 && x.Status ==
+                    EnumPositionStatus.MovingWithSprayingAndWork).Average(x => x.Rpm),
+                SpeedWorking = parameters.Where(x =>
+                    x.Speed > 0 && x.Status ==
+                    EnumPositionStatus.MovingWithSprayingAndWork).Average(x => x.Speed),
+                SprayTotal = parameters.Where(x => x.SprayTotalVolume > 0).Sum(x => x.SprayTotalVolume),
+                FuelConsumption = parameters.Where(x => x.FuelConsumptionRelative > 0)
+                    .Sum(x => x.FuelConsumptionRelative),
+                TotalArea = parameters.Sum(x => x.TotalArea),
+                WeightTotal = parameters.Sum(x => x.WeightTotalRelative)
+            };
+            
+            response.Parameters.AddRange(parameters);
+            
+            return response;
+        }
+    }
+}

@@ -1,0 +1,46 @@
+using System;
+using LazyCache;
+using RabbitMQ.Client;
+
+namespace _torveRen.Common.RabbitMQ;
+
+public class RabbitMqConnection
+{
+    private static readonly IAppCache cache = new CachingService();
+    private readonly RabbitMqData rabbitMq;
+
+    public RabbitMqConnection(RabbitMqData rabbitMq)
+    {
+        this.rabbitMq = rabbitMq;
+    }
+
+    private IConnection CreateConnection()
+    {
+        var factory = new ConnectionFactory()
+        {
+            HostName = rabbitMq.Host,
+            UserName = rabbitMq.User,
+            Port = rabbitMq.Port,
+            Password = rabbitMq.Password,
+            DispatchConsumersAsync = true,
+			AutomaticRecoveryEnabled = true,
+			NetworkRecoveryInterval = TimeSpan.FromSeconds(60),
+			RequestedHeartbeat = TimeSpan.FromMinutes(5)
+        };
+
+
+        if (rabbitMq.Vhost != null) factory.VirtualHost = rabbitMq.Vhost;
+
+        return factory.CreateConnection();
+    }
+
+    public IConnection Connection
+    {
+        get
+        {
+            return cache.GetOrAdd(rabbitMq.Host, CreateConnection, DateTimeOffset.MaxValue);
+        }
+    }
+
+    protected RabbitMqData RabbitMqData => rabbitMq;
+}

@@ -1,0 +1,10 @@
+namespace _torveRen.Common.Utilities
+{
+    /// <summary>
+    /// Only one member, at 0, so every value maps to this zone by default.
+    /// </summary>
+    public enum EnumTimeZone
+    {
+        E_SOUTH_AMERICA_STANDARD_TIME = 0
+    }
+}

@@ -1,0 +1,72 @@
+using System.Collections.Generic;
+using System.Dynamic;
+using System.Linq;
+using System.Xml.Linq;
+
+namespace _torveRen.Common.Xml
+{
+    public static class XmlToDynamic
+    {
+        /// <summary>
+        /// Adds node to parent under node.Name. Parent must be an ExpandoObject or a
+        /// List&lt;dynamic&gt;, and any other parent type is silently ignored.
+        /// </summary>
+        public static void Parse(dynamic parent, XElement node)
+        {
+            if (node.HasElements)
+            {
+                // The node becomes a list when the first child's name repeats. For
+                // <a><b/><b/><c/></a> all three children go into the list, and the attributes of a
+                // are dropped.
+                if (node.Elements(node.Elements().First().Name.LocalName).Count() > 1)
+                {
+                    //list
+                    var item = new ExpandoObject();
+                    var list = new List<dynamic>();
+                    foreach (var element in node.Elements())
+                    {
+                        Parse(list, element);
+                    }
+
+                    // The list is keyed by the child's LocalName, while the other keys use
+                    // Name.ToString(), which includes "{namespace}" for namespaced nodes.
+                    AddProperty(item, node.Elements().First().Name.LocalName, list);
+                    AddProperty(parent, node.Name.ToString(), item);
+                }
+                else
+                {
+                    var item = new ExpandoObject();
+
+                    foreach (var attribute in node.Attributes()) AddProperty(item, attribute.Name.ToString(), attribute.Value.Trim());
+
+                    //element
+                    foreach (var element in node.Elements())
+                    {
+                        Parse(item, element);
+                    }
+
+                    AddProperty(parent, node.Name.ToString(), item);
+                }
+            }
+            else
+            {
+                // On a leaf, attributes are dropped and only the trimmed text is kept.
+                AddProperty(parent, node.Name.ToString(), node.Value.Trim());
+            }
+        }
+
+        private static void AddProperty(object parent, string name, object value)
+        {
+            if (parent is List<dynamic>)
+            {
+                (parent as List<dynamic>).Add(value);
+            }
+            else if (parent is IDictionary<string, object> dictionary)
+            {
+                // A repeated key overwrites the earlier value, so non-first repeated siblings keep
+                // only the last one.
+                dictionary[name] = value;
+            }
+        }
+    }
+}
