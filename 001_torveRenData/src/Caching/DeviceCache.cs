@@ -1,8 +1,7 @@
 using _torveRen.Common.Data.Device;
 using _torveRen.Common.Domain;
 using _torveRen.Common.Enumerator;
-using _torveRen.Common.Enumerator.Telemetry;
-using _torveRen.Common.Proxies;
+using static _torveRen.Common.Enumerator.Telemetry;
 using _torveRen.Data.Helpers;
 using _torveRen.Data.Proxies.Device;
 using _torveRen.Data.Proxies.User;

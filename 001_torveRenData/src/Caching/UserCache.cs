@@ -1,6 +1,5 @@
 using _torveRen.Common.Domain;
 using _torveRen.Common.Enumerator;
-using _torveRen.Data.Interface.User;
 using _torveRen.Data.Proxies.Device;
 using _torveRen.Data.Proxies.General;
 using _torveRen.Data.Proxies.User;

@@ -2,7 +2,7 @@ namespace _torveRen.Common.Device
 {
     using _torveRen.Common.Domain;
     using _torveRen.Common.Enumerator;
-    using _torveRen.Common.Enumerator.Telemetry;
+    using static _torveRen.Common.Enumerator.Telemetry;
     using _torveRen.Common.Maps;
     using _torveRen.Common.Utilities;
     using MongoDB.Bson;

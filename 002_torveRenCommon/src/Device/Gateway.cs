@@ -1,6 +1,6 @@
 using _torveRen.Common.Domain;
 using _torveRen.Common.Enumerator;
-using _torveRen.Common.Enumerator.Telemetry;
+using static _torveRen.Common.Enumerator.Telemetry;
 using _torveRen.Common.Text;
 using _torveRen.Common.Utilities;
 using MongoDB.Bson;
@@ -18,7 +18,7 @@ namespace _torveRen.Common.Device
         /// in sequence and each match overwrites message.Event, so a later check wins. Returns null
         /// when no alert is raised or the alert repeats the last one.
         /// </summary>
-        public static DeviceEventLog VerifyAlerts(Domain.Device device, User user, Driver driver, ref DeviceMessageNew message, DeviceMessageNew lastMessage = null, string fileName = null)
+        public static DeviceEventLog VerifyAlerts(Domain.Device device, User user, Domain.Driver driver, ref DeviceMessageNew message, DeviceMessageNew lastMessage = null, string fileName = null)
         {
             if (message.TransmissionReason == TransmissionReason.LOGIN_DRIVER && driver?.HasExpired == true)
             {

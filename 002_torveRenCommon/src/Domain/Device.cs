@@ -1,7 +1,6 @@
 using _torveRen.Common.Data.Device;
 using _torveRen.Common.Enumerator;
-using _torveRen.Common.Enumerator.Telemetry;
-using _torveRen.Common.Interfaces;
+using static _torveRen.Common.Enumerator.Telemetry;
 using _torveRen.Common.NewtonsoftConverter;
 using _torveRen.Common.Utilities;
 using MongoDB.Bson;

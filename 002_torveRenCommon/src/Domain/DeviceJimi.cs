@@ -1,5 +1,4 @@
 using _torveRen.Common.Enumerator;
-using _torveRen.Common.Itens.RFID;
 using _torveRen.Common.Utilities;
 using _torveRen.Setup.Configuration;
 using MongoDB.Bson;

@@ -1,5 +1,4 @@
 using _torveRen.Common.Data.General;
-using _torveRen.Common.Domain.Interface;
 using _torveRen.Common.Utilities;
 using MongoDB.Bson;
 using MongoDB.Bson.Serialization.Attributes;

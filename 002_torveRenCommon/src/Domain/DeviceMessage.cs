@@ -1,6 +1,5 @@
 using _torveRen.Common.Data.General;
-using _torveRen.Common.Domain.Interface;
-using _torveRen.Common.Enumerator.Telemetry;
+using static _torveRen.Common.Enumerator.Telemetry;
 using _torveRen.Common.Utilities;
 using MongoDB.Bson;
 using MongoDB.Bson.Serialization.Attributes;

@@ -1,6 +1,5 @@
 using _torveRen.Common.Data.General;
 using _torveRen.Common.Enumerator;
-using _torveRen.Common.Enumerator.Common;
 using MongoDB.Bson;
 using MongoDB.Bson.Serialization.Attributes;
 

@@ -1,4 +1,4 @@
-using _torveRen.Common.Enumerator.Telemetry;
+using static _torveRen.Common.Enumerator.Telemetry;
 using MongoDB.Bson.Serialization.Attributes;
 
 namespace _torveRen.Common.Domain;

@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.ComponentModel;
 using _torveRen.Common.Enumerator;
-using _torveRen.Common.Enumerator.Telemetry;
+using static _torveRen.Common.Enumerator.Telemetry;
 using _torveRen.Common.Maps;
 using _torveRen.Common.Network;
 using _torveRen.Common.Utilities;
@@ -550,7 +550,7 @@ namespace _torveRen.Common.Domain
 
             // optional
             [BsonIgnoreIfNull]
-            public Path Path { get; set; }
+            public Telemetry.Path Path { get; set; }
 
             // ignore
             [BsonIgnore]

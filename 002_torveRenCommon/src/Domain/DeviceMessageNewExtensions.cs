@@ -1,5 +1,3 @@
-using _torveRen.Common.Exceptions;
-using _torveRen.Common.Exceptions.Handlers;
 using _torveRen.Common.NewtonsoftConverter;
 using MongoDB.Bson;
 using MongoDB.Bson.Serialization.Attributes;

@@ -1,8 +1,7 @@
 using _torveRen.Common.Enumerator;
-using _torveRen.Common.Enumerator.Telemetry;
+using static _torveRen.Common.Enumerator.Telemetry;
 using _torveRen.Common.Maps;
 using _torveRen.Common.NewtonsoftConverter;
-using _torveRen.Common.UI;
 using _torveRen.Common.Utilities;
 using MongoDB.Bson;
 using MongoDB.Bson.Serialization.Attributes;

@@ -2,7 +2,7 @@ using MongoDB.Bson.Serialization.Attributes;
 using System;
 using System.Collections.Generic;
 using MongoDB.Bson;
-using _torveRen.Common.Enumerator.Telemetry;
+using static _torveRen.Common.Enumerator.Telemetry;
 using _torveRen.Common.Enumerator;
 using _torveRen.Common.NewtonsoftConverter;
 using Newtonsoft.Json;

@@ -1,4 +1,4 @@
-using _torveRen.Common.Domain.Trip;
+using static _torveRen.Common.Domain.Trip;
 using MongoDB.Bson.Serialization.Attributes;
 using System.ComponentModel;
 

@@ -3,12 +3,8 @@ using MongoDB.Bson.Serialization.Attributes;
 using Newtonsoft.Json;
 using System.ComponentModel;
 using _torveRen.Common.Data.General;
-using _torveRen.Common.MongoDB._torveRen.Common.Domain;
-using _torveRen.Common.Data.Report;
 using _torveRen.Common.Enumerator;
-using _torveRen.Common.Data.Devices.Events;
 using _torveRen.Common.Utilities;
-using _torveRen.Common.Domain.Roads;
 
 namespace _torveRen.Common.Domain
 {

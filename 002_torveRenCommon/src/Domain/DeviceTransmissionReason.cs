@@ -1,7 +1,7 @@
 using System.Collections.Generic;
 using System.Linq;
 using _torveRen.Common.Enumerator;
-using _torveRen.Common.Enumerator.Telemetry;
+using static _torveRen.Common.Enumerator.Telemetry;
 
 namespace _torveRen.Common.Domain;
 

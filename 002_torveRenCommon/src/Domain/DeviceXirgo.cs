@@ -1,4 +1,3 @@
-using _torveRen.Common.Itens.RFID;
 using _torveRen.Common.Utilities;
 using _torveRen.Setup.Configuration;
 using MongoDB.Bson;

@@ -1,7 +1,6 @@
 using _torveRen.Common.Domain;
 using _torveRen.Common.Enumerator;
-using _torveRen.Common.Mappers;
-using _torveRen.Common.Maps.GoogleNew;
+using static _torveRen.Common.Maps.GoogleNew;
 using _torveRen.Common.Utilities;
 using MongoDB.Bson;
 using MongoDB.Bson.Serialization.Attributes;

@@ -1,5 +1,5 @@
 using _torveRen.Common.Data.General;
-using _torveRen.Common.Maps.GoogleNew;
+using static _torveRen.Common.Maps.GoogleNew;
 using _torveRen.Common.Utilities;
 using MongoDB.Bson.Serialization.Attributes;
 using System;

@@ -1,3 +1,5 @@
+using MongoDB.Bson.Serialization.Attributes;
+using MongoDB.Bson;
 using System.ComponentModel;
 using _torveRen.Common.Enumerator;
 using _torveRen.Common.Utilities;

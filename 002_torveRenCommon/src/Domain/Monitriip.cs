@@ -1,3 +1,4 @@
+using MongoDB.Bson;
 using System.ComponentModel;
 using MongoDB.Bson.Serialization.Attributes;
 using _torveRen.Common.Enumerator;

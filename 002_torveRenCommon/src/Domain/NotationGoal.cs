@@ -1,3 +1,5 @@
+using MongoDB.Bson.Serialization.Attributes;
+using MongoDB.Bson;
 using _torveRen.Common.Utilities;
 
 namespace _torveRen.Common.Domain;

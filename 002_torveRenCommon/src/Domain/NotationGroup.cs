@@ -1,3 +1,5 @@
+using MongoDB.Bson.Serialization.Attributes;
+using MongoDB.Bson;
 using System.ComponentModel;
 using System.ComponentModel.DataAnnotations;
 using _torveRen.Common.Enumerator;

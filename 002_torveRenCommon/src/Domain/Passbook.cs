@@ -1,5 +1,4 @@
 using _torveRen.Common.Enumerator;
-using _torveRen.Common.Models;
 using _torveRen.Common.NewtonsoftConverter;
 using _torveRen.Common.Utilities;
 using MongoDB.Bson;

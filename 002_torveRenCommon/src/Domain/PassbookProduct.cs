@@ -1,4 +1,3 @@
-using _torveRen.Common.Models;
 using _torveRen.Common.NewtonsoftConverter;
 using _torveRen.Common.Utilities;
 using MongoDB.Bson;

@@ -1,5 +1,4 @@
 using _torveRen.Common.Data.General;
-using _torveRen.Common.Database.Common;
 using _torveRen.Common.Enumerator;
 using _torveRen.Common.Text;
 using _torveRen.Common.Utilities;

@@ -1,4 +1,3 @@
-using _torveRen.Common.Database.Common;
 using _torveRen.Common.Enumerator;
 using _torveRen.Common.Utilities;
 using MongoDB.Bson;

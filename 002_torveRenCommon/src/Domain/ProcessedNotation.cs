@@ -1,4 +1,4 @@
-using _torveRen.Common.Enumerator.Telemetry;
+using static _torveRen.Common.Enumerator.Telemetry;
 using MongoDB.Bson;
 using MongoDB.Bson.Serialization.Attributes;
 using Newtonsoft.Json;
@@ -72,7 +72,7 @@ namespace _torveRen.Common.Domain
         [BsonRequired]
         public double Latitude { get; set; }
         [BsonRequired]    
-        public DeviceMessageNew.Notation Notation { get; set; }
+        public Notation Notation { get; set; }
         [BsonRequired]
         public double Longitude { get; set; }
 

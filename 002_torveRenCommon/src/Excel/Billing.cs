@@ -1,7 +1,5 @@
 using _torveRen.Common.Domain;
-using _torveRen.Common.Entities;
 using _torveRen.Common.Enumerator;
-using _torveRen.Common.Management;
 using _torveRen.Common.Utilities;
 using OfficeOpenXml;
 using OfficeOpenXml.Style;

@@ -5,7 +5,7 @@ using System.Drawing;
 
 namespace _torveRen.Common.Excel;
 
-public class Report : ExcelBase
+public partial class Report : ExcelBase
 {
     /// <summary>
     /// Each item in metrics is read by fixed position 0 to 16 whatever the flags, so every item

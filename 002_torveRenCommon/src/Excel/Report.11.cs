@@ -11,7 +11,7 @@ namespace _torveRen.Common.Excel
     /// <summary>
     /// Builds the multi-vehicle activity workbook and returns it as a stream.
     /// </summary>
-    public class Report : ExcelBase
+    public partial class Report : ExcelBase
     {
 
         public static MemoryStream Work(Company company, string title, string startDate, string endDate, List<dynamic> metrics, DeviceMetric total)

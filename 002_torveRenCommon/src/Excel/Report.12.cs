@@ -12,7 +12,7 @@ namespace _torveRen.Common.Excel
     /// Spreadsheet exporter; the worksheet is built in memory and handed back as a new stream, so
     /// the caller owns and disposes it.
     /// </summary>
-    public class Report : ExcelBase
+    public partial class Report : ExcelBase
     {
         /// <summary>
         /// Each list item must be indexable 0..9, one value per header column; total must be

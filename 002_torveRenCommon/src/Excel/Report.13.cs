@@ -1,5 +1,4 @@
 using _torveRen.Common.Domain;
-using _torveRen.Common.Util;
 using OfficeOpenXml;
 using OfficeOpenXml.Style;
 using System;
@@ -9,7 +8,7 @@ using System.IO;
 
 namespace _torveRen.Common.Excel
 {
-    public class Report : ExcelBase
+    public partial class Report : ExcelBase
     {
 
         /// <summary>

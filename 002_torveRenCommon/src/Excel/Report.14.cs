@@ -1,4 +1,3 @@
-using _torveRen.Common.Controllers;
 using _torveRen.Common.Domain;
 using OfficeOpenXml;
 using OfficeOpenXml.Drawing;
@@ -9,7 +8,7 @@ using System.IO;
 
 namespace _torveRen.Common.Excel
 {
-    public class Report : ExcelBase
+    public partial class Report : ExcelBase
     {
         /// <summary>
         /// Writes a title, the period, a header on row 5, one row per list item from row 6, and

@@ -4,7 +4,6 @@ using System.Drawing;
 using System.IO;
 using _torveRen.Common.Data.Device;
 using _torveRen.Common.Domain;
-using _torveRen.Common.Domain.Collects;
 using _torveRen.Common.Utilities;
 using OfficeOpenXml;
 using OfficeOpenXml.Style;

@@ -14,7 +14,7 @@ namespace _torveRen.Common.Excel
     /// Builds single-sheet exports with a title on row 1, headers on row 5, data from row 6 and a
     /// bold totals row directly after the last data row.
     /// </summary>
-    public class Report : ExcelBase
+    public partial class Report : ExcelBase
     {
         /// <summary>
         /// Column order in each item must match the eight headers below.

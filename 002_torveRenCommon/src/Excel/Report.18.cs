@@ -9,7 +9,7 @@ using System.IO;
 
 namespace _torveRen.Common.Excel
 {
-    public class Report : ExcelBase
+    public partial class Report : ExcelBase
     {
         /// <summary>
         /// Builds a one-sheet workbook with the title, the date range, one row per visit and a bold

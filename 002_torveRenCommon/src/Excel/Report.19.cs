@@ -8,7 +8,7 @@ using System.Drawing;
 
 namespace _torveRen.Common.Excel
 {
-    public class Report : ExcelBase
+    public partial class Report : ExcelBase
     {
         /// <summary>
         /// Builds the journey summary sheet. Each list item is read dynamically, so every listed

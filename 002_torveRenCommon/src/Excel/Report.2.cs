@@ -1,6 +1,5 @@
 using System.Drawing;
 using _torveRen.Common.Domain;
-using _torveRen.Common.DTOs;
 using _torveRen.Common.Utilities;
 using OfficeOpenXml;
 using OfficeOpenXml.Style;
@@ -8,7 +7,7 @@ using System.Dynamic;
 
 namespace _torveRen.Common.Excel;
 
-public class Report : ExcelBase
+public partial class Report : ExcelBase
 {
 
     /// <summary>

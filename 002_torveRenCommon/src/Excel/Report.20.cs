@@ -8,7 +8,7 @@ using System.IO;
 
 namespace _torveRen.Common.Excel
 {
-    public class Report : ExcelBase
+    public partial class Report : ExcelBase
     {
         /// <summary>
         /// Each item in list is read through a dynamic indexer at positions 0 to 4. An item with

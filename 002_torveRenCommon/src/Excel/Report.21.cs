@@ -7,7 +7,7 @@ using System.Linq;
 
 namespace _torveRen.Common.Excel
 {
-    public class Report : ExcelBase
+    public partial class Report : ExcelBase
     {
         public static MemoryStream PaidMonitoring(Company company, string title, string startDate, string endDate, List<dynamic> payments)
         {

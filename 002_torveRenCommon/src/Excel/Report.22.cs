@@ -1,12 +1,11 @@
 using _torveRen.Common.Domain;
-using _torveRen.Common.Domain.Accounting;
 using OfficeOpenXml;
 using OfficeOpenXml.Style;
 using System.Drawing;
 
 namespace _torveRen.Common.Excel
 {
-    public class Report : ExcelBase
+    public partial class Report : ExcelBase
     {
         /// <summary>
         /// Each item in payments is read positionally: elements 0 to 11 fill columns 1 to 12 in

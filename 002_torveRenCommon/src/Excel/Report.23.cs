@@ -6,7 +6,7 @@ using _torveRen.Common.Domain;
 
 namespace _torveRen.Common.Excel
 {
-    public class Report : ExcelBase
+    public partial class Report : ExcelBase
     {
         /// <summary>
         /// Writes one "Payments" sheet: the title on row 1, headers on row 6, then one row per item

@@ -8,7 +8,7 @@ using OfficeOpenXml.Style;
 
 namespace _torveRen.Common.Excel
 {
-    public class Report : ExcelBase
+    public partial class Report : ExcelBase
     {
         /// <summary>
         /// Each item in macros must be indexable with at least six entries, read in column order:

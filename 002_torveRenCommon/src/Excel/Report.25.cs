@@ -7,13 +7,13 @@ using OfficeOpenXml.Style;
 
 namespace _torveRen.Common.Excel
 {
-    public class Report : ExcelBase
+    public partial class Report : ExcelBase
     {
         /// <summary>
         /// Builds the trip workbook and returns it as a new stream. An empty driverName selects
         /// vehicle mode; any other value selects driver mode and labels the sheet with that name.
         /// </summary>
-        public static System.IO.MemoryStream Trip(Company company, string title, Device device, string
+        public static System.IO.MemoryStream Trip(Company company, string title, Domain.Device device, string
             startDate, string endDate, List<dynamic> list, List<dynamic> total, string driverName = "")
         {
             var memoryStream = new System.IO.MemoryStream();

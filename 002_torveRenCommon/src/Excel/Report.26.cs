@@ -3,7 +3,6 @@ using _torveRen.Common.Domain;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using _torveRen.Common.Data.Company;
 using System.Drawing;
 using _torveRen.Common.Utilities;
 using _torveRen.Common.Security;
@@ -15,12 +14,12 @@ namespace _torveRen.Common.Excel
     /// <summary>    
     /// Representa a classe responsável por gerenciar os relatórios para clientes
     /// </summary>
-    public class Report : ExcelBase
+    public partial class Report : ExcelBase
     {
         /// <summary>    
         /// Gera o relatório de temperatura da empresa
         /// </summary>   
-        public static MemoryStream Temperature(Company company, string title, List<Device> deviceList, List<List<DeviceMessageNew>> agroupPositions, string startDate, string endDate, string reportType)
+        public static MemoryStream Temperature(Company company, string title, List<Domain.Device> deviceList, List<List<DeviceMessageNew>> agroupPositions, string startDate, string endDate, string reportType)
         {
             // The result is copied into this separate stream because the package and its own
             // stream are disposed when the using block ends. After CopyTo, its position is at the
@@ -172,7 +171,7 @@ namespace _torveRen.Common.Excel
         /// <summary>
         /// Builds a single-vehicle trip sheet: one row per trip, in the order given.
         /// </summary>
-        public static MemoryStream TripForCompute(Company company, string title, Device device, string startDate, string endDate, List<DeviceReportTripData> list)
+        public static MemoryStream TripForCompute(Company company, string title, Domain.Device device, string startDate, string endDate, List<DeviceReportTripData> list)
         {
             MemoryStream stream = new MemoryStream();
 
@@ -257,7 +256,7 @@ namespace _torveRen.Common.Excel
         /// <summary>
         /// Lists each vehicle with its speed and idle-time limits.
         /// </summary>
-        public static MemoryStream MaxSpeed(Company company, string title, List<Device> list)
+        public static MemoryStream MaxSpeed(Company company, string title, List<Domain.Device> list)
         {
             MemoryStream stream = new MemoryStream();
 

@@ -6,7 +6,7 @@ using System.Text.Json.Nodes;
 
 namespace _torveRen.Common.Excel
 {
-	public class Report : ExcelBase
+	public partial class Report : ExcelBase
 	{
 		public static MemoryStream Devices(Company company, string title, List<dynamic> list)
 		{
@@ -79,7 +79,7 @@ namespace _torveRen.Common.Excel
 			return mem;
 		}
 
-		public static MemoryStream DriverTrip(Company company, Driver driver, string startDate, string endDate, List<DeviceMetric> list)
+		public static MemoryStream DriverTrip(Company company, Domain.Driver driver, string startDate, string endDate, List<DeviceMetric> list)
 		{
 			MemoryStream mem = new MemoryStream();
 

@@ -1,7 +1,6 @@
 using _torveRen.Common.Data;
 using _torveRen.Common.Data.Device;
 using _torveRen.Common.Domain;
-using _torveRen.Common.Helper;
 using OfficeOpenXml;
 using OfficeOpenXml.Drawing;
 using OfficeOpenXml.Style;
@@ -11,14 +10,14 @@ using System.IO;
 
 namespace _torveRen.Common.Excel
 {
-    public class Report : ExcelBase
+    public partial class Report : ExcelBase
     {
         /// <summary>
         /// Builds a one-sheet workbook for one driver: employer or branch header, driver data, an
         /// optional hour-bank block, one row per journey day, two total rows, then signature lines.
         /// The result is copied into a new MemoryStream so it survives disposal of the package.
         /// </summary>
-        public static MemoryStream JourneyAnalytic(Company company, string title, string startDate, string endDate, Driver driver, User employer, 
+        public static MemoryStream JourneyAnalytic(Company company, string title, string startDate, string endDate, Domain.Driver driver, User employer, 
             UserAddress employerAddress, List<DriverJourneyDataNew> journey, DriverJourneySummaryData summary, DriverJourneyDataNew total, bool includeAlerts, Branch branch)
         {
             MemoryStream stream = new MemoryStream();

@@ -1,9 +1,5 @@
 using _torveRen.Common.Data;
 using _torveRen.Common.Domain;
-using _torveRen.Common.Domain.Entities;
-using _torveRen.Common.Domain.Reports;
-using _torveRen.Common.Enums;
-using _torveRen.Common.Resources;
 using _torveRen.Common.Utilities;
 using OfficeOpenXml;
 using OfficeOpenXml.Drawing;
@@ -24,7 +20,7 @@ using OrderState = _torveRen.Common.Enums.OrderState;
 
 namespace _torveRen.Common.Excel
 {
-    public class Report : ExcelBase
+    public partial class Report : ExcelBase
     {
         /// <summary>
         /// Each list item must expose public properties DateTime, DeviceGroupName, DeviceName,

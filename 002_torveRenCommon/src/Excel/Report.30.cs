@@ -10,7 +10,7 @@ using OfficeOpenXml.Style;
 
 namespace _torveRen.Common.Excel
 {
-    public class Report : ExcelBase
+    public partial class Report : ExcelBase
     {
         /// <summary>
         /// Builds the timesheet workbook and returns it as a new stream; the caller owns that
@@ -18,7 +18,7 @@ namespace _torveRen.Common.Excel
         /// before reading. Whenever a summary is given, total must hold at least four entries and
         /// totalDecimal at least two.
         /// </summary>
-        public static MemoryStream JourneyReduced(Company company, string title, string startDate, string endDate, Driver driver, User employer, UserAddress employerAddress, List<string> headers, List<DriverJourneyDataNew> journey, DriverJourneySummaryData summary, List<object> total, List<object> totalDecimal, bool includeAlerts, Branch branch)
+        public static MemoryStream JourneyReduced(Company company, string title, string startDate, string endDate, Domain.Driver driver, User employer, UserAddress employerAddress, List<string> headers, List<DriverJourneyDataNew> journey, DriverJourneySummaryData summary, List<object> total, List<object> totalDecimal, bool includeAlerts, Branch branch)
         {
             MemoryStream stream = new MemoryStream();
 

@@ -6,7 +6,7 @@ using System.Drawing;
 
 namespace _torveRen.Common.Excel
 {
-    public class Report : ExcelBase
+    public partial class Report : ExcelBase
     {
         /// <summary>
         /// Writes one driver's working-time record into a single worksheet and returns it as an
@@ -19,7 +19,7 @@ namespace _torveRen.Common.Excel
             String title,
             String startDate,
             String endDate,
-            Driver driver,
+            Domain.Driver driver,
             User employer,
             UserAddress employerAddress,
             List<DriverJourneyDataNew> journey,

@@ -10,14 +10,14 @@ using System.IO;
 
 namespace _torveRen.Common.Excel
 {
-    public class Report : ExcelBase
+    public partial class Report : ExcelBase
     {
         /// <summary>
         /// Writes one sheet per call, named after the driver, and returns a new stream rewound to
         /// the start of its own copy of the workbook. The caller owns and disposes the returned
         /// stream.
         /// </summary>
-        public static MemoryStream JourneySyntheticTotals(Company company, string title, string startDate, string endDate, Driver driver, User employer, UserAddress employerAddress, List<DriverJourneyDataNew> journey, DriverJourneySummaryData summary, DriverJourneyDataNew total, Branch branch, bool includeAlerts)
+        public static MemoryStream JourneySyntheticTotals(Company company, string title, string startDate, string endDate, Domain.Driver driver, User employer, UserAddress employerAddress, List<DriverJourneyDataNew> journey, DriverJourneySummaryData summary, DriverJourneyDataNew total, Branch branch, bool includeAlerts)
         {
             MemoryStream ms = new MemoryStream();
 

@@ -4,7 +4,7 @@ using _torveRen.Common.Utilities;
 using DateTimeUtil = _torveRen.Common.Utilities.DateTimeUtil;
 
 namespace _torveRen.Common.Excel;
-public class Report : ExcelBase
+public partial class Report : ExcelBase
 {
     /// <summary>
     /// Builds the visit report as an in-memory workbook. Each item in visits is indexed

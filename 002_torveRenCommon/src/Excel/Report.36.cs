@@ -12,7 +12,7 @@ namespace _torveRen.Common.Excel
     /// 1, the period in row 4, a black header in row 6 and data from row 7. Each returns a new
     /// stream with the finished .xlsx.
     /// </summary>
-    public class Report : ExcelBase
+    public partial class Report : ExcelBase
     {
         /// <summary>
         /// Writes one row per road type for each vehicle. A vehicle with an empty RoadsSummary adds

@@ -10,7 +10,7 @@ using _torveRen.Common.Utilities;
 
 namespace _torveRen.Common.Excel
 {
-    public class Report : ExcelBase
+    public partial class Report : ExcelBase
     {
         /// <summary>
         /// Builds the idle-events sheet in memory and returns a copy of the saved workbook;

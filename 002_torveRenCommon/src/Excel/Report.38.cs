@@ -8,7 +8,7 @@ using System.IO;
 
 namespace _torveRen.Common.Excel;
 
-public class Report : ExcelBase
+public partial class Report : ExcelBase
 {
     public static MemoryStream TransitTime(Company company, string title, DateTime startDate, DateTime endDate, List<dynamic> items)
     {

@@ -14,7 +14,7 @@ using MongoDB.Bson;
 
 namespace _torveRen.Common.Excel
 {
-    public class Report : ExcelBase
+    public partial class Report : ExcelBase
     {
         /// <summary>
         /// Writes a one-sheet trip report and returns its bytes, with the stream positioned at the

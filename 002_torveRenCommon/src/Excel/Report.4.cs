@@ -10,7 +10,7 @@ using System.Reflection;
 
 namespace _torveRen.Common.Excel
 {
-    public class Report : ExcelBase
+    public partial class Report : ExcelBase
     {
         /// <summary>
         /// Exportar relatório de porcentagem online da Frota.

@@ -11,7 +11,7 @@ using _torveRen.Common.Utilities;
 
 namespace _torveRen.Common.Excel
 {
-    public class Report : ExcelBase
+    public partial class Report : ExcelBase
     {
         /// <summary>
         /// Builds the trip report workbook and returns it as a new MemoryStream. The title is

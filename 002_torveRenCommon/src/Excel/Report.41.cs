@@ -8,7 +8,7 @@ using System;
 
 namespace _torveRen.Common.Excel
 {
-    public class Report : ExcelBase
+    public partial class Report : ExcelBase
     {
         /// <summary>
         /// Builds the whole report on one sheet in a single top-down pass. The row cursor `conter`

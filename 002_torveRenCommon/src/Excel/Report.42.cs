@@ -1,4 +1,3 @@
-using _torveRen.Common.Repository;
 using OfficeOpenXml;
 using OfficeOpenXml.Style;
 using System;
@@ -13,7 +12,7 @@ using _torveRen.Common.Utilities;
 
 namespace _torveRen.Common.Excel
 {
-	public class Report : ExcelBase
+	public partial class Report : ExcelBase
 	{
 		public static MemoryStream DriverRankingMultipleMinerel(Company company, string title, List<DriverRankData> data, List<DriverRankData> oldData, string startDate, string endDate)
 		{

@@ -5,7 +5,7 @@ using OfficeOpenXml.Style;
 
 namespace _torveRen.Common.Excel
 {
-    public class Report : ExcelBase
+    public partial class Report : ExcelBase
     {
         /// <summary>
         /// Writes one sheet: a title row, a spacer row, a two-row header, one row per summary, a

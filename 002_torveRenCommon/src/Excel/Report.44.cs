@@ -7,7 +7,7 @@ using System.IO;
 
 namespace _torveRen.Common.Excel
 {
-    public class Report : ExcelBase
+    public partial class Report : ExcelBase
     {
         /// <summary>
         /// Writes one sheet named after the title, listing one trip per row from row 7. Returns a

@@ -13,7 +13,7 @@ namespace _torveRen.Common.Excel
     /// Builds the two expense workbooks; each method returns a new stream positioned at its end, so
     /// callers must rewind it before reading.
     /// </summary>
-    public class Report : ExcelBase
+    public partial class Report : ExcelBase
     {
         /// <summary>
         /// Relatório DriverExpense

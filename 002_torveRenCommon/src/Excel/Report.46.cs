@@ -13,7 +13,7 @@ namespace _torveRen.Common.Excel
     /// Builds report workbooks; each method returns a new stream that the caller owns and must
     /// dispose.
     /// </summary>
-    public class Report : ExcelBase
+    public partial class Report : ExcelBase
     {
         /// <summary>
         /// Relatório Sintético de Despesas de Motorista

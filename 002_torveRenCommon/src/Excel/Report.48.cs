@@ -5,7 +5,7 @@ using OfficeOpenXml.Style;
 
 namespace _torveRen.Common.Excel;
 
-public class Report : ExcelBase
+public partial class Report : ExcelBase
 {
   public static MemoryStream StatisticsPerArea(Company company, string title, string startDate, string endDate, List<object> metrics)
   {

@@ -1,5 +1,4 @@
 using _torveRen.Common.Domain;
-using _torveRen.Common.Providers;
 using ExcelDataReader;
 using OfficeOpenXml;
 using OfficeOpenXml.Style;

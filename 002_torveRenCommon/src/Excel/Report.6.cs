@@ -13,7 +13,7 @@ namespace _torveRen.Common.Excel
     /// Builds a one-sheet daily usage summary: title in row 1, a header in row 5, then one row per
     /// day from row 6 down.
     /// </summary>
-    public class Report : ExcelBase
+    public partial class Report : ExcelBase
     {
         /// <summary>
         /// Each item in list is read by string key, so it must support an indexer returning Date,

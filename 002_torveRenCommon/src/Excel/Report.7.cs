@@ -8,9 +8,9 @@ using System.IO;
 
 namespace _torveRen.Common.Excel
 {
-    public class Report : ExcelBase
+    public partial class Report : ExcelBase
     {
-        public static MemoryStream Detailed(Company company, string title, Device device, string startDate, string endDate, List<object> list, bool hasDrivers)
+        public static MemoryStream Detailed(Company company, string title, Domain.Device device, string startDate, string endDate, List<object> list, bool hasDrivers)
         {
             MemoryStream stream = new MemoryStream();
 

@@ -8,7 +8,7 @@ using System.IO;
 
 namespace _torveRen.Common.Excel
 {
-    public class Report : ExcelBase
+    public partial class Report : ExcelBase
     {
         /// <summary>
         /// Writes a one-sheet workbook: title in row 1, period in row 4, a header row in row 6 and

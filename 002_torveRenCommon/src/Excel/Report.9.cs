@@ -7,7 +7,7 @@ using OfficeOpenXml.Style;
 using System.Drawing;
 
 namespace _torveRen.Common.Excel;
-public class Report : ExcelBase
+public partial class Report : ExcelBase
 {
     /// <summary>
     /// Builds a one-sheet workbook of prescriptions: title in row 1, period in row 4, headers in

@@ -14,7 +14,7 @@ namespace _torveRen.Common.Excel
         /// Writes a header row from the dynamic array, then one row per driver, and returns the
         /// workbook as a stream positioned at its end, so a caller must rewind it before reading.
         /// </summary>
-        public static MemoryStream GenericForImportExampleDriver(string title, dynamic header, List<Driver> drivers, List<Device> devices)
+        public static MemoryStream GenericForImportExampleDriver(string title, dynamic header, List<Domain.Driver> drivers, List<Domain.Device> devices)
         {
             var stream = new MemoryStream();
             using (var package = new ExcelPackage())

@@ -5,7 +5,7 @@ using System.Text;
 using System.Text.Json;
 using System.Xml;
 using System.Threading.Tasks;
-using _torveRen.Common.Data.Api.SemParar;
+using static _torveRen.Common.Data.Api.SemParar;
 
 namespace _torveRen.Common.Gateway;
 

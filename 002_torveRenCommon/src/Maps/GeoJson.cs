@@ -149,7 +149,7 @@ public class GeoJson
   /// distinct points remain.
   /// </summary>
   public GeoJsonFeature CreatePolygon(
-    Device device,
+    Domain.Device device,
     List<LatLngData> points,
     List<LatLngData> next,
     double width,

@@ -1,11 +1,8 @@
-using _torveRen.Common.Data.Geo;
 using _torveRen.Common.Data.General;
-using _torveRen.Common.Data.KML.Core;
-using _torveRen.Common.Domain.Devices;
-using _torveRen.Common.Domain.DeviceMessage;
-using _torveRen.Common.Domain.DeviceMessageNew;
+using static _torveRen.Common.Domain.DeviceMessage;
+using static _torveRen.Common.Domain.DeviceMessageNew;
 using _torveRen.Common.Enumerator;
-using _torveRen.Common.Enumerator.Telemetry;
+using static _torveRen.Common.Enumerator.Telemetry;
 using _torveRen.Common.Utilities;
 
 using System;

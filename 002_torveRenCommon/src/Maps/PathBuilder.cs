@@ -3,7 +3,7 @@
 using _torveRen.Common.Data.General;
 using _torveRen.Common.Domain;
 using _torveRen.Common.Enumerator;
-using _torveRen.Common.Enumerator.Telemetry;
+using static _torveRen.Common.Enumerator.Telemetry;
 using _torveRen.Common.Utilities;
 
 namespace _torveRen.Common.Maps;

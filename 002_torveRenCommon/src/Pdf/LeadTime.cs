@@ -1,6 +1,6 @@
 using _torveRen.Common.Domain;
 using _torveRen.Common.Enumerator;
-using _torveRen.Common.Maps.GoogleNew;
+using static _torveRen.Common.Maps.GoogleNew;
 using _torveRen.Common.Utilities;
 using iTextSharp.text;
 using iTextSharp.text.pdf;
@@ -16,7 +16,7 @@ namespace _torveRen.Common.Pdf
     /// </summary>
     public class LeadTime
     {
-        public static MemoryStream Create(Company company, Device device, Domain.LeadTime leadTime, string image, List<GoogleDirectionsRoutesLeg> legs, EnumLeadTimeImpressionType impressionType, List<string>? observations = null)
+        public static MemoryStream Create(Company company, Domain.Device device, Domain.LeadTime leadTime, string image, List<GoogleDirectionsRoutesLeg> legs, EnumLeadTimeImpressionType impressionType, List<string>? observations = null)
         {
             var memoryStream = new MemoryStream();
             // Margins are left, right, top and bottom; the 75pt top margin leaves space for the

@@ -4,20 +4,12 @@ using System.Collections.Generic;
 using System.IO;
 using _torveRen.Common.Domain;
 using System;
-using _torveRen.Common.Domain.Collections;
-using _torveRen.Common.Domain.Calculated;
-using _torveRen.Common.Domain.DTO.MachinesConnection;
-using _torveRen.Common.Domain.DTO.Proxxon;
-using _torveRen.Common.Domain.Enum;
-using _torveRen.Common.ExtensionsMethods;
-using _torveRen.Common.Domain.Entities;
-using _torveRen.Common.Domain.Enum.OperationsCode;
 using MongoDB.Bson.IO;
 using MongoDB.Bson;
 
 namespace _torveRen.Common.Pdf
 {
-    public class Report
+    public partial class Report
     {
         public static MemoryStream DeviceErrorCodeHistoryForJob(
             Company company,

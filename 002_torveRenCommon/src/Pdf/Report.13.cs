@@ -1,4 +1,3 @@
-using _torveRen.Common.Financial;
 using iTextSharp.text;
 using iTextSharp.text.pdf;
 using System.Collections.Generic;
@@ -11,7 +10,7 @@ namespace _torveRen.Common.Pdf
     /// Renders the usage-history table as a landscape A4 PDF and returns it in memory, rewound to
     /// the start. The caller owns the returned stream and must dispose it.
     /// </summary>
-    public class Report
+    public partial class Report
     {
         /// <summary>
         /// Each entry of list is indexed 0..16 in a fixed layout, whatever the mode. Columns hidden

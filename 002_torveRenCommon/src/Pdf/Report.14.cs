@@ -12,7 +12,7 @@ namespace _torveRen.Common.Pdf
     /// <summary>
     /// Builds the landscape vehicle report as a PDF and returns it in memory, rewound to the start.
     /// </summary>
-    public class Report
+    public partial class Report
     {
         public static MemoryStream Work(Company company, string title, string startDate, string endDate, List<dynamic> list, DeviceMetric total)
         {

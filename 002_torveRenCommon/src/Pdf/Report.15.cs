@@ -7,7 +7,7 @@ using _torveRen.Resources.Tracking.Reports;
 
 namespace _torveRen.Common.Pdf
 {
-    public class Report
+    public partial class Report
     {
         /// <summary>
         /// Returns an open stream holding the finished PDF positioned at zero; the caller owns it

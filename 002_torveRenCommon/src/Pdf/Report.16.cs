@@ -8,7 +8,7 @@ using _torveRen.Resources.Tracking.Reports;
 
 namespace _torveRen.Common.Pdf
 {
-    public class Report
+    public partial class Report
     {
         // Relatorio de uso agrupado pela semana
         public static MemoryStream UsageCustomHistoryGrouppedByWeek(Company company, string title, string startDate, string endDate, List<object> list, bool withDevice)

@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using System.IO;
 using _torveRen.Common.Domain;
-using _torveRen.Common.Utils;
 using _torveRen.Resources.Tracking.Reports;
 using iTextSharp.text;
 using iTextSharp.text.pdf;
@@ -12,7 +11,7 @@ namespace _torveRen.Common.Pdf
     /// Renders the fleet usage report as a landscape PDF and returns it in a MemoryStream that the
     /// caller owns and must dispose.
     /// </summary>
-    public class Report
+    public partial class Report
     {
         /// <summary>
         /// Each list item is read by fixed position 0..17 in every variant, so it needs at least 18

@@ -7,7 +7,7 @@ using System.IO;
 
 namespace _torveRen.Common.Pdf;
 
-public class Report
+public partial class Report
 {
     /// <summary>
     /// Builds a landscape usage report with one row per entry in metrics and a bold totals row from
@@ -135,7 +135,7 @@ public class Report
     /// each later element is a data row of the same length, indexed as an array of strings. The
     /// result is a rewound MemoryStream that the caller owns.
     /// </summary>
-    public static MemoryStream Detailed(Company company, string title, Device device, string startDate, string endDate, List<dynamic> list)
+    public static MemoryStream Detailed(Company company, string title, Domain.Device device, string startDate, string endDate, List<dynamic> list)
     {
         var ms = new MemoryStream();
 

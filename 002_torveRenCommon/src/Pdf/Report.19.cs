@@ -4,7 +4,6 @@ using iTextSharp.text.pdf;
 using _torveRen.Common.Data.Device;
 using _torveRen.Common.Domain;
 using _torveRen.Resources.Tracking.Reports;
-using _torveRen.Resources.Domain;
 
 namespace _torveRen.Common.Pdf
 {

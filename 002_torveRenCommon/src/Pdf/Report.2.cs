@@ -1,5 +1,4 @@
 using _torveRen.Common.Domain;
-using _torveRen.Common.Utils;
 using iTextSharp.text;
 using iTextSharp.text.pdf;
 using System;
@@ -9,7 +8,7 @@ using System.Linq;
 
 namespace _torveRen.Common.Pdf
 {
-    public class Report
+    public partial class Report
     {
         /// <summary>
         /// Builds the trip report as a landscape PDF in memory and returns the stream positioned at

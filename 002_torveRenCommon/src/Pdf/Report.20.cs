@@ -11,14 +11,14 @@ namespace _torveRen.Common.Pdf
     /// Builds the landscape trip report PDF in memory. The caller owns the returned stream and must
     /// dispose of it.
     /// </summary>
-    public class Report
+    public partial class Report
     {
         /// <summary>
         /// An empty driverName gives a per-vehicle report. Any other value, including null, gives a
         /// per-driver report. list holds one row per trip and total holds the summary rows; total
         /// may be null.
         /// </summary>
-        public static MemoryStream Trip(Company company, string title, Device device, string startDate, string endDate,
+        public static MemoryStream Trip(Company company, string title, Domain.Device device, string startDate, string endDate,
             List<dynamic> list, List<dynamic> total, string driverName)
         {
             MemoryStream stream = new MemoryStream();

@@ -9,7 +9,7 @@ namespace _torveRen.Common.Pdf;
 /// Builds landscape sensor-activity PDFs in memory. Each method returns a MemoryStream rewound to
 /// the start, and the caller owns and disposes it.
 /// </summary>
-public class Report
+public partial class Report
 {
     /// <summary>
     /// Single-vehicle report: a two-row summary (vehicle, period), then a seven-column table with

@@ -9,7 +9,7 @@ using System.IO;
 namespace _torveRen.Common.Pdf
 {
 
-    public class Report
+    public partial class Report
     {
         /// <summary>
         /// Builds the visits report as a PDF and returns it in a memory stream positioned at the

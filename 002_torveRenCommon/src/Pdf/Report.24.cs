@@ -8,7 +8,7 @@ using System.IO;
 
 namespace _torveRen.Common.Pdf
 {
-    public class Report
+    public partial class Report
     {
         /// <summary>
         /// Renders the visits report into a new MemoryStream and returns it positioned at 0. The

@@ -7,7 +7,7 @@ using Phrase = iTextSharp.text.Phrase;
 
 namespace _torveRen.Common.Pdf;
 
-public class Report
+public partial class Report
 {
     /// <summary>
     /// Every item must index 0 to 6 as strings, in the order plate, date, shift, on, engine-on,

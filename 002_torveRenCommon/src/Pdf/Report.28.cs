@@ -1,5 +1,3 @@
-using _torveRen.Common.Html;
-using _torveRen.Resources.Commommon;
 using _torveRen.Resources.Tracking.Reports;
 using iTextSharp.text;
 using iTextSharp.text.html.simpleparser;

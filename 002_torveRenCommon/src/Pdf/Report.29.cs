@@ -3,7 +3,7 @@ using iTextSharp.text;
 using iTextSharp.text.pdf;
 
 namespace _torveRen.Common.Pdf;
-public class Report
+public partial class Report
 {
     /// <summary>
     /// Each element of visits is read dynamically as an indexable value with at least three

@@ -10,7 +10,7 @@ using System.Globalization;
 
 namespace _torveRen.Common.Pdf
 {
-    public class Report
+    public partial class Report
     {
          public static MemoryStream VehicleDisplacement(Company company, string title, List<DeviceIdlenessTripMetric> data)
         {

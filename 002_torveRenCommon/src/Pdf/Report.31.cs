@@ -5,7 +5,6 @@ using System.IO;
 using _torveRen.Common.Domain;
 using _torveRen.Common.Enumerator;
 using _torveRen.Common.Pdf;
-using _torveRen.Resources.Pdf;
 using _torveRen.Resources.Tracking.Reports;
 using iTextSharp.text;
 using iTextSharp.text.pdf;
@@ -17,7 +16,7 @@ using _torveRen.Common.Utilities;
 
 namespace _torveRen.Common.Pdf
 {
-    public class Report
+    public partial class Report
     {
         public static MemoryStream JourneySummary(Company company, string title, string startDate, string endDate, List<dynamic> list)
         {

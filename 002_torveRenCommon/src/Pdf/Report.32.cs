@@ -6,7 +6,7 @@ using _torveRen.Common.Utilities;
 
 namespace _torveRen.Common.Pdf
 {
-    public class Report
+    public partial class Report
     {
         /// <summary>
         /// Builds the vehicle report as a PDF and returns it in a MemoryStream positioned at the

@@ -1,31 +1,18 @@
 using System.Collections.Generic;
 using System.IO;
 using _torveRen.Common.Domain;
-using _torveRen.Common.Extensions;
 using _torveRen.Common.Data.Device;
-using _torveRen.Common.Data.Tracking;
-using _torveRen.Common.Agents;
 using iTextSharp.text;
 using iTextSharp.text.html.simpleparser;
 using iTextSharp.text.pdf;
 using Rectangle = iTextSharp.text.Rectangle;
-using _torveRen.Simple;
-using _torveRen.Resources.Pdf;
 using System;
 using _torveRen.Resources;
 using System.Drawing;
 using System.Drawing.Imaging;
-using _torveRen.AddOns.Domain;
-using _torveRen.Operations.Domain;
 using _torveRen.Common.Data;
-using _torveRen.Common.Operations.Domain;
-using _torveRen.Resources.Operations;
 using PuppeteerSharp;
-using _torveRen.Common.Operations;
 using Schedule = _torveRen.Common.Domain.Schedule;
-using _torveRen.Common.Agents.Mongo;
-using _torveRen.Common.Agents.Http;
-using _torveRen.Common.Pdf.Templates;
 using _torveRen.Resources.Tracking;
 
 namespace _torveRen.Common.Pdf

@@ -5,7 +5,7 @@ using System.Collections.Generic;
 
 namespace _torveRen.Common.Pdf
 {
-    public class Report
+    public partial class Report
     {
         public static System.IO.MemoryStream EventsQuaneto(_torveRen.Common.Domain.Company company, string title, string startDate, string endDate, List<_torveRen.Common.Data.Device.DeviceEventReport> list)
         {

@@ -6,7 +6,7 @@ using System.IO;
 
 namespace _torveRen.Common.Pdf
 {
-	public class Report
+	public partial class Report
 	{
 		public static MemoryStream Passengers(Company company, string title, string startDate, string endDate, List<dynamic> list)
 		{

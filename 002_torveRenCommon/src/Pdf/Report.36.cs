@@ -9,7 +9,7 @@ using System.IO;
 
 namespace _torveRen.Common.Pdf
 {
-    public class Report
+    public partial class Report
     {
         #region Métodos GET
         /// <summary>
@@ -84,7 +84,7 @@ namespace _torveRen.Common.Pdf
         /// are paired by index, so images must hold at least list.Count entries. reportType
         /// "complete" adds a control-area column, and any other value gives the 7-column layout.
         /// </summary>
-        public static MemoryStream Temperature(Company company, string title, string startDate, string endDate, List<string> images, List<List<DeviceMessageNew>> list, List<Device> devices, string reportType)
+        public static MemoryStream Temperature(Company company, string title, string startDate, string endDate, List<string> images, List<List<DeviceMessageNew>> list, List<Domain.Device> devices, string reportType)
         {
             var ms = new MemoryStream();
 

@@ -7,7 +7,7 @@ using iTextSharp.text.pdf;
 
 namespace _torveRen.Common.Pdf;
 
-public class Report
+public partial class Report
 {
     public static System.IO.MemoryStream GenericGrid(Company company, string title, string startDate, string endDate,
         List<dynamic> list)

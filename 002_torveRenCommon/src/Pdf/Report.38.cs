@@ -5,7 +5,7 @@ using iTextSharp.text.pdf;
 
 namespace _torveRen.Common.Pdf
 {
-    public class Report
+    public partial class Report
     {
         /// <summary>
         /// Builds the landscape table report: a date-range line, then one row per list entry with

@@ -1,11 +1,10 @@
 using _torveRen.Common.Domain;
-using _torveRen.Common.Extensions;
 using iTextSharp.text;
 using iTextSharp.text.pdf;
 
 namespace _torveRen.Common.Pdf;
 
-public class Report
+public partial class Report
 {
 
     /// <summary>

@@ -7,7 +7,7 @@ namespace _torveRen.Common.Pdf {
     /// <summary>
     /// Generate all PDF reports
     /// </summary>
-    public class Report {
+    public partial class Report {
         /// <summary>
         /// Generate stops report in PDF
         /// </summary>

@@ -8,7 +8,7 @@ using _torveRen.Common.Domain;
 
 namespace _torveRen.Common.Pdf
 {
-    public class Report
+    public partial class Report
     {
 
         public static MemoryStream DeviceCanBusTrip(Company company, string title, string startDate, string endDate, List<dynamic> trips)

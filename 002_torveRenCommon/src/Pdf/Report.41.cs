@@ -1,18 +1,9 @@
 using System;
 using System.IO;
 using _torveRen.Common.Domain;
-using _torveRen.Common.DTOs;
-using _torveRen.Common.Extensions;
 using Google.Apis.Calendar.v3.Data;
 using iTextSharp.text;
 using iTextSharp.text.pdf;
-using _torveRen.Resources.Financial.Invoice;
-using _torveRen.Resources.Financial.Payment;
-using _torveRen.Resources.Global;
-using _torveRen.Resources.Product;
-using _torveRen.Resources.Telemetry.Command;
-using _torveRen.Resources.Tracking.Device;
-using _torveRen.Resources.Financial.Commission;
 
 namespace _torveRen.Common.Pdf
 {

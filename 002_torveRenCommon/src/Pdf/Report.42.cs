@@ -13,7 +13,7 @@ namespace _torveRen.Common.Pdf {
     /// The caller owns and disposes the stream. company, employer, employerAddress, driver, journey
     /// and total are dereferenced without checks. Only branch and summary may be null.
     /// </summary>
-    public class Report {
+    public partial class Report {
         public static MemoryStream JourneyAnalytic(Domain.Company company, string title, string startDate, string endDate, Domain.Driver driver, Domain.User employer, Domain.UserAddress employerAddress, List<Data.Device.DriverJourneyDataNew> journey, Data.Device.DriverJourneySummaryData summary, Data.Device.DriverJourneyDataNew total, Domain.Branch branch) {
             var ms = new MemoryStream();
             // Landscape A4, with margins given as left, right, top and bottom. The 75pt top margin

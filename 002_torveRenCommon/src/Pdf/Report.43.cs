@@ -3,7 +3,6 @@
 using System.Drawing;
 using _torveRen.Common.Data.Device;
 using _torveRen.Common.Domain;
-using _torveRen.Common.Helpers;
 using iTextSharp.text;
 using iTextSharp.text.pdf;
 using iTextSharp.tool.xml;
@@ -20,7 +19,7 @@ public partial class Report {
         string title,
         string startDate,
         string endDate,
-        Driver driver,
+        Domain.Driver driver,
         User employer,
         UserAddress employerAddress,
         List<string> headers,

@@ -12,7 +12,7 @@ namespace _torveRen.Common.Pdf
 {
     public partial class Report
     {
-        public static MemoryStream JourneyAnalyticNocturne(Company company, string title, string startDate, string endDate, Driver driver, User employer, UserAddress employerAddress,  List<DriverJourneyDataNew> journey, DriverJourneySummaryData summary, DriverJourneyDataNew total, Branch? branch)
+        public static MemoryStream JourneyAnalyticNocturne(Company company, string title, string startDate, string endDate, Domain.Driver driver, User employer, UserAddress employerAddress,  List<DriverJourneyDataNew> journey, DriverJourneySummaryData summary, DriverJourneyDataNew total, Branch? branch)
         {
             MemoryStream ms = new MemoryStream();
 

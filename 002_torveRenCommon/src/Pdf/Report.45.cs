@@ -11,14 +11,14 @@ using Document = iTextSharp.text.Document;
 
 namespace _torveRen.Common.Pdf;
 
-public class Report
+public partial class Report
 {
     /// <summary>
     /// Builds the one-page day report in memory and returns the stream rewound to the start.
     /// Employer, employerAddress, driver and journeyDetail are dereferenced without checks; only
     /// journey may be null.
     /// </summary>
-    public static MemoryStream JourneyDetail(Company company, string title, string date, Driver driver, User employer, UserAddress employerAddress,
+    public static MemoryStream JourneyDetail(Company company, string title, string date, Domain.Driver driver, User employer, UserAddress employerAddress,
         JourneyDetailData journeyDetail, DriverJourneyDataNew journey)
     {
         var uploadControl = new MemoryStream();

@@ -4,16 +4,15 @@ using iTextSharp.text;
 using iTextSharp.text.pdf;
 
 using _torveRen.Common.Domain;
-using _torveRen.Common.Extensions;
 
 namespace _torveRen.Common.Pdf
 {
-    public class Report
+    public partial class Report
     {
         /// <summary>
         /// Returns an open stream positioned at 0; the caller owns it and must dispose it.
         /// </summary>
-        public static MemoryStream Rented(Company company, string title, Carsharing carsharing, Driver driver, Device device)
+        public static MemoryStream Rented(Company company, string title, Carsharing carsharing, Domain.Driver driver, Domain.Device device)
         {
             // constructors
             var stream = new MemoryStream();

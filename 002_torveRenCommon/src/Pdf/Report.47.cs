@@ -9,7 +9,7 @@ namespace _torveRen.Common.Pdf
     /// <summary>
     /// Creates report PDFs with iTextSharp.
     /// </summary>
-    public class Report
+    public partial class Report
     {
         /// <summary>
         /// Builds the landscape per-area statistics report into a memory stream and returns it

@@ -12,7 +12,7 @@ namespace _torveRen.Common.Pdf
 {
     public partial class Report
     {
-        public static MemoryStream MaintenanceOrder(Company company, string title, string? actualOdometer, Device? device, Maintenance maintenance)
+        public static MemoryStream MaintenanceOrder(Company company, string title, string? actualOdometer, Domain.Device? device, Maintenance maintenance)
         {
             var output = new MemoryStream();
 

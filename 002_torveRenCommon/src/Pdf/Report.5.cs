@@ -1,5 +1,4 @@
 using _torveRen.Common.Domain;
-using _torveRen.Common.Helpers;
 using _torveRen.Resources.Tracking.Reports;
 using iTextSharp.text;
 using iTextSharp.text.pdf;
@@ -9,7 +8,7 @@ using System.Linq;
 
 namespace _torveRen.Common.Pdf;
 
-public class Report
+public partial class Report
 {
     public static System.IO.MemoryStream PositionHistory(Company company, String title, String deviceName, String startDate, String endDate, List<Object> list)
     {

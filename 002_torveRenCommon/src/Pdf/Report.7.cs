@@ -1,10 +1,6 @@
-using _torveRen.Common.Device.Dto;
 using _torveRen.Common.Device.Trip.Dto;
 using _torveRen.Common.Domain;
-using _torveRen.Common.Helpers;
-using _torveRen.Resources.Function;
 using _torveRen.Resources.Tracking.Reports;
-using _torveRen.Resources.Tracking.Reports.History.Statistic;
 using iTextSharp.text;
 using iTextSharp.text.pdf;
 using System;
@@ -13,7 +9,7 @@ using System.Linq;
 
 namespace _torveRen.Common.Pdf
 {
-    public class Report
+    public partial class Report
     {
         //Sumario de Viagens por Via
         public static System.IO.MemoryStream SpeedByRoadSummary(Company company, string title, List<DeviceTrip> deviceTrip, string startDate, string endDate)

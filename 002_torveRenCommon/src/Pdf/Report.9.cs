@@ -10,7 +10,7 @@ using PageSize = iTextSharp.text.PageSize;
 
 namespace _torveRen.Common.Pdf;
 
-public class Report
+public partial class Report
 {
     public static MemoryStream FleetIdlenessEvents(Company company, string title, List<DeviceEventLog> events,
         string startDate, 

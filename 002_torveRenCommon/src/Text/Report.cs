@@ -43,7 +43,7 @@ namespace _torveRen.Common.Text
         /// Gera um relatório de jornada compatível com o sistema alternus.
         /// </summary>
         /// <returns>Retorna um MemoryStream contendo no relatório.</returns>
-        public static MemoryStream Journey(Driver driver, Branch branch, List<DriverJourneyDataNew> journey)
+        public static MemoryStream Journey(Domain.Driver driver, Branch branch, List<DriverJourneyDataNew> journey)
         {
             MemoryStream ms = new MemoryStream();
             StreamWriter w = new StreamWriter(ms);
@@ -85,7 +85,7 @@ namespace _torveRen.Common.Text
         /// Gera um relatório de jornada para integração com a Folha WK.
         /// </summary>
         /// <returns>Retorna um MemoryStream contendo no relatório.</returns>
-        public static MemoryStream JourneyIntegrationWK(Driver driver, Branch branch, List<DriverJourneyDataNew> journey)
+        public static MemoryStream JourneyIntegrationWK(Domain.Driver driver, Branch branch, List<DriverJourneyDataNew> journey)
         {
             MemoryStream ms = new MemoryStream();
             StreamWriter w = new StreamWriter(ms);
@@ -121,7 +121,7 @@ namespace _torveRen.Common.Text
         /// <summary>
         /// Gera o relatório de jornada no formato AFD
         /// </summary>
-        public static MemoryStream JourneyAFD(Driver driver, Branch branch, List<DriverJourneyDataNew> journey)
+        public static MemoryStream JourneyAFD(Domain.Driver driver, Branch branch, List<DriverJourneyDataNew> journey)
         {
             MemoryStream ms = new MemoryStream();
             StreamWriter w = new StreamWriter(ms);

@@ -1,5 +1,3 @@
-using Boleto2Net;
-using Google.Apis.Gmail.v1.Data;
 using MongoDB.Bson;
 using Newtonsoft.Json;
 using Simplify.NET;
@@ -17,10 +15,8 @@ using System.Xml;
 using System.Xml.Serialization;
 using _torveRen.Common.Data.Device;
 using _torveRen.Common.Data.General;
-using _torveRen.Common.Data.Report;
 using _torveRen.Common.Domain;
 using _torveRen.Common.Enumerator;
-using _torveRen.Common.Utilities.TripUtilities;
 using _torveRen.Common.Abstractions;
 using static System.Configuration.ConfigurationManager;
 

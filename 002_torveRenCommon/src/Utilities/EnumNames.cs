@@ -49,7 +49,7 @@ namespace _torveRen.Common.Utilities
         /// manufacturers or command types that are not handled. Commands for MaxTrack devices that
         /// are not MaxPB are queued in list order.
         /// </summary>
-        public static List<string> GetResetCommand(Device device, CommandType type)
+        public static List<string> GetResetCommand(Domain.Device device, CommandType type)
         {
             List<string> commands = new List<string>();
 

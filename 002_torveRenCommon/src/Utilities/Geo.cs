@@ -3,7 +3,7 @@ using _torveRen.Common.Data.General;
 using _torveRen.Common.Domain;
 using _torveRen.Common.Enumerator;
 using _torveRen.Common.Maps;
-using _torveRen.Common.Maps.GoogleNew;
+using static _torveRen.Common.Maps.GoogleNew;
 using System;
 using System.Collections.Generic;
 using _torveRen.Setup.Configuration.Sections;

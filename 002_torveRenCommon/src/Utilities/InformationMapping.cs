@@ -1,5 +1,5 @@
 using _torveRen.Common.Enumerator;
-using _torveRen.Common.Enumerator.Telemetry;
+using static _torveRen.Common.Enumerator.Telemetry;
 using _torveRen.Common.Log;
 using System.Collections.Generic;
 using static _torveRen.Common.Log.Logger;

@@ -1,11 +1,8 @@
 using _torveRen.Common;
 using _torveRen.Common.Domain;
-using _torveRen.Common.Domain.OutgoingEmail;
+using static _torveRen.Common.Domain.OutgoingEmail;
 using _torveRen.Common.Enumerator;
 using _torveRen.Common.Utilities;
-using _torveRen.Common.Utilities.DAF;
-using _torveRen.Data.Framework.Email.Domain;
-using _torveRen.Data.Framework.Repository;
 using _torveRen.Setup;
 using Google.Apis.Calendar.v3;
 using Google.Apis.Calendar.v3.Data;

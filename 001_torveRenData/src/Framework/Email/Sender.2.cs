@@ -4,7 +4,7 @@ using System.Globalization;
 using System.Text;
 using System.Web;
 using _torveRen.Common.Domain;
-using _torveRen.Common.Domain.OutgoingEmail;
+using static _torveRen.Common.Domain.OutgoingEmail;
 using _torveRen.Common.Enumerator;
 using _torveRen.Common.Text;
 using _torveRen.Common.Utilities;

@@ -3,12 +3,10 @@ using System.Collections.Generic;
 using System.Linq;
 using _torveRen.Common;
 using _torveRen.Common.Domain;
-using _torveRen.Common.Domain.DeviceMessage;
-using _torveRen.Common.Domain.OutgoingEmail;
-using _torveRen.Data.Framework.Mongo;
+using static _torveRen.Common.Domain.DeviceMessage;
+using static _torveRen.Common.Domain.OutgoingEmail;
 using _torveRen.Common.Utilities;
 using _torveRen.Setup.Configuration.Sections;
-using _torveRen.Common.Framework;
 using System.Globalization;
 using _torveRen.Data.Interfaces.Device;
 

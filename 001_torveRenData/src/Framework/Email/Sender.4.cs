@@ -2,7 +2,7 @@ using System;
 using System.Globalization;
 using System.Collections.Generic;
 using _torveRen.Common.Domain;
-using _torveRen.Common.Domain.OutgoingEmail;
+using static _torveRen.Common.Domain.OutgoingEmail;
 using _torveRen.Common.Utilities;
 
 

@@ -1,9 +1,8 @@
 using System.Collections.Generic;
 using _torveRen.Common.Domain;
 using _torveRen.Common.Utilities;
-using _torveRen.Common.Domain.OutgoingEmail;
+using static _torveRen.Common.Domain.OutgoingEmail;
 using _torveRen.Setup;
-using _torveRen.Data.Framework.Emails;
 
 namespace  _torveRen.Data.Framework.Email
 {

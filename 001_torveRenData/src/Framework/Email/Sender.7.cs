@@ -1,5 +1,5 @@
 using _torveRen.Common.Domain;
-using _torveRen.Common.Domain.OutgoingEmail;
+using static _torveRen.Common.Domain.OutgoingEmail;
 using _torveRen.Common.Enumerator;
 using _torveRen.Common.Utilities;
 using System;

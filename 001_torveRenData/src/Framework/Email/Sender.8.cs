@@ -3,7 +3,7 @@ using System.Globalization;
 using System.Linq;
 using System.Text;
 using _torveRen.Common.Domain;
-using _torveRen.Common.Domain.OutgoingEmail;
+using static _torveRen.Common.Domain.OutgoingEmail;
 using _torveRen.Common.Utilities;
 using _torveRen.Setup.Configuration.Sections;
 

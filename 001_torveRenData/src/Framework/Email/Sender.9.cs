@@ -13,7 +13,7 @@ using _torveRen.Common.Utilities;
 using _torveRen.Setup.Configuration.Sections;
 using System.Net.Http;
 using System.IO.Compression;
-using _torveRen.Common.Domain.OutgoingEmail;
+using static _torveRen.Common.Domain.OutgoingEmail;
 using MongoDB.Bson;
 using _torveRen.Common.Pdf;
 using ServiceOrder = _torveRen.Common.Domain.ServiceOrder;

@@ -1,4 +1,3 @@
-using _torveRen.Common.Data.CheckList;
 using _torveRen.Common.Domain;
 
 namespace _torveRen.Data.Interfaces.Device;

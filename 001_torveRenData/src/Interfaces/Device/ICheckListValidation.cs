@@ -1,4 +1,3 @@
-using _torveRen.Common.Data.CheckList;
 using _torveRen.Common.Domain;
 using _torveRen.Common.Enumerator;
 using _torveRen.Common.Utilities;

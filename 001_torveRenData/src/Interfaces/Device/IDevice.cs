@@ -2,7 +2,7 @@ using _torveRen.Common.Data.Api;
 using _torveRen.Common.Data.Device;
 using _torveRen.Common.Domain;
 using _torveRen.Common.Enumerator;
-using _torveRen.Common.Enumerator.Telemetry;
+using static _torveRen.Common.Enumerator.Telemetry;
 using _torveRen.Common.Utilities;
 using MongoDB.Bson;
 using System.Collections.Generic;

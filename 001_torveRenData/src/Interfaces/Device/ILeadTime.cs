@@ -1,6 +1,6 @@
 using _torveRen.Common.Domain;
 using _torveRen.Common.Enumerator;
-using _torveRen.Common.Maps.GoogleNew;
+using static _torveRen.Common.Maps.GoogleNew;
 using _torveRen.Common.Utilities;
 
 namespace _torveRen.Data.Interfaces.Device

@@ -1,6 +1,6 @@
 using System.Collections.Generic;
 using _torveRen.Common.Domain;
-using _torveRen.Common.Maps.GoogleNew;
+using static _torveRen.Common.Maps.GoogleNew;
 
 namespace _torveRen.Data.Interfaces.Device
 {

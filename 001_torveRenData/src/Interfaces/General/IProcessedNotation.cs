@@ -1,5 +1,5 @@
 using _torveRen.Common.Domain;
-using _torveRen.Common.Enumerator.Telemetry;
+using static _torveRen.Common.Enumerator.Telemetry;
 using System;
 using System.Collections.Generic;
 

@@ -6,8 +6,6 @@ using _torveRen.Common.Enumerator;
 using _torveRen.Common.Utilities;
 using _torveRen.Data.Framework.Context;
 using _torveRen.Data.Framework.Criteria;
-using _torveRen.Data.Framework.Enumerator;
-using _torveRen.Data.Framework.StaticVariable;
 using _torveRen.Data.Interfaces.Device;
 using MongoDB.Bson;
 using MongoDB.Bson.Serialization.IdGenerators;

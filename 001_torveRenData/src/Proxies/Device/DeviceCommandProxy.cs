@@ -6,7 +6,6 @@ using MongoDB.Driver;
 using MongoDB.Driver.Builders;
 using _torveRen.Common.Domain;
 using _torveRen.Common.Enumerator;
-using _torveRen.Common.Models.Device;
 using _torveRen.Common.Tracking.Command;
 using _torveRen.Common.Utilities;
 using _torveRen.Data.Framework.Context;

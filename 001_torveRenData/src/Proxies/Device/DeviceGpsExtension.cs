@@ -3,12 +3,8 @@ using _torveRen.Common.Data.Device;
 using _torveRen.Common.Domain;
 using MongoDB.Bson;
 using _torveRen.Common.Utilities;
-using _torveRen.Common.Extensions;
-using _torveRen.Data.Proxies.DevicePointOfInterest;
 using _torveRen.Common.Device;
-using _torveRen.Common.Pdf.Utilities;
 using _torveRen.Common.Enumerator;
-using _torveRen.Data.Framework.Dynamic;
 
 namespace _torveRen.Data.Proxies.Device;
 

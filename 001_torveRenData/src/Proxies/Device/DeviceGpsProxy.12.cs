@@ -8,14 +8,11 @@ using MongoDB.Driver;
 using MongoDB.Driver.Builders;
 using _torveRen.Common.Utilities;
 using _torveRen.Common.Domain;
-using _torveRen.Common.Exceptions;
-using _torveRen.Data.Bases;
 using _torveRen.Data.Framework.Context;
 using _torveRen.Data.Interfaces.Device;
 using _torveRen.Common.Data.Device;
 using _torveRen.Common.Data.General;
 using _torveRen.Common.Enumerator;
-using _torveRen.Common.Extentions;
 using _torveRen.Common.Text;
 
 namespace _torveRen.Data.Proxies.Device

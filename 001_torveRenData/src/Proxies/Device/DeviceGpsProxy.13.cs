@@ -3,7 +3,6 @@ using _torveRen.Common.Data.Device;
 using _torveRen.Common.Data.General;
 using _torveRen.Common.Domain;
 using _torveRen.Common.Enumerator;
-using _torveRen.Common.Settings;
 using _torveRen.Common.Utilities;
 using _torveRen.Data.Framework.Context;
 using _torveRen.Data.Interfaces.Device;

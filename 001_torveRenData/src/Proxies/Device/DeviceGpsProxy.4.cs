@@ -1,5 +1,4 @@
 using _torveRen.Common.Data.Device;
-using _torveRen.Common.Data.Notify;
 using _torveRen.Common.Domain;
 using _torveRen.Common.Enumerator;
 using _torveRen.Common.Utilities;

@@ -5,14 +5,12 @@ using _torveRen.Common.Data.Device;
 using _torveRen.Common.Device;
 using _torveRen.Common.Domain;
 using _torveRen.Common.Enumerator;
-using _torveRen.Common.Security.Utilities;
 using _torveRen.Common.Utilities;
 using _torveRen.Data.Framework.Context;
 using _torveRen.Data.Interfaces.Device;
 using MongoDB.Bson;
 using MongoDB.Driver;
 using MongoDB.Driver.Builders;
-using _torveRen.Common.Extensions;
 using _torveRen.Common.Data.Api;
 using _torveRen.Common.Text;
 

@@ -6,7 +6,6 @@ using _torveRen.Data.Interfaces.Device;
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using _torveRen.Common.Collections;
 using _torveRen.Common.Data.Device;
 using MongoDB.Bson;
 using MongoDB.Driver;

@@ -11,11 +11,7 @@ using _torveRen.Common.Domain;
 using _torveRen.Common.Utilities;
 using _torveRen.Data.Framework.Criteria;
 using MongoDB.Driver;
-using _torveRen.Data.Interfaces.Common;
-using _torveRen.Common.Collections;
-using _torveRen.Common.Exceptions;
 using _torveRen.Data.Interfaces.Device;
-using _torveRen.Data.Proxies.Common;
 
 namespace _torveRen.Data.Proxies.Device
 {    

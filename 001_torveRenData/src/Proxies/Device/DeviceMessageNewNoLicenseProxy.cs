@@ -1,5 +1,5 @@
 using _torveRen.Common.Domain;
-using _torveRen.Common.Enumerator.Telemetry;
+using static _torveRen.Common.Enumerator.Telemetry;
 using _torveRen.Common.Utilities;
 using _torveRen.Data.Framework.Context;
 using _torveRen.Data.Framework.Criteria;

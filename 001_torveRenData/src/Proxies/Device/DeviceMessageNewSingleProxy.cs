@@ -1,6 +1,6 @@
 using _torveRen.Common.Domain;
 using _torveRen.Common.Enumerator;
-using _torveRen.Common.Enumerator.Telemetry;
+using static _torveRen.Common.Enumerator.Telemetry;
 using _torveRen.Data.Framework.Context;
 using _torveRen.Data.Interfaces.Device;
 using MongoDB.Bson;

@@ -4,7 +4,7 @@ using _torveRen.Data.Framework.Criteria;
 using MongoDB.Bson;
 using MongoDB.Driver;
 using System;
-using _torveRen.Common.Enumerator.Telemetry;
+using static _torveRen.Common.Enumerator.Telemetry;
 using _torveRen.Common.Utilities;
 using System.Collections.Generic;
 using System.Linq;

@@ -1,6 +1,6 @@
 using _torveRen.Common.Data.Device;
 using _torveRen.Common.Domain;
-using _torveRen.Common.Enumerator.Telemetry;
+using static _torveRen.Common.Enumerator.Telemetry;
 using _torveRen.Common.Utilities;
 using _torveRen.Data.Framework.Context;
 using _torveRen.Data.Interfaces.Device;

@@ -1,5 +1,4 @@
 using _torveRen.Common;
-using _torveRen.Common.Classes;
 using MongoDB.Bson;
 using MongoDB.Bson.Serialization.Attributes;
 

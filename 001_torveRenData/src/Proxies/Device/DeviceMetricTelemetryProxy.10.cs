@@ -5,7 +5,6 @@ using _torveRen.Common.Domain;
 using _torveRen.Common.Enumerator;
 using _torveRen.Common.Utilities;
 using _torveRen.Data.Framework.Context;
-using _torveRen.Data.Framework.Domain;
 using _torveRen.Data.Interfaces.Device;
 using MongoDB.Bson;
 using MongoDB.Bson.Serialization;

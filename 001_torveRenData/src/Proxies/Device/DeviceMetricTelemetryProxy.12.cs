@@ -10,7 +10,6 @@ using _torveRen.Common.Linq;
 using _torveRen.Common.Utilities;
 using _torveRen.Data.Interfaces.Device;
 using _torveRen.Data.Framework.Context;
-using _torveRen.Data.Interfaces.Databases;
 using MongoDB.Bson;
 using MongoDB.Bson.IO;
 using MongoDB.Bson.Serialization;

@@ -1,5 +1,4 @@
 using _torveRen.Common.Domain;
-using _torveRen.Common.Filtering;
 using _torveRen.Common.Linq;
 using _torveRen.Common.Utilities;
 using _torveRen.Data.Framework.Context;

@@ -1,6 +1,4 @@
 using _torveRen.Common.Domain;
-using _torveRen.Common.Processes;
-using _torveRen.Common.Setup;
 using _torveRen.Common.Utilities;
 using _torveRen.Data.Framework.Context;
 using _torveRen.Data.Interfaces.Device;

@@ -2,11 +2,9 @@ using _torveRen.Common;
 using _torveRen.Common.Data.Device;
 using _torveRen.Common.Domain;
 using _torveRen.Common.Utilities;
-using _torveRen.Data.Framework.Dynamic;
 using System.Collections.Generic;
 using System.Linq;
 using System;
-using _torveRen.Data.Framework.Mongo;
 using MongoDB.Driver.Linq;
 using MongoDB.Bson.Serialization.IdGenerators;
 

@@ -1,13 +1,9 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using _torveRen.Common.Data.Area.ComplexTypes;
 using _torveRen.Common.Data.Device;
-using _torveRen.Common.Data.Driver.ComplexTypes;
 using _torveRen.Common.Domain;
 using _torveRen.Common.Utilities;
-using _torveRen.Data.Framework.Extension;
-using _torveRen.Data.Framework.MongoDB;
 using _torveRen.Data.Interfaces.Device;
 using MongoDB.Driver;
 using MongoDB.Driver.Builders;

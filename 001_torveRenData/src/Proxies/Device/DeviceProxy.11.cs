@@ -7,7 +7,6 @@ using System.Text.RegularExpressions;
 using System.Threading.Tasks;
 using _torveRen.Common.Domain;
 using _torveRen.Common.Enumerator;
-using _torveRen.Common.General;
 using _torveRen.Common.Utilities;
 using _torveRen.Data.Caching;
 
@@ -16,9 +15,6 @@ using _torveRen.Data.Interfaces.Device;
 using _torveRen.Resources;
 using MongoDB.Bson.Serialization;
 using _torveRen.Common.Text;
-using _torveRen.Common.Messages;
-using _torveRen.Common.Domain.FuelTane;
-using _torveRen.Common.Infra;
 
 
 namespace _torveRen.Data.Proxies.Device

@@ -1,10 +1,6 @@
 using _torveRen.Common.Domain;
-using _torveRen.Common.Dto;
 using _torveRen.Common.Enumerator;
 using _torveRen.Data.Framework.Criteria;
-using _torveRen.Data.Framework.Criteria.UpdateClause;
-using _torveRen.Data.Framework.ExceptionManager;
-using _torveRen.Data.Framework.Config;
 using _torveRen.Data.Framework.Context;
 using _torveRen.Data.Interfaces.Device;
 using MongoDB.Bson;

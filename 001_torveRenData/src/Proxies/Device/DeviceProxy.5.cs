@@ -1,13 +1,9 @@
 using _torveRen.Common;
-using _torveRen.Common.Constants;
 using _torveRen.Common.Domain;
 using _torveRen.Common.Utilities;
 using _torveRen.Data.Caching;
 using _torveRen.Data.Framework.Context;
-using _torveRen.Data.Framework.Repository;
-using _torveRen.Data.Framework.Utilities;
 using _torveRen.Data.Interfaces.Device;
-using _torveRen.Data.Proxies.Telemetry;
 using _torveRen.Data.Proxies.User;
 using MongoDB.Driver;
 using System.Transactions;

@@ -1,7 +1,6 @@
 using _torveRen.Common.Domain;
 using _torveRen.Common.Utilities;
 using _torveRen.Data.Caching;
-using _torveRen.Data.Culture;
 using _torveRen.Data.Framework.Context;
 using _torveRen.Data.Interfaces.Device;
 

@@ -1,8 +1,5 @@
 using _torveRen.Common.Domain;
-using _torveRen.Common.Domain.Configuration;
 using _torveRen.Common.Enumerator;
-using _torveRen.Common.Filter.Device;
-using _torveRen.Common.Helper.ExpiratedTimers;
 using _torveRen.Common.Utilities;
 using _torveRen.Data.Caching;
 using _torveRen.Data.Framework.Context;

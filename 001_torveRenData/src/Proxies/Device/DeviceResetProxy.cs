@@ -5,7 +5,6 @@ using MongoDB.Bson;
 using MongoDB.Driver;
 using _torveRen.Data.Interfaces.Device;
 using _torveRen.Data.Framework.Context;
-using _torveRen.Data.Framework.Dynamic;
 using _torveRen.Common.Domain;
 using _torveRen.Common.Utilities;
 

@@ -5,7 +5,6 @@ using _torveRen.Common.Enumerator;
 using _torveRen.Data.Framework.Context;
 using _torveRen.Common.Domain;
 using MongoDB.Bson;
-using _torveRen.Data.Framework.Providers;
 
 namespace _torveRen.Data.Proxies.Device
 {

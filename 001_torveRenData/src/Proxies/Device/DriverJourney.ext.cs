@@ -5,7 +5,6 @@ using _torveRen.Common.Data.Device;
 using _torveRen.Common.Domain;
 using _torveRen.Common.Enumerator;
 using _torveRen.Common.Utilities;
-using _torveRen.Data.Framework.Dynamic;
 
 namespace _torveRen.Data.Proxies.Device
 {

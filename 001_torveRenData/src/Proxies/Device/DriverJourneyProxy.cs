@@ -2,7 +2,6 @@ using _torveRen.Common.Data.Device;
 using _torveRen.Common.Domain;
 using _torveRen.Common.Enumerator;
 using _torveRen.Common.Utilities;
-using _torveRen.Data.Extensions;
 using _torveRen.Data.Framework.Context;
 using _torveRen.Data.Interfaces.Device;
 using MongoDB.Bson;

@@ -2,7 +2,6 @@ using _torveRen.Common.Data.Api;
 using _torveRen.Common.Data.Device;
 using _torveRen.Common.Domain;
 using _torveRen.Common.Enumerator;
-using _torveRen.Common.Settings;
 using _torveRen.Common.Text;
 using _torveRen.Common.Utilities;
 using _torveRen.Data.Caching;

@@ -1,7 +1,6 @@
 using _torveRen.Common.Domain;
 using _torveRen.Common.Utilities;
 using _torveRen.Data.Framework.Criteria;
-using _torveRen.Data.Framework.Dynamic;
 using _torveRen.Data.Framework.Context;
 using _torveRen.Data.Interfaces.Device;
 using MongoDB.Bson;

@@ -4,7 +4,7 @@ using System.Linq;
 using MongoDB.Bson;
 using MongoDB.Driver;
 using _torveRen.Common.Domain;
-using _torveRen.Common.Maps.GoogleNew;
+using static _torveRen.Common.Maps.GoogleNew;
 using _torveRen.Common.Utilities;
 using _torveRen.Data.Framework.Context;
 using _torveRen.Data.Interfaces.Device;

@@ -2,7 +2,7 @@ using MongoDB.Bson;
 using MongoDB.Driver;
 using Newtonsoft.Json;
 using _torveRen.Common.Domain;
-using _torveRen.Common.Maps.GoogleNew;
+using static _torveRen.Common.Maps.GoogleNew;
 using _torveRen.Data.Framework.Context;
 using _torveRen.Data.Interfaces.Device;
 using _torveRen.Common.Utilities;

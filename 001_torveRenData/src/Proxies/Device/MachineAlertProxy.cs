@@ -1,5 +1,4 @@
 using _torveRen.Common.Domain;
-using _torveRen.Common.Domain.Notifications;
 using _torveRen.Common.Enumerator;
 using _torveRen.Common.Utilities;
 using _torveRen.Data.Framework.Context;

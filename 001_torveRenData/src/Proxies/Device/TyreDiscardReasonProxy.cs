@@ -2,7 +2,6 @@ using _torveRen.Common.Domain;
 using _torveRen.Common.Utilities;
 using _torveRen.Data.Framework.Context;
 using _torveRen.Data.Interfaces.Device;
-using _torveRen.Data.Interfaces.Security;
 using MongoDB.Bson;
 using MongoDB.Driver;
 using System.Collections.Generic;

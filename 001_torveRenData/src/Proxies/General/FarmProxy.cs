@@ -3,8 +3,6 @@ using _torveRen.Common.Utilities;
 using _torveRen.Data.Framework.Context;
 using _torveRen.Data.Framework.Criteria;
 using _torveRen.Data.Interfaces.General;
-using _torveRen.Data.Interfaces.Work;
-using _torveRen.Data.Proxies.Work;
 using _torveRen.Resources;
 using MongoDB.Bson;
 using MongoDB.Driver;

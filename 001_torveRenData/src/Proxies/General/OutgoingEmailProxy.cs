@@ -3,14 +3,12 @@ using MongoDB.Driver;
 
 using _torveRen.Common.Domain;
 
-using _torveRen.Common.Exceptions;
 using _torveRen.Common.Utilities;
 
 using _torveRen.Data.Framework.Context;
 using _torveRen.Data.Framework.Criteria;
 
 using _torveRen.Data.Interfaces.General;
-using _torveRen.Data.Objects.Reporting;
 
 using System;
 using System.Collections.Generic;

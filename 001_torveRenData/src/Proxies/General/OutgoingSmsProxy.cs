@@ -12,7 +12,6 @@ using _torveRen.Data.Interfaces.General;
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using _torveRen.Common.Exceptions;
 using _torveRen.Common.Utilities;
 using _torveRen.Common.Text;
 

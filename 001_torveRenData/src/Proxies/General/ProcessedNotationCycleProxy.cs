@@ -1,6 +1,5 @@
 using _torveRen.Common.Domain;
 using _torveRen.Data.Framework.Context;
-using _torveRen.Data.Framework.Core;
 using _torveRen.Data.Interfaces.General;
 using MongoDB.Bson;
 using System;

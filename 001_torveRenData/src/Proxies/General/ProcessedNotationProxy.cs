@@ -1,7 +1,7 @@
 using MongoDB.Bson;
 using MongoDB.Driver;
 using _torveRen.Common.Domain;
-using _torveRen.Common.Enumerator.Telemetry;
+using static _torveRen.Common.Enumerator.Telemetry;
 using _torveRen.Data.Framework.Criteria;
 using _torveRen.Data.Framework.Context;
 using _torveRen.Data.Interfaces.General;

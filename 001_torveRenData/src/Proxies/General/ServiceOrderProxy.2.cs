@@ -9,7 +9,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using _torveRen.Common.Enumerator;
-using _torveRen.Data.Mongo;
 using System.Linq.Expressions;
 
 namespace _torveRen.Data.Proxies.General

@@ -1,6 +1,5 @@
 using _torveRen.Common;
 using _torveRen.Data.Framework.Context;
-using _torveRen.Resources.Languages;
 using MongoDB.Bson;
 using MongoDB.Bson.Serialization.Attributes;
 using MongoDB.Driver;

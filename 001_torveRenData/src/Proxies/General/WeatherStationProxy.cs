@@ -2,7 +2,6 @@ using _torveRen.Common.Domain;
 using _torveRen.Common.Utilities;
 using _torveRen.Data.Caching;
 using _torveRen.Data.Framework.Context;
-using _torveRen.Data.Framework.Extensions;
 using _torveRen.Data.Interfaces.General;
 using MongoDB.Bson;
 using System;

@@ -1,7 +1,6 @@
 using MongoDB.Bson;
 using MongoDB.Driver;
 using _torveRen.Common.Domain;
-using _torveRen.Common.Domain.Exceptions;
 using _torveRen.Common.Utilities;
 using _torveRen.Data.Caching;
 using _torveRen.Data.Framework.Context;

@@ -11,10 +11,7 @@ using _torveRen.Data.Framework.Context;
 using _torveRen.Data.Interfaces.User;
 using System.Linq;
 using System.Threading.Tasks;
-using _torveRen.Common.Extensions;
 using _torveRen.Data.Framework.Criteria;
-using _torveRen.Data.Orm;
-using _torveRen.Resources.Cab;
 using DocumentFormat.OpenXml.Wordprocessing;
 
 namespace _torveRen.Data.Proxies.User

@@ -1,6 +1,5 @@
 using _torveRen.Data.Caching;
 using _torveRen.Data.Framework.Context;
-using _torveRen.Data.FullTextSearch;
 using _torveRen.Data.Interfaces.User;
 using _torveRen.Common.Domain;
 using _torveRen.Common.Enumerator;

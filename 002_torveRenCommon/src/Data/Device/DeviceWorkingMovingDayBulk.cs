@@ -1,5 +1,3 @@
-using _torveRen.Common.ApplicationConf.Extensions;
-using _torveRen.Common.ManagerApi.Data;
 
 namespace _torveRen.Common.Data.Device
 {

@@ -199,7 +199,7 @@ namespace _torveRen.Common.Data.Device
         public int KilometersPerInfraction => Distance <= 0 || TotalInfractions <= 0 ? 0 : (int)(Distance / TotalInfractions);
 
         [BsonIgnore]
-        public User User { get; set; }
+        public Domain.User User { get; set; }
 
         [BsonIgnore]
         public Domain.Device Device { get; set; }

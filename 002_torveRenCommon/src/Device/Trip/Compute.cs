@@ -1,7 +1,7 @@
 using _torveRen.Common.Device.Trip.Model;
 using _torveRen.Common.Domain;
 using _torveRen.Common.Enumerator;
-using _torveRen.Common.Enumerator.Telemetry;
+using static _torveRen.Common.Enumerator.Telemetry;
 using _torveRen.Common.Utilities;
 using MongoDB.Bson;
 using System;

@@ -2,7 +2,6 @@ using System.Text;
 using MongoDB.Bson;
 using _torveRen.Common.Data.Device;
 using _torveRen.Common.Data.General;
-using _torveRen.Common.Device.Event.Dto.Details;
 using _torveRen.Common.Device.Trip.Dto;
 using _torveRen.Common.Domain;
 using _torveRen.Common.Utilities;

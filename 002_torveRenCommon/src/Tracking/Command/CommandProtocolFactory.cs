@@ -10,9 +10,9 @@ namespace _torveRen.Common.Tracking.Command
 {
     public class CommandProtocolFactory
     {
-        private readonly Device device;
+        private readonly Domain.Device device;
 
-        public CommandProtocolFactory(Device device)
+        public CommandProtocolFactory(Domain.Device device)
         {
             this.device = device;
         }

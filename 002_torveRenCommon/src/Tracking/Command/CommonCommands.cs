@@ -21,7 +21,7 @@ namespace _torveRen.Common.Tracking.Command
         /// Uploads a driver key list to the command service and, for four Maxtrack models, queues a
         /// command to load it; returns false only when the reply carries no id.
         /// </summary>
-        public static bool SendMXTDriverLibrary(List<DeviceDriver> deviceDrivers, List<Driver> drivers, Device device, bool antiTheftByDriver = false, string visitor = null)
+        public static bool SendMXTDriverLibrary(List<DeviceDriver> deviceDrivers, List<Domain.Driver> drivers, Domain.Device device, bool antiTheftByDriver = false, string visitor = null)
         {
             var iButtons = new List<string>();
 

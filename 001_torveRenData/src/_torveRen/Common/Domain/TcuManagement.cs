@@ -5,7 +5,6 @@ using System;
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.Resources;
-using _torveRen.Common.Config;
 using _torveRen.Common.Enumerator;
 using _torveRen.Common.NewtonsoftConverter;
 

@@ -1,5 +1,5 @@
 using _torveRen.Common.Domain;
-using _torveRen.Common.Domain.DeviceTrip;
+using static _torveRen.Common.Domain.DeviceTrip;
 using _torveRen.Common.Utilities;
 
 using System;

@@ -1,6 +1,6 @@
 using System.Text.Json;
 using _torveRen.Common.Domain;
-using _torveRen.Common.Domain.DeviceTrip;
+using static _torveRen.Common.Domain.DeviceTrip;
 using _torveRen.Common.Extension;
 
 namespace _torveRen.Common.Device.Trip.Model;

@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using _torveRen.Common.Domain;
-using _torveRen.Common.Domain.DeviceTrip;
+using static _torveRen.Common.Domain.DeviceTrip;
 
 namespace _torveRen.Common.Device.Trip.Model;
 

@@ -1,5 +1,5 @@
 using _torveRen.Common.Domain;
-using _torveRen.Common.Domain.DeviceTrip;
+using static _torveRen.Common.Domain.DeviceTrip;
 using _torveRen.Common.Enumerator;
 using System;
 using System.Collections.Generic;
@@ -9,7 +9,7 @@ namespace _torveRen.Common.Device.Trip.Model
 {
     class Duration
     {
-        internal static DurationData Run(Dictionary<TripState, List<int>> indexes, List<DeviceMessageNew> messages, Device device, List<DeviceEventLog> events = null)
+        internal static DurationData Run(Dictionary<TripState, List<int>> indexes, List<DeviceMessageNew> messages, Domain.Device device, List<DeviceEventLog> events = null)
         {
             Metrics workingDuration = new(), maneuveringDuration = new(), dislocatingDuration = new(), idlingDuration = new(), idlingToleranceDuration = new(), movingDuration = new(), engineOnDuration = new(), ignitionOnDuration = new(), rpmEconomic = new(), rpmPerformance = new(), runningOutsidePeriod = new(), idlingOutsidePeriod = new(), idlingToleranceOutsidePeriod = new(), engineOutsidePeriod = new();
             // These two holders are reused for every segment, and their fields are overwritten on

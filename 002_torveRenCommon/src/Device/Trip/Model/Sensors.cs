@@ -1,6 +1,6 @@
 using _torveRen.Common.Domain;
 using _torveRen.Common.Utilities;
-using _torveRen.Common.Domain.DeviceTrip;
+using static _torveRen.Common.Domain.DeviceTrip;
 using _torveRen.Common.Enumerator;
 using System.Collections.Generic;
 using System.Linq;

@@ -29,7 +29,7 @@ namespace _torveRen.Common.Tracking.Command.Protocols
 
         #region "Constructors e Destructors"
 
-        public JimiProtocol(Device device) : base(device.SerialNumber, CommandRoute.JIMI)
+        public JimiProtocol(Domain.Device device) : base(device.SerialNumber, CommandRoute.JIMI)
         {
             this.serialNumber = device.SerialNumber;
             this.manufacturer = _torveRen.Common.Enumerator.EnumManufacturer.JIMI;

@@ -17,7 +17,7 @@ namespace _torveRen.Common.Tracking.Command.Protocols
     {
         private readonly string serialNumber;
         private readonly EnumManufacturer manufacturer;
-        private readonly Device device;
+        private readonly Domain.Device device;
         public int product;
         public string header;
 
@@ -25,7 +25,7 @@ namespace _torveRen.Common.Tracking.Command.Protocols
         /// The base class receives the same serial number used in every frame, with UDP fixed as
         /// the route for all commands built by this class.
         /// </summary>
-        public Suntech4315Protocol(Device device) : base(device.SerialNumber, CommandRoute.UDP)
+        public Suntech4315Protocol(Domain.Device device) : base(device.SerialNumber, CommandRoute.UDP)
         {
             this.serialNumber = device.SerialNumber;
             this.manufacturer = EnumManufacturer.SUNTECH;

@@ -22,14 +22,14 @@ namespace _torveRen.Common.Tracking.Command.Protocols
         /// </summary>
         private readonly string serialNumber;
         private readonly EnumManufacturer manufacturer;
-        private readonly Device device;
+        private readonly Domain.Device device;
         private readonly int product;
 
         /// <summary>
         /// The base class receives the serial number and the UDP route. The manufacturer is fixed
         /// to TELTONIKA for every command this instance builds.
         /// </summary>
-        public TeltonikaProtocol(Device device) : base(device.SerialNumber, CommandRoute.UDP)
+        public TeltonikaProtocol(Domain.Device device) : base(device.SerialNumber, CommandRoute.UDP)
         {
             serialNumber = device.SerialNumber;
             this.device = device;

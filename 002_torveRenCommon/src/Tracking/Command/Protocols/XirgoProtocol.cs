@@ -12,9 +12,9 @@ public class XirgoProtocol : CommandProtocol
 {
     private readonly string serialNumber;
     private readonly EnumManufacturer manufacturer;
-    private readonly Device device;
+    private readonly Domain.Device device;
 
-    public XirgoProtocol(Device device) : base(device.SerialNumber, CommandRoute.MQTT)
+    public XirgoProtocol(Domain.Device device) : base(device.SerialNumber, CommandRoute.MQTT)
     {
         serialNumber = device.SerialNumber;
         manufacturer = EnumManufacturer.XIRGO;

@@ -15,7 +15,7 @@ namespace _torveRen.Common.Tracking.Command.Protocols
     {
         private readonly string serialNumber;
         private readonly EnumManufacturer manufacturer;
-        private readonly Device device;
+        private readonly Domain.Device device;
         private readonly int product;
 
         /// <summary>

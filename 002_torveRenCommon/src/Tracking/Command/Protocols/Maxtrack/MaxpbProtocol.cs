@@ -1,6 +1,5 @@
 using _torveRen.Common.Domain;
 using _torveRen.Common.Enumerator;
-using _torveRen.Common.Exception;
 using _torveRen.Common.Log;
 using _torveRen.Common.Utilities;
 using _torveRen.Setup.Configuration.Sections;
@@ -15,7 +14,7 @@ namespace _torveRen.Common.Tracking.Command.Protocols.Maxtrack
     {
         readonly string serialNumber;
         readonly EnumManufacturer manufacturer;
-        readonly Device device;
+        readonly Domain.Device device;
         readonly CommandRoute route;
         readonly EnumProductIdMaxtrack product;
         const int OUTPUT_1 = 1;
@@ -27,7 +26,7 @@ namespace _torveRen.Common.Tracking.Command.Protocols.Maxtrack
         /// The route is fixed to API and the product is worked out from the serial once. Every
         /// method tests route, so all of them build API packets.
         /// </summary>
-        public MaxpbProtocol(Device device)
+        public MaxpbProtocol(Domain.Device device)
             : base(device.SerialNumber, CommandRoute.API)
         {
             this.device = device;

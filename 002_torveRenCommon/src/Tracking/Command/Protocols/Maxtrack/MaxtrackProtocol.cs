@@ -23,7 +23,7 @@ namespace _torveRen.Common.Tracking.Command.Protocols.Maxtrack
     {
         private readonly string serialNumber;
         private readonly EnumManufacturer manufacturer;
-        private readonly Device device;
+        private readonly Domain.Device device;
         /// <summary>
         /// Timeouts are formatted from UtcNow with no zone suffix, in 24-hour time. For example,
         /// 2:05 PM UTC becomes "… 14:05:00".
@@ -35,7 +35,7 @@ namespace _torveRen.Common.Tracking.Command.Protocols.Maxtrack
         /// is meant for UDP delivery. The device is kept because each command needs
         /// device.ID_Product, device.SerialNumber and device.ID.
         /// </summary>
-        public MaxtrackProtocol(Device device) : base(device.SerialNumber, CommandRoute.UDP)
+        public MaxtrackProtocol(Domain.Device device) : base(device.SerialNumber, CommandRoute.UDP)
         {
             serialNumber = device.SerialNumber;
             manufacturer = EnumManufacturer.MAXTRACK;
