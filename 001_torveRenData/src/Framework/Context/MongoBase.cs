@@ -625,7 +625,7 @@ namespace _torveRen.Data.Framework.Context
       {
         return database.GetCollection<T>(collectionNameTemp).Find(query).SetSortOrder(sortBy).SetFields(fields);
       }
-      return database.GetCollection<T>(collectionName).Find(query).SetSortOrder(sortBy);
+      return database.GetCollection<T>(collectionName).Find(query).SetSortOrder(sortBy).SetFields(fields);
     }
 
     internal IEnumerable<T> MongoSelect(IMongoQuery query, IMongoSortBy sortBy)

@@ -3,10 +3,9 @@ using MongoDB.Bson.Serialization.Conventions;
 using MongoDB.Driver;
 using MongoDB.Driver.Core.Compression;
 using MongoDB.Driver.Core.Configuration;
-using _torveRen.Setup.Configuration;
+using _torveRen.Common.Configuration;
 using System;
 using System.Reflection;
-using static _torveRen.Setup.Configuration.MongoManager;
 
 namespace _torveRen.Data.Framework.Context
 {
@@ -22,13 +21,13 @@ namespace _torveRen.Data.Framework.Context
         private static readonly Lazy<MongoConnection> instance = new(() => new MongoConnection(doUseOnlineArchive: false));
         private static readonly Lazy<MongoConnection> instanceWithArchive = new(() => new MongoConnection(doUseOnlineArchive: true));
         public MongoDB.Driver.MongoServer mongoServer;
-        public MongoManager mongoManager;
+        public MongoConnectionOptions mongoManager;
 
         private MongoConnection(bool doUseOnlineArchive = false)
         {
             // Reads the static environment at first access, so setting Environment later has no
             // effect on an instance already created.
-            mongoManager = new MongoManager(environment, MongoDatabase._torveRen);
+            mongoManager = MongoConfigurationResolver.Get(environment, MongoDatabaseEnum.Norvelix);
 
             ConventionPack pack =
             [
@@ -42,20 +41,21 @@ namespace _torveRen.Data.Framework.Context
             var builder = new MongoUrlBuilder();
             if (!doUseOnlineArchive)
             {
-                // The SRV scheme resolves hosts from DNS; the archive endpoint uses a plain host
-                // address instead.
-                builder.Scheme = ConnectionStringScheme.MongoDBPlusSrv;
-                builder.Server = new MongoServerAddress(mongoManager.Dns);
+                // The configured scheme (SRV by default) resolves hosts from DNS; the archive
+                // endpoint uses a plain host address instead.
+                builder.Scheme = MongoConfigurationResolver.Scheme(mongoManager);
+                builder.Server = MongoConfigurationResolver.Server(builder.Scheme, mongoManager.Dns);
             }
             else
             {
                 builder.Scheme = ConnectionStringScheme.MongoDB;
-                builder.Server = new MongoServerAddress(mongoManager.DnsWithArchive);
+                builder.Server = MongoServerAddress.Parse(mongoManager.DnsWithArchive);
             }
             builder.DatabaseName = mongoManager.Database;
             builder.Username = mongoManager.User;
             builder.Password = mongoManager.Password;
             builder.UseTls = true;
+            builder.ReplicaSetName = mongoManager.Replicaset;
             builder.MaxConnectionPoolSize = 500;
             builder.Compressors =
             [
@@ -90,21 +90,21 @@ namespace _torveRen.Data.Framework.Context
     /// </summary>
     public sealed class MongoConnectionNew
     {
-        private static readonly Lazy<MongoConnectionNew> instance = new(() => new MongoConnectionNew(database: MongoDatabase._torveRen, doUseOnlineArchive: false));
+        private static readonly Lazy<MongoConnectionNew> instance = new(() => new MongoConnectionNew(database: MongoDatabaseEnum.Norvelix, doUseOnlineArchive: false));
         /// <summary>
         /// Builds the same database and options as instance, but as a separate client and session.
         /// </summary>
-        private static readonly Lazy<MongoConnectionNew> instanceNorvelix = new(() => new MongoConnectionNew(database: MongoDatabase._torveRen, doUseOnlineArchive: false));
-        private static readonly Lazy<MongoConnectionNew> instanceJimi = new(() => new MongoConnectionNew(database: MongoDatabase.Jimi, doUseOnlineArchive: false));
-        private static readonly Lazy<MongoConnectionNew> instanceWithArchive = new((() => new MongoConnectionNew(database: MongoDatabase._torveRen, doUseOnlineArchive: true)));
+        private static readonly Lazy<MongoConnectionNew> instanceNorvelix = new(() => new MongoConnectionNew(database: MongoDatabaseEnum.Norvelix, doUseOnlineArchive: false));
+        private static readonly Lazy<MongoConnectionNew> instanceJimi = new(() => new MongoConnectionNew(database: MongoDatabaseEnum.Jimi, doUseOnlineArchive: false));
+        private static readonly Lazy<MongoConnectionNew> instanceWithArchive = new((() => new MongoConnectionNew(database: MongoDatabaseEnum.Norvelix, doUseOnlineArchive: true)));
 
         public MongoDB.Driver.IClientSessionHandle sessionHandle;
-        public MongoManager mongoManager;
+        public MongoConnectionOptions mongoManager;
         public MongoUrl mongoUrl;
 
-        private MongoConnectionNew(MongoDatabase database, bool doUseOnlineArchive = false)
+        private MongoConnectionNew(MongoDatabaseEnum database, bool doUseOnlineArchive = false)
         {
-            mongoManager = new MongoManager(environment, database);
+            mongoManager = MongoConfigurationResolver.Get(environment, database);
 
             ConventionPack pack =
             [
@@ -116,10 +116,10 @@ namespace _torveRen.Data.Framework.Context
             var builder = new MongoUrlBuilder();
             // Jimi connects without TLS settings, pool sizing or a default database, unlike the
             // other databases.
-            if (database == MongoDatabase.Jimi)
+            if (database == MongoDatabaseEnum.Jimi)
             {
                 builder.Scheme = ConnectionStringScheme.MongoDB;
-                builder.Server = new MongoServerAddress(mongoManager.Dns);
+                builder.Server = MongoServerAddress.Parse(mongoManager.Dns);
                 // An empty database name leaves the URL without a default database, so callers
                 // must name one per operation.
                 builder.DatabaseName = string.Empty;
@@ -131,18 +131,19 @@ namespace _torveRen.Data.Framework.Context
 
                 if (!doUseOnlineArchive)
                 {
-                    builder.Scheme = ConnectionStringScheme.MongoDBPlusSrv;
-                    builder.Server = new MongoServerAddress(mongoManager.Dns);
+                    builder.Scheme = MongoConfigurationResolver.Scheme(mongoManager);
+                    builder.Server = MongoConfigurationResolver.Server(builder.Scheme, mongoManager.Dns);
                 }
                 else
                 {
                     builder.Scheme = ConnectionStringScheme.MongoDB;
-                    builder.Server = new MongoServerAddress(mongoManager.DnsWithArchive);
+                    builder.Server = MongoServerAddress.Parse(mongoManager.DnsWithArchive);
                 }
                 builder.DatabaseName = mongoManager.Database;
                 builder.Username = mongoManager.User;
                 builder.Password = mongoManager.Password;
                 builder.UseTls = true;
+                builder.ReplicaSetName = mongoManager.Replicaset;
                 // Keeps at least 100 pooled connections open per instance, up to 1000, opening at
                 // most 10 at a time.
                 builder.MinConnectionPoolSize = 100;

@@ -15,7 +15,7 @@ namespace _torveRen.Data.Framework.Context
             IBsonSerializerRegistry serializerRegistry = BsonSerializer.SerializerRegistry;
             IBsonSerializer<T> documentSerializer = serializerRegistry.GetSerializer<T>();
 
-            return filter.Render(documentSerializer, serializerRegistry);
+            return filter.Render(new RenderArgs<T>(documentSerializer, serializerRegistry));
         }
     }
 }

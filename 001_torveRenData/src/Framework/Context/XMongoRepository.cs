@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Text.RegularExpressions;
-using _torveRen.Setup.Configuration;
+using _torveRen.Common.Configuration;
 using _torveRen.Data.Framework.Criteria;
 using _torveRen.Common.Log;
 using _torveRen.Common.Utilities;
@@ -10,6 +10,7 @@ using MongoDB.Bson;
 using MongoDB.Driver;
 using MongoDB.Driver.GridFS;
 using MongoDB.Bson.Serialization;
+using MongoDB.Bson.IO;
 
 namespace _torveRen.Data.Framework.Context
 {
@@ -38,18 +39,21 @@ namespace _torveRen.Data.Framework.Context
         /// </summary>
         static XMongoRepository()
         {
-            MongoManager x3 = new MongoManager(MongoManager.MongoEnvironment.Production, MongoManager.MongoDatabase.X3);
+            // The X3 data lives in the default database of the environment the connections use.
+            var x3 = MongoConfigurationResolver.Get(MongoConnectionNew.Environment, MongoDatabaseEnum.Default);
+            var scheme = MongoConfigurationResolver.Scheme(x3);
 
             // MongoDefaults is process-wide, so these timeouts apply to every client in the
             // process, not just this repository.
             MongoDefaults.MaxConnectionIdleTime = TimeSpan.FromSeconds(30);
             MongoDefaults.ServerSelectionTimeout = TimeSpan.FromSeconds(10);
-            // SRV scheme with TLS. The host, database and credentials all come from the production
-            // X3 settings.
+            // The configured scheme (SRV by default) with TLS. The host, database and credentials
+            // all come from the X3 settings.
             _defaultUrlBuilder = new MongoUrlBuilder
             {
-                Scheme = MongoDB.Driver.Core.Configuration.ConnectionStringScheme.MongoDBPlusSrv,
-                Server = new MongoServerAddress(x3.Dns),
+                Scheme = scheme,
+                Server = MongoConfigurationResolver.Server(scheme, x3.Dns),
+                ReplicaSetName = x3.Replicaset,
                 DatabaseName = x3.Database,
                 Username = x3.User,
                 Password = x3.Password,
@@ -783,7 +787,7 @@ namespace _torveRen.Data.Framework.Context
             {                
               // The main rendering error lands here and routes to the main collection.
               // CheckIfUseTempCollection also returns false on its own errors.
-              return CheckIfUseTempCollection(filter.Render(Serializer, BsonSerializer.SerializerRegistry).ToJson(), daysForTempCollection, tempCollectionStarTimeUtc);
+              return CheckIfUseTempCollection(filter.Render(new RenderArgs<T>(Serializer, BsonSerializer.SerializerRegistry)).ToJson(new JsonWriterSettings { OutputMode = JsonOutputMode.Shell }), daysForTempCollection, tempCollectionStarTimeUtc);
             }
             catch (Exception ex)
             {
@@ -799,7 +803,7 @@ namespace _torveRen.Data.Framework.Context
 
             try
             {
-                var json = filter.Render(Serializer, BsonSerializer.SerializerRegistry).ToJson();
+                var json = filter.Render(new RenderArgs<T>(Serializer, BsonSerializer.SerializerRegistry)).ToJson(new JsonWriterSettings { OutputMode = JsonOutputMode.Shell });
                 return CheckIfUseTempCollection(json, daysForTempCollection48Hr, tempCollectionStarTimeUtc48Hr);
             }
             catch (Exception ex)
