@@ -36,7 +36,7 @@ namespace _torveRen.Data.Framework.Context
 
             // Registers a convention for all types that ignores unknown stored fields when
             // deserialising instead of throwing.
-            _ = ConventionRegistry.Register("MongoDB Conventions for MongoConnection", pack, t => true);
+            ConventionRegistry.Register("MongoDB Conventions for MongoConnection", pack, t => true);
 
             var builder = new MongoUrlBuilder();
             if (!doUseOnlineArchive)
@@ -111,7 +111,7 @@ namespace _torveRen.Data.Framework.Context
                 new IgnoreExtraElementsConvention(true)
             ];
 
-            _ = ConventionRegistry.Register("MongoDB Conventions for MongoConnectionNew", pack, t => true);
+            ConventionRegistry.Register("MongoDB Conventions for MongoConnectionNew", pack, t => true);
 
             var builder = new MongoUrlBuilder();
             // Jimi connects without TLS settings, pool sizing or a default database, unlike the

@@ -302,7 +302,7 @@ namespace _torveRen.Data.Proxies.Device
 
             // The sort is ascending by time and the limit applies to all devices combined. With
             // the default of 5000, busy devices can crowd out later records from the others.
-            return MongoSelect(Query.And(query), SortBy.Ascending(PropertyName<_torveRen.Common.Domain.DeviceGps>(x => x.CreationTime)), limit, returnNullIfNotExists: true).ToList();
+            return MongoSelect(Query.And(query), SortBy.Ascending(PropertyName<_torveRen.Common.Domain.DeviceGps>(x => x.CreationTime)), limit).ToList();
         }
     }
 }

@@ -1016,15 +1016,15 @@ namespace _torveRen.Data.Proxies.Device
         {
             // The unique (ID_Device, Date) index enforces one record per tracker per day, which
             // the upsert in Save relies on.
-            MongoCreateIndex(unique: true, background: true, dropDups: true,
+            MongoCreateUniqueIndexAndDropDups(true,
                  x => x.ID_Device, x => x.Date);
 
             // Single-field indexes serve the removals and queries that filter only by tracker or
             // only by date.
-            MongoCreateIndex(unique: false, background: true, dropDups: true,
+            MongoCreateIndex(false, true, false,
                  x => x.ID_Device);
 
-            MongoCreateIndex(unique: false, background: true, dropDups: true,
+            MongoCreateIndex(false, true, false,
                  x => x.Date);
         }
     }
