@@ -373,7 +373,7 @@ namespace _torveRen.Common.Device
                         CellMnc = gps.CellMnc
                     },
                     Online = gps.DeviceEvent.IsGprsConnectionValid,
-                    Source = gps.IsLoraMessage == true ? Common.Enumerator.Telemetry.Network.LoRa : Common.Enumerator.Telemetry.Network.Gsm
+                    Source = gps.IsLoraMessage == true ? Common.Enumerator.Telemetry.Network.LORA : Common.Enumerator.Telemetry.Network.GSM
                 },
                 Telemetry = new DeviceMessageNew.TelemetryData
                 {
@@ -589,7 +589,7 @@ namespace _torveRen.Common.Device
                         CellMnc = gps.CellMnc
                     },
                     Online = gps.DeviceEvent != null && gps.DeviceEvent.IsGprsConnectionValid,
-                    Source = gps.IsLoraMessage == true ? Common.Enumerator.Telemetry.Network.LoRa : Common.Enumerator.Telemetry.Network.Gsm
+                    Source = gps.IsLoraMessage == true ? Common.Enumerator.Telemetry.Network.LORA : Common.Enumerator.Telemetry.Network.GSM
                 },
                 Telemetry = new DeviceMessageNew.TelemetryData
                 {

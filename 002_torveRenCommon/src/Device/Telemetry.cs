@@ -182,8 +182,8 @@ namespace _torveRen.Common.Device
 
             // With no qualifying samples both thresholds stay 0, and then no interval can pass the
             // Speed <= harvester test.
-            var platform = platformHeight.Count > 0 ? Statistics.GetDeviationOuter2(platformHeight) : 0;
-            var harvester = spped.Count > 0 ? Statistics.GetDeviationOuter2(spped) : 0;
+            var platform = platformHeight.Count > 0 ? Utilities.Statistics.GetDeviationOuter2(platformHeight) : 0;
+            var harvester = spped.Count > 0 ? Utilities.Statistics.GetDeviationOuter2(spped) : 0;
 
             foreach (var item in telemetries)
             {

@@ -182,7 +182,7 @@ namespace _torveRen.Common.Domain
             {
                 // Centavos are divided by 100 in decimal, so no binary rounding happens, then
                 // formatted as pt-BR currency, e.g. 12345 becomes "R$ 123,45".
-                return (Convert.ToDecimal(this.Value) / 100).ToString("C", System.Globalization.CultureInfo.GetCultureInfo("pt-BR").NumberFormat);
+                return (System.Convert.ToDecimal(this.Value) / 100).ToString("C", System.Globalization.CultureInfo.GetCultureInfo("pt-BR").NumberFormat);
             }
         }
 
@@ -194,7 +194,7 @@ namespace _torveRen.Common.Domain
         {
             get
             {
-                return (Convert.ToDecimal(NetValue) / 100).ToString("C", System.Globalization.CultureInfo.GetCultureInfo("pt-BR").NumberFormat);
+                return (System.Convert.ToDecimal(NetValue) / 100).ToString("C", System.Globalization.CultureInfo.GetCultureInfo("pt-BR").NumberFormat);
             }
         }
 
@@ -239,7 +239,7 @@ namespace _torveRen.Common.Domain
             get
             {
                 // A null PaidValue is shown as R$ 0,00.
-                return (Convert.ToDecimal(this.PaidValue ?? 0) / 100).ToString("C", System.Globalization.CultureInfo.GetCultureInfo("pt-BR").NumberFormat);
+                return (System.Convert.ToDecimal(this.PaidValue ?? 0) / 100).ToString("C", System.Globalization.CultureInfo.GetCultureInfo("pt-BR").NumberFormat);
             }
         }
 
@@ -270,7 +270,7 @@ namespace _torveRen.Common.Domain
             get
             {
                 // A null DiscountValue is shown as R$ 0,00.
-                return (Convert.ToDecimal(this.DiscountValue ?? 0) / 100).ToString("C", System.Globalization.CultureInfo.GetCultureInfo("pt-BR").NumberFormat);
+                return (System.Convert.ToDecimal(this.DiscountValue ?? 0) / 100).ToString("C", System.Globalization.CultureInfo.GetCultureInfo("pt-BR").NumberFormat);
             }
         }
 
@@ -520,19 +520,19 @@ namespace _torveRen.Common.Domain
                 switch (this.Status)
                 {
                     case EnumBillStatus.ACCEPTED:
-                        return Index.Accepted;
+                        return Resources.General.Bills.Index.Accepted;
                     case EnumBillStatus.CANCELLED:
-                        return Index.Cancelled;
+                        return Resources.General.Bills.Index.Cancelled;
                     case EnumBillStatus.PENDING:
-                        return Index.Pending;
+                        return Resources.General.Bills.Index.Pending;
                     case EnumBillStatus.SUBMITTED:
-                        return Index.Submitted;
+                        return Resources.General.Bills.Index.Submitted;
                     case EnumBillStatus.AWAITING_BULK_SENDING:
-                        return Index.AwaitingBulkSending;
+                        return Resources.General.Bills.Index.AwaitingBulkSending;
                     case EnumBillStatus.AWAITING_BULK_RETURN:
-                        return Index.AwaitingBulkReturn;
+                        return Resources.General.Bills.Index.AwaitingBulkReturn;
                     case EnumBillStatus.AWAITING_INVOICE:
-                        return Index.AwaitingInvoice;
+                        return Resources.General.Bills.Index.AwaitingInvoice;
                     default:
                         throw new Exception("EnumBillStatus not found: " + this.Status.ToString());
                 }

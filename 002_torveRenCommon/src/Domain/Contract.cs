@@ -123,7 +123,7 @@ public class Contract
             {
                 case EnumContractType.LENDING:
                 case EnumContractType.LENDING_MONITORING:
-                case EnumContractType.LENDING_GALRAREN:
+                case EnumContractType.LENDING_MOVIDA:
                     contractType = "C";
                     break;
 
@@ -203,7 +203,7 @@ public class Contract
             {
                 case EnumContractType.LENDING: return "Comodato";
                 case EnumContractType.LENDING_MONITORING: return "Comodato com Monitoramento";
-                case EnumContractType.LENDING_GALRAREN: return "Comodato (Galraren)";
+                case EnumContractType.LENDING_MOVIDA: return "Comodato (Galraren)";
                 case EnumContractType.PURCHASE: return "Compra";
                 case EnumContractType.PURCHASE_MOBILE_SATELITAL: return "Compra potátil satelital";
                 case EnumContractType.SERVICE: return "Serviço";

@@ -40,13 +40,13 @@ public class DefaultSolution
    public int Value { get; set; }
 
    [BsonIgnore]
-   public string ValueFormatted => Convert.ToMoney(Value, true);
+   public string ValueFormatted => Utilities.Convert.ToMoney(Value, true);
 
    [BsonRequired]
    public int MonthlyValue { get; set; }
 
    [BsonIgnore]
-   public string MonthlyValueFormatted => Convert.ToMoney(MonthlyValue, true);
+   public string MonthlyValueFormatted => Utilities.Convert.ToMoney(MonthlyValue, true);
 
    /// <summary>
    /// Unlike the other prices, this one has no formatted counterpart.
@@ -58,17 +58,17 @@ public class DefaultSolution
    public int ReinstallationValue { get; set; }
 
    [BsonIgnore]
-   public string ReinstallationValueFormatted => Convert.ToMoney(ReinstallationValue, true);
+   public string ReinstallationValueFormatted => Utilities.Convert.ToMoney(ReinstallationValue, true);
 
    [BsonRequired]
    public int UninstallValue { get; set; }
 
    [BsonIgnore]
-   public string UninstallValueFormatted => Convert.ToMoney(UninstallValue, true);
+   public string UninstallValueFormatted => Utilities.Convert.ToMoney(UninstallValue, true);
 
    [BsonRequired]
    public int MaintenanceValue { get; set; }
 
    [BsonIgnore]
-   public string MaintenanceValueFormatted => Convert.ToMoney(MaintenanceValue, true);
+   public string MaintenanceValueFormatted => Utilities.Convert.ToMoney(MaintenanceValue, true);
 }

@@ -132,6 +132,13 @@ namespace _torveRen.Common.Domain
             }
         }
 
+        /// <summary>
+        /// Set per request for the devices of that one customer (whose id the code does not hold);
+        /// false otherwise.
+        /// </summary>
+        [BsonIgnore]
+        public bool IsCocalDevice { get; set; }
+
         [BsonIgnore]
         public bool IsMobile
         {
@@ -167,7 +174,7 @@ namespace _torveRen.Common.Domain
             {
                 // Every GDI device counts as MaxPb whatever its product id. For Maxtrack, only the
                 // listed MXT models count.
-                if (Manufacturer == (int)EnumManufacturer.GDI) 
+                if (Manufacturer == (int)EnumManufacturer.MAXPB) 
                 {
                     return true; // In MaxPb, Maxtracker sees GDI devices as MXTs
                 }
@@ -1246,6 +1253,8 @@ namespace _torveRen.Common.Domain
         [BsonIgnoreIfNull] [System.ComponentModel.Description("Peso máximo do terceiro eixo para considera-lo vazio")]
         public double? Axis3EmptyWeight { get; set; }
 
+        [BsonIgnoreIfNull] public Dictionary<string, string> CustomFieldValues { get; set; }
+
         [BsonIgnoreIfNull] [System.ComponentModel.Description("Configuração posição GPS")]
         public DeviceGpsOffset GpsOffset { get; set; }
 
@@ -2103,9 +2112,9 @@ namespace _torveRen.Common.Domain
                 {
                     case (int)EnumInput.NONE:
                         return Resources.Erp.Users.Edit.None;
-                    case (int)EnumInput.INPUT1:
+                    case (int)EnumInput.ONE:
                         return Resources.Erp.Users.Edit.Input1;
-                    case (int)EnumInput.INPUT2:
+                    case (int)EnumInput.TWO:
                         return Resources.Erp.Users.Edit.Input2;
                     default:
                         // Any input value other than NONE, INPUT1 or INPUT2 throws.

@@ -76,7 +76,7 @@ public class DeviceLicenses
                     return "Tef";
                 case EnumPaymentMode.Ticket:
                     return "Ticket";
-                case EnumPaymentMode.RendavioTransfer:
+                case EnumPaymentMode.KuhnTransfer:
                     return "Transferência via Rendavio";
                 default:
                     throw new Exception("EnumPaymentMode not found: " + PayMode.ToString());

@@ -192,17 +192,17 @@ namespace _torveRen.Common.Domain
                 // same as false.
                 if (Flag.Working == true)
                 {
-                    return EnumPositionStatus.WORKING;
+                    return EnumPositionStatus.OPERATION;
                 }
 
                 if (Flag.Moving == true)
                 {
-                    return EnumPositionStatus.MOVING;
+                    return EnumPositionStatus.DISPLACEMENT;
                 }
 
                 if (Flag.Maneuvering == true)
                 {
-                    return EnumPositionStatus.MANEUVERING;
+                    return EnumPositionStatus.MANEUVER;
                 }
 
                 // Ignition exactly false gives STOPPED. Ignition true or null gives STOPPED_OFF,

@@ -266,31 +266,31 @@ public static partial class DeviceTransmissionReason
             {
                 Suntech = 1,
                 Description = "POSICIONAMENTO EM MODO SLEEP",
-                Event = TransmissionReason.TempoModoSleep
+                Event = TransmissionReason.POSITION_TIME_SLEEP
             },
             new DeviceTransmissionReasonData
             {
                 Suntech = 2,
                 Description = "POSICIONAMENTO POR TEMPO",
-                Event = TransmissionReason.TempoMovimento
+                Event = TransmissionReason.POSITION_TIME_MOVING
             },
             new DeviceTransmissionReasonData
             {
                 Suntech = 11,
                 Description = "EMERGENCIA POR BOTÃO DE PANICO",
-                Event = TransmissionReason.EventoBotaoPanico
+                Event = TransmissionReason.PANIC_ON
             },
             new DeviceTransmissionReasonData
             {
                 Suntech = 12,
                 Description = "EMERGENCIA POR PARKING LOCK",
-                Event = TransmissionReason.TempoModoSleep
+                Event = TransmissionReason.POSITION_TIME_SLEEP
             },
             new DeviceTransmissionReasonData
             {
                 Suntech = 13,
                 Description = "EMERGENCIA POR REMOÇÃO DA BATERIA EXTERNA",
-                Event = TransmissionReason.EventoRemocaoBateriaExterna
+                Event = TransmissionReason.EXTERNAL_POWER_FAIL
             },
             new DeviceTransmissionReasonData
             {
@@ -346,13 +346,13 @@ public static partial class DeviceTransmissionReason
             {
                 Suntech = 31,
                 Description = "VELOCIDADE EXCEDIDA",
-                Event = TransmissionReason.EventoVelocidadeMaximaExcedida
+                Event = TransmissionReason.MAX_SPEED_EXCEEDED
             },
             new DeviceTransmissionReasonData
             {
                 Suntech = 32,
                 Description = "RETORNO DE VELOCIDADE EXCEDIDA",
-                Event = TransmissionReason.EventoVelocidadeNormalizada
+                Event = TransmissionReason.NORMAL_SPEED_RETURN
             },
             new DeviceTransmissionReasonData
             {
@@ -393,31 +393,31 @@ public static partial class DeviceTransmissionReason
             {
                 Suntech = 313,
                 Description = "ERRO DE BATERIA INTERNA",
-                Event = TransmissionReason.EventoFalhaBateriaInterna
+                Event = TransmissionReason.BATTERY_FAIL
             },
             new DeviceTransmissionReasonData
             {
                 Suntech = 314,
                 Description = "BATERIA DO VEÍCULO BAIXA",
-                Event = TransmissionReason.EventoFalhaEnergiaExterna
+                Event = TransmissionReason.EXTERNAL_POWER_FAIL
             },
             new DeviceTransmissionReasonData
             {
                 Suntech = 315,
                 Description = "BATIDA",
-                Event = TransmissionReason.EventoBatida
+                Event = TransmissionReason.CRASH
             },
             new DeviceTransmissionReasonData
             {
                 Suntech = 316,
                 Description = "COLISÃO",
-                Event = TransmissionReason.EventoColisao
+                Event = TransmissionReason.BUMP
             },
             new DeviceTransmissionReasonData
             {
                 Suntech = 317,
                 Description = "MOVENDO",
-                Event = TransmissionReason.EventoMovimentoReconstrucaoRota
+                Event = TransmissionReason.STOP_TO_MOVING
             },
             new DeviceTransmissionReasonData
             {
@@ -433,86 +433,86 @@ public static partial class DeviceTransmissionReason
             {
                 Suntech = 329,
                 Description = "MOVENDO",
-                Event = TransmissionReason.EventoMovimentoReconstrucaoRota
+                Event = TransmissionReason.STOP_TO_MOVING
             },
             new DeviceTransmissionReasonData
             {
                 Suntech = 331,
                 Description = "PARADO",
-                Event = TransmissionReason.EventoParado
+                Event = TransmissionReason.MOVING_TO_STOP
             },
             new DeviceTransmissionReasonData
             {
                 Suntech = 333,
                 Description = "IGNIÇÃO LIGADA",
-                Event = TransmissionReason.EventoIgnicaoLigada
+                Event = TransmissionReason.IGNITION_ON
             },
             new DeviceTransmissionReasonData
             {
                 Suntech = 334,
                 Description = "IGNIÇÃO DESLIGADA",
-                Event = TransmissionReason.EventoIgnicaoDesligada
+                Event = TransmissionReason.IGNITION_OFF
             },
             new DeviceTransmissionReasonData
             {
                 Suntech = 340,
                 Description = "BATERIA EXTERNA OK",
-                Event = TransmissionReason.EventoEnergiaExternaOk
+                Event = TransmissionReason.EXTERNAL_POWER_OK
             },
             new DeviceTransmissionReasonData
             {
                 Suntech = 341,
                 Description = "FALHA DE BATERIA EXTERNA",
-                Event = TransmissionReason.EventoFalhaEnergiaExterna
+                Event = TransmissionReason.EXTERNAL_POWER_FAIL
             },
             new DeviceTransmissionReasonData
             {
                 Suntech = 344,
                 Description = "BATERIA INTERNA CONECTADA",
-                Event = TransmissionReason.EventoBateriaInternaConectada
+                Event = TransmissionReason.BATTERY_OK
             },
             new DeviceTransmissionReasonData
             {
                 Suntech = 345,
                 Description = "BATERIA INTERNA DESCONECTADA",
-                Event = TransmissionReason.EventoFalhaBateriaInterna
+                Event = TransmissionReason.BATTERY_FAIL
             },
             new DeviceTransmissionReasonData
             {
                 Suntech = 346,
                 Description = "ACELERAÇÃO",
-                Event = TransmissionReason.EventoAceleracao
+                Event = TransmissionReason.HARSH_ACCELERATION
             },
             new DeviceTransmissionReasonData
             {
                 Suntech = 347,
                 Description = "FRENAGEM",
-                Event = TransmissionReason.EventoFrenagem
+                Event = TransmissionReason.HARSH_BRAKING
             },
             new DeviceTransmissionReasonData
             {
                 Suntech = 348,
                 Description = "CURVA",
-                Event = TransmissionReason.EventoCurva
+                Event = TransmissionReason.SHARP_CURVE
             },
             new DeviceTransmissionReasonData
             {
                 Suntech = 349,
                 Description = "CURVA",
-                Event = TransmissionReason.EventoCurva
+                Event = TransmissionReason.SHARP_CURVE
             },
             new DeviceTransmissionReasonData
             {
                 Suntech = 350,
                 Description = "JAMMING DETECTADO",
-                Event = TransmissionReason.EventoJammingLigado
+                Event = TransmissionReason.JAMMING_ON
             },
             
             new DeviceTransmissionReasonData
             {
                 Suntech = 359,
                 Description = "LOGIN DO MOTORISTA",
-                Event = TransmissionReason.EventoIdDoMotorista
+                Event = TransmissionReason.LOGIN_DRIVER
             },
             new DeviceTransmissionReasonData
             {
@@ -538,7 +538,7 @@ public static partial class DeviceTransmissionReason
             {
                 Suntech = 364,
                 Description = "RPM EXCEDIDO",
-                Event = TransmissionReason.EventoRpmMaximoExcedido
+                Event = TransmissionReason.MAX_RPM_EXCEEDED
             },
             new DeviceTransmissionReasonData
             {
@@ -564,25 +564,25 @@ public static partial class DeviceTransmissionReason
             {
                 Suntech = 399,
                 Description = "EQUIPAMENTO LIGADO",
-                Event = TransmissionReason.EventoEquipamentoLigado
+                Event = TransmissionReason.DEVICE_POWER_ON
             },
             new DeviceTransmissionReasonData
             {
                 Suntech = 102,
                 Description = "BATERIA BAIXA",
-                Event = TransmissionReason.EventoBateriaBaixa
+                Event = TransmissionReason.BATTERY_LOW
             },
             new DeviceTransmissionReasonData
             {
                 Suntech = 103,
                 Description = "EQUIPAMENTO DESLIGADO",
-                Event = TransmissionReason.EventoEquipamentoDesligado
+                Event = TransmissionReason.DEVICE_POWER_OFF
             },
             new DeviceTransmissionReasonData
             {
                 Suntech = 104,
                 Description = "CAIXA DO PORTÁTIL ABERTA",
-                Event = TransmissionReason.EventoIscaViolado
+                Event = TransmissionReason.PACKAGE_OPEN
             },
             new DeviceTransmissionReasonData
             {
@@ -603,49 +603,49 @@ public static partial class DeviceTransmissionReason
             {
                 Suntech = 108,
                 Description = "PACOTE LORAWAN",
-                Event = TransmissionReason.EventoLora
+                Event = TransmissionReason.LORA_DATA
             },
             new DeviceTransmissionReasonData
             {
                 Suntech = 109,
                 Description = "TEMPERATURA EXCEDIDA",
-                Event = TransmissionReason.EventoTemperaturaAlta
+                Event = TransmissionReason.HIGH_TEMPERATURE
             },
             new DeviceTransmissionReasonData
             {
                 Suntech = 110,
                 Description = "EQUIPAMENTO LIGADO",
-                Event = TransmissionReason.EventoEquipamentoLigado
+                Event = TransmissionReason.DEVICE_POWER_ON
             },
             new DeviceTransmissionReasonData
             {
                 Suntech = 111,
                 Description = "EMERGENCIA POR LORAWAN",
-                Event = TransmissionReason.EventoLora
+                Event = TransmissionReason.LORA_DATA
             },
             new DeviceTransmissionReasonData
             {
                 Suntech = 112,
                 Description = "EVENTO POR LORAWAN",
-                Event = TransmissionReason.EventoLora
+                Event = TransmissionReason.LORA_DATA
             },
             new DeviceTransmissionReasonData
             {
                 Suntech = 113,
                 Description = "ALERTA POR LORAWAN",
-                Event = TransmissionReason.EventoLora
+                Event = TransmissionReason.LORA_DATA
             },
             new DeviceTransmissionReasonData
             {
                 Maxtrack = 1,
                 Description = "MÓDULO ENERGIZADO",
-                Event = TransmissionReason.EventoEquipamentoLigado
+                Event = TransmissionReason.DEVICE_POWER_ON
             },
             new DeviceTransmissionReasonData
             {
                 Maxtrack = 10,
                 Description = "IGNIÇÃO DESLIGADA",
-                Event = TransmissionReason.EventoIgnicaoDesligada
+                Event = TransmissionReason.IGNITION_OFF
             },
             new DeviceTransmissionReasonData
             {
@@ -656,13 +656,13 @@ public static partial class DeviceTransmissionReason
             {
                 Maxtrack = 11,
                 Description = "PÂNICO ATIVADO",
-                Event = TransmissionReason.EventoPanicoLigado
+                Event = TransmissionReason.PANIC_ON
             },
             new DeviceTransmissionReasonData
             {
                 Maxtrack = 12,
                 Description = "PÂNICO DESATIVADO",
-                Event = TransmissionReason.TempoModoSleep
+                Event = TransmissionReason.POSITION_TIME_SLEEP
             },
             new DeviceTransmissionReasonData
             {
@@ -713,13 +713,13 @@ public static partial class DeviceTransmissionReason
             {
                 Maxtrack = 21,
                 Description = "G-SENSOR: MOVIMENTO",
-                Event = TransmissionReason.EventoMovimentoReconstrucaoRota
+                Event = TransmissionReason.STOP_TO_MOVING
             },
             new DeviceTransmissionReasonData
             {
                 Maxtrack = 22,
                 Description = "G-SENSOR: PARADO",
-                Event = TransmissionReason.EventoParado
+                Event = TransmissionReason.MOVING_TO_STOP
             },
             new DeviceTransmissionReasonData
             {
@@ -735,25 +735,25 @@ public static partial class DeviceTransmissionReason
             {
                 Maxtrack = 25,
                 Description = "FALHA DE ENERGIA EXTERNA",
-                Event = TransmissionReason.EventoFalhaEnergiaExterna
+                Event = TransmissionReason.EXTERNAL_POWER_FAIL
             },
             new DeviceTransmissionReasonData
             {
                 Maxtrack = 26,
                 Description = "ENERGIA EXTERNA OK",
-                Event = TransmissionReason.EventoEnergiaExternaOk
+                Event = TransmissionReason.EXTERNAL_POWER_OK
             },
             new DeviceTransmissionReasonData
             {
                 Maxtrack = 27,
                 Description = "FALHA DA ANTENA GPS",
-                Event = TransmissionReason.EventoGpsInvalido
+                Event = TransmissionReason.GPS_LOST
             },
             new DeviceTransmissionReasonData
             {
                 Maxtrack = 28,
                 Description = "ANTENA GPS OK",
-                Event = TransmissionReason.EventoGpsValido
+                Event = TransmissionReason.GPS_FIX
             },
             new DeviceTransmissionReasonData
             {
@@ -764,37 +764,37 @@ public static partial class DeviceTransmissionReason
             {
                 Maxtrack = 3,
                 Description = "INTERVALO DE TRANSMISSÃO PARADO",
-                Event = TransmissionReason.TempoModoSleep
+                Event = TransmissionReason.POSITION_TIME_SLEEP
             },
             new DeviceTransmissionReasonData
             {
                 Maxtrack = 30,
                 Description = "ENTROU EM MODO SLEEP",
-                Event = TransmissionReason.TempoModoSleep
+                Event = TransmissionReason.POSITION_TIME_SLEEP
             },
             new DeviceTransmissionReasonData
             {
                 Maxtrack = 31,
                 Description = "SAÍDA 1 ATIVADA",
-                Event = TransmissionReason.EventoReacaoSaida
+                Event = TransmissionReason.OUTPUT_1
             },
             new DeviceTransmissionReasonData
             {
                 Maxtrack = 32,
                 Description = "SAÍDA 1 DESATIVADA",
-                Event = TransmissionReason.EventoReacaoSaida
+                Event = TransmissionReason.OUTPUT_1
             },
             new DeviceTransmissionReasonData
             {
                 Maxtrack = 33,
                 Description = "SAÍDA 2 ATIVADA",
-                Event = TransmissionReason.EventoReacaoSaida2
+                Event = TransmissionReason.OUTPUT_2
             },
             new DeviceTransmissionReasonData
             {
                 Maxtrack = 34,
                 Description = "SAÍDA 2 DESATIVADA",
-                Event = TransmissionReason.EventoReacaoSaida2
+                Event = TransmissionReason.OUTPUT_2
             },
             new DeviceTransmissionReasonData
             {
@@ -810,13 +810,13 @@ public static partial class DeviceTransmissionReason
             {
                 Maxtrack = 37,
                 Description = "VELOCIDADE MÁXIMA EXCEDIDA",
-                Event = TransmissionReason.EventoVelocidadeMaximaExcedida
+                Event = TransmissionReason.MAX_SPEED_EXCEEDED
             },
             new DeviceTransmissionReasonData
             {
                 Maxtrack = 38,
                 Description = "VELOCIDADE NORMALIZADA",
-                Event = TransmissionReason.EventoVelocidadeNormalizada
+                Event = TransmissionReason.NORMAL_SPEED_RETURN
             },
             new DeviceTransmissionReasonData
             {
@@ -827,7 +827,7 @@ public static partial class DeviceTransmissionReason
             {
                 Maxtrack = 4,
                 Description = "INTERVALO DE TRANSMISSÃO EM MOVIMENTO",
-                Event = TransmissionReason.TempoMovimento
+                Event = TransmissionReason.POSITION_TIME_MOVING
             },
             new DeviceTransmissionReasonData
             {
@@ -838,13 +838,13 @@ public static partial class DeviceTransmissionReason
             {
                 Maxtrack = 41,
                 Description = "FALHA NA BATERIA DE BACKUP",
-                Event = TransmissionReason.EventoFalhaBateriaInterna
+                Event = TransmissionReason.BATTERY_FAIL
             },
             new DeviceTransmissionReasonData
             {
                 Maxtrack = 42,
                 Description = "BATERIA E BACKUP OK",
-                Event = TransmissionReason.EventoVelocidadeNormalizada
+                Event = TransmissionReason.NORMAL_SPEED_RETURN
             },
             new DeviceTransmissionReasonData
             {
@@ -880,13 +880,13 @@ public static partial class DeviceTransmissionReason
             {
                 Maxtrack = 49,
                 Description = "ALTERAÇÃO NA DIREÇÃO RECEBIDA PELO GPS",
-                Event = TransmissionReason.EventoMudancaDirecao
+                Event = TransmissionReason.DIRECTION_CHANGED
             },
             new DeviceTransmissionReasonData
             {
                 Maxtrack = 5,
                 Description = "INTERVALO DE TRANSMISSÃO EM PÂNICO",
-                Event = TransmissionReason.EventoBotaoPanico
+                Event = TransmissionReason.PANIC_ON
             },
             new DeviceTransmissionReasonData
             {
@@ -897,7 +897,7 @@ public static partial class DeviceTransmissionReason
             {
                 Maxtrack = 51,
                 Description = "MXT DESLIGADO",
-                Event = TransmissionReason.EventoEquipamentoDesligado
+                Event = TransmissionReason.DEVICE_POWER_OFF
             },
             new DeviceTransmissionReasonData
             {
@@ -908,43 +908,43 @@ public static partial class DeviceTransmissionReason
             {
                 Maxtrack = 53,
                 Description = "DETECÇÃO DE JAMMING",
-                Event = TransmissionReason.EventoJammingLigado
+                Event = TransmissionReason.JAMMING_ON
             },
             new DeviceTransmissionReasonData
             {
                 Maxtrack = 54,
                 Description = "MÓDULO DETECTA QUE NÃO ESTÁ MAIS EM SITUAÇÃO DE JAMMING",
-                Event = TransmissionReason.EventoJammingDesligado
+                Event = TransmissionReason.JAMMING_OFF
             },
             new DeviceTransmissionReasonData
             {
                 Maxtrack = 55,
                 Description = "ALTA ROTAÇÃO EM MOVIMENTO",
-                Event = TransmissionReason.EventoRpmMaximoExcedido
+                Event = TransmissionReason.MAX_RPM_EXCEEDED
             },
             new DeviceTransmissionReasonData
             {
                 Maxtrack = 56,
                 Description = "ALTA ROTAÇÃO EM PONTO NEUTRO",
-                Event = TransmissionReason.EventoRpmMaximoExcedido
+                Event = TransmissionReason.MAX_RPM_EXCEEDED
             },
             new DeviceTransmissionReasonData
             {
                 Maxtrack = 57,
                 Description = "DETECÇÃO DE VELOCIDADE EM PONTO NEUTRO(BANGUELA)",
-                Event = TransmissionReason.EventoTempoExcedidoPontoNeutro
+                Event = TransmissionReason.SPEED_ON_NEUTRAL_EXCESS
             },
             new DeviceTransmissionReasonData
             {
                 Maxtrack = 58,
                 Description = "FALHA DE GPS (SINCRONIZAÇÃO COM SATÉLITES)",
-                Event = TransmissionReason.EventoGpsInvalido
+                Event = TransmissionReason.GPS_LOST
             },
             new DeviceTransmissionReasonData
             {
                 Maxtrack = 59,
                 Description = "TRANSMISSÃO POR DISTÂNCIA",
-                Event = TransmissionReason.EventoDistancia
+                Event = TransmissionReason.DISTANCE_THRESHOLD
             },
             new DeviceTransmissionReasonData
             {
@@ -955,7 +955,7 @@ public static partial class DeviceTransmissionReason
             {
                 Maxtrack = 60,
                 Description = "FALHA DE ALIMENTAÇÃO E GPS",
-                Event = TransmissionReason.EventoFalhaEnergiaExterna
+                Event = TransmissionReason.EXTERNAL_POWER_FAIL
             },
             new DeviceTransmissionReasonData
             {
@@ -1021,13 +1021,13 @@ public static partial class DeviceTransmissionReason
             {
                 Maxtrack = 65486,
                 Description = "MUDANÇA DE DIREÇÃO",
-                Event = TransmissionReason.EventoMudancaDirecao
+                Event = TransmissionReason.DIRECTION_CHANGED
             },
             new DeviceTransmissionReasonData
             {
                 Maxtrack = 65487,
                 Description = "IDENTIFICAÇÃO DE IBUTTON",
-                Event = TransmissionReason.EventoIdDoMotorista
+                Event = TransmissionReason.LOGIN_DRIVER
             },
             new DeviceTransmissionReasonData
             {
@@ -1238,19 +1238,19 @@ public static partial class DeviceTransmissionReason
             {
                 Maxtrack = 75,
                 Description = "DADOS RS232 RECEBIDO",
-                Event = TransmissionReason.EventoUmaWire
+                Event = TransmissionReason.TDI
             },
             new DeviceTransmissionReasonData
             {
                 Maxtrack = 78,
                 Description = "VELOCIDADE ESPECIAL EXCEDIDA",
-                Event = TransmissionReason.EventoVelocidadeChuvaExcedida
+                Event = TransmissionReason.MAX_SPEED_RAIN_EXCEEDED
             },
             new DeviceTransmissionReasonData
             {
                 Maxtrack = 79,
                 Description = "VELOCIDADE ESPECIAL NORMALIZADA",
-                Event = TransmissionReason.EventoVelocidadeChuvaNormalizada
+                Event = TransmissionReason.NORMAL_SPEED_RAIN_RETURN
             },
             new DeviceTransmissionReasonData
             {
@@ -1261,7 +1261,7 @@ public static partial class DeviceTransmissionReason
             {
                 Maxtrack = 9,
                 Description = "IGNIÇÃO LIGADA",
-                Event = TransmissionReason.EventoIgnicaoLigada
+                Event = TransmissionReason.IGNITION_ON
             },
             new DeviceTransmissionReasonData
             {
@@ -1797,133 +1797,133 @@ public static partial class DeviceTransmissionReason
             {
                 Evt = 114,
                 Description = "USO DE CIGARRO",
-                Event = TransmissionReason.EventoUsoCigarro
+                Event = TransmissionReason.CIGARETTE
             },
             new DeviceTransmissionReasonData
             {
                 Evt = 115,
                 Description = "FADIGA LEVE",
-                Event = TransmissionReason.AlertaFadigaLeve
+                Event = TransmissionReason.SOMNOLENCE_LIGHT
             },
             new DeviceTransmissionReasonData
             {
                 Evt = 116,
                 Description = "FADIGA PESADA",
-                Event = TransmissionReason.AlertaFadigaPesada
+                Event = TransmissionReason.SOMNOLENCE_DEEP
             },
             new DeviceTransmissionReasonData
             {
                 Evt = 117,
                 Description = "DISTRAÇÃO",
-                Event = TransmissionReason.AlertaDistracao
+                Event = TransmissionReason.NOT_LOOKING_FORWARD
             },
             new DeviceTransmissionReasonData
             {
                 Evt = 118,
                 Description = "FALHA DE RECONHECIMENTO",
-                Event = TransmissionReason.AlertaFalhaIdMotorista
+                Event = TransmissionReason.FACE_DEVIATION
             },
             new DeviceTransmissionReasonData
             {
                 Evt = 119,
                 Description = "USO DE CELULAR",
-                Event = TransmissionReason.EventoCelular
+                Event = TransmissionReason.CELLPHONE
             },
             new DeviceTransmissionReasonData
             {
                 Evt = 120,
                 Description = "COLISÃO FRONTAL",
-                Event = TransmissionReason.EventoColisaoFrontal
+                Event = TransmissionReason.FORWARD_COLLISION
             },
             new DeviceTransmissionReasonData
             {
                 Evt = 121,
                 Description = "VEÍCULO SAIU DA PISTA",
-                Event = TransmissionReason.EventoSaidaFaixa
+                Event = TransmissionReason.LANE_DEPARTURE
             },
             new DeviceTransmissionReasonData
             {
                 Evt = 122,
                 Description = "VEÍCULO ESTÁ MUITO PRÓXIMO DO VEÍCULO DA FRENTE",
-                Event = TransmissionReason.EventoDistanciaMinima
+                Event = TransmissionReason.VEHICLE_TOO_CLOSE
             },
             new DeviceTransmissionReasonData
             {
                 Evt = 123,
                 Description = "VEÍCULO COLIDIU COM PEDESTRE",
-                Event = TransmissionReason.EventoPedestreFrontal
+                Event = TransmissionReason.PEDESTRIAN_COLLISION
             },
             new DeviceTransmissionReasonData
             {
                 Evt = 124,
                 Description = "VEÍCULO ESTÁ MUDANDO DE PISTA FREQUENTEMENTE",
-                Event = TransmissionReason.EventoMudouFaixa
+                Event = TransmissionReason.FREQUENT_LANE_CHANGE
             },
             new DeviceTransmissionReasonData
             {
                 Evt = 150,
                 Description = "ECU INICIANDO",
-                Event = TransmissionReason.StatusEcuIniciando
+                Event = TransmissionReason.XIRGO_AWAKENING_EVENT
             },
             new DeviceTransmissionReasonData
             {
                 Evt = 151,
                 Description = "ECU PRONTA PARA ADORMECER",
-                Event = TransmissionReason.StatusEcuAdormecendo
+                Event = TransmissionReason.XIRGO_READY_TO_SLEEP_EVENT
             },
             new DeviceTransmissionReasonData()
             {
                 Evt = 152,
                 Description = "MÁQUINA PARADA COM A IGNIÇÃO LIGADA",
-                Event = TransmissionReason.StatusMotorParado
+                Event = TransmissionReason.MACHINE_IN_IDLE_EVENT
             },
             new DeviceTransmissionReasonData
             {
                 Evt = 153,
                 Description = "MÁQUINA ESTÁ SE DESLOCANDO",
-                Event = TransmissionReason.StatusMotorMovimentando
+                Event = TransmissionReason.MACHINE_DISLOCATING_EVENT
             },
             new DeviceTransmissionReasonData
             {
                 Evt = 154,
                 Description = "MÁQUINA ESTÁ SENDO DESLOCADA/TRANSPORTADA",
-                Event = TransmissionReason.StatusMotorTransportado
+                Event = TransmissionReason.MACHINE_BEING_DISLOCATED_EVENT
             },
             new DeviceTransmissionReasonData
             {
                 Evt = 155,
                 Description = "MÁQUINA ESTÁ TRABALHANDO",
-                Event = TransmissionReason.StatusMotorTrabalhando
+                Event = TransmissionReason.MACHINE_WORKING_EVENT
             },
             new DeviceTransmissionReasonData
             {
                 Evt = 156,
                 Description = "MÁQUINA APENAS EM MEIA CHAVE",
-                Event = TransmissionReason.StatusMotorMeiaChave
+                Event = TransmissionReason.MACHINE_ACCESSORY_KEY_EVENT
             },
             new DeviceTransmissionReasonData
             {
                 Evt = 157,
                 Description = "MÁQUINA FOI DESLIGADA",
-                Event = TransmissionReason.StatusMotorDesligado
+                Event = TransmissionReason.MACHINE_TURNED_OFF
             },
             new DeviceTransmissionReasonData
             {
                 Evt = 160,
                 Description = "ECU ENVIOU PACOTES OFFLINE P/ BRIDGE",
-                Event = TransmissionReason.StatusEcuEnviouOffline
+                Event = TransmissionReason.XIRGO_READY_SINC_MEMO_PACKS_EVENT
             },
             new DeviceTransmissionReasonData
             {
                 Evt = 161,
                 Description = "ECU RECONECTANDO A REDE",
-                Event = TransmissionReason.StatusEcuFilarizandoRede
+                Event = TransmissionReason.GALILEO_HEAD_PACK_EVENT
             },
             new DeviceTransmissionReasonData
             {
                 Evt = 162,
                 Description = "DEBUG",
-                Event = TransmissionReason.StatusDebug
+                Event = TransmissionReason.DEBUG_MODE_ACTIVE
             },
             new DeviceTransmissionReasonData
             {

@@ -86,21 +86,21 @@ public static class DeviceVehicleInfoExtensions
         
         // Each of these accessors performs its own blocking provider lookup, so reading several
         // properties repeats the lookup.
-        return vh.Type.Category;
+        return vh.Type.GetCategory();
     }
 
     public static EVehicleTypeBehavior GetTypeBehavior(this Device device)
     {
         var vh =  device.GetVehicleInfo();
         
-        return vh.Type.Behavior;
+        return vh.Type.GetBehavior();
     }
 
     public static string? GetFipeSubTypeVerb(this Device device)
     {
         var vh =  device.GetVehicleInfo();
         
-        return vh.Type.WorkingVerb;
+        return vh.Type.GetWorkingVerb();
     }
 
     public static string? GetVehicleInfoName(this Device device)

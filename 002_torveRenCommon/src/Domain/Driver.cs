@@ -218,7 +218,7 @@ namespace _torveRen.Common.Domain
         /// </summary>
         [BsonIgnore]
         public bool IsManualDriverJourney => 
-            EnableDriverApp && (IdentificationType != ToInt(EnumDriverIdentificationType.RFID));
+            EnableDriverApp && (IdentificationType != EnumDriverIdentificationType.RFID.ToInt());
         
         [BsonIgnoreIfNull][BsonDateTimeOptions(Kind = DateTimeKind.Utc)]
         public DateTime CreationTime { get; set; }

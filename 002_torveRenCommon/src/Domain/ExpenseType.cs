@@ -50,7 +50,7 @@ namespace _torveRen.Common.Domain
             {
                 switch (Type)
                 {
-                    case EnumExpenseType.UNKNOWN:
+                    case EnumExpenseType.VARIABLE:
                         return "Variável";
                     case EnumExpenseType.FIXED:
                         return "Fixo";

@@ -97,13 +97,13 @@ namespace _torveRen.Common.Domain
             {
                 switch (Status) 
                 {
-                    case (int)EnumLeadStatus.SUBMITTED:
+                    case (int)EnumLeadStatus.CREATED:
                         return Resources.Erp.Leads.Index.Submitted;
                     case (int)EnumLeadStatus.OPENNED:
                         return Resources.Erp.Leads.Index.Openned;
                     case (int)EnumLeadStatus.CONTACTED:
                         return Resources.Erp.Leads.Index.Contacted;
-                    case (int)EnumLeadStatus.COMPANY_WITH_NO_PROFILE:
+                    case (int)EnumLeadStatus.COMPANY_WITHOUT_PROFILE:
                         return Resources.Erp.Leads.Index.CompanyWithNoProfile;
                     case (int)EnumLeadStatus.IN_TEST:
                         return Resources.Erp.Leads.Index.InTest;
@@ -209,13 +209,13 @@ namespace _torveRen.Common.Domain
             {
                 switch (Status)
                 {
-                    case (int)EnumLeadStatus.SUBMITTED:
+                    case (int)EnumLeadStatus.CREATED:
                         return Resources.Erp.Leads.Index.Submitted;
                     case (int)EnumLeadStatus.OPENNED:
                         return Resources.Erp.Leads.Index.Openned;
                     case (int)EnumLeadStatus.CONTACTED:
                         return Resources.Erp.Leads.Index.Contacted;
-                    case (int)EnumLeadStatus.COMPANY_WITH_NO_PROFILE:
+                    case (int)EnumLeadStatus.COMPANY_WITHOUT_PROFILE:
                         return Resources.Erp.Leads.Index.CompanyWithNoProfile;
                     case (int)EnumLeadStatus.IN_TEST:
                         return Resources.Erp.Leads.Index.InTest;

@@ -143,7 +143,7 @@ public class MonitriipLine
     [BsonIgnore]
     public string TypeName => Type switch
     {
-        EnumMonitriipTripType.CHARTER => "Fretado",
+        EnumMonitriipTripType.CHARTERED => "Fretado",
         EnumMonitriipTripType.REGULAR => "Regular",
         _ => throw new Exception($"{nameof(EnumMonitriipTripType)} '{Type}' not foud")
     };
@@ -161,7 +161,7 @@ public class MonitriipLine
     [BsonIgnore]
     public string DirectionName => Direction switch
     {
-        EnumMonitriipCodeLineSense.ROUND_TRIP => "Volta",
+        EnumMonitriipCodeLineSense.COME_BACK => "Volta",
         EnumMonitriipCodeLineSense.GOING => "Ida",
         _ => throw new Exception($"{nameof(EnumMonitriipCodeLineSense)} '{Direction}' not foud")
     };

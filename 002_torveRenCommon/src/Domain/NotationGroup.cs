@@ -3,6 +3,7 @@ using MongoDB.Bson;
 using System.ComponentModel;
 using System.ComponentModel.DataAnnotations;
 using _torveRen.Common.Enumerator;
+using _torveRen.Common.Utilities;
 
 namespace _torveRen.Common.Domain;
 

@@ -52,24 +52,24 @@ namespace _torveRen.Common.Domain
                 switch (PaymentType)
                 {
                     case 3:
-                        return Index.Boleto;
+                        return Resources.General.Payments.Index.Boleto;
                     case 1:
-                        return Index.Money;
+                        return Resources.General.Payments.Index.Money;
                     case 2:
                         // Zero or one instalment is shown as X1, e.g. NumberInstalments 0 gives "…
                         // X1" and 3 gives "… X3".
                         int InstalmentsQuantity = 1;
                         if (NumberInstalments > 1)
                             InstalmentsQuantity = NumberInstalments;
-                        return Index.CreditCard + " X" + InstalmentsQuantity;
+                        return Resources.General.Payments.Index.CreditCard + " X" + InstalmentsQuantity;
                     case 4:
-                        return Index.Deposit;
+                        return Resources.General.Payments.Index.Deposit;
                     case 5:
-                        return Index.Check;
+                        return Resources.General.Payments.Index.Check;
                     case 6:
-                        return Index.Transfer;
+                        return Resources.General.Payments.Index.Transfer;
                     case 7:
-                        return Index.BankDrop;
+                        return Resources.General.Payments.Index.BankDrop;
                     default:
                         throw new Exception("EnumPaymentStatus not found: " + PaymentType);
                 }
@@ -88,11 +88,11 @@ namespace _torveRen.Common.Domain
                 switch (Status)
                 {
                     case 2:
-                        return Index.Accepted;
+                        return Resources.General.Payments.Index.Accepted;
                     case 3:
-                        return Index.Cancelled;
+                        return Resources.General.Payments.Index.Cancelled;
                     case 1:
-                        return Index.Submitted;
+                        return Resources.General.Payments.Index.Submitted;
                 }
                 throw new Exception("EnumPaymentStatus not found: " + Status);
             }

@@ -24,7 +24,7 @@ namespace _torveRen.Common.Domain
         [BsonRequired]
         public EnumPrescriptionType PrescriptionType { get; set; }
         [BsonIgnore]
-        public string PrescriptionTypeName => PrescriptionType.GetPrescriptionTypeName();
+        public string PrescriptionTypeName => Mapping.GetPrescriptionTypeName(PrescriptionType);
         /// <summary>
         /// Sequential order number; the shown code does not assign it.
         /// </summary>
@@ -34,7 +34,7 @@ namespace _torveRen.Common.Domain
         [BsonRequired]
         public EnumPrescriptionStatus Status { get; set; }
         [BsonIgnore]
-        public string PrescriptionStatusName => Status.GetPrescriptionStatusName();
+        public string PrescriptionStatusName => Mapping.GetPrescriptionStatusName(Status);
         [BsonRequired]
         [BsonDateTimeOptions(Kind = DateTimeKind.Utc)]
         public DateTime DatePrescription { get; set; }
@@ -54,7 +54,7 @@ namespace _torveRen.Common.Domain
         [BsonRequired]
         public EnumCropType CropType { get; set; }
         [BsonIgnore]
-        public string CropTypeName => CropType.GetCropName();
+        public string CropTypeName => Mapping.GetCropName(CropType);
         [BsonIgnoreIfNull]
         public List<PrescriptionArea> Areas { get; set; }
         [BsonIgnoreIfNull]

@@ -24,7 +24,7 @@ namespace _torveRen.Common.Domain
         [BsonRequired]
         public EnumDropSize DropSize { get; set; }
         [BsonIgnore]
-        public string DropSizeName => DropSize.GetDropSizeName();
+        public string DropSizeName => Mapping.GetDropSizeName(DropSize);
         [BsonRequired]
         public double VolumeSyrupPrescription { get; set; }
         [BsonIgnoreIfNull]
@@ -45,7 +45,7 @@ namespace _torveRen.Common.Domain
         [BsonRequired]
         public EnumUnitMeasure Unit { get; set; }
         [BsonIgnore]
-        public string UnitName => Unit.GetUnitMeasureName();
+        public string UnitName => Mapping.GetUnitMeasureName(Unit);
         [BsonRequired]
         public double DosePerHectare { get; set; }
         [BsonIgnoreIfNull]

@@ -29,7 +29,7 @@ namespace _torveRen.Common.Domain
         /// Prestação do serviço
         /// </summary>
         [BsonIgnore]
-        public string ServiceFormatted => Convert.ToMoney(Service, true);
+        public string ServiceFormatted => Utilities.Convert.ToMoney(Service, true);
 
         /// <summary>
         /// Prestação do serviço
@@ -47,7 +47,7 @@ namespace _torveRen.Common.Domain
         /// Pedágio
         /// </summary>
         [BsonIgnore]
-        public string TollFormatted => Convert.ToMoney(Toll, true);
+        public string TollFormatted => Utilities.Convert.ToMoney(Toll, true);
 
         /// <summary>
         /// Pedágio
@@ -65,7 +65,7 @@ namespace _torveRen.Common.Domain
         /// Deslocamento
         /// </summary>
         [BsonIgnore]
-        public string DisplacementFormatted => Convert.ToMoney(Displacement, true);
+        public string DisplacementFormatted => Utilities.Convert.ToMoney(Displacement, true);
 
         /// <summary>
         /// Deslocamento
@@ -83,7 +83,7 @@ namespace _torveRen.Common.Domain
         /// Alimentação
         /// </summary>
         [BsonIgnore]
-        public string FoodFormatted => Convert.ToMoney(Food, true);
+        public string FoodFormatted => Utilities.Convert.ToMoney(Food, true);
 
         /// <summary>
         /// Alimentação
@@ -101,7 +101,7 @@ namespace _torveRen.Common.Domain
         /// Hospedagem
         /// </summary>
         [BsonIgnore]
-        public string AccommodationFormatted => Convert.ToMoney(Accommodation, true);
+        public string AccommodationFormatted => Utilities.Convert.ToMoney(Accommodation, true);
 
         /// <summary>
         /// Hospedagem
@@ -119,6 +119,6 @@ namespace _torveRen.Common.Domain
         /// Total das despesas formatado
         /// </summary>
         [BsonIgnore]
-        public string TotalFormatted => Convert.ToMoney(Total, true);
+        public string TotalFormatted => Utilities.Convert.ToMoney(Total, true);
     }
 }

@@ -60,7 +60,7 @@ namespace _torveRen.Common.Domain
         /// Several keys map to TRATOR or TRUCK, so this returns the first by name order, e.g.
         /// "Caminhão" before "Caminhão Canavieiro".
         /// </summary>
-        public static VehicleType.Type GetBySubType(EnumFipeSubType subType)
+        public static VehicleType.Type GetBySubType(this EnumFipeSubType subType)
         {
             return GetAll()
                 .FirstOrDefault(x => x.GetCategory() == subType);

@@ -12,7 +12,7 @@ namespace _torveRen.Common.Driver;
 public class Statistics
 {
     #region Methods
-    public static DriverReportStatisticsData Get(Domain.Driver driver, IList<Domain.Device> devices, List<DeviceGpsData> positions, List<DeviceEventLog> events, User user, List<DeviceMetricRoadsSummaryData> roadSummaryData)
+    public static DriverReportStatisticsData Get(Domain.Driver driver, IList<Domain.Device> devices, List<DeviceGpsData> positions, List<DeviceEventLog> events, User user, List<DeviceMetricRoadsSummary> roadSummaryData)
     {
         // The working copy is taken before the reconstruction filter below, so the main loop still
         // sees reconstructed positions. The loop empties this copy with RemoveAt, so the caller's
@@ -132,7 +132,7 @@ public class Statistics
                 {
                     // This is the same percentage, but against the road's allowed speed. Road
                     // events under 10% land in no bucket, so they are left out of the road total.
-                    percentExceedInRoad = (roadEventInfo.MaximumSpeedReached - roadEventInfo.MaximumSpeedAllowed!.Value) / roadEventInfo.MaximumSpeedAllowed!.Value * 100;
+                    percentExceedInRoad = (double)(roadEventInfo.MaximumSpeedReached - roadEventInfo.MaximumSpeedAllowed!.Value) / roadEventInfo.MaximumSpeedAllowed!.Value * 100;
 
                     if (percentExceedInRoad >= 10 && percentExceedInRoad < 20)
                         numberOfSpeedExceed10PercentInRoad += 1;

@@ -29,6 +29,37 @@ namespace _torveRen.Common.Enumerator
         WKMOVDAY_DEVICEID = 22,
         TEMP = 23,
         VEHICLEINFO = 24,
-        VEHICLEINFOGROUP = 25
+        VEHICLEINFOGROUP = 25,
+
+        // Names the cache classes of the data layer use; each name is part of its Redis key.
+        companies = 26,
+        DETAIL = 27,
+        POINTER = 28,
+        GROUPS_DEVICE = 29,
+        Device = 30,
+        DevicePointerSerialNumber = 31,
+        DeviceGroups = 32,
+        DeviceErrorCodeDm1 = 33,
+        Driver = 34,
+        DriverGroup = 35,
+        Fipe = 36,
+        NotationGroup = 37,
+        SoilMap = 38,
+        State = 39,
+        UserInformation = 40,
+        PointOfInterest = 41,
+        GeofenceCache = 42,
+        DeviceGroupCache = 43,
+        DriverCache = 44,
+        BranchCache = 45,
+        MacroCache = 46,
+        Employees = 47,
+        VEHICLE_INFO = 48,
+        VEHICLE_INFO_GROUP = 49,
+        WEATHER_STATION_TYPE = 50,
+        WEATHER_HISTORY = 51,
+        WEATHER_HISTORY_FILTERED = 52,
+        WK_MOV_DAY_POINTER = 53,
+        WK_MOV_DAY_HISTORY = 54
     }
 }

@@ -19,4 +19,34 @@ public static class EnumExtention
         var field = value.GetType().GetField(name);
         return field?.GetCustomAttribute<DescriptionAttribute>()?.Description ?? name;
     }
+
+    /// <summary>
+    /// The milliseconds of the member's [Tolerance], else 0.
+    /// </summary>
+    public static int GetTolerance(this Enum value)
+    {
+        var field = value.GetType().GetField(value.ToString());
+        return field?.GetCustomAttribute<_torveRen.Common.Attributes.ToleranceAttribute>()?.Milliseconds ?? 0;
+    }
+
+    /// <summary>
+    /// True when the value has the flag set, or (list form) any one of the flags.
+    /// </summary>
+    public static bool ContainsFlag(this Enum value, Enum flag)
+    {
+        return value.HasFlag(flag);
+    }
+
+    public static bool ContainsFlag(this Enum value, List<Enum> flags)
+    {
+        return flags.Any(value.HasFlag);
+    }
+
+    /// <summary>
+    /// True when the value is one of values.
+    /// </summary>
+    public static bool BelongTo(this Enum value, List<Enum> values)
+    {
+        return values.Contains(value);
+    }
 }

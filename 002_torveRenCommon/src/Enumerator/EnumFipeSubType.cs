@@ -205,6 +205,8 @@ namespace _torveRen.Common.Enumerator
         PICADORADEFORRAGEM = 97,
         [Description("Colhedora de Feijão")]
         COLHEDORADEFEIJAO = 98,
+        [Description("Pá Carregadeira")]
+        PA_CARREGADEIRA = 99,
 
         [Description("Todos")]
         TODOS = 999

@@ -13,6 +13,7 @@ namespace _torveRen.Common.Enumerator
         BLOCK_WARNING_SMS_EMAIL = 3,
         BLOCKED                 = 4,
         SECOND_WARNING_CALL_DONE = 5,
-        JUST_CREATE_TICKET = 6
+        JUST_CREATE_TICKET = 6,
+        Generated = 7
     }
 }

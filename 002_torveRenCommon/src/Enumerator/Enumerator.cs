@@ -141,7 +141,8 @@ namespace _torveRen.Common.Enumerator
         SUCESS = 7,
         CHANGE_RECEIVE_MAINTENANCE = 8,
         CODE_WAS_SENT = 9,
-        CHANGE_RECEIVE_ALERT = 10
+        CHANGE_RECEIVE_ALERT = 10,
+        ReportDisabled = 11
     }
 
     public enum EnumLeadStatus
@@ -285,7 +286,8 @@ namespace _torveRen.Common.Enumerator
         JIMI = 15,
         INTEGRATION = 16,
         X3TECH = 17,
-        ZF = 18
+        ZF = 18,
+        Omnicomm = 19,
     }
 
     public enum EnumMessageStatus
@@ -624,6 +626,7 @@ namespace _torveRen.Common.Enumerator
         MANEUVER = 3,
         STOPPED_OFF = 4,
         SYRUP_SUPPLY = 5,
+        WAITING = 6,
     }
 
     public enum EnumPrescriptionStatus
@@ -776,6 +779,10 @@ namespace _torveRen.Common.Enumerator
         WT180 = 50,
         WT184 = 51,
         MTC800 = 56,
+        LITE = 57,
+        PLUS = 58,
+        MAX = 59,
+        LITE_PRO = 60,
     }
 
     public enum EnumProductIdNewTec
@@ -844,6 +851,7 @@ namespace _torveRen.Common.Enumerator
         ST410 = 431,
         ST4315 = 84,
         ST4215 = 191,
+        Trasmiter_OTA = 85,
     }
 
     /// <summary>
@@ -1136,6 +1144,7 @@ namespace _torveRen.Common.Enumerator
         SUB_USER = 4,
         DEVICE_SERIAL = 5,
         SERVICE_ORDER = 6,
+        Lead = 7,
     }
 
     public enum EnumSendCommandGS601

@@ -64,7 +64,7 @@ public class Telemetry
     };
 
     /// <summary>
-    /// A short backing type holds every value used here, up to 164. Each member's Description
+    /// A short backing type holds every value used here, up to 170. Each member's Description
     /// attribute carries the Portuguese text shown to users, read through System.ComponentModel.
     /// </summary>
     public enum TransmissionReason : short
@@ -514,7 +514,25 @@ public class Telemetry
         CAN_ALERT = 163,
 
         [Description("ALERTA REDSTOP IDENTIFICADO NA REDE CAN")]
-        CAN_ALERT_STOP = 164
+        CAN_ALERT_STOP = 164,
+
+        [Description("MÁQUINA COM CHAVE AUXILIAR LIGADA")]
+        MACHINE_AUXILIARY_KEY_ON_EVENT = 165,
+
+        [Description("POSIÇÃO ACEITA PELO SERVIÇO DE POSIÇÃO, MAS REJEITADA PELA PLATAFORMA GTM")]
+        POSITION_ACCEPTED_BY_POSITION_SERVICE_BUT_REJECTED_BY_GTM_PLATFORM = 166,
+
+        [Description("FALHA NO PROCESSAMENTO DA POSIÇÃO")]
+        POSITION_PROCESSING_FAILURE = 167,
+
+        [Description("POSIÇÃO FORA DA ÁREA DE COBERTURA")]
+        POSITION_OUTSIDE_COVERAGE_AREA = 168,
+
+        [Description("POSIÇÃO AINDA NÃO PRONTA")]
+        POSITION_NOT_YET_READY = 169,
+
+        [Description("POSIÇÃO ACEITA")]
+        POSITION_ACCEPTED = 170
     };
 
     /// <summary>

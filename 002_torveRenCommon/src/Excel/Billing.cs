@@ -15,14 +15,12 @@ using _torveRen.Common.Text;
 namespace _torveRen.Common.Excel
 {
     /// <summary>
-    /// Generates the billing description workbook; the constructor sets the EPPlus license context,
-    /// which must be set before any ExcelPackage is created.
+    /// Generates the billing description workbook.
     /// </summary>
     public class Billing : ExcelBase
     {
         public Billing()
         {
-            ExcelPackage.LicenseContext = LicenseContext.Commercial;
         }
 
         #region reports

@@ -39,7 +39,7 @@ namespace _torveRen.Common.Excel
                 }
                 using (MemoryStream ms = new MemoryStream(imageWithBackGround.ToArray()))
                 {
-                    ExcelPicture p = sheet.Drawings.AddPicture(company.Name ?? "", ms);
+                    ExcelPicture p = sheet.Drawings.AddPicture(company.Name ?? "", Image.FromStream(ms));
                     // EPPlus positions are zero-based, so this anchors the picture at the ninth
                     // column, second row, just right of the eight-column table.
                     p.From.Column = 8;

@@ -24,16 +24,15 @@ namespace _torveRen.Common.Excel
             
             using (IExcelDataReader excelReader = ExcelReaderFactory.CreateReader(content))
             {
-                DataTable dataTable = excelReader.AsDataSet().Tables[0];
-
-                for (int i = 0; i < dataTable.Rows.Count; i++)
+                // The reader starts on the first sheet; Read moves one row at a time through it.
+                while (excelReader.Read())
                 {
                     List<string> line = new List<string>();
-                    for (int j = 0; j < dataTable.Columns.Count; j++)
+                    for (int j = 0; j < excelReader.FieldCount; j++)
                     {
-                        object val = dataTable.Rows[i][j];
-                        // Empty cells come back as DBNull and turn into empty strings.
-                        string vstr = val.ToString();
+                        object val = excelReader.GetValue(j);
+                        // Empty cells come back as null and turn into empty strings.
+                        string vstr = val?.ToString() ?? string.Empty;
                         if (val is DateTime)
                         {
                             // Dates are rendered as day/month/year with hours and minutes, for

@@ -21,7 +21,6 @@ namespace _torveRen.Common.Excel
     {
         public Expense()
         {
-            ExcelPackage.LicenseContext = LicenseContext.Commercial;
         }
 
         public static MemoryStream Create (Company company, string title, DateTime startDate, DateTime endDate, List<Domain.Expense> expenses, FieldsToExportDto fields, EnumExpenseCategory expenseCategory = EnumExpenseCategory.OTHERS)

@@ -4,6 +4,7 @@ using System.Drawing;
 using _torveRen.Common.Data.Device;
 using OfficeOpenXml;
 using OfficeOpenXml.Style;
+using Reports = _torveRen.Resources.Tracking.Reports;
 
 namespace _torveRen.Common.Excel {
 	public partial class Report : ExcelBase {
@@ -24,10 +25,10 @@ namespace _torveRen.Common.Excel {
 				ws.Cells[1, 1, 1, 8].Style.Font.Bold = true;
 				ws.Cells[1, 1, 1, 8].Style.Font.Size = 16;
 
-				ws.Cells[3, 1].Value = Detailed.BetweenDates;
+				ws.Cells[3, 1].Value = Reports.Detailed.BetweenDates;
 				ws.Cells[3, 1].Style.Font.Bold = true;
 				ws.Cells[3, 2].Value = startDate;
-				ws.Cells[3, 3].Value = Detailed.And;
+				ws.Cells[3, 3].Value = Reports.Detailed.And;
 				ws.Cells[3, 3].Style.Font.Bold = true;
 				ws.Cells[3, 4].Value = endDate;
 
@@ -124,10 +125,10 @@ namespace _torveRen.Common.Excel {
 				ws.Cells[1, 1, 1, 8].Style.Font.Bold = true;
 				ws.Cells[1, 1, 1, 8].Style.Font.Size = 16;
 
-				ws.Cells[3, 1].Value = Detailed.BetweenDates;
+				ws.Cells[3, 1].Value = Reports.Detailed.BetweenDates;
 				ws.Cells[3, 1].Style.Font.Bold = true;
 				ws.Cells[3, 2].Value = startDate;
-				ws.Cells[3, 3].Value = Detailed.And;
+				ws.Cells[3, 3].Value = Reports.Detailed.And;
 				ws.Cells[3, 3].Style.Font.Bold = true;
 				ws.Cells[3, 4].Value = endDate;
 
@@ -191,10 +192,10 @@ namespace _torveRen.Common.Excel {
 				ws.Cells[1, 1, 1, 8].Style.Font.Bold = true;
 				ws.Cells[1, 1, 1, 8].Style.Font.Size = 16;
 
-				ws.Cells[3, 1].Value = Detailed.BetweenDates;
+				ws.Cells[3, 1].Value = Reports.Detailed.BetweenDates;
 				ws.Cells[3, 1].Style.Font.Bold = true;
 				ws.Cells[3, 2].Value = startDate;
-				ws.Cells[3, 3].Value = Detailed.And;
+				ws.Cells[3, 3].Value = Reports.Detailed.And;
 				ws.Cells[3, 3].Style.Font.Bold = true;
 				ws.Cells[3, 4].Value = endDate;
 

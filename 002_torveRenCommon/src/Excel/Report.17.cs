@@ -7,6 +7,7 @@ using OfficeOpenXml;
 using OfficeOpenXml.Style;
 using _torveRen.Common.Domain;
 using _torveRen.Resources.Tracking.Reports;
+using Reports = _torveRen.Resources.Tracking.Reports;
 
 namespace _torveRen.Common.Excel
 {
@@ -114,10 +115,10 @@ namespace _torveRen.Common.Excel
                 sheet.Cells[1, 1, 1, 8].Style.Font.Size = 16;
 
                 // Row 3 holds the period line: label, start, connector, end.
-                sheet.Cells[3, 1].Value = Detailed.BetweenDates;
+                sheet.Cells[3, 1].Value = Reports.Detailed.BetweenDates;
                 sheet.Cells[3, 1].Style.Font.Bold = true;
                 sheet.Cells[3, 2].Value = startDate;
-                sheet.Cells[3, 3].Value = Detailed.And;
+                sheet.Cells[3, 3].Value = Reports.Detailed.And;
                 sheet.Cells[3, 3].Style.Font.Bold = true;
                 sheet.Cells[3, 4].Value = endDate;
 

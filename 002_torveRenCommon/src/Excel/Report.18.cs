@@ -6,6 +6,7 @@ using System;
 using System.Collections.Generic;
 using System.Drawing;
 using System.IO;
+using Reports = _torveRen.Resources.Tracking.Reports;
 
 namespace _torveRen.Common.Excel
 {
@@ -28,12 +29,12 @@ namespace _torveRen.Common.Excel
                 worksheet.Cells[1, 1, 1, 3].Style.Font.Bold = true;
                 worksheet.Cells[1, 1, 1, 3].Style.Font.Size = 16;
 
-                worksheet.Cells[3, 1].Value = Detailed.BetweenDates;
+                worksheet.Cells[3, 1].Value = Reports.Detailed.BetweenDates;
                 worksheet.Cells[3, 1].Style.Font.Bold = true;
 
                 worksheet.Cells[3, 2].Value = startDate;
 
-                worksheet.Cells[3, 3].Value = Detailed.And;
+                worksheet.Cells[3, 3].Value = Reports.Detailed.And;
                 worksheet.Cells[3, 3].Style.Font.Bold = true;
 
                 worksheet.Cells[3, 4].Value = endDate;
@@ -111,12 +112,12 @@ namespace _torveRen.Common.Excel
                 worksheet.Cells[1, 1, 1, 8].Style.Font.Bold = true;
                 worksheet.Cells[1, 1, 1, 8].Style.Font.Size = 16;
 
-                worksheet.Cells[3, 1].Value = Detailed.BetweenDates;
+                worksheet.Cells[3, 1].Value = Reports.Detailed.BetweenDates;
                 worksheet.Cells[3, 1].Style.Font.Bold = true;
 
                 worksheet.Cells[3, 2].Value = startDate;
 
-                worksheet.Cells[3, 3].Value = Detailed.And;
+                worksheet.Cells[3, 3].Value = Reports.Detailed.And;
                 worksheet.Cells[3, 3].Style.Font.Bold = true;
 
                 worksheet.Cells[3, 4].Value = endDate;

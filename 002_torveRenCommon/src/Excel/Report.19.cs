@@ -5,6 +5,7 @@ using OfficeOpenXml.Style;
 using _torveRen.Resources.Tracking.Reports;
 using OfficeOpenXml.Drawing;
 using System.Drawing;
+using Reports = _torveRen.Resources.Tracking.Reports;
 
 namespace _torveRen.Common.Excel
 {
@@ -35,10 +36,10 @@ namespace _torveRen.Common.Excel
                 ws.Cells[1,1,1,8].Merge = true;
                 ws.Cells[1,1,1,8].Style.Font.Bold = true;
                 ws.Cells[1,1,1,8].Style.Font.Size = 16;
-                ws.Cells[3,1].Value = Detailed.BetweenDates;
+                ws.Cells[3,1].Value = Reports.Detailed.BetweenDates;
                 ws.Cells[3,1].Style.Font.Bold = true;
                 ws.Cells[3,2].Value = startDate;
-                ws.Cells[3,3].Value = Detailed.And;
+                ws.Cells[3,3].Value = Reports.Detailed.And;
                 ws.Cells[3,3].Style.Font.Bold = true;
                 ws.Cells[3,4].Value = endDate;
 

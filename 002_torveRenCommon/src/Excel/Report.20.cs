@@ -5,6 +5,7 @@ using OfficeOpenXml.Style;
 using System.Collections.Generic;
 using System.Drawing;
 using System.IO;
+using Reports = _torveRen.Resources.Tracking.Reports;
 
 namespace _torveRen.Common.Excel
 {
@@ -32,10 +33,10 @@ namespace _torveRen.Common.Excel
                 worksheet.Cells[1, 1, 1, 8].Style.Font.Bold = true;
                 worksheet.Cells[1, 1, 1, 8].Style.Font.Size = 16;
 
-                worksheet.Cells[3, 1].Value = Detailed.BetweenDates;
+                worksheet.Cells[3, 1].Value = Reports.Detailed.BetweenDates;
                 worksheet.Cells[3, 1].Style.Font.Bold = true;
                 worksheet.Cells[3, 2].Value = startDate;
-                worksheet.Cells[3, 3].Value = Detailed.And;
+                worksheet.Cells[3, 3].Value = Reports.Detailed.And;
                 worksheet.Cells[3, 3].Style.Font.Bold = true;
                 worksheet.Cells[3, 4].Value = endDate;
 
@@ -110,10 +111,10 @@ namespace _torveRen.Common.Excel
                 worksheet.Cells[1, 1, 1, 8].Style.Font.Bold = true;
                 worksheet.Cells[1, 1, 1, 8].Style.Font.Size = 16;
 
-                worksheet.Cells[3, 1].Value = Detailed.BetweenDates;
+                worksheet.Cells[3, 1].Value = Reports.Detailed.BetweenDates;
                 worksheet.Cells[3, 1].Style.Font.Bold = true;
                 worksheet.Cells[3, 2].Value = startDate;
-                worksheet.Cells[3, 3].Value = Detailed.And;
+                worksheet.Cells[3, 3].Value = Reports.Detailed.And;
                 worksheet.Cells[3, 3].Style.Font.Bold = true;
                 worksheet.Cells[3, 4].Value = endDate;
 

@@ -100,7 +100,7 @@ namespace _torveRen.Common.Excel
                         // looked up once per reading from the group's first DeviceId. IDs are
                         // compared as strings. If no device matches, a placeholder label is
                         // written instead of failing.
-                        Device device = deviceList.Where(w => w.ID.ToString() == x.First().DeviceId.ToString()).FirstOrDefault();
+                        Domain.Device device = deviceList.Where(w => w.ID.ToString() == x.First().DeviceId.ToString()).FirstOrDefault();
 
                         sheet.Cells[contentRow, col].Value = device?.NameFormatted ?? "Veículo não encontrado";
                         col++;

@@ -11,12 +11,8 @@ using System.Drawing;
 using System.IO;
 using System.Reflection;
 using System.Reflection.Emit;
-using static _torveRen.Common.Domain.Consts;
-using static _torveRen.Common.Domain.Entities.VehicleTrack;
-using Consts = _torveRen.Common.Domain.Consts;
 using DateTime = System.DateTime;
 using DateTimeUtil = _torveRen.Common.Utilities.DateTimeUtil;
-using OrderState = _torveRen.Common.Enums.OrderState;
 
 namespace _torveRen.Common.Excel
 {

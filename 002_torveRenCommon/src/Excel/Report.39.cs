@@ -2,14 +2,12 @@ using _torveRen.Common.Utilities;
 using _torveRen.Common.Domain;
 using OfficeOpenXml;
 using OfficeOpenXml.Style;
-using SharpKml.Dom;
 using System;
 using System.Collections.Generic;
 using System.Drawing;
 using System.Linq;
 using static _torveRen.Common.Domain.DeviceTrip.Comment;
 using System.IO;
-using Boleto2Net.Models;
 using MongoDB.Bson;
 
 namespace _torveRen.Common.Excel

@@ -287,7 +287,7 @@ namespace _torveRen.Common.Excel
 
                 // Column 7 is the first column of the department span, the only column here whose
                 // width is fitted to its contents.
-                sheet.Column(columnIndex: 7).AutoFit();
+                sheet.Column(7).AutoFit();
 
                 package.Save();
                 package.Stream.Position = 0;

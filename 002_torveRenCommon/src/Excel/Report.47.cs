@@ -84,7 +84,7 @@ namespace _torveRen.Common.Excel
                         planilha.Cells[linha, 4].RichText.Add("Motor Movendo: ").Bold = true; planilha.Cells[linha, 4].RichText.Add(item.MovingFormatted.Value.ToString() ?? "-").Bold = false;
                         // The average is rounded to 2 decimals the same way as the score, with "-"
                         // when it is null.
-                        planilha.Cells[linha, 7].RichText.Add("Média: ").Bold = true; planilha.Cells[linha, 7].RichText.Add(item.AKilometersPerLiterverage.Value != null ? Math.Round((Double)item.AKilometersPerLiterverage.Value, 2).ToString() : "-", false).Bold = false;
+                        planilha.Cells[linha, 7].RichText.Add("Média: ").Bold = true; planilha.Cells[linha, 7].RichText.Add(item.AKilometersPerLiterverage.Value != null ? Math.Round((Double)item.AKilometersPerLiterverage.Value, 2).ToString() : "-").Bold = false;
                         planilha.Cells[linha, 10].RichText.Add("Faixa Amarela: ").Bold = true; planilha.Cells[linha, 10].RichText.Add(!String.IsNullOrEmpty(item.RpmPowerFormatted.Value) ? item.RpmPowerFormatted.Value.ToString() + " (" + item.RpmPowerPercent.Value.ToString() + "%)" : "-").Bold = false;
 
                         linha++;

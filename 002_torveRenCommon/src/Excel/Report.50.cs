@@ -122,8 +122,6 @@ namespace _torveRen.Common.Excel
         {
             MemoryStream listStreamReport = new MemoryStream();
 
-            // EPPlus refuses to open a package until a license context is set.
-            ExcelPackage.LicenseContext = LicenseContext.Commercial;
             using (var package = new ExcelPackage())
             {
                 var worksheet = package.Workbook.Worksheets.Add(title);

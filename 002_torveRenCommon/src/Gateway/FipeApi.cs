@@ -22,7 +22,7 @@ namespace _torveRen.Common.Gateway
         public static FipeApiVeiculo Get(string placa)
         {
             // Returns null for plates that fail validation, without making a request.
-            if (!Validator.IsMercosulPlate(placa))
+            if (!Utilities.Validate.IsMercosulPlate(placa))
             {
                 return null;
             }
@@ -43,7 +43,7 @@ namespace _torveRen.Common.Gateway
 
         public static string Raw(string placa)
         {
-            if (!Validator.IsMercosulPlate(placa))
+            if (!Utilities.Validate.IsMercosulPlate(placa))
             {
                 return null;
             }

@@ -29,7 +29,7 @@ namespace _torveRen.Common.Gateway
             };
 
             var plainTextBytes = Encoding.ASCII.GetBytes(combined);
-            var encodedString = Convert.ToBase64String(plainTextBytes);
+            var encodedString = System.Convert.ToBase64String(plainTextBytes);
 
             var request = new RestRequest { Method = Method.Post };
             request.AddHeader("Content-Type", "application/x-www-form-urlencoded");

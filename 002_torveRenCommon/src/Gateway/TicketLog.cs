@@ -132,7 +132,7 @@ namespace _torveRen.Common.Gateway
         /// </summary>
         private string GetAuthCode()
         {
-            return Convert.ToBase64String(ASCIIEncoding.ASCII.GetBytes($"{this.userName}:{this.password}"));
+            return System.Convert.ToBase64String(ASCIIEncoding.ASCII.GetBytes($"{this.userName}:{this.password}"));
         }
     }
 

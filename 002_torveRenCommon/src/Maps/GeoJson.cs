@@ -61,7 +61,7 @@ public class GeoJson
       Radius = radius,
       Geometry = new GeoJsonGeometry {
         Type = "Point",
-        Coordinates = ToArrayOfDouble(coordinates)
+        Coordinates = coordinates.ToArrayOfDouble()
       },
       Properties = properties
     };
@@ -74,7 +74,7 @@ public class GeoJson
       Type = "Feature",
       Geometry = new GeoJsonGeometry {
         Type = "MultiPoint",
-        Coordinates = ToListArrayOfDouble(coordinates)
+        Coordinates = coordinates.ToListArrayOfDouble()
       },
       Properties = properties
     };
@@ -87,7 +87,7 @@ public class GeoJson
       Type = "Feature",
       Geometry = new GeoJsonGeometry {
         Type = "LineString",
-        Coordinates = ToListArrayOfDouble(coordinates)
+        Coordinates = coordinates.ToListArrayOfDouble()
       },
       Properties = properties
     };
@@ -111,7 +111,7 @@ public class GeoJson
         Type = "Polygon",
         Coordinates = new List<List<double[]>>()
         {
-          ToListArrayOfDouble(coordinates)
+          coordinates.ToListArrayOfDouble()
         }
       },
       Properties = properties,
@@ -137,7 +137,7 @@ public class GeoJson
     List<List<double[]>> g = new();
     foreach (List<LatLngData> coordinate in coordinates)
     {
-      g.Add(ToListArrayOfDouble(coordinate));
+      g.Add(coordinate.ToListArrayOfDouble());
     }
     d.Geometry.Coordinates = g;
     geoJson.Features.Add(d);
@@ -178,7 +178,7 @@ public class GeoJson
         // Every point but the last takes the heading towards its successor.
         if (i < points.Count - 1)
         {
-          angle = GetAngleDirection(point, next1);
+          angle = Geo.GetAngleDirection(point, next1);
         }
         else
         {
@@ -188,11 +188,11 @@ public class GeoJson
           {
             if (next.Count == 1)
             {
-              angle = GetAngleDirection(previous, point);
+              angle = Geo.GetAngleDirection(previous, point);
             }
             else
             {
-              angle = GetAngleDirection(point, next[1]);
+              angle = Geo.GetAngleDirection(point, next[1]);
             }
           }
           else
@@ -201,11 +201,11 @@ public class GeoJson
             // the following segment.
             if (next == null)
             {
-              angle = GetAngleDirection(previous, point);
+              angle = Geo.GetAngleDirection(previous, point);
             }
             else
             {
-              angle = GetAngleDirection(point, next.First());
+              angle = Geo.GetAngleDirection(point, next.First());
             }
           }
         }
@@ -213,8 +213,8 @@ public class GeoJson
         // plus 90 on the right; for a heading of 0, these are 270 and 90.
         if (prioAngle == null)
         {
-          Point.AddNoDuplicate(polygon1, SetOffset(point, innerWidth, angle.Value - 90.0));
-          Point.AddNoDuplicate(polygon2, SetOffset(point, externalWidth, angle.Value + 90.0));
+          Point.AddNoDuplicate(polygon1, Geo.SetOffset(point, innerWidth, angle.Value - 90.0));
+          Point.AddNoDuplicate(polygon2, Geo.SetOffset(point, externalWidth, angle.Value + 90.0));
         }
         else
         {
@@ -223,22 +223,22 @@ public class GeoJson
           if (angle + 180 > prioAngle &&
               angle + 180 > prioAngle)
           {
-            Point.AddNoDuplicate(polygon1, SetOffset(point, innerWidth, prioAngle.Value - 90.0));
-            Point.AddNoDuplicate(polygon2, SetOffset(point, externalWidth, prioAngle.Value + 90.0));
-            Point.AddNoDuplicate(polygon1, SetOffset(point, innerWidth, angle.Value - 90.0));
-            Point.AddNoDuplicate(polygon2, SetOffset(point, externalWidth, angle.Value + 90.0));
+            Point.AddNoDuplicate(polygon1, Geo.SetOffset(point, innerWidth, prioAngle.Value - 90.0));
+            Point.AddNoDuplicate(polygon2, Geo.SetOffset(point, externalWidth, prioAngle.Value + 90.0));
+            Point.AddNoDuplicate(polygon1, Geo.SetOffset(point, innerWidth, angle.Value - 90.0));
+            Point.AddNoDuplicate(polygon2, Geo.SetOffset(point, externalWidth, angle.Value + 90.0));
           }
           else if (angle - 180 < prioAngle && angle - 180 < prioAngle)
           {
-            Point.AddNoDuplicate(polygon1, SetOffset(point, innerWidth, prioAngle.Value - 90.0));
-            Point.AddNoDuplicate(polygon2, SetOffset(point, externalWidth, prioAngle.Value + 90.0));
-            Point.AddNoDuplicate(polygon1, SetOffset(point, innerWidth, angle.Value - 90.0));
-            Point.AddNoDuplicate(polygon2, SetOffset(point, externalWidth, angle.Value + 90.0));
+            Point.AddNoDuplicate(polygon1, Geo.SetOffset(point, innerWidth, prioAngle.Value - 90.0));
+            Point.AddNoDuplicate(polygon2, Geo.SetOffset(point, externalWidth, prioAngle.Value + 90.0));
+            Point.AddNoDuplicate(polygon1, Geo.SetOffset(point, innerWidth, angle.Value - 90.0));
+            Point.AddNoDuplicate(polygon2, Geo.SetOffset(point, externalWidth, angle.Value + 90.0));
           }
           else
           {
-            Point.AddNoDuplicate(polygon1, SetOffset(point, innerWidth, angle.Value - 90.0));
-            Point.AddNoDuplicate(polygon2, SetOffset(point, externalWidth, angle.Value + 90.0));
+            Point.AddNoDuplicate(polygon1, Geo.SetOffset(point, innerWidth, angle.Value - 90.0));
+            Point.AddNoDuplicate(polygon2, Geo.SetOffset(point, externalWidth, angle.Value + 90.0));
           }
         }
       }

@@ -73,7 +73,7 @@ namespace _torveRen.Common.Network
 
         public void Send(string data, bool isXml = true)
         {
-            data = isXml ? Utilities.SanitizeString(data) : data;
+            data = isXml ? XmlParser.SanitizeString(data) : data;
             // ASCII encoding turns any non-ASCII character into '?'.
             var stm = Encoding.ASCII.GetBytes(data);
             networkStream.Write(stm, 0, stm.Length);

@@ -7,7 +7,6 @@ using _torveRen.Common.Domain;
 using iTextSharp.text;
 using iTextSharp.text.pdf;
 using iTextSharp.text.html.simpleparser;
-using iTextSharp.tool.xml;
 using Newtonsoft.Json;
 using RestSharp;
 using System.Net.Http;
@@ -48,12 +47,12 @@ namespace _torveRen.Common.Pdf
                 // Each earlier pass inserted one "/", so the index taken from the original text
                 // moves right by i.
                 var breakLineIndex = breakLineIndexes[i] + i;
-                // Turning each "<br>" into "<br/>" makes the markup well-formed for XMLWorker.
+                // Turning each "<br>" into "<br/>" makes the markup well-formed for the parser.
                 breakLineIndex = text.IndexOf(">", breakLineIndex, StringComparison.Ordinal);
                 text = text.Insert(breakLineIndex, "/");
             }
 
-            var elements = XMLWorkerHelper.ParseToElementList(text, null);
+            var elements = HtmlWorker.ParseToList(new StringReader(text), null);
             foreach (var element in elements)
             {
                 if (element is Paragraph paragraph)
@@ -116,7 +115,7 @@ namespace _torveRen.Common.Pdf
             document.Open();
             for (var i = 0; i < html.Count; i++)
             {
-                var elements = HTMLWorker.ParseToList(new StringReader(html[i]), styles);
+                var elements = HtmlWorker.ParseToList(new StringReader(html[i]), styles);
                 // Every string after the first starts on a new page.
                 if (i > 0)
                     document.NewPage();
@@ -137,18 +136,18 @@ namespace _torveRen.Common.Pdf
                                     // shaded grey. Every other cell is set to white.
                                     if (first && cell.Colspan > 1)
                                     {
-                                        cell.BackgroundColor = BaseColor.GRAY;
+                                        cell.BackgroundColor = BaseColor.Gray;
                                         first = false;
                                     }
                                     else
-                                        cell.BackgroundColor = BaseColor.WHITE;
+                                        cell.BackgroundColor = BaseColor.White;
                                     
                                     cell.VerticalAlignment = Element.ALIGN_TOP;
                                     cell.PaddingLeft = 5f;
                                     cell.PaddingRight = 5f;
                                     if (hasBorder)
                                     {
-                                        cell.BorderColor = BaseColor.BLACK;
+                                        cell.BorderColor = BaseColor.Black;
                                         cell.BorderWidth = 1f;
                                     }
                                 }
@@ -259,7 +258,7 @@ namespace _torveRen.Common.Pdf
             var options = new LaunchOptions
             {
                 Headless = true,
-                ExecutablePath = "/usr/bin/chromium-browser",
+                ExecutablePath = File.Exists("/usr/bin/chromium-browser") ? "/usr/bin/chromium-browser" : "/usr/bin/chromium",
                 Args = new[] { "--no-sandbox", "--disable-setuid-sandbox" }
             };
             

@@ -8,6 +8,8 @@ using System.Linq;
 using Anchor = iTextSharp.text.Anchor;
 using Font = iTextSharp.text.Font;
 using ExpenseReport = _torveRen.Resources.Tracking.Expense.Report;
+using Document = iTextSharp.text.Document;
+using Reports = _torveRen.Resources.Tracking.Reports;
 
 namespace _torveRen.Common.Pdf
 {
@@ -602,7 +604,7 @@ namespace _torveRen.Common.Pdf
 
             if (hasPosition)
             {
-                var font = FontFactory.GetFont(FontFactory.HELVETICA, 8, Font.UNDERLINE, BaseColor.BLUE);
+                var font = FontFactory.GetFont(FontFactory.HELVETICA, 8, Font.UNDERLINE, BaseColor.Blue);
                 anchor = new Anchor("ver no mapa", font);
                 // Coordinates are converted with the current culture, so commas are replaced with
                 // dots to give a decimal point in the query.

@@ -7,6 +7,7 @@ using iTextSharp.text.pdf;
 using System;
 using System.Collections.Generic;
 using System.IO;
+using Document = iTextSharp.text.Document;
 
 namespace _torveRen.Common.Pdf
 {

@@ -1,5 +1,4 @@
 using iTextSharp.text.pdf;
-using iTextSharp.text.pdf.parser;
 using _torveRen.Common.Utilities;
 using System.IO;
 using System.Text;
@@ -14,19 +13,18 @@ namespace _torveRen.Common.Pdf
         public static string Read(Stream stream)
         {
             StringBuilder oStringBuilder = new StringBuilder();
-            PdfReader reader = new PdfReader(_torveRen.Common.Utilities.Convert.ToArray(stream));
+            var reader = UglyToad.PdfPig.PdfDocument.Open(_torveRen.Common.Utilities.Convert.ToArray(stream));
 
-            for (int page = 1; page <= reader.NumberOfPages; page++)
+            foreach (var page in reader.GetPages())
             {
-                ITextExtractionStrategy strategy = new SimpleTextExtractionStrategy();
-                string currentText = PdfTextExtractor.GetTextFromPage(reader, page, strategy);
+                string currentText = page.Text;
                 // The text is encoded with the system default code page and then decoded again, so
                 // characters that code page cannot represent may be replaced.
                 currentText = Encoding.UTF8.GetString(Encoding.Convert(Encoding.Default, Encoding.UTF8, Encoding.Default.GetBytes(currentText)));
                 oStringBuilder.Append(currentText);
             }
 
-            reader.Close();
+            reader.Dispose();
 
             return oStringBuilder.ToString();
         }

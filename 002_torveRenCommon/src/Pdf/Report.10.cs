@@ -6,6 +6,8 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using Reports = _torveRen.Resources.Tracking.Reports;
+using Document = iTextSharp.text.Document;
 
 namespace _torveRen.Common.Pdf
 {
@@ -48,9 +50,9 @@ namespace _torveRen.Common.Pdf
             tableHeader.SpacingBefore = 50;
             tableHeader.SpacingAfter = 10;
 
-            tableHeader.AddCell(new Phrase(History.BetweenDates, headerWith));
+            tableHeader.AddCell(new Phrase(Reports.History.BetweenDates, headerWith));
             Phrase phraseChronDate = new Phrase(startDate + " ", detailsWithOut);
-            phraseChronDate.Add(new Phrase(History.And, detailsWithOut));
+            phraseChronDate.Add(new Phrase(Reports.History.And, detailsWithOut));
             phraseChronDate.Add(new Phrase(" " + endDate, detailsWithOut));
             tableHeader.AddCell(phraseChronDate);
 

@@ -4,6 +4,7 @@ using System.IO;
 using _torveRen.Common.Domain;
 using iTextSharp.text;
 using iTextSharp.text.pdf;
+using Document = iTextSharp.text.Document;
 
 namespace _torveRen.Common.Pdf;
 
@@ -42,11 +43,11 @@ public partial class Report
         // Without bf the caption font falls back to bold, so captions and labels look the same.
         // With bf, captions are normal weight.
         var headerFontCaption = bf is null
-            ? new Font(Font.FontFamily.HELVETICA, 10, Font.BOLD)
+            ? new Font(Font.HELVETICA, 10, Font.BOLD)
             : new Font(bf, 10, Font.NORMAL);
 
         var headerFont = bf is null
-            ? new Font(Font.FontFamily.HELVETICA, 10, Font.BOLD)
+            ? new Font(Font.HELVETICA, 10, Font.BOLD)
             : new Font(bf, 10, Font.BOLD);
         #endregion
 

@@ -6,6 +6,7 @@ using _torveRen.Common.Domain;
 using System;
 using MongoDB.Bson.IO;
 using MongoDB.Bson;
+using Document = iTextSharp.text.Document;
 
 namespace _torveRen.Common.Pdf
 {
@@ -54,10 +55,10 @@ namespace _torveRen.Common.Pdf
                 customBaseFont = null;
             }
 
-            Font font = customBaseFont != null ? new Font(customBaseFont, 10, Font.BOLD) : new Font(Font.FontFamily.HELVETICA, 10, Font.BOLD);
+            Font font = customBaseFont != null ? new Font(customBaseFont, 10, Font.BOLD) : new Font(Font.HELVETICA, 10, Font.BOLD);
             // When the custom font is missing, the normal-weight font is also bold, so the body
             // text matches the labels in weight.
-            Font fontNormal = customBaseFont != null ? new Font(customBaseFont, 10, Font.NORMAL) : new Font(Font.FontFamily.HELVETICA, 10, Font.BOLD);
+            Font fontNormal = customBaseFont != null ? new Font(customBaseFont, 10, Font.NORMAL) : new Font(Font.HELVETICA, 10, Font.BOLD);
 
             // The page event receives the same base font, possibly null, so header and footer text
             // uses the same glyphs as the body.

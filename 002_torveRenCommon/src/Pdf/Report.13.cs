@@ -3,6 +3,7 @@ using iTextSharp.text.pdf;
 using System.Collections.Generic;
 using System.IO;
 using _torveRen.Common.Domain;
+using Document = iTextSharp.text.Document;
 
 namespace _torveRen.Common.Pdf
 {

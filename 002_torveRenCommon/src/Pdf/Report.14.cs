@@ -6,6 +6,8 @@ using iTextSharp.text.pdf;
 using System;
 using System.Collections.Generic;
 using System.IO;
+using Reports = _torveRen.Resources.Tracking.Reports;
+using Document = iTextSharp.text.Document;
 
 namespace _torveRen.Common.Pdf
 {
@@ -42,9 +44,9 @@ namespace _torveRen.Common.Pdf
             headerPeriodTable.DefaultCell.Border = 0;
             headerPeriodTable.SpacingBefore = 50f;
             headerPeriodTable.SpacingAfter= 10f;
-            headerPeriodTable.AddCell(new Phrase(History.BetweenDates, f));
+            headerPeriodTable.AddCell(new Phrase(Reports.History.BetweenDates, f));
             Phrase phrasePeriod = new Phrase(startDate + " ", fContent);
-            phrasePeriod.Add(new Phrase(History.And, f));
+            phrasePeriod.Add(new Phrase(Reports.History.And, f));
             phrasePeriod.Add(new Phrase(" " + endDate, fContent));
             headerPeriodTable.AddCell(phrasePeriod);
             doc.Add(headerPeriodTable);

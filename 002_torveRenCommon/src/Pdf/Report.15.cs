@@ -4,6 +4,8 @@ using System.IO;
 using System.Collections.Generic;
 using _torveRen.Common.Domain;
 using _torveRen.Resources.Tracking.Reports;
+using Reports = _torveRen.Resources.Tracking.Reports;
+using Document = iTextSharp.text.Document;
 
 namespace _torveRen.Common.Pdf
 {
@@ -43,9 +45,9 @@ namespace _torveRen.Common.Pdf
             tbData.SpacingAfter = 10;
 
 
-            tbData.AddCell(new Phrase(History.BetweenDates, normalBold));
+            tbData.AddCell(new Phrase(Reports.History.BetweenDates, normalBold));
             Phrase dates = new Phrase($"{startDate} ", normalFont);
-            dates.Add(new Phrase(History.And, normalBold));
+            dates.Add(new Phrase(Reports.History.And, normalBold));
             dates.Add(new Phrase($" {endDate}", normalFont));
             tbData.AddCell(dates);
 

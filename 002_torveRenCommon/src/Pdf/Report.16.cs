@@ -5,6 +5,8 @@ using _torveRen.Setup;
 using System.Collections.Generic;
 using System.IO;
 using _torveRen.Resources.Tracking.Reports;
+using Reports = _torveRen.Resources.Tracking.Reports;
+using Document = iTextSharp.text.Document;
 
 namespace _torveRen.Common.Pdf
 {
@@ -47,11 +49,11 @@ namespace _torveRen.Common.Pdf
             infoPeriod.SpacingBefore = 50f;
             infoPeriod.SpacingAfter = 10f;
 
-            infoPeriod.AddCell(new Phrase(History.BetweenDates, fontHeader)); //entre as datas
+            infoPeriod.AddCell(new Phrase(Reports.History.BetweenDates, fontHeader)); //entre as datas
             // The period line reads: start date, the localized "and" in bold, then the end date.
             // The dates are printed exactly as they were passed in.
             Phrase phrase3 = new Phrase(startDate + " ", fontData);
-            phrase3.Add(new Phrase(History.And, fontHeader)); //e
+            phrase3.Add(new Phrase(Reports.History.And, fontHeader)); //e
             phrase3.Add(new Phrase(" " + endDate, fontData));
             infoPeriod.AddCell(phrase3);
 

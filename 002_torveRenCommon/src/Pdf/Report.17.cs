@@ -4,6 +4,8 @@ using _torveRen.Common.Domain;
 using _torveRen.Resources.Tracking.Reports;
 using iTextSharp.text;
 using iTextSharp.text.pdf;
+using Reports = _torveRen.Resources.Tracking.Reports;
+using Document = iTextSharp.text.Document;
 
 namespace _torveRen.Common.Pdf
 {
@@ -44,9 +46,9 @@ namespace _torveRen.Common.Pdf
             table.DefaultCell.Border = 0;
             table.SpacingBefore = 50;
             table.SpacingAfter = 10;
-            table.AddCell(new Phrase(History.BetweenDates, fontBold));
+            table.AddCell(new Phrase(Reports.History.BetweenDates, fontBold));
             var phrase = new Phrase(startDate + " ", font);
-            phrase.Add(new Phrase(History.And, fontBold));
+            phrase.Add(new Phrase(Reports.History.And, fontBold));
             phrase.Add(new Phrase(" " + endDate, font));
             table.AddCell(phrase);
             doc.Add(table);

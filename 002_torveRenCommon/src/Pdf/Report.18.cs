@@ -4,6 +4,7 @@ using iTextSharp.text;
 using iTextSharp.text.pdf;
 using System.Collections.Generic;
 using System.IO;
+using Document = iTextSharp.text.Document;
 
 namespace _torveRen.Common.Pdf;
 

@@ -4,6 +4,8 @@ using iTextSharp.text.pdf;
 using _torveRen.Common.Data.Device;
 using _torveRen.Common.Domain;
 using _torveRen.Resources.Tracking.Reports;
+using Reports = _torveRen.Resources.Tracking.Reports;
+using Document = iTextSharp.text.Document;
 
 namespace _torveRen.Common.Pdf
 {
@@ -43,12 +45,12 @@ namespace _torveRen.Common.Pdf
 			table.SpacingBefore = 50;
 			table.SpacingAfter = 10;
 
-			table.AddCell(new Phrase(Detailed.ForVehicle, fontTitle));
+			table.AddCell(new Phrase(Reports.Detailed.ForVehicle, fontTitle));
 			table.AddCell(new Phrase(deviceName, font));
-			table.AddCell(new Phrase(Detailed.BetweenDates, fontTitle));
+			table.AddCell(new Phrase(Reports.Detailed.BetweenDates, fontTitle));
 
 			Phrase phraseDates = new Phrase(startDate + " ", font);
-			phraseDates.Add(new Phrase(Detailed.And, fontTitle));
+			phraseDates.Add(new Phrase(Reports.Detailed.And, fontTitle));
 			phraseDates.Add(new Phrase(" " + endDate, font));
 
 			table.AddCell(phraseDates);

@@ -5,6 +5,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using Document = iTextSharp.text.Document;
 
 namespace _torveRen.Common.Pdf
 {

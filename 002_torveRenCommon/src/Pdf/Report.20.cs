@@ -4,6 +4,8 @@ using iTextSharp.text;
 using iTextSharp.text.pdf;
 using System.Collections.Generic;
 using System.IO;
+using Reports = _torveRen.Resources.Tracking.Reports;
+using Document = iTextSharp.text.Document;
 
 namespace _torveRen.Common.Pdf
 {
@@ -29,7 +31,7 @@ namespace _torveRen.Common.Pdf
                 30, 30, 75, 20);
             PdfWriter writer = PdfWriter.GetInstance(document, stream);
             // The page event is attached before document.Open so it also fires for the first page.
-            writer.PageEvent = new Page.Events(company, title, null);
+            writer.PageEvent = new Events(company, title, null);
 
             Font titleFont = FontFactory.GetFont("HELVETICA", 8, Font.BOLD);
             Font subTitleFont = FontFactory.GetFont("HELVETICA", 7, Font.NORMAL);
@@ -58,14 +60,14 @@ namespace _torveRen.Common.Pdf
 
             // Cells fill left to right, two per row. This gives the label/value rows "for driver
             // or vehicle" and "between dates".
-            outerTable.AddCell(new Phrase(isDriverReport ? Detailed.ForDriver : Detailed.ForVehicle, titleFont));
+            outerTable.AddCell(new Phrase(isDriverReport ? Reports.Detailed.ForDriver : Reports.Detailed.ForVehicle, titleFont));
             outerTable.AddCell(new Phrase(deviceIdentification, subTitleFont));
-            outerTable.AddCell(new Phrase(Detailed.BetweenDates, titleFont));
+            outerTable.AddCell(new Phrase(Reports.Detailed.BetweenDates, titleFont));
 
             // The date range is a single cell that mixes fonts, so only the connecting word is
             // bold.
             var phraseDate = new Phrase($"{startDate} ", subTitleFont);
-            phraseDate.Add(new Phrase(Detailed.And, titleFont));
+            phraseDate.Add(new Phrase(Reports.Detailed.And, titleFont));
             phraseDate.Add(new Phrase($" {endDate}", subTitleFont));
             outerTable.AddCell(phraseDate);
             document.Add(outerTable);

@@ -2,6 +2,7 @@ using _torveRen.Common.Data.Device;
 using _torveRen.Common.Domain;
 using iTextSharp.text;
 using iTextSharp.text.pdf;
+using Document = iTextSharp.text.Document;
 
 namespace _torveRen.Common.Pdf;
 

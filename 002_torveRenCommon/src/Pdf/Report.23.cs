@@ -5,6 +5,8 @@ using iTextSharp.text.pdf;
 using System;
 using System.Collections.Generic;
 using System.IO;
+using Reports = _torveRen.Resources.Tracking.Reports;
+using Document = iTextSharp.text.Document;
 
 namespace _torveRen.Common.Pdf
 {
@@ -44,10 +46,10 @@ namespace _torveRen.Common.Pdf
             startEndDateTable.DefaultCell.Border = 0;
             startEndDateTable.SpacingBefore = 50f;
             startEndDateTable.SpacingAfter = 10f;
-            startEndDateTable.AddCell(new Phrase(Detailed.BetweenDates, SubTitleFont));
+            startEndDateTable.AddCell(new Phrase(Reports.Detailed.BetweenDates, SubTitleFont));
             var StartEndPhrase = new Phrase(startDate + " ", SmallFontParagraph)
             {
-                new Phrase(Detailed.And, SubTitleFont),
+                new Phrase(Reports.Detailed.And, SubTitleFont),
                 new Phrase(" " + endDate, SmallFontParagraph)
             };
             startEndDateTable.AddCell(StartEndPhrase);

@@ -5,6 +5,8 @@ using _torveRen.Resources.Tracking.Reports;
 using System;
 using System.Collections.Generic;
 using System.IO;
+using Reports = _torveRen.Resources.Tracking.Reports;
+using Document = iTextSharp.text.Document;
 
 namespace _torveRen.Common.Pdf
 {
@@ -44,10 +46,10 @@ namespace _torveRen.Common.Pdf
             tableHeader.SpacingBefore = 50f;
             tableHeader.SpacingAfter = 10f;
 
-            tableHeader.AddCell(new Phrase(Detailed.BetweenDates, fontHeaderTable));
+            tableHeader.AddCell(new Phrase(Reports.Detailed.BetweenDates, fontHeaderTable));
 
             Phrase period = new Phrase(startDate + " ", fontMedium);
-            period.Add(new Phrase(Detailed.And, fontHeaderTable));
+            period.Add(new Phrase(Reports.Detailed.And, fontHeaderTable));
             period.Add(new Phrase(" " + endDate, fontMedium));
 
             tableHeader.AddCell(period);

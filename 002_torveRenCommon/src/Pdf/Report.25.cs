@@ -4,6 +4,7 @@ using _torveRen.Common.Domain;
 using iTextSharp.text;
 using iTextSharp.text.pdf;
 using Phrase = iTextSharp.text.Phrase;
+using Document = iTextSharp.text.Document;
 
 namespace _torveRen.Common.Pdf;
 

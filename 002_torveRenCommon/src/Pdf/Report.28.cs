@@ -5,6 +5,7 @@ using iTextSharp.text.pdf;
 using System.Collections.Generic;
 using System.IO;
 using static _torveRen.Resources.Tracking.Fleet.Vehicle;
+using Reports = _torveRen.Resources.Tracking.Reports;
 
 namespace _torveRen.Common.Pdf
 {
@@ -37,7 +38,7 @@ namespace _torveRen.Common.Pdf
             table.DefaultCell.Border = 0;
             table.SpacingBefore = 50;
             table.SpacingAfter = 10;
-            table.AddCell(new Phrase(Detailed.BetweenDates, header0));
+            table.AddCell(new Phrase(Reports.Detailed.BetweenDates, header0));
             var d = new Phrase($"{startDate} ", valueFont);
             d.Add(new Phrase(Resources.Tracking.Reports.Detailed.And, header0));
             d.Add(new Phrase($" {endDate}", valueFont));

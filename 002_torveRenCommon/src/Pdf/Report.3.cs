@@ -7,6 +7,7 @@ using System.Collections.Generic;
 using System.IO.Packaging;
 using System.Linq;
 using System.Globalization;
+using Document = iTextSharp.text.Document;
 
 namespace _torveRen.Common.Pdf
 {

@@ -4,6 +4,8 @@ using _torveRen.Common.Domain;
 using _torveRen.Resources.Tracking.Reports;
 using iTextSharp.text;
 using iTextSharp.text.pdf;
+using Reports = _torveRen.Resources.Tracking.Reports;
+using Document = iTextSharp.text.Document;
 
 namespace _torveRen.Common.Pdf
 {
@@ -46,9 +48,9 @@ namespace _torveRen.Common.Pdf
             pdfPTable.DefaultCell.Border = 0;
             pdfPTable.SpacingBefore = 50f;
             pdfPTable.SpacingAfter = 10f;
-            pdfPTable.AddCell(new Phrase(Detailed.BetweenDates, fntHead));
+            pdfPTable.AddCell(new Phrase(Reports.Detailed.BetweenDates, fntHead));
             Phrase phrase = new Phrase(startDate + " ", fntText);
-            phrase.Add(new Phrase(Detailed.And, fntHead));
+            phrase.Add(new Phrase(Reports.Detailed.And, fntHead));
             phrase.Add(new Phrase(" " + endDate, fntText));
             Phrase ph = phrase;
             pdfPTable.AddCell(ph);

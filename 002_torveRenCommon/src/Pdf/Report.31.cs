@@ -13,6 +13,8 @@ using Image = iTextSharp.text.Image;
 using Phrase = iTextSharp.text.Phrase;
 using Rectangle = iTextSharp.text.Rectangle;
 using _torveRen.Common.Utilities;
+using Reports = _torveRen.Resources.Tracking.Reports;
+using Document = iTextSharp.text.Document;
 
 namespace _torveRen.Common.Pdf
 {
@@ -48,9 +50,9 @@ namespace _torveRen.Common.Pdf
             table.SpacingBefore = 50f;
             table.SpacingAfter = 10f;
 
-            table.AddCell(new Phrase(Detailed.BetweenDates, fontBold));
+            table.AddCell(new Phrase(Reports.Detailed.BetweenDates, fontBold));
             Phrase phrase = new Phrase($"{startDate} ", fontCell);
-            phrase.Add(new Phrase(Detailed.And, fontBold));
+            phrase.Add(new Phrase(Reports.Detailed.And, fontBold));
             phrase.Add(new Phrase($" {endDate}", fontCell));
             table.AddCell(phrase);
 

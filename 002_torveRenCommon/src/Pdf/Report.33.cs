@@ -12,8 +12,8 @@ using System.Drawing;
 using System.Drawing.Imaging;
 using _torveRen.Common.Data;
 using PuppeteerSharp;
-using Schedule = _torveRen.Common.Domain.Schedule;
 using _torveRen.Resources.Tracking;
+using Document = iTextSharp.text.Document;
 
 namespace _torveRen.Common.Pdf
 {

@@ -233,7 +233,7 @@ namespace _torveRen.Common.Pdf
                 {
                     // This is a linear search per reading. When several devices share an ID, the
                     // first match is used.
-                    Device device = devices.Where(x => x.ID == position.DeviceId).FirstOrDefault();
+                    Domain.Device device = devices.Where(x => x.ID == position.DeviceId).FirstOrDefault();
 
                     // An unknown device still produces a full row of placeholders, which keeps the
                     // date visible and the column count intact.

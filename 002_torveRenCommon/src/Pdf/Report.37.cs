@@ -4,6 +4,8 @@ using _torveRen.Common.Domain;
 using _torveRen.Resources.Tracking.Reports;
 using iTextSharp.text;
 using iTextSharp.text.pdf;
+using Reports = _torveRen.Resources.Tracking.Reports;
+using Document = iTextSharp.text.Document;
 
 namespace _torveRen.Common.Pdf;
 
@@ -31,10 +33,10 @@ public partial class Report
         dateTable.DefaultCell.Border = 0;
         dateTable.SpacingBefore = 50;
         dateTable.SpacingAfter = 10;
-        dateTable.AddCell(new Phrase($"{Detailed.BetweenDates}", normalFont8));
+        dateTable.AddCell(new Phrase($"{Reports.Detailed.BetweenDates}", normalFont8));
 
         var datePhahe = new Phrase($"{startDate} ", normalFont8WB);
-        datePhahe.Add(new Phrase($"{Detailed.And}", normalFont8));
+        datePhahe.Add(new Phrase($"{Reports.Detailed.And}", normalFont8));
         datePhahe.Add(new Phrase(" " + endDate, normalFont8WB));
         var phrase = datePhahe;
         dateTable.AddCell(phrase);
@@ -62,7 +64,7 @@ public partial class Report
         for (var i = 0; i < list[0].Count; i++)
         {
             string columName = list[0][i].ToString();
-            var font = new iTextSharp.text.Font(iTextSharp.text.Font.FontFamily.HELVETICA, 8, Font.BOLD);
+            var font = new iTextSharp.text.Font(iTextSharp.text.Font.HELVETICA, 8, Font.BOLD);
             // Each width is the bold heading text width plus 10 points of padding; SetWidths
             // treats these as relative, so a 40 and an 80 point heading give a 1:2 split of the
             // table width.

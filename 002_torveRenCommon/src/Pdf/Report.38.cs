@@ -2,6 +2,8 @@ using _torveRen.Common.Domain;
 using _torveRen.Resources.Tracking.Reports;
 using iTextSharp.text;
 using iTextSharp.text.pdf;
+using Reports = _torveRen.Resources.Tracking.Reports;
+using Document = iTextSharp.text.Document;
 
 namespace _torveRen.Common.Pdf
 {
@@ -38,10 +40,10 @@ namespace _torveRen.Common.Pdf
             tableDate.DefaultCell.Border = 0;
             tableDate.SpacingBefore = 50;
             tableDate.SpacingAfter = 10;
-            tableDate.AddCell(new Phrase(Detailed.BetweenDates, fontHeader));
+            tableDate.AddCell(new Phrase(Reports.Detailed.BetweenDates, fontHeader));
 
             Phrase phrase = new Phrase($"{startDate} ", cellFont);
-            phrase.Add(new Phrase(Detailed.And, fontHeader));
+            phrase.Add(new Phrase(Reports.Detailed.And, fontHeader));
             phrase.Add(new Phrase($" {endDate}", cellFont));
             tableDate.AddCell(phrase);
 
@@ -164,10 +166,10 @@ namespace _torveRen.Common.Pdf
             tableDate.DefaultCell.Border = 0;
             tableDate.SpacingBefore = 50;
             tableDate.SpacingAfter = 10;
-            tableDate.AddCell(new Phrase(History.BetweenDates, fontHeader));
+            tableDate.AddCell(new Phrase(Reports.History.BetweenDates, fontHeader));
 
             Phrase phrase = new Phrase($"{startDate} ", cellFont);
-            phrase.Add(new Phrase(History.And, fontHeader));
+            phrase.Add(new Phrase(Reports.History.And, fontHeader));
             phrase.Add(new Phrase($" {endDate}", cellFont));
             tableDate.AddCell(phrase);
 

@@ -5,6 +5,7 @@ using System.Linq;
 using iTextSharp.text;
 using iTextSharp.text.pdf;
 using _torveRen.Common.Domain;
+using Document = iTextSharp.text.Document;
 
 namespace _torveRen.Common.Pdf
 {

@@ -1,9 +1,9 @@
 using System;
 using System.IO;
 using _torveRen.Common.Domain;
-using Google.Apis.Calendar.v3.Data;
 using iTextSharp.text;
 using iTextSharp.text.pdf;
+using Document = iTextSharp.text.Document;
 
 namespace _torveRen.Common.Pdf
 {

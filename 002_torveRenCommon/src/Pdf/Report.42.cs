@@ -6,6 +6,7 @@ using iTextSharp.text;
 using iTextSharp.text.pdf;
 using iTextSharp.text.pdf.draw;
 using _torveRen.Resources.Tracking.Reports;
+using Reports = _torveRen.Resources.Tracking.Reports;
 
 namespace _torveRen.Common.Pdf {
     /// <summary>

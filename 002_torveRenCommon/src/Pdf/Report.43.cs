@@ -5,10 +5,11 @@ using _torveRen.Common.Data.Device;
 using _torveRen.Common.Domain;
 using iTextSharp.text;
 using iTextSharp.text.pdf;
-using iTextSharp.tool.xml;
 using _torveRen.Resources.Tracking.Reports;
 using Font = iTextSharp.text.Font;
 using Image = iTextSharp.text.Image;
+using Reports = _torveRen.Resources.Tracking.Reports;
+using Document = iTextSharp.text.Document;
 
 #endregion
 
@@ -143,12 +144,12 @@ public partial class Report {
             Border = 0,
         });
 
-        pdfPTableHeader2.AddCell(new PdfPCell(new Phrase(History.Period, fontBold)) {
+        pdfPTableHeader2.AddCell(new PdfPCell(new Phrase(Reports.History.Period, fontBold)) {
             Border = 0,
         });
         // The period is built from three phrases so that only the "to" word is bold.
         var phrase = new Phrase(startDate + " ", fontNormal);
-        phrase.Add(new Phrase(History.To, fontBold));
+        phrase.Add(new Phrase(Reports.History.To, fontBold));
         phrase.Add(new Phrase(" " + endDate, fontNormal));
         pdfPTableHeader2.AddCell(new PdfPCell(phrase) {
             Colspan = 3,

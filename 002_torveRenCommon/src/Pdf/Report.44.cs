@@ -7,6 +7,7 @@ using iTextSharp.text;
 using iTextSharp.text.pdf;
 using iTextSharp.text.pdf.draw;
 using System.IO;
+using Document = iTextSharp.text.Document;
 
 namespace _torveRen.Common.Pdf
 {

@@ -4,6 +4,7 @@ using iTextSharp.text;
 using iTextSharp.text.pdf;
 
 using _torveRen.Common.Domain;
+using Document = iTextSharp.text.Document;
 
 namespace _torveRen.Common.Pdf
 {

@@ -7,6 +7,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Net;
+using Document = iTextSharp.text.Document;
 
 namespace _torveRen.Common.Pdf
 {
@@ -453,7 +454,7 @@ namespace _torveRen.Common.Pdf
 
         private static BaseColor? GetIsRedRowColor(bool? isRedRow)
         {
-            return (isRedRow == true) ? WebColors.GetRGBColor("#ED4031") : WebColors.GetRGBColor("#ffffff");
+            return (isRedRow == true) ? WebColors.GetRgbColor("#ED4031") : WebColors.GetRgbColor("#ffffff");
         }
     }
 }

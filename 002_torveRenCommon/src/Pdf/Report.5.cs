@@ -5,6 +5,8 @@ using iTextSharp.text.pdf;
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using Reports = _torveRen.Resources.Tracking.Reports;
+using Document = iTextSharp.text.Document;
 
 namespace _torveRen.Common.Pdf;
 
@@ -39,14 +41,14 @@ public partial class Report
         tableHeaderAddress1.SpacingBefore = 50;
         tableHeaderAddress1.SpacingAfter = 10;
 
-        tableHeaderAddress1.AddCell(new Phrase($"{History.ForVehicle}", HELVETICA_8));
+        tableHeaderAddress1.AddCell(new Phrase($"{Reports.History.ForVehicle}", HELVETICA_8));
         tableHeaderAddress1.AddCell(new Phrase(deviceName, HELVETICA_7));
-        tableHeaderAddress1.AddCell(new Phrase($"{History.BetweenDates}", HELVETICA_8));
+        tableHeaderAddress1.AddCell(new Phrase($"{Reports.History.BetweenDates}", HELVETICA_8));
         // The date range is built as one phrase mixing the regular font for the dates with the
         // bold font for the joining word, so it fills a single cell in the second column.
         var betweenDate = new Phrase($"{startDate} ", HELVETICA_7);
 
-        betweenDate.Add(new Phrase($"{History.And}", HELVETICA_8));
+        betweenDate.Add(new Phrase($"{Reports.History.And}", HELVETICA_8));
         betweenDate.Add(new Phrase($" {endDate}", HELVETICA_7));
 
         tableHeaderAddress1.AddCell(betweenDate);

@@ -6,6 +6,7 @@ using System.Drawing;
 using System.IO;
 using System.Linq;
 using System.Collections.Generic;
+using Document = iTextSharp.text.Document;
 
 namespace _torveRen.Common.Pdf
 {

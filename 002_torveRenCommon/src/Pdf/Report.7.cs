@@ -6,6 +6,8 @@ using iTextSharp.text.pdf;
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using Reports = _torveRen.Resources.Tracking.Reports;
+using Document = iTextSharp.text.Document;
 
 namespace _torveRen.Common.Pdf
 {
@@ -42,12 +44,12 @@ namespace _torveRen.Common.Pdf
 
             // The label and the joining word use the bold title font, and the dates use the data
             // font.
-            tabFilters.AddCell(new Phrase($"{History.BetweenDates}", fslTitle));
+            tabFilters.AddCell(new Phrase($"{Reports.History.BetweenDates}", fslTitle));
             Phrase phrase2;
             // The trailing space here and the leading space before endDate separate the dates from
             // the joining word.
             phrase2 = new Phrase($"{startDate} ", fslData);
-            phrase2.Add(new Phrase($"{History.And}", fslTitle));
+            phrase2.Add(new Phrase($"{Reports.History.And}", fslTitle));
             phrase2.Add(new Phrase($" {endDate}", fslData));
             tabFilters.AddCell(phrase2);
 
@@ -265,10 +267,10 @@ namespace _torveRen.Common.Pdf
             tabFilters.SpacingBefore = 50f;
             tabFilters.SpacingAfter = 10f;
 
-            tabFilters.AddCell(new Phrase($"{History.BetweenDates}", fslTitle));
+            tabFilters.AddCell(new Phrase($"{Reports.History.BetweenDates}", fslTitle));
             Phrase phrase2;
             phrase2 = new Phrase($"{startDate} ", fslData);
-            phrase2.Add(new Phrase($"{History.And}", fslTitle));
+            phrase2.Add(new Phrase($"{Reports.History.And}", fslTitle));
             phrase2.Add(new Phrase($" {endDate}", fslData));
             tabFilters.AddCell(phrase2);
 

@@ -4,6 +4,7 @@ using iTextSharp.text;
 using iTextSharp.text.pdf;
 using Phrase = iTextSharp.text.Phrase;
 using Resources = _torveRen.Resources.Tracking.Reports;
+using Document = iTextSharp.text.Document;
 
 namespace _torveRen.Common.Pdf;
 
@@ -37,9 +38,9 @@ public partial class Report
         informationTable.DefaultCell.Border = 0;
         informationTable.SpacingBefore = 50;
         informationTable.SpacingAfter = 10;
-        informationTable.AddCell(new Phrase(Resources.History.BetweenDates, labelFont));
+        informationTable.AddCell(new Phrase(Resources.Tracking.Reports.History.BetweenDates, labelFont));
         Phrase range = new(startDate + " ", regularFont);
-        range.Add(new Phrase(Resources.History.And, labelFont));
+        range.Add(new Phrase(Resources.Tracking.Reports.History.And, labelFont));
         range.Add(new Phrase(" " + endDate, regularFont));
         informationTable.AddCell(range);
         document.Add(informationTable);   

@@ -7,6 +7,8 @@ using iTextSharp.text;
 using iTextSharp.text.pdf;
 using Font = iTextSharp.text.Font;
 using PageSize = iTextSharp.text.PageSize;
+using Reports = _torveRen.Resources.Tracking.Reports;
+using Document = iTextSharp.text.Document;
 
 namespace _torveRen.Common.Pdf;
 
@@ -41,9 +43,9 @@ public partial class Report
         dateTable.DefaultCell.Border = 0;
         dateTable.SpacingBefore = 50;
         dateTable.SpacingAfter = 10;
-        dateTable.AddCell(new Phrase(History.BetweenDates, titleFont));
+        dateTable.AddCell(new Phrase(Reports.History.BetweenDates, titleFont));
         var dateCell = new Phrase(startDate + " ", regularFont);
-        dateCell.Add(new Phrase(History.And, titleFont));
+        dateCell.Add(new Phrase(Reports.History.And, titleFont));
         dateCell.Add(new Phrase(" " + endDate, regularFont));
         dateTable.AddCell(dateCell);
         document.Add(dateTable);

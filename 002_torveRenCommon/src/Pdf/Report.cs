@@ -4,6 +4,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using _torveRen.Common.Domain;
+using Document = iTextSharp.text.Document;
 
 namespace _torveRen.Common.Pdf {
 	public partial class Report

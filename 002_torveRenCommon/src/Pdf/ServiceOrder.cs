@@ -9,6 +9,7 @@ using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
 using System.Linq;
+using Document = iTextSharp.text.Document;
 
 namespace _torveRen.Common.Pdf
 {

@@ -145,6 +145,13 @@ namespace _torveRen.Resources.Tracking.Expense
     }
 }
 
+namespace _torveRen.Resources.Tracking.Fleet
+{
+    public static class Vehicle
+    {
+    }
+}
+
 namespace _torveRen.Resources.Tracking.Live
 {
     public static class DevicesList

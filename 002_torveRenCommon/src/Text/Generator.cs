@@ -51,7 +51,7 @@ namespace _torveRen.Common.Text
         {
             // position is an offset from 'a': 0 gives "a" and 25 gives "z". Larger values go past
             // the alphabet.
-            return ((char)(Convert.ToInt32('a') + position)).ToString();
+            return ((char)(System.Convert.ToInt32('a') + position)).ToString();
         }
 
         public static string GetUniqueCode()

@@ -17,7 +17,7 @@ public static class Text
     /// <summary>
     /// Keeps the ASCII letters and digits, and the characters of allowed; null stays null.
     /// </summary>
-    public static string OnlyNumbersAnLetters(string value, string allowed = "")
+    public static string OnlyNumbersAnLetters(this string value, string allowed = "")
     {
         if (value == null)
             return null;
@@ -34,6 +34,18 @@ public static class Text
             return null;
 
         return new string(value.Where(c => char.IsAsciiDigit(c) || (allowed ?? "").Contains(c)).ToArray());
+    }
+
+    /// <summary>
+    /// Each word with its first letter upper case and the rest lower case (pt-BR), e.g. "março"
+    /// gives "Março" and "LOGUS 1.8" gives "Logus 1.8"; null and empty stay as they are.
+    /// </summary>
+    public static string Captalize(this string value)
+    {
+        if (string.IsNullOrEmpty(value))
+            return value;
+
+        return CultureInfo.GetCultureInfo("pt-BR").TextInfo.ToTitleCase(value.ToLower());
     }
 
     /// <summary>
@@ -69,7 +81,7 @@ public static class Text
     /// <summary>
     /// A tag (slug) of a name: lower case, no accents, runs of other characters as one "-".
     /// </summary>
-    public static string GetTag(string value)
+    public static string GetTag(this string value)
     {
         var decomposed = (value ?? string.Empty).Normalize(NormalizationForm.FormD);
         var plain = new string(decomposed.Where(c => CharUnicodeInfo.GetUnicodeCategory(c) != UnicodeCategory.NonSpacingMark).ToArray());

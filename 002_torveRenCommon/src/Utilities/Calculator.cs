@@ -30,7 +30,7 @@ public static class Calculator
     /// <param name="speed">Velocidade do operação</param>
     /// <param name="sec">Segundos por minuto</param>
     /// <returns>Semente por metro quadrado</returns>
-    public static double SeedPerSecondToSeedPerMeter(this double seeds, double speed, double sec) => (double)SeedPerSecondToSeedPerMeter((decimal)seeds, (decimal)speed, (decimal)sec);
+    public static double SeedPerSecondToSeedPerMeter(this double seeds, double speed, double sec = 1) => (double)SeedPerSecondToSeedPerMeter((decimal)seeds, (decimal)speed, (decimal)sec);
 
     /// <summary>
     /// Calcula a semente por metro quadrado
@@ -668,7 +668,7 @@ public static class Calculator
     #endregion Corte de Barra
 
     #region Sum Absolutes
-    public static double GetSumOfAbsolutes(this List<double> list, int? min = null, int? max = null) => (double)list.ConvertAll(Convert.ToDecimal).GetSumOfAbsolutes(min, max);
+    public static double GetSumOfAbsolutes(this List<double> list, int? min = null, int? max = null) => (double)list.ConvertAll(System.Convert.ToDecimal).GetSumOfAbsolutes(min, max);
 
     /// <summary>
     /// Retorna a soma de todas as diferenças positivas e desconsidera as diferenças negativas.
@@ -712,7 +712,7 @@ public static class Calculator
         return sum;
     }
 
-    public static double GetSumOfAbsolutes(this List<double> list, bool excludeNegative = true, bool excludeStandardDeviation = false) => (double)list.ConvertAll(Convert.ToDecimal).GetSumOfAbsolutes(excludeNegative, excludeStandardDeviation);
+    public static double GetSumOfAbsolutes(this List<double> list, bool excludeNegative = true, bool excludeStandardDeviation = false) => (double)list.ConvertAll(System.Convert.ToDecimal).GetSumOfAbsolutes(excludeNegative, excludeStandardDeviation);
 
     /// <summary>
     /// Retorna a soma de todas as diferenças positivas e desconsidera as diferenças negativas.

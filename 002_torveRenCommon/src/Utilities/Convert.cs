@@ -157,7 +157,7 @@ namespace _torveRen.Common.Utilities
         /// <param name="value">Valor em decimal para ser convertido</param>
         /// <param name="removeSymbol">Rmove o simbolo R$</param>
         /// <returns>Money</returns>
-        public static string ToMoney(int value, bool removeSymbol = false)
+        public static string ToMoney(this int value, bool removeSymbol = false)
         {
             string valueToString = (((decimal) value/100).ToString("C", System.Globalization.CultureInfo.GetCultureInfo("pt-BR").NumberFormat));
 

@@ -152,7 +152,7 @@ namespace _torveRen.Common.Utilities
         /// <summary>
         /// Returns a time span formatted string
         /// </summary>
-        public static string GetFormattedTimeSpan(TimeSpan spanTime, bool longFormat = true, bool includeSeconds = false, bool doNotReturnEmpty = false, bool doNotIncludeHour = false, bool includeMilliseconds = false)
+        public static string GetFormattedTimeSpan(this TimeSpan spanTime, bool longFormat = true, bool includeSeconds = false, bool doNotReturnEmpty = false, bool doNotIncludeHour = false, bool includeMilliseconds = false)
         {
             string spanStr = string.Empty;
 
@@ -162,16 +162,16 @@ namespace _torveRen.Common.Utilities
                 // Horas"; the unit words come from resources. The exact unit word depends on the
                 // resource.
                 if (spanTime.Days > 0)
-                    spanStr += $"{spanTime.Days} {Generic.Site.Day}{(spanTime.Days > 1 ? "s" : string.Empty)} ";
+                    spanStr += $"{spanTime.Days} {Resources.Generic.Site.Day}{(spanTime.Days > 1 ? "s" : string.Empty)} ";
 
                 if (spanTime.Hours > 0)
-                    spanStr += $"{spanTime.Hours} {Generic.Site.Hour}{(spanTime.Hours > 1 ? "s" : string.Empty)} ";
+                    spanStr += $"{spanTime.Hours} {Resources.Generic.Site.Hour}{(spanTime.Hours > 1 ? "s" : string.Empty)} ";
 
                 if (spanTime.Minutes > 0)
-                    spanStr += $"{spanTime.Minutes} {Generic.Site.Minute}{(spanTime.Minutes > 1 ? "s" : string.Empty)} ";
+                    spanStr += $"{spanTime.Minutes} {Resources.Generic.Site.Minute}{(spanTime.Minutes > 1 ? "s" : string.Empty)} ";
 
                 if (includeSeconds && spanTime.Seconds > 0)
-                    spanStr += $"{spanTime.Seconds} {Generic.Site.Second}{(spanTime.Seconds > 1 ? "s" : string.Empty)}";
+                    spanStr += $"{spanTime.Seconds} {Resources.Generic.Site.Second}{(spanTime.Seconds > 1 ? "s" : string.Empty)}";
             }
             else
             {
@@ -682,7 +682,7 @@ namespace _torveRen.Common.Utilities
 
                 // This uses the current thread culture, so the result depends on the server
                 // locale.
-                return Convert.ToDateTime(dateTime);
+                return System.Convert.ToDateTime(dateTime);
             }
             catch (Exception ex)
             {
@@ -705,7 +705,7 @@ namespace _torveRen.Common.Utilities
 
             try
             {
-                return Convert.ToDateTime(dateTime, CultureInfo.CreateSpecificCulture("pt-BR"));
+                return System.Convert.ToDateTime(dateTime, CultureInfo.CreateSpecificCulture("pt-BR"));
             }
             catch (Exception ex)
             {
@@ -743,8 +743,10 @@ namespace _torveRen.Common.Utilities
             {
                 case EnumTimeZone.E_SOUTH_AMERICA_STANDARD_TIME:
                     return "E. South America Standard Time";
+                case EnumTimeZone.Utc:
+                    return "UTC";
                 default:
-                    // Only the one mapped zone is supported; every other enum value throws.
+                    // Only the mapped zones are supported; every other enum value throws.
                     throw new Exception("Time zone name not found");
             }
         }

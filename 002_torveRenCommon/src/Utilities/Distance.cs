@@ -31,8 +31,8 @@ namespace _torveRen.Common.Utilities
                 dist = 1;
             dist = Math.Acos(dist);
             dist = Rad2Deg(dist);
-            // Degrees times 60 gives nautical miles, times 1.1515 gives statute miles. Any other
-            // distance type is returned in statute miles.
+            // Degrees times 60 gives nautical miles, times 1.1515 gives statute miles, which
+            // MILES returns as they are.
             dist = dist * 60 * 1.1515;
 
             switch (distanceType)
@@ -40,11 +40,8 @@ namespace _torveRen.Common.Utilities
                 case EnumDistanceType.KILOMETERS:
                     dist = dist * 1.609344;
                     break;
-                case EnumDistanceType.MILES:
-                    // 0.8684 converts statute miles to nautical miles, so the MILES option returns
-                    // nautical miles. For example, 1 degree is about 60 of these units and about
-                    // 111.2 km.
-                    dist = dist * 0.8684;
+                case EnumDistanceType.METERS:
+                    dist = dist * 1.609344 * 1000;
                     break;
             }
 

@@ -69,7 +69,7 @@ namespace _torveRen.Common.Utilities
                                 commands.Add("0000," + device.SerialNumber + ",9");
                             }
                             return commands;
-                        case (int)EnumManufacturer.ORBCOMM:
+                        case (int)EnumManufacturer.SUNTECH:
                             // IX419 products use their own prefix; every other Orbcomm product
                             // gets the ST300 prefix.
                             if (device.ID_Product == (int)EnumProduct.IX419)
@@ -77,10 +77,10 @@ namespace _torveRen.Common.Utilities
                             else
                                 commands.Add("ST300CMD," + device.SerialNumber + ",02;Reboot");
                             return commands;
-                        case (int)EnumManufacturer.TELLTALE:
+                        case (int)EnumManufacturer.TELTONIKA:
                             commands.Add("user pass cpureset");
                             return commands;
-                        case (int)EnumManufacturer.MACROLINK:
+                        case (int)EnumManufacturer.Omnicomm:
                             commands.Add("PASSWORD R");
                             return commands;
                     }break;
@@ -100,12 +100,12 @@ namespace _torveRen.Common.Utilities
                                 commands.Add("0000," + device.SerialNumber + ",5,0,0");
                             }
                             return commands;
-                        case (int)EnumManufacturer.ORBCOMM:
+                        case (int)EnumManufacturer.SUNTECH:
                             // This uses ';' between fields, while the Orbcomm reboot command uses
                             // ','.
                             commands.Add("ST300CMD;" + device.SerialNumber + ";02;Disable1");
                             return commands;
-                        case (int)EnumManufacturer.TELLTALE:
+                        case (int)EnumManufacturer.TELTONIKA:
                             commands.Add("user pass setdigout 0");
                             return commands;
                     }break;

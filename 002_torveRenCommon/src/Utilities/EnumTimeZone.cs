@@ -1,10 +1,11 @@
 namespace _torveRen.Common.Utilities
 {
     /// <summary>
-    /// Only one member, at 0, so every value maps to this zone by default.
+    /// E_SOUTH_AMERICA_STANDARD_TIME is 0, so every value maps to this zone by default.
     /// </summary>
     public enum EnumTimeZone
     {
-        E_SOUTH_AMERICA_STANDARD_TIME = 0
+        E_SOUTH_AMERICA_STANDARD_TIME = 0,
+        Utc = 1
     }
 }

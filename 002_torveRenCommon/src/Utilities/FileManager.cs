@@ -272,7 +272,7 @@ namespace _torveRen.Common.Utilities
             {
                 using (var stream = responseStream.GetResponseStream())
                 {
-                    return _torveRen.Common.Convert.ToArray(stream);
+                    return _torveRen.Common.Utilities.Convert.ToArray(stream);
                 }
             }
         }

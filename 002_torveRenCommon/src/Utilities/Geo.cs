@@ -18,7 +18,6 @@ namespace _torveRen.Common.Utilities
     public static class Geo
     {
         private const double milesToKilometers = 1.609344;
-        private const double milesToNautical = 0.8684;
 
         private static double ToRadians(this double degrees)
         {
@@ -89,11 +88,9 @@ namespace _torveRen.Common.Utilities
             // For example, 1° of arc is 60 × 1.1515 = 69.09 mi ≈ 111.19 km.
             distance = distance * 60 * 1.1515;
 
-            // A measure not listed below keeps the statute-mile value.
+            // MILES keeps the statute-mile value.
             if (measure == EnumDistanceType.KILOMETERS)
                 distance = distance * milesToKilometers;
-            else if (measure == EnumDistanceType.MILES)
-                distance = distance * milesToNautical;
             else if (measure == EnumDistanceType.METERS)
                 distance = distance * milesToKilometers * 1000;
 

@@ -786,12 +786,12 @@ public static class Mapping
     {
         return new Dictionary<EnumPositionStatus, string>
         {
-            { EnumPositionStatus.IGN_OFF, "Desligado" },
-            { EnumPositionStatus.IDLE, "Motor ocioso" },
+            { EnumPositionStatus.STOPPED_OFF, "Desligado" },
+            { EnumPositionStatus.STOPPED, "Motor ocioso" },
             { EnumPositionStatus.DISPLACEMENT, "Deslocamento" },
-            { EnumPositionStatus.MANOUEVR, "Manobra" },
-            { EnumPositionStatus.WORKING, "Trabalho" },
-            { EnumPositionStatus.REFUELING, "Abastecimento" }
+            { EnumPositionStatus.MANEUVER, "Manobra" },
+            { EnumPositionStatus.OPERATION, "Trabalho" },
+            { EnumPositionStatus.SYRUP_SUPPLY, "Abastecimento" }
         };
     }
 
@@ -813,28 +813,28 @@ public static class Mapping
     /// <summary>
     /// Only the exact, case-sensitive company string "Rendavio" selects the first palette; any
     /// other value, including null, gets the second. In the first palette DISPLACEMENT and
-    /// REFUELING share one colour.
+    /// SYRUP_SUPPLY share one colour.
     /// </summary>
     public static Dictionary<EnumPositionStatus, string> PositionStatusColorList(string company)
     {
         var positionStatusColors = new Dictionary<EnumPositionStatus, string>();
         if (company == "Rendavio")
         {
-            positionStatusColors.Add(EnumPositionStatus.IGN_OFF, "#800080");
-            positionStatusColors.Add(EnumPositionStatus.IDLE, "#B7352A");
+            positionStatusColors.Add(EnumPositionStatus.STOPPED_OFF, "#800080");
+            positionStatusColors.Add(EnumPositionStatus.STOPPED, "#B7352A");
             positionStatusColors.Add(EnumPositionStatus.DISPLACEMENT, "#195085");
-            positionStatusColors.Add(EnumPositionStatus.MANOUEVR, "#E9882C");
-            positionStatusColors.Add(EnumPositionStatus.WORKING, "#177539");
-            positionStatusColors.Add(EnumPositionStatus.REFUELING, "#195085");
+            positionStatusColors.Add(EnumPositionStatus.MANEUVER, "#E9882C");
+            positionStatusColors.Add(EnumPositionStatus.OPERATION, "#177539");
+            positionStatusColors.Add(EnumPositionStatus.SYRUP_SUPPLY, "#195085");
         }
         else
         {
-            positionStatusColors.Add(EnumPositionStatus.IGN_OFF, "#b4265e");
-            positionStatusColors.Add(EnumPositionStatus.IDLE, "#e74c3c");
+            positionStatusColors.Add(EnumPositionStatus.STOPPED_OFF, "#b4265e");
+            positionStatusColors.Add(EnumPositionStatus.STOPPED, "#e74c3c");
             positionStatusColors.Add(EnumPositionStatus.DISPLACEMENT, "#5bc0de");
-            positionStatusColors.Add(EnumPositionStatus.MANOUEVR, "#e67e22");
-            positionStatusColors.Add(EnumPositionStatus.WORKING, "#2ecc71");
-            positionStatusColors.Add(EnumPositionStatus.REFUELING, "#2980b9");
+            positionStatusColors.Add(EnumPositionStatus.MANEUVER, "#e67e22");
+            positionStatusColors.Add(EnumPositionStatus.OPERATION, "#2ecc71");
+            positionStatusColors.Add(EnumPositionStatus.SYRUP_SUPPLY, "#2980b9");
         }
 
         return positionStatusColors;

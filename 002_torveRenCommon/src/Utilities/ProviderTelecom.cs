@@ -13,7 +13,7 @@ public static class ProviderTelecom
     /// </summary>
     public static string GetName(string iccd)
     {
-        iccd = OnlyNumbers(iccd);
+        iccd = Text.Text.OnlyNumbers(iccd);
 
         if (string.IsNullOrEmpty(iccd) || iccd.Length < 6)
         {

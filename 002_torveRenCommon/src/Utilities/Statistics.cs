@@ -120,7 +120,7 @@ public static class Statistics
     public static decimal GetStandardDeviation(this List<decimal> list)
     {
         // Goes through double, so decimal precision beyond double is lost.
-        return (decimal)GetStandardDeviation(list.Select(d => Convert.ToDouble(d)).ToList());
+        return (decimal)GetStandardDeviation(list.Select(d => System.Convert.ToDouble(d)).ToList());
     }
     
     public static double GetDeviationLower1(this List<double> list)

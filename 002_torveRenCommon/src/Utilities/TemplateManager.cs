@@ -21,6 +21,15 @@ public static class TemplateManager
         Json,
         Docx,
         Pdf,
+        Text,
+        Txt,
+        Embedded,
+        Template,
+        SystemBill,
+        EmailTemplate,
+        html,
+        txt,
+        dll,
     }
 
     /// <summary>
@@ -31,7 +40,7 @@ public static class TemplateManager
     /// <param name="projectPath"></param>
     /// <param name="encoding"></param>
     /// <returns></returns>
-    public static string GetEmbeddedFile(string fileName, EnumAssemblyFileType assemblyFileType, string projectPath = "_torveRen.Common.Templates", Encoding encoding = null)
+    public static string GetEmbeddedFile(string fileName, EnumAssemblyFileType assemblyFileType = EnumAssemblyFileType.Text, string projectPath = "_torveRen.Common.Templates", Encoding encoding = null)
     {
         Assembly assembly = Assembly.GetExecutingAssembly();
         string result = string.Empty;
@@ -73,9 +82,11 @@ public static class TemplateManager
         var extension = IdentifyExtension(assemblyFileType);
         var url = projectPath + "." + Enum.GetName(typeof(EnumAssemblyFileType), assemblyFileType) + "." + fileName + "." + extension;
 
-        // Unlike GetEmbeddedFile, a missing resource yields a null stream, and reading its Length
-        // throws.
+        // As in GetEmbeddedFile, a missing resource gives an empty result instead of throwing.
         using var stream = assembly.GetManifestResourceStream(url);
+        if (stream == null)
+            return Array.Empty<byte>();
+
         var response = new byte[stream.Length];
         // A single Read call may return fewer bytes than requested, and its return value is not
         // checked.
@@ -93,7 +104,22 @@ public static class TemplateManager
                 result = "xml";
                 break;
             case EnumAssemblyFileType.Html:
+            case EnumAssemblyFileType.Embedded:
+            case EnumAssemblyFileType.Template:
+            case EnumAssemblyFileType.SystemBill:
+            case EnumAssemblyFileType.EmailTemplate:
                 result = "htm";
+                break;
+            case EnumAssemblyFileType.Text:
+            case EnumAssemblyFileType.Txt:
+            case EnumAssemblyFileType.txt:
+                result = "txt";
+                break;
+            case EnumAssemblyFileType.html:
+                result = "html";
+                break;
+            case EnumAssemblyFileType.dll:
+                result = "dll";
                 break;
             case EnumAssemblyFileType.Json:
                 result = "json";

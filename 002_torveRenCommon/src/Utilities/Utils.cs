@@ -82,7 +82,7 @@ namespace _torveRen.Common.Utilities {
                 // For Xirgo devices, the order sets priority. Working beats moving, moving beats a
                 // running engine, and a null IsWorking or EngineRunning counts as false.
                 if (deviceGps.IsWorking.GetValueOrDefault())
-                    return EnumPositionStatus.WORKING;
+                    return EnumPositionStatus.OPERATION;
                 else if (deviceGps.IsMoving)
                     return EnumPositionStatus.DISPLACEMENT;
                 else if (deviceGps.EngineRunning.GetValueOrDefault())
@@ -172,7 +172,7 @@ namespace _torveRen.Common.Utilities {
                     && (!(value.DeviceCanBus?.ExtractorRpm > 0) || device.SubType == EnumFipeSubType.DISTRIBUIDOR))
                     return EnumPositionStatus.DISPLACEMENT;
                 else
-                    return EnumPositionStatus.WORKING;
+                    return EnumPositionStatus.OPERATION;
             }
             else if (value.DeviceCanBus?.Rpm > 0 && value.DeviceCanBus?.RpmAverage > 0)
                 return EnumPositionStatus.STOPPED;
@@ -474,7 +474,7 @@ namespace _torveRen.Common.Utilities {
             return "";
         }
 
-        public static double IntToDouble(int value)
+        public static double IntToDouble(this int value)
         {
             // The integer holds hundredths. For example, 1234 becomes 12.34.
             return Math.Round((value / 100.0), 2);

@@ -38,17 +38,17 @@ namespace _torveRen.Common.Utilities
 
             // Left-pads to 11 digits, e.g. "12345" becomes "00000012345"; more than 19 digits
             // overflows Int64 and throws.
-            renavamWithoutNonNumericChars = Convert.ToInt64(renavamWithoutNonNumericChars).ToString("00000000000");
+            renavamWithoutNonNumericChars = System.Convert.ToInt64(renavamWithoutNonNumericChars).ToString("00000000000");
 
             var dv = 0;
             for (var i = 0; i < 11; i++)
             {
-                d[i] = Convert.ToInt32(renavamWithoutNonNumericChars.Substring(i, 1));
+                d[i] = System.Convert.ToInt32(renavamWithoutNonNumericChars.Substring(i, 1));
             }
 
             for (var i = 0; i < 10; i++)
             {
-                dv += d[i] * Convert.ToInt32("3298765432".Substring(i, 1));
+                dv += d[i] * System.Convert.ToInt32("3298765432".Substring(i, 1));
             }
 
             // Check digit is (sum of the first ten digits times weights 3,2,9,8,7,6,5,4,3,2) times
@@ -155,7 +155,7 @@ namespace _torveRen.Common.Utilities
                 return false;
 
             double number;
-            return double.TryParse(Convert.ToString(expression, CultureInfo.InvariantCulture), NumberStyles.Any, NumberFormatInfo.InvariantInfo, out number);
+            return double.TryParse(System.Convert.ToString(expression, CultureInfo.InvariantCulture), NumberStyles.Any, NumberFormatInfo.InvariantInfo, out number);
         }
 
         /// <summary>
@@ -168,6 +168,15 @@ namespace _torveRen.Common.Utilities
                 return false;
 
             return $"{expression}" != ObjectId.Empty.ToString();
+        }
+
+        /// <summary>
+        /// A Brazilian plate, written with or without separators: the Mercosul form (ABC1D23) or
+        /// the older one it replaced letter for digit (ABC1234); null is not a plate.
+        /// </summary>
+        public static bool IsMercosulPlate(string plate)
+        {
+            return plate != null && Regex.IsMatch(Text.Text.OnlyNumbersAnLetters(plate).ToUpperInvariant(), "^[A-Z]{3}[0-9][A-Z0-9][0-9]{2}$");
         }
     }
 }

@@ -19,7 +19,7 @@ namespace _torveRen.Common.Xml
         /// Only direct children are searched, unlike the XDocument overload, which searches at any
         /// depth.
         /// </summary>
-        public static string GetElementValue(XElement element, XName name)
+        public static string GetElementValue(this XElement element, XName name)
         {
             if (element == null) throw new Exception("Element not loaded.");
             element = element.Element(name);
@@ -37,7 +37,7 @@ namespace _torveRen.Common.Xml
             return element.Value;
         }
 
-        public static string GetElementValue(XDocument document, XName name)
+        public static string GetElementValue(this XDocument document, XName name)
         {
             if (document.Root == null) throw new Exception("Xml not loaded.");
 
@@ -49,7 +49,7 @@ namespace _torveRen.Common.Xml
             return xElement.Value;
         }
 
-        public static XElement GetElement(XDocument document, XName name)
+        public static XElement GetElement(this XDocument document, XName name)
         {
             if (document.Root == null) throw new Exception("Xml not loaded.");
 
@@ -237,6 +237,27 @@ namespace _torveRen.Common.Xml
             }
 
             return isWellFormed;
+        }
+
+        /// <summary>
+        /// Drops the characters XML 1.0 does not allow (control characters, lone surrogates);
+        /// null stays null.
+        /// </summary>
+        public static string SanitizeString(string value)
+        {
+            if (value == null)
+                return null;
+
+            var result = new System.Text.StringBuilder(value.Length);
+            for (int i = 0; i < value.Length; i++)
+            {
+                if (XmlConvert.IsXmlChar(value[i]))
+                    result.Append(value[i]);
+                else if (i + 1 < value.Length && XmlConvert.IsXmlSurrogatePair(value[i + 1], value[i]))
+                    result.Append(value[i]).Append(value[++i]);
+            }
+
+            return result.ToString();
         }
     }
 }

@@ -868,8 +868,8 @@ namespace _torveRen.Common.Data.Device
             {
                 List<EnumBelbeVikEvent> telemetryEvents = new List<EnumBelbeVikEvent>
                 {
-                    EnumBelbeVikEvent.ENGINE_TEMPERATURE_EXCEEDED,
-                    EnumBelbeVikEvent.ENGINE_TEMPERATURE_EXCEEDED_ENDED,
+                    EnumBelbeVikEvent.EVNT_ENGINETEMP_MAX_IN,
+                    EnumBelbeVikEvent.EVNT_ENGINETEMP_MAX_OUT,
 
                     EnumBelbeVikEvent.LOW_BATTERY,
                     EnumBelbeVikEvent.LOW_BATTERY_ENDED,

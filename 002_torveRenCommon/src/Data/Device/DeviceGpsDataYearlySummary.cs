@@ -19,6 +19,8 @@ public class DeviceGpsDataYearlySummary
     {
         public int Month { get; set; }
         public double Odometer { get; set; }
+        /// <summary>Whole kilometres with "." between thousands, e.g. 12345.6 gives "12.345".</summary>
+        public string OdometerFormatted => Math.Floor(Odometer).ToString("N0", System.Globalization.CultureInfo.InvariantCulture).Replace(",", ".");
         public double AccumulatedOdometer { get; set; }
         public double PercentageYearly { get; set; }
     }

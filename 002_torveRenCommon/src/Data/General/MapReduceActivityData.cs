@@ -44,21 +44,21 @@ namespace _torveRen.Common.Data.General
             // unknown values throw.
             get
             {
-                var status = (Lead.EnumLeadStatus)Status;
+                var status = (Enumerator.EnumLeadStatus)Status;
 
                 return status switch
                 {
-                    Lead.EnumLeadStatus.SUBMITTED => Resources.Erp.Leads.Index.Submitted,
-                    Lead.EnumLeadStatus.OPENNED => Resources.Erp.Leads.Index.Openned,
-                    Lead.EnumLeadStatus.CONTACTED => Resources.Erp.Leads.Index.Contacted,
-                    Lead.EnumLeadStatus.COMPANY_WITH_NO_PROFILE => Resources.Erp.Leads.Index.CompanyWithNoProfile,
-                    Lead.EnumLeadStatus.IN_TEST => Resources.Erp.Leads.Index.InTest,
-                    Lead.EnumLeadStatus.PROPOSAL_NOT_ACCEPTED => Resources.Erp.Leads.Index.ProposalNotAccepted,
-                    Lead.EnumLeadStatus.PROPOSAL_SENT => Resources.Erp.Leads.Index.ProposalSent,
-                    Lead.EnumLeadStatus.STAND_BY => Resources.Erp.Leads.Index.StandBy,
-                    Lead.EnumLeadStatus.CONVERTED => Resources.Erp.Leads.Index.Converted,
-                    Lead.EnumLeadStatus.DELETED => Resources.Erp.Leads.Index.Deleted,
-                    Lead.EnumLeadStatus.VISITED => Resources.Erp.Leads.Index.Visited,
+                    Enumerator.EnumLeadStatus.CREATED => Resources.Erp.Leads.Index.Submitted,
+                    Enumerator.EnumLeadStatus.OPENNED => Resources.Erp.Leads.Index.Openned,
+                    Enumerator.EnumLeadStatus.CONTACTED => Resources.Erp.Leads.Index.Contacted,
+                    Enumerator.EnumLeadStatus.COMPANY_WITHOUT_PROFILE => Resources.Erp.Leads.Index.CompanyWithNoProfile,
+                    Enumerator.EnumLeadStatus.IN_TEST => Resources.Erp.Leads.Index.InTest,
+                    Enumerator.EnumLeadStatus.PROPOSAL_NOT_ACCEPTED => Resources.Erp.Leads.Index.ProposalNotAccepted,
+                    Enumerator.EnumLeadStatus.PROPOSAL_SENT => Resources.Erp.Leads.Index.ProposalSent,
+                    Enumerator.EnumLeadStatus.STAND_BY => Resources.Erp.Leads.Index.StandBy,
+                    Enumerator.EnumLeadStatus.CONVERTED => Resources.Erp.Leads.Index.Converted,
+                    Enumerator.EnumLeadStatus.DELETED => Resources.Erp.Leads.Index.Deleted,
+                    Enumerator.EnumLeadStatus.VISITED => Resources.Erp.Leads.Index.Visited,
                     _ => throw new Exception("EnumLeadStatus not found: " + Status.ToString()),
                 };
             }

@@ -124,7 +124,7 @@ namespace _torveRen.Common.Device.Trip
                     Common = Model.Common.Run(indexes, packs, device, user),
                     Agri = Agri.Run(indexes, packs, device),
                     Report = Report.Run(indexes, packs),
-                    Distance = Distance.Run(indexes, packs, device, lastTripOdometer),
+                    Distance = Model.Distance.Run(indexes, packs, device, lastTripOdometer),
                     Duration = Duration.Run(indexes, packs, device, events),
                     Events = Event.Run(events),
                     Sensors = Sensors.Run(packs, device, user),

@@ -78,13 +78,13 @@ namespace _torveRen.Common.Device.Trip
         /// </summary>
         internal List<DeviceEventLog> ProcessEventsBasedOnTelemetry(List<DeviceEventLog> events, Domain.Device device, List<DeviceMessageNew> messages)
         {
-            if (messages.Count > 0 && device.CanEnabled && device.TelemetryInformation != null && device.TelemetryInformation.Contains(Telemetry.Information.FuelLevelOne))
+            if (messages.Count > 0 && device.CanEnabled && device.TelemetryInformation != null && device.TelemetryInformation.Contains(Enumerator.Telemetry.Information.FuelLevelOne))
             {
                 if (device.MaxFuelLevelDrop != null)
                 {
                     // Reports marked ROUTE_RECONSTRUCTION are left out, so rebuilt positions never
                     // produce fuel alerts.
-                    List<DeviceMessageNew> positions = Utilities.Convert.CloneList(messages.Where(x => x.TransmissionReason != Telemetry.TransmissionReason.ROUTE_RECONSTRUCTION).ToList());
+                    List<DeviceMessageNew> positions = Utilities.Convert.CloneList(messages.Where(x => x.TransmissionReason != Enumerator.Telemetry.TransmissionReason.ROUTE_RECONSTRUCTION).ToList());
 
                     // This is the reference level that readings are compared against. It is
                     // declared outside the loop, so it carries over from one engine-on run to the
@@ -149,13 +149,13 @@ namespace _torveRen.Common.Device.Trip
                 }
             }
 
-            if (messages.Count > 0 && device.CanEnabled && device.TelemetryInformation != null && device.TelemetryInformation.Contains(Telemetry.Information.FuelLevelOne))
+            if (messages.Count > 0 && device.CanEnabled && device.TelemetryInformation != null && device.TelemetryInformation.Contains(Enumerator.Telemetry.Information.FuelLevelOne))
             {
                 if (device.ToleranceToConsiderFuelSupply != null)
                 {
                     // Unlike the drop pass, this list is not cloned. It is a new list that holds
                     // the same message objects.
-                    List<DeviceMessageNew> positions = messages.Where(x => x.TransmissionReason != Telemetry.TransmissionReason.ROUTE_RECONSTRUCTION).ToList();
+                    List<DeviceMessageNew> positions = messages.Where(x => x.TransmissionReason != Enumerator.Telemetry.TransmissionReason.ROUTE_RECONSTRUCTION).ToList();
 
                     int? fuelLevelBeforeIgnition = null;
 
@@ -535,7 +535,7 @@ namespace _torveRen.Common.Device.Trip
         {
             if (messages.Count > 0)
             {
-                var positionsTemp = messages.Where(x => x.TransmissionReason != Telemetry.TransmissionReason.ROUTE_RECONSTRUCTION).ToList();
+                var positionsTemp = messages.Where(x => x.TransmissionReason != Enumerator.Telemetry.TransmissionReason.ROUTE_RECONSTRUCTION).ToList();
 
                 while (positionsTemp.Count > 0)
                 {
@@ -593,7 +593,7 @@ namespace _torveRen.Common.Device.Trip
                     }
                 }
 
-                var positions = messages.Where(x => x.TransmissionReason != Telemetry.TransmissionReason.ROUTE_RECONSTRUCTION).ToList();
+                var positions = messages.Where(x => x.TransmissionReason != Enumerator.Telemetry.TransmissionReason.ROUTE_RECONSTRUCTION).ToList();
 
                 while (positions.Count > 0)
                 {

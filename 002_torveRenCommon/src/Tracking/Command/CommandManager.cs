@@ -15,7 +15,7 @@ namespace _torveRen.Common.Tracking.Command
         /// </summary>
         public CommandManager(bool isDebugging = false)
         {
-            var data = new RabbitMqData
+            var data = new RabbitMQ.RabbitMqData
             {
                 Host = CommandSettings.Server,
                 Password = CommandSettings.Password,

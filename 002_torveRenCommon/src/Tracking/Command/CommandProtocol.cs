@@ -91,7 +91,7 @@ namespace _torveRen.Common.Tracking.Command
         /// Fills the shared packet; call before GetCommand, as GetCommand only adds tag,
         /// timestamps, serial and route.
         /// </summary>
-        protected virtual void SetCommand(byte[] content, byte[] header, string ticket, uint Value, CommandType type, EnumManufacturer manufacturer, string deviceId, string parameter, bool bySMS = false, string providerName = null, string description = null)
+        protected virtual void SetCommand(byte[] content, byte[] header, string ticket, uint Value, CommandType type, EnumManufacturer manufacturer, string deviceId, string parameter = null, bool bySMS = false, string providerName = null, string description = null)
         {
             commandPacket.Content = content;
             commandPacket.Header = header;

@@ -37,7 +37,7 @@ namespace _torveRen.Common.Tracking.Command
                     case 5: //Suntech:
                         // Two Suntech products use a dedicated builder; other Suntech products get
                         // the general one.
-                        if (device.ID_Product.Equals((int)ProductName.SUNTECH_4315) || device.ID_Product.Equals((int)ProductName.Trasmiter_OTA))
+                        if (device.ID_Product.Equals((int)EnumProductIdSuntech.ST4315) || device.ID_Product.Equals((int)EnumProductIdSuntech.Trasmiter_OTA))
                         {
                             return new Suntech4315Protocol(device);
                         }
@@ -48,10 +48,10 @@ namespace _torveRen.Common.Tracking.Command
                     case 4:
                         // Four product ids of manufacturer 4 use the same builder as manufacturer
                         // 9.
-                        if (device.ID_Product.Equals((int)ProductName.MAXTRACK_LITE) ||
-                            device.ID_Product.Equals((int)ProductName.MAXTRACK_PLUS) ||
-                            device.ID_Product.Equals((int)ProductName.MAXTRACK_MAX) || 
-                            device.ID_Product.Equals((int)ProductName.MAXTRACK_LITEPRO))
+                        if (device.ID_Product.Equals((int)EnumProductIdMaxtrack.LITE) ||
+                            device.ID_Product.Equals((int)EnumProductIdMaxtrack.PLUS) ||
+                            device.ID_Product.Equals((int)EnumProductIdMaxtrack.MAX) || 
+                            device.ID_Product.Equals((int)EnumProductIdMaxtrack.LITE_PRO))
                         {
                             return new MaxpbProtocol(device);
                         }

@@ -69,15 +69,14 @@ namespace _torveRen.Common.Tracking.Command
             }
             iButtons.AddRange(UserCodesInverted);
 
-            foreach (var id in iButtons)
+            for (var index = 0; index < iButtons.Count; index++)
             {
+                var id = iButtons[index];
                 // Keys that are not numeric throw on long.Parse and are logged and skipped.
                 try
                 {
                     long parsedId = long.Parse(id);
-                    // Comparing by value instead of index means a repeated last key, or a key
-                    // equal to the last one, gets no trailing comma and breaks the JSON list.
-                    if (id.Equals(iButtons[iButtons.Count - 1]))
+                    if (index == iButtons.Count - 1)
                     {
                         phrase += "{" +
                         $"\"loginType\": 2, " +
@@ -104,7 +103,7 @@ namespace _torveRen.Common.Tracking.Command
                 }
             }
             phrase += "]}";
-            var client = new RestClient($"https://command.denox.com.br/{System.Text.Encoding.UTF8.GetString(api)}");
+            var client = new RestClient($"https://command.denox.com.br{System.Text.Encoding.UTF8.GetString(api)}");
             var request = new RestRequest();
             request.Method = Method.Post;
             request.AddHeader("Content-Type", "application/json");
@@ -115,10 +114,10 @@ namespace _torveRen.Common.Tracking.Command
             if (google.Id != null)
             {
                 var idDriver = google.Id;
-                if (device.ID_Product == (int)ModelMaxtrack.LITE ||
-                    device.ID_Product == (int)ModelMaxtrack.PLUS ||
-                    device.ID_Product == (int)ModelMaxtrack.MAX ||
-                    device.ID_Product == (int)ModelMaxtrack.LITE_PRO)
+                if (device.ID_Product == (int)EnumProductIdMaxtrack.LITE ||
+                    device.ID_Product == (int)EnumProductIdMaxtrack.PLUS ||
+                    device.ID_Product == (int)EnumProductIdMaxtrack.MAX ||
+                    device.ID_Product == (int)EnumProductIdMaxtrack.LITE_PRO)
                 {
 
                     var command = new CommandProtocolFactory(device).GetProtocol();

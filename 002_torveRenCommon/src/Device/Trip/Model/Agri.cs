@@ -5,7 +5,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 
-using static Compute;
+using static _torveRen.Common.Device.Trip.Compute;
 
 namespace _torveRen.Common.Device.Trip.Model;
 
@@ -35,7 +35,7 @@ internal class Agri
 
                     _index.packs = [.. messages.GetRange(_index.startIndex, (_index.endIndex - _index.startIndex + 1))];
 
-                    if (item.Key is TripState.WORKING)
+                    if (item.Key is TripState.Working)
                     {
                         // Metrics are created only on the first working span, which is what tells
                         // the caller that some work happened.

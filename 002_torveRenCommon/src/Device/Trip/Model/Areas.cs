@@ -6,7 +6,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 
-using static Compute;
+using static _torveRen.Common.Device.Trip.Compute;
 
 namespace _torveRen.Common.Device.Trip.Model;
 

@@ -5,7 +5,7 @@ using _torveRen.Common.Domain;
 using static _torveRen.Common.Domain.DeviceTrip;
 
 namespace _torveRen.Common.Device.Trip.Model;
-using static Compute;
+using static _torveRen.Common.Device.Trip.Compute;
 
 /// <summary>
 /// Builds the trip's alternating stop and driving segments from index pairs per trip state. Each

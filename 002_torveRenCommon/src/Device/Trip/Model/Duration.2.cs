@@ -4,7 +4,7 @@ using _torveRen.Common.Enumerator;
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using static Compute;
+using static _torveRen.Common.Device.Trip.Compute;
 namespace _torveRen.Common.Device.Trip.Model
 {
     class Duration
@@ -14,7 +14,7 @@ namespace _torveRen.Common.Device.Trip.Model
             Metrics workingDuration = new(), maneuveringDuration = new(), dislocatingDuration = new(), idlingDuration = new(), idlingToleranceDuration = new(), movingDuration = new(), engineOnDuration = new(), ignitionOnDuration = new(), rpmEconomic = new(), rpmPerformance = new(), runningOutsidePeriod = new(), idlingOutsidePeriod = new(), idlingToleranceOutsidePeriod = new(), engineOutsidePeriod = new();
             // These two holders are reused for every segment, and their fields are overwritten on
             // each pass.
-            Index pack = new(), outsidePeriodPack = new();
+            Compute.Index pack = new(), outsidePeriodPack = new();
             foreach (KeyValuePair<TripState, List<int>> indexesItem in indexes)
             {
                 if (indexesItem.Value.Count != 0)

@@ -29,7 +29,7 @@ internal static class Sensors
             {
                 // Each sensor type scans its own copy, because the loop below uses up the list
                 // while it removes runs.
-                var deviceMessagesToSave = Convert.CloneList(deviceMessages);
+                var deviceMessagesToSave = Utilities.Convert.CloneList(deviceMessages);
 
                 while (deviceMessagesToSave.Count > 0)
                 {

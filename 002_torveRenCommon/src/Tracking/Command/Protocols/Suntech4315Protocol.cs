@@ -152,7 +152,7 @@ namespace _torveRen.Common.Tracking.Command.Protocols
             var description = $"Intervalo: {igOffReportInterval} segundos";
             // Casting a negative int to uint wraps in an unchecked context, so -1 is stored as
             // 4294967295. The frame still carries "-1".
-            SetCommand(data, null, commandID, (uint)igOffReportInterval, CommandType.IG_OFF_REPORT_INTERVAL, manufacturer, device.ID.ToString(), descriptionCommand: description);
+            SetCommand(data, null, commandID, (uint)igOffReportInterval, CommandType.IG_OFF_REPORT_INTERVAL, manufacturer, device.ID.ToString(), description: description);
             return GetCommand();
         }
 
@@ -161,7 +161,7 @@ namespace _torveRen.Common.Tracking.Command.Protocols
             byte[] data = System.Text.Encoding.UTF8.GetBytes($"PRG;{this.serialNumber};16;73#{igOnReportInterval}");
             string commandID = $"{"16;73"}_{this.serialNumber}_{DateTimeUtil.UtcNow.Millisecond}".ToLower();
             var description = $"Intervalo: {igOnReportInterval} segundos";
-            SetCommand(data, null, commandID, (uint)igOnReportInterval, CommandType.IG_ON_REPORT_INTERVAL, manufacturer, device.ID.ToString(), descriptionCommand: description);
+            SetCommand(data, null, commandID, (uint)igOnReportInterval, CommandType.IG_ON_REPORT_INTERVAL, manufacturer, device.ID.ToString(), description: description);
             return GetCommand();
         }
 
@@ -173,7 +173,7 @@ namespace _torveRen.Common.Tracking.Command.Protocols
             byte[] data = System.Text.Encoding.UTF8.GetBytes($"CMD;{this.serialNumber};04;26;3;{maxSpeed}");
             string commandID = $"{"04;26"}_{this.serialNumber}_{DateTimeUtil.UtcNow.Millisecond}".ToLower();
             var description = $"Velocidade máxima: {maxSpeed} Km/h";
-            SetCommand(data, null, commandID, (uint)maxSpeed.Value, CommandType.MAX_SPEED, manufacturer, device.ID.ToString(), descriptionCommand: description);
+            SetCommand(data, null, commandID, (uint)maxSpeed.Value, CommandType.MAX_SPEED, manufacturer, device.ID.ToString(), description: description);
             return GetCommand();
         }
 
@@ -229,7 +229,7 @@ namespace _torveRen.Common.Tracking.Command.Protocols
             // SetOdometer's ID. Keep both in mind when matching IDs by prefix.
             string commandID = $"setodometer={"05"}_{this.serialNumber}_{DateTimeUtil.UtcNow.Millisecond}".ToLower();
             var description = $"Redirecionado para IP e porta {firstIp}:{firstPort}";
-            SetCommand(data, null, commandID, 0, CommandType.REDIRECT, manufacturer, device.ID.ToString(), descriptionCommand: description);
+            SetCommand(data, null, commandID, 0, CommandType.REDIRECT, manufacturer, device.ID.ToString(), description: description);
             return GetCommand();
         }
 
@@ -240,7 +240,7 @@ namespace _torveRen.Common.Tracking.Command.Protocols
             byte[] data = System.Text.Encoding.UTF8.GetBytes($"CMD;{this.serialNumber};05;03;{odometer};05;29");
             string commandID = $"setodometer={"05;03"}_{this.serialNumber}_{DateTimeUtil.UtcNow.Millisecond}".ToLower();
             var description = $"Odômetro: {odometer}";
-            SetCommand(data, null, commandID, odometer, CommandType.SET_ODOMETER, manufacturer, device.ID.ToString(), descriptionCommand: description);
+            SetCommand(data, null, commandID, odometer, CommandType.SET_ODOMETER, manufacturer, device.ID.ToString(), description: description);
             return GetCommand();
         }
 
@@ -265,7 +265,7 @@ namespace _torveRen.Common.Tracking.Command.Protocols
             var description = $"Horímetro: {minutes} minutos";
             // Casting from long to uint keeps only the low 32 bits. Values above 4294967295 or
             // below zero wrap.
-            SetCommand(data, null, commandID, (uint)minutes, CommandType.SET_HOURMETER, manufacturer, device.ID.ToString(), descriptionCommand: description);
+            SetCommand(data, null, commandID, (uint)minutes, CommandType.SET_HOURMETER, manufacturer, device.ID.ToString(), description: description);
             return GetCommand();
         }
 
@@ -394,7 +394,7 @@ namespace _torveRen.Common.Tracking.Command.Protocols
             var descriptionCommand = $"Sensibilidade do acelerômetro: {accelerometerSensibility.GetDescription()}, Tipo de frota: {fleetType.GetDescription()}";
             // This is registered under SEND_SERIAL_CONFIGURATION with the value 1; the thresholds
             // themselves appear only in the frame and the description.
-            SetCommand(data, null, startTime, 1, CommandType.SEND_SERIAL_CONFIGURATION, manufacturer, device.ID.ToString(), descriptionCommand: descriptionCommand);
+            SetCommand(data, null, startTime, 1, CommandType.SEND_SERIAL_CONFIGURATION, manufacturer, device.ID.ToString(), description: descriptionCommand);
             return GetCommand();
         }
 
@@ -533,6 +533,27 @@ namespace _torveRen.Common.Tracking.Command.Protocols
         public override CommandPacket SetCanInformationOff()
         {
             Logger.CaptureMessage("SetCanInformationOff command not implemented for SUNTECH devices", Logger.LogLevel.INFO, Logger.Application.ALIVE);
+            return GetCommand();
+        }
+
+        public override CommandPacket SetCurveFactor(EnumSensibility? accelerometerSensibility, EnumFleetType? fleetType)
+        {
+            Logger.CaptureMessage("SetCurveFactor command not implemented for ST4315 devices", Logger.LogLevel.INFO, Logger.Application.ALIVE);
+
+            return GetCommand();
+        }
+
+        public override CommandPacket SetTATConfiguration(bool periodic, int movimentPeriod, int stopPeriod, int timeOfDay)
+        {
+            Logger.CaptureMessage("SetTATConfiguration command not implemented for ST4315 devices", Logger.LogLevel.INFO, Logger.Application.ALIVE);
+
+            return GetCommand();
+        }
+
+        public override CommandPacket SetWifi(string ssid, string password, bool WPAAuthentication = true)
+        {
+            Logger.CaptureMessage("SetWifi command not implemented for ST4315 devices", Logger.LogLevel.INFO, Logger.Application.ALIVE);
+
             return GetCommand();
         }
     }

@@ -978,5 +978,26 @@ namespace _torveRen.Common.Tracking.Command.Protocols
 
             return GetCommand();
         }
+
+        public override CommandPacket SetCurveFactor(EnumSensibility? accelerometerSensibility, EnumFleetType? fleetType)
+        {
+            Logger.CaptureMessage("SetCurveFactor command not implemented for SUNTECH devices");
+
+            return this.GetCommand();
+        }
+
+        public override CommandPacket SetTATConfiguration(bool periodic, int movimentPeriod, int stopPeriod, int timeOfDay)
+        {
+            Logger.CaptureMessage("SetTATConfiguration command not implemented for SUNTECH devices");
+
+            return this.GetCommand();
+        }
+
+        public override CommandPacket SetWifi(string ssid, string password, bool WPAAuthentication = true)
+        {
+            Logger.CaptureMessage("SetWifi command not implemented for SUNTECH devices");
+
+            return this.GetCommand();
+        }
     }
 }

@@ -767,5 +767,19 @@ namespace _torveRen.Common.Tracking.Command.Protocols
             Logger.CaptureMessage("SetCanInformationOff command not implemented for TELTONIKA devices");
             return GetCommand();
         }
+
+        public override CommandPacket SetCurveFactor(EnumSensibility? accelerometerSensibility, EnumFleetType? fleetType)
+        {
+            Logger.CaptureMessage("SetCurveFactor command not implemented for TELTONIKA devices");
+
+            return GetCommand();
+        }
+
+        public override CommandPacket SetWifi(string ssid, string password, bool WPAAuthentication = true)
+        {
+            Logger.CaptureMessage("SetWifi command not implemented for TELTONIKA devices");
+
+            return GetCommand();
+        }
     }
 }

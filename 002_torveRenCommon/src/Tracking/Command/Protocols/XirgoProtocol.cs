@@ -85,7 +85,7 @@ public class XirgoProtocol : CommandProtocol
         const string command = "1B00";
         var byteCommand = Encoding.UTF8.GetBytes(command);
 
-        SetCommand(byteCommand, commandType: CommandType.REBOOT, manufacturer: manufacturer, idVehicle: device.ID.ToString());
+        SetCommand(byteCommand, null, null, 0, CommandType.REBOOT, manufacturer, device.ID.ToString());
 
         return GetCommand();
     }
@@ -97,7 +97,7 @@ public class XirgoProtocol : CommandProtocol
         const string command = "0A00";
         var byteCommand = Encoding.UTF8.GetBytes(command);
 
-        SetCommand(byteCommand, commandType: CommandType.REQUEST_ICCID, manufacturer: manufacturer, idVehicle: device.ID.ToString());
+        SetCommand(byteCommand, null, null, 0, CommandType.REQUEST_ICCID, manufacturer, device.ID.ToString());
 
         return GetCommand();
     }
@@ -107,7 +107,7 @@ public class XirgoProtocol : CommandProtocol
         const string command = "0A00";
         var byteCommand = Encoding.UTF8.GetBytes(command);
 
-        SetCommand(byteCommand, commandType: CommandType.REQUEST_VERSION, manufacturer: manufacturer, idVehicle: device.ID.ToString());
+        SetCommand(byteCommand, null, null, 0, CommandType.REQUEST_VERSION, manufacturer, device.ID.ToString());
 
         return GetCommand();
     }
@@ -117,7 +117,7 @@ public class XirgoProtocol : CommandProtocol
         const string command = "0A00";
         var byteCommand = Encoding.UTF8.GetBytes(command);
 
-        SetCommand(byteCommand, commandType: CommandType.REQUEST_IMSI, manufacturer: manufacturer, idVehicle: device.ID.ToString());
+        SetCommand(byteCommand, null, null, 0, CommandType.REQUEST_IMSI, manufacturer, device.ID.ToString());
 
         return GetCommand();
     }
@@ -134,7 +134,7 @@ public class XirgoProtocol : CommandProtocol
         const string command = "0F00";
         var byteCommand = Encoding.UTF8.GetBytes(command);
 
-        SetCommand(byteCommand, commandType: CommandType.REQUEST_POSITION, manufacturer: manufacturer, idVehicle: device.ID.ToString());
+        SetCommand(byteCommand, null, null, 0, CommandType.REQUEST_POSITION, manufacturer, device.ID.ToString());
 
         return GetCommand();
     }
@@ -144,7 +144,7 @@ public class XirgoProtocol : CommandProtocol
         const string command = "0A00";
         var byteCommand = Encoding.UTF8.GetBytes(command);
 
-        SetCommand(byteCommand, commandType: CommandType.REQUEST_STATUS, manufacturer: manufacturer, idVehicle: device.ID.ToString());
+        SetCommand(byteCommand, null, null, 0, CommandType.REQUEST_STATUS, manufacturer, device.ID.ToString());
 
         return GetCommand();
     }
@@ -154,7 +154,7 @@ public class XirgoProtocol : CommandProtocol
         const string command = "0A00";
         var byteCommand = Encoding.UTF8.GetBytes(command);
 
-        SetCommand(byteCommand, commandType: CommandType.REQUEST_SETUP, manufacturer: manufacturer, idVehicle: device.ID.ToString());
+        SetCommand(byteCommand, null, null, 0, CommandType.REQUEST_SETUP, manufacturer, device.ID.ToString());
 
         return GetCommand();
     }
@@ -657,6 +657,20 @@ public class XirgoProtocol : CommandProtocol
     public override CommandPacket SetCanInformationOff()
     {
         Logger.CaptureMessage("SetCanInformationOff command not implemented for XIRGO devices", Logger.LogLevel.INFO, Logger.Application.ALIVE);
+
+        return GetCommand();
+    }
+
+    public override CommandPacket SetCurveFactor(EnumSensibility? accelerometerSensibility, EnumFleetType? fleetType)
+    {
+        Logger.CaptureMessage("SetCurveFactor command not implemented for XIRGO devices", Logger.LogLevel.INFO, Logger.Application.ALIVE);
+
+        return GetCommand();
+    }
+
+    public override CommandPacket SetTATConfiguration(bool periodic, int movimentPeriod, int stopPeriod, int timeOfDay)
+    {
+        Logger.CaptureMessage("SetTATConfiguration command not implemented for XIRGO devices", Logger.LogLevel.INFO, Logger.Application.ALIVE);
 
         return GetCommand();
     }

@@ -130,7 +130,7 @@ namespace _torveRen.Common.Tracking.Command.Protocols
 
             // This message holds the password in plain text and is passed to SetCommand as data.
             string message = $"Primeiro IP: {firstIp}, Primeira porta: {firstPort}, APN: {APN}, Login: {login}, Senha: {pass}";
-            this.SetCommand(byteCommand, null, result, 0, CommandType.REDIRECT, this.manufacturer, device.ID.ToString(), data: message);
+            this.SetCommand(byteCommand, null, result, 0, CommandType.REDIRECT, this.manufacturer, device.ID.ToString(), description: message);
 
             return this.GetCommand(false);
         }
@@ -193,7 +193,7 @@ namespace _torveRen.Common.Tracking.Command.Protocols
             // The data text says "segundos", so callers are expected to pass the interval in
             // seconds.
             string message = $"Intervalo: {igOffReportInterval} segundos";
-            this.SetCommand(byteCommand, null, result, 0, CommandType.IG_OFF_REPORT_INTERVAL, this.manufacturer, device.ID.ToString(), data: message);
+            this.SetCommand(byteCommand, null, result, 0, CommandType.IG_OFF_REPORT_INTERVAL, this.manufacturer, device.ID.ToString(), description: message);
 
             return this.GetCommand(false);
         }
@@ -208,7 +208,7 @@ namespace _torveRen.Common.Tracking.Command.Protocols
             var byteCommand = System.Text.Encoding.ASCII.GetBytes(request);
 
             string message = $"Intervalo: {igOnReportInterval} segundos";
-            this.SetCommand(byteCommand, null, result, 0, CommandType.IG_ON_REPORT_INTERVAL, this.manufacturer, device.ID.ToString(), data: message);
+            this.SetCommand(byteCommand, null, result, 0, CommandType.IG_ON_REPORT_INTERVAL, this.manufacturer, device.ID.ToString(), description: message);
 
             return this.GetCommand(false);
         }
@@ -226,7 +226,7 @@ namespace _torveRen.Common.Tracking.Command.Protocols
             string message = $"Velocidade máxima: {maxSpeed}";
             // A negative maxSpeed passes through the cast to uint and wraps to a large value,
             // while the request text still shows the negative number.
-            this.SetCommand(byteCommand, null, result, (uint)maxSpeed, CommandType.MAX_SPEED, this.manufacturer, device.ID.ToString(), data: message);
+            this.SetCommand(byteCommand, null, result, (uint)maxSpeed, CommandType.MAX_SPEED, this.manufacturer, device.ID.ToString(), description: message);
 
             return this.GetCommand(false);
         }
@@ -282,7 +282,7 @@ namespace _torveRen.Common.Tracking.Command.Protocols
             // The odometer is sent to the device as given, but the stored value is multiplied by
             // 1000. For example, 1500 becomes 1500000. The multiplication is unchecked uint
             // arithmetic, so any input above 4294967 wraps around.
-            this.SetCommand(byteCommand, null, result, odometer * 1000, CommandType.SET_ODOMETER, this.manufacturer, device.ID.ToString(), data: message);
+            this.SetCommand(byteCommand, null, result, odometer * 1000, CommandType.SET_ODOMETER, this.manufacturer, device.ID.ToString(), description: message);
 
             return this.GetCommand(false);
         }
@@ -345,7 +345,7 @@ namespace _torveRen.Common.Tracking.Command.Protocols
             var byteCommand = System.Text.Encoding.ASCII.GetBytes(request);
 
             string message = $"Configuração da aceleração = {accelerometerSensibility} ";
-            this.SetCommand(byteCommand, null, result, (uint)threshold, CommandType.SET_ACCELEROMETER_FACTOR, this.manufacturer, device.ID.ToString(), data: message);
+            this.SetCommand(byteCommand, null, result, (uint)threshold, CommandType.SET_ACCELEROMETER_FACTOR, this.manufacturer, device.ID.ToString(), description: message);
 
             return this.GetCommand(false);
         }
@@ -378,7 +378,7 @@ namespace _torveRen.Common.Tracking.Command.Protocols
             // This uses CommandType.SET_ACCELEROMETER_FACTOR, the same type as
             // SetAccelerometerFactor, so the stored record cannot tell a cornering setting from an
             // acceleration setting by type alone.
-            this.SetCommand(byteCommand, null, result, (uint)threshold, CommandType.SET_ACCELEROMETER_FACTOR, this.manufacturer, device.ID.ToString(), data: message);
+            this.SetCommand(byteCommand, null, result, (uint)threshold, CommandType.SET_ACCELEROMETER_FACTOR, this.manufacturer, device.ID.ToString(), description: message);
 
             return this.GetCommand(false);
         }
@@ -502,6 +502,13 @@ namespace _torveRen.Common.Tracking.Command.Protocols
         public override CommandPacket SetCanInformationOff()
         {
             Logger.CaptureMessage("SetCanInformationOff command not implemented for x3 devices", Logger.LogLevel.INFO, Logger.Application.ALIVE);
+            return this.GetCommand(false);
+        }
+
+        public override CommandPacket SetTATConfiguration(bool periodic, int movimentPeriod, int stopPeriod, int timeOfDay)
+        {
+            Logger.CaptureMessage("SetTATConfiguration command not implemented for x3 devices", Logger.LogLevel.INFO, Logger.Application.ALIVE);
+
             return this.GetCommand(false);
         }
     }

@@ -1062,7 +1062,7 @@ namespace _torveRen.Common.Tracking.Command.Protocols.Maxtrack
                 // sensitivity and fleet type when the caller passed null.
                 var action = "Sensibilidade = " + accelerometerSensibility.GetDescription() + ", Tipo de frota = " + fleetType.GetDescription();
 
-                base.SetCommand(setParameters, setCommand, null, (uint)arquivoId, CommandType.SET_SENSOR_TILT, manufacturer, device.ID.ToString(), null, false, null, action);
+                base.SetCommand(setParameters, setCommand, null, (uint)arquivoId, CommandType.SET_ACCELEROMETER_FACTOR, manufacturer, device.ID.ToString(), null, false, null, action);
             }
 
             return GetCommand(false);
@@ -1244,6 +1244,217 @@ namespace _torveRen.Common.Tracking.Command.Protocols.Maxtrack
             byte[] setParameters = Encoding.UTF8.GetBytes($"{{ \"auth\":{{ \"applicationId\": \"{DenoxSettings.AppId}\",\"applicationToken\":\"{DenoxSettings.AppToken}\",\"userId\":0}},\"serial\":\"{serialNumber}\",\"value\":8,\"retries\":3}}");
 
             base.SetCommand(setParameters, setCommand, null, 0, CommandType.SET_CAN_OFF, manufacturer, device.ID.ToString(), null, false, null, null);
+
+            return GetCommand(false);
+        }
+    
+
+        public override CommandPacket AddDriverID(List<string> IDCards, int count = 0, bool usingDeviceID = false, List<string> driversNames = null)
+        {
+            Logger.CaptureMessage("AddDriverID command not implemented for MXT13x devices", Logger.LogLevel.INFO, Logger.Application.ALIVE);
+
+            return GetCommand(false);
+        }
+
+        public override CommandPacket EmergencyOn()
+        {
+            Logger.CaptureMessage("EmergencyOn command not implemented for MXT13x devices", Logger.LogLevel.INFO, Logger.Application.ALIVE);
+
+            return GetCommand(false);
+        }
+
+        public override CommandPacket EmergencyOff()
+        {
+            Logger.CaptureMessage("EmergencyOff command not implemented for MXT13x devices", Logger.LogLevel.INFO, Logger.Application.ALIVE);
+
+            return GetCommand(false);
+        }
+
+        public override CommandPacket GetDrivers(int index)
+        {
+            Logger.CaptureMessage("GetDrivers command not implemented for MXT13x devices", Logger.LogLevel.INFO, Logger.Application.ALIVE);
+
+            return GetCommand(false);
+        }
+
+        public override CommandPacket Redirect(string firstIp, int firstPort, string APN, string login, string pass)
+        {
+            Logger.CaptureMessage("Redirect command not implemented for MXT13x devices", Logger.LogLevel.INFO, Logger.Application.ALIVE);
+
+            return GetCommand(false);
+        }
+
+        public override CommandPacket RemoveDriverID(string IDCard, int count = 0)
+        {
+            Logger.CaptureMessage("RemoveDriverID command not implemented for MXT13x devices", Logger.LogLevel.INFO, Logger.Application.ALIVE);
+
+            return GetCommand(false);
+        }
+
+        public override CommandPacket RemoveAllDriverIDs()
+        {
+            Logger.CaptureMessage("RemoveAllDriverIDs command not implemented for MXT13x devices", Logger.LogLevel.INFO, Logger.Application.ALIVE);
+
+            return GetCommand(false);
+        }
+
+        public override CommandPacket RequestIMSI()
+        {
+            Logger.CaptureMessage("RequestIMSI command not implemented for MXT13x devices", Logger.LogLevel.INFO, Logger.Application.ALIVE);
+
+            return GetCommand(false);
+        }
+
+        public override CommandPacket RequestFileList()
+        {
+            Logger.CaptureMessage("RequestFileList command not implemented for MXT13x devices", Logger.LogLevel.INFO, Logger.Application.ALIVE);
+
+            return GetCommand(false);
+        }
+
+        public override CommandPacket RequestCameraSensitivity(int type)
+        {
+            Logger.CaptureMessage("RequestCameraSensitivity command not implemented for MXT13x devices", Logger.LogLevel.INFO, Logger.Application.ALIVE);
+
+            return GetCommand(false);
+        }
+
+        public override CommandPacket SendGenericCommand(string command)
+        {
+            Logger.CaptureMessage("SendGenericCommand command not implemented for MXT13x devices", Logger.LogLevel.INFO, Logger.Application.ALIVE);
+
+            return GetCommand(false);
+        }
+
+        public override CommandPacket SendVirtualIgnitionCommand(bool enabled, int volts)
+        {
+            Logger.CaptureMessage("SendVirtualIgnitionCommand command not implemented for MXT13x devices", Logger.LogLevel.INFO, Logger.Application.ALIVE);
+
+            return GetCommand(false);
+        }
+
+        public override CommandPacket SetAntiTheftMode(int iButtonEnable, int checklist, string output, int fleetType, bool isDriverApp, int assistantIbuttonEnabled = 0, int timeout = 0)
+        {
+            Logger.CaptureMessage("SetAntiTheftMode command not implemented for MXT13x devices", Logger.LogLevel.INFO, Logger.Application.ALIVE);
+
+            return GetCommand(false);
+        }
+
+        public override CommandPacket SetAntiTheftOn(bool isActive)
+        {
+            Logger.CaptureMessage("SetAntiTheftOn command not implemented for MXT13x devices", Logger.LogLevel.INFO, Logger.Application.ALIVE);
+
+            return GetCommand(false);
+        }
+
+        public override CommandPacket SetCameraSensitivity(int productId, double value, int? type = null, double? duration = null, int? speed = null)
+        {
+            Logger.CaptureMessage("SetCameraSensitivity command not implemented for MXT13x devices", Logger.LogLevel.INFO, Logger.Application.ALIVE);
+
+            return GetCommand(false);
+        }
+
+        public override CommandPacket SetCanMask(EnumCANMask canMask, int? toleranceSpeed)
+        {
+            Logger.CaptureMessage("SetCanMask command not implemented for MXT13x devices", Logger.LogLevel.INFO, Logger.Application.ALIVE);
+
+            return GetCommand(false);
+        }
+
+        public override CommandPacket SetCurveFactor(EnumSensibility? accelerometerSensibility, EnumFleetType? fleetType)
+        {
+            Logger.CaptureMessage("SetCurveFactor command not implemented for MXT13x devices", Logger.LogLevel.INFO, Logger.Application.ALIVE);
+
+            return GetCommand(false);
+        }
+
+        public override CommandPacket SetFleetPolicy(int? speedMax, int? speedMaxRain, int? debounceSpeed, int? debounceStopped)
+        {
+            Logger.CaptureMessage("SetFleetPolicy command not implemented for MXT13x devices", Logger.LogLevel.INFO, Logger.Application.ALIVE);
+
+            return GetCommand(false);
+        }
+
+        public override CommandPacket SetFleetPolicyCan(int? rpmNeutralMax, int? speedNeutralMin, int? fuelLvlMin, int? adBlueMin, int? supplyLimit, int? tolerancePedalKickDown, int? toleranceToTurnOff, int? fuelLvlDrop)
+        {
+            Logger.CaptureMessage("SetFleetPolicyCan command not implemented for MXT13x devices", Logger.LogLevel.INFO, Logger.Application.ALIVE);
+
+            return GetCommand(false);
+        }
+
+        public override CommandPacket SetGeoFence(int id, int radius, double latitude, double longitude, int speed)
+        {
+            Logger.CaptureMessage("SetGeoFence command not implemented for MXT13x devices", Logger.LogLevel.INFO, Logger.Application.ALIVE);
+
+            return GetCommand(false);
+        }
+
+        public override CommandPacket SetMaxSpeedInsideGeozone(int maxSpeed)
+        {
+            Logger.CaptureMessage("SetMaxSpeedInsideGeozone command not implemented for MXT13x devices", Logger.LogLevel.INFO, Logger.Application.ALIVE);
+
+            return GetCommand(false);
+        }
+
+        public override CommandPacket SetMaxSpeedRainyInsideGeozone(int maxSpeed)
+        {
+            Logger.CaptureMessage("SetMaxSpeedRainyInsideGeozone command not implemented for MXT13x devices", Logger.LogLevel.INFO, Logger.Application.ALIVE);
+
+            return GetCommand(false);
+        }
+
+        public override CommandPacket SetPeriodOfMoviment(List<Period> periods, bool doBlockAutomatically = false)
+        {
+            Logger.CaptureMessage("SetPeriodOfMoviment command not implemented for MXT13x devices", Logger.LogLevel.INFO, Logger.Application.ALIVE);
+
+            return GetCommand(false);
+        }
+
+        public override CommandPacket SetRpmMax(int? rpmMax)
+        {
+            Logger.CaptureMessage("SetRpmMax command not implemented for MXT13x devices", Logger.LogLevel.INFO, Logger.Application.ALIVE);
+
+            return GetCommand(false);
+        }
+
+        public override CommandPacket SetRpmRanges(int? rpmGreen, int? rpmYellow, int? rpmRed)
+        {
+            Logger.CaptureMessage("SetRpmRanges command not implemented for MXT13x devices", Logger.LogLevel.INFO, Logger.Application.ALIVE);
+
+            return GetCommand(false);
+        }
+
+        public override CommandPacket SetSpeedByRoad(int? unpavedRoad, int? urbanRoad, int? fastRoad)
+        {
+            Logger.CaptureMessage("SetSpeedByRoad command not implemented for MXT13x devices", Logger.LogLevel.INFO, Logger.Application.ALIVE);
+
+            return GetCommand(false);
+        }
+
+        public override CommandPacket SetTATConfiguration(bool periodic, int movimentPeriod, int stopPeriod, int timeOfDay)
+        {
+            Logger.CaptureMessage("SetTATConfiguration command not implemented for MXT13x devices", Logger.LogLevel.INFO, Logger.Application.ALIVE);
+
+            return GetCommand(false);
+        }
+
+        public override CommandPacket SetWifi(string ssid, string password, bool WPAAuthentication = true)
+        {
+            Logger.CaptureMessage("SetWifi command not implemented for MXT13x devices", Logger.LogLevel.INFO, Logger.Application.ALIVE);
+
+            return GetCommand(false);
+        }
+
+        public override CommandPacket UploadAlarmFiles(string imei, string alarmLabel, string alarmType)
+        {
+            Logger.CaptureMessage("UploadAlarmFiles command not implemented for MXT13x devices", Logger.LogLevel.INFO, Logger.Application.ALIVE);
+
+            return GetCommand(false);
+        }
+
+        public override CommandPacket UploadHistoricalVideo(string file)
+        {
+            Logger.CaptureMessage("UploadHistoricalVideo command not implemented for MXT13x devices", Logger.LogLevel.INFO, Logger.Application.ALIVE);
 
             return GetCommand(false);
         }

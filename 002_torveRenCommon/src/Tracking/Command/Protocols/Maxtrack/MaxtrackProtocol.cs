@@ -1006,5 +1006,19 @@ namespace _torveRen.Common.Tracking.Command.Protocols.Maxtrack
             Logger.CaptureMessage("SetCanInformationOff command not implemented for MXT14x devices", Logger.LogLevel.INFO, Logger.Application.ALIVE);
             return GetCommand(false);
         }
+
+        public override CommandPacket SetCurveFactor(EnumSensibility? accelerometerSensibility, EnumFleetType? fleetType)
+        {
+            Logger.CaptureMessage("SetCurveFactor command not implemented for MXT14x devices", Logger.LogLevel.INFO, Logger.Application.ALIVE);
+
+            return GetCommand(false);
+        }
+
+        public override CommandPacket SetTATConfiguration(bool periodic, int movimentPeriod, int stopPeriod, int timeOfDay)
+        {
+            Logger.CaptureMessage("SetTATConfiguration command not implemented for MXT14x devices", Logger.LogLevel.INFO, Logger.Application.ALIVE);
+
+            return GetCommand(false);
+        }
     }
 }

@@ -1,0 +1,16 @@
+namespace _torveRen.Common.Utilities
+{
+    public static class StringFunctions
+    {
+        /// <summary>
+        /// The string with the character at index replaced by character; an index outside the
+        /// string throws IndexOutOfRangeException.
+        /// </summary>
+        public static string ChangeCharacter(string value, int index, char character)
+        {
+            var chars = value.ToCharArray();
+            chars[index] = character;
+            return new string(chars);
+        }
+    }
+}
