@@ -264,13 +264,13 @@ namespace _torveRen.Common.Gateway
             byte[] FromBase64(string input)
             {
                 var decoded = Decode(input);
-                var retVal = Convert.FromBase64String(decoded);
+                var retVal = System.Convert.FromBase64String(decoded);
                 return retVal;
             }
 
             static string Encode(string input)
             {
-                return Convert.ToBase64String(Encoding.UTF8.GetBytes(input)).Replace('+', '-').Replace('/', '_').Replace("=", "");
+                return System.Convert.ToBase64String(Encoding.UTF8.GetBytes(input)).Replace('+', '-').Replace('/', '_').Replace("=", "");
             }
 
             string Decode(string input)

@@ -129,4 +129,13 @@ public static class Text
 
         return System.Net.WebUtility.HtmlDecode(Regex.Replace(html, "<[^>]*>", string.Empty));
     }
+
+    /// <summary>
+    /// The e-mail addresses in a text such as a mail header ("Ana &lt;ana@x.com&gt;, b@y.com"), in
+    /// order; none for null.
+    /// </summary>
+    public static IEnumerable<string> OnlyEmails(this string value)
+    {
+        return Regex.Matches(value ?? string.Empty, @"[\w.+-]+@[\w-]+(\.[\w-]+)+").Select(m => m.Value);
+    }
 }

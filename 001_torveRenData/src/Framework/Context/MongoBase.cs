@@ -1,5 +1,6 @@
 using _torveRen.Common.Linq;
 using MongoDB.Bson;
+using MongoDB.Bson.Serialization;
 using MongoDB.Driver;
 using MongoDB.Driver.Builders;
 using MongoDB.Driver.Linq;
@@ -63,13 +64,29 @@ namespace _torveRen.Data.Framework.Context
     
     protected string PropertyName(Expression<Func<T, object>> element, bool includeDollar = false)
     {
-      var memberName = MemberExtractor.GetMemberName(element);
+      var memberName = ElementPath(element);
       return includeDollar ? "$" + memberName : memberName;
     }
     protected string PropertyName<U>(Expression<Func<U, object>> element, bool includeDollar = false)
     {
-      var memberName = MemberExtractor.GetMemberName(element);
+      var memberName = ElementPath(element);
       return includeDollar ? "$" + memberName : memberName;
+    }
+
+    /// <summary>
+    /// The stored path of a member selector: each member's element name in its class map (so a
+    /// [BsonId] Id is "_id"), joined with dots for x => x.A.B.
+    /// </summary>
+    private static string ElementPath(LambdaExpression element)
+    {
+      var body = element.Body is UnaryExpression unary ? unary.Operand : element.Body;
+      var names = new List<string>();
+      for (var member = body as MemberExpression; member != null; member = member.Expression as MemberExpression)
+      {
+        var classMap = BsonClassMap.LookupClassMap(member.Member.DeclaringType);
+        names.Insert(0, classMap.GetMemberMap(member.Member.Name)?.ElementName ?? member.Member.Name);
+      }
+      return names.Count == 0 ? null : string.Join(".", names);
     }
 
     /// <summary>
@@ -720,7 +737,7 @@ namespace _torveRen.Data.Framework.Context
 
       for (var i = 0; i < expressions.Length; i++)
       {
-        fields[i] = MemberExtractor.GetMemberName(expressions[i]);
+        fields[i] = ElementPath(expressions[i]);
       }
 
       // The index name is the field names joined by underscores and lowercased. For example,
@@ -741,7 +758,7 @@ namespace _torveRen.Data.Framework.Context
       var fields = new string[expressions.Length];
       for (var i = 0; i < expressions.Length; i++)
       {
-        fields[i] = MemberExtractor.GetMemberName(expressions[i]);
+        fields[i] = ElementPath(expressions[i]);
       }
 
       var indexName = string.Join("_", fields).ToLower();
@@ -781,7 +798,7 @@ namespace _torveRen.Data.Framework.Context
       var fields = new string[expressions.Length];
       for (var i = 0; i < expressions.Length; i++)
       {
-        fields[i] = MemberExtractor.GetMemberName(expressions[i]);
+        fields[i] = ElementPath(expressions[i]);
       }
 
       var indexName = string.Join("_", fields).ToLower();

@@ -12,7 +12,7 @@ using static _torveRen.Common.Utilities.TemplateManager;
 
 namespace _torveRen.Data.Framework.Email
 {
-    public static class Sender
+    public static partial class Sender
     {
         public static void SendBill(Common.Domain.Company company, string userId, string billId, long code, string to, HashSet<string> cc, string name, string value, string refferTo, DateTime dueTime, List<UserFile> invoices, EnumBillPaymentType paymentType, byte[] boletoBancario, Dictionary<string, string> billing)
         {

@@ -114,7 +114,7 @@ namespace _torveRen.Data.Interfaces.Device
         List<DeviceGpsData> GetAllByIgnitionOn(string deviceId, Interval interval);
         DeviceGps? GetFirstEventWithNormalSpeed(string deviceId, int maxSpeed, DateTime after);
         List<DeviceGpsData> GetAllByDeviceWithMealTime(string deviceId, Interval interval, int edn);
-        List<DeviceMetricGroupedByWeek> GetMetricsCustomizedPeriod(List<Device> devices, List<DeviceEventLog> deviceEventLogs, List<DeviceCommand> commands, Interval interval, Period periods);
+        List<DeviceMetricGroupedByWeek> GetMetricsCustomizedPeriod(List<Common.Domain.Device> devices, List<DeviceEventLog> deviceEventLogs, List<DeviceCommand> commands, Interval interval, Period periods);
         string GetLatLngJson(List<string> devicesId, Interval interval, List<EnumEventLogType> types, int? startHour, int? endHour, bool? ignitionOff);
         List<DeviceGps> GetPositionsSoftLog(List<string> devicesId, Interval interval);
         DeviceGps? GetLast(string deviceId, DateTime before, bool withDeviceCanBus = false, bool is3SatDevice = false);
@@ -181,7 +181,7 @@ namespace _torveRen.Data.Interfaces.Device
         /// <summary>
         /// Each tuple pairs a position id with the geofence and point of interest to write.
         /// </summary>
-        void UpdateFromTelemetry(IEnumerable<(string Id, DeviceGeoFence GeoFence, DevicePointOfInterest PointOfInterest)> toUpdate);
+        void UpdateFromTelemetry(IEnumerable<(string Id, DeviceGeoFence Fence, DevicePointOfInterest Poi)> toUpdate);
         void UpdateSpeed(ObjectId id, float? speedGps);
 
         /// <summary>

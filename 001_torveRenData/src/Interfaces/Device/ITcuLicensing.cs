@@ -48,7 +48,7 @@ namespace _torveRen.Data.Interfaces.Device
         /// <summary>
         /// Each tuple in devices yields one queued licence sharing the creator, owner and duration.
         /// </summary>
-        void NewCreateQueuedLicenses(string creatorUserId, string ownerCompanyId, int duration, List<(string imei, bool isPoc, string deviceId)> devices);
+        void NewCreateQueuedLicenses(string creatorUserId, string ownerCompanyId, int duration, List<(string deviceId, bool isPoc, string imei)> devices);
 
         Common.Domain.TcuLicensing GetActiveByMachine(string DeviceId);
 

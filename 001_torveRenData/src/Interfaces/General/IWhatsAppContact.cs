@@ -18,7 +18,7 @@ public interface IWhatsAppContact
     /// <summary>
     /// Pre-registers a contact from a user, with flags and an action id.
     /// </summary>
-    void SavePreRegistration(User user, string companyLabel, bool receiveReportMessages, bool receiveMaintenanceMessages, bool ReceiveAlertsMessages, string actionId);
+    void SavePreRegistration(Common.Domain.User user, string companyLabel, bool receiveReportMessages, bool receiveMaintenanceMessages, bool ReceiveAlertsMessages, string actionId);
     void Delete(string id);
     /// <summary>
     /// Update methods return a bool reporting the outcome.

@@ -10,6 +10,6 @@ public interface IFcmSender
     /// <summary>
     /// Sends the CAN errors found on each of the user's devices.
     /// </summary>
-    Task<bool> NotifyAboutMachineCanAlert(Company company, User user, IDictionary<Device, DeviceErrorCode[]> errorsByDevice);
-    Task<bool> NotifyAboutMaintenanceStarted(Company company, User user, Device device, Maintenance maintenance);
+    Task<bool> NotifyAboutMachineCanAlert(Company company, Common.Domain.User user, IDictionary<Common.Domain.Device, DeviceErrorCode[]> errorsByDevice);
+    Task<bool> NotifyAboutMaintenanceStarted(Company company, Common.Domain.User user, Common.Domain.Device device, Maintenance maintenance);
 }

@@ -1,6 +1,7 @@
 using _torveRen.Common.Abstractions;
 using _torveRen.Common.Data.Device;
 using _torveRen.Common.Domain;
+using Domain = _torveRen.Common.Domain;
 using MongoDB.Bson;
 using _torveRen.Common.Utilities;
 using _torveRen.Common.Device;

@@ -15,7 +15,7 @@ using _torveRen.Data.Framework.Criteria;
 
 namespace _torveRen.Data.Proxies.Device
 {
-    public class DeviceGpsProxy : MongoBase<DeviceGps, MongoSecondary>, IDeviceGps
+    public partial class DeviceGpsProxy : MongoBase<DeviceGps, MongoSecondary>, IDeviceGps
     {
         public List<DeviceGpsApi> GetAllApi(string deviceId, EnumManufacturer manufacturer, Interval interval,
             List<Driver> drivers)

@@ -14,7 +14,7 @@ using MongoDB.Driver;
 
 namespace _torveRen.Data.Proxies.Device
 {
-    public class DeviceGpsProxy : MongoBase<DeviceGps, MongoSecondary>, IDeviceGps
+    public partial class DeviceGpsProxy : MongoBase<DeviceGps, MongoSecondary>, IDeviceGps
     {
         /// <summary>
         /// ObjectId.Parse throws on a malformed id, so callers must pass a valid 24-hex-digit id.

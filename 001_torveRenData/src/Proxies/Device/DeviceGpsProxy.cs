@@ -12,7 +12,7 @@ using MongoDB.Driver.Builders;
 
 namespace _torveRen.Data.Proxies.Device;
 
-public class DeviceGpsProxy : MongoBase<DeviceGps, MongoSecondary>, IDeviceGps
+public partial class DeviceGpsProxy : MongoBase<DeviceGps, MongoSecondary>, IDeviceGps
 {
 	/// <summary>
 	/// When doThrowDuplicateKeyException is false, the base decides how a duplicate key on insert

@@ -12,7 +12,7 @@ public static class DeviceMetricRoadsSummaryExtension
         List<_torveRen.Common.Domain.Device> devices,
         List<DeviceGroup> deviceGroups,
         List<Driver> drivers,
-        User user
+        Common.Domain.User user
         )
     {
         // Each element is filled in on its own thread and only the shared lookup lists are read,

@@ -22,7 +22,7 @@ using IMongoQuery = MongoDB.Driver.IMongoQuery;
 
 namespace _torveRen.Data.Proxies.Device
 {
-    public class DeviceMetricTelemetryProxy : MongoBase<Common.Domain.DeviceMetricTelemetry, Framework.Context.MongoSecondary>, IDeviceMetricTelemetry
+    public partial class DeviceMetricTelemetryProxy : MongoBase<Common.Domain.DeviceMetricTelemetry, Framework.Context.MongoSecondary>, IDeviceMetricTelemetry
     {
         /// <summary>
         /// Reads one device's records with DateTime inside the interval, both ends inclusive. With

@@ -10,7 +10,7 @@ using MongoDB.Driver.Builders;
 
 namespace _torveRen.Data.Proxies.Device
 {
-    public class DeviceMetricTelemetryProxy : MongoBase<DeviceMetricTelemetry, MongoSecondary>, IDeviceMetricTelemetry
+    public partial class DeviceMetricTelemetryProxy : MongoBase<DeviceMetricTelemetry, MongoSecondary>, IDeviceMetricTelemetry
     {
         public List<DeviceMetricTelemetry> GetAll(string deviceId, Interval interval)
         {

@@ -16,7 +16,7 @@ using System.Linq;
 
 namespace _torveRen.Data.Proxies.Device
 {
-    public class DeviceMetricTelemetryProxy : MongoBase<DeviceMetricTelemetry, MongoSecondary>, IDeviceMetricTelemetry
+    public partial class DeviceMetricTelemetryProxy : MongoBase<DeviceMetricTelemetry, MongoSecondary>, IDeviceMetricTelemetry
     {
         /// <summary>
         /// Reads every telemetry record for the device, area and interval and combines them into

@@ -10,10 +10,10 @@ using System.Linq.Expressions;
 
 namespace _torveRen.Data.Proxies.Device
 {
-    public class DeviceMetricTelemetryProxy : MongoBase<DeviceMetricTelemetry, MongoSecondary>, IDeviceMetricTelemetry
+    public partial class DeviceMetricTelemetryProxy : MongoBase<DeviceMetricTelemetry, MongoSecondary>, IDeviceMetricTelemetry
     {
         #region Queries
-        public List<DeviceMetricTelemetry> GetAll(ObjectId deviceId, Utilities.Interval interval, List<Expression<Func<DeviceMetricTelemetry, object>>> telemetriesFields = null, List<Expression<Func<DeviceMetricTelemetryParameter, object>>> parametersFields = null)
+        public List<DeviceMetricTelemetry> GetAll(ObjectId deviceId, Common.Utilities.Interval interval, List<Expression<Func<DeviceMetricTelemetry, object>>> telemetriesFields = null, List<Expression<Func<DeviceMetricTelemetryParameter, object>>> parametersFields = null)
         {
             List<string> fields = [];
 
@@ -51,7 +51,7 @@ namespace _torveRen.Data.Proxies.Device
         /// Returns records inside the inclusive window, preceded by the nearest one at or before
         /// Start. The record exactly at Start can appear twice.
         /// </summary>
-        public List<DeviceMetricTelemetry> GetAllIn(ObjectId deviceId, Utilities.Interval interval)
+        public List<DeviceMetricTelemetry> GetAllIn(ObjectId deviceId, Common.Utilities.Interval interval)
         {
             var telemetries = new List<DeviceMetricTelemetry>();
 
@@ -104,7 +104,7 @@ namespace _torveRen.Data.Proxies.Device
         /// Returns one de-duplicated, time-ordered value list for the window. Durations are trimmed
         /// to fit between Start and End.
         /// </summary>
-        public List<DeviceMetricTelemetryParameter> GetAllParametersIn(ObjectId deviceId, Utilities.Interval interval, List<Expression<Func<DeviceMetricTelemetryParameter, object>>> parametersFields = null)
+        public List<DeviceMetricTelemetryParameter> GetAllParametersIn(ObjectId deviceId, Common.Utilities.Interval interval, List<Expression<Func<DeviceMetricTelemetryParameter, object>>> parametersFields = null)
         {
             List<Expression<Func<DeviceMetricTelemetry, object>>> telemetryFields =
                 [

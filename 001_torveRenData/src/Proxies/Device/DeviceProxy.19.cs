@@ -11,10 +11,8 @@ using _torveRen.Common.Text;
 using MongoDB.Bson;
 using static _torveRen.Common.Enumerator.Telemetry;
 using Newtonsoft.Json;
-using FirebaseAdmin.Auth;
 using _torveRen.Common;
 using MongoDB.Driver.Linq;
-using FirebaseAdmin.Messaging;
 using MongoDB.Driver.Core.Operations;
 
 namespace _torveRen.Data.Proxies.Device

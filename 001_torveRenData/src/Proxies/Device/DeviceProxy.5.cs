@@ -8,7 +8,6 @@ using _torveRen.Data.Proxies.User;
 using MongoDB.Driver;
 using System.Transactions;
 using _torveRen.Common.Text;
-using static _torveRen.Common.Constants.ConstantsExpression;
 
 namespace _torveRen.Data.Proxies.Device
 {

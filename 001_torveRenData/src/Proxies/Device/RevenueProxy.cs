@@ -5,11 +5,9 @@ using _torveRen.Data.Framework.Context;
 using _torveRen.Data.Framework.Criteria;
 using _torveRen.Data.Interfaces.Device;
 using _torveRen.Common.Enumerator;
-using static _torveRen.Data.Tools.TemplateGeneratorDao;
 using _torveRen.Common.Utilities;
 using MongoDB.Bson;
 using MongoDB.Driver;
-using static _torveRen.Data.Tools.MongoExtensions;
 
 namespace _torveRen.Data.Proxies.Device
 {

@@ -4,7 +4,6 @@ using _torveRen.Data.Framework.Criteria;
 using _torveRen.Data.Interfaces.Device;
 using MongoDB.Bson;
 using MongoDB.Driver;
-using Rsft.Net.DomainParser.Core.Interfaces;
 using System.Text.RegularExpressions;
 
 namespace _torveRen.Data.Proxies.Device

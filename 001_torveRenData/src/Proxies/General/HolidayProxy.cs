@@ -9,9 +9,6 @@ using System;
 using System.Collections.Generic;
 using System.Data;
 using System.Linq;
-using DBModel = _torveRen.Data.Framework.Models;
-using EnumType = _torveRen.Data.Framework.Constants.EnumType;
-using Fields = _torveRen.Data.Framework.Constants.Fields;
 
 namespace _torveRen.Data.Proxies.General
 {

@@ -10,7 +10,6 @@ using MongoDB.Driver.Linq;
 using MongoDB.Driver;
 using Newtonsoft.Json.Converters;
 using Newtonsoft.Json;
-using Rsft.Net.DomainParser.Core;
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.Linq;

@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 
 using _torveRen.Common.Domain;
+using TimeZone = _torveRen.Common.Domain.TimeZone;
 using _torveRen.Data.Framework.Context;
 using _torveRen.Data.Interfaces.General;
 using MongoDB.Bson;

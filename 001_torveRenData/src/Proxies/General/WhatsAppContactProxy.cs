@@ -26,7 +26,7 @@ namespace _torveRen.Data.Proxies.General
         /// daily periodicity and Internal type. ReceiveReportToday mirrors receiveReportMessages so
         /// a subscriber is eligible for today's report at once.
         /// </summary>
-        public void SavePreRegistration(User user, string companyLabel, bool receiveReportMessages, bool receiveMaintenanceMessages, bool receiveAlertsMessages, string actionId)
+        public void SavePreRegistration(Common.Domain.User user, string companyLabel, bool receiveReportMessages, bool receiveMaintenanceMessages, bool receiveAlertsMessages, string actionId)
         {
             // The contact starts with a single phone number taken from the user's telephone, which
             // also becomes the last communicated number.

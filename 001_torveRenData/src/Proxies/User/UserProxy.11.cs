@@ -11,7 +11,7 @@ using System.Threading.Tasks;
 
 namespace _torveRen.Data.Proxies.User
 {
-    public class UserProxy : MongoBaseNew<Common.Domain.User>, IUser
+    public partial class UserProxy : MongoBaseNew<Common.Domain.User>, IUser
     {
         /// <summary>
         /// NAO VALIDA, PODE RECEBER NULO QUE NAO ATUALIZA, APENAS 100% VALIDADO PELA CONTROLLER

@@ -1,7 +1,5 @@
-using LazyCache;
 using MongoDB.Bson;
 using MongoDB.Driver;
-using Org.BouncyCastle.Bcpg;
 using System;
 using System.Collections.Generic;
 using _torveRen.Common.Domain;
@@ -12,7 +10,6 @@ using _torveRen.Data.Interfaces.User;
 using System.Linq;
 using System.Threading.Tasks;
 using _torveRen.Data.Framework.Criteria;
-using DocumentFormat.OpenXml.Wordprocessing;
 
 namespace _torveRen.Data.Proxies.User
 {

@@ -7,7 +7,6 @@ using MongoDB.Bson;
 using System;
 using System.Collections.Generic;
 using System.Threading.Tasks;
-using R = _torveRen.Resources.Messages.Shared.Shared;
 
 namespace _torveRen.Data.Proxies.User
 {

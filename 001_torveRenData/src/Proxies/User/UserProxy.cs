@@ -15,7 +15,7 @@ using System.Threading.Tasks;
 
 namespace _torveRen.Data.Proxies.User
 {
-    public class UserProxy : MongoBaseNew<_torveRen.Common.Domain.User>, IUser
+    public partial class UserProxy : MongoBaseNew<_torveRen.Common.Domain.User>, IUser
     {
         public UserProxy() : base(true, false, true, true, false)
         {
