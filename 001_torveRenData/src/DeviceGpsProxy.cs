@@ -70,8 +70,8 @@ namespace _torveRen.Data .Proxies.Device
                                     ID = x.ID.ToString(),
                                     TransmissionReason = x.DeviceComm?.TransmissionReason ?? 0,
                                     ID_Device = x.ID_Device.ToString(),
-                                    Blocker = x.DeviceOutput?.Blocker ?? EnumEventType.UnInitilized.ToInt(),
-                                    Buzzer = x.DeviceOutput?.Buzzer ?? EnumEventType.UnInitilized.ToInt(),
+                                    Blocker = x.DeviceOutput?.Blocker ?? EnumEventType.NONE.ToInt(),
+                                    Buzzer = x.DeviceOutput?.Buzzer ?? EnumEventType.NONE.ToInt(),
                                     Speed = x.Speed,
                                     SpeedExceed = x.DeviceEvent?.SpeedExceed == true,
                                     NormalSpeedReturn = x.DeviceEvent?.NormalSpeedReturn == true,
@@ -86,12 +86,12 @@ namespace _torveRen.Data .Proxies.Device
                                     IsMoving = x.IsMoving,
                                     IsOperating = x.IsWorking == true,
                                     Rpm = x.DeviceLinearInput?.Rpm ?? 0,
-                                    Edn2 = x.DeviceInput?.Edn2 == EnumEventType.Enable.ToInt(),
-                                    Edn3 = x.DeviceInput?.Edn3 == EnumEventType.Enable.ToInt(),
-                                    Edn4 = x.DeviceInput?.Edn4 == EnumEventType.Enable.ToInt(),
+                                    Edn2 = x.DeviceInput?.Edn2 == EnumEventType.ON.ToInt(),
+                                    Edn3 = x.DeviceInput?.Edn3 == EnumEventType.ON.ToInt(),
+                                    Edn4 = x.DeviceInput?.Edn4 == EnumEventType.ON.ToInt(),
                                     IButton = x.DeviceComm != null ? x.DeviceComm.IButton : string.Empty,
                                     CreationTime = x.CreationTime,
-                                    Ignition = x.DeviceInput?.Ignition ?? EnumEventType.UnInitilized.ToInt(),
+                                    Ignition = x.DeviceInput?.Ignition ?? EnumEventType.NONE.ToInt(),
                                     Latitude = x.Latitude,
                                     Longitude = x.Longitude,
                                     NorthAngle = x.NorthAngle,
@@ -133,13 +133,13 @@ namespace _torveRen.Data .Proxies.Device
                 case 2:
                     // The input flag is compared against the Enable integer, the same value the
                     // mapping below uses to set Edn2, Edn3 and Edn4 to true.
-                    _andConditions.Add(Query.EQ(PropertyName((DeviceGps x) => x.DeviceInput.Edn2), EnumEventType.Enable.ToInt()));
+                    _andConditions.Add(Query.EQ(PropertyName((DeviceGps x) => x.DeviceInput.Edn2), EnumEventType.ON.ToInt()));
                     break;
                 case 3:
-                    _andConditions.Add(Query.EQ(PropertyName((DeviceGps x) => x.DeviceInput.Edn3), EnumEventType.Enable.ToInt()));
+                    _andConditions.Add(Query.EQ(PropertyName((DeviceGps x) => x.DeviceInput.Edn3), EnumEventType.ON.ToInt()));
                     break;
                 case 4:
-                    _andConditions.Add(Query.EQ(PropertyName((DeviceGps x) => x.DeviceInput.Edn4), EnumEventType.Enable.ToInt()));
+                    _andConditions.Add(Query.EQ(PropertyName((DeviceGps x) => x.DeviceInput.Edn4), EnumEventType.ON.ToInt()));
                     break;
                 default:
                     break;
@@ -166,8 +166,8 @@ namespace _torveRen.Data .Proxies.Device
                                     ID = x.ID.ToString(),
                                     TransmissionReason = x.DeviceComm?.TransmissionReason ?? 0,
                                     ID_Device = x.ID_Device.ToString(),
-                                    Blocker = x.DeviceOutput?.Blocker ?? EnumEventType.UnInitilized.ToInt(),
-                                    Buzzer = x.DeviceOutput?.Buzzer ?? EnumEventType.UnInitilized.ToInt(),
+                                    Blocker = x.DeviceOutput?.Blocker ?? EnumEventType.NONE.ToInt(),
+                                    Buzzer = x.DeviceOutput?.Buzzer ?? EnumEventType.NONE.ToInt(),
                                     Speed = x.Speed,
                                     SpeedExceed = x.DeviceEvent?.SpeedExceed == true,
                                     NormalSpeedReturn = x.DeviceEvent?.NormalSpeedReturn == true,
@@ -178,13 +178,13 @@ namespace _torveRen.Data .Proxies.Device
                                     IsMobile = x.IsMobile,
                                     IsMoving = x.IsMoving,
                                     Rpm = x.DeviceLinearInput?.Rpm ?? 0,
-                                    Edn2 = x.DeviceInput?.Edn2 == EnumEventType.Enable.ToInt(),
-                                    Edn3 = x.DeviceInput?.Edn3 == EnumEventType.Enable.ToInt(),
-                                    Edn4 = x.DeviceInput?.Edn4 == EnumEventType.Enable.ToInt(),
+                                    Edn2 = x.DeviceInput?.Edn2 == EnumEventType.ON.ToInt(),
+                                    Edn3 = x.DeviceInput?.Edn3 == EnumEventType.ON.ToInt(),
+                                    Edn4 = x.DeviceInput?.Edn4 == EnumEventType.ON.ToInt(),
                                     IButton = x.DeviceComm != null ? x.DeviceComm.IButton : string.Empty,
                                     Odometer = x.DeviceLinearInput?.Odometer,
                                     CreationTime = x.CreationTime,
-                                    Ignition = x.DeviceInput?.Ignition ?? EnumEventType.UnInitilized.ToInt(),
+                                    Ignition = x.DeviceInput?.Ignition ?? EnumEventType.NONE.ToInt(),
                                     Latitude = x.Latitude,
                                     Longitude = x.Longitude,
                                     NorthAngle = x.NorthAngle,
@@ -210,7 +210,7 @@ namespace _torveRen.Data .Proxies.Device
             // As in the method above, a malformed deviceId throws during Parse, before any query
             // is sent.
             _andConditions.Add(Query.EQ(PropertyName((DeviceGps x) => x.ID_Device), ObjectId.Parse(deviceId)));
-            _andConditions.Add(Query.EQ(PropertyName((DeviceGps x) => x.DeviceInput.Ignition), EnumEventType.UnInitilized.ToInt()));
+            _andConditions.Add(Query.EQ(PropertyName((DeviceGps x) => x.DeviceInput.Ignition), EnumEventType.NONE.ToInt()));
             // The window is inclusive at both ends, just as in the other two methods.
             _andConditions.Add(Query.GTE(PropertyName((DeviceGps x) => x.CreationTime), BsonValue.Create(interval.Start)));
             _andConditions.Add(Query.LTE(PropertyName((DeviceGps x) => x.CreationTime), BsonValue.Create(interval.End)));
@@ -236,8 +236,8 @@ namespace _torveRen.Data .Proxies.Device
                                     ID = x.ID.ToString(),
                                     TransmissionReason = x.DeviceComm?.TransmissionReason ?? 0,
                                     ID_Device = x.ID_Device.ToString(),
-                                    Blocker = x.DeviceOutput?.Blocker ?? EnumEventType.UnInitilized.ToInt(),
-                                    Buzzer = x.DeviceOutput?.Buzzer ?? EnumEventType.UnInitilized.ToInt(),
+                                    Blocker = x.DeviceOutput?.Blocker ?? EnumEventType.NONE.ToInt(),
+                                    Buzzer = x.DeviceOutput?.Buzzer ?? EnumEventType.NONE.ToInt(),
                                     Speed = x.Speed,
                                     SpeedExceed = x.DeviceEvent?.SpeedExceed == true,
                                     NormalSpeedReturn = x.DeviceEvent?.NormalSpeedReturn == true,
@@ -248,13 +248,13 @@ namespace _torveRen.Data .Proxies.Device
                                     IsMobile = x.IsMobile,
                                     IsMoving = x.IsMoving,
                                     Rpm = x.DeviceLinearInput?.Rpm ?? 0,
-                                    Edn2 = x.DeviceInput?.Edn2 == EnumEventType.Enable.ToInt(),
-                                    Edn3 = x.DeviceInput?.Edn3 == EnumEventType.Enable.ToInt(),
-                                    Edn4 = x.DeviceInput?.Edn4 == EnumEventType.Enable.ToInt(),
+                                    Edn2 = x.DeviceInput?.Edn2 == EnumEventType.ON.ToInt(),
+                                    Edn3 = x.DeviceInput?.Edn3 == EnumEventType.ON.ToInt(),
+                                    Edn4 = x.DeviceInput?.Edn4 == EnumEventType.ON.ToInt(),
                                     IButton = x.DeviceComm != null ? x.DeviceComm.IButton : string.Empty,
                                     Odometer = x.DeviceLinearInput?.Odometer,
                                     CreationTime = x.CreationTime,
-                                    Ignition = x.DeviceInput?.Ignition ?? EnumEventType.UnInitilized.ToInt(),
+                                    Ignition = x.DeviceInput?.Ignition ?? EnumEventType.NONE.ToInt(),
                                     Latitude = x.Latitude,
                                     Longitude = x.Longitude,
                                     NorthAngle = x.NorthAngle,

@@ -86,6 +86,16 @@ public class MachineAlert
     public bool? IsInvalid { get; set; }
 
     [BsonIgnoreIfNull]
+    public bool? IsWebAppOnly { get; set; }
+
+    [BsonIgnoreIfNull]
+    public ObjectId? ReadByUserId { get; set; }
+
+    [BsonIgnoreIfNull]
+    [BsonDateTimeOptions(Kind = DateTimeKind.Utc)]
+    public DateTime? ReadDateTime { get; set; }
+
+    [BsonIgnoreIfNull]
     public string CustomAlertReason { get; set; }
 
     [BsonIgnoreIfNull]

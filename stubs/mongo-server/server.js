@@ -156,7 +156,20 @@ async function streamMore(c, cmd, id) {
 function modify(c, db, name, q, u, o) {
   const repl = !Array.isArray(u) && !Object.keys(u).some((k) => k[0] === '$');
   const { $setOnInsert, ...ops } = repl || Array.isArray(u) ? {} : u;
-  const apply = (ds, cond, m) => { if (Array.isArray(m) || Object.keys(m).length) mingo.updateMany(ds, cond, m, { arrayFilters: o.arrayFilters }); return ds; };
+  const apply = (ds, cond, m) => {
+    if (!Array.isArray(m) && !Object.keys(m).length) return ds;
+    // MongoDB lets $set write _id when the value stays the same (a proxy setting every field): mingo does not.
+    if (m.$set && '_id' in m.$set && ds.every((d) => isEqual(d._id, m.$set._id))) { const { _id, ...set } = m.$set, { $set, ...rest } = m; m = Object.keys(set).length ? { ...rest, $set: set } : rest; if (!Object.keys(m).length) return ds; }
+    try { mingo.updateMany(ds, cond, m, { arrayFilters: o.arrayFilters }); }
+    catch (e) {
+      // mingo refuses several fields under one array path ("Terms.$.A" with "Terms.$.B"), which MongoDB
+      // allows: apply such an update one field at a time.
+      if (Array.isArray(m) || !/would create a conflict/.test(e.message)) throw e;
+      for (const [op, fields] of Object.entries(m))
+        for (const [k, v] of Object.entries(fields)) mingo.updateMany(ds, cond, { [op]: { [k]: v } }, { arrayFilters: o.arrayFilters });
+    }
+    return ds;
+  };
   let hits = query(c.docs, q, o.sort);
   if (!o.multi) hits = hits.slice(0, 1);
   const r = { n: hits.length, nModified: 0, before: hits[0], after: hits[0] };

@@ -328,29 +328,29 @@ namespace _torveRen.Data.Caching
                 {
                     switch (manufacturer)
                     {
-                        case EnumManufacturer.BelbeVik:
+                        case EnumManufacturer.BELBEVIK:
                             productId = (int)EnumProductIdBelbeVik.BlueBox_3g_ble;
                             break;
-                        case EnumManufacturer.Xirgo:
+                        case EnumManufacturer.XIRGO:
                             productId = (int)EnumProductIdXirgo.TTU7000PlusGlobal_BLE;
                             break;
-                        case EnumManufacturer.GalileoSky:
+                        case EnumManufacturer.GALILEO:
                             productId = (int)EnumProductIdGalileoSky.GalileoSky;
                             break;
-                        case EnumManufacturer.GlobalStar:
-                            productId = (int)EnumProductIdGlobalStar.Default;
+                        case EnumManufacturer.GLOBALSTAR:
+                            productId = (int)EnumProductIdGlobalStar.SPOT_TRACE;
                             break;
                         default:
                             break;
                     }
                 }
 
-                // An unknown serial is registered as a new device with status New. It is not
+                // An unknown serial is registered as a new device with status STOCK. It is not
                 // cached here; the next lookup by serial loads it.
                 device = new DeviceProxy().Add(
                     "588f2e77ba57d02cc837589e", manufacturer, productId, serialNumber,
                     null, null, string.Empty,
-                    EnumDeviceStatus.New, "", "", "", "", null
+                    EnumDeviceStatus.STOCK, "", "", "", "", null
                 );
             }
             else
@@ -457,9 +457,9 @@ namespace _torveRen.Data.Caching
             var devices = new List<Common.Domain.Device>();
             var user = await UserCache.Get(userId);
             var master = await UserCache.Get(masterId);
-            var isUserMaster = user.Privileges == EnumPrivilege.Master;
+            var isUserMaster = user.Privileges == EnumPrivilege.USER;
             // This flag comes from the master account's privilege, not the acting user's.
-            var isManufacturerSubUser = master.Privileges == EnumPrivilege.Master;
+            var isManufacturerSubUser = master.Privileges == EnumPrivilege.USER;
 
             // Positional flags in order: excludeReplicated false, doIncludeReadOnly true,
             // doIncludeNoDevice false, doIncludeDeleted false, doIncludeImplements false,
@@ -502,8 +502,8 @@ namespace _torveRen.Data.Caching
             var devices = new List<Common.Domain.Device>();
             var user = await UserCache.Get(userId);
             var master = await UserCache.Get(masterId);
-            var privilege = user.Privileges == EnumPrivilege.Master;
-            var masterPrivilege = master.Privileges == EnumPrivilege.Master;
+            var privilege = user.Privileges == EnumPrivilege.USER;
+            var masterPrivilege = master.Privileges == EnumPrivilege.USER;
 
             var groups = await GetAllWithGroups(
                 companyId,
@@ -593,8 +593,8 @@ namespace _torveRen.Data.Caching
             // applies its own flags to a fresh copy.
             if (devicesGroups == null)
             {
-                var canCrossCompanyReplication = user.Privileges == EnumPrivilege.Administrator ||
-                                                 user.Privileges == EnumPrivilege.Manufacturer;
+                var canCrossCompanyReplication = user.Privileges == EnumPrivilege.ADMINISTRATOR ||
+                                                 user.Privileges == EnumPrivilege.MANUFACTURER;
 
                 devicesGroups = new DeviceProxy().GetAllWithGroups(
                     companyId,
@@ -641,11 +641,11 @@ namespace _torveRen.Data.Caching
                 if (doIncludeReadOnly)
                 {
                     group.DevicesList?.RemoveAll(x => (!x.ReadOnly.HasValue || !x.ReadOnly.GetValueOrDefault()) &&
-                                                      x.Status == EnumDeviceStatus.Deleted.ToInt());
+                                                      x.Status == EnumDeviceStatus.DELETED.ToInt());
                 }
                 else if (!doIncludeDeleted)
                 {
-                    group.DevicesList?.RemoveAll(x => x.Status == EnumDeviceStatus.Deleted.ToInt());
+                    group.DevicesList?.RemoveAll(x => x.Status == EnumDeviceStatus.DELETED.ToInt());
                 }
 
                 // No-device entries are kept only when doIncludeNoDevice is set and either
@@ -659,12 +659,12 @@ namespace _torveRen.Data.Caching
                 {
                     if (doIncludeImplements)
                     {
-                        group.DevicesList?.RemoveAll(x => x.Status == EnumDeviceStatus.NoDevice.ToInt() &&
+                        group.DevicesList?.RemoveAll(x => x.Status == EnumDeviceStatus.NO_DEVICE.ToInt() &&
                                                           !x.ItsImplement());
                     }
                     else
                     {
-                        group.DevicesList?.RemoveAll(x => x.Status == EnumDeviceStatus.NoDevice.ToInt());
+                        group.DevicesList?.RemoveAll(x => x.Status == EnumDeviceStatus.NO_DEVICE.ToInt());
                     }
                 }
             }
@@ -723,8 +723,8 @@ namespace _torveRen.Data.Caching
             if (user == null)
                 return new List<DeviceGroup>();
 
-            var canCrossCompanyReplication = user.Privileges == EnumPrivilege.Administrator ||
-                                             user.Privileges == EnumPrivilege.Manufacturer;
+            var canCrossCompanyReplication = user.Privileges == EnumPrivilege.ADMINISTRATOR ||
+                                             user.Privileges == EnumPrivilege.MANUFACTURER;
 
             var scopeCompanyId = ObjectId.Empty;
             if (isCompanyWideScope)
@@ -878,9 +878,9 @@ namespace _torveRen.Data.Caching
                     group.DevicesList = (group.DevicesList ?? new List<Common.Domain.Device>())
                         .Where(device => device != null &&
                                          device.CompanyId == scopeCompanyId &&
-                                         (device.Status == EnumDeviceStatus.Device.ToInt() ||
-                                          device.Status == EnumDeviceStatus.NoDevice.ToInt() ||
-                                          device.Status == EnumDeviceStatus.Deleted.ToInt()) &&
+                                         (device.Status == EnumDeviceStatus.ACTIVE.ToInt() ||
+                                          device.Status == EnumDeviceStatus.NO_DEVICE.ToInt() ||
+                                          device.Status == EnumDeviceStatus.DELETED.ToInt()) &&
                                          (selectedCompanyDevices == null ||
                                           selectedCompanyDevices.Contains(device.ID_String)))
                         .ToList();
@@ -937,18 +937,18 @@ namespace _torveRen.Data.Caching
                 {
                     group.DevicesList?.RemoveAll(x =>
                         (!x.ReadOnly.HasValue || !x.ReadOnly.GetValueOrDefault()) &&
-                        x.Status == EnumDeviceStatus.Deleted.ToInt());
+                        x.Status == EnumDeviceStatus.DELETED.ToInt());
                 }
                 else
                 {
-                    group.DevicesList?.RemoveAll(x => x.Status == EnumDeviceStatus.Deleted.ToInt());
+                    group.DevicesList?.RemoveAll(x => x.Status == EnumDeviceStatus.DELETED.ToInt());
                 }
 
                 // No-device entries survive only when the user has SaaS enabled and the caller
                 // asked for them.
                 if (user.SaaSSetting?.Enabled != true || !doIncludeNoDevice)
                 {
-                    group.DevicesList?.RemoveAll(x => x.Status == EnumDeviceStatus.NoDevice.ToInt());
+                    group.DevicesList?.RemoveAll(x => x.Status == EnumDeviceStatus.NO_DEVICE.ToInt());
                 }
             }
 
@@ -1064,7 +1064,7 @@ namespace _torveRen.Data.Caching
                 foreach (var deviceGroup in devicesGroups)
                 {
                     deviceGroup.DevicesList.RemoveAll(x =>
-                        x.Sensors == null || !x.Sensors.Contains(EnumSensorType.Temperature));
+                        x.Sensors == null || !x.Sensors.Contains(EnumSensorType.TEMPERATURE));
                 }
             }
 
@@ -1138,7 +1138,7 @@ namespace _torveRen.Data.Caching
                 {
                     // Keeps devices with at least one sensor other than temperature.
                     deviceGroup.DevicesList.RemoveAll(x =>
-                        x.Sensors == null || !x.Sensors.Where(a => a != EnumSensorType.Temperature).Any());
+                        x.Sensors == null || !x.Sensors.Where(a => a != EnumSensorType.TEMPERATURE).Any());
                 }
             }
 
@@ -1211,8 +1211,8 @@ namespace _torveRen.Data.Caching
             {
                 // Only status Device feeds the feature flags. No-device entries only set
                 // DoHaveAnyNoDevice.
-                var items = deviceGroup.DevicesList.Where(x => x.Status == EnumDeviceStatus.Device.ToInt()).ToList();
-                var itemsNoDevices = deviceGroup.DevicesList.Where(x => x.Status == EnumDeviceStatus.NoDevice.ToInt())
+                var items = deviceGroup.DevicesList.Where(x => x.Status == EnumDeviceStatus.ACTIVE.ToInt()).ToList();
+                var itemsNoDevices = deviceGroup.DevicesList.Where(x => x.Status == EnumDeviceStatus.NO_DEVICE.ToInt())
                     .ToList();
 
                 if (items.Any())
@@ -1263,35 +1263,35 @@ namespace _torveRen.Data.Caching
                 }
 
                 if (devices.Any(x =>
-                        x.TelemetryInformation.Contains(Common.Enumerator.Telemetry.Information.CanFuelConsumption)))
+                        x.TelemetryInformation.Contains(Common.Enumerator.Telemetry.Information.EngineTotalFuelUsed)))
                 {
                     accessory.DoHaveCanFuelConsumption = devices.Any(x =>
                         x.TelemetryInformation.Contains(Common.Enumerator.Telemetry.Information
-                            .CanFuelConsumption));
+                            .EngineTotalFuelUsed));
                 }
 
                 if (devices.Any(x =>
                         x.TelemetryInformation.Contains(Common.Enumerator.Telemetry
-                            .Information.CanTotalWorkingHour) ||
+                            .Information.ImplementHourmeter) ||
                         x.TelemetryInformation.Contains(Common.Enumerator.Telemetry
-                            .Information.CanExtractorRotationRPM) ||
+                            .Information.PrimeExaustRpm) ||
                         x.TelemetryInformation.Contains(Common.Enumerator.Telemetry
-                            .Information.CanCutPressure) ||
+                            .Information.CuttingPressure) ||
                         x.TelemetryInformation.Contains(Common.Enumerator.Telemetry
-                            .Information.CanSprayPressure) ||
+                            .Information.ApplicationPressure) ||
                         x.TelemetryInformation.Contains(Common.Enumerator.Telemetry
-                            .Information.CanThrottlePercentage)
+                            .Information.GasPedalPosition)
                     ))
                 {
                     accessory.DoHaveCanProductivity = true;
 
                     accessory.DoHaveCanProductivityWorkingHour = devices.Any(x =>
                         x.TelemetryInformation.Contains(Common.Enumerator.Telemetry
-                            .Information.CanTotalWorkingHour));
+                            .Information.ImplementHourmeter));
 
                     accessory.DoHaveCanProductivityExtractorRpm = devices.Any(x =>
                         x.TelemetryInformation.Contains(Common.Enumerator.Telemetry
-                            .Information.CanExtractorRotationRPM));
+                            .Information.PrimeExaustRpm));
 
 
                     // The cut pressure flag is set by either CanCutPressure or CanSprayPressure.
@@ -1299,27 +1299,27 @@ namespace _torveRen.Data.Caching
                     accessory.DoHaveCanProductivityCutPressure = devices.Any(x =>
                                                                      x.TelemetryInformation.Contains(Common.Enumerator
                                                                          .Telemetry
-                                                                         .Information.CanCutPressure)) ||
+                                                                         .Information.CuttingPressure)) ||
                                                                  devices.Any(x =>
                                                                      x.TelemetryInformation.Contains(Common.Enumerator
                                                                          .Telemetry
-                                                                         .Information.CanSprayPressure));
+                                                                         .Information.ApplicationPressure));
 
 
                     accessory.DoHaveCanProductivitySprayPressure = devices.Any(x =>
                         x.TelemetryInformation.Contains(Common.Enumerator.Telemetry
-                            .Information.CanThrottlePercentage));
+                            .Information.GasPedalPosition));
                 }
 
                 if (devices.Any(x =>
                         x.TelemetryInformation.Contains(Common.Enumerator.Telemetry
-                            .Information.CanTurboPressure) ||
+                            .Information.EngineTurboPressure) ||
                         x.TelemetryInformation.Contains(Common.Enumerator.Telemetry
-                            .Information.CanControlTemperature) ||
+                            .Information.EngineCoolantTemperature) ||
                         x.TelemetryInformation.Contains(Common.Enumerator.Telemetry
-                            .Information.CanOilPressure) ||
+                            .Information.EngineOilPressure) ||
                         x.TelemetryInformation.Contains(Common.Enumerator.Telemetry
-                            .Information.CanExtractorRpm) ||
+                            .Information.PrimeExaustRpm) ||
                         x.TelemetryInformation.Contains(Common.Enumerator.Telemetry.Information.Rpm)
                     ))
                 {
@@ -1327,18 +1327,18 @@ namespace _torveRen.Data.Caching
 
                     accessory.DoHaveCanOperationalRadiatorTemperature = devices.Any(x =>
                         x.TelemetryInformation.Contains(Common.Enumerator.Telemetry
-                            .Information.CanControlTemperature));
+                            .Information.EngineCoolantTemperature));
 
                     // This flag is set by either CanOilPressure or CanExtractorRpm.
                     accessory.DoHaveCanOperationalOilPressureTemperature = devices.Any(x =>
                                                                                x.TelemetryInformation.Contains(
                                                                                    Common.Enumerator.Telemetry
-                                                                                       .Information.CanOilPressure)) ||
+                                                                                       .Information.EngineOilPressure)) ||
                                                                            devices.Any(x =>
                                                                                x.TelemetryInformation.Contains(
                                                                                    Common.Enumerator.Telemetry
                                                                                        .Information
-                                                                                       .CanExtractorRpm));
+                                                                                       .PrimeExaustRpm));
 
 
                     // This flag is set by CanTurboPressure or Rpm. Rpm alone also sets DoHaveRpm
@@ -1346,7 +1346,7 @@ namespace _torveRen.Data.Caching
                     accessory.DoHaveCanOperationalSpeedRpm = devices.Any(x =>
                                                                  x.TelemetryInformation.Contains(Common.Enumerator
                                                                      .Telemetry
-                                                                     .Information.CanTurboPressure)) ||
+                                                                     .Information.EngineTurboPressure)) ||
                                                              devices.Any(x =>
                                                                  x.TelemetryInformation.Contains(Common.Enumerator
                                                                      .Telemetry

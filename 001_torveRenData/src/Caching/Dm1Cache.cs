@@ -28,7 +28,7 @@ namespace _torveRen.Data.Caching
                     last = d ?? CreateNewDm1Doc(dm1);
 
                     if (d != null)
-                        await CacheBase<DeviceErrorCodeDm1>.PutAsync(EnumCacheType.DeviceErrorCodeDm1, key, d, expire: 43200);
+                        await CacheBase<DeviceErrorCodeDm1>.PutAsync(EnumCacheType.DeviceErrorCodeDm1, key, d, minutesToExpire: 43200);
                 }
 
                 // A report whose occurrence is not above the last seen one is a repeat and leaves
@@ -36,7 +36,7 @@ namespace _torveRen.Data.Caching
                 if (dm1.Occurrence <= last.Occurrence)
                     return true;
 
-                await CacheBase<DeviceErrorCodeDm1>.PutAsync(EnumCacheType.DeviceErrorCodeDm1, key, dm1, expire: 43200);
+                await CacheBase<DeviceErrorCodeDm1>.PutAsync(EnumCacheType.DeviceErrorCodeDm1, key, dm1, minutesToExpire: 43200);
                 return false;
             }
             catch (Exception ex)

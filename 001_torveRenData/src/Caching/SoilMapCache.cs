@@ -40,7 +40,7 @@ namespace _torveRen.Data.Caching;
             try
             {
                 if (stream != null && stream.Length > 0)
-                    await CacheBase<Stream>.PutAsync(EnumCacheType.SoilMap, key, stream, expire: (int)TimeSpan.FromDays(7).TotalMinutes);
+                    await CacheBase<Stream>.PutAsync(EnumCacheType.SoilMap, key, stream, minutesToExpire: (int)TimeSpan.FromDays(7).TotalMinutes);
             }
             catch (Exception e)
             {

@@ -27,7 +27,7 @@ namespace _torveRen.Data.Helpers
                 Creator = creator,
                 Ownership = owner,
                 Duration = duration,
-                Status = EnumTcuLicensingStatus.Pending,
+                Status = EnumTcuLicensingStatus.QUEUED,
                 IsRenovation = true,
                 IsPoc = device.IsPoc
             }).ToList();

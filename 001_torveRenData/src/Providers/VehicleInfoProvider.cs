@@ -16,6 +16,13 @@ namespace _torveRen.Data.Providers
         /// </summary>
         private static readonly ConditionalWeakTable<Device, Lazy<Task<VehicleInfo>>> _cacheInMemory = new ConditionalWeakTable<Device, Lazy<Task<VehicleInfo>>>();
 
+        /// <summary>
+        /// Registered as the devices' vehicle-info provider when the data layer is loaded, so every
+        /// host of it has one before a device asks.
+        /// </summary>
+        [ModuleInitializer]
+        internal static void Register() => DeviceVehicleInfoExtensions.RegistreProvider(new VehicleInfoProvider());
+
         public async Task<VehicleInfo> GetVehicleInfoAsync(Device device)
         {
             if (device == null)

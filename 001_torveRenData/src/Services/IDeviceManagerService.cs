@@ -14,6 +14,6 @@ namespace _torveRen.Data.Services
         /// </summary>
         void AssignToUserAndSetAutoReplication(string userId, string deviceId, string updateUserId, string updateUserName, out List<string> usersChanged);
 
-        void CreateKuhnSignalPrivilege(string ownerId, Device device);
+        void CreateRendavioSignalPrivilege(string ownerId, Device device);
     }
 }

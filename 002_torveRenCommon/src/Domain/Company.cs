@@ -203,6 +203,12 @@ namespace _torveRen.Common.Domain
         [Description("Configurações de alerta padrão")]
         public Dictionary<string, DefaultAlert> DefaultAlerts { get; set; }
 
+        /// <summary>
+        /// Company-wide alert limits, keyed by the alert type code.
+        /// </summary>
+        [BsonIgnoreIfNull]
+        public Dictionary<string, MaxAndMinAlertsValue> AlertsValue { get; set; }
+
         #endregion
 
         #region License

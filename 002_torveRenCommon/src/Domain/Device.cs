@@ -777,6 +777,17 @@ namespace _torveRen.Common.Domain
 
         [BsonIgnore] public bool IsNonShared { get; set; }
 
+        /// <summary>
+        /// Not stored: set by SetVehicleInfo or LoadVehicleInfoAsync, null until then.
+        /// </summary>
+        [BsonIgnore] public VehicleInfo VehicleInfo { get; private set; }
+
+        [BsonIgnore] public string VehicleBrand => VehicleInfo?.Brand;
+
+        [BsonIgnore] public string VehicleModel => VehicleInfo?.Model;
+
+        public void SetVehicleInfo(VehicleInfo vehicleInfo) => VehicleInfo = vehicleInfo;
+
         [BsonIgnore] public string GroupId { get; set; }
 
         [BsonIgnore] public string GroupName { get; set; }
@@ -2203,6 +2214,13 @@ namespace _torveRen.Common.Domain
         {
             public string NomeGrupo { get; set; }
             public List<DevicesBySubtype> Subtipos { get; set; }
+            public List<DevicesByVehicleType> Tipos { get; set; }
+        }
+
+        public class DevicesByVehicleType
+        {
+            public string Tipo { get; set; }
+            public List<Device> Devices { get; set; }
         }
 
         public class DevicesBySubtype

@@ -16,5 +16,8 @@ namespace _torveRen.Common.Domain
 
         [BsonIgnoreIfNull]
         public DeviceAreaTypeStatus AreaTypeStatus { get; set; }
+
+        [BsonIgnoreIfNull]
+        public string Observation { get; set; }
     }
 }

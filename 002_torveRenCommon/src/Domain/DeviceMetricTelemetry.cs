@@ -20,6 +20,22 @@ namespace _torveRen.Common.Domain
         [BsonId]
         public ObjectId Id { get; set; }
 
+        /// <summary>
+        /// Stored element names, for queries and projections written by name.
+        /// </summary>
+        public static class Fields
+        {
+            public const string DeviceId = nameof(DeviceMetricTelemetry.DeviceId), AreaId = nameof(DeviceMetricTelemetry.AreaId),
+                AreaName = nameof(DeviceMetricTelemetry.AreaName), DateTime = nameof(DeviceMetricTelemetry.DateTime),
+                SpeedWorking = nameof(DeviceMetricTelemetry.SpeedWorking), RpmWorking = nameof(DeviceMetricTelemetry.RpmWorking),
+                Odometer = nameof(DeviceMetricTelemetry.Odometer), FuelConsumption = nameof(DeviceMetricTelemetry.FuelConsumption),
+                HourmeterEngine = nameof(DeviceMetricTelemetry.HourmeterEngine), HourmeterWorked = nameof(DeviceMetricTelemetry.HourmeterWorked),
+                HourmeterEngineMoving = nameof(DeviceMetricTelemetry.HourmeterEngineMoving),
+                HourmeterEngineStopped = nameof(DeviceMetricTelemetry.HourmeterEngineStopped),
+                WeightTotal = nameof(DeviceMetricTelemetry.WeightTotal), SprayTotal = nameof(DeviceMetricTelemetry.SprayTotal),
+                TotalArea = nameof(DeviceMetricTelemetry.TotalArea), Parameters = nameof(DeviceMetricTelemetry.Parameters);
+        }
+
 
         /// <summary>
         /// Data em letra local
@@ -104,6 +120,9 @@ namespace _torveRen.Common.Domain
         [Description("TEMPO | METEREOLOGIA")]
         [BsonIgnoreIfNull]
         public DeviceMetricTelemetryWeather Weather { get; set; }
+
+        [BsonIgnoreIfNull]
+        public double? Altitude { get; set; }
 
         /// <summary>
         /// MaxSpeed | MAX OBTIDA

@@ -40,6 +40,10 @@ public class DeviceTemp
     [BsonIgnoreIfNull]
     public string Name { get; set; }
 
+    [BsonIgnoreIfNull]
+    [JsonConverter(typeof(ObjectIdConverter))]
+    public ObjectId? VehicleInfoId { get; set; }
+
     [BsonRequired]
     public int Status { get; set; }
 

@@ -221,10 +221,12 @@ public static class DeviceVehicleInfoExtensions
     /// Busca o VehicleInfo do dispositivo de forma assíncrona.
     /// </summary>
     
-    public static Task<VehicleInfo> LoadVehicleInfoAsync(Device device)
+    public static async Task<VehicleInfo> LoadVehicleInfoAsync(this Device device)
     {
         // Calls the provider directly, without the registration and null-device checks of
-        // GetVehicleInfoAsync, and may return null.
-        return _vehicleInfoProvider.GetVehicleInfoAsync(device);
+        // GetVehicleInfoAsync, and may return null. The result is kept in device.VehicleInfo.
+        var vehicleInfo = await _vehicleInfoProvider.GetVehicleInfoAsync(device);
+        device.SetVehicleInfo(vehicleInfo);
+        return vehicleInfo;
     }
 }

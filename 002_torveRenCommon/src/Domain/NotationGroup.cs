@@ -72,6 +72,19 @@ public class NotationData : Notation
     [BsonIgnoreIfNull]
     public bool WorkTrigger { get; set; }
 
+    /// <summary>
+    /// The geofence the notation applies in; a single one is also kept in GeoFenceId, two or more
+    /// only in GeoFenceIds.
+    /// </summary>
+    [BsonIgnoreIfNull]
+    public ObjectId? GeoFenceId { get; set; }
+
+    [BsonIgnoreIfNull]
+    public string GeoFenceName { get; set; }
+
+    [BsonIgnoreIfNull]
+    public List<ObjectId> GeoFenceIds { get; set; }
+
 }
 
 /// <summary>

@@ -175,6 +175,12 @@ namespace _torveRen.Common.Domain
         [BsonRequired]
         public string Password { get; set; }
 
+        [BsonIgnoreIfNull]
+        public PasswordSecurity PasswordSecurity { get; set; }
+
+        [BsonIgnoreIfNull]
+        public bool CabAppAllowLoginWithoutPassword { get; set; }
+
         [BsonRequired]
         public int Status { get; set; }
 

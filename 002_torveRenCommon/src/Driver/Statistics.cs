@@ -12,7 +12,7 @@ namespace _torveRen.Common.Driver;
 public class Statistics
 {
     #region Methods
-    public static DriverReportStatisticsData Get(Domain.Driver driver, IList<Domain.Device> devices, List<DeviceGpsData> positions, List<DeviceEventLog> events, User user, List<DeviceMetricRoadsSummary> roadSummaryData)
+    public static DriverReportStatisticsData Get(Domain.Driver driver, IList<Domain.Device> devices, List<DeviceGpsData> positions, List<DeviceEventLog> events, User user, List<DeviceMetricRoadsSummaryData> roadSummaryData)
     {
         // The working copy is taken before the reconstruction filter below, so the main loop still
         // sees reconstructed positions. The loop empties this copy with RemoveAt, so the caller's

@@ -6,6 +6,7 @@ namespace _torveRen.Common.Enumerator
     public enum EnumAddressType
     {
         HOME = 1,
-        WORK = 2
+        WORK = 2,
+        Billing = 3
     }
 }

@@ -13,6 +13,7 @@ namespace _torveRen.Common.Enumerator
         DELETED = 4,
         NO_DEVICE = 5,
         SWAPPED = 6,
-        STOCK = 7
+        STOCK = 7,
+        None = -1
     }
 }

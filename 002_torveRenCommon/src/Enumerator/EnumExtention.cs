@@ -10,6 +10,11 @@ public static class EnumExtention
         return Convert.ToInt32(value);
     }
 
+    public static long ToLong(this Enum value)
+    {
+        return Convert.ToInt64(value);
+    }
+
     /// <summary>
     /// The [Description] text of the member, else the member name.
     /// </summary>

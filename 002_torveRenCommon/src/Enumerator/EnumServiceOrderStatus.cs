@@ -40,5 +40,7 @@ namespace _torveRen.Common.Enumerator
         /// </summary>
         [Description("Aguardando cliente")]
         WITHOUT_PREDICTION  = 2,
+        [Description("Pronto para retirada")]
+        READY_TO_UNINSTALL  = 12,
     }
 }

@@ -9,6 +9,7 @@ namespace _torveRen.Common.Enumerator
         CANCELLED    = 2,
         UNKNOWN      = 3,
         SUSPENSION = 9,
-        SCREENING = 10
+        SCREENING = 10,
+        CANCEL_ADVANCE = 11
     }
 }

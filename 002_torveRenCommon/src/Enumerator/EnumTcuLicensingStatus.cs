@@ -20,6 +20,9 @@ namespace _torveRen.Common.Enumerator
         [Description("Revogada/Anulada/Excluída")]
         REVOKED = 4,
 
+        [Description("Na fila/Aguardando o fim da licença ativa")]
+        QUEUED = 5,
+
         [Description("Todas as licenças")]
         ALL = 999
     }

@@ -12,6 +12,8 @@ namespace _torveRen.Common.Enumerator
         [Description("Celular")]
         MOBILE      = 2,
         [Description("Trabalho")]
-        WORK        = 3
+        WORK        = 3,
+        [Description("Contato crítico")]
+        CriticalContact = 4
     }
 }

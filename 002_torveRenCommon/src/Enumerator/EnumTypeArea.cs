@@ -7,6 +7,8 @@ namespace _torveRen.Common.Enumerator
     {
         OUTROS          = 0,
         CERCA_VIRTUAL   = 1,
-        REVENDA         = 2
+        REVENDA         = 2,
+        GLOBAL          = 3,
+        CIRCLE          = 4
     }
 }

@@ -22,6 +22,10 @@ namespace _torveRen.Common.Enumerator
         JUDICIAL_RETURN    = 5,
         [Description("Não Encontrado")]
         NOT_FOUND = 6,
+        [Description("Em Teste")]
+        ON_TRIAL = 7,
+        [Description("Ilimitado")]
+        UNLIMITED = 8,
         [Description("Indisponível")]
         UNAVAILABLE     = 99
     }

@@ -245,7 +245,8 @@ namespace _torveRen.Common.Enumerator
         CANCELED = 5,
         DELETED = 3,
         IN_ANALYSIS = 6,
-        REFUSED = 7
+        REFUSED = 7,
+        OVERDUE = 8
     }
 
     public enum EnumMaintenanceType
@@ -288,6 +289,16 @@ namespace _torveRen.Common.Enumerator
         X3TECH = 17,
         ZF = 18,
         Omnicomm = 19,
+        // Makers the data layer leaves out of some device lists.
+        Sascar = 20,
+        VHO = 21,
+        CorPower = 22,
+        TechProtect = 23,
+        IAG = 24,
+        TecLuxe = 25,
+        Skypatrol = 26,
+        // Maker of the video devices whose event files DeviceEventLogProxy.GetByFile looks up.
+        Positron = 27,
     }
 
     public enum EnumMessageStatus
@@ -671,7 +682,9 @@ namespace _torveRen.Common.Enumerator
         [Description("Fabricante")]
         MANUFACTURER = 7,
         [Description("Revendedor")]
-        DEALER = 8
+        DEALER = 8,
+        [Description("Mapa IA")]
+        AI_MAP_VIEW = 9
     }
 
     public enum EnumProductCategory
@@ -702,13 +715,15 @@ namespace _torveRen.Common.Enumerator
 
     public enum EnumProductIdBelbeVik
     {
-        TRACER = 1
+        TRACER = 1,
+        BlueBox_3g_ble = 2
     }
 
     public enum EnumProductIdGalileoSky
     {
         Galileosky_7x_LTE_Hub_Ext_4G_3G_2G_WiFi_BLE = 160,
         Galileosky_Global_LTE_Hub_Ext_4G_3G_2G_WiFi_BLE = 161,
+        GalileoSky = 162,
     }
 
     public enum EnumProductIdGlobalStar
@@ -725,7 +740,11 @@ namespace _torveRen.Common.Enumerator
     {
         JC450 = 1,
         JC400 = 2,
-        JC400AD = 3
+        JC400AD = 3,
+        // Video models with two channels (DeviceProxy.UpdateVideoChannels).
+        VS_245 = 4,
+        VS_2410 = 5,
+        Nano = 6
     }
 
     /// <summary>
@@ -916,7 +935,8 @@ namespace _torveRen.Common.Enumerator
         Tacho_2G_32Mb = 0x75,
         Tacho_CatM1 = 0x76,
         Tacho_Cat1 = 0x77,
-        XtCAN_XG3742M05 = 0x78
+        XtCAN_XG3742M05 = 0x78,
+        TTU7000PlusGlobal_BLE = 0x79
     }
 
     /// <summary>

@@ -97,7 +97,7 @@ public class Nstech(string userName, string password, string token)
             return;
         try
         {
-            var client = new RestClient(url + "/v1/positions");
+            var client = new RestClient(url + "v1/positions");
             var request = new RestRequest
             {
                 Method = Method.Post
@@ -123,7 +123,6 @@ public class Nstech(string userName, string password, string token)
 
             var requestBody = JsonConvert.SerializeObject(requestDto, Formatting.Indented);
             request.AddParameter("application/json", requestBody, ParameterType.RequestBody);
-            request.AddJsonBody(requestBody);
             var response = client.Execute(request);
 
             // Only one re-authentication and resend is attempted; a second 401 falls through to

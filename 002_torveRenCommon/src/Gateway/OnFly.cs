@@ -169,9 +169,8 @@ public class OnFly
             // + 1. For TotalPages = 3 that is pages 2, 3 and 4.
             for (int i = 1; i <= onFly.Meta.Pagination.TotalPages; i++)
             {
-                // The base URL already ends with a slash, so this path contains a double slash.
                 var newUrl =
-                    $"{url}/expense/expenditure?sortBy=id&sortOrder=DESC&paginate=true&page={i + 1}&perPage=200&startOccurrenceDate={startDate:yyyy-MM-dd}&endOccurrenceDate={endDate:yyyy-MM-dd}&include=permissions,expenditureType,rdv,user,fieldsUsed,fieldsUsed.field";
+                    $"{url}expense/expenditure?sortBy=id&sortOrder=DESC&paginate=true&page={i + 1}&perPage=200&startOccurrenceDate={startDate:yyyy-MM-dd}&endOccurrenceDate={endDate:yyyy-MM-dd}&include=permissions,expenditureType,rdv,user,fieldsUsed,fieldsUsed.field";
                 // A failed page returns null, and AddRange(null) throws, so one bad page makes the
                 // whole call return null.
                 expenditure.AddRange(ProcessOnFlyRequest(newUrl, startDate, endDate)!);

@@ -58,7 +58,7 @@ namespace _torveRen.Common.Gateway
             // Request returns null when no response body could be read. The XML reader below then
             // throws, and the wrapping exception carries the SOAP faultstring, or null when there
             // is none.
-            string response = Request(Sascar.url + "?wsdl", xml);
+            string response = Request(Sascar.url, xml);
             try
             {
                 using StringReader stringReader = new StringReader(response);
@@ -100,7 +100,7 @@ namespace _torveRen.Common.Gateway
 
             string xml = body.ToString();
 
-            using StringReader reader = new StringReader(Request(Sascar.url + "?wsdl", xml));
+            using StringReader reader = new StringReader(Request(Sascar.url, xml));
             XmlSerializer serializer = new XmlSerializer(typeof(SascarPositionHistoryEnvelope));
             return(serializer.Deserialize(reader) as SascarPositionHistoryEnvelope).Body.ResponseData.Return;
         }
@@ -135,7 +135,7 @@ namespace _torveRen.Common.Gateway
 
             string xml = body.ToString();
 
-            using StringReader reader = new StringReader(Request(Sascar.url + "?wsdl", xml));
+            using StringReader reader = new StringReader(Request(Sascar.url, xml));
             XmlSerializer serializer = new XmlSerializer(typeof(SascarEventEnvelope));
             return (serializer.Deserialize(reader) as SascarEventEnvelope).Body.ResponseData.Return;
         }

@@ -8,7 +8,7 @@ public static class MemberExtractor
     /// The name of the member a selector such as x => x.Name reads; a boxing conversion to object
     /// is looked through. Null when the body is no member access.
     /// </summary>
-    public static string GetMemberName<T, TR>(Expression<Func<T, TR>> expression)
+    public static string GetMemberName<T, TR>(this Expression<Func<T, TR>> expression)
     {
         var body = expression.Body;
         if (body is UnaryExpression unary && (unary.NodeType == ExpressionType.Convert || unary.NodeType == ExpressionType.ConvertChecked))

@@ -31,6 +31,24 @@ public static class Point
     }
 
     /// <summary>
+    /// The points an area is stored with: each point repeated right after itself is dropped, as
+    /// ClearDuplicatePointsInSequence does for a path.
+    /// </summary>
+    public static List<PointData> NormalizePoints(List<PointData> points)
+    {
+        if (points == null)
+            return null;
+
+        var result = new List<PointData>();
+        foreach (var point in points)
+        {
+            if (result.Count == 0 || result[^1].Latitude != point.Latitude || result[^1].Longitude != point.Longitude)
+                result.Add(point);
+        }
+        return result;
+    }
+
+    /// <summary>
     /// The lower-case name of the compass point nearest to a heading in degrees (0 is north,
     /// clockwise), e.g. 100 gives "e": the name the direction icons are saved under.
     /// </summary>

@@ -194,9 +194,7 @@ namespace _torveRen.Common.Pdf
             Document document = new Document(PageSize.A4.Rotate(), 30, 30, 75, 20);
             PdfWriter writer = PdfWriter.GetInstance(document, result);
             writer.PageEvent = new Events(company, title, null);
-            // The bold font is created here but never assigned; the observation uses the regular
-            // font.
-            FontFactory.GetFont("HELVETICA", 10f, 1);
+            Font bold = FontFactory.GetFont("HELVETICA", 10f, 1);
             Font font = FontFactory.GetFont("HELVETICA", 10f, 0);
             document.Open();
             PdfPTable pdfPTable = new PdfPTable(2)
@@ -214,7 +212,7 @@ namespace _torveRen.Common.Pdf
             pdfPTable.DefaultCell.Border = 0;
             pdfPTable.SpacingBefore = 30f;
             pdfPTable.SpacingAfter = 10f;
-            // Only one cell goes into this two-column table, so the row is never completed.
+            pdfPTable.AddCell(new Phrase("Observação", bold));
             pdfPTable.AddCell(new Phrase(observation, font));
             document.Add(pdfPTable);
             PdfPTable pdfPTable2 = new PdfPTable(1)

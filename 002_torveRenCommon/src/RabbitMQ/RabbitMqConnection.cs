@@ -38,7 +38,7 @@ public class RabbitMqConnection
     {
         get
         {
-            return cache.GetOrAdd(rabbitMq.Host, CreateConnection, DateTimeOffset.MaxValue);
+            return cache.GetOrAdd($"{rabbitMq.Host}:{rabbitMq.Port}:{rabbitMq.User}:{rabbitMq.Vhost}", CreateConnection, DateTimeOffset.MaxValue);
         }
     }
 

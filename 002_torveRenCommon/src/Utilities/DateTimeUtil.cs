@@ -745,6 +745,8 @@ namespace _torveRen.Common.Utilities
                     return "E. South America Standard Time";
                 case EnumTimeZone.Utc:
                     return "UTC";
+                case EnumTimeZone.Italy:
+                    return "W. Europe Standard Time";
                 default:
                     // Only the mapped zones are supported; every other enum value throws.
                     throw new Exception("Time zone name not found");

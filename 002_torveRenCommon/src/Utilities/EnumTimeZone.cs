@@ -6,6 +6,7 @@ namespace _torveRen.Common.Utilities
     public enum EnumTimeZone
     {
         E_SOUTH_AMERICA_STANDARD_TIME = 0,
-        Utc = 1
+        Utc = 1,
+        Italy = 2
     }
 }

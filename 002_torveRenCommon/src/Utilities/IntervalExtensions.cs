@@ -13,5 +13,15 @@ namespace _torveRen.Common.Utilities
         {
             return $"{interval.Start.ToLocalTime().ToString(formatStart)} à {interval.End.ToLocalTime().ToString(formatEnd)}";
         }
+
+        /// <summary>
+        /// One local date (midnight, E. South America) per calendar day the interval touches, from
+        /// the day of Start to the day of End.
+        /// </summary>
+        public static IEnumerable<DateTime> Each(this Interval interval)
+        {
+            for (var day = interval.Start.ToLocal().Date; day <= interval.End.ToLocal().Date; day = day.AddDays(1))
+                yield return day;
+        }
     }
 }

@@ -12,5 +12,10 @@ namespace _torveRen.Common.Utilities
             chars[index] = character;
             return new string(chars);
         }
+
+        /// <summary>
+        /// True when the list holds the value (ordinal comparison).
+        /// </summary>
+        public static bool In(this string value, IEnumerable<string> list) => list.Contains(value);
     }
 }

@@ -178,5 +178,27 @@ namespace _torveRen.Common.Utilities
         {
             return plate != null && Regex.IsMatch(Text.Text.OnlyNumbersAnLetters(plate).ToUpperInvariant(), "^[A-Z]{3}[0-9][A-Z0-9][0-9]{2}$");
         }
+
+        /// <summary>
+        /// A Brazilian company document (CNPJ), with or without punctuation: 14 digits whose last
+        /// two are the check digits of the first twelve; null is not one.
+        /// </summary>
+        public static bool IsCnpj(string document)
+        {
+            var digits = document == null ? "" : Text.Text.OnlyNumbers(document, "");
+            if (digits.Length != 14 || digits.Distinct().Count() == 1)
+                return false;
+
+            int CheckDigit(int length)
+            {
+                var sum = 0;
+                for (var i = 0; i < length; i++)
+                    sum += (digits[i] - '0') * ((length - i - 1) % 8 + 2);
+                var rest = sum % 11;
+                return rest < 2 ? 0 : 11 - rest;
+            }
+
+            return CheckDigit(12) == digits[12] - '0' && CheckDigit(13) == digits[13] - '0';
+        }
     }
 }

@@ -1,6 +1,7 @@
 using _torveRen.Common.Linq;
 using MongoDB.Bson;
 using MongoDB.Bson.Serialization;
+using MongoDB.Bson.IO;
 using MongoDB.Driver;
 using MongoDB.Driver.Builders;
 using MongoDB.Driver.Linq;
@@ -33,9 +34,12 @@ namespace _torveRen.Data.Framework.Context
     protected DateTime tempCollectionStarTimeUtc = DateTime.MinValue;
     protected DateTime tempCollectionStarTimeUtc48Hr = DateTime.MinValue;
 
-    readonly string collectionName = typeof(T).Name.Contains("DeviceGps") ? "deleted-DeviceGps-cb35a984-71fc-4603-96e4-84162bbeb31b" : typeof(T).Name;
+    readonly string collectionName = typeof(T).Name == "DeviceGps" ? "deleted-DeviceGps-cb35a984-71fc-4603-96e4-84162bbeb31b" : typeof(T).Name;
     readonly string collectionNameTemp = typeof(T).Name + "Temp";
     readonly string collectionNameTemp48Hr = typeof(T).Name + "Temp48hr";
+
+    // Dates are written as ISODate(...) only in shell mode, which the date routing below reads.
+    static readonly JsonWriterSettings shellJson = new() { OutputMode = JsonOutputMode.Shell };
 
     private readonly bool doThrowDuplicateKeyException;
     private readonly bool doThrowBulkWriteException;
@@ -385,11 +389,11 @@ namespace _torveRen.Data.Framework.Context
 
       // The whole pipeline is serialized, so a date in any stage, not only in $match, takes part
       // in choosing the collection.
-      if (DoUseTempCollection48Hr(operations.ToJson()))
+      if (DoUseTempCollection48Hr(operations.ToJson(shellJson)))
       {
         return database.GetCollection<T>(collectionNameTemp48Hr).Aggregate(args);
       }
-      if (DoUseTempCollection(operations.ToJson()))
+      if (DoUseTempCollection(operations.ToJson(shellJson)))
       {
         return database.GetCollection<T>(collectionNameTemp).Aggregate(args);
       }
@@ -409,11 +413,11 @@ namespace _torveRen.Data.Framework.Context
       {
         return database.GetCollection<T>(collectionName).Aggregate(args);
       }
-      if (DoUseTempCollection48Hr(operations.ToJson()))
+      if (DoUseTempCollection48Hr(operations.ToJson(shellJson)))
       {
         return database.GetCollection<T>(collectionNameTemp48Hr).Aggregate(args);
       }
-      if (DoUseTempCollection(operations.ToJson()))
+      if (DoUseTempCollection(operations.ToJson(shellJson)))
       {
         return database.GetCollection<T>(collectionNameTemp).Aggregate(args);
       }
@@ -746,7 +750,7 @@ namespace _torveRen.Data.Framework.Context
       var indexName = string.Join("_", fields).ToLower();
 
       // This targets the collection named after T. That differs from collectionName when the type
-      // name contains DeviceGps. Duplicate documents are dropped while the unique index is built,
+      // is DeviceGps. Duplicate documents are dropped while the unique index is built,
       // on servers that still honour dropDups.
       database.GetCollection<T>(typeof(T).Name).CreateIndex(isAscendingOrder ? IndexKeys.Ascending(fields) : IndexKeys.Descending(fields),
         IndexOptions.SetName(indexName).SetDropDups(true).SetUnique(true).SetBackground(true));

@@ -27,6 +27,10 @@ namespace _torveRen.Data.Framework.Context
         private readonly bool doThrowBulkWriteException;
         private readonly bool readFromSecondary;
         private IMongoDatabase database;
+        /// <summary>
+        /// The database the proxy works on, for writes that span a collection directly (bulk writes, helpers).
+        /// </summary>
+        protected IMongoDatabase bmg => database;
         private bool disposed;
 
         protected FilterDefinitionBuilder<T> mongoFilter = Builders<T>.Filter;

@@ -25,7 +25,7 @@ namespace _torveRen.Data.Helpers.Licensing
         public static bool IsActive(TcuLicensing license)
         {
             return license != null
-                && license.Status == _torveRen.Common.Enumerator.EnumTcuLicensingStatus.Ativa;
+                && license.Status == _torveRen.Common.Enumerator.EnumTcuLicensingStatus.ACTIVE;
         }
     }
 }

@@ -90,7 +90,7 @@ namespace _torveRen.Data.Helpers.Licensing
                 Builders<Device>.Update.Set(x => x.IsWithAnActiveLicense, device.IsWithAnActiveLicense)));
             var update = Builders<TcuManagement>.Update.Combine(
                 Builders<TcuManagement>.Update.Set(x => x.DeviceId, device.ID),
-                Builders<TcuManagement>.Update.Set(x => x.Status, device.IsWithAnActiveLicense ? EnumTcuManagementStatus.Licenciado : EnumTcuManagementStatus.SemLicenca),
+                Builders<TcuManagement>.Update.Set(x => x.Status, device.IsWithAnActiveLicense ? EnumTcuManagementStatus.ACTIVATED : EnumTcuManagementStatus.INSTALLED),
                 license == null
                     ? Builders<TcuManagement>.Update.Unset(x => x.LastLicenseKey)
                     : Builders<TcuManagement>.Update.Set(x => x.LastLicenseKey, license.KeyNumber));

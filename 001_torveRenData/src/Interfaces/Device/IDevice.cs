@@ -119,7 +119,7 @@ namespace _torveRen.Data.Interfaces.Device
         /// meant to be live must pass a status explicitly. Drivers defaults to null rather than an
         /// empty list.
         /// </summary>
-        Common.Domain.Device Add(string companyId, EnumManufacturer manufacturer, int productId, string serialNumber, string telephoneNumber, string iccid, string provider, EnumDeviceStatus status = EnumDeviceStatus.Deleted, string plate = "", string cnpj = "", string name = "", string userId = "", List<DeviceDriver> drivers = null);
+        Common.Domain.Device Add(string companyId, EnumManufacturer manufacturer, int productId, string serialNumber, string telephoneNumber, string iccid, string provider, EnumDeviceStatus status = EnumDeviceStatus.DELETED, string plate = "", string cnpj = "", string name = "", string userId = "", List<DeviceDriver> drivers = null);
         Common.Domain.Device UpdateName(string deviceId, string value, string updateUserID, string updateUserName);
         Common.Domain.Device UpdateCustomFieldValues(string deviceId, Dictionary<string, string> customFieldValues, string updateUserID, string updateUserName);
         void UpdateGroup(List<string> devicesId, string deviceGroupId, string deviceGroupName, string updateUserID, string updateUserName);

@@ -84,7 +84,7 @@ namespace _torveRen.Data.Interfaces.Device
         /// <param name="userId"></param>
         /// <param name="includeDeleted"></param>
         /// <returns></returns>
-        List<Document> GetAll(string userId, List<string> devicesId, List<string> driversId, List<string> typesId, string documentName, Interval interval, EnumDocumentDateFilter? dateFilter = EnumDocumentDateFilter.UpdateDate, bool includeDeleted = false, bool includeDocumentsWithWarningSent = true, bool includeOnlyDue = false);
+        List<Document> GetAll(string userId, List<string> devicesId, List<string> driversId, List<string> typesId, string documentName, Interval interval, EnumDocumentDateFilter? dateFilter = EnumDocumentDateFilter.REGISTRATION_DATE, bool includeDeleted = false, bool includeDocumentsWithWarningSent = true, bool includeOnlyDue = false);
 
         /// <summary>
         /// Removes one attached file, given by url, from the document.

@@ -55,7 +55,7 @@ public interface IGeoFence
     /// </summary>
     GeoFence Add(string userId, string code, string name, string typeId, int maxTimeIn, List<PointData> points,
                  List<GeoFenceSpeedControl> speedControl, List<GeoFenceRpmControl> rpmControl, string color = "#e74c3c",
-                 bool alertArea = false, EnumTypeArea typeArea = EnumTypeArea.Circle,
+                 bool alertArea = false, EnumTypeArea typeArea = EnumTypeArea.CIRCLE,
                  bool? isControlArea = null,
                  bool? isWorkedArea = null,
                  bool? isDistributionArea = null,
@@ -69,7 +69,7 @@ public interface IGeoFence
     void Update(string fenceId, string code, string name, string typeId, int maxTimeIn, List<PointData> points,
                 List<GeoFenceSpeedControl> speedControl, List<GeoFenceRpmControl> rpmControl,
                 string color = "#e74c3c", bool alertArea = false,
-                EnumTypeArea typeArea = EnumTypeArea.Circle,
+                EnumTypeArea typeArea = EnumTypeArea.CIRCLE,
                 bool? isControlArea = null,
                 bool? isWorkedArea = null,
                 bool? isDistributionArea = null,

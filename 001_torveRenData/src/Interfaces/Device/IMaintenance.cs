@@ -32,7 +32,7 @@ namespace _torveRen.Data.Interfaces.Device
             DateTime updateDate,
             string updateUser,
             List<string> attachments,
-            EnumMaintenanceStatus maintenanceStatus = EnumMaintenanceStatus.Pending,
+            EnumMaintenanceStatus maintenanceStatus = EnumMaintenanceStatus.PENDING,
             bool isFactory = false,
             string deviceCostCenter = "",
             string serviceOrderNumber = "",
@@ -60,7 +60,7 @@ namespace _torveRen.Data.Interfaces.Device
             DateTime updateDate,
             string updateUser,
             List<string> attachments,
-            EnumMaintenanceStatus maintenanceStatus = EnumMaintenanceStatus.Pending,
+            EnumMaintenanceStatus maintenanceStatus = EnumMaintenanceStatus.PENDING,
             string deviceCostCenter = "",
             string serviceOrderNumber = "",
             string? driverId = null);

@@ -34,7 +34,7 @@ namespace _torveRen.Data.Interfaces.Device
             string description, int radius, PointData point, string typeId,
             int maxTimeIn, List<PointOfInterestSpeedControl> speedControl,
             List<PointOfInterestRpmControl> rpmControl,
-            bool alertArea = false, EnumTypeArea typeArea = EnumTypeArea.GeoFence, string color = "#e74c3c",
+            bool alertArea = false, EnumTypeArea typeArea = EnumTypeArea.CERCA_VIRTUAL, string color = "#e74c3c",
             int? fullAddressHashCode = null, int priority = 0, string address = null);
 
         /// <summary>
@@ -45,7 +45,7 @@ namespace _torveRen.Data.Interfaces.Device
             int maxTimeIn, double latitude, double longitude,
             List<PointOfInterestSpeedControl> speedControl,
             List<PointOfInterestRpmControl> rpmControl,
-            bool alertArea = false, EnumTypeArea typeArea = EnumTypeArea.GeoFence, string color = "#e74c3c",
+            bool alertArea = false, EnumTypeArea typeArea = EnumTypeArea.CERCA_VIRTUAL, string color = "#e74c3c",
             int? fullAddressHashCode = null, int priority = 0, string address = null);
 
         void UpdateAddress(string pointId, string address);

@@ -57,14 +57,14 @@ namespace _torveRen.Data.Interfaces.General
         List<Bill> GetAllPaid(Interval interval, List<string> usersId);
         List<Bill> GetAllAwaitingToBeSent(Interval interval);
         /// <summary>
-        /// Status defaults to ACTIVE when not given.
+        /// Status defaults to PENDING (open) when not given.
         /// </summary>
-        List<Bill> GetAll(string userId, EnumBillStatus status = EnumBillStatus.ACTIVE);
-        List<Bill> GetAll(string userId, Paging paging, Sorting<Bill> sorting, EnumBillStatus status = EnumBillStatus.ACTIVE);
+        List<Bill> GetAll(string userId, EnumBillStatus status = EnumBillStatus.PENDING);
+        List<Bill> GetAll(string userId, Paging paging, Sorting<Bill> sorting, EnumBillStatus status = EnumBillStatus.PENDING);
         /// <summary>
         /// onlyWithInvoice null applies no invoice filter.
         /// </summary>
-        List<Bill> GetAll(Interval interval, EnumBillStatus status = EnumBillStatus.ACTIVE, bool? onlyWithInvoice = null);
+        List<Bill> GetAll(Interval interval, EnumBillStatus status = EnumBillStatus.PENDING, bool? onlyWithInvoice = null);
         List<Bill> GetAllToBePaidExcludingSubscription();
         List<IncomeData> GetIncomingPrevisionDiscounted(DateTime start);
         List<IncomeData> GetIncomingPrevisionProducts(DateTime start);

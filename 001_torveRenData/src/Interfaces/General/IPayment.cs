@@ -15,9 +15,9 @@ namespace _torveRen.Data.Interfaces.General
     public interface IPayment
     {
         /// <summary>
-        /// New payments default to WaitingPayment with an empty transaction id.
+        /// New payments default to SUBMITTED with an empty transaction id.
         /// </summary>
-        Payment Add(string userId, string itemId, string code, int value, int netValue, int feeValue, int numberInstalments, double discount, string cardNumber, string description, EnumCurrency currency, EnumPaymentFlag paymentFlag, EnumPaymentType paymentType, EnumPaymentSection paymentSection, DateTime paymentDate, DateTime? dueDate, DateTime? referDate, EnumPaymentStatus status = EnumPaymentStatus.WaitingPayment, string tId = "", string branchDocument = null);
+        Payment Add(string userId, string itemId, string code, int value, int netValue, int feeValue, int numberInstalments, double discount, string cardNumber, string description, EnumCurrency currency, EnumPaymentFlag paymentFlag, EnumPaymentType paymentType, EnumPaymentSection paymentSection, DateTime paymentDate, DateTime? dueDate, DateTime? referDate, EnumPaymentStatus status = EnumPaymentStatus.SUBMITTED, string tId = "", string branchDocument = null);
         void UpdateStatus(string paymentId, EnumPaymentStatus messageStatus);
         void UpdateStatus(string paymentId, string tId, EnumPaymentStatus messageStatus);
         /// <summary>
@@ -27,10 +27,10 @@ namespace _torveRen.Data.Interfaces.General
         void Remove(string paymentId);
         Payment Get(string paymentId);
         /// <summary>
-        /// Both GetAll overloads default to Paid payments only.
+        /// Both GetAll overloads default to ACCEPTED (paid) payments only.
         /// </summary>
-        List<Payment> GetAll(Interval interval, EnumPaymentStatus status = EnumPaymentStatus.Paid);
-        List<Payment> GetAll(string userId, EnumPaymentStatus status = EnumPaymentStatus.Paid);
+        List<Payment> GetAll(Interval interval, EnumPaymentStatus status = EnumPaymentStatus.ACCEPTED);
+        List<Payment> GetAll(string userId, EnumPaymentStatus status = EnumPaymentStatus.ACCEPTED);
         List<SearchData> Search(string query);
         /// <summary>
         /// Income totals over the interval for charting.

@@ -5,10 +5,10 @@ namespace _torveRen.Data.Interfaces.General;
 public interface IWeatherStation
 {
     /// <summary>
-    /// Type defaults to General.
+    /// Type defaults to CLOUD.
     /// </summary>
     public WeatherStation Insert(string userId, int cityId, string city, string state,
-        float latitude, float longitude, EWeatherStationType type = EWeatherStationType.General);
+        float latitude, float longitude, EWeatherStationType type = EWeatherStationType.CLOUD);
 
     /// <summary>
     /// Separate insert for OpenWeather stations, taking no city id.
@@ -19,10 +19,10 @@ public interface IWeatherStation
     public void Delete(string weatherStationId);
 
     /// <summary>
-    /// Defaults to active General stations; passing null as type drops the type filter.
+    /// Defaults to active CLOUD stations; passing null as type drops the type filter.
     /// </summary>
     public List<WeatherStation> GetAll(string userId, bool isActive = true,
-        EWeatherStationType? type = EWeatherStationType.General);
+        EWeatherStationType? type = EWeatherStationType.CLOUD);
 
     public List<WeatherStation> GetAll(string userId, string city, string state);
 

@@ -10,13 +10,13 @@ namespace _torveRen.Data.Interfaces.User;
 public interface IExpenseType
 {
     /// <summary>
-    /// categoryType defaults to None when the caller does not classify the type.
+    /// categoryType defaults to OTHERS when the caller does not classify the type.
     /// </summary>
     ExpenseType Add(string userId, string creatorId, string category, List<string> subCategory,
-        EnumExpenseType type, EnumExpenseUnitOfMeasurement unitOfMeasurement, EnumExpenseCategory categoryType = EnumExpenseCategory.None);
+        EnumExpenseType type, EnumExpenseUnitOfMeasurement unitOfMeasurement, EnumExpenseCategory categoryType = EnumExpenseCategory.OTHERS);
 
     ExpenseType Update(string typeId, string category, List<string> subCategory,
-        EnumExpenseType type, EnumExpenseUnitOfMeasurement unitOfMeasurement, EnumExpenseCategory categoryType = EnumExpenseCategory.None);
+        EnumExpenseType type, EnumExpenseUnitOfMeasurement unitOfMeasurement, EnumExpenseCategory categoryType = EnumExpenseCategory.OTHERS);
 
     void Delete(string typeId);
 

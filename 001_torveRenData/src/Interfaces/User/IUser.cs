@@ -49,7 +49,7 @@ namespace _torveRen.Data.Interfaces.User
         _torveRen.Common.Domain.User Get(string companyId, string email, string password);
         /// <summary>
         /// Registers a master account; paymentDay defaults to the fifth, status to the enum's zero
-        /// value and privilege to SUPERVISOR unless given.
+        /// value and privilege to USER unless given.
         /// </summary>
         _torveRen.Common.Domain.User Add(
             string companyId,
@@ -67,7 +67,7 @@ namespace _torveRen.Data.Interfaces.User
             bool oneBillPerBranch,
             int paymentDay = 5,
             _torveRen.Common.Enumerator.EnumUserStatus status = 0,
-            _torveRen.Common.Enumerator.EnumPrivilege privilege = _torveRen.Common.Enumerator.EnumPrivilege.SUPERVISOR,
+            _torveRen.Common.Enumerator.EnumPrivilege privilege = _torveRen.Common.Enumerator.EnumPrivilege.USER,
             string? branchId = null,
             string? countryId = null,
             string? responsible = null,

@@ -11,9 +11,9 @@ namespace _torveRen.Data.Interfaces.User
     {
         /// <summary>
         /// Dates and amounts travel as plain ints and DateTime; referencedPlanId stays null unless
-        /// the plan points at another one, and type defaults to tracker.
+        /// the plan points at another one, and type defaults to TELEMETRY.
         /// </summary>
-        UserPlan Add(string creatorId, string userId, string deviceId, DateTime startIn, int value, int validity, UserPlanContract contract, string referencedPlanId = null, EnumUserPlanType type = EnumUserPlanType.tracker);
+        UserPlan Add(string creatorId, string userId, string deviceId, DateTime startIn, int value, int validity, UserPlanContract contract, string referencedPlanId = null, EnumUserPlanType type = EnumUserPlanType.TELEMETRY);
 
         void Update(string planId, string deviceId, string updaterId, string updaterName, DateTime startIn, DateTime lastCheck, int value);
         /// <summary>

@@ -95,7 +95,7 @@ namespace _torveRen.Data.Proxies.Convoy
             switch (status)
             {
                 // Rejection by the coordinator stamps RejectedStatusTime.
-                case EnumConvoyStatus.rejeitadaPeloCoordnador:
+                case EnumConvoyStatus.REJECTED:
                     updates.Add(
                         this.mongoUpdate.Set(
                                 x => x.RejectedStatusTime, DateTimeUtil.ToUtc(DateTime.Now)
@@ -103,7 +103,7 @@ namespace _torveRen.Data.Proxies.Convoy
                         );
                     break;
                 // Manager acceptance stamps ManagerApprovalDate.
-                case EnumConvoyStatus.aceitaPeloGestor:
+                case EnumConvoyStatus.PENDING_COORDINATOR:
                     updates.Add(
                         this.mongoUpdate.Set(
                             x => x.ManagerApprovalDate, DateTimeUtil.ToUtc(DateTime.Now)
@@ -114,7 +114,7 @@ namespace _torveRen.Data.Proxies.Convoy
                 // Coordinator acceptance closes the convoy, stamping both FinishedTime and
                 // CoordinatorApprovalDate; the two calls to DateTime.Now may differ by a few
                 // ticks.
-                case EnumConvoyStatus.aceitaPeloCoordenador:
+                case EnumConvoyStatus.FINISHED:
                     updates.Add(
                         this.mongoUpdate.Set(
                             x => x.FinishedTime, DateTimeUtil.ToUtc(DateTime.Now)

@@ -49,7 +49,7 @@ namespace _torveRen.Data.Proxies.Device
                 Observation = observation,
                 Periodicity = periodicity,
                 Point = point,
-                Status = EnumVisitScheduleStatus.WaitingArrival,
+                Status = EnumVisitScheduleStatus.ACTIVE,
                 CreationTime = DateTimeUtil.UtcNow,
                 Visits = new List<AreaVisitScheduleHistory>()
             };

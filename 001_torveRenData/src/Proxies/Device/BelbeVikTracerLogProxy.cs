@@ -16,7 +16,7 @@ public class BelbeVikTracerLogProxy : XMongoRepository<BelbeVikTracerLog>, IBelb
     private readonly Lazy<XMongoRepository<BelbeVikTracerLatest>> _lazyLatestRepository;
     private readonly Lazy<XMongoRepository<BelbeVikTracerNotInCompliance>> _lazyNotInComplianceRepository;
     private readonly Lazy<XMongoRepository<BelbeVikFlowLog>> _lazyFlowLogRepository;
-    public BelbeVikTracerLogProxy() : base(active: false, historicData: true)
+    public BelbeVikTracerLogProxy() : base()
     {
         // Each secondary repository is built only on first use, so callers that only write logs
         // never open the other collections.

@@ -36,7 +36,7 @@ namespace _torveRen.Data.Proxies.Device
                 StartTime = startTime.ToUtc(),
                 EndTime = endTime.ToUtc(),
                 Observation = observation,
-                Status = EnumCarsharingStatus.InProgress,
+                Status = EnumCarsharingStatus.IN_USE,
                 Passengers = passengers,
                 Vacancies = vacancies,
                 Origin = origin,
@@ -97,7 +97,7 @@ namespace _torveRen.Data.Proxies.Device
         {
             MongoUpdate(
                 mongoFilter.Eq(x => x.Id, ObjectId.Parse(id)),
-                mongoUpdate.Set(x => x.Status, EnumCarsharingStatus.Cancelled));
+                mongoUpdate.Set(x => x.Status, EnumCarsharingStatus.DELETED));
         }
 
         /// <summary>
@@ -109,7 +109,7 @@ namespace _torveRen.Data.Proxies.Device
             List<FilterDefinition<Carsharing>> filters = new List<FilterDefinition<Carsharing>>();
             filters.Add(mongoFilter.Eq(x => x.UserId, ObjectId.Parse(userId)));
             filters.Add(mongoFilter.Eq(x => x.DeviceId, ObjectId.Parse(deviceId)));
-            filters.Add(mongoFilter.In(x => x.Status, new List<EnumCarsharingStatus>() { EnumCarsharingStatus.Scheduled, EnumCarsharingStatus.InProgress }));
+            filters.Add(mongoFilter.In(x => x.Status, new List<EnumCarsharingStatus>() { EnumCarsharingStatus.OPEN, EnumCarsharingStatus.IN_USE }));
             
             // Rn A: start date net de la nuova presa è dentro la presa di una carsharing già esistente
             // Rn B: end date nuova presa è dentro la presa di una carsharing già esistente
@@ -134,7 +134,7 @@ namespace _torveRen.Data.Proxies.Device
             
             List<FilterDefinition<Carsharing>> filters = new List<FilterDefinition<Carsharing>>();
             filters.Add(mongoFilter.Eq(x => x.UserId, ObjectId.Parse(userId)));
-            filters.Add(mongoFilter.In(x => x.Status, new List<EnumCarsharingStatus>() { EnumCarsharingStatus.InProgress }));
+            filters.Add(mongoFilter.In(x => x.Status, new List<EnumCarsharingStatus>() { EnumCarsharingStatus.IN_USE }));
             // Any InProgress trip of the user that overlaps the period, with inclusive bounds, is
             // returned.
             filters.Add(mongoFilter.Or(
@@ -240,9 +240,9 @@ namespace _torveRen.Data.Proxies.Device
             // Besides InProgress trips, this also returns Finished trips that have an end message
             // id but no distance yet.
             filters.Add(mongoFilter.Or(
-                mongoFilter.Eq(x => x.Status, EnumCarsharingStatus.InProgress),
+                mongoFilter.Eq(x => x.Status, EnumCarsharingStatus.IN_USE),
                 mongoFilter.And(
-                    mongoFilter.Eq(x => x.Status, EnumCarsharingStatus.Finished),
+                    mongoFilter.Eq(x => x.Status, EnumCarsharingStatus.FINISHED),
                     mongoFilter.Eq(x => x.Distance, null),
                     mongoFilter.Ne(x => x.EndMessageId, null))));
 
@@ -271,7 +271,7 @@ namespace _torveRen.Data.Proxies.Device
                 mongoUpdate.Combine(
                     mongoUpdate.Set(x => x.EndMessageId, endMessageId),
                     mongoUpdate.Set(x => x.StartMessageId, startMessageId),
-                    mongoUpdate.Set(x => x.Status, EnumCarsharingStatus.Finished),
+                    mongoUpdate.Set(x => x.Status, EnumCarsharingStatus.FINISHED),
                     mongoUpdate.Set(x => x.Distance, distance)));
         }
 

@@ -12,7 +12,7 @@ namespace _torveRen.Data.Proxies.Device
     public class CheckListItemProxy : MongoBaseNew<CheckListItem>, ICheckListItem
     {
         public CheckListItemProxy()
-            :base(operation: true)
+            :base()
         {
         }
 

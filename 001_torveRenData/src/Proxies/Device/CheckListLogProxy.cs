@@ -8,7 +8,7 @@ namespace _torveRen.Data.Proxies.Device
     public class CheckListLogProxy : MongoBaseNew<CheckListLog>, ICheckListLog
     {
         public CheckListLogProxy()
-            : base(operation: true)
+            : base()
         {
         }
 

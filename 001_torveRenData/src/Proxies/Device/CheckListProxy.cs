@@ -13,7 +13,7 @@ namespace _torveRen.Data.Proxies.Device
     public class CheckListProxy : MongoBaseNew<CheckList>, ICheckList
     {
         public CheckListProxy()
-            :base(operation:true)
+            :base()
         {
         }
 

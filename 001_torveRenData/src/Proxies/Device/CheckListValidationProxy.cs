@@ -228,8 +228,8 @@ namespace _torveRen.Data.Proxies.Device
             return MongoList(mongoFilter.And(
                 mongoFilter.Eq(x => x.DeviceId, deviceId),
                 mongoFilter.Or(
-                    mongoFilter.Eq(x => x.Status, EnumStatusCheckList.Pending),
-                    mongoFilter.Eq(x => x.Status, EnumStatusCheckList.FailedPending)),
+                    mongoFilter.Eq(x => x.Status, EnumStatusCheckList.Opened),
+                    mongoFilter.Eq(x => x.Status, EnumStatusCheckList.Rejected)),
                 mongoFilter.SizeGt(x => x.Items, 0)));
         }
 

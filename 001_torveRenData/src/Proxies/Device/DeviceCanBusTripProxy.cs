@@ -125,6 +125,15 @@ public class DeviceCanBusTripProxy : MongoBaseNew<DeviceCanBusTrip>, IDeviceCanB
     return this.GetAverageKilometersPerLiters(filter, "DeviceId", interval);
   }
 
+	public List<AverageKilometersPerLiter> GetDriverAverageKilometersPerLiters(
+		List<string> driversIds,
+		Interval interval)
+  {
+    List<FilterDefinition<DeviceCanBusTrip>> filter = new List<FilterDefinition<DeviceCanBusTrip>>();
+    filter.Add(this.mongoFilter.In<ObjectId?>((Expression<Func<DeviceCanBusTrip, ObjectId?>>) (x => x.DriverId), Enumerable.Select<string, ObjectId?>((IEnumerable<string>) driversIds, (Func<string, ObjectId?>) (x => ObjectId.Parse(x)))));
+    return this.GetAverageKilometersPerLiters(filter, "DriverId", interval);
+  }
+
 	public List<AverageKilometersPerLiter> GetAverageKilometersPerLiters(
 		List<FilterDefinition<DeviceCanBusTrip>> filter,
 		string groupType,

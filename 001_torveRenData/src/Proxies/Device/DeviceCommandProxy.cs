@@ -24,7 +24,7 @@ namespace _torveRen.Data.Proxies.Device
         /// </summary>
         public void Add(string userId, EnumManufacturer manufacturer, string commandId, string serialNumber,
                         int protocol, string parameters, string xml, CommandPacket packet, bool isWaitingToProcessed = true,
-                        EnumCommandStatus status = EnumCommandStatus.WAITING_TO_BE_SENT)
+                        EnumCommandStatus status = EnumCommandStatus.WAITTING_RESPONSE)
         {
             // A single timestamp is used so creation, update and last retry start out identical.
             DateTime now = DateTimeUtil.UtcNow;
@@ -104,7 +104,7 @@ namespace _torveRen.Data.Proxies.Device
                 Query.EQ(PropertyName<DeviceCommand>(x => x.CommandId), commandId)
             ), UpdateBuilder.Combine(
                 UpdateBuilder.SetWrapped(PropertyName<DeviceCommand>(x => x.IsWaitingToProcessed), false),
-                UpdateBuilder.SetWrapped(PropertyName<DeviceCommand>(x => x.Status), EnumCommandStatus.CONFIRMED),
+                UpdateBuilder.SetWrapped(PropertyName<DeviceCommand>(x => x.Status), EnumCommandStatus.COMMAND_CONFIRMED),
                 UpdateBuilder.SetWrapped(PropertyName<DeviceCommand>(x => x.Attempts), retries),
                 UpdateBuilder.SetWrapped(PropertyName<DeviceCommand>(x => x.Packet), packet),
                 UpdateBuilder.SetWrapped(PropertyName<DeviceCommand>(x => x.UpdateTime), now)
@@ -122,7 +122,7 @@ namespace _torveRen.Data.Proxies.Device
                 Query.EQ(PropertyName<DeviceCommand>(x => x.ID), ObjectId.Parse(id))
             ), UpdateBuilder.Combine(
                 UpdateBuilder.SetWrapped(PropertyName<DeviceCommand>(x => x.IsWaitingToProcessed), false),
-                UpdateBuilder.SetWrapped(PropertyName<DeviceCommand>(x => x.Status), EnumCommandStatus.CONFIRMED),
+                UpdateBuilder.SetWrapped(PropertyName<DeviceCommand>(x => x.Status), EnumCommandStatus.COMMAND_CONFIRMED),
                 UpdateBuilder.SetWrapped(PropertyName<DeviceCommand>(x => x.Attempts), retries),
                 UpdateBuilder.SetWrapped(PropertyName<DeviceCommand>(x => x.Packet), packet),
                 UpdateBuilder.SetWrapped(PropertyName<DeviceCommand>(x => x.UpdateTime), now)
@@ -197,7 +197,7 @@ namespace _torveRen.Data.Proxies.Device
             => MongoSelect(Query.And(
                                  Query.EQ(PropertyName<DeviceCommand>(x => x.Manufacturer), manufacturer.ToInt()),
                                  Query.EQ(PropertyName<DeviceCommand>(x => x.SerialNumber), serialNumber),
-                                 Query.EQ(PropertyName<DeviceCommand>(x => x.Status), EnumCommandStatus.CONFIRMED),
+                                 Query.EQ(PropertyName<DeviceCommand>(x => x.Status), EnumCommandStatus.COMMAND_CONFIRMED),
                                  Query.GTE(PropertyName<DeviceCommand>(x => x.CreationTime), interval.Start),
                                  Query.LTE(PropertyName<DeviceCommand>(x => x.CreationTime), interval.End),
                                  Query.Exists(PropertyName<DeviceCommand>(x => x.Packet)),
@@ -220,7 +220,7 @@ namespace _torveRen.Data.Proxies.Device
         public List<DeviceCommand> GetAllWaiting(EnumManufacturer manufacturer, string serialNumber, int numberOfCommands = 100)
             => MongoSelect(Query.And(
                                 Query.EQ(PropertyName<DeviceCommand>(x => x.Manufacturer), manufacturer.ToInt()),
-                                Query.EQ(PropertyName<DeviceCommand>(x => x.Status), EnumCommandStatus.WAITING_TO_BE_SENT),
+                                Query.EQ(PropertyName<DeviceCommand>(x => x.Status), EnumCommandStatus.WAITTING_RESPONSE),
                                 Query.EQ(PropertyName<DeviceCommand>(x => x.SerialNumber), serialNumber),
                                 Query.GTE(PropertyName<DeviceCommand>(x => x.CreationTime), new DateTime(2022, 1, 26, 10, 0, 0).ToUtc())),
                           SortBy.Descending(PropertyName<DeviceCommand>(x => x.CreationTime)),
@@ -248,8 +248,8 @@ namespace _torveRen.Data.Proxies.Device
             // The statuses go in as BsonValue so Query.In can take them directly.
             var commandsEnum = new List<BsonValue>()
             {
-                EnumCommandStatus.WAITING_TO_BE_SENT,
-                EnumCommandStatus.SENT,
+                EnumCommandStatus.WAITTING_RESPONSE,
+                EnumCommandStatus.COMMAND_SENT,
             };
 
             return MongoSelect(Query.And(
@@ -269,7 +269,7 @@ namespace _torveRen.Data.Proxies.Device
         public List<DeviceCommand> GetAllToBeConfirmed(EnumManufacturer manufacturer, string serialNumber)
             => MongoSelect(Query.And(
                                 Query.EQ(PropertyName<DeviceCommand>(x => x.Manufacturer), manufacturer.ToInt()),
-                                Query.EQ(PropertyName<DeviceCommand>(x => x.Status), EnumCommandStatus.SENT),
+                                Query.EQ(PropertyName<DeviceCommand>(x => x.Status), EnumCommandStatus.COMMAND_SENT),
                                 Query.GTE(PropertyName<DeviceCommand>(x => x.CreationTime), new DateTime(2022, 2, 7, 13, 25, 0).ToUtc()),
                                 Query.EQ(PropertyName<DeviceCommand>(x => x.SerialNumber), serialNumber)),
                             SortBy.Descending(PropertyName<DeviceCommand>(x => x.CreationTime)), 30, true).ToList();
@@ -282,8 +282,8 @@ namespace _torveRen.Data.Proxies.Device
             MongoSelect(Query.And(
                                 Query.EQ(PropertyName<DeviceCommand>(x => x.Manufacturer), manufacturer.ToInt()),
                                 Query.Or(
-                                    Query.EQ(PropertyName<DeviceCommand>(x => x.Status), EnumCommandStatus.SENT),
-                                    Query.EQ(PropertyName<DeviceCommand>(x => x.Status), EnumCommandStatus.WAITING_TO_BE_SENT)),
+                                    Query.EQ(PropertyName<DeviceCommand>(x => x.Status), EnumCommandStatus.COMMAND_SENT),
+                                    Query.EQ(PropertyName<DeviceCommand>(x => x.Status), EnumCommandStatus.WAITTING_RESPONSE)),
                                 Query.EQ(PropertyName<DeviceCommand>(x => x.SerialNumber), serialNumber)),
                             SortBy.Descending(PropertyName<DeviceCommand>(x => x.CreationTime)), 5, true).ToList();
 
@@ -310,7 +310,7 @@ namespace _torveRen.Data.Proxies.Device
         public DeviceCommand GetFirstWaiting(EnumManufacturer manufacturer, string serialNumber, DateTime after)
             => MongoSingle(Query.And(
                                     Query.EQ(PropertyName<DeviceCommand>(x => x.Manufacturer), manufacturer.ToInt()),
-                                    Query.EQ(PropertyName<DeviceCommand>(x => x.Status), EnumCommandStatus.WAITING_TO_BE_SENT),
+                                    Query.EQ(PropertyName<DeviceCommand>(x => x.Status), EnumCommandStatus.WAITTING_RESPONSE),
                                     Query.EQ(PropertyName<DeviceCommand>(x => x.SerialNumber), serialNumber),
                                     Query.GTE(PropertyName<DeviceCommand>(x => x.CreationTime), after)),
                            SortBy.Ascending(PropertyName<DeviceCommand>(x => x.CreationTime)), true);
@@ -322,7 +322,7 @@ namespace _torveRen.Data.Proxies.Device
         public List<DeviceCommand> GetAllToBeConfirmed(EnumManufacturer manufacturer, string serialNumber, int numberOfCommands = 100)
             => MongoSelect(Query.And(
                                 Query.EQ(PropertyName<DeviceCommand>(x => x.Manufacturer), manufacturer.ToInt()),
-                                Query.EQ(PropertyName<DeviceCommand>(x => x.Status), EnumCommandStatus.SENT),
+                                Query.EQ(PropertyName<DeviceCommand>(x => x.Status), EnumCommandStatus.COMMAND_SENT),
                                 Query.EQ(PropertyName<DeviceCommand>(x => x.SerialNumber), serialNumber),
                                 Query.GTE(PropertyName<DeviceCommand>(x => x.CreationTime), new DateTime(2022, 2, 3, 15, 0, 0).ToUtc())),
                           SortBy.Descending(PropertyName<DeviceCommand>(x => x.CreationTime)),
@@ -371,7 +371,7 @@ namespace _torveRen.Data.Proxies.Device
         /// </summary>
         public List<DeviceCommand> GetAllWaitingSMS(string providerName)
             => MongoSelect(Query.And(
-                                Query.EQ(PropertyName<DeviceCommand>(x => x.Status), EnumCommandStatus.NOTIFICATION_SMS_SENDING),
+                                Query.EQ(PropertyName<DeviceCommand>(x => x.Status), EnumCommandStatus.SEND_BY_SMS),
                                 Query.EQ(PropertyName<DeviceCommand>(x => x.Packet.Provider), providerName),
                                 Query.GTE(PropertyName<DeviceCommand>(x => x.CreationTime), DateTimeUtil.Now.AddDays(-7))),
                           SortBy.Descending(PropertyName<DeviceCommand>(x => x.CreationTime)), 10, true).ToList();

@@ -43,9 +43,9 @@ public class DeviceCommandSerialProxy : MongoBaseNew<DeviceCommandSerial>, IDevi
         GetAllWaitingForIgnitionAndReadyToBeSentAndSent(int limit)
     {
         // Same pending status set as in the serial-number check, oldest first by ObjectId.
-        return MongoList(mongoFilter.Or(mongoFilter.Eq(x => x.Status, EnumCommandStatus.WaitingForIgnition),
-                mongoFilter.Eq(x => x.Status, EnumCommandStatus.WaitingForIgnitionAndSent),
-                mongoFilter.Eq(x => x.Status, EnumCommandStatus.Sent)
+        return MongoList(mongoFilter.Or(mongoFilter.Eq(x => x.Status, EnumCommandStatus.WAITING_IGNITION),
+                mongoFilter.Eq(x => x.Status, EnumCommandStatus.READY_TO_BE_SENT),
+                mongoFilter.Eq(x => x.Status, EnumCommandStatus.COMMAND_SENT)
             ),
             mongoSort.Ascending(x => x.ID), limit: limit);
     }
@@ -58,9 +58,9 @@ public class DeviceCommandSerialProxy : MongoBaseNew<DeviceCommandSerial>, IDevi
         string serialNumber)
     {
         if (MongoFirstOrDefault(mongoFilter.And(mongoFilter.Eq(x => x.SerialNumber, serialNumber),
-                mongoFilter.Or(mongoFilter.Eq(x => x.Status, EnumCommandStatus.WaitingForIgnition),
-                    mongoFilter.Eq(x => x.Status, EnumCommandStatus.WaitingForIgnitionAndSent),
-                    mongoFilter.Eq(x => x.Status, EnumCommandStatus.Sent)))) != null)
+                mongoFilter.Or(mongoFilter.Eq(x => x.Status, EnumCommandStatus.WAITING_IGNITION),
+                    mongoFilter.Eq(x => x.Status, EnumCommandStatus.READY_TO_BE_SENT),
+                    mongoFilter.Eq(x => x.Status, EnumCommandStatus.COMMAND_SENT)))) != null)
         {
             return true;
         }
@@ -88,8 +88,8 @@ public class DeviceCommandSerialProxy : MongoBaseNew<DeviceCommandSerial>, IDevi
         {
             //remove this command
             //if after this there is another one, mark this as other status which is Sent and Ready to be sent
-            if (commandSerial[0].Status == EnumCommandStatus.WaitingForIgnition ||
-                commandSerial[0].Status == EnumCommandStatus.WaitingForIgnitionAndSent)
+            if (commandSerial[0].Status == EnumCommandStatus.WAITING_IGNITION ||
+                commandSerial[0].Status == EnumCommandStatus.READY_TO_BE_SENT)
             {
                 MongoDelete(mongoFilter.Eq(x => x.ID, commandSerial[0].ID));
 
@@ -97,7 +97,7 @@ public class DeviceCommandSerialProxy : MongoBaseNew<DeviceCommandSerial>, IDevi
                 {
                     // The status is also set on the in-memory object so the returned instance
                     // matches what was written.
-                    commandSerial[1].Status = EnumCommandStatus.WaitingForIgnitionAndSent;
+                    commandSerial[1].Status = EnumCommandStatus.READY_TO_BE_SENT;
                     MongoUpdate(mongoFilter.Eq(x => x.ID, commandSerial[1].ID),
                         mongoUpdate.Set(x => x.Status, commandSerial[1].Status));
 
@@ -106,7 +106,7 @@ public class DeviceCommandSerialProxy : MongoBaseNew<DeviceCommandSerial>, IDevi
             }
             else
             {
-                commandSerial[0].Status = EnumCommandStatus.WaitingForIgnitionAndSent;
+                commandSerial[0].Status = EnumCommandStatus.READY_TO_BE_SENT;
                 MongoUpdate(mongoFilter.Eq(x => x.ID, commandSerial[0].ID),
                     mongoUpdate.Set(x => x.Status, commandSerial[0].Status));
                 return commandSerial[0];

@@ -80,17 +80,17 @@ namespace _torveRen.Data.Proxies.Device
 					// match the name and a different file in the same event can match the upload
 					// flag.
 					return MongoSingle(mongoFilter.And(
-						mongoFilter.Regex(FieldDefinition<DeviceEventLog>.Create("Files.FileName"),
+						mongoFilter.Regex("Files.FileName",
 							new BsonRegularExpression(pattern, "i")),
 						mongoFilter.Eq(x => x.DeviceId, ObjectId.Parse(deviceId)),
-						mongoFilter.Eq(FieldDefinition<DeviceEventLog>.Create("Files.Uploaded"), uploadStatus)
+						mongoFilter.Eq("Files.Uploaded", uploadStatus)
 					));
 				}
 
 				return MongoSingle(mongoFilter.And(
-					mongoFilter.Eq(FieldDefinition<DeviceEventLog>.Create("Files.FileName"), fileName),
+					mongoFilter.Eq("Files.FileName", fileName),
 					mongoFilter.Eq(x => x.DeviceId, ObjectId.Parse(deviceId)),
-					mongoFilter.Eq(FieldDefinition<DeviceEventLog>.Create("Files.Uploaded"), uploadStatus)
+					mongoFilter.Eq("Files.Uploaded", uploadStatus)
 				));
 			}
 
@@ -110,7 +110,7 @@ namespace _torveRen.Data.Proxies.Device
 			};
 
 			MongoUpdate(mongoFilter.And(filter),
-				mongoUpdate.Set(FieldDefinition<DeviceEventLog>.Create("Files.$.FileName"), newFileName));
+				mongoUpdate.Set("Files.$.FileName", newFileName));
 		}
 
 		public void UpdateFileUploadStatus(string deviceEventLogId, string fileName, bool uploadStatus)
@@ -123,7 +123,7 @@ namespace _torveRen.Data.Proxies.Device
 
 			var test = mongoFilter.And(filter);
 			MongoUpdate(test,
-				mongoUpdate.Set(FieldDefinition<DeviceEventLog>.Create("Files.$.Uploaded"), uploadStatus));
+				mongoUpdate.Set("Files.$.Uploaded", uploadStatus));
 		}
 
 		public void Replace(string deviceEventLogId, DeviceEventLog deviceEventLog)

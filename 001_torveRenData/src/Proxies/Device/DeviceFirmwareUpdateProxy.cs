@@ -23,9 +23,9 @@ namespace _torveRen.Data.Proxies.Device
         {
             MongoUpdate(
                 mongoFilter.Eq(x => x.Id, fu.Id),
-                mongoUpdate.Set(x => x.Status, fu.Status)
-                    .Set(x => x.StartUpdateUtc, fu.StartUpdateUtc)
-                    .Set(x => x.FinishUpdateUtc, fu.FinishUpdateUtc)
+                mongoUpdate.Combine(mongoUpdate.Set(x => x.Status, fu.Status),
+                    mongoUpdate.Set(x => x.StartUpdateUtc, fu.StartUpdateUtc),
+                    mongoUpdate.Set(x => x.FinishUpdateUtc, fu.FinishUpdateUtc))
             );
         }
 
@@ -37,7 +37,7 @@ namespace _torveRen.Data.Proxies.Device
             => MongoList(
                     mongoFilter.Eq(x => x.DeviceId, deviceId),
                     mongoSort.Descending(x => x.Id),
-                    take: 1
+                    limit: 1
                 ).FirstOrDefault();
     }
 }

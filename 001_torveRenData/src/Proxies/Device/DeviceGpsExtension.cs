@@ -6,6 +6,7 @@ using MongoDB.Bson;
 using _torveRen.Common.Utilities;
 using _torveRen.Common.Device;
 using _torveRen.Common.Enumerator;
+using Convert = _torveRen.Common.Utilities.Convert;
 
 namespace _torveRen.Data.Proxies.Device;
 
@@ -34,14 +35,14 @@ public static class DeviceGpsExtension
             // A point is dropped only when it and the older point next to it are both
             // ignition-off. This keeps the oldest point of each off run, and the last point of the
             // list is never dropped.
-            if (next != null && item.Ignition != EnumEventType.On.ToInt() && next.Ignition != EnumEventType.On.ToInt())
+            if (next != null && item.Ignition != EnumEventType.ON.ToInt() && next.Ignition != EnumEventType.ON.ToInt())
             {
                 ignitionList.Add(item);
             }
 
             // Speed is forced to zero on every point whose ignition is not on, including points
             // kept above, so off periods never report movement.
-            orderList[i].Speed = (orderList[i].Ignition != EnumEventType.On.ToInt()) ? 0 : orderList[i].Speed;
+            orderList[i].Speed = (orderList[i].Ignition != EnumEventType.ON.ToInt()) ? 0 : orderList[i].Speed;
         }
 
         foreach (var ignition in ignitionList)
@@ -71,7 +72,7 @@ public static class DeviceGpsExtension
                     // added one second inside the gap. A chart then drops to zero across the gap.
                     // For example, a gap from 10:00:00 to 10:07:00 gets points at 10:00:01 and
                     // 10:06:59.
-                    if (item.Ignition == EnumEventType.On.ToInt() && next.Ignition == EnumEventType.On.ToInt())
+                    if (item.Ignition == EnumEventType.ON.ToInt() && next.Ignition == EnumEventType.ON.ToInt())
                     {
                         var itemToAdd = new DeviceReportSpeedRpmData()
                         {
@@ -94,9 +95,9 @@ public static class DeviceGpsExtension
 
                 // When ignition turns on at a point that already has speed, a zero-speed point one
                 // second earlier is inserted, so the series starts from rest.
-                if (item.Ignition != EnumEventType.On.ToInt() && next.Ignition == EnumEventType.On.ToInt() && next.Speed > 0)
+                if (item.Ignition != EnumEventType.ON.ToInt() && next.Ignition == EnumEventType.ON.ToInt() && next.Speed > 0)
                 {
-                    if (item.Ignition == EnumEventType.On.ToInt())
+                    if (item.Ignition == EnumEventType.ON.ToInt())
                     {
                         connList.Add(new DeviceReportSpeedRpmData()
                         {
@@ -156,7 +157,7 @@ public static class DeviceGpsExtension
 
                 // IDs are only collected here. Removal happens after the scan so that the
                 // neighbour pairs used for the lost-connection check stay intact.
-                if (item.Ignition != EnumEventType.On.ToInt() && next.Ignition != EnumEventType.On.ToInt())
+                if (item.Ignition != EnumEventType.ON.ToInt() && next.Ignition != EnumEventType.ON.ToInt())
                 {
                     idsToRemove.Add(item.ID);
                 }
@@ -167,7 +168,7 @@ public static class DeviceGpsExtension
                     // only that component is compared with the five-minute limit.
                     if (diff.Minutes > TimeInMinutesDeviceIsOutOfArea || diff.Minutes < -TimeInMinutesDeviceIsOutOfArea)
                     {
-                        if (item.Ignition == EnumEventType.On.ToInt() && next.Ignition == EnumEventType.On.ToInt())
+                        if (item.Ignition == EnumEventType.ON.ToInt() && next.Ignition == EnumEventType.ON.ToInt())
                         {
                             // The flag goes on the older point of the pair, the one after which
                             // the gap opened.
@@ -244,7 +245,7 @@ public static class DeviceGpsExtension
                     if (currentPosition.IgnitionOn)
                         ignitionHourmeterTotalTime += TimeSpan.FromSeconds(ignitionHourmeterDiff);
 
-                    var distance = Geo.GetDistance(Convert.GetLatLngData(currentPosition as IDevicePosition), Convert.GetLatLngData(nextPosition as IDevicePosition), EnumDistanceType.NauticalMile);
+                    var distance = Geo.GetDistance(Convert.GetLatLngData(currentPosition as IDevicePosition), Convert.GetLatLngData(nextPosition as IDevicePosition), EnumDistanceType.KILOMETERS);
                     // Pair distances of 50 or more in the GetDistance unit are ignored as position
                     // jumps.
                     if (distance >= 0 && distance < 50)
@@ -368,7 +369,7 @@ public static class DeviceGpsExtension
             customOverSpeeding.Add(new { TagId = interest.ID.ToString(), MaxSpeed = interest.SpeedControl?.FirstOrDefault(f => f.DeviceGroupId.ToString() == device.GroupId)?.MaxSpeed });
         }
 
-        foreach (var date in interval.Each())
+        foreach (var date in interval.EachInterval())
         {
             // Points are matched on the UTC CreationTime date, while the period test below uses
             // local time.
@@ -514,7 +515,7 @@ public static class DeviceGpsExtension
                             Lng = next.Longitude
                         };
 
-                        var distance = Geo.GetDistance(loc, nextLoc, EnumDistanceType.NauticalMile);
+                        var distance = Geo.GetDistance(loc, nextLoc, EnumDistanceType.KILOMETERS);
                         // Pair distances of 8 or more in the GetDistance unit are ignored as
                         // position jumps.
                         if (distance >= 0 && distance < 8)
@@ -1041,7 +1042,7 @@ public static class DeviceGpsExtension
                             Lng = next2.Longitude
                         };
 
-                        var distance = Geo.GetDistance(loc, nextLoc, EnumDistanceType.NauticalMile);
+                        var distance = Geo.GetDistance(loc, nextLoc, EnumDistanceType.KILOMETERS);
 
                         // Pair distances of 50 or more are ignored as position jumps.
                         if (distance >= 0 && distance < 50)
@@ -1082,8 +1083,8 @@ public static class DeviceGpsExtension
     {
         var data = new List<DeviceReportSensorData>();
 
-        data.AddRange(list.SensorRendering(EnumSensorType.Digital));
-        data.AddRange(list.SensorRendering(EnumSensorType.Analog));
+        data.AddRange(list.SensorRendering(EnumSensorType.EDN2));
+        data.AddRange(list.SensorRendering(EnumSensorType.EDN3));
 
         if (!groupByDevice) return data;
 
@@ -1110,13 +1111,13 @@ public static class DeviceGpsExtension
             var first = orderList.First();
 
             // Readings with the input off are skipped until an activation starts.
-            if ((type == EnumSensorType.Digital && first.Edn2 == false) || (type == EnumSensorType.Analog && first.Edn3 == false))
+            if ((type == EnumSensorType.EDN2 && first.Edn2 == false) || (type == EnumSensorType.EDN3 && first.Edn3 == false))
             {
                 orderList.RemoveAt(0);
                 continue;
             }
 
-            var itemList = orderList.TakeWhile(x => (type == EnumSensorType.Digital && x.Edn2 == true) || (type == EnumSensorType.Analog && x.Edn3 == true)).ToList();
+            var itemList = orderList.TakeWhile(x => (type == EnumSensorType.EDN2 && x.Edn2 == true) || (type == EnumSensorType.EDN3 && x.Edn3 == true)).ToList();
             orderList.RemoveRange(0, itemList.Count);
 
             var second = itemList.First();

@@ -31,7 +31,7 @@ namespace _torveRen.Data.Proxies.Device
             // Every id must be a valid ObjectId string, or ObjectId.Parse throws before any query
             // is sent. An empty list makes $in match nothing. Both ends of the interval are
             // inclusive, and only records with ignition on are counted.
-            var firstMatch = new BsonDocument { { "$match", new BsonDocument { { "ID_Device", new BsonDocument { { "$in", BsonValue.Create(devices.Select(ObjectId.Parse)) } } }, { "CreationTime", new BsonDocument { { "$gte", interval.Start }, { "$lte", interval.End } } }, { "DeviceInput.Ignition", EnumEventType.IgnitionOn.ToInt() } } } };
+            var firstMatch = new BsonDocument { { "$match", new BsonDocument { { "ID_Device", new BsonDocument { { "$in", BsonValue.Create(devices.Select(ObjectId.Parse)) } } }, { "CreationTime", new BsonDocument { { "$gte", interval.Start }, { "$lte", interval.End } } }, { "DeviceInput.Ignition", EnumEventType.ON.ToInt() } } } };
             // IsMoving is turned into 1 or 0 so the next stage can sum it. A record where IsMoving
             // is false or missing counts as 0.
             var groupAndProject = new BsonDocument
@@ -357,8 +357,8 @@ namespace _torveRen.Data.Proxies.Device
                 Query.EQ(PropertyName<DeviceGps>(x => x.ID_Device), ObjectId.Parse(deviceId)),
                 Query.GTE(PropertyName<DeviceGps>(x => x.CreationTime), interval.Start),
                 Query.LTE(PropertyName<DeviceGps>(x => x.CreationTime), interval.End),
-                Query.LTE(PropertyName<DeviceGps>(x => x.DeviceInput.Ignition), ignitionOn ? EnumEventType.IgnitionOn.ToInt() : EnumEventType.IgnitionOff.ToInt()),
-                Query.Matches(PropertyName<DeviceGps>(x => x.Location.City), BsonRegularExpression.Create(new Regex(city.MapCharsForRegex(false), RegexOptions.IgnoreCase)))
+                Query.LTE(PropertyName<DeviceGps>(x => x.DeviceInput.Ignition), ignitionOn ? EnumEventType.ON.ToInt() : EnumEventType.OFF.ToInt()),
+                Query.Matches(PropertyName<DeviceGps>(x => x.Location.City), BsonRegularExpression.Create(new Regex(Text.MapCharsForRegex(city, false), RegexOptions.IgnoreCase)))
             };
             
             // Both ends of the time span are inclusive. The city is matched as a case-insensitive

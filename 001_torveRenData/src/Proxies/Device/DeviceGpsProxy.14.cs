@@ -33,9 +33,9 @@ namespace _torveRen.Data.Proxies.Device
                 Direction = x.NorthAngle,
                 Speed = x.Speed,
                 DateTime = x.LocalCreationTime.ToString("dd/MM/yyyy HH:mm:ss"),
-                BlockerOn = x.DeviceOutput != null && x.DeviceOutput.Blocker == EnumEventType.On.ToInt(),
-                BuzzerOn = x.DeviceOutput != null && x.DeviceOutput.Buzzer == EnumEventType.On.ToInt(),
-                IgnitionOn = x.DeviceInput != null && x.DeviceInput.Ignition == EnumEventType.On.ToInt(),
+                BlockerOn = x.DeviceOutput != null && x.DeviceOutput.Blocker == EnumEventType.ON.ToInt(),
+                BuzzerOn = x.DeviceOutput != null && x.DeviceOutput.Buzzer == EnumEventType.ON.ToInt(),
+                IgnitionOn = x.DeviceInput != null && x.DeviceInput.Ignition == EnumEventType.ON.ToInt(),
                 Rpm = (x.DeviceCanBus != null && x.DeviceCanBus.Rpm > 0
                   ? x.DeviceCanBus.Rpm
                   : x.DeviceLinearInput?.Rpm).GetValueOrDefault(),

@@ -220,7 +220,7 @@ namespace _torveRen.Data.Proxies.Device
                 {
                     Speed = x.Speed,
                     CreationTime = x.CreationTime,
-                    Ignition = x.DeviceInput?.Ignition ?? EnumEventType.CarOff.ToInt(),
+                    Ignition = x.DeviceInput?.Ignition ?? EnumEventType.OFF.ToInt(),
                     Latitude = x.Latitude,
                     Longitude = x.Longitude,
                     Location = x.Location,

@@ -61,7 +61,7 @@ namespace _torveRen.Data.Proxies.Device
                     Odometer = (x.DeviceCanBus?.Odometer ?? x.DeviceLinearInput?.Odometer) ?? 0,
                     DeviceCanBus = x.DeviceCanBus,
                     ID_Device = x.ID_Device == ObjectId.Empty ? null : x.ID_Device.ToString(),
-                    Ignition = x.DeviceInput?.Ignition ?? (int)EnumEventType.NA
+                    Ignition = x.DeviceInput?.Ignition ?? (int)EnumEventType.NONE
                 })
                 .OrderBy(x => x.CreationTime);
             // The ordering by CreationTime happens in memory after the mapping, so callers receive
@@ -104,7 +104,7 @@ namespace _torveRen.Data.Proxies.Device
                     Odometer = (x.DeviceCanBus?.Odometer ?? x.DeviceLinearInput?.Odometer) ?? 0,
                     DeviceCanBus = x.DeviceCanBus,
                     ID_Device = x.ID_Device == ObjectId.Empty ? null : x.ID_Device.ToString(),
-                    Ignition = x.DeviceInput?.Ignition ?? (int)EnumEventType.NA
+                    Ignition = x.DeviceInput?.Ignition ?? (int)EnumEventType.NONE
                 })
                 .OrderBy(x => x.CreationTime);
             return result.ToList();
@@ -168,8 +168,8 @@ namespace _torveRen.Data.Proxies.Device
                     ID = x.ID.ToString(),
                     TransmissionReason = x.DeviceComm?.TransmissionReason ?? 0,
                     ID_Device = x.ID_Device.ToString(),
-                    Blocker = x.DeviceOutput?.Blocker ?? EnumEventType.NA.ToInt(), // Somente placas de 8 portas tem esse campo.
-                    Buzzer = x.DeviceOutput?.Buzzer ?? EnumEventType.NA.ToInt(),   // Usado para recriar ocorrências
+                    Blocker = x.DeviceOutput?.Blocker ?? EnumEventType.NONE.ToInt(), // Somente placas de 8 portas tem esse campo.
+                    Buzzer = x.DeviceOutput?.Buzzer ?? EnumEventType.NONE.ToInt(),   // Usado para recriar ocorrências
                     Speed = x.Speed,
                     SpeedExceed = x.DeviceEvent != null && x.DeviceEvent.SpeedExceed,
                     NormalSpeedReturn = x.DeviceEvent != null && x.DeviceEvent.NormalSpeedReturn,
@@ -184,12 +184,12 @@ namespace _torveRen.Data.Proxies.Device
                     IsMoving = x.IsMoving,
                     IsOperating = x.IsWorking ?? false,
                     Rpm = x.DeviceLinearInput?.Rpm ?? 0,
-                    Edn2 = x.DeviceInput != null && x.DeviceInput.Edn2 == EnumEventType.Active.ToInt(),
-                    Edn3 = x.DeviceInput != null && x.DeviceInput.Edn3 == EnumEventType.Active.ToInt(),
-                    Edn4 = x.DeviceInput != null && x.DeviceInput.Edn4 == EnumEventType.Active.ToInt(),
+                    Edn2 = x.DeviceInput != null && x.DeviceInput.Edn2 == EnumEventType.ON.ToInt(),
+                    Edn3 = x.DeviceInput != null && x.DeviceInput.Edn3 == EnumEventType.ON.ToInt(),
+                    Edn4 = x.DeviceInput != null && x.DeviceInput.Edn4 == EnumEventType.ON.ToInt(),
                     IButton = x.DeviceComm != null ? x.DeviceComm.IButton : string.Empty,
                     CreationTime = x.CreationTime,
-                    Ignition = x.DeviceInput?.Ignition ?? EnumEventType.NA.ToInt(),
+                    Ignition = x.DeviceInput?.Ignition ?? EnumEventType.NONE.ToInt(),
                     Latitude = x.Latitude,
                     Longitude = x.Longitude,
                     NorthAngle = x.NorthAngle,

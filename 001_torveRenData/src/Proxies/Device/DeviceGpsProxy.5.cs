@@ -59,7 +59,7 @@ namespace _torveRen.Data.Proxies.Device
             var deviceIdQuery = new IMongoQuery[]
             {
                 Query.EQ(PropertyName<_torveRen.Common.Domain.DeviceGps>(x => x.ID_Device), ObjectId.Parse(deviceId)),
-                Query.EQ(PropertyName<_torveRen.Common.Domain.DeviceGps>(x => x.DeviceInput.Ignition), EnumEventType.On.ToInt()),
+                Query.EQ(PropertyName<_torveRen.Common.Domain.DeviceGps>(x => x.DeviceInput.Ignition), EnumEventType.ON.ToInt()),
                 Query.GTE(PropertyName<_torveRen.Common.Domain.DeviceGps>(x => x.CreationTime), BsonValue.Create(after)),
                 Query.LT(PropertyName<_torveRen.Common.Domain.DeviceGps>(x => x.Speed), maxSpeed)
             };
@@ -97,11 +97,11 @@ namespace _torveRen.Data.Proxies.Device
             var deviceIdQuery = new IMongoQuery[]
             {
                 Query.EQ(PropertyName<_torveRen.Common.Domain.DeviceGps>(x => x.ID_Device), ObjectId.Parse(deviceId)),
-                Query.EQ(PropertyName<_torveRen.Common.Domain.DeviceGps>(x => x.DeviceInput.Ignition), EnumEventType.On.ToInt()),
+                Query.EQ(PropertyName<_torveRen.Common.Domain.DeviceGps>(x => x.DeviceInput.Ignition), EnumEventType.ON.ToInt()),
                 Query.GTE(PropertyName<_torveRen.Common.Domain.DeviceGps>(x => x.CreationTime), BsonValue.Create(after)),
                 Query.Or(
                     Query.GT(PropertyName<_torveRen.Common.Domain.DeviceGps>(x => x.Speed), 0),
-                    Query.EQ(PropertyName<_torveRen.Common.Domain.DeviceGps>(x => x.DeviceInput.Ignition), EnumEventType.Off.ToInt()),
+                    Query.EQ(PropertyName<_torveRen.Common.Domain.DeviceGps>(x => x.DeviceInput.Ignition), EnumEventType.OFF.ToInt()),
                     Query.EQ(PropertyName<_torveRen.Common.Domain.DeviceGps>(x => x.EngineRunning), false)
                 )
             };
@@ -167,11 +167,11 @@ namespace _torveRen.Data.Proxies.Device
                         TrCode = x.DeviceComm?.TransmissionReason ?? 0,
                         Speed = x.Speed,
                         Rpm = x.DeviceLinearInput?.Rpm ?? 0,
-                        Edn2 = x.DeviceInput?.Edn2 == EnumEventType.On.ToInt(),
-                        Edn3 = x.DeviceInput?.Edn3 == EnumEventType.On.ToInt(),
+                        Edn2 = x.DeviceInput?.Edn2 == EnumEventType.ON.ToInt(),
+                        Edn3 = x.DeviceInput?.Edn3 == EnumEventType.ON.ToInt(),
 
                         CreationTime = x.CreationTime,
-                        Ignition = x.DeviceInput?.Ignition ?? EnumEventType.Off.ToInt(),
+                        Ignition = x.DeviceInput?.Ignition ?? EnumEventType.OFF.ToInt(),
                         Latitude = x.Latitude,
                         Longitude = x.Longitude,
                         Location = x.Location,
@@ -216,8 +216,8 @@ namespace _torveRen.Data.Proxies.Device
                         IsLoraMessage = x.IsLoraMessage,
                         TransmissionReason = x.DeviceComm?.TransmissionReason ?? 0,
                         ID_Device = x.ID_Device.ToString(),
-                        Blocker = x.DeviceOutput?.Blocker ?? EnumEventType.Off.ToInt(),
-                        Buzzer = x.DeviceOutput?.Buzzer ?? EnumEventType.Off.ToInt(),
+                        Blocker = x.DeviceOutput?.Blocker ?? EnumEventType.OFF.ToInt(),
+                        Buzzer = x.DeviceOutput?.Buzzer ?? EnumEventType.OFF.ToInt(),
                         MemoryIndex = x.MemoryIndex ?? 0,
                         Speed = x.Speed,
                         EventsType = x.EventsType,
@@ -234,16 +234,16 @@ namespace _torveRen.Data.Proxies.Device
                         IsMoving = x.IsMoving,
                         IsOperating = x.IsWorking == true,
                         Rpm = hasCan ? x.DeviceCanBus?.Rpm ?? 0 : x.DeviceLinearInput?.Rpm ?? 0,
-                        Edn2 = x.DeviceInput?.Edn2 == EnumEventType.On.ToInt(),
-                        Edn3 = x.DeviceInput?.Edn3 == EnumEventType.On.ToInt(),
-                        Edn4 = x.DeviceInput?.Edn4 == EnumEventType.On.ToInt(),
+                        Edn2 = x.DeviceInput?.Edn2 == EnumEventType.ON.ToInt(),
+                        Edn3 = x.DeviceInput?.Edn3 == EnumEventType.ON.ToInt(),
+                        Edn4 = x.DeviceInput?.Edn4 == EnumEventType.ON.ToInt(),
                         PowerSupply = x.DeviceLinearInput?.PowerSupply ?? 0,
                         IButton = x.DeviceComm != null ? x.DeviceComm.IButton : string.Empty,
                         DriverId = x.DriverId.ToString(),
                         TrueDriver = x.TrueDriver,
                         Odometer = hasCan ? x.DeviceCanBus?.Odometer ?? 0 : x.DeviceLinearInput?.Odometer ?? 0,
                         CreationTime = x.CreationTime,
-                        Ignition = x.DeviceInput?.Ignition ?? EnumEventType.Off.ToInt(),
+                        Ignition = x.DeviceInput?.Ignition ?? EnumEventType.OFF.ToInt(),
                         Latitude = x.Latitude,
                         Longitude = x.Longitude,
                         Altitude = x.Altitude,

@@ -21,8 +21,8 @@ namespace _torveRen.Data.Proxies.Device
             List<Driver> drivers)
         {
             List<DeviceGpsApi> positions = this.MongoSelect((x => x.ID_Device == ObjectId.Parse(deviceId)
-                                                                && x.CreationTime >= interval.Start && x.CreationTime <= interval.End)
-            , x => new DeviceGpsApi()
+                                                                && x.CreationTime >= interval.Start && x.CreationTime <= interval.End))
+            .Select(x => new DeviceGpsApi()
             {
                 Id = x.ID.ToString(),
                 DeviceId = x.ID_Device.ToString(),
@@ -33,9 +33,9 @@ namespace _torveRen.Data.Proxies.Device
                 Direction = x.NorthAngle,
                 Speed = x.Speed,
                 DateTime = x.LocalCreationTime.ToString("dd/MM/yyyy HH:mm:ss"),
-                BlockerOn = x.DeviceOutput != null && x.DeviceOutput.Blocker == (int)EnumEventType.Enable,
-                BuzzerOn = x.DeviceOutput != null && x.DeviceOutput.Buzzer == (int)EnumEventType.Enable,
-                IgnitionOn = x.DeviceInput != null && x.DeviceInput.Ignition == (int)EnumEventType.Enable,
+                BlockerOn = x.DeviceOutput != null && x.DeviceOutput.Blocker == (int)EnumEventType.ON,
+                BuzzerOn = x.DeviceOutput != null && x.DeviceOutput.Buzzer == (int)EnumEventType.ON,
+                IgnitionOn = x.DeviceInput != null && x.DeviceInput.Ignition == (int)EnumEventType.ON,
                 Rpm = (int)(x.DeviceLinearInput?.Rpm ?? 0),
                 Odometer = (int)(x.DeviceLinearInput?.Odometer ?? 0),
                 Hourmeter = (int)(x.DeviceLinearInput?.Hourmeter ?? 0),
@@ -43,7 +43,7 @@ namespace _torveRen.Data.Proxies.Device
                 DriverId = x.DriverId.ToString().TrimStart('0'),
                 TransmissionReason = x.DeviceComm?.TransmissionReason,
                 DriverCode = x.DeviceComm?.IButton?.TrimStart('0')
-            }, x => x.DateTime).ToList();
+            }).OrderBy(x => x.DateTime).ToList();
             return positions;
         }
 
@@ -104,9 +104,9 @@ namespace _torveRen.Data.Proxies.Device
                     Speed = x.Speed,
                     DateTime = x.LocalCreationTime.ToString("dd/MM/yyyy HH:mm:ss"),
 
-                    BlockerOn = x.DeviceOutput != null && x.DeviceOutput.Blocker == (int)EnumEventType.Enable,
-                    BuzzerOn = x.DeviceOutput != null && x.DeviceOutput.Buzzer == (int)EnumEventType.Enable,
-                    IgnitionOn = x.DeviceInput != null && x.DeviceInput.Ignition == (int)EnumEventType.Enable,
+                    BlockerOn = x.DeviceOutput != null && x.DeviceOutput.Blocker == (int)EnumEventType.ON,
+                    BuzzerOn = x.DeviceOutput != null && x.DeviceOutput.Buzzer == (int)EnumEventType.ON,
+                    IgnitionOn = x.DeviceInput != null && x.DeviceInput.Ignition == (int)EnumEventType.ON,
                     Rpm = (int)(x.DeviceLinearInput?.Rpm ?? 0),
                     Odometer = (int)(x.DeviceLinearInput?.Odometer ?? 0),
                     Hourmeter = x.DeviceLinearInput?.Hourmeter ?? 0,
@@ -133,7 +133,7 @@ namespace _torveRen.Data.Proxies.Device
 
                 // The distance in km from the previous point, rounded to 2 decimals. For example,
                 // 1.2345 becomes 1.23.
-                positionEnd.Distance = Math.Round(Geo.GetDistance(psStart, psStop, EnumDistanceType.KM), 2);
+                positionEnd.Distance = Math.Round(Geo.GetDistance(psStart, psStop, EnumDistanceType.KILOMETERS), 2);
 
                 // Only the earlier point of each pair is read or filled here. The last point in
                 // the list therefore never takes a carried driver.

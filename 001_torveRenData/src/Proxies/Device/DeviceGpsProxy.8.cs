@@ -212,7 +212,7 @@ public partial class DeviceGpsProxy : MongoBase<DeviceGps, MongoSecondary>, IDev
             {
                 ID = x.ID.ToString(), ID_Device = x.ID_Device.ToString(), Blocker = x.DeviceOutput.Blocker,
                 Buzzer = x.DeviceOutput.Buzzer, Speed = x.Speed, IsMobile = x.IsMobile, CreationTime = x.CreationTime,
-                Ignition = x.DeviceInput == null ? EnumEventType.Ignition.ToInt() : x.DeviceInput.Ignition
+                Ignition = x.DeviceInput == null ? EnumEventType.OFF.ToInt() : x.DeviceInput.Ignition
 
             })
             .ToList();
@@ -254,7 +254,7 @@ public partial class DeviceGpsProxy : MongoBase<DeviceGps, MongoSecondary>, IDev
         if (types?.Count > 0 && !ignitionOff.HasValue)
             queries.Add(Query.In(PropertyName<DeviceGps>(x => x.EventsType), types.Select(x => (BsonValue)BsonValue.Create(x))));
         if (ignitionOff.HasValue)
-            queries.Add(Query.EQ(PropertyName<DeviceGps>(x => x.DeviceInput.Ignition), EnumEventType.Ignition.ToInt()));
+            queries.Add(Query.EQ(PropertyName<DeviceGps>(x => x.DeviceInput.Ignition), EnumEventType.OFF.ToInt()));
       
 
         var fields = Fields

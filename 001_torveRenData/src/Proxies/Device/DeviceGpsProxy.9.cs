@@ -38,13 +38,13 @@ namespace _torveRen.Data.Proxies.Device
                 Speed = deviceGps.Speed,
                 Rpm = deviceGps.DeviceLinearInput?.Rpm ?? 0,
                 IsMobile = deviceGps.IsMobile,
-                Edn2 = deviceGps.DeviceInput != null && deviceGps.DeviceInput.Edn2 == EnumEventType.North.ToInt(),
-                Edn3 = deviceGps.DeviceInput != null && deviceGps.DeviceInput.Edn3 == EnumEventType.North.ToInt(),
-                Edn4 = deviceGps.DeviceInput != null && deviceGps.DeviceInput.Edn4 == EnumEventType.North.ToInt(),
+                Edn2 = deviceGps.DeviceInput != null && deviceGps.DeviceInput.Edn2 == EnumEventType.ON.ToInt(),
+                Edn3 = deviceGps.DeviceInput != null && deviceGps.DeviceInput.Edn3 == EnumEventType.ON.ToInt(),
+                Edn4 = deviceGps.DeviceInput != null && deviceGps.DeviceInput.Edn4 == EnumEventType.ON.ToInt(),
                 CreationTime = deviceGps.CreationTime,
-                Blocker = deviceGps.DeviceOutput != null ? deviceGps.DeviceOutput.Blocker : EnumEventType.Null.ToInt(),
-                Buzzer = deviceGps.DeviceOutput != null ? deviceGps.DeviceOutput.Buzzer : EnumEventType.Null.ToInt(),
-                Ignition = deviceGps.DeviceInput != null ? deviceGps.DeviceInput.Ignition : EnumEventType.Null.ToInt(),
+                Blocker = deviceGps.DeviceOutput != null ? deviceGps.DeviceOutput.Blocker : EnumEventType.NONE.ToInt(),
+                Buzzer = deviceGps.DeviceOutput != null ? deviceGps.DeviceOutput.Buzzer : EnumEventType.NONE.ToInt(),
+                Ignition = deviceGps.DeviceInput != null ? deviceGps.DeviceInput.Ignition : EnumEventType.NONE.ToInt(),
                 Location = deviceGps.Location,
                 DevicePointOfInterest = deviceGps.PointOfInterest,
                 DeviceGeoFence = deviceGps.GeoFence,
@@ -88,7 +88,7 @@ namespace _torveRen.Data.Proxies.Device
                 Query.LTE(PropertyName<DeviceGps>(x => x.CreationTime), before),
                 Query.GT(PropertyName<DeviceGps>(x => x.DeviceLinearInput.Odometer), 0),
                 Query.Exists(PropertyName<DeviceGps>(x => x.DeviceInput)),
-                Query.EQ(PropertyName<DeviceGps>(x => x.DeviceInput.Ignition), EnumEventType.North.ToInt())), SortBy.Descending(PropertyName<DeviceGps>(x => x.CreationTime)));
+                Query.EQ(PropertyName<DeviceGps>(x => x.DeviceInput.Ignition), EnumEventType.ON.ToInt())), SortBy.Descending(PropertyName<DeviceGps>(x => x.CreationTime)));
         }
 
         /// <summary>
@@ -106,7 +106,7 @@ namespace _torveRen.Data.Proxies.Device
             {
                 queries.Add(Query.Exists(PropertyName<DeviceGps>(x => x.DeviceCanBus)));
                 queries.Add(Query.Exists(PropertyName<DeviceGps>(x => x.DeviceInput)));
-                queries.Add(Query.EQ(PropertyName<DeviceGps>(x => x.DeviceInput.Ignition), EnumEventType.North.ToInt()));
+                queries.Add(Query.EQ(PropertyName<DeviceGps>(x => x.DeviceInput.Ignition), EnumEventType.ON.ToInt()));
             }
 
             // These fields are left out of the returned document to shrink the read, so callers
@@ -265,8 +265,8 @@ namespace _torveRen.Data.Proxies.Device
                 IsLoraMessage = deviceGps.IsLoraMessage,
                 TransmissionReason = deviceGps.DeviceComm?.TransmissionReason ?? 0,
                 ID_Device = deviceGps.ID_Device.ToString(),
-                Blocker = deviceGps.DeviceOutput?.Blocker ?? EnumEventType.Null.ToInt(),
-                Buzzer = deviceGps.DeviceOutput?.Buzzer ?? EnumEventType.Null.ToInt(),
+                Blocker = deviceGps.DeviceOutput?.Blocker ?? EnumEventType.NONE.ToInt(),
+                Buzzer = deviceGps.DeviceOutput?.Buzzer ?? EnumEventType.NONE.ToInt(),
                 MemoryIndex = deviceGps.MemoryIndex ?? 0,
                 Speed = deviceGps.Speed,
                 EventsType = deviceGps.EventsType,
@@ -282,16 +282,16 @@ namespace _torveRen.Data.Proxies.Device
                 IsMobile = deviceGps.IsMobile,
                 IsMoving = deviceGps.IsMoving,
                 Rpm = deviceGps.DeviceLinearInput?.Rpm ?? 0,
-                Edn2 = deviceGps.DeviceInput != null && deviceGps.DeviceInput.Edn2 == EnumEventType.North.ToInt(),
-                Edn3 = deviceGps.DeviceInput != null && deviceGps.DeviceInput.Edn3 == EnumEventType.North.ToInt(),
-                Edn4 = deviceGps.DeviceInput != null && deviceGps.DeviceInput.Edn4 == EnumEventType.North.ToInt(),
+                Edn2 = deviceGps.DeviceInput != null && deviceGps.DeviceInput.Edn2 == EnumEventType.ON.ToInt(),
+                Edn3 = deviceGps.DeviceInput != null && deviceGps.DeviceInput.Edn3 == EnumEventType.ON.ToInt(),
+                Edn4 = deviceGps.DeviceInput != null && deviceGps.DeviceInput.Edn4 == EnumEventType.ON.ToInt(),
                 PowerSupply = deviceGps.DeviceLinearInput?.PowerSupply ?? 0,
                 IButton = deviceGps.DeviceComm != null ? deviceGps.DeviceComm.IButton : string.Empty,
                 DriverId = deviceGps.DriverId.ToString(),
                 TrueDriver = deviceGps.TrueDriver,
                 Odometer = deviceGps.DeviceLinearInput?.Odometer ?? 0,
                 CreationTime = deviceGps.CreationTime,
-                Ignition = deviceGps.DeviceInput?.Ignition ?? EnumEventType.Null.ToInt(),
+                Ignition = deviceGps.DeviceInput?.Ignition ?? EnumEventType.NONE.ToInt(),
                 Latitude = deviceGps.Latitude,
                 Longitude = deviceGps.Longitude,
                 Altitude = deviceGps.Altitude,
@@ -355,7 +355,7 @@ namespace _torveRen.Data.Proxies.Device
                     Query.EQ(PropertyName<DeviceGps>(x => x.ID_Device), ObjectId.Parse(deviceId)),
                     Query.Exists(PropertyName<DeviceGps>(x => x.DeviceCanBus)),
                     Query.Exists(PropertyName<DeviceGps>(x => x.DeviceInput)),
-                    Query.EQ(PropertyName<DeviceGps>(x => x.DeviceInput.Ignition), EnumEventType.North.ToInt()),
+                    Query.EQ(PropertyName<DeviceGps>(x => x.DeviceInput.Ignition), EnumEventType.ON.ToInt()),
                     Query.GT(PropertyName<DeviceGps>(x => x.DeviceCanBus.Odometer), 0),
                     Query.GT(PropertyName<DeviceGps>(x => x.CreationTime), DateTimeUtil.Now.ToUtc().AddDays(-10D)) // NOSONAR
                 ),

@@ -227,7 +227,7 @@ public partial class DeviceGpsProxy : MongoBase<DeviceGps, MongoSecondary>, IDev
 		}
 		// The list is sorted newest first, so index 1 is the position before the latest one. The
 		// latest position itself is not checked.
-		return gps[1].DeviceInput.Edn2 == EnumEventType.EDN2_ON.ToInt();
+		return gps[1].DeviceInput.Edn2 == EnumEventType.ON.ToInt();
 	}
 
 	public bool IsLastEdn3On(string deviceId)
@@ -237,7 +237,7 @@ public partial class DeviceGpsProxy : MongoBase<DeviceGps, MongoSecondary>, IDev
 		{
 			return false;
 		}
-		return gps[1].DeviceInput.Edn3 == EnumEventType.EDN2_ON.ToInt();
+		return gps[1].DeviceInput.Edn3 == EnumEventType.ON.ToInt();
 	}
 
 	public void UpdatePosition(string gpsId, DateTime dateTime)

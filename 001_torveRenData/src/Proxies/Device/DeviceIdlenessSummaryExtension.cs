@@ -78,7 +78,7 @@ namespace _torveRen.Data.Proxies.Device
                              .ToList();
 
             // The grand total counts only idling events; TotalTimeValue is taken as seconds.
-            var totalTimeIdlingEvents = TimeSpan.FromSeconds(events.Where(x => x.Type == EnumEventLogType.IdlingStart)
+            var totalTimeIdlingEvents = TimeSpan.FromSeconds(events.Where(x => x.Type == EnumEventLogType.IDLING_TIME)
                                                                    .Sum(x => x.TotalTimeValue));
 
             var dailyDriving = events.GroupBy(x => x.DriverId)
@@ -86,10 +86,10 @@ namespace _torveRen.Data.Proxies.Device
                                      {
                                          DriverId = x.Key,
                                          DriverName = x.FirstOrDefault()?.DriverName ?? "",
-                                         IdlingEvents = x.Where(c => c.Type == EnumEventLogType.IdlingStart).ToList(),
-                                         UninterrupedDrivingEvents = x.Where(d => d.Type == EnumEventLogType.UninterruptedDriving).ToList(),
-                                         TotalTimeDriving = DateTimeUtil.GetFormattedTimeSpan(TimeSpan.FromSeconds(x.Where(f => f.Type == EnumEventLogType.IdlingStart).Sum(e => e.TotalTimeValue)), false, true, false, false, false),
-                                         TotalPercentageOfLeisureTime = x.Sum(e => x.Where(g => g.Type == EnumEventLogType.IdlingStart).Sum(a => a.TotalTimeSpan.Ticks)) > 0 ? Math.Round((double)x.Where(h => h.Type == EnumEventLogType.IdlingStart).Sum(e => e.TotalTimeSpan.Ticks) / totalTimeIdlingEvents.Ticks * 100, 2) : 0
+                                         IdlingEvents = x.Where(c => c.Type == EnumEventLogType.IDLING_TIME).ToList(),
+                                         UninterrupedDrivingEvents = x.Where(d => d.Type == EnumEventLogType.MAX_DRIVING_TIME_EXCEEDED).ToList(),
+                                         TotalTimeDriving = DateTimeUtil.GetFormattedTimeSpan(TimeSpan.FromSeconds(x.Where(f => f.Type == EnumEventLogType.IDLING_TIME).Sum(e => e.TotalTimeValue)), false, true, false, false, false),
+                                         TotalPercentageOfLeisureTime = x.Sum(e => x.Where(g => g.Type == EnumEventLogType.IDLING_TIME).Sum(a => a.TotalTimeSpan.Ticks)) > 0 ? Math.Round((double)x.Where(h => h.Type == EnumEventLogType.IDLING_TIME).Sum(e => e.TotalTimeSpan.Ticks) / totalTimeIdlingEvents.Ticks * 100, 2) : 0
                                      })
                                      .OrderByDescending(x => x.IdlingEvents.Count() + x.UninterrupedDrivingEvents.Count())
                                      .ToList();
@@ -112,10 +112,10 @@ namespace _torveRen.Data.Proxies.Device
 
             switch (idlenessDirectionType)
             {
-                case EnumIdlenessDirectionType.All:
+                case EnumIdlenessDirectionType.ALL:
                     metrics.AddRange(deviceIdlenessSummary.OutsideWorkingPeriod.DeviceIdlenessMetrics.Concat(deviceIdlenessSummary.WorkingPeriod.DeviceIdlenessMetrics));
                     break;
-                case EnumIdlenessDirectionType.WorkingPeriod:
+                case EnumIdlenessDirectionType.ALLOWEDPERIOD:
                     metrics.AddRange(deviceIdlenessSummary.WorkingPeriod.DeviceIdlenessMetrics);
                     break;
                 // Any type other than All and WorkingPeriod yields only outside-period trips.

@@ -155,6 +155,27 @@ namespace _torveRen.Data.Proxies.Device
         }
 
         /// <summary>
+        /// Recupera lista de registros sobre o macro de execução de um grupo de macros.
+        /// </summary>
+        /// <param name="deviceList">IDs de device para encontrar</param>
+        /// <param name="interval">Intervalo de data ini/fim</param>
+        /// <param name="groupName">Nome do grupo de macros</param>
+        /// <returns>Retorna uma lista de execução do macro</returns>
+        public List<_torveRen.Common.Domain.DeviceMacro> GetAll(
+          List<string> deviceList, Interval interval, string groupName)
+        {
+            var list = MongoList(mongoFilter.And(
+                mongoFilter.In("DeviceId", deviceList.Select(x => BsonValue.Create(ObjectId.Parse(x)))),
+                mongoFilter.And(
+                    mongoFilter.Gte(x => x.DateTime, interval.Start),
+                    mongoFilter.Lte(x => x.DateTime, interval.End)),
+                    mongoFilter.Eq(x => x.GroupName, groupName),
+                    mongoFilter.Eq(x => x.IsAlert, false))).ToList();
+
+            return list.OrderBy(x => x.DateTime).ToList();
+        }
+
+        /// <summary>
         /// Recupera execução do(s) dispositivo(s) informado(s) pelo ID ordenados pela data
         /// da execução.
         /// </summary>
@@ -261,7 +282,7 @@ namespace _torveRen.Data.Proxies.Device
             // The aggregate output is round-tripped through JSON to deserialize into
             // DeviceMacroItems.
             var result = BsonSerializer.Deserialize<List<DeviceMacroItems>>(
-                MongoAggregate(match).Group(projection).ToJson());
+                MongoAggregate(match).Group(projection["$group"].AsBsonDocument).ToList().ToJson());
         // Entries with no Name are dropped after grouping, so a device whose every entry lacks a
         // name stays in the result with an empty Macros list.
         foreach (var dmi in result)

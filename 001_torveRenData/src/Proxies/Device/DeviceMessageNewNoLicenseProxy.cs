@@ -69,7 +69,7 @@ namespace _torveRen.Data.Proxies.Device
         public DeviceMessageNewNoLicense GetFirstMachineWorkingEvent(string deviceId)
         {
             FilterDefinition<DeviceMessageNewNoLicense> filterDefinition = mongoFilter.Eq(x => x.DeviceId, ObjectId.Parse(deviceId)) &
-                                              mongoFilter.Eq(x => x.TransmissionReason, TransmissionReason.MachineWorkSwitchedOn);
+                                              mongoFilter.Eq(x => x.TransmissionReason, TransmissionReason.MACHINE_WORKING_EVENT);
             return MongoFirstOrDefault(filterDefinition);
         }
         public DeviceMessageNewNoLicense GetLast(string deviceId, DateTime before, bool includeTimeEqual = false, bool doUseTemp = true)

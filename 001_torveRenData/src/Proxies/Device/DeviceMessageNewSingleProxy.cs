@@ -253,7 +253,7 @@ namespace _torveRen.Data.Proxies.Device
 
             // Only ignition on/off transmissions move EventIgnitonTime. Every other message leaves
             // it as it is.
-            if (message.TransmissionReason == TransmissionReason.IgnitionOn || message.TransmissionReason == TransmissionReason.IgnitionOff)
+            if (message.TransmissionReason == TransmissionReason.IGNITION_ON || message.TransmissionReason == TransmissionReason.IGNITION_OFF)
             {
                 update.Add(mongoUpdate.Set(x => x.EventIgnitonTime, message.PositionDateTime));
             }
@@ -1195,7 +1195,7 @@ namespace _torveRen.Data.Proxies.Device
                 update.Add(mongoUpdate.Set(x => x.Sensors, message.Sensors));
             }
 
-            if (message.TransmissionReason == TransmissionReason.IgnitionOn || message.TransmissionReason == TransmissionReason.IgnitionOff)
+            if (message.TransmissionReason == TransmissionReason.IGNITION_ON || message.TransmissionReason == TransmissionReason.IGNITION_OFF)
             {
                 update.Add(mongoUpdate.Set(x => x.EventIgnitonTime, message.PositionDateTime));
             }
@@ -1251,7 +1251,7 @@ namespace _torveRen.Data.Proxies.Device
                 mongoUpdate.Set(x => x.Telemetry.Rpm, (int)status.Rpm),
                 mongoUpdate.Set(x => x.Flag.Moving, status.Igntion && status.Rpm > 0 && status.Speed > 0),
                 mongoUpdate.Set(x => x.Flag.Ignition, status.Igntion && status.Rpm > 0),
-                mongoUpdate.Set(x => x.Network.Source, status.Network == EnumNetwork.WIFI ? Network.Ethernet : Network.MovelNetwork),
+                mongoUpdate.Set(x => x.Network.Source, status.Network == EnumNetwork.WIFI ? Network.WIFI : Network.GSM),
                 mongoUpdate.Set(x => x.Network.Gsm.Rssi, (int)status.Rssi),
             };
 

@@ -1,6 +1,8 @@
 using _torveRen.Common.Data.Device;
 using _torveRen.Common.Domain;
 using static _torveRen.Common.Enumerator.Telemetry;
+using _torveRen.Common.Enumerator;
+using _torveRen.Common.Text;
 using _torveRen.Common.Utilities;
 using _torveRen.Data.Framework.Context;
 using _torveRen.Data.Interfaces.Device;
@@ -13,7 +15,7 @@ namespace _torveRen.Data.Proxies.Device
 {
     public class DeviceMessageSingleProxy : MongoBaseNew<DeviceMessageSingle>, IDeviceMessageSingle
     {
-        public DeviceMessageSingleProxy() : base(collectionPerCompany: false, sensitive: true, collectionPerAccount: true)
+        public DeviceMessageSingleProxy() : base()
         {
         }
 
@@ -84,6 +86,88 @@ namespace _torveRen.Data.Proxies.Device
             // Upsert pairs with the date filter: when a document exists but is newer, the filter
             // misses and the upsert may try to insert a second document for the same DeviceId.
             MongoUpdate(mongoFilter.And(filters), mongoUpdate.Combine(updates), new UpdateOptions { IsUpsert = true });
+        }
+
+        /// <summary>
+        /// Upserts a BelbeVik status reading, as DeviceGpsSingleProxy does: no PositionDateTime
+        /// guard, and latitude and longitude are written only when present.
+        /// </summary>
+        public void Save(string deviceId, BelbeVikStatus bcStatus)
+        {
+            List<UpdateDefinition<DeviceMessageSingle>> updates =
+            [
+                mongoUpdate.Set(x => x.PositionDateTime, bcStatus.DateTime),
+                mongoUpdate.Set(x => x.Gps.Speed, bcStatus.Speed),
+                mongoUpdate.Set(x => x.Info.DeviceInputVoltage, bcStatus.Battery),
+                mongoUpdate.Set(x => x.Flag.Ignition, bcStatus.Igntion),
+                mongoUpdate.Set(x => x.Network.Source, bcStatus.Network == EnumNetwork.WIFI ? Network.WIFI : Network.GSM),
+                mongoUpdate.Set(x => x.Network.Gsm.Rssi, (int)bcStatus.Rssi),
+            ];
+
+            if (bcStatus.Latitude.HasValue)
+            {
+                updates.Add(mongoUpdate.Set(x => x.Gps.Latitude, (double)bcStatus.Latitude));
+            }
+            if (bcStatus.Longitude.HasValue)
+            {
+                updates.Add(mongoUpdate.Set(x => x.Gps.Longitude, (double)bcStatus.Longitude));
+            }
+
+            MongoUpdate(mongoFilter.Eq(x => x.DeviceId, ObjectId.Parse(deviceId)), mongoUpdate.Combine(updates), new UpdateOptions { IsUpsert = true });
+        }
+
+        public void UpdateObservation(string deviceId, string observation)
+        {
+            MongoUpdate(mongoFilter.Eq(x => x.DeviceId, ObjectId.Parse(deviceId)), mongoUpdate.Set(x => x.Observation, observation));
+        }
+
+        /// <summary>
+        /// positionsId holds message ids (DeviceMessageId, as UpdateLocation). Every matching
+        /// document gets the same driver, and an empty set updates nothing.
+        /// </summary>
+        public void UpdateDriver(HashSet<string> positionsId, string driverId, string ibutton)
+        {
+            MongoUpdate(
+                mongoFilter.In(x => x.DeviceMessageId, positionsId.Select(x => (ObjectId?)ObjectId.Parse(x))),
+                mongoUpdate.Combine(
+                    mongoUpdate.Set(x => x.Driver.Id, ObjectId.Parse(driverId)),
+                    mongoUpdate.Set(x => x.Driver.Code, Text.OnlyNumbersAnLetters(ibutton))));
+        }
+
+        /// <summary>
+        /// Only the non-null parts are written: geofence and point of interest become the stored
+        /// areas, the macro input the macro, the comm's iButton the driver code. The memory index
+        /// is always written as the sequence number, as UpdateMemoryIndex does.
+        /// </summary>
+        public void UpdateLastPosition(string deviceMessageId, DevicePointOfInterest devicePointOfInterest, DeviceGeoFence deviceGeoFence, DeviceMacroInput deviceMacroInput, DeviceComm deviceComm, long? memoryIndex)
+        {
+            List<UpdateDefinition<DeviceMessageSingle>> updates = [mongoUpdate.Set(x => (long)x.SequenceNumber, memoryIndex)];
+
+            List<DeviceMessageArea> areas = [];
+            if (deviceGeoFence != null)
+            {
+                areas.Add(new DeviceMessageArea { Id = ObjectId.Parse(deviceGeoFence.Id), AreaTypeId = string.IsNullOrEmpty(deviceGeoFence.AreaTypeId) ? null : ObjectId.Parse(deviceGeoFence.AreaTypeId), Code = deviceGeoFence.Code, Name = deviceGeoFence.Name, Type = EnumAreaType.POLYGON, TimeIn = deviceGeoFence.TimeIn });
+            }
+            if (devicePointOfInterest != null)
+            {
+                areas.Add(new DeviceMessageArea { Id = ObjectId.Parse(devicePointOfInterest.Id), AreaTypeId = string.IsNullOrEmpty(devicePointOfInterest.AreaTypeId) ? null : ObjectId.Parse(devicePointOfInterest.AreaTypeId), Code = devicePointOfInterest.Code, Name = devicePointOfInterest.Name, Type = EnumAreaType.CIRCLE, TimeIn = devicePointOfInterest.TimeIn });
+            }
+            if (areas.Count > 0)
+            {
+                updates.Add(mongoUpdate.Set(x => x.Area, areas));
+            }
+
+            if (deviceMacroInput != null)
+            {
+                updates.Add(mongoUpdate.Set(x => x.Macro, new DeviceMessageMacro { GroupId = deviceMacroInput.GroupId, GroupName = deviceMacroInput.GroupName, Code = deviceMacroInput.Code, Name = deviceMacroInput.Name, IsAlert = deviceMacroInput.IsAlert, CreationTime = deviceMacroInput.CreationTime }));
+            }
+
+            if (deviceComm != null)
+            {
+                updates.Add(mongoUpdate.Set(x => x.Driver.Code, Text.OnlyNumbersAnLetters(deviceComm.IButton)));
+            }
+
+            MongoUpdate(mongoFilter.Eq(x => x.DeviceMessageId, ObjectId.Parse(deviceMessageId)), mongoUpdate.Combine(updates));
         }
 
         public void UpdateLocation(string deviceMessageId, LocationNew location)

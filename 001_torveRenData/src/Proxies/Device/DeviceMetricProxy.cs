@@ -16,7 +16,7 @@ namespace _torveRen.Data.Proxies.Device
 {
     public class DeviceMetricProxy : MongoBase<DeviceMetric, MongoSecondary>, IDeviceMetric
     {
-        public DeviceMetricProxy() : base(createIndexesMongo: true, indexCreationAlwaysFromCode: true, performDateTimeJsonFix: true, doAddRouteFix: false)
+        public DeviceMetricProxy() : base()
         {
             this.doUseTempCollection = true;
             this.doUseTempCollection48Hr = true;

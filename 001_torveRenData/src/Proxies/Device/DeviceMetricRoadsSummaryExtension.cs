@@ -30,7 +30,7 @@ public static class DeviceMetricRoadsSummaryExtension
             // puts them into one bucket.
             element.DeviceInfo.DeviceGroupId = deviceGroup?.ID_String ?? ObjectId.Empty.ToString();
             element.DeviceInfo.DeviceGroupName = deviceGroup?.Name ?? user?.DefaultDeviceGroupNameFormatted ?? "Outros";
-            element.DeviceInfo.DeviceRoadSpeedSetting = device.RoadSpeedSetting ?? new DeviceRoadSpeedSetting(){SpeedSetting = Common.Enumerator.EnumFleetPolicySpeedSetting.Roadway};
+            element.DeviceInfo.DeviceRoadSpeedSetting = device.RoadSpeedSetting ?? new DeviceRoadSpeedSetting(){SpeedSetting = Common.Enumerator.EnumFleetPolicySpeedSetting.AUTOMATIC};
             // A null road list becomes empty so the flattening summaries below can enumerate it.
             // This only happens for devices that were found.
             element.RoadsSummary = element.RoadsSummary?.OrderBy(x => ((DeviceMetricRoad)x).RoadType).ToList() ?? new List<DeviceMetricRoadData>();

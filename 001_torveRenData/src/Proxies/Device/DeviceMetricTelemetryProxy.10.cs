@@ -108,14 +108,14 @@ public partial class DeviceMetricTelemetryProxy : MongoBase<DeviceMetricTelemetr
             }
         });
         // Non-working readings give null, which $avg ignores, so the average covers only
-        // InOperation readings. With none it is null.
+        // OPERATION readings. With none it is null.
         deviceGroup.Add("SpeedWorkAvg", new BsonDocument {
             { "$avg",
                 new BsonDocument {
                     {
                         "$cond",
                         new BsonArray {
-                            new BsonDocument {{ "$eq", new BsonArray{ "$Parameters.Status", EnumPositionStatus.InOperation}}},"$Parameters.Speed",
+                            new BsonDocument {{ "$eq", new BsonArray{ "$Parameters.Status", EnumPositionStatus.OPERATION}}},"$Parameters.Speed",
                             BsonNull.Value
                         }
                     }
@@ -128,7 +128,7 @@ public partial class DeviceMetricTelemetryProxy : MongoBase<DeviceMetricTelemetr
                     {
                         "$cond",
                         new BsonArray {
-                            new BsonDocument {{ "$eq", new BsonArray{ "$Parameters.Status", EnumPositionStatus.InOperation}}},"$Parameters.Rpm",
+                            new BsonDocument {{ "$eq", new BsonArray{ "$Parameters.Status", EnumPositionStatus.OPERATION}}},"$Parameters.Rpm",
                             BsonNull.Value
                         }
                     }
@@ -143,7 +143,7 @@ public partial class DeviceMetricTelemetryProxy : MongoBase<DeviceMetricTelemetr
                     {
                         "$cond",
                         new BsonArray {
-                            new BsonDocument {{ "$eq", new BsonArray{"$Parameters.Status", EnumPositionStatus.InOperation}}},"$Parameters.TimeElapsed",
+                            new BsonDocument {{ "$eq", new BsonArray{"$Parameters.Status", EnumPositionStatus.OPERATION}}},"$Parameters.TimeElapsed",
                             0
                         }
                     }
@@ -156,7 +156,7 @@ public partial class DeviceMetricTelemetryProxy : MongoBase<DeviceMetricTelemetr
                     {
                         "$cond",
                         new BsonArray {
-                            new BsonDocument {{ "$eq", new BsonArray{"$Parameters.Status", EnumPositionStatus.InStopped}}},
+                            new BsonDocument {{ "$eq", new BsonArray{"$Parameters.Status", EnumPositionStatus.STOPPED}}},
                             "$Parameters.TimeElapsed",
                             0
                         }
@@ -170,7 +170,7 @@ public partial class DeviceMetricTelemetryProxy : MongoBase<DeviceMetricTelemetr
                     {
                         "$cond",
                         new BsonArray {
-                            new BsonDocument {{ "$eq", new BsonArray{ "$Parameters.Status", EnumPositionStatus.InStoppedOff}}},
+                            new BsonDocument {{ "$eq", new BsonArray{ "$Parameters.Status", EnumPositionStatus.STOPPED_OFF}}},
                             "$Parameters.TimeElapsed",
                             0
                         }
@@ -184,7 +184,7 @@ public partial class DeviceMetricTelemetryProxy : MongoBase<DeviceMetricTelemetr
                     {
                         "$cond",
                         new BsonArray {
-                            new BsonDocument {{ "$eq", new BsonArray{ "$Parameters.Status", EnumPositionStatus.InDisplacement}}},
+                            new BsonDocument {{ "$eq", new BsonArray{ "$Parameters.Status", EnumPositionStatus.DISPLACEMENT}}},
                             "$Parameters.TimeElapsed",
                             0
                         }
@@ -198,7 +198,7 @@ public partial class DeviceMetricTelemetryProxy : MongoBase<DeviceMetricTelemetr
                     {
                         "$cond",
                         new BsonArray {
-                            new BsonDocument {{ "$eq", new BsonArray{ "$Parameters.Status", EnumPositionStatus.InManeuver}}},
+                            new BsonDocument {{ "$eq", new BsonArray{ "$Parameters.Status", EnumPositionStatus.MANEUVER}}},
                             "$Parameters.TimeElapsed",
                             0
                         }
@@ -213,7 +213,7 @@ public partial class DeviceMetricTelemetryProxy : MongoBase<DeviceMetricTelemetr
                     {
                         "$cond",
                         new BsonArray {
-                            new BsonDocument {{ "$eq", new BsonArray{ "$Parameters.Status", EnumPositionStatus.InSupply}}},
+                            new BsonDocument {{ "$eq", new BsonArray{ "$Parameters.Status", EnumPositionStatus.SYRUP_SUPPLY}}},
                             "$Parameters.TimeElapsed",
                             0
                         }
@@ -281,23 +281,23 @@ public partial class DeviceMetricTelemetryProxy : MongoBase<DeviceMetricTelemetr
                 // full, not scaled.
                 var currentSeconds = (item.FirstDateTime - interval.Start).TotalSeconds;
                 var proportion = currentSeconds / priorSeconds;
-                // InStoppedOff has no case here, so a prior reading in that status adds no time,
+                // STOPPED_OFF has no case here, so a prior reading in that status adds no time,
                 // although its relative values below are still apportioned.
                 switch (priorParameter.Status)
                 {
-                    case EnumPositionStatus.InDisplacement:
+                    case EnumPositionStatus.DISPLACEMENT:
                         item.Times.DisplacementTotal += currentSeconds;
                         break;
-                    case EnumPositionStatus.InManeuver:
+                    case EnumPositionStatus.MANEUVER:
                         item.Times.ManeuverTotal += currentSeconds;
                         break;
-                    case EnumPositionStatus.InOperation:
+                    case EnumPositionStatus.OPERATION:
                         item.Times.WorkedTotal += currentSeconds;
                         break;
-                    case EnumPositionStatus.InStopped:
+                    case EnumPositionStatus.STOPPED:
                         item.Times.StoppedTotal += currentSeconds;
                         break;
-                    case EnumPositionStatus.InSupply:
+                    case EnumPositionStatus.SYRUP_SUPPLY:
                         item.Times.SupplyTotal += currentSeconds;
                         break;
                 }

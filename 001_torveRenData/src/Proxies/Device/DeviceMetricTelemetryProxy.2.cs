@@ -80,29 +80,29 @@ namespace _torveRen.Data.Proxies.Device
                         HourmeterEngineMoving = group.Sum(x => x.HourmeterEngineMoving),
                         HourmeterEngineStopped = group.Sum(x => x.HourmeterEngineStopped),
                         FuelWorked = group.SelectMany(x => x.Parameters)
-                                          .Where(x => x.Status == EnumPositionStatus.Working)
+                                          .Where(x => x.Status == EnumPositionStatus.OPERATION)
                                           .Sum(x => x.FuelConsumptionRelative),
                         FuelMoving = group.SelectMany(x => x.Parameters)
-                                               .Where(x => x.Status == EnumPositionStatus.Moving)
+                                               .Where(x => x.Status == EnumPositionStatus.DISPLACEMENT)
                                                .Sum(x => x.FuelConsumptionRelative),
                         FuelStopped = group.SelectMany(x => x.Parameters)
-                                          .Where(x => x.Status == EnumPositionStatus.Stopped || x.Status == EnumPositionStatus.StoppedEngineOn)
+                                          .Where(x => x.Status == EnumPositionStatus.STOPPED_OFF || x.Status == EnumPositionStatus.STOPPED)
                                           .Sum(x => x.FuelConsumptionRelative),
                         CoverArea = (group.SelectMany(x => x.Parameters)
-                                          .Where(x => x.Status == EnumPositionStatus.Working)
+                                          .Where(x => x.Status == EnumPositionStatus.OPERATION)
                                           .Sum(x => x.TotalArea)) / 10000,
                         FuelByHectare = ((group.SelectMany(x => x.Parameters)
-                                               .Where(x => x.Status == EnumPositionStatus.Working)
+                                               .Where(x => x.Status == EnumPositionStatus.OPERATION)
                                                .Average(x => x.TotalArea)) / 10000) /
                                         group.SelectMany(x => x.Parameters)
-                                             .Where(x => x.Status == EnumPositionStatus.Working)
+                                             .Where(x => x.Status == EnumPositionStatus.OPERATION)
                                              .Average(x => x.FuelConsumptionRelative),
                         AverageSpeed = group.SelectMany(x => x.Parameters).Average(x => x.Speed),
                         AverageSpeedWorked = group.SelectMany(x => x.Parameters)
-                                                  .Where(x => x.Status == EnumPositionStatus.Working)
+                                                  .Where(x => x.Status == EnumPositionStatus.OPERATION)
                                                   .Average(x => x.Speed),
                         AverageSpeedMoving = group.SelectMany(x => x.Parameters)
-                                                  .Where(x => x.Status == EnumPositionStatus.Moving)
+                                                  .Where(x => x.Status == EnumPositionStatus.DISPLACEMENT)
                                                   .Average(x => x.Speed),
                         Parameters = group.SelectMany(x => x.Parameters)
                     });
@@ -126,31 +126,31 @@ namespace _torveRen.Data.Proxies.Device
                         HourmeterEngineMoving = group.Sum(x => x.HourmeterEngineMoving),
                         HourmeterEngineStopped = group.Sum(x => x.HourmeterEngineStopped),
                         FuelWorked = group.SelectMany(x => x.Parameters)
-                                          .Where(x => x.Status == EnumPositionStatus.Working)
+                                          .Where(x => x.Status == EnumPositionStatus.OPERATION)
                                           .Sum(x => x.FuelConsumptionRelative),
                         FuelMoving = group.SelectMany(x => x.Parameters)
-                                               .Where(x => x.Status == EnumPositionStatus.Moving)
+                                               .Where(x => x.Status == EnumPositionStatus.DISPLACEMENT)
                                                .Sum(x => x.FuelConsumptionRelative),
                         FuelStopped = group.SelectMany(x => x.Parameters)
-                                          .Where(x => x.Status == EnumPositionStatus.Stopped || x.Status == EnumPositionStatus.StoppedEngineOn)
+                                          .Where(x => x.Status == EnumPositionStatus.STOPPED_OFF || x.Status == EnumPositionStatus.STOPPED)
                                           .Sum(x => x.FuelConsumptionRelative),
                         CoverArea = (group.SelectMany(x => x.Parameters)
-                                          .Where(x => x.Status == EnumPositionStatus.Working)
+                                          .Where(x => x.Status == EnumPositionStatus.OPERATION)
                                           .Sum(x => x.TotalArea)) / 10000,
                         TotalArea = (group.SelectMany(x => x.Parameters)
                                           .Sum(x => x.TotalArea)) / 10000,
                         FuelByHectare = ((group.SelectMany(x => x.Parameters)
-                                               .Where(x => x.Status == EnumPositionStatus.Working)
+                                               .Where(x => x.Status == EnumPositionStatus.OPERATION)
                                                .Average(x => x.TotalArea)) / 10000) /
                                         group.SelectMany(x => x.Parameters)
-                                             .Where(x => x.Status == EnumPositionStatus.Working)
+                                             .Where(x => x.Status == EnumPositionStatus.OPERATION)
                                              .Average(x => x.FuelConsumptionRelative),
                         AverageSpeed = group.SelectMany(x => x.Parameters).Average(x => x.Speed),
                         AverageSpeedWorked = group.SelectMany(x => x.Parameters)
-                                                  .Where(x => x.Status == EnumPositionStatus.Working)
+                                                  .Where(x => x.Status == EnumPositionStatus.OPERATION)
                                                   .Average(x => x.Speed),
                         AverageSpeedMoving = group.SelectMany(x => x.Parameters)
-                                                  .Where(x => x.Status == EnumPositionStatus.Moving)
+                                                  .Where(x => x.Status == EnumPositionStatus.DISPLACEMENT)
                                                   .Average(x => x.Speed),
                         Data = new List<object>()
                     };
@@ -160,7 +160,7 @@ namespace _torveRen.Data.Proxies.Device
                     // 10:50 local both fall under "2024/05/01 10:00:00". The key is parsed back
                     // into a DateTime below, so the pattern must remain one that DateTime.Parse
                     // reads under the current culture.
-                    foreach (var g in group.GroupBy(x => DateTimeUtil.ToLocal(x.DateTime, EnumTimeZone.Brazil).ToString("yyyy/MM/dd HH:00:00")).ToList())
+                    foreach (var g in group.GroupBy(x => DateTimeUtil.ToLocal(x.DateTime, EnumTimeZone.E_SOUTH_AMERICA_STANDARD_TIME).ToString("yyyy/MM/dd HH:00:00")).ToList())
                     {
                         // Hourly fuel comes from the relative readings in Parameters, not from the
                         // record-level FuelConsumption, so it can differ from the device total

@@ -89,17 +89,17 @@ namespace _torveRen.Data.Proxies.Device
                         SumHourmeterWorked = deviceGroup.Sum(x => x.HourmeterWorked),
                         SumHourmeterEngineMoving = deviceGroup.Sum(x => x.HourmeterEngineMoving),
                         SumHourmeterEngineStopped = deviceGroup.Sum(x => x.HourmeterEngineStopped),
-                        SumHourmeterWorking = deviceGroup.SelectMany(x => x.Parameters).Where(x => x.Status == EnumPositionStatus.Engine).Sum(x => x.FuelConsumptionRelative),
-                        SumHourmeterStopped = deviceGroup.SelectMany(x => x.Parameters).Where(x => x.Status == EnumPositionStatus.Ingnition).Sum(x => x.FuelConsumptionRelative),
-                        SumHourmeterIgnition = deviceGroup.SelectMany(x => x.Parameters).Where(x => x.Status == EnumPositionStatus.NoStatus || x.Status == EnumPositionStatus.Off).Sum(x => x.FuelConsumptionRelative),
-                        SumConsumptionProductive = deviceGroup.SelectMany(x => x.Parameters).Where(x => x.Status == EnumPositionStatus.Engine).Sum(x => x.TotalArea)/10000,
-                        AvgConsumptionProductiveLitersPerHour = deviceGroup.SelectMany(x=>x.Parameters).Where(x => x.Status == EnumPositionStatus.Engine).Average(x => x.TotalArea)/10000 / deviceGroup.SelectMany(x=>x.Parameters).Where(x => x.Status == EnumPositionStatus.Engine).Average(x => x.FuelConsumptionRelative),
+                        SumHourmeterWorking = deviceGroup.SelectMany(x => x.Parameters).Where(x => x.Status == EnumPositionStatus.OPERATION).Sum(x => x.FuelConsumptionRelative),
+                        SumHourmeterStopped = deviceGroup.SelectMany(x => x.Parameters).Where(x => x.Status == EnumPositionStatus.STOPPED).Sum(x => x.FuelConsumptionRelative),
+                        SumHourmeterIgnition = deviceGroup.SelectMany(x => x.Parameters).Where(x => x.Status == null || x.Status == EnumPositionStatus.STOPPED_OFF).Sum(x => x.FuelConsumptionRelative),
+                        SumConsumptionProductive = deviceGroup.SelectMany(x => x.Parameters).Where(x => x.Status == EnumPositionStatus.OPERATION).Sum(x => x.TotalArea)/10000,
+                        AvgConsumptionProductiveLitersPerHour = deviceGroup.SelectMany(x=>x.Parameters).Where(x => x.Status == EnumPositionStatus.OPERATION).Average(x => x.TotalArea)/10000 / deviceGroup.SelectMany(x=>x.Parameters).Where(x => x.Status == EnumPositionStatus.OPERATION).Average(x => x.FuelConsumptionRelative),
 
 
 
                         GpsAvgSpeed = deviceGroup.SelectMany(x => x.Parameters).Average(x => x.Speed),
-                        GpsAvgMotionSpeed = deviceGroup.SelectMany(x => x.Parameters).Where(x => x.Status == EnumPositionStatus.Engine).Average(x => x.Speed),
-                        GpsAvgIgnitionSpeed = deviceGroup.SelectMany(x => x.Parameters).Where(x => x.Status == EnumPositionStatus.Ingnition).Average(x => x.Speed),
+                        GpsAvgMotionSpeed = deviceGroup.SelectMany(x => x.Parameters).Where(x => x.Status == EnumPositionStatus.OPERATION).Average(x => x.Speed),
+                        GpsAvgIgnitionSpeed = deviceGroup.SelectMany(x => x.Parameters).Where(x => x.Status == EnumPositionStatus.STOPPED).Average(x => x.Speed),
                         
 
                         Positions = deviceGroup.SelectMany(x=>x.Parameters).OrderBy(x=>x.DateTime)
@@ -123,16 +123,16 @@ namespace _torveRen.Data.Proxies.Device
                         HourmeterWorked = deviceGroup.Sum(x => x.HourmeterWorked),
                         HourmeterWorking = deviceGroup.Sum(x => x.HourmeterEngineMoving),
                         HourmeterIgnition = deviceGroup.Sum(x => x.HourmeterEngineStopped),
-                        HourmeterMoving = deviceGroup.SelectMany(x => x.Parameters).Where(x => x.Status == EnumPositionStatus.Engine).Sum(x => x.FuelConsumptionRelative),
-                        HourmeterStopped = deviceGroup.SelectMany(x => x.Parameters).Where(x => x.Status == EnumPositionStatus.Ingnition).Sum(x => x.FuelConsumptionRelative),
-                        HourmeterNoStatused = deviceGroup.SelectMany(x => x.Parameters).Where(x => x.Status == EnumPositionStatus.NoStatus || x.Status == EnumPositionStatus.Off).Sum(x => x.FuelConsumptionRelative),
-                        SumConsumptionProdutive = deviceGroup.SelectMany(x => x.Parameters).Where(x => x.Status == EnumPositionStatus.Engine).Sum(x => x.TotalArea) / 10000,
+                        HourmeterMoving = deviceGroup.SelectMany(x => x.Parameters).Where(x => x.Status == EnumPositionStatus.OPERATION).Sum(x => x.FuelConsumptionRelative),
+                        HourmeterStopped = deviceGroup.SelectMany(x => x.Parameters).Where(x => x.Status == EnumPositionStatus.STOPPED).Sum(x => x.FuelConsumptionRelative),
+                        HourmeterNoStatused = deviceGroup.SelectMany(x => x.Parameters).Where(x => x.Status == null || x.Status == EnumPositionStatus.STOPPED_OFF).Sum(x => x.FuelConsumptionRelative),
+                        SumConsumptionProdutive = deviceGroup.SelectMany(x => x.Parameters).Where(x => x.Status == EnumPositionStatus.OPERATION).Sum(x => x.TotalArea) / 10000,
                         SumConsumptionUnproductive = deviceGroup.SelectMany(x => x.Parameters).Sum(x => x.TotalArea) / 10000,
-                        AvgConsumptionLittersHour = deviceGroup.SelectMany(x => x.Parameters).Where(x => x.Status == EnumPositionStatus.Engine).Average(x => x.TotalArea) / 10000 / deviceGroup.SelectMany(x => x.Parameters).Where(x => x.Status == EnumPositionStatus.Engine).Average(x => x.FuelConsumptionRelative),
+                        AvgConsumptionLittersHour = deviceGroup.SelectMany(x => x.Parameters).Where(x => x.Status == EnumPositionStatus.OPERATION).Average(x => x.TotalArea) / 10000 / deviceGroup.SelectMany(x => x.Parameters).Where(x => x.Status == EnumPositionStatus.OPERATION).Average(x => x.FuelConsumptionRelative),
 
                         AvgSpeed = deviceGroup.SelectMany(x=>x.Parameters).Average(x => x.Speed),
-                        AvgMoveSpeed = deviceGroup.SelectMany(x => x.Parameters).Where(x => x.Status == EnumPositionStatus.Engine).Average(x => x.Speed),
-                        AvgIgnitionSpeed =deviceGroup.SelectMany(x => x.Parameters).Where(x => x.Status == EnumPositionStatus.Ingnition).Average(x => x.Speed),
+                        AvgMoveSpeed = deviceGroup.SelectMany(x => x.Parameters).Where(x => x.Status == EnumPositionStatus.OPERATION).Average(x => x.Speed),
+                        AvgIgnitionSpeed =deviceGroup.SelectMany(x => x.Parameters).Where(x => x.Status == EnumPositionStatus.STOPPED).Average(x => x.Speed),
 
                         Data = new List<object>()
                     };
@@ -141,11 +141,11 @@ namespace _torveRen.Data.Proxies.Device
                     // them chronologically.
                     foreach (var position in deviceGroup.ToList())
                     {
-                        // Only DateTime is converted with ToLocal for EnumTimeZone.ECT; the
+                        // Only DateTime is converted with ToLocal for EnumTimeZone.Italy; the
                         // Parameters readings keep their stored timestamps.
                         deviceData.Data.Add(new
                         {
-                            DateTime = position.DateTime.ToLocal(EnumTimeZone.ECT),
+                            DateTime = position.DateTime.ToLocal(EnumTimeZone.Italy),
                             position.Odometer,
                             position.FuelConsumption,
                             position.HourmeterEngine,

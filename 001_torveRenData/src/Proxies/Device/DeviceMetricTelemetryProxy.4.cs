@@ -40,7 +40,7 @@ namespace _torveRen.Data.Proxies.Device
             var parameters = deviceMetricTelemetries.SelectMany(x => x.Parameters)
                 .ToList();
             
-            // Average throws on an empty sequence, so if no reading is MovingWithSprayingAndWork
+            // Average throws on an empty sequence, so if no reading is OPERATION
             // with positive Rpm or Speed, building this summary fails.
             var response = new DeviceMetricTelemetry
             {
@@ -48,34 +48,34 @@ namespace _torveRen.Data.Proxies.Device
                 HourmeterEngine = deviceMetricTelemetries.Sum(x => x.HourmeterEngine),
                 HourmeterWorked = deviceMetricTelemetries.Sum(x => x.HourmeterWorked),
                 HourmeterEngineMoving = parameters.Where(x =>
-                        x.Status != EnumPositionStatus.Stopped &&
-                        x.Status != EnumPositionStatus.StoppedEngineOn &&
-                        x.Status != EnumPositionStatus.InternalOperations)
+                        x.Status != EnumPositionStatus.STOPPED_OFF &&
+                        x.Status != EnumPositionStatus.STOPPED &&
+                        x.Status != EnumPositionStatus.SYRUP_SUPPLY)
                     .Sum(x => x.TimeElapsed) / 60,
-                HourmeterEngineStopped = parameters.Where(x => x.Status == EnumPositionStatus.StoppedEngineOn)
+                HourmeterEngineStopped = parameters.Where(x => x.Status == EnumPositionStatus.STOPPED)
                     .Sum(x => x.TimeElapsed) / 60,
                 HourmeterDisplacement =
-                    parameters.Where(x => x.Status == EnumPositionStatus.MovingWithoutSpraying).Sum(x => x.TimeElapsed) /
+                    parameters.Where(x => x.Status == EnumPositionStatus.DISPLACEMENT).Sum(x => x.TimeElapsed) /
                     60,
                 HourmeterDisplacementInArea = parameters.Where(x =>
-                        x.Status == EnumPositionStatus.MovingWithoutSpraying && x.AreaId != null)
+                        x.Status == EnumPositionStatus.DISPLACEMENT && x.AreaId != null)
                     .Sum(x => x.TimeElapsed) / 60,
                 HourmeterDisplacementOutArea = parameters.Where(x =>
-                        x.Status == EnumPositionStatus.MovingWithoutSpraying && x.AreaId == null)
+                        x.Status == EnumPositionStatus.DISPLACEMENT && x.AreaId == null)
                     .Sum(x => x.TimeElapsed) / 60,
-                HourmeterManeuver = parameters.Where(x => x.Status == EnumPositionStatus.Idle)
+                HourmeterManeuver = parameters.Where(x => x.Status == EnumPositionStatus.MANEUVER)
                     .Sum(x => x.TimeElapsed) / 60,
-                HourmeterStoppedOff = parameters.Where(x => x.Status == EnumPositionStatus.Stopped)
+                HourmeterStoppedOff = parameters.Where(x => x.Status == EnumPositionStatus.STOPPED_OFF)
                     .Sum(x => x.TimeElapsed) / 60,
-                HourmeterSyrupSupply = parameters.Where(x => x.Status == EnumPositionStatus.InternalOperations)
+                HourmeterSyrupSupply = parameters.Where(x => x.Status == EnumPositionStatus.SYRUP_SUPPLY)
                     .Sum(x => x.TimeElapsed) / 60,
                 Odometer = parameters.Where(x => x.OdometerRelative > 0).Sum(x => x.OdometerRelative),
                 RpmWorking = parameters.Where(x =>
                     x.Rpm > 0 && x.Status ==
-                    EnumPositionStatus.MovingWithSprayingAndWork).Average(x => x.Rpm),
+                    EnumPositionStatus.OPERATION).Average(x => x.Rpm),
                 SpeedWorking = parameters.Where(x =>
                     x.Speed > 0 && x.Status ==
-                    EnumPositionStatus.MovingWithSprayingAndWork).Average(x => x.Speed),
+                    EnumPositionStatus.OPERATION).Average(x => x.Speed),
                 SprayTotal = parameters.Where(x => x.SprayTotalVolume > 0).Sum(x => x.SprayTotalVolume),
                 FuelConsumption = parameters.Where(x => x.FuelConsumptionRelative > 0)
                     .Sum(x => x.FuelConsumptionRelative),

@@ -37,11 +37,11 @@ public partial class DeviceMetricTelemetryProxy : MongoBase<DeviceMetricTelemetr
         // themselves, and those same instances are later read by the per-status arrays.
         NormalizeParameters(parameters);
 
-        var parametersDisplacement = parameters.Where(p => p.Status == EnumPositionStatus.Displacement).ToArray();
-        var parametersWorked = parameters.Where(p => p.Status == EnumPositionStatus.Worked).ToArray();
-        var parametersManeuver = parameters.Where(p => p.Status == EnumPositionStatus.Maneuver).ToArray();
-        var parametersStopped = parameters.Where(p => p.Status == EnumPositionStatus.Stopped).ToArray();
-        var parametersSyrupSupply = parameters.Where(p => p.Status == EnumPositionStatus.SyrupSupply).ToArray();
+        var parametersDisplacement = parameters.Where(p => p.Status == EnumPositionStatus.DISPLACEMENT).ToArray();
+        var parametersWorked = parameters.Where(p => p.Status == EnumPositionStatus.OPERATION).ToArray();
+        var parametersManeuver = parameters.Where(p => p.Status == EnumPositionStatus.MANEUVER).ToArray();
+        var parametersStopped = parameters.Where(p => p.Status == EnumPositionStatus.STOPPED).ToArray();
+        var parametersSyrupSupply = parameters.Where(p => p.Status == EnumPositionStatus.SYRUP_SUPPLY).ToArray();
 
 
         // Hourmeter totals are summed from each document's precomputed counters, not from the

@@ -72,7 +72,7 @@ namespace _torveRen.Data.Proxies.Device
                     throw new Exception("DateTime MUST be in UTC format.");
                 // The Id is left out of the replacement document so an existing match keeps its
                 // Id.
-                var noIdT = new TTelemetryDeviceData().CloneExcept(t, new List<string> { "Id" });
+                var noIdT = t.Cast<TTelemetryDeviceData>();
                 // Upsert keyed on DeviceId plus exact DateTime; each reading is a separate call,
                 // so readings before a non-UTC one are already written when the exception is
                 // thrown.

@@ -31,7 +31,7 @@ namespace _torveRen.Data.Proxies.Device
                 // the full TotalIn of the stay.
                 if ((metric.LocalTimeOut.Date - date).TotalDays > 0)
                 {
-                    returnList.AddRange(new Interval(DateTimeUtil.ToUtc(metric.LocalTimeIn, EnumTimeZone.Brasilia), DateTimeUtil.ToUtc(metric.LocalTimeOut, EnumTimeZone.Brasilia))
+                    returnList.AddRange(new Interval(DateTimeUtil.ToUtc(metric.LocalTimeIn, EnumTimeZone.E_SOUTH_AMERICA_STANDARD_TIME), DateTimeUtil.ToUtc(metric.LocalTimeOut, EnumTimeZone.E_SOUTH_AMERICA_STANDARD_TIME))
                             .Each()
                             .Select(x => new { date = x, inside = metric.TimeOut <= x.AddHours(includePermanence ? permanenceEnd : permanenceStart) })
                             .Select(a => new DevicePointMetricDataNew
@@ -111,7 +111,7 @@ namespace _torveRen.Data.Proxies.Device
                 // For each day, every device with no removed row on that day gets a placeholder
                 // row with zero time, no point and Inside true, so devices with no excluded visit
                 // still show up daily.
-                returnList.AddRange(new Interval(DateTimeUtil.ToUtc(starDate, EnumTimeZone.Brasilia), DateTimeUtil.ToUtc(endDate, EnumTimeZone.Brasilia))
+                returnList.AddRange(new Interval(DateTimeUtil.ToUtc(starDate, EnumTimeZone.E_SOUTH_AMERICA_STANDARD_TIME), DateTimeUtil.ToUtc(endDate, EnumTimeZone.E_SOUTH_AMERICA_STANDARD_TIME))
                                     .Each()
                                     .Select(date => new { date, listOfDevicesWithRegistry = listRemoved.Where(x => x.Date == date).ToArray() })
                                     .SelectMany(a => devices, (a, device) => new { a, device })

@@ -42,7 +42,7 @@ namespace _torveRen.Data.Proxies.Device
             this.MongoUpdate((FilterDefinition<_torveRen.Common.Domain.Device>) this.mongoFilter.Eq<ObjectId>((Expression<Func<_torveRen.Common.Domain.Device, ObjectId>>) (x => x.ID), ObjectId.Parse(deviceId)), (UpdateDefinition<_torveRen.Common.Domain.Device>) this.mongoUpdate.Combine(new UpdateDefinition<_torveRen.Common.Domain.Device>[7]
             {
                 this.mongoUpdate.Set<DateTime?>((Expression<Func<_torveRen.Common.Domain.Device, DateTime?>>) (x => x.LastUpdatedTime), new DateTime?(DateTimeUtil.UtcNow)),
-                this.mongoUpdate.Set<int>((Expression<Func<_torveRen.Common.Domain.Device, int>>) (x => x.Status), ((Enum) EnumDeviceStatus.WithOutDevice).ToInt()),
+                this.mongoUpdate.Set<int>((Expression<Func<_torveRen.Common.Domain.Device, int>>) (x => x.Status), ((Enum) EnumDeviceStatus.NO_DEVICE).ToInt()),
                 this.mongoUpdate.Set<string>((Expression<Func<_torveRen.Common.Domain.Device, string>>) (x => x.IMSI), (string) null),
                 this.mongoUpdate.Set<string>((Expression<Func<_torveRen.Common.Domain.Device, string>>) (x => x.IMEI), (string) null),
                 this.mongoUpdate.Set<string>((Expression<Func<_torveRen.Common.Domain.Device, string>>) (x => x.TelephoneNumber), (string) null),

@@ -136,7 +136,7 @@ namespace _torveRen.Data.Proxies.Device
 		/// </summary>
 		public List<Device> GetAllWithFleetPolicy(string fleetPolicyId)
 		{
-			return MongoList(mongoFilter.And(mongoFilter.Eq(x => x.FleetPolicyId, fleetPolicyId), mongoFilter.Eq(x => x.Status, EnumDeviceStatus.Active.ToInt())));
+			return MongoList(mongoFilter.And(mongoFilter.Eq(x => x.FleetPolicyId, fleetPolicyId), mongoFilter.Eq(x => x.Status, EnumDeviceStatus.ACTIVE.ToInt())));
 		}
 
 		public List<Device> GetAllWithDebitIntegrationEnabled(string userId = null)
@@ -204,7 +204,7 @@ namespace _torveRen.Data.Proxies.Device
 
 		public Device GetBySerialNumber(string serialNumber)
 		{
-			return MongoFirstOrDefault(mongoFilter.And(mongoFilter.Eq(x => x.SerialNumber, serialNumber), mongoFilter.Ne(x => x.Status, EnumDeviceStatus.Deleted.ToInt())));
+			return MongoFirstOrDefault(mongoFilter.And(mongoFilter.Eq(x => x.SerialNumber, serialNumber), mongoFilter.Ne(x => x.Status, EnumDeviceStatus.DELETED.ToInt())));
 		}
 
 		public List<Device> NewGetAllBySerialNumbers(List<string> serialNumbers)
@@ -215,7 +215,7 @@ namespace _torveRen.Data.Proxies.Device
 				return new List<Device>();
 			}
 			// Duplicate serial numbers are removed before the query.
-			return MongoList(mongoFilter.And(mongoFilter.In(x => x.SerialNumber, serialNumbers.Distinct()), mongoFilter.Ne(x => x.Status, EnumDeviceStatus.Deleted.ToInt())));
+			return MongoList(mongoFilter.And(mongoFilter.In(x => x.SerialNumber, serialNumbers.Distinct()), mongoFilter.Ne(x => x.Status, EnumDeviceStatus.DELETED.ToInt())));
 		}
 
 		public Device GetSerialNumberSimiliar(string serialNumber, EnumManufacturer manufacturer)
@@ -243,7 +243,7 @@ namespace _torveRen.Data.Proxies.Device
 					mongoFilter.Regex(x => x.Plate, new BsonRegularExpression(new Regex(plate, RegexOptions.IgnoreCase))),
 					mongoFilter.Regex(x => x.Plate, new BsonRegularExpression(new Regex(Text.OnlyNumbersAnLetters(plate), RegexOptions.IgnoreCase)))
 				),
-				mongoFilter.Ne(x => x.Status, EnumDeviceStatus.Deleted.ToInt())
+				mongoFilter.Ne(x => x.Status, EnumDeviceStatus.DELETED.ToInt())
 			));
 		}
 
@@ -264,7 +264,22 @@ namespace _torveRen.Data.Proxies.Device
 		{
 			// Only active units match, unlike the plate and serial lookups, which exclude only
 			// deleted units.
-			return MongoFirstOrDefault(mongoFilter.And(mongoFilter.Eq(x => x.Status, EnumDeviceStatus.Active.ToInt()), mongoFilter.Eq(x => x.Chassi, chassi)));
+			return MongoFirstOrDefault(mongoFilter.And(mongoFilter.Eq(x => x.Status, EnumDeviceStatus.ACTIVE.ToInt()), mongoFilter.Eq(x => x.Chassi, chassi)));
+		}
+
+		public List<Device> Search(string query)
+		{
+			// As UserProxy.Search: the mapped text matches anywhere in name, plate, serial number
+			// or chassi, ignoring case and accents. Deleted units are left out, as in the lookups above.
+			var regex = new BsonRegularExpression(new Regex(Text.MapCharsForRegex(query), RegexOptions.IgnoreCase | RegexOptions.CultureInvariant));
+
+			return MongoList(mongoFilter.And(
+				mongoFilter.Or(
+					mongoFilter.Regex(x => x.Name, regex),
+					mongoFilter.Regex(x => x.Plate, regex),
+					mongoFilter.Regex(x => x.SerialNumber, regex),
+					mongoFilter.Regex(x => x.Chassi, regex)),
+				mongoFilter.Ne(x => x.Status, EnumDeviceStatus.DELETED.ToInt())));
 		}
 
 		private uint GetLastShortId()

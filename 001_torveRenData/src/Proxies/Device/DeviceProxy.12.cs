@@ -19,7 +19,7 @@ public partial class DeviceProxy : MongoBaseNew<Common.Domain.Device>, IDevice
         var all = new List<FilterDefinition<Common.Domain.Device>>
         {
             mongoFilter.Eq(x => x.ID_User, ObjectId.Parse(userId)),
-            mongoFilter.Eq(x => x.Status, EnumDeviceStatus.Active.ToInt()),
+            mongoFilter.Eq(x => x.Status, EnumDeviceStatus.ACTIVE.ToInt()),
             mongoFilter.Eq(x => x.IsCarsharing, true)
         };
 
@@ -121,11 +121,11 @@ public partial class DeviceProxy : MongoBaseNew<Common.Domain.Device>, IDevice
         TcuLicensingProxy tcuLicensingProxy = new();
         var tcus = tcuLicensingProxy.GetByDeviceIds(deviceIds);
 
-        // For each device, a license with ByPurchase status wins. Otherwise the license with the
+        // For each device, a license with ACTIVE status wins. Otherwise the license with the
         // latest ExpirationDateTime is used, and RevokingDateTime stands in when there is no
         // expiration date.
         var lastByDevice = tcus.GroupBy(x => x.DeviceId)
-            .Select(x => x.FirstOrDefault(z => z.Status == EnumTcuLicensingStatus.ByPurchase)
+            .Select(x => x.FirstOrDefault(z => z.Status == EnumTcuLicensingStatus.ACTIVE)
                          ?? x.OrderByDescending(y => y.ExpirationDateTime == null ? y.RevokingDateTime : y.ExpirationDateTime).FirstOrDefault())
             .ToImmutableArray();
 
@@ -159,11 +159,7 @@ public partial class DeviceProxy : MongoBaseNew<Common.Domain.Device>, IDevice
 
         return devices.Select(x =>
         {
-            var foundLastByDevice = lastByDevice.FirstOrDefault(z => z.DeviceId == x.ID)?.ToApi();
-            if (foundLastByDevice != null)
-            {
-                foundLastByDevice.Buyer = $"{foundLastByDevice.Buyer} - (Eletrônica)";
-            }
+            var license = lastByDevice.FirstOrDefault(z => z.DeviceId == x.ID);
 
             var vehicleInfo = x.VehicleInfo;
 
@@ -175,14 +171,17 @@ public partial class DeviceProxy : MongoBaseNew<Common.Domain.Device>, IDevice
                 SerialNumber = x.SerialNumber,
                 Type = x.GetFipeType(),
                 TypeName = vehicleInfo.Type.GetGroup().ToString(),
-                SubType = vehicleInfo.Type.GetBehavior(),
+                SubType = vehicleInfo.Type.GetCategory(),
                 SubTypeName = vehicleInfo.Type.GetBehavior().ToString(),
                 Model = x.GetModel(),
                 Plate = Text.OnlyNumbersAnLetters(x.Plate.ToUpper()),
                 CanInformationList = x.CanInformationList,
                 CanInformationCodeList = x.CanInformationCodeList,
-                Company = x.Company,
-                TcuLicense = lastByDevice.FirstOrDefault(l => l.DeviceId == x.ID)?.ToApi()
+                LicenseActivated = license?.ActivationDateTime,
+                LicenseExpiration = license?.ExpirationDateTime,
+                LicenseStatus = bly(x, license),
+                IsWithAnActiveLicense = x.IsWithAnActiveLicense,
+                IsNonShared = x.IsNonShared
             };
         });
     }
@@ -201,7 +200,7 @@ public partial class DeviceProxy : MongoBaseNew<Common.Domain.Device>, IDevice
                         mongoFilter.Eq(x => x.RiskManagementProgram.Enabled, true),
                         mongoFilter.In<BsonValue>("RiskManagementProgram.Responsibles", new List<BsonValue> {userId})
                     )),
-                mongoFilter.Eq(x => x.Status, EnumDeviceStatus.Active.ToInt())
+                mongoFilter.Eq(x => x.Status, EnumDeviceStatus.ACTIVE.ToInt())
             )).OrderBy(x => x.CreationTime).ToList();
         
         await Task.WhenAll(devices.Select(x => x.LoadVehicleInfoAsync()));
@@ -210,7 +209,7 @@ public partial class DeviceProxy : MongoBaseNew<Common.Domain.Device>, IDevice
         {
             Id = x.ID_String, Brand = x.GetBrand(), Name = x.Name, SerialNumber = x.SerialNumber, Type = x.GetFipeType(),
             TypeName = x.VehicleInfo.Type.GetGroup().ToString(),
-            SubType = x.VehicleInfo.Type.GetBehavior(),
+            SubType = x.VehicleInfo.Type.GetCategory(),
             SubTypeName = x.VehicleInfo.Type.GetBehavior().ToString(),
             Model = x.GetModel(), Plate = Text.OnlyNumbersAnLetters(x.Plate.ToUpper()),
             CanInformationList = x.CanInformationList, CanInformationCodeList = x.CanInformationCodeList
@@ -228,7 +227,7 @@ public partial class DeviceProxy : MongoBaseNew<Common.Domain.Device>, IDevice
         var devicesContext = MongoList(
             mongoFilter.And(
                 mongoFilter.In(x => x.ID, devicesIds.Select(ObjectId.Parse)),
-                mongoFilter.Eq(x => x.Status, EnumDeviceStatus.Active.ToInt())
+                mongoFilter.Eq(x => x.Status, EnumDeviceStatus.ACTIVE.ToInt())
             )).OrderBy(x => x.CreationTime).Select(
                 x => new
                 {
@@ -260,7 +259,7 @@ public partial class DeviceProxy : MongoBaseNew<Common.Domain.Device>, IDevice
         var devicesContext = MongoList(
             mongoFilter.And(
                 mongoFilter.In(x => x.ID, devicesIds.Select(ObjectId.Parse)),
-                mongoFilter.Eq(x => x.Status, EnumDeviceStatus.Active.ToInt())
+                mongoFilter.Eq(x => x.Status, EnumDeviceStatus.ACTIVE.ToInt())
             )).OrderBy(x => x.CreationTime).Select(
                 x => new
                 {
@@ -282,7 +281,7 @@ public partial class DeviceProxy : MongoBaseNew<Common.Domain.Device>, IDevice
                 Name = x.Name,
                 Type = vehicleInfo.Type.GetGroup(),
                 TypeName = vehicleInfo.Type.GetGroup().ToString(),
-                SubType = vehicleInfo.Type.GetBehavior(),
+                SubType = vehicleInfo.Type.GetCategory(),
                 SubTypeName = vehicleInfo.Type.GetBehavior().ToString(),
                 Model = vehicleInfo.Model,
                 Plate = Text.OnlyNumbersAnLetters(x.Plate.ToUpper()),

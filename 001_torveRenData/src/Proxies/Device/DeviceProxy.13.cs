@@ -190,7 +190,7 @@ public partial class DeviceProxy
 
     /// <see cref="IDevice.GetAllWithIdentification"/>
     public List<_torveRen.Common.Domain.Device> GetAllWithIdentification()
-        => MongoList(mongoFilter.And(mongoFilter.Eq(x => x.Status, EnumDeviceStatus.Swap.ToInt()),
+        => MongoList(mongoFilter.And(mongoFilter.Eq(x => x.Status, EnumDeviceStatus.SWAPPED.ToInt()),
                                      mongoFilter.Eq(x => x.iButtonEnabled, true)),
                      mongoSort.Ascending(x => x.Name));
 
@@ -201,7 +201,7 @@ public partial class DeviceProxy
 
     /// <see cref="IDevice.GetAllWithoutSwap"/>
     public List<_torveRen.Common.Domain.Device> GetAllWithoutSwap()
-    => MongoList(mongoFilter.Ne(x => x.Status, EnumDeviceStatus.Swap.ToInt()),
+    => MongoList(mongoFilter.Ne(x => x.Status, EnumDeviceStatus.SWAPPED.ToInt()),
                      null,
                      null,
                      null);
@@ -212,7 +212,7 @@ public partial class DeviceProxy
         //Setop a List To apply the query filter by position
         List<FilterDefinition<_torveRen.Common.Domain.Device>> filters = new()
         {
-            mongoFilter.Eq(x => x.Status, EnumDeviceStatus.NotInstalled.ToInt()),
+            mongoFilter.Eq(x => x.Status, EnumDeviceStatus.STOCK.ToInt()),
             mongoFilter.Ne(x => x.ReadOnly, true),
             mongoFilter.Ne(x => x.Manufacturer, EnumManufacturer.TechProtect.ToInt()),
             mongoFilter.Ne(x => x.Manufacturer, EnumManufacturer.IAG.ToInt()),
@@ -232,7 +232,7 @@ public partial class DeviceProxy
     {
         // Devices from replications must match the same status and keyboard flag as the query
         // above.
-        int status = EnumDeviceStatus.NotInstalled.ToInt();
+        int status = EnumDeviceStatus.STOCK.ToInt();
 
         List<_torveRen.Common.Domain.Device> devices =
             MongoList(mongoFilter.And(mongoFilter.Or(mongoFilter.Eq(x => x.ID_User, ObjectId.Parse(userId)),
@@ -240,7 +240,7 @@ public partial class DeviceProxy
                                                      mongoFilter.And(mongoFilter.Eq(x => x.RiskManagementProgram.Enabled, true),
                                                                      mongoFilter.In("RiskManagementProgram.Responsibles",
                                                                                     new List<BsonValue>() { userId }))),
-                                      mongoFilter.Eq(x => x.Status, EnumDeviceStatus.NotInstalled.ToInt()),
+                                      mongoFilter.Eq(x => x.Status, EnumDeviceStatus.STOCK.ToInt()),
                                       mongoFilter.Eq(x => x.KeyboardEnabled, true)),
                       mongoSort.Ascending(x => x.Name))
                 .ToList();
@@ -280,7 +280,7 @@ public partial class DeviceProxy
                                                     mongoFilter.And(mongoFilter.Eq(x => x.RiskManagementProgram.Enabled, true),
                                                                     mongoFilter.In("RiskManagementProgram.Responsibles",
                                                                                    new List<string?> { userId }.ToArray()))),
-                                     mongoFilter.Eq(x => x.Status, EnumDeviceStatus.NotInstalled.ToInt()),
+                                     mongoFilter.Eq(x => x.Status, EnumDeviceStatus.STOCK.ToInt()),
                                      mongoFilter.Eq(x => x.Manufacturer, manufacturer.ToInt()),
                                      mongoFilter.Eq(x => x.TabletEnabled, true)),
                      mongoSort.Ascending(x => x.Name));
@@ -290,7 +290,7 @@ public partial class DeviceProxy
     {
         // Manufacturer and tablet filters are applied in memory after the query, so every device
         // matching the driver is loaded first.
-        var devices = MongoList(mongoFilter.And(mongoFilter.Eq(x => x.Status, EnumDeviceStatus.NotInstalled.ToInt()),
+        var devices = MongoList(mongoFilter.And(mongoFilter.Eq(x => x.Status, EnumDeviceStatus.STOCK.ToInt()),
                                                 mongoFilter.Where(x => x.Drivers.Any(x => x.DriverId == driverId))));
 
         // A null argument means no filtering on that field.
@@ -308,6 +308,6 @@ public partial class DeviceProxy
 
     /// <see cref="IDevice.GetAllWithDriver"/>
     public List<_torveRen.Common.Domain.Device> GetAllWithDriver(string driverId)
-        => MongoList(mongoFilter.And(mongoFilter.Eq(x => x.Status, EnumDeviceStatus.NotInstalled.ToInt()),
+        => MongoList(mongoFilter.And(mongoFilter.Eq(x => x.Status, EnumDeviceStatus.STOCK.ToInt()),
                                      mongoFilter.Where(x => x.Drivers.Any(x => x.DriverId == driverId))));
 }

@@ -16,7 +16,7 @@ namespace _torveRen.Data.Proxies.Device
     {
         public List<Common.Domain.Device> GetAllWithRpm(string userId, bool doIncludeReplication)
         {
-            var statusAvaliable = EnumDeviceStatus.Active.ToInt();
+            var statusAvaliable = EnumDeviceStatus.ACTIVE.ToInt();
 
             // A device is visible to the user as owner, as a sub-user (the user id is a key inside
             // SubUserdId, so Exists tests that key), or as a responsible person while its risk
@@ -26,7 +26,7 @@ namespace _torveRen.Data.Proxies.Device
                             mongoFilter.Exists("SubUserdId." + userId),
                             mongoFilter.And(mongoFilter.Eq(x => x.RiskManagementProgram.Enabled, true),
                                             mongoFilter.In("RiskManagementProgram.Responsibles", new List<string>() { userId }.ToArray()))),
-                        mongoFilter.Eq(x => x.Status, EnumDeviceStatus.Active.ToInt()),
+                        mongoFilter.Eq(x => x.Status, EnumDeviceStatus.ACTIVE.ToInt()),
                         mongoFilter.Eq(x => x.RpmEnabled, true)));
 
             // Replicated devices are loaded one at a time by id and pass the same active and RPM
@@ -51,7 +51,7 @@ namespace _torveRen.Data.Proxies.Device
         public List<Common.Domain.Device> GetAllWithCanBus()
         {
             var devices = MongoList(mongoFilter.And(
-                mongoFilter.Eq(x => x.Status, EnumDeviceStatus.Active.ToInt()),
+                mongoFilter.Eq(x => x.Status, EnumDeviceStatus.ACTIVE.ToInt()),
                 mongoFilter.Eq(x => x.CanEnabled, true)));
             return devices;
         }
@@ -61,8 +61,8 @@ namespace _torveRen.Data.Proxies.Device
             // A device qualifies when either its app or its modem version is below the current
             // one, so one outdated component is enough to list it.
             var devices = MongoList(mongoFilter.And(
-                 mongoFilter.Eq(x => x.Manufacturer, EnumManufacturer.Maxtrack.ToInt()),
-                 mongoFilter.Eq(x => x.Status, EnumDeviceStatus.Active.ToInt()),
+                 mongoFilter.Eq(x => x.Manufacturer, EnumManufacturer.MAXTRACK.ToInt()),
+                 mongoFilter.Eq(x => x.Status, EnumDeviceStatus.ACTIVE.ToInt()),
                  mongoFilter.Eq(x => x.ID_Product, productId.ToInt()),
                  mongoFilter.Or(
                      mongoFilter.Lt(x => x.AppVersion, currentAppVersion),
@@ -87,7 +87,7 @@ namespace _torveRen.Data.Proxies.Device
             // Exists and Eq(true) together keep only devices where automatic blocking was
             // explicitly set to true. VHO devices are left out even then.
             var devices = MongoList(mongoFilter.And(
-                                    mongoFilter.Eq(x => x.Status, EnumDeviceStatus.Active.ToInt()),
+                                    mongoFilter.Eq(x => x.Status, EnumDeviceStatus.ACTIVE.ToInt()),
                                     mongoFilter.Exists(x => x.DoBlockAutomatically),
                                     mongoFilter.Ne(x => x.Manufacturer, EnumManufacturer.VHO.ToInt()),
                                     mongoFilter.Eq(x => x.DoBlockAutomatically, true)));
@@ -155,11 +155,10 @@ namespace _torveRen.Data.Proxies.Device
 
         public List<Common.Domain.Device> GetAllWithNoException()
         {
-            // Devices in any of these three statuses are returned. Every other status is left out.
+            // Devices in either of these two statuses are returned. Every other status is left out.
             var devices = MongoList(mongoFilter.Or(
-                                    mongoFilter.Eq(x => x.Status, EnumDeviceStatus.Active.ToInt()),
-                                    mongoFilter.Eq(x => x.Status, EnumDeviceStatus.WithNoCredit.ToInt()),
-                                    mongoFilter.Eq(x => x.Status, EnumDeviceStatus.Stopped.ToInt())));
+                                    mongoFilter.Eq(x => x.Status, EnumDeviceStatus.ACTIVE.ToInt()),
+                                    mongoFilter.Eq(x => x.Status, EnumDeviceStatus.DELETED.ToInt())));
 
             return devices;
         }
@@ -168,7 +167,7 @@ namespace _torveRen.Data.Proxies.Device
         /// With no argument this returns active devices. Read-only devices are always excluded, and
         /// a record without the ReadOnly field counts as not read-only.
         /// </summary>
-        public List<Common.Domain.Device> GetAll(EnumDeviceStatus deviceStatus = EnumDeviceStatus.Active)
+        public List<Common.Domain.Device> GetAll(EnumDeviceStatus deviceStatus = EnumDeviceStatus.ACTIVE)
         {
             var devices = MongoList(mongoFilter.And(
                             mongoFilter.Eq(x => x.Status, deviceStatus.ToInt()),
@@ -188,7 +187,7 @@ namespace _torveRen.Data.Proxies.Device
             // call.
             var devices = MongoList(mongoFilter.And(
                                     mongoFilter.In("ID_User", usersId.Select(ObjectId.Parse)),
-                                    mongoFilter.Eq(x => x.Status, EnumDeviceStatus.Active.ToInt())));
+                                    mongoFilter.Eq(x => x.Status, EnumDeviceStatus.ACTIVE.ToInt())));
             return devices;
         }
         public long GetDevicesCount(EnumDeviceStatus deviceStatus, bool withSimcard, bool onTest)
@@ -210,7 +209,7 @@ namespace _torveRen.Data.Proxies.Device
                           ),
                 mongoFilter.Ne(x => x.Manufacturer, EnumManufacturer.Sascar.ToInt()),
                 mongoFilter.Ne(x => x.Manufacturer, EnumManufacturer.VHO.ToInt()),
-                mongoFilter.Ne(x => x.Manufacturer, EnumManufacturer.Maxtrack.ToInt()),
+                mongoFilter.Ne(x => x.Manufacturer, EnumManufacturer.MAXTRACK.ToInt()),
                 mongoFilter.Ne(x => x.Manufacturer, EnumManufacturer.CorPower.ToInt()),
 
             };
@@ -250,7 +249,7 @@ namespace _torveRen.Data.Proxies.Device
                 mongoFilter.Ne(x => x.ID_User, ObjectId.Empty),
                 mongoFilter.Ne(x => x.Manufacturer, EnumManufacturer.Sascar.ToInt()),
                 mongoFilter.Ne(x => x.Manufacturer, EnumManufacturer.VHO.ToInt()),
-                mongoFilter.Ne(x => x.Manufacturer, EnumManufacturer.Maxtrack.ToInt()),
+                mongoFilter.Ne(x => x.Manufacturer, EnumManufacturer.MAXTRACK.ToInt()),
                 mongoFilter.Ne(x => x.Manufacturer, EnumManufacturer.CorPower.ToInt()),
             };
 

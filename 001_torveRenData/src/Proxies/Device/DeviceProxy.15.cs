@@ -20,7 +20,7 @@ namespace _torveRen.Data.Proxies.Device
             // runs; an empty list matches nothing.
             return MongoList(mongoFilter.And(
                mongoFilter.In("ID_User", usersId.Select(ObjectId.Parse)),
-               mongoFilter.Eq(x => x.Status, EnumDeviceStatus.Active.ToInt())));
+               mongoFilter.Eq(x => x.Status, EnumDeviceStatus.ACTIVE.ToInt())));
         }
 
         /// <summary>
@@ -54,10 +54,10 @@ namespace _torveRen.Data.Proxies.Device
 
         public List<Common.Domain.Device> GetMultiplesActives(List<string> devicesId)
             => MongoList(mongoFilter.And(
-                    mongoFilter.Eq(x => x.Status, EnumDeviceStatus.Active.ToInt()),
+                    mongoFilter.Eq(x => x.Status, EnumDeviceStatus.ACTIVE.ToInt()),
                     mongoFilter.In(x => x.ID, devicesId.Select(ObjectId.Parse))));
 
-        public long GetTotal(string userId, EnumDeviceStatus status = EnumDeviceStatus.Active)
+        public long GetTotal(string userId, EnumDeviceStatus status = EnumDeviceStatus.ACTIVE)
         {
             // Uses the same ownership rules as GetAll but keeps SatTracer devices under a risk
             // programme, and always counts Active devices; the status argument is not used in the
@@ -70,7 +70,7 @@ namespace _torveRen.Data.Proxies.Device
                         mongoFilter.Eq(x => x.RiskManagementProgram.Enabled, true),
                         mongoFilter.In("RiskManagementProgram.Responsibles", new List<BsonValue>() { userId }.ToArray()))),
                  mongoFilter.Or(
-                     mongoFilter.Eq(x => x.Status, EnumDeviceStatus.Active.ToInt()))));
+                     mongoFilter.Eq(x => x.Status, EnumDeviceStatus.ACTIVE.ToInt()))));
         }
 
         public List<DeviceTotalData> GetTotal(List<string> usersId)
@@ -86,7 +86,7 @@ namespace _torveRen.Data.Proxies.Device
 
             var devices = MongoAggregate(mongoFilter.And(
                 mongoFilter.In("ID_User", usersId.Select(ObjectId.Parse)),
-                mongoFilter.Eq(x => x.Status, EnumDeviceStatus.Active.ToInt())))
+                mongoFilter.Eq(x => x.Status, EnumDeviceStatus.ACTIVE.ToInt())))
                 .Group(group).ToList();
 
             // The grouped documents carry _id as the owner id; deserializing through JSON maps
@@ -95,28 +95,28 @@ namespace _torveRen.Data.Proxies.Device
             return BsonSerializer.Deserialize<List<DeviceTotalData>>(devices.ToJson());
         }
 
-        public List<Common.Domain.Device> GetAllTracer(EnumDeviceStatus status = EnumDeviceStatus.Active)
+        public List<Common.Domain.Device> GetAllTracer(EnumDeviceStatus status = EnumDeviceStatus.ACTIVE)
             => MongoList(mongoFilter.And(
-                mongoFilter.Eq(x => x.Manufacturer, EnumManufacturer.SatTracer.ToInt()),
+                mongoFilter.Eq(x => x.Manufacturer, EnumManufacturer.BELBEVIK.ToInt()),
                 mongoFilter.Eq(x => x.Status, status.ToInt())));
 
         public List<Common.Domain.Device> GetAllTracerWithoutSwap()
             => MongoList(mongoFilter.And(
-                mongoFilter.Eq(x => x.Manufacturer, EnumManufacturer.SatTracer.ToInt()),
-                mongoFilter.Ne(x => x.Status, EnumDeviceStatus.Swap.ToInt())));
+                mongoFilter.Eq(x => x.Manufacturer, EnumManufacturer.BELBEVIK.ToInt()),
+                mongoFilter.Ne(x => x.Status, EnumDeviceStatus.SWAPPED.ToInt())));
 
         /// <summary>
         /// The status parameter filters only the shared devices added below; the main query always
         /// uses Active, plus NoDevice when requested.
         /// </summary>
         public List<Common.Domain.Device> GetAll(string userId, 
-            EnumDeviceStatus status = EnumDeviceStatus.Active,
+            EnumDeviceStatus status = EnumDeviceStatus.ACTIVE,
             bool doIncludeReplication = false,
             bool doIncludeNoDevice = false)
         {
             // -1 stands for "no second status", so with doIncludeNoDevice false the second branch
             // of the status Or adds nothing and only active devices match.
-            var statusNoDevice = doIncludeNoDevice ? EnumDeviceStatus.NoDevice.ToInt() : -1; 
+            var statusNoDevice = doIncludeNoDevice ? EnumDeviceStatus.NO_DEVICE.ToInt() : -1; 
             
             // A device matches when the user owns it, is listed under SubUserdId, or is a
             // responsible in an enabled risk programme on a device that is not SatTracer. Keying
@@ -127,10 +127,10 @@ namespace _torveRen.Data.Proxies.Device
                     mongoFilter.Exists($"SubUserdId.{userId}"),
                     mongoFilter.And(
                         mongoFilter.Eq(x => x.RiskManagementProgram.Enabled, true),
-                        mongoFilter.Ne(x => x.Manufacturer, EnumManufacturer.SatTracer.ToInt()),
+                        mongoFilter.Ne(x => x.Manufacturer, EnumManufacturer.BELBEVIK.ToInt()),
                         mongoFilter.In("RiskManagementProgram.Responsibles", new List<BsonValue>() { userId }))),
                 mongoFilter.Or(
-                    mongoFilter.Eq(x => x.Status, EnumDeviceStatus.Active.ToInt()),
+                    mongoFilter.Eq(x => x.Status, EnumDeviceStatus.ACTIVE.ToInt()),
                     mongoFilter.Eq(x => x.Status, statusNoDevice)))).ToDictionary(d => d.ID);
 
             // Each shared device is loaded with its own Get call, so the cost grows with the
@@ -164,7 +164,7 @@ namespace _torveRen.Data.Proxies.Device
             => MongoList(mongoFilter.And(
                 mongoFilter.Eq(x => x.ID_User, ObjectId.Parse(userId)),
                 mongoFilter.Eq(x => x.RiskManagementProgram.Enabled, true),
-                mongoFilter.Eq(x => x.Status, EnumDeviceStatus.Active.ToInt())),
+                mongoFilter.Eq(x => x.Status, EnumDeviceStatus.ACTIVE.ToInt())),
                 mongoSort.Ascending(x => x.Name));
 
         /// <summary>
@@ -174,7 +174,7 @@ namespace _torveRen.Data.Proxies.Device
         public List<Common.Domain.Device> GetAllForResponsible(string responsibleId)
             => MongoList(mongoFilter.Eq(x => x.RiskManagementProgram.Enabled, true),mongoSort.Ascending(x => x.Name)).Where(x=> x.RiskManagementProgram.Responsibles.Contains(responsibleId)).ToList();
 
-        public List<Common.Domain.Device> GetAllByBranchId(string brachId, EnumDeviceStatus status = EnumDeviceStatus.Active)
+        public List<Common.Domain.Device> GetAllByBranchId(string brachId, EnumDeviceStatus status = EnumDeviceStatus.ACTIVE)
             => MongoList(mongoFilter.And(
                 mongoFilter.Eq(x => x.Status, status.ToInt()),
                 mongoFilter.Eq(x => x.ID_Branch, ObjectId.Parse(brachId))));
@@ -231,7 +231,7 @@ namespace _torveRen.Data.Proxies.Device
 
             return MongoList(mongoFilter.And(
                     mongoFilter.Eq(x => x.ID_User, ObjectId.Parse(userId)),
-                    mongoFilter.Eq(x => x.Status, EnumDeviceStatus.Active.ToInt()),
+                    mongoFilter.Eq(x => x.Status, EnumDeviceStatus.ACTIVE.ToInt()),
                     mongoFilter.Exists(x => x.RiskManagementProgram, true)),
                 mongoSort.Ascending(x => x.Name));
         }

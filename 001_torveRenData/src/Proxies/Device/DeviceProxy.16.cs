@@ -7,6 +7,7 @@ using _torveRen.Common.Enumerator;
 using _torveRen.Data.Framework.Context;
 using _torveRen.Data.Interfaces.Device;
 using _torveRen.Resources.Tracking.Live;
+using Index = _torveRen.Resources.Tracking.Live.Index;
 
 #endregion
 
@@ -21,7 +22,7 @@ public partial class DeviceProxy : MongoBaseNew<_torveRen.Common.Domain.Device>,
     /// </summary>
     public List<_torveRen.Common.Domain.Device> GetAllForUser(string userId)
     {
-        var wasRemovedDeviceStatus = EnumDeviceStatus.WasRemove.ToInt();
+        var wasRemovedDeviceStatus = EnumDeviceStatus.DELETED.ToInt();
 
         var devices = MongoList(mongoFilter.And(
             mongoFilter.Or(
@@ -159,16 +160,16 @@ public partial class DeviceProxy : MongoBaseNew<_torveRen.Common.Domain.Device>,
 
         List<FilterDefinition<_torveRen.Common.Domain.Device>> statusFilters =
         [
-            mongoFilter.Eq(x => x.Status, EnumDeviceStatus.Activated.ToInt())
+            mongoFilter.Eq(x => x.Status, EnumDeviceStatus.ACTIVE.ToInt())
         ];
         if (doIncludeDeleted)
         {
-            statusFilters.Add(mongoFilter.Eq(x => x.Status, EnumDeviceStatus.Stoped.ToInt()));
+            statusFilters.Add(mongoFilter.Eq(x => x.Status, EnumDeviceStatus.DELETED.ToInt()));
         }
 
         if (doIncludeNoDevice)
         {
-            statusFilters.Add(mongoFilter.Eq(x => x.Status, EnumDeviceStatus.NoDevice.ToInt()));
+            statusFilters.Add(mongoFilter.Eq(x => x.Status, EnumDeviceStatus.NO_DEVICE.ToInt()));
         }
 
         filters.Add(mongoFilter.Or(statusFilters));
@@ -190,7 +191,7 @@ public partial class DeviceProxy : MongoBaseNew<_torveRen.Common.Domain.Device>,
 
             // Replicated devices are kept only when Activated, whatever the status flags allowed
             // for owned devices.
-            if (device.Status != EnumDeviceStatus.Activated.ToInt())
+            if (device.Status != EnumDeviceStatus.ACTIVE.ToInt())
             {
                 continue;
             }
@@ -360,17 +361,17 @@ public partial class DeviceProxy : MongoBaseNew<_torveRen.Common.Domain.Device>,
     {
         List<FilterDefinition<_torveRen.Common.Domain.Device>> statusFilters =
         [
-            mongoFilter.Eq(x => x.Status, EnumDeviceStatus.Activated.ToInt())
+            mongoFilter.Eq(x => x.Status, EnumDeviceStatus.ACTIVE.ToInt())
         ];
 
         if (doIncludeDeleted)
         {
-            statusFilters.Add(mongoFilter.Eq(x => x.Status, EnumDeviceStatus.Stoped.ToInt()));
+            statusFilters.Add(mongoFilter.Eq(x => x.Status, EnumDeviceStatus.DELETED.ToInt()));
         }
 
         if (doIncludeNoDevice)
         {
-            statusFilters.Add(mongoFilter.Eq(x => x.Status, EnumDeviceStatus.NoDevice.ToInt()));
+            statusFilters.Add(mongoFilter.Eq(x => x.Status, EnumDeviceStatus.NO_DEVICE.ToInt()));
         }
 
         return mongoFilter.Or(statusFilters);
@@ -400,7 +401,7 @@ public partial class DeviceProxy : MongoBaseNew<_torveRen.Common.Domain.Device>,
 
         foreach (var device in replicatedDevices)
         {
-            if (device == null || device.Status != EnumDeviceStatus.Activated.ToInt())
+            if (device == null || device.Status != EnumDeviceStatus.ACTIVE.ToInt())
             {
                 continue;
             }

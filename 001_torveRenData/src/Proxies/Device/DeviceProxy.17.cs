@@ -51,7 +51,7 @@ namespace _torveRen.Data.Proxies.Device
             }
             
             filters.Add(//Status Ativo
-                mongoFilter.Eq(x => x.Status, EnumDeviceStatus.Ativo.ToInt()));
+                mongoFilter.Eq(x => x.Status, EnumDeviceStatus.ACTIVE.ToInt()));
 
             List<Common.Domain.Device> devices = MongoList(mongoFilter.And(filters))
                 .OrderBy(x => x.CreationTime).ToList();
@@ -67,7 +67,7 @@ namespace _torveRen.Data.Proxies.Device
                 // active. IsReplication is set even when the device is already in the list, and
                 // the flag is then lost because the copy already in the list is kept.
                 var device = Get(idDevice.ToString());
-                if (device != null && device.Status == EnumDeviceStatus.Ativo.ToInt())
+                if (device != null && device.Status == EnumDeviceStatus.ACTIVE.ToInt())
                 {
                     device.IsReplication = true;
 
@@ -115,7 +115,7 @@ namespace _torveRen.Data.Proxies.Device
                     if (d != null)
                     {
                         //Caso seja ativo, mostra no grupo
-                        if (d.Status == EnumDeviceStatus.Ativo.ToInt())
+                        if (d.Status == EnumDeviceStatus.ACTIVE.ToInt())
                         {
                             d.GroupName = group.Name;
                             d.GroupId = group.ID_String;
@@ -177,18 +177,18 @@ namespace _torveRen.Data.Proxies.Device
                 mongoFilter.Exists("SubUserdId." + userId, true)));
 
             statusFilters.Add(//Status Ativo
-                mongoFilter.Eq(x => x.Status, EnumDeviceStatus.Ativo.ToInt()));
+                mongoFilter.Eq(x => x.Status, EnumDeviceStatus.ACTIVE.ToInt()));
 
             if (doIncludeDeleted)
             {
                 statusFilters.Add(//Status Removido
-                    mongoFilter.Eq(x => x.Status, EnumDeviceStatus.Removido.ToInt()));
+                    mongoFilter.Eq(x => x.Status, EnumDeviceStatus.DELETED.ToInt()));
             }
 
             if (doIncludeNoDevice)
             {
                 statusFilters.Add(//Status Nenhum Aparelho
-                    mongoFilter.Eq(x => x.Status, EnumDeviceStatus.NenhumAparelho.ToInt()));
+                    mongoFilter.Eq(x => x.Status, EnumDeviceStatus.NO_DEVICE.ToInt()));
             }
 
             // The allowed statuses are ORed together and then ANDed with the owner clause. Active
@@ -232,9 +232,9 @@ namespace _torveRen.Data.Proxies.Device
             [
                 builderDevices.Ne(x => x.ID_User, null),
                 builderDevices.Ne(x => x.ID_User, ObjectId.Empty),
-                builderDevices.Ne(x => x.Manufacturer, (int)EnumManufacturer.None), // identificação indefinida não será recuperado
+                builderDevices.Ne(x => x.Manufacturer, (int)EnumManufacturer.NONE), // identificação indefinida não será recuperado
                               
-                builderDevices.Eq(x => x.Status, EnumDeviceStatus.Ativo.ToInt()),
+                builderDevices.Eq(x => x.Status, EnumDeviceStatus.ACTIVE.ToInt()),
             ];
 
             SortDefinitionBuilder<Common.Domain.Device> codigo = Builders<Common.Domain.Device>.Sort;
@@ -256,7 +256,7 @@ namespace _torveRen.Data.Proxies.Device
             {
                 builderDevices.Ne(x => x.ID_User, null),
                 builderDevices.Ne(x => x.ID_User, ObjectId.Empty),
-                builderDevices.Eq(x => x.Status, EnumDeviceStatus.Ativo.ToInt()),
+                builderDevices.Eq(x => x.Status, EnumDeviceStatus.ACTIVE.ToInt()),
                 builderDevices.In("CompanyId", companiesId.Select(ObjectId.Parse)),
             };
 
@@ -285,7 +285,7 @@ namespace _torveRen.Data.Proxies.Device
             {
                 builderDevices.Ne(x => x.ID_User, null),
                 builderDevices.Ne(x => x.ID_User, ObjectId.Empty),
-                builderDevices.Eq(x => x.Status, EnumDeviceStatus.Ativo.ToInt()),
+                builderDevices.Eq(x => x.Status, EnumDeviceStatus.ACTIVE.ToInt()),
                 builderDevices.In(x => x.Manufacturer, manufacturers.Select(m => m.ToInt())),
                 builderDevices.In("CompanyId", companyIds.Select(ObjectId.Parse))
             };
@@ -309,7 +309,7 @@ namespace _torveRen.Data.Proxies.Device
             {
                 builderDevices.Ne(x => x.ID_User, null),
                 builderDevices.Ne(x => x.ID_User, ObjectId.Empty),
-                builderDevices.Eq(x => x.Status, EnumDeviceStatus.Ativo.ToInt()),
+                builderDevices.Eq(x => x.Status, EnumDeviceStatus.ACTIVE.ToInt()),
                 builderDevices.Eq(x => x.IsWithAnActiveLicense, true),
                 builderDevices.In("CompanyId", companyIds.Select(ObjectId.Parse))
             };
@@ -332,7 +332,7 @@ namespace _torveRen.Data.Proxies.Device
             {
                 builderDevices.Ne(x => x.ID_User, null),
                 builderDevices.Ne(x => x.ID_User, ObjectId.Empty),
-                builderDevices.Eq(x => x.Status, EnumDeviceStatus.Ativo.ToInt()),
+                builderDevices.Eq(x => x.Status, EnumDeviceStatus.ACTIVE.ToInt()),
                 builderDevices.Eq(x => x.IsWithAnActiveLicense, true),
                 builderDevices.In(x => x.Manufacturer, manufacturers.Select(m => m.ToInt())),
                 builderDevices.In("CompanyId", companyIds.Select(ObjectId.Parse))
@@ -348,7 +348,7 @@ namespace _torveRen.Data.Proxies.Device
             [
                 builderDevices.Ne(x => x.ID_User, null),
                 builderDevices.Ne(x => x.ID_User, ObjectId.Empty),
-                builderDevices.Eq(x => x.Status, EnumDeviceStatus.Ativo.ToInt()),
+                builderDevices.Eq(x => x.Status, EnumDeviceStatus.ACTIVE.ToInt()),
                 builderDevices.Or(
                     builderDevices.Eq(x => x.CompanyId, null),
                     builderDevices.Eq(x => x.CompanyId, ObjectId.Empty),

@@ -25,8 +25,8 @@ public partial class DeviceProxy : MongoBaseNew<Common.Domain.Device>, IDevice
                 mongoFilter.Ne(x => x.ID_User, null),
                 mongoFilter.Ne(x => x.ID_User, ObjectId.Empty),
                 mongoFilter.Eq(x => x.Manufacturer,
-                    EnumManufacturer.Norvelix.ToInt()),
-                mongoFilter.Eq(x => x.Status, EnumDeviceStatus.Active.ToInt()),
+                    EnumManufacturer._TORVEREN.ToInt()),
+                mongoFilter.Eq(x => x.Status, EnumDeviceStatus.ACTIVE.ToInt()),
                 mongoFilter.Ne(x => x.CompanyId, ObjectId.Parse("588f2e77ba57d02cc837589d"))
             ),
             mongoSort.Ascending(x => x.ID_User)
@@ -42,10 +42,10 @@ public partial class DeviceProxy : MongoBaseNew<Common.Domain.Device>, IDevice
                 mongoFilter.Ne(x => x.ID_User, null),
                 mongoFilter.Ne(x => x.ID_User, ObjectId.Empty),
                 mongoFilter.Ne(x => x.Manufacturer,
-                    EnumManufacturer.NorvelixCAN.ToInt()),
+                    EnumManufacturer.BELBEVIK.ToInt()),
                 mongoFilter.Ne(x => x.Manufacturer,
-                    EnumManufacturer.Norvelix.ToInt()),
-                mongoFilter.Eq(x => x.Status, EnumDeviceStatus.Active.ToInt()),
+                    EnumManufacturer._TORVEREN.ToInt()),
+                mongoFilter.Eq(x => x.Status, EnumDeviceStatus.ACTIVE.ToInt()),
                 mongoFilter.Ne(x => x.CompanyId, ObjectId.Parse("588f2e77ba57d02cc837589d"))
             ),
             mongoSort.Ascending(x => x.ID_User)
@@ -60,14 +60,14 @@ public partial class DeviceProxy : MongoBaseNew<Common.Domain.Device>, IDevice
         {
             mongoFilter.Ne(x => x.ID_User, null),
             mongoFilter.Ne(x => x.ID_User, ObjectId.Empty),
-            mongoFilter.Eq(x => x.Status, EnumDeviceStatus.Active.ToInt()),
+            mongoFilter.Eq(x => x.Status, EnumDeviceStatus.ACTIVE.ToInt()),
             mongoFilter.Eq(x => x.CanEnabled, true)
         };
 
         // With the flag off, any manufacturer with CAN enabled is returned. With it on, only
         // NorvelixCAN is returned.
         if (onlyBelbeVik)
-            filter.Add(mongoFilter.Eq(x=> x.Manufacturer, EnumManufacturer.NorvelixCAN.ToInt()));
+            filter.Add(mongoFilter.Eq(x=> x.Manufacturer, EnumManufacturer.BELBEVIK.ToInt()));
 
         return MongoList(
             mongoFilter.And(filter),

@@ -120,7 +120,7 @@ namespace _torveRen.Data.Proxies.Device
                         mongoUpdate.Combine(
                             mongoUpdate.Set(x => x.CompanyId, systemCompanyId),
                             mongoUpdate.Set(x => x.ID_User, systemUserId),
-                            mongoUpdate.Set(x => x.Status, (int)EnumDeviceStatus.Available),
+                            mongoUpdate.Set(x => x.Status, (int)EnumDeviceStatus.STOCK),
                             mongoUpdate.Unset(x => x.SubUserdId),
                             mongoUpdate.Unset(x => x.LicenseHistory),
                             mongoUpdate.Unset(x => x.LicenseInActivationProcess),
@@ -151,12 +151,12 @@ namespace _torveRen.Data.Proxies.Device
         internal static EnumLicenseStatus bly(_torveRen.Common.Domain.Device device, TcuLicensing license)
         {
             if (device.IsWithAnActiveLicense)
-                return EnumLicenseStatus.Active;
+                return EnumLicenseStatus.ACTIVE;
             if (license == null)
-                return EnumLicenseStatus.NoLicensing;
-            if (license.Status != EnumTcuLicensingStatus.Requested)
-                return EnumLicenseStatus.ExpiredLicense;
-            return EnumLicenseStatus.TrialLicense;
+                return EnumLicenseStatus.INACTIVE;
+            if (license.Status != EnumTcuLicensingStatus.ISSUED)
+                return EnumLicenseStatus.EXPIRED;
+            return EnumLicenseStatus.IN_ACTIVATION;
         }
     }
 }

@@ -79,12 +79,12 @@ namespace _torveRen.Data.Proxies.Device
             MongoUpdate(
                 mongoFilter.Eq(x => x.ID, ObjectId.Parse(deviceId)),
                 mongoUpdate.Combine(new[]{
-                    mongoUpdate.Set(x => x.Manufacturer, EnumManufacturer.GalileoskyDevice.ToInt()),
+                    mongoUpdate.Set(x => x.Manufacturer, EnumManufacturer._TORVEREN.ToInt()),
                     mongoUpdate.Set(x => x.Plate, Text.OnlyNumbersAnLetters(plate.ToUpper(), "")),
                     mongoUpdate.Set(x => x.SerialNumber, deviceId),
-                    mongoUpdate.Set(x => x.ID_Product, EnumProductId3Sat.AtSat.ToInt()),
+                    mongoUpdate.Set(x => x.ID_Product, EnumProductId3Sat.LOG_APP.ToInt()),
                     mongoUpdate.Set(x => x.LogApp, logApp),
-                    mongoUpdate.Set(x => x.Status, EnumDeviceStatus.Activated.ToInt()),
+                    mongoUpdate.Set(x => x.Status, EnumDeviceStatus.ACTIVE.ToInt()),
                     mongoUpdate.Set(x => x.CompanyId, new ObjectId(companyId)),
                     mongoUpdate.Set(x => x.LastUpdatedTime, DateTimeUtil.UtcNow),
                     mongoUpdate.Set(x => x.UpdateUserID, updateUserID),
@@ -169,7 +169,7 @@ namespace _torveRen.Data.Proxies.Device
             MongoUpdate(
                 mongoFilter.Eq(x => x.ID, ObjectId.Parse(deviceId)),
                 mongoUpdate.Combine(new[]{
-                    mongoUpdate.Set(x => x.Status, EnumDeviceStatus.Deleted.ToInt()),
+                    mongoUpdate.Set(x => x.Status, EnumDeviceStatus.DELETED.ToInt()),
                     mongoUpdate.Set(x => x.SerialNumber, $"{device.SerialNumber}-{DateTimeUtil.Now.ToString("ddMMyyyyHHmm")}-deleted"),
                     mongoUpdate.Set(x => x.LastUpdatedTime, DateTimeUtil.UtcNow),
                     mongoUpdate.Set(x => x.UpdateUserID, updateUserID),

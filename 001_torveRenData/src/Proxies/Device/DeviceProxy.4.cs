@@ -72,7 +72,7 @@ namespace _torveRen.Data.Proxies.Device
 
                 // Rejects a source that was already retired by an earlier import. A null
                 // SerialNumber would throw here and come back as the error string from the catch.
-                if (fromDevice.Status == EnumDeviceStatus.Swap.ToInt() || fromDevice.SerialNumber.Contains("deleted") || fromDevice.SerialNumber.Contains("swap"))
+                if (fromDevice.Status == EnumDeviceStatus.SWAPPED.ToInt() || fromDevice.SerialNumber.Contains("deleted") || fromDevice.SerialNumber.Contains("swap"))
                 {
                     return "O veículo que está sendo usado para importar tem o Status de que já foi trocado ou o número de série está inválido";
                 }
@@ -85,7 +85,7 @@ namespace _torveRen.Data.Proxies.Device
 
                 // Checked after the cast above; the cast itself never fails, so an Undefined
                 // manufacturer only stops the import here.
-                if (fromDevice.Manufacturer == EnumManufacturer.Undefined.ToInt())
+                if (fromDevice.Manufacturer == EnumManufacturer.NONE.ToInt())
                 {
                     return "O fabricante está vazio";
                 }
@@ -98,12 +98,12 @@ namespace _torveRen.Data.Proxies.Device
                     // record, and the "deleted"/"swap" markers are what the guard above checks, so
                     // a retired record cannot be used as a source again.
                     fromDevice.SerialNumber = $"{controlDeviceSerialNumber}-{DateTimeUtil.Now:ddMMyyyyHHmm}-deleted";
-                    fromDevice.Status = EnumDeviceStatus.Deleted.ToInt();
+                    fromDevice.Status = EnumDeviceStatus.DELETED.ToInt();
                 }
                 else
                 {
                     fromDevice.SerialNumber = $"{controlDeviceSerialNumber}-{DateTimeUtil.Now:ddMMyyyyHHmm}-swap";
-                    fromDevice.Status = EnumDeviceStatus.Swap.ToInt();
+                    fromDevice.Status = EnumDeviceStatus.SWAPPED.ToInt();
                 }
 
                 // Queued commands are keyed by the original serial number, so they are deleted
@@ -125,7 +125,7 @@ namespace _torveRen.Data.Proxies.Device
                 MongoUpdate(
                 mongoFilter.Eq(x => x.ID, ObjectId.Parse(deviceId)),
                 mongoUpdate.Combine(
-                        mongoUpdate.Set(x => x.Status, EnumDeviceStatus.Normal.ToInt()),
+                        mongoUpdate.Set(x => x.Status, EnumDeviceStatus.ACTIVE.ToInt()),
                         mongoUpdate.Set(x => x.SerialNumber, controlDeviceSerialNumber),
                         mongoUpdate.Set(x => x.LastUpdatedTime, DateTimeUtil.UtcNow),
                         mongoUpdate.Set(x => x.ID_Product, controlDeviceProductId),
@@ -152,7 +152,7 @@ namespace _torveRen.Data.Proxies.Device
                         mongoUpdate.Set(x => x.BuzzerCommandDisabled, true),
                         mongoUpdate.Set(x => x.BlockerCommandDisabled, true),
 
-                        mongoUpdate.Set(x => x.CanInformation, EnumCanInformation.Undefined),
+                        mongoUpdate.Set(x => x.CanInformation, EnumCanInformation.NONE),
                         mongoUpdate.Set(x => x.TelemetryInformation, null),
 
                         mongoUpdate.Set(x => x.Edn2SensorEnabled, false),
@@ -194,7 +194,7 @@ namespace _torveRen.Data.Proxies.Device
 
                 var fromDevice = Get(fromDeviceId);
 
-                if (fromDevice.Status == EnumDeviceStatus.Swap.ToInt() || fromDevice.SerialNumber.Contains("deleted") || fromDevice.SerialNumber.Contains("swap"))
+                if (fromDevice.Status == EnumDeviceStatus.SWAPPED.ToInt() || fromDevice.SerialNumber.Contains("deleted") || fromDevice.SerialNumber.Contains("swap"))
                 {
                     return "O veículo que está sendo usado para importar tem o Status de que já foi trocado ou o número de série está inválido";
                 }
@@ -203,7 +203,7 @@ namespace _torveRen.Data.Proxies.Device
                 var controlDeviceProductId = fromDevice.ID_Product;
                 var controlDeviceModelIdManufacturer = (EnumManufacturer)fromDevice.Manufacturer;
 
-                if (fromDevice.Manufacturer == EnumManufacturer.Undefined.ToInt())
+                if (fromDevice.Manufacturer == EnumManufacturer.NONE.ToInt())
                 {
                     return "O fabricante está vazio";
                 }
@@ -211,7 +211,7 @@ namespace _torveRen.Data.Proxies.Device
                 // The suffix uses the record id rather than the serial number, so the target can
                 // take the serial number with no conflict.
                 fromDevice.SerialNumber = $"{fromDeviceId}-{DateTimeUtil.Now:ddMMyyyyHHmm}-nodevice";
-                fromDevice.Status = EnumDeviceStatus.NoDevice.ToInt();
+                fromDevice.Status = EnumDeviceStatus.NO_DEVICE.ToInt();
 
                 // Uses the serial number captured before the rename, as in ImportSettings.
                 deviceCommandProxy.DeleteAll(controlDeviceSerialNumber);
@@ -227,7 +227,7 @@ namespace _torveRen.Data.Proxies.Device
                 MongoUpdate(
                 mongoFilter.Eq(x => x.ID, ObjectId.Parse(deviceId)),
                 mongoUpdate.Combine(
-                        mongoUpdate.Set(x => x.Status, EnumDeviceStatus.Normal.ToInt()),
+                        mongoUpdate.Set(x => x.Status, EnumDeviceStatus.ACTIVE.ToInt()),
                         mongoUpdate.Set(x => x.SerialNumber, controlDeviceSerialNumber),
                         mongoUpdate.Set(x => x.LastUpdatedTime, DateTimeUtil.UtcNow),
                         mongoUpdate.Set(x => x.ID_Product, controlDeviceProductId),
@@ -310,7 +310,7 @@ namespace _torveRen.Data.Proxies.Device
         {
             // Records marked Deleted do not count; Swap and NoDevice records still keep a branch
             // in use.
-            var documents = MongoCount(mongoFilter.And(mongoFilter.Eq(x => x.ID_Branch, ObjectId.Parse(branchId)), mongoFilter.Ne(x => x.Status, EnumDeviceStatus.Deleted.ToInt())));
+            var documents = MongoCount(mongoFilter.And(mongoFilter.Eq(x => x.ID_Branch, ObjectId.Parse(branchId)), mongoFilter.Ne(x => x.Status, EnumDeviceStatus.DELETED.ToInt())));
 
             return documents > 0;
         }

@@ -95,8 +95,8 @@ namespace _torveRen.Data.Proxies.Device
             if (productId == EnumProductIdJimi.VS_245.ToInt() ||
                 productId == EnumProductIdJimi.VS_2410.ToInt())
             {
-                videoChannels.Add(EnumDeviceVideoChannels.Channel_1);
-                videoChannels.Add(EnumDeviceVideoChannels.Channel_2);
+                videoChannels.Add(EnumDeviceVideoChannels.FRONT);
+                videoChannels.Add(EnumDeviceVideoChannels.INTERNAL);
             }
             else
             {

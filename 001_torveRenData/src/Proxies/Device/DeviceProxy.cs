@@ -28,7 +28,7 @@ namespace _torveRen.Data.Proxies.Device
         /// this throws before anything is inserted.
         /// </summary>
         public Common.Domain.Device Add(string companyId, EnumManufacturer manufacturer, int productId, string serialNumber, string telephoneNumber,
-            string iccid, string provider, EnumDeviceStatus status = EnumDeviceStatus.PendingAdaptation, string plate = "", string cnpj = "", string name = "", string userId = "", List<DeviceDriver> drivers = null)
+            string iccid, string provider, EnumDeviceStatus status = EnumDeviceStatus.DELETED, string plate = "", string cnpj = "", string name = "", string userId = "", List<DeviceDriver> drivers = null)
         {
             var device = new Common.Domain.Device
             {
@@ -95,10 +95,10 @@ namespace _torveRen.Data.Proxies.Device
                 Chassi = chassi.ToUpper(),
                 Color = color,
                 YearModel = year,
-                Status = EnumDeviceStatus.Registered.ToInt(),
+                Status = EnumDeviceStatus.NO_DEVICE.ToInt(),
                 FuelCapacity = fuelCapacity,
                 FuelType = fuelType.ToInt(),
-                Manufacturer = EnumManufacturer.Brazil.ToInt(),
+                Manufacturer = EnumManufacturer.NONE.ToInt(),
                 SerialNumber = Generator.GetUniqueCode(),
                 BlockerCommandDisabled = true,
                 BuzzerCommandDisabled = true,
@@ -133,7 +133,7 @@ namespace _torveRen.Data.Proxies.Device
 
         /// <summary>
         /// Registers a machine, using the raw plate as its serial number and product 0. An active
-        /// machine starts Offline, otherwise Registered.
+        /// machine starts ACTIVE, otherwise NO_DEVICE.
         /// </summary>
         public Common.Domain.Device SaveNewMachine(string companyId, string userId, string name, string plate, bool active = false)
         {
@@ -143,14 +143,14 @@ namespace _torveRen.Data.Proxies.Device
                 ID_User = ObjectId.Parse(userId),
                 Name = name,
                 Plate = Text.OnlyNumbersAnLetters(plate.ToUpper()),
-                Manufacturer = EnumManufacturer.Brazil.ToInt(),
+                Manufacturer = EnumManufacturer.NONE.ToInt(),
                 ID_Product = 0,
                 SerialNumber = plate,
                 BlockerCommandDisabled = true,
                 BuzzerCommandDisabled = true,
                 Timestamp = DateTimeUtil.UtcNow.Ticks,
                 CompanyId = ObjectId.Parse(companyId),
-                Status = active ? EnumDeviceStatus.Offline.ToInt() : EnumDeviceStatus.Registered.ToInt()
+                Status = active ? EnumDeviceStatus.ACTIVE.ToInt() : EnumDeviceStatus.NO_DEVICE.ToInt()
             };
 
             base.MongoInsert(device);

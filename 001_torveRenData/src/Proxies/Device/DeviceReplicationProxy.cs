@@ -96,7 +96,7 @@ namespace _torveRen.Data.Proxies.Device
             {
                 // When groups are deleted here the cache is not dropped in this method; otherwise
                 // it is dropped explicitly.
-                new DeviceGroupProxy().DeleteFromAnyGroup(deviceId, userId);
+                new DeviceGroupProxy().DeleteFromAnyGroup(deviceId, userId, null, null);
             }
             else
             {
@@ -143,7 +143,7 @@ namespace _torveRen.Data.Proxies.Device
 
                 if (removeGroups == true)
                 {
-                    new DeviceGroupProxy().DeleteFromAnyGroup(deviceId, userId);
+                    new DeviceGroupProxy().DeleteFromAnyGroup(deviceId, userId, null, null);
                 }
             }
 

@@ -95,7 +95,7 @@ namespace _torveRen.Data.Proxies.Device
         {
             return MongoList(mongoFilter.And(
                 mongoFilter.Eq(x => x.Status, status.ToInt()),
-                mongoFilter.Eq(x => x.Manufacturer, (int)EnumManufacturer.GalileoSky)
+                mongoFilter.Eq(x => x.Manufacturer, (int)EnumManufacturer.GALILEO)
             ));
         }
         /// <summary>

@@ -40,8 +40,8 @@ namespace _torveRen.Data.Proxies.Device
                 TerminalCreationDateTime = TerminalCreationDateTime,
                 Requisition = RequisitionText,
                 Queued = Queued,
-                RequisitionStatus = EnumTerminalStatus.PENDING,
-                AnswerStatus = EnumTerminalStatus.EMPTY,
+                RequisitionStatus = EnumTerminalStatus.CREATED,
+                AnswerStatus = EnumTerminalStatus.UNKNOWN,
                 isCabinAlertEnabled = CabinAlertEnabled
             };
 
@@ -66,8 +66,8 @@ namespace _torveRen.Data.Proxies.Device
                 TerminalCreationDateTime = TerminalCreationDateTime,
                 Requisition = RequisitionText,
                 Queued = Queued,
-                RequisitionStatus = EnumTerminalStatus.PENDING,
-                AnswerStatus = EnumTerminalStatus.EMPTY,
+                RequisitionStatus = EnumTerminalStatus.CREATED,
+                AnswerStatus = EnumTerminalStatus.UNKNOWN,
             };
 
             MongoInsert(Terminal);
@@ -112,8 +112,8 @@ namespace _torveRen.Data.Proxies.Device
                     mongoUpdate.Set(x => x.CommandId, 0),
                     mongoUpdate.Set(x => x.Answer, AnswerText),
                     mongoUpdate.Set(x => x.AnswerDateTime, AnswerDateTime),
-                    mongoUpdate.Set(x => x.RequisitionStatus, EnumTerminalStatus.ANSWERED),
-                    mongoUpdate.Set(x => x.AnswerStatus, EnumTerminalStatus.ANSWERED) })
+                    mongoUpdate.Set(x => x.RequisitionStatus, EnumTerminalStatus.SUCCEEDED),
+                    mongoUpdate.Set(x => x.AnswerStatus, EnumTerminalStatus.SUCCEEDED) })
             );
         }
 

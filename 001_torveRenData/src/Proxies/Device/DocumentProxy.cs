@@ -148,7 +148,7 @@ public class DocumentProxy : MongoBaseNew<Document>, IDocument
     }
 
     public List<Document> GetAll(string userId, List<string>? devicesId, List<string>? driversId, List<string>? typesId, string? documentName, Interval? interval,
-        EnumDocumentDateFilter? dateFilter = EnumDocumentDateFilter.Creation, bool includeDeleted = false, bool includeDocumentsWithWarningSent = true,
+        EnumDocumentDateFilter? dateFilter = EnumDocumentDateFilter.REGISTRATION_DATE, bool includeDeleted = false, bool includeDocumentsWithWarningSent = true,
         bool includeOnlyDue = false)
     {
         var filters = new List<FilterDefinition<Document>>();
@@ -194,12 +194,12 @@ public class DocumentProxy : MongoBaseNew<Document>, IDocument
             {
                 switch (dateFilter)
                 {
-                    case EnumDocumentDateFilter.Creation:
+                    case EnumDocumentDateFilter.REGISTRATION_DATE:
                         // Both interval bounds are inclusive.
                         filters.Add(mongoFilter.And(mongoFilter.Gte(x => x.CreationTime, interval.Start),
                             mongoFilter.Lte(x => x.CreationTime, interval.End)));
                         break;
-                    case EnumDocumentDateFilter.Due:
+                    case EnumDocumentDateFilter.DUE_DATE:
                         filters.Add(mongoFilter.And(mongoFilter.Gte(x => x.DueDateTime, interval.Start),
                             mongoFilter.Lte(x => x.DueDateTime, interval.End)));
                         break;

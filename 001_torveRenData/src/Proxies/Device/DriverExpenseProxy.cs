@@ -34,7 +34,7 @@ namespace _torveRen.Data.Proxies.Device
                 DeviceId = ObjectId.Parse(deviceId),
                 Observation = observation,
                 Value = value,
-                Status = EnumDriverExpenseStatus.Pending,
+                Status = EnumDriverExpenseStatus.OPENED,
                 CreationTime = DateTimeUtil.UtcNow
             };
             expense.Alerts = ComputeAlerts(value);
@@ -150,14 +150,14 @@ namespace _torveRen.Data.Proxies.Device
         {
             return MongoList(mongoFilter.And(mongoFilter.Eq(x => x.UserId, ObjectId.Parse(userId))
                                                 , mongoFilter.Eq(x => x.BranchId, ObjectId.Parse(branchId))
-                                                , mongoFilter.Eq(x => x.Status, EnumDriverExpenseStatus.Pending)));
+                                                , mongoFilter.Eq(x => x.Status, EnumDriverExpenseStatus.OPENED)));
         }
 
         public List<DriverExpense> GetAllByDriver(string userId, string driverId)
         {
             return MongoList(mongoFilter.And(mongoFilter.Eq(x => x.UserId, ObjectId.Parse(userId))
                                                 , mongoFilter.Eq(x => x.DriverId, ObjectId.Parse(driverId))
-                                                , mongoFilter.Eq(x => x.Status, EnumDriverExpenseStatus.Pending)));
+                                                , mongoFilter.Eq(x => x.Status, EnumDriverExpenseStatus.OPENED)));
         }
 
         /// <summary>

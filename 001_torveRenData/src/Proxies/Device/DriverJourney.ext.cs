@@ -55,7 +55,7 @@ namespace _torveRen.Data.Proxies.Device
                     // The holiday check uses the raw input list and its CreationTime dates, not
                     // the shifted journeys. A Holiday event pushes the day into the 100% branch
                     // even when the calendar says otherwise.
-                    var anyEventHoliday = list.Any(x => x.CreationTime.Date == journey.Date && x.Type == EnumDriverJourneyType.Holiday.ToInt());
+                    var anyEventHoliday = list.Any(x => x.CreationTime.Date == journey.Date && x.Type == EnumDriverJourneyType.START_HOLIDAY.ToInt());
                     // normalHours is passed by ref because Saturday handling inside can lower it
                     // to 4 or 0. The tolerance, missing-hours and night steps below must see that
                     // reduced value.
@@ -97,12 +97,12 @@ namespace _torveRen.Data.Proxies.Device
         /// close. "Close" is the rule's same-journey hours, or 3h for a driver whose rule breaks by
         /// day. Manual events are left alone.
         /// </summary>
-        public static List<DriverJourney> GroupSameJourneys(List<DriverJourney> journeys, List<DriverJourneySetting> settings, List<DriverJourneyType> driverJourneyList)
+        public static List<DriverJourney> GroupSameJourneys(this List<DriverJourney> journeys, List<DriverJourneySetting> settings, List<DriverJourneyType> driverJourneyList)
         {
             // Retorna todos jornadas de START e END para concatenar caso as jornadas forem próximas 
             var sameJourney = journeys
-                .Where(x => (x.Type == EnumDriverJourneyType.StartJourney.ToInt() ||
-                             x.Type == EnumDriverJourneyType.EndJourney.ToInt()) && x.HumanChanged == false)
+                .Where(x => (x.Type == EnumDriverJourneyType.START_TRIP.ToInt() ||
+                             x.Type == EnumDriverJourneyType.END_TRIP.ToInt()) && x.HumanChanged == false)
                 .OrderBy(x => x.CreationTime)
                 .ToList();
             // The first pass handles two StartJourney events in a row within the limit. It
@@ -122,7 +122,7 @@ namespace _torveRen.Data.Proxies.Device
                     var maxHoursToConsiderSameJourney = ruleDriver?.BreakByDay ?? false
                         ? 3
                         : rule.MaxHoursBetweenJourneyToConciderSameJourney;
-                    if (current.Type == (int)EnumDriverJourneyType.StartJourney &&
+                    if (current.Type == (int)EnumDriverJourneyType.START_TRIP &&
                         current.Type == next.Type)
                     {
                         if (next.CreationTime.Subtract(current.CreationTime).TotalHours <=
@@ -132,12 +132,12 @@ namespace _torveRen.Data.Proxies.Device
                             // below, and journeys is the returned data.
                             sameJourney.Add(new DriverJourney
                             {
-                                Type = (int)EnumDriverJourneyType.EndJourney,
+                                Type = (int)EnumDriverJourneyType.END_TRIP,
                                 CreationTime = next.CreationTime.AddMinutes(-1)
                             });
                             journeys.Add(new DriverJourney
                             {
-                                Type = (int)EnumDriverJourneyType.EndJourney,
+                                Type = (int)EnumDriverJourneyType.END_TRIP,
                                 CreationTime = next.CreationTime.AddMinutes(-1)
                             });
                         }
@@ -155,13 +155,13 @@ namespace _torveRen.Data.Proxies.Device
                 var maxHours = ruleDriver?.BreakByDay ?? false
                     ? 3
                     : rule.MaxHoursBetweenJourneyToConciderSameJourney;
-                if (current.Type == (int)EnumDriverJourneyType.EndJourney)
+                if (current.Type == (int)EnumDriverJourneyType.END_TRIP)
                 {
                     // Synthetic ends have the default ID. FindIndex then matches the first event
                     // with that ID, so the search for the next start can begin at an earlier
                     // position.
                     var nextJourney = journeys.Skip(journeys.FindIndex(a => a.ID == current.ID))
-                        .FirstOrDefault(x => x.Type == (int)EnumDriverJourneyType.StartJourney &&
+                        .FirstOrDefault(x => x.Type == (int)EnumDriverJourneyType.START_TRIP &&
                                              !x.HumanChanged);
                     // No later start means no later end can be merged either, so the loop stops.
                     if (nextJourney == null)
@@ -210,18 +210,18 @@ namespace _torveRen.Data.Proxies.Device
             currentEndJourney = null;
             nextStartJourney = null;
             var eventsToCompute = driverJourneys.Skip(index + 1)
-                .Where(x => x.Type == (int)EnumDriverJourneyType.Direction ||
-                            x.Type == (int)EnumDriverJourneyType.EndDirection ||
-                            x.Type == (int)EnumDriverJourneyType.StartJourney).OrderBy(x => x.CreationTime).ToList();
+                .Where(x => x.Type == (int)EnumDriverJourneyType.START_DIRECTION ||
+                            x.Type == (int)EnumDriverJourneyType.END_DIRECTION ||
+                            x.Type == (int)EnumDriverJourneyType.START_TRIP).OrderBy(x => x.CreationTime).ToList();
             if (eventsToCompute == null || !eventsToCompute.Any()) return;
 
             for (var i = 0; i < eventsToCompute.Count - 1; i++)
             {
                 var current = eventsToCompute[i];
                 var next = eventsToCompute[i + 1];
-                if (current == null || next == null || current.Type == (int)EnumDriverJourneyType.StartJourney) break;
-                if (current.Type == (int)EnumDriverJourneyType.EndDirection &&
-                    next.Type == (int)EnumDriverJourneyType.Direction)
+                if (current == null || next == null || current.Type == (int)EnumDriverJourneyType.START_TRIP) break;
+                if (current.Type == (int)EnumDriverJourneyType.END_DIRECTION &&
+                    next.Type == (int)EnumDriverJourneyType.START_DIRECTION)
                 {
                     if (next.CreationTime.Subtract(current.CreationTime).TotalHours >
                         rule.MaxHoursBetweenJourneyToConciderSameJourney)
@@ -244,23 +244,23 @@ namespace _torveRen.Data.Proxies.Device
         {
             var startDate = interval.Start.AddDays(-1);
             var endDate = interval.End.AddDays(1);
-            var journey = journeyData.FirstOrDefault(x => x.Type == (int)EnumDriverJourneyType.StartJourney
+            var journey = journeyData.FirstOrDefault(x => x.Type == (int)EnumDriverJourneyType.START_TRIP
                                                           && x.CreationTime >= startDate && x.CreationTime <= endDate);
             if (journey != null)
             {
                 var lastRestBeforeStartJourney = journeyData.LastOrDefault(x =>
-                    x.Type == (int)EnumDriverJourneyType.EndJourney && x.CreationTime < journey.CreationTime);
+                    x.Type == (int)EnumDriverJourneyType.END_TRIP && x.CreationTime < journey.CreationTime);
                 // Meal and wait events at or before the journey start belong to the previous
                 // journey and would pair wrongly in ComputeJourney.
                 journeyData.RemoveAll(x =>
-                    (x.Type == (int)EnumDriverJourneyType.Meal || x.Type == (int)EnumDriverJourneyType.Wait) &&
+                    (x.Type == (int)EnumDriverJourneyType.START_MEAL || x.Type == (int)EnumDriverJourneyType.END_MEAL) &&
                     x.CreationTime <= journey.CreationTime);
                 startDate = lastRestBeforeStartJourney?.CreationTime.AddSeconds(1) ?? journey.CreationTime;
                 var restTimeInvalidInterval = journeyData.FirstOrDefault(x =>
-                    x.Type == (int)EnumDriverJourneyType.EndJourney && x.CreationTime >= startDate);
+                    x.Type == (int)EnumDriverJourneyType.END_TRIP && x.CreationTime >= startDate);
                 endDate = restTimeInvalidInterval?.CreationTime ?? endDate;
                 var nextRest = journeyData.FirstOrDefault(x =>
-                    x.Type == (int)EnumDriverJourneyType.StartJourney && x.CreationTime >= endDate);
+                    x.Type == (int)EnumDriverJourneyType.START_TRIP && x.CreationTime >= endDate);
                 endDate = (nextRest == null) ? endDate : nextRest.CreationTime.AddSeconds(-1);
             }
 
@@ -491,7 +491,7 @@ namespace _torveRen.Data.Proxies.Device
         /// <summary>
         /// Metodo para identificar evento de alguem que esta abusando do btn START/END, passando mais de uma vez no mesmo dia
         /// </summary>
-        public static List<DriverJourney> RemoveSameEvents(List<DriverJourney> journeys)
+        public static List<DriverJourney> RemoveSameEvents(this List<DriverJourney> journeys)
         {
             var journeysToBeRemoved = new List<string>();
             for (var i = 0; i < journeys.Count - 1; i++)
@@ -504,9 +504,9 @@ namespace _torveRen.Data.Proxies.Device
                 else if (i + 2 < journeys.Count)
                 {
                     var afterNext = journeys[i + 2];
-                    if (current.Type == EnumExtention.ToInt(EnumDriverJourneyType.Direction) &&
-                        next.Type == EnumExtention.ToInt(EnumDriverJourneyType.StartJourney) &&
-                        afterNext?.Type == EnumExtention.ToInt(EnumDriverJourneyType.EndDirection))
+                    if (current.Type == EnumExtention.ToInt(EnumDriverJourneyType.START_DIRECTION) &&
+                        next.Type == EnumExtention.ToInt(EnumDriverJourneyType.START_TRIP) &&
+                        afterNext?.Type == EnumExtention.ToInt(EnumDriverJourneyType.END_DIRECTION))
                     {
                         journeysToBeRemoved.Add(next.ID_String);
                     }
@@ -522,35 +522,35 @@ namespace _torveRen.Data.Proxies.Device
         /// Metodo para ajustar os refeitorios que ficam fora da direção e só para que ficam para trás e objetivo de tirar eventos falsos ( atrazo, meal, ocorrencias )
         /// Ajusta também os descansos que tem a mesma funcionalidade
         /// </summary>
-        public static List<DriverJourney> AdjusteDirectionsEvents(List<DriverJourney> journeys)
+        public static List<DriverJourney> AdjusteDirectionsEvents(this List<DriverJourney> journeys)
         {
             // && binds tighter than ||. Direction events are taken even when manual, and only
             // EndDirection requires HumanChanged false.
-            var validEvents = journeys.Where(x => x.Type == (int)EnumDriverJourneyType.Direction ||
-                                                  x.Type == (int)EnumDriverJourneyType.EndDirection && !x.HumanChanged)
+            var validEvents = journeys.Where(x => x.Type == (int)EnumDriverJourneyType.START_DIRECTION ||
+                                                  x.Type == (int)EnumDriverJourneyType.END_DIRECTION && !x.HumanChanged)
                 .OrderBy(x => x.CreationTime).ToList();
             //minutos de diferenca entre alimentacao
             var minutesOffet = 5;
             foreach (var current in validEvents)
             {
-                if (current.Type == (int)EnumDriverJourneyType.EndDirection)
+                if (current.Type == (int)EnumDriverJourneyType.END_DIRECTION)
                 {
                     // Skip starts at the current EndDirection itself, which is not a Direction, so
                     // the first Direction found is the next drive start.
                     var afterEvents = validEvents.Skip(validEvents.FindIndex(x => x.ID_String == current.ID_String));
                     var startDirection = afterEvents?.FirstOrDefault(x =>
-                        x.Type == (int)EnumDriverJourneyType.Direction);
+                        x.Type == (int)EnumDriverJourneyType.START_DIRECTION);
                     if (startDirection == null)
                         break;
 
                     var directionsFound = journeys.Where(x => x.CreationTime <= startDirection.CreationTime.AddMinutes(minutesOffet) &&
                                                               x.CreationTime >= current.CreationTime.AddMinutes(-minutesOffet) &&
-                                                              (x.Type == (int)EnumDriverJourneyType.Meal ||
-                                                               x.Type == (int)EnumDriverJourneyType.Wait)).ToList();
+                                                              (x.Type == (int)EnumDriverJourneyType.START_MEAL ||
+                                                               x.Type == (int)EnumDriverJourneyType.END_MEAL)).ToList();
                     if (directionsFound.Any())
                     {
-                        var mealStart = directionsFound.FirstOrDefault(x => x.Type == (int)EnumDriverJourneyType.Meal);
-                        var mealEnd = directionsFound.LastOrDefault(x => x.Type == (int)EnumDriverJourneyType.Wait);
+                        var mealStart = directionsFound.FirstOrDefault(x => x.Type == (int)EnumDriverJourneyType.START_MEAL);
+                        var mealEnd = directionsFound.LastOrDefault(x => x.Type == (int)EnumDriverJourneyType.END_MEAL);
                         if (mealStart != null && mealEnd != null)
                         {
                             if (mealStart != null && mealStart.CreationTime < current.CreationTime)
@@ -571,8 +571,8 @@ namespace _torveRen.Data.Proxies.Device
             }
 
             // The list is rebuilt so the second pass sees removals and moved times from the first.
-            validEvents = journeys.Where(x => x.Type == (int)EnumDriverJourneyType.Direction ||
-                                              x.Type == (int)EnumDriverJourneyType.EndDirection && !x.HumanChanged).OrderBy(x => x.CreationTime).ToList();
+            validEvents = journeys.Where(x => x.Type == (int)EnumDriverJourneyType.START_DIRECTION ||
+                                              x.Type == (int)EnumDriverJourneyType.END_DIRECTION && !x.HumanChanged).OrderBy(x => x.CreationTime).ToList();
             for (var i = 0; i < validEvents.Count - 1; i++)
             {
                 var current = validEvents[i];
@@ -580,17 +580,17 @@ namespace _torveRen.Data.Proxies.Device
                 if (current == null || next == null)
                     break;
 
-                var mealFound = journeys.FirstOrDefault(x => x.Type == (int)EnumDriverJourneyType.Wait
+                var mealFound = journeys.FirstOrDefault(x => x.Type == (int)EnumDriverJourneyType.END_MEAL
                     && x.CreationTime >= current.CreationTime.AddMinutes(minutesOffet)
                     && x.CreationTime <= next.CreationTime.AddMinutes(minutesOffet));
                 if (mealFound != null)
                 {
-                    var mealStart = journeys.LastOrDefault(x => x.Type == (int)EnumDriverJourneyType.Meal && x.CreationTime <= mealFound.CreationTime);
+                    var mealStart = journeys.LastOrDefault(x => x.Type == (int)EnumDriverJourneyType.START_MEAL && x.CreationTime <= mealFound.CreationTime);
                     if (mealStart != null && mealStart.CreationTime < current.CreationTime && current.CreationTime > mealFound.CreationTime)
                         current.CreationTime = mealFound.CreationTime.AddSeconds(10);
                 }
-                else if (current.Type == (int)EnumDriverJourneyType.Direction &&
-                         next.Type == (int)EnumDriverJourneyType.EndDirection)
+                else if (current.Type == (int)EnumDriverJourneyType.START_DIRECTION &&
+                         next.Type == (int)EnumDriverJourneyType.END_DIRECTION)
                 {
                     if (next.CreationTime.Subtract(current.CreationTime).TotalMinutes <= minutesOffet)
                     {
@@ -607,10 +607,10 @@ namespace _torveRen.Data.Proxies.Device
         /// Remove jornadas falsas que estão entre duas jornadas com km que se repetem 
         /// REGRA: Caso entre duas start/end journey tenha uma jornada falsa remove caso tenha pelo menos 7 horas de direção entre a jornada falsa e a próxima start journey
         /// </summary>
-        public static List<DriverJourney> RemoveFalseMiddleJourney(List<DriverJourney> journeys)
+        public static List<DriverJourney> RemoveFalseMiddleJourney(this List<DriverJourney> journeys)
         {
-            var validEvents = journeys.Where(x => (x.Type == (int)EnumDriverJourneyType.Direction ||
-                                                   x.Type == (int)EnumDriverJourneyType.EndDirection) && !x.HumanChanged)
+            var validEvents = journeys.Where(x => (x.Type == (int)EnumDriverJourneyType.START_DIRECTION ||
+                                                   x.Type == (int)EnumDriverJourneyType.END_DIRECTION) && !x.HumanChanged)
                 .OrderBy(x => x.CreationTime).ToList();
             var count = validEvents.Count;
             var minutesOffet = 20; // offset para calcular jornadas muito próximas
@@ -626,8 +626,8 @@ namespace _torveRen.Data.Proxies.Device
                 var directionAfter = new DriverJourney();
                 if (current == null || next == null)
                     break;
-                if (current.Type == (int)EnumDriverJourneyType.Direction &&
-                    next.Type == (int)EnumDriverJourneyType.EndDirection)
+                if (current.Type == (int)EnumDriverJourneyType.START_DIRECTION &&
+                    next.Type == (int)EnumDriverJourneyType.END_DIRECTION)
                 {
                     if (next.CreationTime.Subtract(current.CreationTime).TotalMinutes < minutesOffet && i+2 < count)
                     {
@@ -662,9 +662,9 @@ namespace _torveRen.Data.Proxies.Device
                                             x.CreationTime > current.CreationTime.AddMinutes(-5) &&
                                             x.CreationTime < directionAfter.CreationTime.AddHours(-3) &&
                                             x.LocalCreationTime.Hour > 11 &&
-                                            (x.Type == (int)EnumDriverJourneyType.StartJourney ||
-                                             x.Type == (int)EnumDriverJourneyType.Direction ||
-                                             x.Type == (int)EnumDriverJourneyType.EndDirection));
+                                            (x.Type == (int)EnumDriverJourneyType.START_TRIP ||
+                                             x.Type == (int)EnumDriverJourneyType.START_DIRECTION ||
+                                             x.Type == (int)EnumDriverJourneyType.END_DIRECTION));
                                     }
 
                                     i = index;
@@ -683,7 +683,7 @@ namespace _torveRen.Data.Proxies.Device
         /// the middle event of a Meal→x→Wait trio, so the final sort puts ends after starts. Times
         /// are changed in place.
         /// </summary>
-        public static List<DriverJourney> ReorderEvents(List<DriverJourney> journeyEvents)
+        public static List<DriverJourney> ReorderEvents(this List<DriverJourney> journeyEvents)
         {
             // before/current/next are positions in the current order. The list is only re-sorted
             // after the loop, so shifted events are not re-sorted mid-scan.
@@ -696,12 +696,12 @@ namespace _torveRen.Data.Proxies.Device
                     current.CreationTime.Hour == next.CreationTime.Hour &&
                     current.CreationTime.Minute == next.CreationTime.Minute)
                 {
-                    if (next.Type == EnumDriverJourneyType.EndJourney.ToInt())
+                    if (next.Type == EnumDriverJourneyType.END_TRIP.ToInt())
                         next.CreationTime = next.CreationTime.AddSeconds(30);
-                    if (current.Type == EnumDriverJourneyType.EndJourney.ToInt())
+                    if (current.Type == EnumDriverJourneyType.END_TRIP.ToInt())
                         current.CreationTime = current.CreationTime.AddSeconds(30);
-                    if (before.Type == EnumDriverJourneyType.Meal.ToInt() &&
-                        next.Type == EnumDriverJourneyType.Wait.ToInt())
+                    if (before.Type == EnumDriverJourneyType.START_MEAL.ToInt() &&
+                        next.Type == EnumDriverJourneyType.END_MEAL.ToInt())
                         current.CreationTime = current.CreationTime.AddSeconds(30);
                 }
             }
@@ -713,7 +713,7 @@ namespace _torveRen.Data.Proxies.Device
         /// Ajusta os eventos de Manha/Tarde/Noite 
         /// Ajusta os eventos de Inicio de sleep manual (track-back) para sempre ficar no fim da direcção
         /// </summary>
-        public static List<DriverJourney> NormalizeByDirections(List<DriverJourney> journeys, List<DriverJourneySetting> settings)
+        public static List<DriverJourney> NormalizeByDirections(this List<DriverJourney> journeys, List<DriverJourneySetting> settings)
         {
             var newJourneys = new List<DriverJourney>();
             var removeFromJourney = new List<string>();
@@ -736,7 +736,7 @@ namespace _torveRen.Data.Proxies.Device
                             if (justStarter == null || justStarter.Type == 6)
                                 newJourney = new DriverJourney()
                                 {
-                                    Type = (int)EnumDriverJourneyType.EndRest,
+                                    Type = (int)EnumDriverJourneyType.END_REST,
                                     ID_User = current.ID_User,
                                     ID_Device = current.ID_Device,
                                     CreationTime = endDate
@@ -745,7 +745,7 @@ namespace _torveRen.Data.Proxies.Device
                             var startJourney = journeys.FirstOrDefault(x => x.Type == 15 && x.CreationTime >= startDate && x.CreationTime <= endDate);
                             if (startJourney != null)
                             {
-                                if (justStarter?.Type == (int)EnumDriverJourneyType.EndRest)
+                                if (justStarter?.Type == (int)EnumDriverJourneyType.END_REST)
                                 {
                                     justStarter.CreationTime = startJourney.CreationTime.AddSeconds(-30);
                                 }
@@ -768,7 +768,7 @@ namespace _torveRen.Data.Proxies.Device
                             if (justEnder == null || justEnder.Type == 4)
                                 newJourney = new DriverJourney()
                                 {
-                                    Type = (int)EnumDriverJourneyType.FinishWaitingDirection,
+                                    Type = (int)EnumDriverJourneyType.END_WAIT,
                                     ID_User = current.ID_User,
                                     ID_Device = current.ID_Device,
                                     CreationTime = endDate
@@ -777,7 +777,7 @@ namespace _torveRen.Data.Proxies.Device
                             var endJourney = journeys.FirstOrDefault(x => x.Type == 15 && x.CreationTime >= current.CreationTime && x.CreationTime <= endDate);
                             if (endJourney != null)
                             {
-                                if (justEnder != null && justEnder.Type == (int)EnumDriverJourneyType.FinishWaitingDirection)
+                                if (justEnder != null && justEnder.Type == (int)EnumDriverJourneyType.END_WAIT)
                                 {
                                     justEnder.CreationTime = endJourney.CreationTime.AddSeconds(-30);
                                 }
@@ -868,10 +868,10 @@ namespace _torveRen.Data.Proxies.Device
                             if (startDate.Hour == 0)
                             {
                                 var validJourney = journeys.FirstOrDefault(x => x.CreationTime >= current.CreationTime && x.Type != 0)?.Type;
-                                if (validJourney == (int)EnumDriverJourneyType.EndDirection) // Jornada da meia noite começa com fim de direção
+                                if (validJourney == (int)EnumDriverJourneyType.END_DIRECTION) // Jornada da meia noite começa com fim de direção
                                 { 
                                     var lastValidJourney = journeys.LastOrDefault(x => x.CreationTime <= current.CreationTime && x.Type != 0)?.Type;
-                                    if (lastValidJourney == (int)EnumDriverJourneyType.Direction) // Evento anterior é inicio de direção
+                                    if (lastValidJourney == (int)EnumDriverJourneyType.START_DIRECTION) // Evento anterior é inicio de direção
                                     {
                                         removeFromJourney.Add(current.ID_String);
                                     }
@@ -893,13 +893,13 @@ namespace _torveRen.Data.Proxies.Device
         /// manual and existing meals pair up (even count). The quota comes from the setting, and
         /// the driver rule can override it.
         /// </summary>
-        public static List<DriverJourney> InputAutomaticDriverMeal(List<DriverJourney> journeys, List<DriverJourneySetting> settings, List<DriverJourneyType> driverJourneyList,
+        public static List<DriverJourney> InputAutomaticDriverMeal(this List<DriverJourney> journeys, List<DriverJourneySetting> settings, List<DriverJourneyType> driverJourneyList,
             List<string> areasToAvoidEvents = null, List<DeviceMessageNew> positions = null)
         {
             // Returns at once unless some setting enables automatic meals. Per-journey settings
             // are checked again below.
             if (journeys == null || settings.FirstOrDefault(x => x.AutomaticMealSetting != null && x.AutomaticMealSetting.Enabled) == null) return journeys;
-            var starts = journeys.Where(x => x.Type == (int)EnumDriverJourneyType.StartJourney).OrderBy(x => x.CreationTime)?.ToList();
+            var starts = journeys.Where(x => x.Type == (int)EnumDriverJourneyType.START_TRIP).OrderBy(x => x.CreationTime)?.ToList();
             if (starts is null)
                 starts = new List<DriverJourney>();
             foreach (var current in starts)
@@ -909,9 +909,9 @@ namespace _torveRen.Data.Proxies.Device
                 if (rule == null || !rule.Enabled)
                     continue;
                 var endJourney = journeys.FirstOrDefault(x => x.CreationTime > current.CreationTime &&
-                                                              (x.Type == (int)EnumDriverJourneyType.EndJourney ||
-                                                               x.Type == (int)EnumDriverJourneyType.StartJourney));
-                if (endJourney == null || endJourney.Type == (int)EnumDriverJourneyType.StartJourney)
+                                                              (x.Type == (int)EnumDriverJourneyType.END_TRIP ||
+                                                               x.Type == (int)EnumDriverJourneyType.START_TRIP));
+                if (endJourney == null || endJourney.Type == (int)EnumDriverJourneyType.START_TRIP)
                     continue;
                 // Journeys shorter than MinimumJourneyTime minutes get no meal.
                 if (endJourney.CreationTime.Subtract(current.CreationTime).TotalMinutes <
@@ -943,13 +943,13 @@ namespace _torveRen.Data.Proxies.Device
                 var events = journeys
                     .Where(x => x.CreationTime > current.CreationTime && x.CreationTime < endJourney.CreationTime && x.HumanChanged ||
                                 x.CreationTime > current.CreationTime && x.CreationTime < endJourney.CreationTime.AddHours(2) && x.HumanChanged &&
-                                (x.Type == (int)EnumDriverJourneyType.Meal || x.Type == (int)EnumDriverJourneyType.Wait)
+                                (x.Type == (int)EnumDriverJourneyType.START_MEAL || x.Type == (int)EnumDriverJourneyType.END_MEAL)
                                 || x.CreationTime > current.CreationTime && x.CreationTime < endJourney.CreationTime
                                 )
                     .OrderBy(x => x.CreationTime).ToList();
 
-                var mealAndWaitHumanChanged = events.Where(x => x.Type == (int)EnumDriverJourneyType.Meal 
-                                                             || x.Type == (int)EnumDriverJourneyType.Wait).OrderBy(x => x.CreationTime).ToList();
+                var mealAndWaitHumanChanged = events.Where(x => x.Type == (int)EnumDriverJourneyType.START_MEAL 
+                                                             || x.Type == (int)EnumDriverJourneyType.END_MEAL).OrderBy(x => x.CreationTime).ToList();
                 if (mealAndWaitHumanChanged.FirstOrDefault(x => x.HumanChanged) is null && (mealAndWaitHumanChanged.Count % 2) == 0)
                 {
                     if (mealAndWaitHumanChanged.Any())
@@ -960,8 +960,8 @@ namespace _torveRen.Data.Proxies.Device
                             var currentMealAndWaitHumanChanged = mealAndWaitHumanChanged[index];
                             var nextMealAndWaitHumanChanged = mealAndWaitHumanChanged[index + 1];
                             if (currentMealAndWaitHumanChanged != null && nextMealAndWaitHumanChanged != null &&
-                                currentMealAndWaitHumanChanged.Type != (int)EnumDriverJourneyType.Wait &&
-                                nextMealAndWaitHumanChanged.Type != (int)EnumDriverJourneyType.Meal)
+                                currentMealAndWaitHumanChanged.Type != (int)EnumDriverJourneyType.END_MEAL &&
+                                nextMealAndWaitHumanChanged.Type != (int)EnumDriverJourneyType.START_MEAL)
                             {
                                 // Minutes already covered by Meal→Wait pairs are taken off the
                                 // quota. For example, a 120 quota with a recorded 45 min meal
@@ -1015,7 +1015,7 @@ namespace _torveRen.Data.Proxies.Device
                             // after the event it follows.
                             var start = new DriverJourney()
                             {
-                                Type = (int)EnumDriverJourneyType.Meal,
+                                Type = (int)EnumDriverJourneyType.START_MEAL,
                                 CreationTime = creationTime.AddSeconds(1),
                                 Meal = true,
                                 ID_Device = item.ID_Device,
@@ -1025,7 +1025,7 @@ namespace _torveRen.Data.Proxies.Device
                             };
                             var end = new DriverJourney()
                             {
-                                Type = (int)EnumDriverJourneyType.Wait,
+                                Type = (int)EnumDriverJourneyType.END_MEAL,
                                 CreationTime = start.CreationTime.AddMinutes(diff),
                                 Meal = true,
                                 ID_Device = start.ID_Device,
@@ -1053,7 +1053,7 @@ namespace _torveRen.Data.Proxies.Device
             List<DriverJourneySetting> settings, List<Holiday> holidays, Interval interval)
         {
             // Dia sem registros dependendo do horário do cliente, o dia fica em branco, aqui que são inseridos
-            foreach (var date in interval.Each())
+            foreach (var date in interval.EachInterval())
             {
                 if (journeys.FirstOrDefault(x => x.Date == date) == null)
                 {
@@ -1101,7 +1101,7 @@ namespace _torveRen.Data.Proxies.Device
                             if (ruleDriver != null)
                             {
                                 // This writes to the shared setting object, like GetRule.
-                                rule.IsMondayToFriday = ruleDriver.JourneyType == EnumJourneyType.MondayFriday;
+                                rule.IsMondayToFriday = ruleDriver.JourneyType == EnumJourneyType.MON_FRI_WORKING_HOUR;
                             }
                         }
 
@@ -1156,9 +1156,9 @@ namespace _torveRen.Data.Proxies.Device
         }
 
         /// <summary>
-        /// The bank type decides how 50% overtime goes into the bank. For CounEqual, the first
+        /// The bank type decides how 50% overtime goes into the bank. For CONSIDER_FIRST_HOURS, the first
         /// Value minutes go to the bank and the rest stays paid, e.g. Value 60 with 90 min gives
-        /// bank 60, paid 30. For CountExceed, only the part above Value goes to the bank, giving
+        /// bank 60, paid 30. For CONSIDER_AFTER_SOME_HOURS, only the part above Value goes to the bank, giving
         /// bank 30, paid 60.
         /// </summary>
         private static void SetBankOfHours(this DriverJourneyDataNew journey, BankOfHourSetting settings)
@@ -1168,7 +1168,7 @@ namespace _torveRen.Data.Proxies.Device
             var value = TimeSpan.FromMinutes(settings.Value);
             switch (settings.Type)
             {
-                case EnumBankOfHoursType.CounEqual: // Normal
+                case EnumBankOfHoursType.CONSIDER_FIRST_HOURS: // Normal
                     if (value > journey.ExtraHourFifty)
                     {
                         journey.BankOfHours = journey.ExtraHourFifty;
@@ -1181,7 +1181,7 @@ namespace _torveRen.Data.Proxies.Device
                     }
 
                     break;
-                case EnumBankOfHoursType.CountExceed: // Apenas o que excedeu na conta
+                case EnumBankOfHoursType.CONSIDER_AFTER_SOME_HOURS: // Apenas o que excedeu na conta
                     if (journey.ExtraHourFifty > value)
                     {
                         journey.BankOfHours = journey.ExtraHourFifty.Subtract(value);
@@ -1411,8 +1411,8 @@ namespace _torveRen.Data.Proxies.Device
 
                     // Ajustar start e end d+1 caso a jornada tenha um sabado ou domingo e feriado
                     var intervalTemp = new Interval(
-                        DateTimeUtil.ToUtc(start.AddHours(-3), EnumTimeZone.BrasiliaTime),
-                        DateTimeUtil.ToUtc(end.AddHours(-3), EnumTimeZone.BrasiliaTime));
+                        DateTimeUtil.ToUtc(start.AddHours(-3), EnumTimeZone.E_SOUTH_AMERICA_STANDARD_TIME),
+                        DateTimeUtil.ToUtc(end.AddHours(-3), EnumTimeZone.E_SOUTH_AMERICA_STANDARD_TIME));
                     // The window is shifted −3h and converted from Brasília time, so the day test
                     // runs on the converted date.
                     if (VerifyIfDayIsHolidayOrSunday(intervalTemp.Start.Date, holidays, rule) || anyEventHoliday) // Normalmente caso seja dia de feriado ou domingo entra nessa condição, pois normalmente desconsidera os tempos de espera no s100%
@@ -1436,10 +1436,10 @@ namespace _torveRen.Data.Proxies.Device
         /// </summary>
         private static bool VerifyIfDayIsHolidayOrSunday(DateTime day, List<Holiday> holidays, DriverJourneySetting rule)
         {
-            if (rule.HolidayCompensated == true || rule.ExtraHundredPreference == EnumJourneyExtraHundredPreference.Never)
+            if (rule.HolidayCompensated == true || rule.ExtraHundredPreference == EnumJourneyExtraHundredPreference.None)
                 return false;
             var isHoliday = holidays.Count(x => x.Date.Month == day.Month && x.Date.Day == day.Day) > 0;
-            if (rule.ExtraHundredPreference == EnumJourneyExtraHundredPreference.OnlyHolidays)
+            if (rule.ExtraHundredPreference == EnumJourneyExtraHundredPreference.Holidays)
                 return isHoliday;
             var isSunday = day.DayOfWeek == DayOfWeek.Sunday;
             return isHoliday || isSunday;
@@ -1628,8 +1628,8 @@ namespace _torveRen.Data.Proxies.Device
                     .FirstOrDefault();
                 if (ruleJourneyDriver != null)
                 {
-                    specialMonSatWorkingHour = ruleJourneyDriver.JourneyType == EnumJourneyType.SpecialMonSat;
-                    rule.IsMondayToFriday = ruleJourneyDriver.JourneyType == EnumJourneyType.MondayFriday;
+                    specialMonSatWorkingHour = ruleJourneyDriver.JourneyType == EnumJourneyType.MON_SAT_WORKING_HOUR_SPECIAL;
+                    rule.IsMondayToFriday = ruleJourneyDriver.JourneyType == EnumJourneyType.MON_FRI_WORKING_HOUR;
                     rule.ConsiderNormalHourWhenOnDirectionOnly = ruleJourneyDriver.ConsiderNormalHourWhenOnDirectionOnly.HasValue ? ruleJourneyDriver.ConsiderNormalHourWhenOnDirectionOnly.Value : rule.ConsiderNormalHourWhenOnDirectionOnly;
                     rule.ConsiderWaitHoursOnSundayAndHoliday = ruleJourneyDriver.ConsiderWaitHoursOnSundayAndHoliday.HasValue ? ruleJourneyDriver.ConsiderWaitHoursOnSundayAndHoliday.Value : rule.ConsiderWaitHoursOnSundayAndHoliday;
                     if (!rule.IsMondayToFriday)
@@ -1671,7 +1671,7 @@ namespace _torveRen.Data.Proxies.Device
                 // A StartJourney always opens a new record, even on a day that already has one.
                 // RemoveEmptyJourneys later drops the extra record of that day that has no
                 // complete start/end.
-                if (journeyData == null || currentEvent.Type == (int)EnumDriverJourneyType.StartJourney)
+                if (journeyData == null || currentEvent.Type == (int)EnumDriverJourneyType.START_TRIP)
                 {
                     journeyData = new DriverJourneyDataNew
                     {
@@ -1691,7 +1691,7 @@ namespace _torveRen.Data.Proxies.Device
                 
                 switch ((EnumDriverJourneyType) currentEvent.Type)
                 {
-                    case EnumDriverJourneyType.StartJourney:
+                    case EnumDriverJourneyType.START_TRIP:
                         if (journeyData.StartTrip == DateTime.MinValue)
                         {
                             journeyData.StartTrip = currentEvent.LocalCreationTime;
@@ -1700,7 +1700,7 @@ namespace _torveRen.Data.Proxies.Device
                         // The pairing takes the first EndJourney anywhere in the remaining list,
                         // not the first after this start. Correct pairing depends on the caller
                         // passing events already ordered and cleaned.
-                        var nextEvent = source.FirstOrDefault(x => x.Type == EnumDriverJourneyType.EndJourney.ToInt());
+                        var nextEvent = source.FirstOrDefault(x => x.Type == EnumDriverJourneyType.END_TRIP.ToInt());
                         if (nextEvent != null)
                         {
                             // When the end falls on another calendar day and a later StartJourney
@@ -1709,7 +1709,7 @@ namespace _torveRen.Data.Proxies.Device
                             if (currentEvent.LocalCreationTime.Date != nextEvent.LocalCreationTime.Date)
                             {
                                 var endJourney = source.FirstOrDefault(x =>
-                                    x.ID != currentEvent.ID && x.Type == EnumDriverJourneyType.StartJourney.ToInt())!;
+                                    x.ID != currentEvent.ID && x.Type == EnumDriverJourneyType.START_TRIP.ToInt())!;
                                 if (endJourney != null && nextEvent.LocalCreationTime > endJourney.LocalCreationTime)
                                 {
                                     source.Remove(currentEvent);
@@ -1747,13 +1747,13 @@ namespace _torveRen.Data.Proxies.Device
                         journeyData.AlwaysHundredPercent = currentEvent.AlwaysHundredPercent;
                         source.Remove(currentEvent);
                         break;
-                    case EnumDriverJourneyType.Meal:
+                    case EnumDriverJourneyType.START_MEAL:
                         if (journeyData.StartMeal == DateTime.MinValue)
                         {
                             journeyData.StartMeal = currentEvent.LocalCreationTime;
                         }
 
-                        nextEvent = source.FirstOrDefault(x => x.Type == EnumDriverJourneyType.Wait.ToInt());
+                        nextEvent = source.FirstOrDefault(x => x.Type == EnumDriverJourneyType.END_MEAL.ToInt());
                         if (nextEvent != null)
                         {
                             // This applies the same cross-midnight guard as StartJourney, but for
@@ -1763,9 +1763,9 @@ namespace _torveRen.Data.Proxies.Device
                             {
                                 var startJourney =
                                     source.FirstOrDefault(x => x.ID != currentEvent.ID &&
-                                                               x.Type == EnumDriverJourneyType.Meal.ToInt())!;
+                                                               x.Type == EnumDriverJourneyType.START_MEAL.ToInt())!;
                                 var endJourney =
-                                    source.FirstOrDefault(x => x.Type == EnumDriverJourneyType.EndJourney.ToInt())!;
+                                    source.FirstOrDefault(x => x.Type == EnumDriverJourneyType.END_TRIP.ToInt())!;
                                 if (startJourney != null)
                                 {
                                     if (nextEvent.LocalCreationTime > startJourney.LocalCreationTime)
@@ -1803,13 +1803,13 @@ namespace _torveRen.Data.Proxies.Device
                         journeyData.AlwaysHundredPercent = currentEvent.AlwaysHundredPercent;
                         source.Remove(currentEvent);
                         break;
-                    case EnumDriverJourneyType.WaitingDirection:
-                        nextEvent = source.FirstOrDefault(x => x.Type == EnumDriverJourneyType.FinishWaitingDirection.ToInt());
+                    case EnumDriverJourneyType.START_WAIT:
+                        nextEvent = source.FirstOrDefault(x => x.Type == EnumDriverJourneyType.END_WAIT.ToInt());
                         if (nextEvent != null)
                         {
                             if (currentEvent.LocalCreationTime.Date != nextEvent.LocalCreationTime.Date)
                             {
-                                var endJourney = source.FirstOrDefault(x => x.ID != currentEvent.ID && x.Type == EnumDriverJourneyType.WaitingDirection.ToInt());
+                                var endJourney = source.FirstOrDefault(x => x.ID != currentEvent.ID && x.Type == EnumDriverJourneyType.START_WAIT.ToInt());
                                 if (endJourney != null && nextEvent.LocalCreationTime > endJourney.LocalCreationTime)
                                 {
                                     source.Remove(currentEvent);
@@ -1846,8 +1846,8 @@ namespace _torveRen.Data.Proxies.Device
                         journeyData.AlwaysHundredPercent = currentEvent.AlwaysHundredPercent;
                         source.Remove(currentEvent);
                         break;
-                    case EnumDriverJourneyType.Direction:
-                        nextEvent = source.FirstOrDefault(x => x.Type == EnumDriverJourneyType.EndDirection.ToInt());
+                    case EnumDriverJourneyType.START_DIRECTION:
+                        nextEvent = source.FirstOrDefault(x => x.Type == EnumDriverJourneyType.END_DIRECTION.ToInt());
                         var removeInvalidsDirections = false;
                         if (nextEvent != null)
                         {
@@ -1864,7 +1864,7 @@ namespace _torveRen.Data.Proxies.Device
                                 else
                                 {
                                     var maxDirection = source.FirstOrDefault(x =>
-                                        x.ID != currentEvent.ID && x.Type == EnumDriverJourneyType.Direction.ToInt())!;
+                                        x.ID != currentEvent.ID && x.Type == EnumDriverJourneyType.START_DIRECTION.ToInt())!;
                                     if (maxDirection != null && nextEvent.LocalCreationTime > maxDirection.LocalCreationTime)
                                     {
                                         source.Remove(currentEvent);
@@ -1896,7 +1896,7 @@ namespace _torveRen.Data.Proxies.Device
                             {
                                 // Runs after the pair was stored. It uses nextEvent's time, so
                                 // every unprocessed Direction start up to that end is discarded.
-                                source.RemoveAll(x => x.Type == EnumDriverJourneyType.Direction.ToInt() && x.LocalCreationTime <= nextEvent.LocalCreationTime);
+                                source.RemoveAll(x => x.Type == EnumDriverJourneyType.START_DIRECTION.ToInt() && x.LocalCreationTime <= nextEvent.LocalCreationTime);
                             }
                         }
 
@@ -1909,20 +1909,20 @@ namespace _torveRen.Data.Proxies.Device
                         journeyData.AlwaysHundredPercent = currentEvent.AlwaysHundredPercent;
                         source.Remove(currentEvent);
                         break;
-                    case EnumDriverJourneyType.StartRest:
+                    case EnumDriverJourneyType.START_REST:
                         if (journeyData.StartRest == DateTime.MinValue)
                         {
                             journeyData.StartRest = currentEvent.LocalCreationTime;
                         }
 
-                        nextEvent = source.FirstOrDefault(x => x.Type == EnumDriverJourneyType.EndRest.ToInt());
+                        nextEvent = source.FirstOrDefault(x => x.Type == EnumDriverJourneyType.END_REST.ToInt());
                         if (nextEvent != null)
                         {
                             if (currentEvent.LocalCreationTime.Date != nextEvent.LocalCreationTime.Date)
                             {
                                 var startJourney =
                                     source.FirstOrDefault(x => x.ID != currentEvent.ID &&
-                                                               x.Type == EnumDriverJourneyType.StartRest.ToInt());
+                                                               x.Type == EnumDriverJourneyType.START_REST.ToInt());
 
                                 if (startJourney != null &&
                                     nextEvent.LocalCreationTime > startJourney.LocalCreationTime)
@@ -1957,13 +1957,13 @@ namespace _torveRen.Data.Proxies.Device
                         journeyData.AlwaysHundredPercent = currentEvent.AlwaysHundredPercent;
                         source.Remove(currentEvent);
                         break;
-                    case EnumDriverJourneyType.StartDelivery:
-                        nextEvent = source.FirstOrDefault(x => x.Type == EnumDriverJourneyType.EndDelivery.ToInt());
+                    case EnumDriverJourneyType.START_DELIVERY:
+                        nextEvent = source.FirstOrDefault(x => x.Type == EnumDriverJourneyType.END_DELIVERY.ToInt());
                         if (nextEvent != null)
                         {
                             if (currentEvent.LocalCreationTime.Date != nextEvent.LocalCreationTime.Date)
                             {
-                                var startDelivery = source.FirstOrDefault(x => x.ID != currentEvent.ID && x.Type == EnumDriverJourneyType.StartDelivery.ToInt());
+                                var startDelivery = source.FirstOrDefault(x => x.ID != currentEvent.ID && x.Type == EnumDriverJourneyType.START_DELIVERY.ToInt());
                                 if (startDelivery != null && nextEvent.LocalCreationTime > startDelivery.LocalCreationTime)
                                 {
                                     source.Remove(currentEvent);
@@ -1985,14 +1985,14 @@ namespace _torveRen.Data.Proxies.Device
 
                         source.Remove(currentEvent);
                         break;
-                    case EnumDriverJourneyType.StartCompensation:
+                    case EnumDriverJourneyType.START_COMPENSATION:
                         if (journeyData.StartCompensation == DateTime.MinValue)
                         {
                             journeyData.StartCompensation = currentEvent.LocalCreationTime;
                         }
 
                         journeyData.IsCompensation = true;
-                        nextEvent = source.FirstOrDefault(x => x.Type == EnumDriverJourneyType.EndCompensation.ToInt());
+                        nextEvent = source.FirstOrDefault(x => x.Type == EnumDriverJourneyType.END_COMPENSATION.ToInt());
                         if (nextEvent != null)
                         {
                             // verifica se a jornada de compensação possui a mesma data de inicio e fim, pode ocorrer por motivo de erro na inclusão de evento
@@ -2005,152 +2005,163 @@ namespace _torveRen.Data.Proxies.Device
 
                         source.Remove(currentEvent);
                         break;
-                    case EnumDriverJourneyType.Fault:
+                    case EnumDriverJourneyType.START_FAULT:
                         journeyData.FaultMessage = "Falta";
                         journeyData.IsFault = true;
                         source.Remove(currentEvent);
                         break;
-                    case EnumDriverJourneyType.MourningFault:
+                    case EnumDriverJourneyType.START_LUTE:
                         journeyData.FaultMessage = "Atestado de luto";
                         journeyData.IsFault = true;
                         source.Remove(currentEvent);
                         break;
-                    case EnumDriverJourneyType.VacationFault:
+                    case EnumDriverJourneyType.START_VACATION:
                         journeyData.FaultMessage = "Férias";
                         journeyData.IsFault = true;
                         source.Remove(currentEvent);
                         break;
-                    case EnumDriverJourneyType.MedicalFault:
+                    case EnumDriverJourneyType.START_HOSPITAL:
                         journeyData.FaultMessage = "Atestado médico";
                         journeyData.IsFault = true;
                         source.Remove(currentEvent);
                         break;
-                    case EnumDriverJourneyType.PaternityFault:
+                    case EnumDriverJourneyType.START_NURSERY:
                         journeyData.FaultMessage = "Atestado paternidade/maternidade";
                         journeyData.IsFault = true;
                         source.Remove(currentEvent);
                         break;
-                    case EnumDriverJourneyType.RestFault:
+                    case EnumDriverJourneyType.START_REPOUSE:
                         journeyData.FaultMessage = "Repouso";
                         journeyData.IsFault = true;
                         source.Remove(currentEvent);
                         break;
-                    case EnumDriverJourneyType.MarryFault:
+                    case EnumDriverJourneyType.START_WEDDING:
                         journeyData.FaultMessage = "Casamento";
                         journeyData.IsFault = true;
                         source.Remove(currentEvent);
                         break;
-                    case EnumDriverJourneyType.BonusFault:
+                    case EnumDriverJourneyType.START_ACCREDITED:
                         journeyData.FaultMessage = "Abono";
                         journeyData.IsFault = true;
                         source.Remove(currentEvent);
                         break;
-                    case EnumDriverJourneyType.BonusNocturnalFault:
+                    case EnumDriverJourneyType.START_NIGHT_ACCREDITED:
                         journeyData.FaultMessage = "Abono noturno";
                         journeyData.IsFault = true;
                         source.Remove(currentEvent);
                         break;
-                    case EnumDriverJourneyType.WorkAccidentFault:
+                    case EnumDriverJourneyType.START_WORK_ACCIDENT:
                         journeyData.FaultMessage = "Acidente de trabalho";
                         journeyData.IsFault = true;
                         source.Remove(currentEvent);
                         break;
-                    case EnumDriverJourneyType.WorkAccidentNocturnalFault:
+                    case EnumDriverJourneyType.START_NIGHT_WORK_ACCIDENT:
                         journeyData.FaultMessage = "Acidente de trabalho noturno";
                         journeyData.IsFault = true;
                         source.Remove(currentEvent);
                         break;
-                    case EnumDriverJourneyType.DelayFault:
+                    case EnumDriverJourneyType.START_DELAY:
                         journeyData.FaultMessage = "Atraso";
                         journeyData.IsFault = true;
                         source.Remove(currentEvent);
                         break;
-                    case EnumDriverJourneyType.HearingFault:
+                    case EnumDriverJourneyType.START_COURT_HEARING:
                         journeyData.FaultMessage = "Audiência";
                         journeyData.IsFault = true;
                         source.Remove(currentEvent);
                         break;
-                    case EnumDriverJourneyType.DischargeFault:
+                    case EnumDriverJourneyType.START_FIRED:
                         journeyData.FaultMessage = "Demitido";
                         journeyData.IsFault = true;
                         source.Remove(currentEvent);
                         break;
-                    case EnumDriverJourneyType.SuspensionFault:
+                    case EnumDriverJourneyType.START_SUSPENSION:
                         journeyData.FaultMessage = "Suspenso";
                         journeyData.IsFault = true;
                         source.Remove(currentEvent);
                         break;
-                    case EnumDriverJourneyType.ElectionCompensationFault:
+                    case EnumDriverJourneyType.START_ELECTORAL_SERVICE:
                         journeyData.FaultMessage = "Compens. Serviço Eleitoral";
                         journeyData.IsFault = true;
                         source.Remove(currentEvent);
                         break;
-                    case EnumDriverJourneyType.CourseFault:
+                    case EnumDriverJourneyType.START_COURSE:
                         journeyData.FaultMessage = "Curso";
                         journeyData.IsFault = true;
                         source.Remove(currentEvent);
                         break;
-                    case EnumDriverJourneyType.HealthCareFault:
+                    case EnumDriverJourneyType.START_DISEASE_AID:
                         journeyData.FaultMessage = "Auxílio Doença";
                         journeyData.IsFault = true;
                         source.Remove(currentEvent);
                         break;
-                    case EnumDriverJourneyType.HealthCareNocturnalFault:
+                    case EnumDriverJourneyType.START_NIGHT_DISEASE_AID:
                         journeyData.FaultMessage = "Auxílio Doença Noturno";
                         journeyData.IsFault = true;
                         source.Remove(currentEvent);
                         break;
-                    case EnumDriverJourneyType.DeathFault:
+                    case EnumDriverJourneyType.START_DEATH:
                         journeyData.FaultMessage = "Falecimento";
                         journeyData.IsFault = true;
                         source.Remove(currentEvent);
                         break;
-                    case EnumDriverJourneyType.OddFaultBreach:
+                    case EnumDriverJourneyType.START_JUSTIFIED_INTEGRAL_ABSENCE:
                         journeyData.FaultMessage = "Falta Integral Justificada";
                         journeyData.IsFault = true;
                         source.Remove(currentEvent);
                         break;
-                    case EnumDriverJourneyType.PaternityNotFault:
+                    case EnumDriverJourneyType.START_NIGHT_NURSERY:
                         journeyData.FaultMessage = "Licença Paternidade Noturno";
                         journeyData.IsFault = true;
                         source.Remove(currentEvent);
                         break;
-                    case EnumDriverJourneyType.Compensation:
+                    case EnumDriverJourneyType.START_COMPENSATED:
                         journeyData.FaultMessage = "Compensado";
                         journeyData.IsFault = true;
                         source.Remove(currentEvent);
                         break;
                     
-                    case EnumDriverJourneyType.Holiday:
+                    case EnumDriverJourneyType.START_HOLIDAY:
                         journeyData.FaultMessage = "Feriado";
                         journeyData.IsFault = true;
                         source.Remove(currentEvent);
                         break;
                     // Closing events and informational types only need to be consumed. Their
                     // pairing was already done by the opening case, if one was found.
-                    case EnumDriverJourneyType.LunchMetro:
-                    case EnumDriverJourneyType.EndJourney:
-                    case EnumDriverJourneyType.Wait:
-                    case EnumDriverJourneyType.TrackBackStart:
-                    case EnumDriverJourneyType.TrackBackEnd:
-                    case EnumDriverJourneyType.Shunt:
-                    case EnumDriverJourneyType.ShuntBreak:
-                    case EnumDriverJourneyType.ShuntEnd:
-                    case EnumDriverJourneyType.Break:
-                    case EnumDriverJourneyType.CloseJourney:
-                    case EnumDriverJourneyType.EndRest:
-                    case EnumDriverJourneyType.Refueling:
-                    case EnumDriverJourneyType.EndDirection:
-                    case EnumDriverJourneyType.IgnitionOn:
-                    case EnumDriverJourneyType.IgnitionOff:
-                    case EnumDriverJourneyType.StartRefrigeratorCycle:
-                    case EnumDriverJourneyType.EndRefrigeratorCycle:
-                    case EnumDriverJourneyType.StartYard:
-                    case EnumDriverJourneyType.EndYard:
-                    case EnumDriverJourneyType.EndDelivery:
-                    case EnumDriverJourneyType.FinishWaitingDirection:
-                    case EnumDriverJourneyType.EndCompensation:
-                    case EnumDriverJourneyType.SemClassificacao:
+                    case EnumDriverJourneyType.END_TRIP:
+                    case EnumDriverJourneyType.END_MEAL:
+                    case EnumDriverJourneyType.START_SHUNT:
+                    case EnumDriverJourneyType.END_SHUNT:
+                    case EnumDriverJourneyType.END_REST:
+                    case EnumDriverJourneyType.END_DIRECTION:
+                    case EnumDriverJourneyType.END_DELIVERY:
+                    case EnumDriverJourneyType.END_WAIT:
+                    case EnumDriverJourneyType.END_COMPENSATION:
+                    case EnumDriverJourneyType.BACKUP:
+                    case EnumDriverJourneyType.END_VACATION:
+                    case EnumDriverJourneyType.END_HOSPITAL:
+                    case EnumDriverJourneyType.END_FAULT:
+                    case EnumDriverJourneyType.END_LUTE:
+                    case EnumDriverJourneyType.END_NURSERY:
+                    case EnumDriverJourneyType.END_REPOUSE:
+                    case EnumDriverJourneyType.END_WEDDING:
+                    case EnumDriverJourneyType.END_ACCREDITED:
+                    case EnumDriverJourneyType.END_NIGHT_ACCREDITED:
+                    case EnumDriverJourneyType.END_WORK_ACCIDENT:
+                    case EnumDriverJourneyType.END_NIGHT_WORK_ACCIDENT:
+                    case EnumDriverJourneyType.END_DELAY:
+                    case EnumDriverJourneyType.END_COURT_HEARING:
+                    case EnumDriverJourneyType.END_FIRED:
+                    case EnumDriverJourneyType.END_SUSPENSION:
+                    case EnumDriverJourneyType.END_ELECTORAL_SERVICE:
+                    case EnumDriverJourneyType.END_COURSE:
+                    case EnumDriverJourneyType.END_DISEASE_AID:
+                    case EnumDriverJourneyType.END_NIGHT_DISEASE_AID:
+                    case EnumDriverJourneyType.END_DEATH:
+                    case EnumDriverJourneyType.END_JUSTIFIED_INTEGRAL_ABSENCE:
+                    case EnumDriverJourneyType.END_NIGHT_NURSERY:
+                    case EnumDriverJourneyType.END_COMPENSATED:
+                    case EnumDriverJourneyType.END_HOLIDAY:
                         source.Remove(currentEvent);
                         break;
                     default:

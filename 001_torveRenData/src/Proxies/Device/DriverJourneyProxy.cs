@@ -234,7 +234,7 @@ namespace _torveRen.Data.Proxies.Device
         public DriverJourney GetLastJorney(string driverId, DateTime beforeTime)
         {
             return MongoSingle(Query.And(Query.EQ(PropertyName<DriverJourney>(x => x.ID_User), ObjectId.Parse(driverId)),
-                                         Query.EQ(PropertyName<DriverJourney>(x => x.Type), EnumDriverJourneyType.EndWorkDay.ToInt()),
+                                         Query.EQ(PropertyName<DriverJourney>(x => x.Type), EnumDriverJourneyType.END_TRIP.ToInt()),
                                          Query.LTE(PropertyName<DriverJourney>(x => x.CreationTime), beforeTime),
                                          Query.Or(Query.NotExists(PropertyName<DriverJourney>(x => x.IsDeleted)), Query.EQ(PropertyName<DriverJourney>(x => x.IsDeleted), false))), SortBy<DriverJourney>.Descending(x => x.CreationTime), true);
         }
@@ -383,51 +383,51 @@ namespace _torveRen.Data.Proxies.Device
                 new JourneyPeriodData()
                 {
                     Title = "Jornada",
-                    Type = EnumDriverJourneyType.InitialWorkDay.ToInt(),
+                    Type = EnumDriverJourneyType.START_TRIP.ToInt(),
                     Periods = new List<JourneyPeriodTimeData>()
                 },
                 new JourneyPeriodData()
                 {
                     Title = "Refeição",
-                    Type = EnumDriverJourneyType.MealDriver.ToInt(),
+                    Type = EnumDriverJourneyType.START_MEAL.ToInt(),
                     Periods = new List<JourneyPeriodTimeData>()
                 },
                 new JourneyPeriodData()
                 {
                     Title = "Direção",
-                    Type = EnumDriverJourneyType.StartDirection.ToInt(),
+                    Type = EnumDriverJourneyType.START_DIRECTION.ToInt(),
                     Periods = new List<JourneyPeriodTimeData>()
                 },
                 new JourneyPeriodData()
                 {
                     Title = "Espera",
-                    Type = EnumDriverJourneyType.WaitDriver.ToInt(),
+                    Type = EnumDriverJourneyType.START_WAIT.ToInt(),
                     Periods = new List<JourneyPeriodTimeData>()
                 },
                 new JourneyPeriodData()
                 {
                     Title = "Descanso Tempo de Direção",
-                    Type = EnumDriverJourneyType.DriverRestTime.ToInt(),
+                    Type = EnumDriverJourneyType.START_REST.ToInt(),
                     Periods = new List<JourneyPeriodTimeData>()
                 }
             };
 
-            DriverJourney direction = journeyData.FirstOrDefault(x => x.Type == EnumDriverJourneyType.StartDirectionDayAfter.ToInt() || x.Type == EnumDriverJourneyType.StartDirection.ToInt());
+            DriverJourney direction = journeyData.FirstOrDefault(x => x.Type == EnumDriverJourneyType.END_DIRECTION.ToInt() || x.Type == EnumDriverJourneyType.START_DIRECTION.ToInt());
 
             // Driving that continued from the day before arrives here as an end-of-driving event
             // with no start. A synthetic driving start is placed 5 s before the workday start, and
             // the workday start is moved back 10 s. After sorting, the order becomes workday
             // start, then driving start. For example, a workday start at 06:00:00 moves to
             // 05:59:50 and the synthetic driving start sits at 05:59:55.
-            if (direction != null && direction.Type == EnumDriverJourneyType.StartDirectionDayAfter.ToInt())
+            if (direction != null && direction.Type == EnumDriverJourneyType.END_DIRECTION.ToInt())
             {
-                DriverJourney startWorkDay = journeyData.FirstOrDefault(x => x.Type == EnumDriverJourneyType.InitialWorkDay.ToInt());
+                DriverJourney startWorkDay = journeyData.FirstOrDefault(x => x.Type == EnumDriverJourneyType.START_TRIP.ToInt());
 
                 if (startWorkDay != null)
                 {
                     journeyData.Add(new DriverJourney
                     {
-                        Type = EnumDriverJourneyType.StartDirection.ToInt(),
+                        Type = EnumDriverJourneyType.START_DIRECTION.ToInt(),
                         ID_User = direction.ID_User,
                         CreationTime = (startWorkDay != null ? startWorkDay.CreationTime : direction.CreationTime).AddSeconds(-5)
                     });
@@ -442,18 +442,18 @@ namespace _torveRen.Data.Proxies.Device
                 }
             }
 
-            DriverJourney lastEvent = journeyData.LastOrDefault(x => x.Type == EnumDriverJourneyType.StartDirectionDayAfter.ToInt() || x.Type == EnumDriverJourneyType.StartDirection.ToInt());
+            DriverJourney lastEvent = journeyData.LastOrDefault(x => x.Type == EnumDriverJourneyType.END_DIRECTION.ToInt() || x.Type == EnumDriverJourneyType.START_DIRECTION.ToInt());
 
             // If the last driving marker is a start, driving is closed with a synthetic end. That
             // end is placed 5 s before the workday end, or 5 s after the driving start when there
             // is no workday end.
-            if (lastEvent != null && lastEvent.Type == EnumDriverJourneyType.StartDirection.ToInt())
+            if (lastEvent != null && lastEvent.Type == EnumDriverJourneyType.START_DIRECTION.ToInt())
             {
-                DriverJourney endWorkDay = journeyData.FirstOrDefault(x => x.Type == EnumDriverJourneyType.EndWorkDay.ToInt());
+                DriverJourney endWorkDay = journeyData.FirstOrDefault(x => x.Type == EnumDriverJourneyType.END_TRIP.ToInt());
 
                 journeyData.Add(new DriverJourney
                 {
-                    Type = EnumDriverJourneyType.StartDirectionDayAfter.ToInt(),
+                    Type = EnumDriverJourneyType.END_DIRECTION.ToInt(),
                     ID_User = lastEvent.ID_User,
                     CreationTime = endWorkDay == null ? lastEvent.CreationTime.AddSeconds(5) : endWorkDay.CreationTime.AddSeconds(-5)
                 });
@@ -461,8 +461,8 @@ namespace _torveRen.Data.Proxies.Device
                 journeyData = journeyData.OrderBy(x => x.CreationTime).ToList();
             }
 
-            var currentDay = (journeyData.FirstOrDefault(x => x.Type == EnumDriverJourneyType.InitialWorkDay.ToInt())?.LocalCreationTime);
-            var endDay = (journeyData.FirstOrDefault(x => x.Type == EnumDriverJourneyType.EndWorkDay.ToInt())?.LocalCreationTime);
+            var currentDay = (journeyData.FirstOrDefault(x => x.Type == EnumDriverJourneyType.START_TRIP.ToInt())?.LocalCreationTime);
+            var endDay = (journeyData.FirstOrDefault(x => x.Type == EnumDriverJourneyType.END_TRIP.ToInt())?.LocalCreationTime);
             DateTime? firstDayTime = null;
 
             // The reference time is only set here when both a workday start and a workday end
@@ -476,11 +476,11 @@ namespace _torveRen.Data.Proxies.Device
                 // slot 660.
                 if (currentDay.Value.Day != endDay.Value.Day)
                 {
-                    firstDayTime = DateTimeUtil.ToUtc(new DateTime(currentDay.Value.Year, currentDay.Value.Month, currentDay.Value.Day, currentDay.Value.Hour, currentDay.Value.Minute, currentDay.Value.Second), EnumTimeZone.Local);
+                    firstDayTime = DateTimeUtil.ToUtc(new DateTime(currentDay.Value.Year, currentDay.Value.Month, currentDay.Value.Day, currentDay.Value.Hour, currentDay.Value.Minute, currentDay.Value.Second), EnumTimeZone.E_SOUTH_AMERICA_STANDARD_TIME);
                 }
                 else
                 {
-                    firstDayTime = DateTimeUtil.ToUtc(new DateTime(currentDay.Value.Year, currentDay.Value.Month, currentDay.Value.Day), EnumTimeZone.Local);
+                    firstDayTime = DateTimeUtil.ToUtc(new DateTime(currentDay.Value.Year, currentDay.Value.Month, currentDay.Value.Day), EnumTimeZone.E_SOUTH_AMERICA_STANDARD_TIME);
                 }
             }
 
@@ -496,98 +496,98 @@ namespace _torveRen.Data.Proxies.Device
 
                 switch (startEvent.Type)
                 {
-                    case var type when type == EnumDriverJourneyType.InitialWorkDay.ToInt():
+                    case var type when type == EnumDriverJourneyType.START_TRIP.ToInt():
                         {
                             // This pairs with the first workday end anywhere in the remaining
                             // list, not with the next one after this start. When there is no end,
                             // the period stays open with an end of null.
-                            endEvent = journeyData.FirstOrDefault(x => x.Type == EnumDriverJourneyType.EndWorkDay.ToInt());
+                            endEvent = journeyData.FirstOrDefault(x => x.Type == EnumDriverJourneyType.END_TRIP.ToInt());
                             break;
                         }
                     // A closing event with no earlier opening event gets a synthetic start at
                     // local midnight of its own day. The synthetic start is not in the list, so
                     // removing it later does nothing and only the real end is removed.
-                    case var type when type == EnumDriverJourneyType.EndWorkDay.ToInt():
+                    case var type when type == EnumDriverJourneyType.END_TRIP.ToInt():
                         {
                             endEvent = startEvent;
                             startEvent = new DriverJourney
                             {
-                                Type = EnumDriverJourneyType.InitialWorkDay.ToInt(),
+                                Type = EnumDriverJourneyType.START_TRIP.ToInt(),
                                 ID_User = endEvent.ID_User,
-                                CreationTime = DateTimeUtil.ToUtc(new DateTime(endEvent.LocalCreationTime.Year, endEvent.LocalCreationTime.Month, endEvent.LocalCreationTime.Day), EnumTimeZone.Local),
+                                CreationTime = DateTimeUtil.ToUtc(new DateTime(endEvent.LocalCreationTime.Year, endEvent.LocalCreationTime.Month, endEvent.LocalCreationTime.Day), EnumTimeZone.E_SOUTH_AMERICA_STANDARD_TIME),
                                 Location = endEvent.Location
                             };
 
                             break;
                         }
-                    case var type when type == EnumDriverJourneyType.MealDriver.ToInt():
+                    case var type when type == EnumDriverJourneyType.START_MEAL.ToInt():
                         {
-                            endEvent = journeyData.FirstOrDefault(x => x.Type == EnumDriverJourneyType.EndMealDriver.ToInt());
+                            endEvent = journeyData.FirstOrDefault(x => x.Type == EnumDriverJourneyType.END_MEAL.ToInt());
                             break;
                         }
-                    case var type when type == EnumDriverJourneyType.EndMealDriver.ToInt():
+                    case var type when type == EnumDriverJourneyType.END_MEAL.ToInt():
                         {
                             endEvent = startEvent;
                             startEvent = new DriverJourney
                             {
-                                Type = EnumDriverJourneyType.MealDriver.ToInt(),
+                                Type = EnumDriverJourneyType.START_MEAL.ToInt(),
                                 ID_User = endEvent.ID_User,
-                                CreationTime = DateTimeUtil.ToUtc(new DateTime(endEvent.LocalCreationTime.Year, endEvent.LocalCreationTime.Month, endEvent.LocalCreationTime.Day), EnumTimeZone.Local),
+                                CreationTime = DateTimeUtil.ToUtc(new DateTime(endEvent.LocalCreationTime.Year, endEvent.LocalCreationTime.Month, endEvent.LocalCreationTime.Day), EnumTimeZone.E_SOUTH_AMERICA_STANDARD_TIME),
                                 Location = endEvent.Location
                             };
 
                             break;
                         }
-                    case var type when type == EnumDriverJourneyType.WaitDriver.ToInt():
+                    case var type when type == EnumDriverJourneyType.START_WAIT.ToInt():
                         {
-                            endEvent = journeyData.FirstOrDefault(x => x.Type == EnumDriverJourneyType.EndMonitoringDriver.ToInt());
+                            endEvent = journeyData.FirstOrDefault(x => x.Type == EnumDriverJourneyType.END_WAIT.ToInt());
                             break;
                         }
-                    case var type when type == EnumDriverJourneyType.EndMonitoringDriver.ToInt():
+                    case var type when type == EnumDriverJourneyType.END_WAIT.ToInt():
                         {
                             endEvent = startEvent;
                             startEvent = new DriverJourney
                             {
-                                Type = EnumDriverJourneyType.WaitDriver.ToInt(),
+                                Type = EnumDriverJourneyType.START_WAIT.ToInt(),
                                 ID_User = endEvent.ID_User,
-                                CreationTime = DateTimeUtil.ToUtc(new DateTime(endEvent.LocalCreationTime.Year, endEvent.LocalCreationTime.Month, endEvent.LocalCreationTime.Day), EnumTimeZone.Local),
+                                CreationTime = DateTimeUtil.ToUtc(new DateTime(endEvent.LocalCreationTime.Year, endEvent.LocalCreationTime.Month, endEvent.LocalCreationTime.Day), EnumTimeZone.E_SOUTH_AMERICA_STANDARD_TIME),
                                 Location = endEvent.Location
                             };
 
                             break;
                         }
-                    case var type when type == EnumDriverJourneyType.DriverRestTime.ToInt():
+                    case var type when type == EnumDriverJourneyType.START_REST.ToInt():
                         {
-                            endEvent = journeyData.FirstOrDefault(x => x.Type == EnumDriverJourneyType.EndDriverRestTime.ToInt());
+                            endEvent = journeyData.FirstOrDefault(x => x.Type == EnumDriverJourneyType.END_REST.ToInt());
                             break;
                         }
-                    case var type when type == EnumDriverJourneyType.EndDriverRestTime.ToInt():
+                    case var type when type == EnumDriverJourneyType.END_REST.ToInt():
                         {
                             endEvent = startEvent;
                             startEvent = new DriverJourney
                             {
-                                Type = EnumDriverJourneyType.DriverRestTime.ToInt(),
+                                Type = EnumDriverJourneyType.START_REST.ToInt(),
                                 ID_User = endEvent.ID_User,
-                                CreationTime = DateTimeUtil.ToUtc(new DateTime(endEvent.LocalCreationTime.Year, endEvent.LocalCreationTime.Month, endEvent.LocalCreationTime.Day), EnumTimeZone.Local),
+                                CreationTime = DateTimeUtil.ToUtc(new DateTime(endEvent.LocalCreationTime.Year, endEvent.LocalCreationTime.Month, endEvent.LocalCreationTime.Day), EnumTimeZone.E_SOUTH_AMERICA_STANDARD_TIME),
                                 Location = endEvent.Location
                             };
 
                             break;
                         }
-                    case var type when type == EnumDriverJourneyType.StartDirection.ToInt():
+                    case var type when type == EnumDriverJourneyType.START_DIRECTION.ToInt():
                         {
-                            endEvent = journeyData.FirstOrDefault(x => x.Type == EnumDriverJourneyType.StartDirectionDayAfter.ToInt());
+                            endEvent = journeyData.FirstOrDefault(x => x.Type == EnumDriverJourneyType.END_DIRECTION.ToInt());
                             break;
                         }
                     // A lone end-of-driving event gets a synthetic start at the same instant. This
                     // makes a zero-length driving period instead of one stretching back to
                     // midnight.
-                    case var type when type == EnumDriverJourneyType.StartDirectionDayAfter.ToInt():
+                    case var type when type == EnumDriverJourneyType.END_DIRECTION.ToInt():
                         {
                             endEvent = startEvent;
                             startEvent = new DriverJourney
                             {
-                                Type = EnumDriverJourneyType.StartDirection.ToInt(),
+                                Type = EnumDriverJourneyType.START_DIRECTION.ToInt(),
                                 ID_User = endEvent.ID_User,
                                 CreationTime = endEvent.CreationTime,
                                 Location = endEvent.Location
@@ -595,19 +595,19 @@ namespace _torveRen.Data.Proxies.Device
 
                             break;
                         }
-                    case var type when type == EnumDriverJourneyType.RestDriver.ToInt():
+                    case var type when type == EnumDriverJourneyType.START_REPOUSE.ToInt():
                         {
-                            endEvent = journeyData.FirstOrDefault(x => x.Type == EnumDriverJourneyType.EndRestDriver.ToInt());
+                            endEvent = journeyData.FirstOrDefault(x => x.Type == EnumDriverJourneyType.END_REPOUSE.ToInt());
                             break;
                         }
-                    case var type when type == EnumDriverJourneyType.EndRestDriver.ToInt():
+                    case var type when type == EnumDriverJourneyType.END_REPOUSE.ToInt():
                         {
                             endEvent = startEvent;
                             startEvent = new DriverJourney
                             {
-                                Type = EnumDriverJourneyType.RestDriver.ToInt(),
+                                Type = EnumDriverJourneyType.START_REPOUSE.ToInt(),
                                 ID_User = endEvent.ID_User,
-                                CreationTime = DateTimeUtil.ToUtc(new DateTime(endEvent.LocalCreationTime.Year, endEvent.LocalCreationTime.Month, endEvent.LocalCreationTime.Day), EnumTimeZone.Local),
+                                CreationTime = DateTimeUtil.ToUtc(new DateTime(endEvent.LocalCreationTime.Year, endEvent.LocalCreationTime.Month, endEvent.LocalCreationTime.Day), EnumTimeZone.E_SOUTH_AMERICA_STANDARD_TIME),
                                 Location = endEvent.Location
                             };
 
@@ -633,7 +633,7 @@ namespace _torveRen.Data.Proxies.Device
                 // is measured against that same origin.
                 if (firstDayTime == null)
                 {
-                    firstDayTime = DateTimeUtil.ToUtc(new DateTime(currentEventTime.Year, currentEventTime.Month, currentEventTime.Day), EnumTimeZone.Local);
+                    firstDayTime = DateTimeUtil.ToUtc(new DateTime(currentEventTime.Year, currentEventTime.Month, currentEventTime.Day), EnumTimeZone.E_SOUTH_AMERICA_STANDARD_TIME);
                 }
 
                 DateTime referenceDateTime = firstDayTime.Value;
@@ -648,9 +648,9 @@ namespace _torveRen.Data.Proxies.Device
 
                 switch (startEvent.Type)
                 {
-                    case var type when type == EnumDriverJourneyType.InitialWorkDay.ToInt() || type == EnumDriverJourneyType.EndWorkDay.ToInt():
+                    case var type when type == EnumDriverJourneyType.START_TRIP.ToInt() || type == EnumDriverJourneyType.END_TRIP.ToInt():
                         {
-                            JourneyPeriodData period = periods.First(x => x.Type == EnumDriverJourneyType.InitialWorkDay.ToInt());
+                            JourneyPeriodData period = periods.First(x => x.Type == EnumDriverJourneyType.START_TRIP.ToInt());
 
                             period.Periods.Add(new JourneyPeriodTimeData
                             {
@@ -674,9 +674,9 @@ namespace _torveRen.Data.Proxies.Device
                             });
                             break;
                         }
-                    case var type when type == EnumDriverJourneyType.MealDriver.ToInt() || type == EnumDriverJourneyType.EndMealDriver.ToInt():
+                    case var type when type == EnumDriverJourneyType.START_MEAL.ToInt() || type == EnumDriverJourneyType.END_MEAL.ToInt():
                         {
-                            JourneyPeriodData period = periods.First(x => x.Type == EnumDriverJourneyType.MealDriver.ToInt());
+                            JourneyPeriodData period = periods.First(x => x.Type == EnumDriverJourneyType.START_MEAL.ToInt());
 
                             period.Periods.Add(new JourneyPeriodTimeData
                             {
@@ -701,9 +701,9 @@ namespace _torveRen.Data.Proxies.Device
                             });
                             break;
                         }
-                    case var type when type == EnumDriverJourneyType.DriverRestTime.ToInt() || type == EnumDriverJourneyType.EndDriverRestTime.ToInt():
+                    case var type when type == EnumDriverJourneyType.START_REST.ToInt() || type == EnumDriverJourneyType.END_REST.ToInt():
                         {
-                            JourneyPeriodData period = periods.First(x => x.Type == EnumDriverJourneyType.DriverRestTime.ToInt());
+                            JourneyPeriodData period = periods.First(x => x.Type == EnumDriverJourneyType.START_REST.ToInt());
 
                             period.Periods.Add(new JourneyPeriodTimeData
                             {
@@ -726,9 +726,9 @@ namespace _torveRen.Data.Proxies.Device
                             });
                             break;
                         }
-                    case var type when type == EnumDriverJourneyType.WaitDriver.ToInt() || type == EnumDriverJourneyType.EndMonitoringDriver.ToInt():
+                    case var type when type == EnumDriverJourneyType.START_WAIT.ToInt() || type == EnumDriverJourneyType.END_WAIT.ToInt():
                         {
-                            JourneyPeriodData period = periods.First(x => x.Type == EnumDriverJourneyType.WaitDriver.ToInt());
+                            JourneyPeriodData period = periods.First(x => x.Type == EnumDriverJourneyType.START_WAIT.ToInt());
 
                             period.Periods.Add(new JourneyPeriodTimeData
                             {
@@ -751,9 +751,9 @@ namespace _torveRen.Data.Proxies.Device
                             });
                             break;
                         }
-                    case var type when type == EnumDriverJourneyType.StartDirection.ToInt() || type == EnumDriverJourneyType.StartDirectionDayAfter.ToInt():
+                    case var type when type == EnumDriverJourneyType.START_DIRECTION.ToInt() || type == EnumDriverJourneyType.END_DIRECTION.ToInt():
                         {
-                            JourneyPeriodData period = periods.First(x => x.Type == EnumDriverJourneyType.StartDirection.ToInt());
+                            JourneyPeriodData period = periods.First(x => x.Type == EnumDriverJourneyType.START_DIRECTION.ToInt());
 
                             period.Periods.Add(new JourneyPeriodTimeData
                             {
@@ -776,9 +776,9 @@ namespace _torveRen.Data.Proxies.Device
                             });
                             break;
                         }
-                    case var type when type == EnumDriverJourneyType.RestDriver.ToInt() || type == EnumDriverJourneyType.EndRestDriver.ToInt():
+                    case var type when type == EnumDriverJourneyType.START_REPOUSE.ToInt() || type == EnumDriverJourneyType.END_REPOUSE.ToInt():
                         {
-                            JourneyPeriodData period = periods.First(x => x.Type == EnumDriverJourneyType.RestDriver.ToInt());
+                            JourneyPeriodData period = periods.First(x => x.Type == EnumDriverJourneyType.START_REPOUSE.ToInt());
 
                             period.Periods.Add(new JourneyPeriodTimeData
                             {
@@ -815,10 +815,10 @@ namespace _torveRen.Data.Proxies.Device
             // JourneyEventData.Taken, which is computed outside this class.
             JourneyTotalData totalData = new JourneyTotalData
             {
-                TotalMeal = TimeSpan.FromTicks(events.Where(x => x.Type == EnumDriverJourneyType.MealDriver.ToInt()).Sum(x => x.Taken.Ticks)),
-                TotalWait = TimeSpan.FromTicks(events.Where(x => x.Type == EnumDriverJourneyType.WaitDriver.ToInt()).Sum(x => x.Taken.Ticks)),
-                TotalDirection = TimeSpan.FromTicks(events.Where(x => x.Type == EnumDriverJourneyType.StartDirection.ToInt()).Sum(x => x.Taken.Ticks)),
-                TotalJourney = TimeSpan.FromTicks(events.Where(x => x.Type == EnumDriverJourneyType.InitialWorkDay.ToInt()).Sum(x => x.Taken.Ticks))
+                TotalMeal = TimeSpan.FromTicks(events.Where(x => x.Type == EnumDriverJourneyType.START_MEAL.ToInt()).Sum(x => x.Taken.Ticks)),
+                TotalWait = TimeSpan.FromTicks(events.Where(x => x.Type == EnumDriverJourneyType.START_WAIT.ToInt()).Sum(x => x.Taken.Ticks)),
+                TotalDirection = TimeSpan.FromTicks(events.Where(x => x.Type == EnumDriverJourneyType.START_DIRECTION.ToInt()).Sum(x => x.Taken.Ticks)),
+                TotalJourney = TimeSpan.FromTicks(events.Where(x => x.Type == EnumDriverJourneyType.START_TRIP.ToInt()).Sum(x => x.Taken.Ticks))
             };
 
             // Rest is derived as workday minus driving minus meals. Waiting is not subtracted. For

@@ -628,7 +628,7 @@ namespace _torveRen.Data.Proxies.Device
                 filters.Add(mongoFilter.Eq(x => x.IsInactive, !onlyActive.Value));
             }
 
-            return MongoList(mongoFilter.And(filters), projectionDefinition: mongoProjection.Combine(
+            return MongoList(mongoFilter.And(filters), projection: mongoProjection.Combine(
                 [
                     mongoProjection.Exclude(x => x.Logins),
                     mongoProjection.Exclude(x => x.History)
@@ -657,7 +657,7 @@ namespace _torveRen.Data.Proxies.Device
 
         public List<DriverData> GetAllData(string userId)
         {
-            return MongoList(mongoFilter.Eq(x => x.ID_User, ObjectId.Parse(userId)), projectionDefinition: mongoProjection.Combine(
+            return MongoList(mongoFilter.Eq(x => x.ID_User, ObjectId.Parse(userId)), projection: mongoProjection.Combine(
                 [
                     mongoProjection.Exclude(x => x.ID_Branch),
                     mongoProjection.Exclude(x => x.Document),
@@ -707,14 +707,14 @@ namespace _torveRen.Data.Proxies.Device
                 filters.Add(mongoFilter.Eq(x => x.IsInactive, false));
             }
 
-            if (identificationType != null && identificationType != EnumDriverIdentificationType.None)
+            if (identificationType != null && identificationType != EnumDriverIdentificationType.NONE)
             {
                 filters.Add(mongoFilter.And(
                     mongoFilter.Exists(x => x.IdentificationType, true),
-                    mongoFilter.Ne(x => x.IdentificationType, EnumExtention.ToInt(EnumDriverIdentificationType.None))));
+                    mongoFilter.Ne(x => x.IdentificationType, EnumExtention.ToInt(EnumDriverIdentificationType.NONE))));
             }
 
-            return MongoList(mongoFilter.And(filters), projectionDefinition: mongoProjection.Combine(
+            return MongoList(mongoFilter.And(filters), projection: mongoProjection.Combine(
                 [
                     mongoProjection.Exclude(x => x.ID_Branch),
                     mongoProjection.Exclude(x => x.Document),
@@ -809,7 +809,7 @@ namespace _torveRen.Data.Proxies.Device
 
         public List<DriverGroup> GetAllWithIdentificationInGroup(string userId, bool onlyActive)
         {
-            List<DriverData> drivers = GetAllWithIdentification(userId, EnumDriverIdentificationType.None, onlyActive);
+            List<DriverData> drivers = GetAllWithIdentification(userId, EnumDriverIdentificationType.NONE, onlyActive);
             List<DriverGroup> driverGroups = new DriverGroupProxy().GetAll(userId);
 
             foreach (DriverGroup driverGroup in driverGroups)

@@ -22,7 +22,7 @@ namespace _torveRen.Data.Proxies.Device
         {
             // Only dates less than 90 whole days before now are kept; older days in the interval
             // are dropped, and an interval lying entirely older adds nothing.
-            List<DateTime> mining = interval.Each().Where(x => DateTimeUtil.Now.Subtract(x).Days < 90).ToList();
+            List<DateTime> mining = interval.EachInterval().Where(x => DateTimeUtil.Now.Subtract(x).Days < 90).ToList();
 
             if (!mining.Any())
                 return;

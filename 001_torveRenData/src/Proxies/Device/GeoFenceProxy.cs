@@ -34,10 +34,7 @@ namespace _torveRen.Data.Proxies.Device
         private const int EarthRadius = 6371; //km
 
         public GeoFenceProxy()
-            : base(mongoCollectionSharingName: true,
-                   useDataCache: true,
-                   useCustomSerializationSettings: true,
-                   useClassMapConvention: true)
+            : base()
         {
         }
 
@@ -59,7 +56,7 @@ namespace _torveRen.Data.Proxies.Device
             return geoFence;
         }
 
-        public GeoFence Add(string userId, string code, string name, string typeId, int maxTimeIn, List<PointData> points, List<GeoFenceSpeedControl> speedControl, List<GeoFenceRpmControl> rpmControl, string color = "#e74c3c", bool alertArea = false, EnumTypeArea typeArea = EnumTypeArea.Nenhum, bool? isControlArea = null, bool? isWorkedArea = null, bool? isDistributionArea = null, bool? isLineString = null, int priority = 0, string address = null, ObjectId? id = null)
+        public GeoFence Add(string userId, string code, string name, string typeId, int maxTimeIn, List<PointData> points, List<GeoFenceSpeedControl> speedControl, List<GeoFenceRpmControl> rpmControl, string color = "#e74c3c", bool alertArea = false, EnumTypeArea typeArea = EnumTypeArea.OUTROS, bool? isControlArea = null, bool? isWorkedArea = null, bool? isDistributionArea = null, bool? isLineString = null, int priority = 0, string address = null, ObjectId? id = null)
         {
             // Only polygons need at least three points. A line string (isLineString true) skips
             // the check.
@@ -101,7 +98,7 @@ namespace _torveRen.Data.Proxies.Device
             return tmp;
         }
 
-        public void Update(string fenceId, string code, string name, string typeId, int maxTimeIn, List<PointData> points, List<GeoFenceSpeedControl> speedControl, List<GeoFenceRpmControl> rpmControl, string color = "#e74c3c", bool alertArea = false, EnumTypeArea typeArea = EnumTypeArea.Nenhum, bool? isControlArea = null, bool? isWorkedArea = null, bool? isDistributionArea = null, int priority = 0, string address = null)
+        public void Update(string fenceId, string code, string name, string typeId, int maxTimeIn, List<PointData> points, List<GeoFenceSpeedControl> speedControl, List<GeoFenceRpmControl> rpmControl, string color = "#e74c3c", bool alertArea = false, EnumTypeArea typeArea = EnumTypeArea.OUTROS, bool? isControlArea = null, bool? isWorkedArea = null, bool? isDistributionArea = null, int priority = 0, string address = null)
         {
             // This overload always requires three or more points, even when the stored fence is a
             // line string.

@@ -34,7 +34,7 @@ namespace _torveRen.Data.Proxies.Device
             {
                 Id = ObjectId.GenerateNewId(),
                 Code = referentialCode,
-                Status = EnumLeadTimeStatus.Waiting,
+                Status = EnumLeadTimeStatus.SCHEDULED,
                 UserId = ObjectId.Parse(userId),
                 CreatorId = ObjectId.Parse(creatorId),
                 Name = name,
@@ -174,7 +174,7 @@ namespace _torveRen.Data.Proxies.Device
             // A forced start always switches the trip to Activated.
             MongoUpdate(mongoFilter.Eq(x => x.Id, ObjectId.Parse(id)),
                     mongoUpdate.Combine(
-                        mongoUpdate.Set(x => x.Status, EnumLeadTimeStatus.Activated),
+                        mongoUpdate.Set(x => x.Status, EnumLeadTimeStatus.IN_PROGRESS),
                         mongoUpdate.Set(x => x.ForceStartTime, forceStartTime)
                 )
             );
@@ -292,7 +292,7 @@ namespace _torveRen.Data.Proxies.Device
 
             // Ended trips are still returned while WaitingProcess is true. Both bounds are
             // inclusive and test the expected departure.
-            filters.Add(mongoFilter.Or(mongoFilter.Ne(x => x.Status, EnumLeadTimeStatus.Ended), mongoFilter.Eq(x => x.WaitingProcess, true)));
+            filters.Add(mongoFilter.Or(mongoFilter.Ne(x => x.Status, EnumLeadTimeStatus.FINISHED), mongoFilter.Eq(x => x.WaitingProcess, true)));
             filters.Add(mongoFilter.Gte(x => x.Expected.Departure, interval.Start));
             filters.Add(mongoFilter.Lte(x => x.Expected.Departure, interval.End));
 
@@ -305,7 +305,7 @@ namespace _torveRen.Data.Proxies.Device
 
             // The status filter is built before the early return, but it is only sent when the
             // method goes on to query.
-            filters.Add(mongoFilter.Ne(x => x.Status, EnumLeadTimeStatus.Ended));
+            filters.Add(mongoFilter.Ne(x => x.Status, EnumLeadTimeStatus.FINISHED));
 
             // With an existing lead time id this always returns false without querying, so overlap
             // is checked only when creating a trip.

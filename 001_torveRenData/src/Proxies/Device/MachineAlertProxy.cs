@@ -295,7 +295,7 @@ namespace _torveRen.Data.Proxies.Device
 
             var filterAlertQuota = mongoFilter.And(
                 mongoFilter.Eq(x => x.DeviceId, deviceId),
-                mongoFilter.Eq(x => x.AlertType, EnumAlertTypes.AlertQuotaExceeded),
+                mongoFilter.Eq(x => x.AlertType, EnumAlertTypes.MonthlyQuotaReached),
                 mongoFilter.Gte(x => x.StartDateTime, startOfMonth),
                 mongoFilter.Lte(x => x.StartDateTime, now)
             );
@@ -328,7 +328,7 @@ namespace _torveRen.Data.Proxies.Device
                 // The marker gets a one-minute window and a single empty ObjectId as its message
                 // id, since no real message produced it.
                 CreateCustom(
-                    EnumAlertTypes.AlertQuotaExceeded,
+                    EnumAlertTypes.MonthlyQuotaReached,
                     now,
                     now.AddMinutes(1),
                     deviceId,

@@ -24,7 +24,7 @@ namespace _torveRen.Data.Proxies.Device
         /// format follows the current culture. A new record always starts with WhatsAppNotified
         /// false, which puts it in GetAllWhatsAppNotNotified.
         /// </summary>
-        public void Add(string userId, EnumMaintenanceType maintenanceType, string deviceId, uint deviceShortId, string deviceGroupId, string deviceGroupName, string branches, string provider, string dateFinished, List<string> recipients, List<string> maintenances, EnumMaintenancePreventiveType type, long startValue, long endValue, long actualValue, int repeat, List<MaintenanceCommentData> comments, DateTime updateDate, string updateUser, List<string> attachments, EnumMaintenanceStatus maintenanceStatus = EnumMaintenanceStatus.None, bool isFactory = false, string deviceCostCenter = "", string serviceOrderNumber = "", string driverId = null)
+        public void Add(string userId, EnumMaintenanceType maintenanceType, string deviceId, uint deviceShortId, string deviceGroupId, string deviceGroupName, string branches, string provider, string dateFinished, List<string> recipients, List<string> maintenances, EnumMaintenancePreventiveType type, long startValue, long endValue, long actualValue, int repeat, List<MaintenanceCommentData> comments, DateTime updateDate, string updateUser, List<string> attachments, EnumMaintenanceStatus maintenanceStatus = EnumMaintenanceStatus.OPENED, bool isFactory = false, string deviceCostCenter = "", string serviceOrderNumber = "", string driverId = null)
         {
             var maintenance = new Maintenance
             {
@@ -59,7 +59,7 @@ namespace _torveRen.Data.Proxies.Device
 
             // StartedTime is set only when the record is created already executing. Otherwise
             // Start or the status Update sets it later.
-            if(maintenanceStatus == EnumMaintenanceStatus.Executing)
+            if(maintenanceStatus == EnumMaintenanceStatus.IN_PROGRESS)
             {
                 maintenance.StartedTime = DateTimeUtil.UtcNow; 
             }
@@ -88,7 +88,7 @@ namespace _torveRen.Data.Proxies.Device
         /// resets DriverId to ObjectId.Empty. ActualValue, Comments, IsFactory, StartedTime and
         /// CreationTime are not touched.
         /// </summary>
-        public void Update(string maintenanceId, EnumMaintenanceType maintenanceType, string userId, string deviceId, uint deviceShortId, string deviceGroupId, string deviceGroupName, string branches, string provider, string dateFinished, List<string> recipients, List<string> maintenances, EnumMaintenancePreventiveType type, long startValue, long endValue, int repeat, DateTime updateDate, string updateUser, List<string> attachments, EnumMaintenanceStatus maintenanceStatus = EnumMaintenanceStatus.None, string deviceCostCenter = "", string serviceOrderNumber = "", string driverId = null)
+        public void Update(string maintenanceId, EnumMaintenanceType maintenanceType, string userId, string deviceId, uint deviceShortId, string deviceGroupId, string deviceGroupName, string branches, string provider, string dateFinished, List<string> recipients, List<string> maintenances, EnumMaintenancePreventiveType type, long startValue, long endValue, int repeat, DateTime updateDate, string updateUser, List<string> attachments, EnumMaintenanceStatus maintenanceStatus = EnumMaintenanceStatus.OPENED, string deviceCostCenter = "", string serviceOrderNumber = "", string driverId = null)
         {
             var mFilter = this.mongoFilter.Eq(x => x.Id, ObjectId.Parse(maintenanceId));
 
@@ -173,7 +173,7 @@ namespace _torveRen.Data.Proxies.Device
             var mFilter = this.mongoFilter.Eq(x => x.Id, ObjectId.Parse(maintenanceId));
 
             var mUpdate = this.mongoUpdate.Combine(
-                this.mongoUpdate.Set(x => x.Status, EnumMaintenanceStatus.Pending),
+                this.mongoUpdate.Set(x => x.Status, EnumMaintenanceStatus.PENDING),
                 this.mongoUpdate.Set(x => x.StartPending, DateTimeUtil.UtcNow)
             );
 
@@ -185,7 +185,7 @@ namespace _torveRen.Data.Proxies.Device
             var mFilter = this.mongoFilter.Eq(x => x.Id, ObjectId.Parse(maintenanceId));
 
             var mUpdate = this.mongoUpdate.Combine(
-                this.mongoUpdate.Set(x => x.Status, EnumMaintenanceStatus.Executing),
+                this.mongoUpdate.Set(x => x.Status, EnumMaintenanceStatus.IN_PROGRESS),
                 this.mongoUpdate.Set(x => x.StartedTime, DateTime.UtcNow),
                 this.mongoUpdate.Set(x => x.UpdateUser, updateUser)
             );
@@ -288,7 +288,7 @@ namespace _torveRen.Data.Proxies.Device
             var filters = new List<MongoDB.Driver.FilterDefinition<Maintenance>>
             {
                 this.mongoFilter.Eq(x => x.UserId, ObjectId.Parse(userId)),
-                this.mongoFilter.Eq(x => x.Status, EnumMaintenanceStatus.Closed)
+                this.mongoFilter.Eq(x => x.Status, EnumMaintenanceStatus.FINISHED)
             };
 
             // An empty list means no device restriction, not "no devices".
@@ -319,8 +319,8 @@ namespace _torveRen.Data.Proxies.Device
 
         public List<Maintenance> GetAllRestrictedByInterval(List<string> devicesId, Interval interval)
         {
-            var statusOpen = new[] { EnumMaintenanceStatus.Closed, EnumMaintenanceStatus.Canceled };
-            var status = new[] { EnumMaintenanceStatus.None, EnumMaintenanceStatus.Pending, EnumMaintenanceStatus.Executing };
+            var statusOpen = new[] { EnumMaintenanceStatus.FINISHED, EnumMaintenanceStatus.CANCELED };
+            var status = new[] { EnumMaintenanceStatus.OPENED, EnumMaintenanceStatus.PENDING, EnumMaintenanceStatus.IN_PROGRESS };
             // Records in None, Pending or Executing are returned regardless of date. Closed and
             // Canceled records are returned only if created inside the interval. Interval is
             // dereferenced unconditionally, so it must not be null here.
@@ -456,7 +456,7 @@ namespace _torveRen.Data.Proxies.Device
             return MongoCount(
                 this.mongoFilter.And(
                     this.mongoFilter.Eq(x => x.DeviceId, ObjectId.Parse(deviceId)),
-                    this.mongoFilter.Eq(x => x.Status, EnumMaintenanceStatus.Pending)
+                    this.mongoFilter.Eq(x => x.Status, EnumMaintenanceStatus.PENDING)
                 )
             );
         }
@@ -465,7 +465,7 @@ namespace _torveRen.Data.Proxies.Device
         {
             var filter = this.mongoFilter.And(
                 this.mongoFilter.In(x => x.DeviceId, devicesId.Select(ObjectId.Parse)),
-                this.mongoFilter.Eq(x => x.Status, EnumMaintenanceStatus.Pending)
+                this.mongoFilter.Eq(x => x.Status, EnumMaintenanceStatus.PENDING)
             );
 
             // Counts Pending records per device. The group stage emits documents shaped { _id:
@@ -487,10 +487,10 @@ namespace _torveRen.Data.Proxies.Device
             var filters = new List<MongoDB.Driver.FilterDefinition<Maintenance>>
                 {
                     this.mongoFilter.In(x => x.DeviceId, deviceIds.Select(ObjectId.Parse)),
-                    this.mongoFilter.Ne(x => x.Status, EnumMaintenanceStatus.Canceled),
-                    this.mongoFilter.Ne(x => x.Status, EnumMaintenanceStatus.Closed),
-                    this.mongoFilter.Ne(x => x.Status, EnumMaintenanceStatus.Overdue),
-                    this.mongoFilter.Ne(x => x.Status, EnumMaintenanceStatus.Executing)
+                    this.mongoFilter.Ne(x => x.Status, EnumMaintenanceStatus.CANCELED),
+                    this.mongoFilter.Ne(x => x.Status, EnumMaintenanceStatus.FINISHED),
+                    this.mongoFilter.Ne(x => x.Status, EnumMaintenanceStatus.OVERDUE),
+                    this.mongoFilter.Ne(x => x.Status, EnumMaintenanceStatus.IN_PROGRESS)
                 };
 
             // An empty or null userId leaves out the user filter, so every user's records on these
@@ -587,6 +587,16 @@ namespace _torveRen.Data.Proxies.Device
             filters.Add(this.mongoFilter.Eq(x => x.WhatsAppNotified, false));
 
             return MongoList(this.mongoFilter.And(filters));
+        }
+
+        public List<Maintenance> GetAllWithoutEndStatusAndOfPreventiveType(List<string> deviceIds, EnumMaintenancePreventiveType type)
+        {
+            // The end statuses are the two GetAllRestrictedByInterval treats as closed.
+            return MongoList(this.mongoFilter.And(
+                this.mongoFilter.In(x => x.DeviceId, deviceIds.Select(ObjectId.Parse)),
+                this.mongoFilter.Nin(x => x.Status, new[] { EnumMaintenanceStatus.FINISHED, EnumMaintenanceStatus.CANCELED }),
+                this.mongoFilter.Eq(x => x.Type, type)
+            ));
         }
 
         public void DeleteFile(string id, string url)

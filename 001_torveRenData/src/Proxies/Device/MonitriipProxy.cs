@@ -44,7 +44,7 @@ public class MonitriipProxy : MongoBaseNew<Monitriip>, IMonitriip
 		EnumMonitriipDoorSituation doorSituation)
 	{
 		var retorno = SetMonitriip(userId, deviceId, plate, imei, eventTime);
-		retorno.Type = EnumMonitriipType.Position;
+		retorno.Type = EnumMonitriipType.LOCATION;
 		retorno.Speed = speed;
 		retorno.TravelledDistance = travelledDistance;
 		retorno.EngineSituation = engineSituation;
@@ -62,7 +62,7 @@ public class MonitriipProxy : MongoBaseNew<Monitriip>, IMonitriip
 		EnumMonitriipEventType eventType)
 	{
 		var retorno = SetMonitriip(userId, deviceId, plate, imei, eventTime);
-		retorno.Type = EnumMonitriipType.Driver;
+		retorno.Type = EnumMonitriipType.DRIVER;
 		retorno.DriverId = ObjectId.Parse(driverId);
 		retorno.EventType = eventType;
 		MongoInsert(retorno);
@@ -77,7 +77,7 @@ public class MonitriipProxy : MongoBaseNew<Monitriip>, IMonitriip
 		EnumMonitriipStopReasonCode stopReasonCode)
 	{
 		var retorno = SetMonitriip(userId, deviceId, plate, imei, eventTime);
-		retorno.Type = EnumMonitriipType.Stop;
+		retorno.Type = EnumMonitriipType.STOP;
 		retorno.StopReasonCode = stopReasonCode;
 		MongoInsert(retorno);
 	}
@@ -91,7 +91,7 @@ public class MonitriipProxy : MongoBaseNew<Monitriip>, IMonitriip
 		EnumMonitriipEventType eventType)
 	{
 		var retorno = SetMonitriip(userId, deviceId, plate, imei, eventTime);
-		retorno.Type = EnumMonitriipType.StartEndTrip;
+		retorno.Type = EnumMonitriipType.TRIP;
 		retorno.LineId = ObjectId.Parse(lineId);
 		retorno.EventType = eventType;
 		MongoInsert(retorno);
@@ -120,10 +120,10 @@ public class MonitriipProxy : MongoBaseNew<Monitriip>, IMonitriip
 		var last = MongoFirstOrDefault(
 			mongoFilter.And(
 			mongoFilter.Eq(x=>x.DeviceId, ObjectId.Parse(deviceId)),
-			mongoFilter.Eq(x=>x.Type, EnumMonitriipType.StartEndTrip)));
+			mongoFilter.Eq(x=>x.Type, EnumMonitriipType.TRIP)));
 		if (last is not null && !last.Id.ToString().Equals(""))
 		{
-			return last.EventType == EnumMonitriipEventType.Start;
+			return last.EventType == EnumMonitriipEventType.START;
 		}
 		return false;
 	}

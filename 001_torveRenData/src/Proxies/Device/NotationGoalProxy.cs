@@ -15,7 +15,7 @@ public class NotationGoalProxy : MongoBaseNew<NotationGoal>, INotationGoal
 	/// </summary>
 	public void Insert(NotationGoal notationGoal)
 	{
-		notationGoal.ValueInSeconds = notationGoal.Value.HourMinuteToSeconds();
+		notationGoal.ValueInSeconds = DateTimeUtil.HourMinuteToSeconds(notationGoal.Value);
 		MongoInsert(notationGoal);
 	}
 
@@ -33,7 +33,7 @@ public class NotationGoalProxy : MongoBaseNew<NotationGoal>, INotationGoal
 			mongoFilter.Eq(x => x.Id, ObjectId.Parse(id)), 
 			mongoUpdate.Combine(
 				mongoUpdate.Set(x=>x.Value, value),
-				mongoUpdate.Set(x=>x.ValueInSeconds, value.HourMinuteToSeconds())
+				mongoUpdate.Set(x=>x.ValueInSeconds, DateTimeUtil.HourMinuteToSeconds(value))
 				));
 	}
 

@@ -8,7 +8,7 @@ namespace _torveRen.Data.Proxies.Device
 {
     public class PackageLoginProxy : MongoBaseNew<PackageLogin>, IPackageLogin
     {
-        public PackageLoginProxy() : base(usePersonalContext: false, useTimezoneWorkAround: true) { }
+        public PackageLoginProxy() : base() { }
 
         public void Add(PackageLogin packageLogin)
         {

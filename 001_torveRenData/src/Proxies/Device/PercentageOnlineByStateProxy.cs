@@ -150,6 +150,26 @@ namespace _torveRen.Data.Proxies.Device
                 .OrderBy(x => x.Year).ThenBy(x => x.Month).ToList();
         }
 
+        public PercentageSummary GetAllSummary(List<string> devicesId, Interval interval)
+        {
+            var filters = new[]
+            {
+                mongoFilter.In(x => x.DeviceId, devicesId.Select(ObjectId.Parse)),
+                mongoFilter.Gt(x => x.PercentagemOnline, 0),
+                mongoFilter.Gte(x => x.Date, interval.Start.Date),
+                mongoFilter.Lte(x => x.Date, interval.End.Date)
+            };
+
+            var records = MongoList(mongoFilter.And(filters));
+
+            // One summary for the whole interval, keyed by the month and year it starts in.
+            return new PercentageSummary
+            {
+                Id = new _torveRen.Common.Data.Device.KeyData { Year = interval.Start.Year, Month = interval.Start.Month },
+                PercentageOnline = records.Count > 0 ? records.Average(x => x.PercentagemOnline) : 0
+            };
+        }
+
         public List<PercentageDeviceSummary> GetAllSummaryByDevice(List<string> devicesId, Interval interval)
         {
             return null;

@@ -86,7 +86,7 @@ namespace _torveRen.Data.Proxies.Device
         /// Creation time is stamped in UTC here. GetAllData converts it back to local time for
         /// output.
         /// </summary>
-        public PointOfInterest Add(string userId, string code, string name, string description, int radius, PointData point, string typeId, int maxTimeIn, List<PointOfInterestSpeedControl> speedControl, List<PointOfInterestRpmControl> rpmControl, bool alertArea = false, EnumTypeArea typeArea = EnumTypeArea.Global, string color = "#e74c3c", int? fullAddressHashCode = null, int priority = 0, string address = null)
+        public PointOfInterest Add(string userId, string code, string name, string description, int radius, PointData point, string typeId, int maxTimeIn, List<PointOfInterestSpeedControl> speedControl, List<PointOfInterestRpmControl> rpmControl, bool alertArea = false, EnumTypeArea typeArea = EnumTypeArea.GLOBAL, string color = "#e74c3c", int? fullAddressHashCode = null, int priority = 0, string address = null)
         {
             // The name is checked against the bounds 1 and 500 before anything is built or
             // written.
@@ -124,7 +124,7 @@ namespace _torveRen.Data.Proxies.Device
         /// Every listed field is overwritten, including the controls and the colour defaults, when
         /// the caller omits them. Point is rebuilt from latitude and longitude.
         /// </summary>
-        public void Update(string pointId, string code, string name, string description, int radius, string typeId, int maxTimeIn, double latitude, double longitude, List<PointOfInterestSpeedControl> speedControl, List<PointOfInterestRpmControl> rpmControl, bool alertArea = false, EnumTypeArea typeArea = EnumTypeArea.Global, string color = "#e74c3c", int? fullAddressHashCode = null, int priority = 0, string address = null)
+        public void Update(string pointId, string code, string name, string description, int radius, string typeId, int maxTimeIn, double latitude, double longitude, List<PointOfInterestSpeedControl> speedControl, List<PointOfInterestRpmControl> rpmControl, bool alertArea = false, EnumTypeArea typeArea = EnumTypeArea.GLOBAL, string color = "#e74c3c", int? fullAddressHashCode = null, int priority = 0, string address = null)
         {
             var updateDefinitions = new List<UpdateDefinition<PointOfInterest>>
             {

@@ -34,7 +34,7 @@ namespace _torveRen.Data.Proxies.Device
                 CreationTime = DateTimeUtil.UtcNow,
                 LastRouteTime = DateTime.MinValue,
                 IsActive = true,
-                Status = EnumPointStatus.Outside.ToInt()
+                Status = EnumPointStatus.OUTSIDE.ToInt()
             };
 
             MongoAdd(item);
@@ -58,7 +58,7 @@ namespace _torveRen.Data.Proxies.Device
             entity.IsActive = shouldEnable;
             // Enabling or disabling a route always resets it to Outside with no last time, so a
             // re-enabled route starts fresh instead of carrying its previous status.
-            entity.Status = EnumPointStatus.Outside.ToInt();
+            entity.Status = EnumPointStatus.OUTSIDE.ToInt();
             entity.LastRouteTime = DateTime.MinValue;
 
             MongoSave(entity);

@@ -36,7 +36,7 @@ namespace _torveRen.Data.Proxies.Device
             // Cancel and Suspension clear each other's timestamps and StockTime, so a card only
             // keeps the time of its latest status change.
             MongoUpdate(mongoFilter.In(x => x.Iccid, simcards), mongoUpdate.Combine(
-                mongoUpdate.Set(x => x.Status, EnumSimcardStatus.CancelAdvance),
+                mongoUpdate.Set(x => x.Status, EnumSimcardStatus.CANCEL_ADVANCE),
                 mongoUpdate.Set(x => x.AskedCancelledTime, cancelledTime.Date.AddHours(12.0).ToUtc()),
                 mongoUpdate.Set(x => x.SuspensionTime, null),
                 mongoUpdate.Set(x => x.StockTime, null)));
@@ -48,7 +48,7 @@ namespace _torveRen.Data.Proxies.Device
             // list matches nothing.
             MongoUpdate(mongoFilter.And(
                 mongoFilter.In(x => x.Iccid, simcards)), mongoUpdate.Combine(
-                    mongoUpdate.Set(x => x.Status, EnumSimcardStatus.SelfSuspension),
+                    mongoUpdate.Set(x => x.Status, EnumSimcardStatus.SUSPENSION),
                     mongoUpdate.Set(x => x.SuspensionTime, suspensionTime.Date.AddHours(12.0).ToUtc()),
                     mongoUpdate.Set(x => x.AskedCancelledTime, null),
                     mongoUpdate.Set(x => x.StockTime, null)));
@@ -64,7 +64,39 @@ namespace _torveRen.Data.Proxies.Device
         public void Move(List<string> simcards)
         {
             MongoUpdate(mongoFilter.In(x => x.Iccid, simcards), mongoUpdate.Combine(
-                mongoUpdate.Set(x => x.Status, EnumSimcardStatus.HasDevice)));
+                mongoUpdate.Set(x => x.Status, EnumSimcardStatus.ACTIVE)));
+        }
+
+        public void RemoveDevices(List<string> iccids, EnumSimcardStatus? status = null)
+        {
+            // Unlinks the cards from their device; the status is only written when given.
+            var updates = new List<UpdateDefinition<Common.Domain.Simcard>>
+            {
+                mongoUpdate.Unset(x => x.DeviceId),
+                mongoUpdate.Unset(x => x.DeviceName),
+                mongoUpdate.Unset(x => x.DeviceSerialNumber)
+            };
+
+            if (status != null)
+            {
+                updates.Add(mongoUpdate.Set(x => x.Status, status.Value));
+            }
+
+            MongoUpdate(mongoFilter.In(x => x.Iccid, iccids), mongoUpdate.Combine(updates));
+        }
+
+        public void MoveToStock(List<string> iccids)
+        {
+            MongoUpdate(mongoFilter.In(x => x.Iccid, iccids), mongoUpdate.Combine(
+                mongoUpdate.Set(x => x.InStock, true),
+                mongoUpdate.Set(x => x.StockTime, DateTimeUtil.UtcNow)));
+        }
+
+        public void MoveToActive(List<string> iccids)
+        {
+            MongoUpdate(mongoFilter.In(x => x.Iccid, iccids), mongoUpdate.Combine(
+                mongoUpdate.Set(x => x.InStock, false),
+                mongoUpdate.Set(x => x.StockTime, null)));
         }
 
         public void Update(string iccid, EnumSimcardStatus status, EnumSimcardCompany company)
@@ -214,7 +246,7 @@ namespace _torveRen.Data.Proxies.Device
             return BsonSerializer.Deserialize<List<SimcardTotalData>>(MongoAggregate(mongoFilter.And(
                 mongoFilter.Exists(x => x.UserId, true),
                 mongoFilter.In("UserId", usersId.Select(ObjectId.Parse)),
-                mongoFilter.Eq(x => x.Status, EnumSimcardStatus.HasDevice))).Group(group).ToList().ToJson());
+                mongoFilter.Eq(x => x.Status, EnumSimcardStatus.ACTIVE))).Group(group).ToList().ToJson());
         }
 
         public long GetSimcardCount(EnumSimcardStatus status, EnumSimcardCompany? provider, bool? inStock, bool? hasDevice)
@@ -223,10 +255,10 @@ namespace _torveRen.Data.Proxies.Device
             // Other status values add no status filter, so the count then covers every status.
             switch (status)
             {
-                case EnumSimcardStatus.HasDevice:
-                case EnumSimcardStatus.CancelAdvance:
-                case EnumSimcardStatus.SelfSuspension:
-                case EnumSimcardStatus.New:
+                case EnumSimcardStatus.ACTIVE:
+                case EnumSimcardStatus.CANCEL_ADVANCE:
+                case EnumSimcardStatus.SUSPENSION:
+                case EnumSimcardStatus.SCREENING:
                     {
                         filters.Add(mongoFilter.Eq(x => x.Status, status));
                         // Gt against DateTime.MinValue requires an ActivationTime to be set, which
@@ -235,12 +267,12 @@ namespace _torveRen.Data.Proxies.Device
                         break;
                     }
 
-                case EnumSimcardStatus.CancelEnded:
+                case EnumSimcardStatus.CANCELLED:
                     {
                         // The CancelEnded count selects cards without ActivationTime that are not
                         // CancelAdvance, not cards whose Status equals CancelEnded.
                         filters.Add(mongoFilter.Eq(x => x.ActivationTime, null));
-                        filters.Add(mongoFilter.Ne(x => x.Status, EnumSimcardStatus.CancelAdvance));
+                        filters.Add(mongoFilter.Ne(x => x.Status, EnumSimcardStatus.CANCEL_ADVANCE));
                         break;
                     }
             }
@@ -287,7 +319,7 @@ namespace _torveRen.Data.Proxies.Device
 
             // Both of these situations restrict the query to stock cards before the in-memory
             // filtering below.
-            if (filterSimcardSituation == EnumFilterSimcardSituation.WithoutRestriction || filterSimcardSituation == EnumFilterSimcardSituation.WithRestriction)
+            if (filterSimcardSituation == EnumFilterSimcardSituation.STOCK || filterSimcardSituation == EnumFilterSimcardSituation.STOCK_DEVICE)
             {
                 filters.Add(mongoFilter.Eq(x => x.InStock, true));
             }
@@ -297,7 +329,7 @@ namespace _torveRen.Data.Proxies.Device
             // in these cases and must not be null there.
             switch (status)
             {
-                case EnumSimcardStatus.HasDevice:
+                case EnumSimcardStatus.ACTIVE:
                     {
                         filters.Add(mongoFilter.Eq(x => x.Status, status));
                         filters.Add(mongoFilter.Gte(x => x.ActivationTime, interval.Start));
@@ -305,7 +337,7 @@ namespace _torveRen.Data.Proxies.Device
                         break;
                     }
 
-                case EnumSimcardStatus.CancelAdvance:
+                case EnumSimcardStatus.CANCEL_ADVANCE:
                     {
                         filters.Add(mongoFilter.Eq(x => x.Status, status));
                         filters.Add(mongoFilter.Gte(x => x.AskedCancelledTime, interval.Start));
@@ -313,7 +345,7 @@ namespace _torveRen.Data.Proxies.Device
                         break;
                     }
 
-                case EnumSimcardStatus.SelfSuspension:
+                case EnumSimcardStatus.SUSPENSION:
                     {
                         filters.Add(mongoFilter.Eq(x => x.Status, status));
                         filters.Add(mongoFilter.Gte(x => x.SuspensionTime, interval.Start));
@@ -321,16 +353,16 @@ namespace _torveRen.Data.Proxies.Device
                         break;
                     }
 
-                case EnumSimcardStatus.New:
+                case EnumSimcardStatus.SCREENING:
                     {
                         filters.Add(mongoFilter.Eq(x => x.Status, status));
                         break;
                     }
 
-                case EnumSimcardStatus.CancelEnded:
+                case EnumSimcardStatus.CANCELLED:
                     {
                         filters.Add(mongoFilter.Eq(x => x.ActivationTime, null));
-                        filters.Add(mongoFilter.Ne(x => x.Status, EnumSimcardStatus.CancelAdvance));
+                        filters.Add(mongoFilter.Ne(x => x.Status, EnumSimcardStatus.CANCEL_ADVANCE));
                         break;
                     }
             }
@@ -347,29 +379,29 @@ namespace _torveRen.Data.Proxies.Device
             // Situation filtering runs in memory after the query and is skipped for CancelEnded,
             // New and CancelAdvance, where the situation only acts through the InStock filter
             // above.
-            if (filterSimcardSituation != null && status != EnumSimcardStatus.CancelEnded && status != EnumSimcardStatus.New && status != EnumSimcardStatus.CancelAdvance)
+            if (filterSimcardSituation != null && status != EnumSimcardStatus.CANCELLED && status != EnumSimcardStatus.SCREENING && status != EnumSimcardStatus.CANCEL_ADVANCE)
             {
                 switch (filterSimcardSituation)
                 {
-                    case EnumFilterSimcardSituation.WithoutRestriction:
+                    case EnumFilterSimcardSituation.STOCK:
                         {
                             // Keeps only cards whose DeviceId is not a valid ObjectId.
                             simcards.RemoveAll(x => Validate.IsValidObjectId(x.DeviceId));
                             break;
                         }
-                    case EnumFilterSimcardSituation.WithRestriction:
+                    case EnumFilterSimcardSituation.STOCK_DEVICE:
                         {
                             simcards.RemoveAll(x => !Validate.IsValidObjectId(x.DeviceId));
                             break;
                         }
-                    case EnumFilterSimcardSituation.WithRestrictionControl:
+                    case EnumFilterSimcardSituation.NORMAL:
                         {
-                            // Keeps only cards where HasRestriction is false; NotSent keeps the
+                            // Keeps only cards where HasRestriction is false; RESTRICTION keeps the
                             // opposite.
                             simcards.RemoveAll(x => x.HasRestriction);
                             break;
                         }
-                    case EnumFilterSimcardSituation.NotSent:
+                    case EnumFilterSimcardSituation.RESTRICTION:
                         {
                             simcards.RemoveAll(x => !x.HasRestriction);
                             break;
@@ -382,9 +414,9 @@ namespace _torveRen.Data.Proxies.Device
             // from Id is used instead.
             switch (status)
             {
-                case EnumSimcardStatus.CancelAdvance:
+                case EnumSimcardStatus.CANCEL_ADVANCE:
                     return simcards.OrderByDescending(x => x.StatusColor).ThenBy(x => x.AskedCancelledTime).ToList();
-                case EnumSimcardStatus.CancelEnded:
+                case EnumSimcardStatus.CANCELLED:
                     return simcards.OrderByDescending(x => x.StatusColor).ThenBy(x => x.Id.CreationTime).ToList();
                 default:
                     return simcards.OrderByDescending(x => x.StatusColor).ThenBy(x => x.ActivationTime).ToList();

@@ -133,11 +133,11 @@ public class StockProxy : MongoBaseNew<Stock>, IStock
             CompanyId = ObjectId.Parse(companyId),
             Status = status,
             State = state,
-            ProductId = productId.IsNullOrEmpty() ? null : ObjectId.Parse(productId),
+            ProductId = string.IsNullOrEmpty(productId) ? null : ObjectId.Parse(productId),
             ProductName = productName,
             ProductCode = productCode,
             ProductType = productType,
-            ProviderId = providerId.IsNullOrEmpty() ? null : ObjectId.Parse(providerId),
+            ProviderId = string.IsNullOrEmpty(providerId) ? null : ObjectId.Parse(providerId),
             ProviderName = providerName,
             InvoiceNumber = invoiceNumber,
             PurchaseDateTime = purchaseDate,
@@ -201,8 +201,8 @@ public class StockProxy : MongoBaseNew<Stock>, IStock
     {
         var update = new List<UpdateDefinition<Stock>>
         {
-            mongoUpdate.Set(x => x.Status, EnumStockStatus.Returned),
-            mongoUpdate.Set(x => x.State, EnumStockState.Deleted),
+            mongoUpdate.Set(x => x.Status, EnumStockStatus.RETURNED),
+            mongoUpdate.Set(x => x.State, EnumStockState.RETURNED),
             mongoUpdate.Set(x => x.ReturnDateTime, returnDateTime),
             mongoUpdate.AddToSet(x => x.History, new StockHistory
             {
@@ -220,7 +220,7 @@ public class StockProxy : MongoBaseNew<Stock>, IStock
     {
         var update = new List<UpdateDefinition<Stock>>
         {
-            mongoUpdate.Set(x => x.Status, EnumStockStatus.Discarded),
+            mongoUpdate.Set(x => x.Status, EnumStockStatus.DISCARDED),
             mongoUpdate.Set(x => x.DiscardReason, discardReason),
             mongoUpdate.Set(x => x.DiscardDateTime, discardDateTime),
             mongoUpdate.AddToSet(x => x.History, new StockHistory
@@ -240,8 +240,8 @@ public class StockProxy : MongoBaseNew<Stock>, IStock
     {
         var update = new List<UpdateDefinition<Stock>>
         {
-            mongoUpdate.Set(x => x.Status, EnumStockStatus.InStock),
-            mongoUpdate.Set(x => x.State, EnumStockState.Deleted),
+            mongoUpdate.Set(x => x.Status, EnumStockStatus.AVAILABLE),
+            mongoUpdate.Set(x => x.State, EnumStockState.RETURNED),
             mongoUpdate.Set(x => x.UninstallerId, ObjectId.Parse(uninstallerId)),
             mongoUpdate.Set(x => x.UninstallerName, uninstallerName),
             mongoUpdate.Set(x => x.UninstallDateTime, uninstallDateTime),
@@ -297,11 +297,11 @@ public class StockProxy : MongoBaseNew<Stock>, IStock
         var currentStock = Get( id);
         currentStock.Status = status;
         currentStock.State = state;
-        currentStock.ProductId = productId.IsNullOrEmpty() ? null : ObjectId.Parse(productId);
+        currentStock.ProductId = string.IsNullOrEmpty(productId) ? null : ObjectId.Parse(productId);
         currentStock.ProductName = productName;
         currentStock.ProductCode = productCode;
         currentStock.ProductType = productType;
-        currentStock.ProviderId = providerId.IsNullOrEmpty() ? null : ObjectId.Parse(providerId);
+        currentStock.ProviderId = string.IsNullOrEmpty(providerId) ? null : ObjectId.Parse(providerId);
         currentStock.ProviderName = providerName;
         currentStock.InvoiceNumber = invoiceNumber;
         currentStock.PurchaseDateTime = purchaseDate;

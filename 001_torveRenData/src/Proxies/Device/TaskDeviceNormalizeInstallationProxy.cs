@@ -1,4 +1,5 @@
 using _torveRen.Common.Domain;
+using _torveRen.Common.Enumerator;
 using _torveRen.Data.Framework.Context;
 using _torveRen.Data.Interfaces.Device;
 using MongoDB.Driver;
@@ -13,6 +14,12 @@ namespace _torveRen.Data.Proxies.Device
             // options apply.
             base.MongoInsert(task, (InsertOneOptions)null);
         }
+        public List<TaskDeviceNormalizeInstallation> GetAllToNormalize()
+        {
+            // Tasks still in their first status have not been taken up yet.
+            return MongoList(mongoFilter.Eq(x => x.Status, EnumDeviceNormalizeInstallation.REGISTERED));
+        }
+
         /// <summary>
         /// The five flags are passed through unchanged to MongoBaseNew.
         /// </summary>

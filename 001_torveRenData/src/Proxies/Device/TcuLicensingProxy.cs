@@ -146,7 +146,7 @@ namespace _torveRen.Data.Proxies.Device
                 Creator = ObjectId.Parse(CreatorUserId),
                 Ownership = ObjectId.Parse(OwnerCompanyId),
                 Duration = Duration,
-                Status = EnumTcuLicensingStatus.Available,
+                Status = EnumTcuLicensingStatus.ISSUED,
                 IsRenovation = isRenovation,
                 IsPoc = isPoc
             };
@@ -179,7 +179,7 @@ namespace _torveRen.Data.Proxies.Device
                 Creator = ObjectId.Parse(CreatorUserId),
                 Ownership = ObjectId.Parse(OwnerCompanyId),
                 Duration = Duration,
-                Status = EnumTcuLicensingStatus.Queued,
+                Status = EnumTcuLicensingStatus.QUEUED,
                 IsRenovation = true,
                 IsPoc = isPoc
             };
@@ -243,14 +243,14 @@ namespace _torveRen.Data.Proxies.Device
         {
             var currentQueuedLicenseFilter = this.mongoFilter.And(
                 this.mongoFilter.Eq(x => x.Imei, long.Parse(device.SerialNumber)),
-                this.mongoFilter.Eq(x => x.Status, EnumTcuLicensingStatus.Active));
+                this.mongoFilter.Eq(x => x.Status, EnumTcuLicensingStatus.ACTIVE));
 
             var currentQueuedLicense = this.MongoFirstOrDefault(currentQueuedLicenseFilter);
 
             if (currentQueuedLicense == null) return false;
 
             var revoceQueuedLicenseUpdate = this.mongoUpdate.Combine(
-                this.mongoUpdate.Set(x => x.Status, EnumTcuLicensingStatus.Blocked),
+                this.mongoUpdate.Set(x => x.Status, EnumTcuLicensingStatus.EXPIRED),
                 this.mongoUpdate.Set(x => x.ExpirationDateTime, DateTimeUtil.UtcNow));
 
             // Uses the Imei/Active filter rather than the id, so every Active license on that IMEI
@@ -270,11 +270,11 @@ namespace _torveRen.Data.Proxies.Device
 
             var keyFilter = this.mongoFilter.And(
                 this.mongoFilter.Eq(x => x.KeyNumber, KeyNumber),
-                this.mongoFilter.Eq(x => x.Status, EnumTcuLicensingStatus.Available));
+                this.mongoFilter.Eq(x => x.Status, EnumTcuLicensingStatus.ISSUED));
 
             var tcuFilter = this.mongoFilter.And(
                 this.mongoFilter.Eq(x => x.DeviceId, device.ID),
-                this.mongoFilter.Eq(x => x.Status, EnumTcuLicensingStatus.Active));
+                this.mongoFilter.Eq(x => x.Status, EnumTcuLicensingStatus.ACTIVE));
 
             var tcuLicense = this.MongoFirstOrDefault(keyFilter);
             var activeLicense = this.MongoFirstOrDefault(tcuFilter);
@@ -305,7 +305,7 @@ namespace _torveRen.Data.Proxies.Device
             }
 
             var update = this.mongoUpdate.Combine(
-                this.mongoUpdate.Set(x => x.Status, EnumTcuLicensingStatus.Active),
+                this.mongoUpdate.Set(x => x.Status, EnumTcuLicensingStatus.ACTIVE),
                 this.mongoUpdate.Set(x => x.ActivationDateTime, date),
                 this.mongoUpdate.Set(x => x.ActivationExecutor, ObjectId.Parse(ActivationExecuterUserId)),
                 this.mongoUpdate.Set(x => x.DeviceId, device.ID),
@@ -324,6 +324,42 @@ namespace _torveRen.Data.Proxies.Device
             this.UpdateDeviceActiveLicenseStatus(device.ID, true);
 
             return true;
+        }
+
+        /// <summary>
+        /// Unknown or already revoked keys return false without writing. Revoking the Active
+        /// license also clears the device's active-license flag.
+        /// </summary>
+        public bool Revoke(string KeyNumber, string RevokingExecutor, string RevokeReason)
+        {
+            var keyFilter = this.mongoFilter.Eq(x => x.KeyNumber, KeyNumber);
+
+            var license = this.MongoFirstOrDefault(keyFilter);
+
+            if (license == null || license.Status == EnumTcuLicensingStatus.REVOKED) return false;
+
+            this.MongoUpdate(keyFilter, this.mongoUpdate.Combine(
+                this.mongoUpdate.Set(x => x.Status, EnumTcuLicensingStatus.REVOKED),
+                this.mongoUpdate.Set(x => x.RevokingDateTime, DateTimeUtil.UtcNow),
+                this.mongoUpdate.Set(x => x.RevokingExecutor, ObjectId.Parse(RevokingExecutor)),
+                this.mongoUpdate.Set(x => x.RevokeReason, RevokeReason)));
+
+            if (license.Status == EnumTcuLicensingStatus.ACTIVE)
+                this.UpdateDeviceActiveLicenseStatus(license.DeviceId, false);
+
+            return true;
+        }
+
+        /// <summary>
+        /// Revokes the TCU's Active license as returned to stock; false when it has none.
+        /// </summary>
+        public bool ReturnLicense(string Imei)
+        {
+            var license = this.GetActiveByTcu(Imei);
+
+            if (license == null) return false;
+
+            return this.RevokeReturnedToStock(license);
         }
 
         public Common.Domain.TcuLicensing Get(string LicenseId)
@@ -351,7 +387,7 @@ namespace _torveRen.Data.Proxies.Device
         {
             var filter = this.mongoFilter.And(
                     this.mongoFilter.Eq(x => x.DeviceId, ObjectId.Parse(DeviceId)),
-                    this.mongoFilter.Eq(x => x.Status, EnumTcuLicensingStatus.Active));
+                    this.mongoFilter.Eq(x => x.Status, EnumTcuLicensingStatus.ACTIVE));
             var result = this.MongoFirstOrDefault(filter);
             return result;
         }
@@ -367,7 +403,7 @@ namespace _torveRen.Data.Proxies.Device
         {
             var filter = this.mongoFilter.And(
                     this.mongoFilter.Eq(x => x.Imei, long.Parse(Imei)),
-                    this.mongoFilter.Eq(x => x.Status, EnumTcuLicensingStatus.Active));
+                    this.mongoFilter.Eq(x => x.Status, EnumTcuLicensingStatus.ACTIVE));
             var result = this.MongoFirstOrDefault(filter);
             return result;
         }
@@ -383,7 +419,7 @@ namespace _torveRen.Data.Proxies.Device
         {
             var filter = this.mongoFilter.And(
                     this.mongoFilter.Eq(x => x.Iccid, Iccid),
-                    this.mongoFilter.Eq(x => x.Status, EnumTcuLicensingStatus.Active));
+                    this.mongoFilter.Eq(x => x.Status, EnumTcuLicensingStatus.ACTIVE));
             var result = this.MongoFirstOrDefault(filter);
             return result;
         }
@@ -424,7 +460,7 @@ namespace _torveRen.Data.Proxies.Device
         public List<Common.Domain.TcuLicensing> GetAllFromOwnerByStatus(string Ownership, EnumTcuLicensingStatus Status)
         {
             var filters = new List<FilterDefinition<Common.Domain.TcuLicensing>>();
-            if (Status != EnumTcuLicensingStatus.All) filters.Add(this.mongoFilter.Eq(x => x.Status, Status));
+            if (Status != EnumTcuLicensingStatus.ALL) filters.Add(this.mongoFilter.Eq(x => x.Status, Status));
             filters.Add(this.mongoFilter.Eq(x => x.Ownership, ObjectId.Parse(Ownership)));
             var filter = this.mongoFilter.And(filters);
             var result = this.MongoList(filter);
@@ -459,7 +495,7 @@ namespace _torveRen.Data.Proxies.Device
         public void FindAndUpdateExpiredLicenses()
         {
             var filter = this.mongoFilter.And(
-                this.mongoFilter.Eq(x => x.Status, EnumTcuLicensingStatus.Active),
+                this.mongoFilter.Eq(x => x.Status, EnumTcuLicensingStatus.ACTIVE),
                 this.mongoFilter.Lt(x => x.ExpirationDateTime, DateTimeUtil.UtcNow));
 
             var expiredLicenses = this.MongoList(filter);
@@ -482,7 +518,7 @@ namespace _torveRen.Data.Proxies.Device
                             this.tcuManagementProxy.ReturnTcuToNorvelixStock(expiredLicense.Imei.ToString());
                         };
 
-                        this.MongoUpdate(expiredLicenseFilter, this.mongoUpdate.Set(x => x.Status, EnumTcuLicensingStatus.Blocked));
+                        this.MongoUpdate(expiredLicenseFilter, this.mongoUpdate.Set(x => x.Status, EnumTcuLicensingStatus.EXPIRED));
                         this.tcuManagementProxy.BlockTcu(associatedTcu.Imei.ToString());
                     }
                 };
@@ -501,7 +537,7 @@ namespace _torveRen.Data.Proxies.Device
         /// </summary>
         public EnumLicenseEvaluationResult EvaluateAndProcessActiveLicense(Common.Domain.TcuLicensing license)
         {
-            if (license.Status != EnumTcuLicensingStatus.Active) return EnumLicenseEvaluationResult.NotActive;
+            if (license.Status != EnumTcuLicensingStatus.ACTIVE) return EnumLicenseEvaluationResult.UNPROCESSED;
 
             var statusUpdateFilter = this.mongoFilter.Eq(x => x.Id, license.Id);
 
@@ -509,7 +545,7 @@ namespace _torveRen.Data.Proxies.Device
 
             var queuedLicenseFilter = this.mongoFilter.And(
                 this.mongoFilter.Eq(x => x.DeviceId, deviceId),
-                this.mongoFilter.Eq(x => x.Status, EnumTcuLicensingStatus.Queued)
+                this.mongoFilter.Eq(x => x.Status, EnumTcuLicensingStatus.QUEUED)
                 );
 
             // Reads the first Queued license for the device; if several are queued, only that one
@@ -518,9 +554,9 @@ namespace _torveRen.Data.Proxies.Device
 
             if (license.ExpirationDateTime >= DateTimeUtil.UtcNow)
             {
-                if (queuedLicense != null) return EnumLicenseEvaluationResult.ValidWithQueuedLicense;
+                if (queuedLicense != null) return EnumLicenseEvaluationResult.ACTIVE_WITH_SCHEDULED_REPLACEMENT;
 
-                return EnumLicenseEvaluationResult.Valid;
+                return EnumLicenseEvaluationResult.ACTIVE;
             }
 
             var tcu = this.tcuManagementProxy.GetByKey(license.KeyNumber);
@@ -529,17 +565,17 @@ namespace _torveRen.Data.Proxies.Device
             if (tcu == null)
             {
                 this.Revoke(license.KeyNumber, AutomaticRevokingExecutor, MissingTcuRevokeReason);
-                return EnumLicenseEvaluationResult.Revoked;
+                return EnumLicenseEvaluationResult.REVOKED;
             }
 
             if (queuedLicense != null)
             {
                 // The old license is blocked before the queued one becomes Active, so the device
                 // is never left with two Active licenses. The TCU is then rebound to the new key.
-                this.MongoUpdate(statusUpdateFilter, this.mongoUpdate.Set(x => x.Status, EnumTcuLicensingStatus.Blocked));
+                this.MongoUpdate(statusUpdateFilter, this.mongoUpdate.Set(x => x.Status, EnumTcuLicensingStatus.EXPIRED));
                 this.UpdateQueuedLicense(queuedLicense);
                 this.tcuManagementProxy.BindTcuToLicenseKey(tcu.Imei.ToString(), queuedLicense.KeyNumber, queuedLicense.IsRenovation);
-                return EnumLicenseEvaluationResult.QueuedLicenseActivation;
+                return EnumLicenseEvaluationResult.EXPIRED_AND_REPLACED;
             }
 
             else
@@ -549,9 +585,9 @@ namespace _torveRen.Data.Proxies.Device
                     this.tcuManagementProxy.ReturnTcuToNorvelixStock(license.Imei.ToString());
                 };
 
-                this.MongoUpdate(statusUpdateFilter, this.mongoUpdate.Set(x => x.Status, EnumTcuLicensingStatus.Blocked));
+                this.MongoUpdate(statusUpdateFilter, this.mongoUpdate.Set(x => x.Status, EnumTcuLicensingStatus.EXPIRED));
                 this.tcuManagementProxy.BlockTcu(tcu.Imei.ToString());
-                return EnumLicenseEvaluationResult.Blocked;
+                return EnumLicenseEvaluationResult.EXPIRED;
             }
         }
 
@@ -566,7 +602,7 @@ namespace _torveRen.Data.Proxies.Device
             var queuedLicenseFilter = mongoFilter.Eq(x => x.Id, queuedLicense.Id);
 
             var queuedLicenseUpdate = this.mongoUpdate.Combine(
-                this.mongoUpdate.Set(x => x.Status, EnumTcuLicensingStatus.Active),
+                this.mongoUpdate.Set(x => x.Status, EnumTcuLicensingStatus.ACTIVE),
                 this.mongoUpdate.Set(x => x.ActivationDateTime, date),
                 this.mongoUpdate.Set(x => x.ActivationExecutor, queuedLicense.Creator),
                 this.mongoUpdate.Set(x => x.ExpirationDateTime, date.AddMonths(queuedLicense.Duration))
@@ -600,7 +636,7 @@ namespace _torveRen.Data.Proxies.Device
         public List<Common.Domain.TcuLicensing> GetAllExpiredBetween(Interval interval)
         {
             var filter = this.mongoFilter.And(
-                    this.mongoFilter.Eq(x => x.Status, EnumTcuLicensingStatus.Blocked),
+                    this.mongoFilter.Eq(x => x.Status, EnumTcuLicensingStatus.EXPIRED),
                     this.mongoFilter.Gte(x => x.ExpirationDateTime, interval.Start),
                     this.mongoFilter.Lte(x => x.ExpirationDateTime, interval.End));
             var result = MongoList(filter);
@@ -702,7 +738,7 @@ namespace _torveRen.Data.Proxies.Device
             if (license == null) return false;
 
             var update = this.mongoUpdate.Combine(
-                this.mongoUpdate.Set(x => x.Status, EnumTcuLicensingStatus.Available),
+                this.mongoUpdate.Set(x => x.Status, EnumTcuLicensingStatus.ISSUED),
                 this.mongoUpdate.Unset(x => x.DeviceId),
                 this.mongoUpdate.Unset(x => x.ActivationDateTime),
                 this.mongoUpdate.Unset(x => x.ActivationExecutor),

@@ -30,7 +30,7 @@ namespace _torveRen.Data.Proxies.Device
                 BrandName = brandName,
                 Model = model,
                 Number = number,
-                Status = EnumTyreStatus.Unspecified,
+                Status = EnumTyreStatus.STOCK,
                 Type = type,
                 ReclainTimes = numberOfReclain,
                 Marking = marking,
@@ -74,15 +74,15 @@ namespace _torveRen.Data.Proxies.Device
             {
                 updateList.Add(mongoUpdate.Set(x => x.DeviceId, null));
                 updateList.Add(mongoUpdate.Set(x => x.DeviceName, null));
-                updateList.Add(mongoUpdate.Set(x => x.Position, EnumTyrePosition.Undefined));
-                updateList.Add(mongoUpdate.Set(x => x.Axle, EnumTyreAxle.Unspecified));
+                updateList.Add(mongoUpdate.Set(x => x.Position, EnumTyrePosition.NONE));
+                updateList.Add(mongoUpdate.Set(x => x.Axle, EnumTyreAxle.NONE));
                 updateList.Add(mongoUpdate.Set(x => x.StartKm, null));
                 updateList.Add(mongoUpdate.Set(x => x.EndKm, null));
                 updateList.Add(mongoUpdate.Set(x => x.StartGroove, null));
                 updateList.Add(mongoUpdate.Set(x => x.EndGroove, null));
                 updateList.Add(mongoUpdate.Set(x => x.StartDate, null));
                 updateList.Add(mongoUpdate.Set(x => x.EndDate, null));
-                updateList.Add(mongoUpdate.Set(x => x.Status, EnumTyreStatus.Unspecified));
+                updateList.Add(mongoUpdate.Set(x => x.Status, EnumTyreStatus.STOCK));
 
                 // The history entry records the cycle being closed, so it takes the passed device,
                 // position, km, groove and date values rather than those stored on the tyre.
@@ -127,8 +127,8 @@ namespace _torveRen.Data.Proxies.Device
                 // Status follows the device: a mounted tyre becomes Ok and an unmounted one
                 // Unspecified, whatever its previous status was.
                 updateList.Add(mongoUpdate.Set(x => x.Status, string.IsNullOrEmpty(deviceId) ?
-                                                                            EnumTyreStatus.Unspecified :
-                                                                            EnumTyreStatus.Ok));
+                                                                            EnumTyreStatus.STOCK :
+                                                                            EnumTyreStatus.IN_USE));
             }
 
             MongoUpdate(mongoFilter.Eq(x => x.Id, ObjectId.Parse(tyreId)),
@@ -173,7 +173,7 @@ namespace _torveRen.Data.Proxies.Device
         {
             var updateList = new List<UpdateDefinition<Tyre>>
             {
-                mongoUpdate.Set(x => x.Status, EnumTyreStatus.Discarded),
+                mongoUpdate.Set(x => x.Status, EnumTyreStatus.GARBAGE),
                 mongoUpdate.Set(x => x.DiscardResonId, ObjectId.Parse(discardReasonId)),
                 mongoUpdate.Set(x => x.DiscardReasonName, discardReasonName)
             };

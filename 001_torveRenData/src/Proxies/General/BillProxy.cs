@@ -50,7 +50,7 @@ namespace _torveRen.Data.Proxies.General
             bool doIncludeProtestInformation,
             int numerOfDaysToProtest,
             string walletCode,
-            EnumBillStatus billStatus = EnumBillStatus.Awaiting)
+            EnumBillStatus billStatus = EnumBillStatus.PENDING)
         {
             // An empty or null branchId is stored as ObjectId.Empty, never as null. IsRegistered
             // is true only for bank payment, and the emission and test flags store the opposite of
@@ -78,7 +78,7 @@ namespace _torveRen.Data.Proxies.General
                 NumberOfInstallments = numberOfInstallments,
                 Type = type,
                 PaymentType = paymentType,
-                IsRegistered = paymentType == EnumBillPaymentType.Bank,
+                IsRegistered = paymentType == EnumBillPaymentType.BILLET,
                 MaxDaysToPay = maxDaysToPay,
                 Bank = bank.ToInt(),
                 BankEmission = !isBulkEmission,
@@ -147,7 +147,7 @@ namespace _torveRen.Data.Proxies.General
             bill.UpdaterId = ObjectId.Parse(updaterId);
             bill.Bank = bank.ToInt();
             bill.Code = code;
-            bill.Status = EnumBillStatus.Awaiting;
+            bill.Status = EnumBillStatus.PENDING;
 
             MongoSave(bill);
             
@@ -221,14 +221,14 @@ namespace _torveRen.Data.Proxies.General
 
             // The already-registered flag is set once, the first time a bank-payment bill moves to
             // Open, and this method never clears it later.
-            if(bill.PaymentType == EnumBillPaymentType.Bank && !bill.IsBilletAlreadyRegistered && status == EnumBillStatus.Open)
+            if(bill.PaymentType == EnumBillPaymentType.BILLET && !bill.IsBilletAlreadyRegistered && status == EnumBillStatus.PENDING)
             {
                 bill.IsBilletAlreadyRegistered = true;
             }
 
             // Only a move to Cancelled stamps CancellationTime. Leaving Cancelled does not clear
             // it.
-            if(status == EnumBillStatus.Cancelled)
+            if(status == EnumBillStatus.CANCELLED)
             {
                 bill.CancellationTime = DateTimeUtil.UtcNow;
             }
@@ -248,7 +248,7 @@ namespace _torveRen.Data.Proxies.General
 
             bill.History.Add(Common.Utilities.Convert.Cast<BillHistory>(bill));
             bill.UpdaterId = ObjectId.Parse(updaterId);
-            bill.Status = EnumBillStatus.Paid;
+            bill.Status = EnumBillStatus.ACCEPTED;
             bill.PaidTime = time;
             // When no paid amount is given, the bill's NetValue is recorded as paid.
             bill.PaidValue = paidValue ?? bill.NetValue;
@@ -423,7 +423,7 @@ namespace _torveRen.Data.Proxies.General
         {
             var list = this.MongoSelect(x => 
                         x.ID_User == ObjectId.Parse(userId) && 
-                        x.Status != EnumBillStatus.Cancelled && 
+                        x.Status != EnumBillStatus.CANCELLED && 
                         x.DueTime == date && x.Plans.Contains(ObjectId.Parse(planId)));
 
             return list.Any();
@@ -438,7 +438,7 @@ namespace _torveRen.Data.Proxies.General
             return this.MongoSingle(
                 Query.And(
                     Query.EQ(PropertyName((Bill x) => x.ID_User), ObjectId.Parse(userId)),
-                    Query.EQ(PropertyName((Bill x) => x.Status), EnumBillStatus.Open.ToInt())
+                    Query.EQ(PropertyName((Bill x) => x.Status), EnumBillStatus.PENDING.ToInt())
                     ),
                 SortBy.Ascending(PropertyName((Bill x) => x.DueTime)),
                 true
@@ -455,10 +455,10 @@ namespace _torveRen.Data.Proxies.General
                 Query.And(
                     Query.EQ(PropertyName((Bill x) => x.ID_User), ObjectId.Parse(userId)),
                     Query.Or(
-                        Query.EQ(PropertyName((Bill x) => x.Status), EnumBillStatus.Open.ToInt()),
-                        Query.EQ(PropertyName((Bill x) => x.Status), EnumBillStatus.Paid.ToInt())
+                        Query.EQ(PropertyName((Bill x) => x.Status), EnumBillStatus.PENDING.ToInt()),
+                        Query.EQ(PropertyName((Bill x) => x.Status), EnumBillStatus.ACCEPTED.ToInt())
                         ),
-                    Query.EQ(PropertyName((Bill x) => x.Type), EnumBillType.TrackingService.ToInt())
+                    Query.EQ(PropertyName((Bill x) => x.Type), EnumBillType.TRACKING_SERVICE.ToInt())
                     ),
                 SortBy.Descending(PropertyName((Bill x) => x.DueTime)),
                 true
@@ -486,7 +486,7 @@ namespace _torveRen.Data.Proxies.General
         public List<Bill> GetAllExpired()
         {
             var exp = Query.And(
-                    Query.EQ(PropertyName((Bill x) => x.Status), EnumBillStatus.Open.ToInt()),
+                    Query.EQ(PropertyName((Bill x) => x.Status), EnumBillStatus.PENDING.ToInt()),
                     Query.Or(
                         Query.LT(PropertyName((Bill x) => x.DueTime), DateTimeUtil.UtcNow.AddDays(-20))
                         ),
@@ -518,7 +518,7 @@ namespace _torveRen.Data.Proxies.General
                 ).ToList();
         }
 
-        public List<Bill> GetAll(string userId, EnumBillStatus status = EnumBillStatus.Open)
+        public List<Bill> GetAll(string userId, EnumBillStatus status = EnumBillStatus.PENDING)
         {
             return this.MongoSelect(x => 
                         x.ID_User == ObjectId.Parse(userId) && 
@@ -529,7 +529,7 @@ namespace _torveRen.Data.Proxies.General
         /// <summary>
         /// The final false argument to MongoSelect is passed here and in GetAllAwaitingToBeSent.
         /// </summary>
-        public List<Bill> GetAll(string userId, Paging paging, Sorting<Bill> sorting, EnumBillStatus status = EnumBillStatus.Open)
+        public List<Bill> GetAll(string userId, Paging paging, Sorting<Bill> sorting, EnumBillStatus status = EnumBillStatus.PENDING)
         {
             return this.MongoSelect(x => 
                         x.ID_User == ObjectId.Parse(userId) &&
@@ -540,7 +540,7 @@ namespace _torveRen.Data.Proxies.General
                         ).ToList();
         }
 
-        public List<Bill> GetAll(Interval interval, EnumBillStatus status = EnumBillStatus.Open, bool? onlyWithInvoice = null)
+        public List<Bill> GetAll(Interval interval, EnumBillStatus status = EnumBillStatus.PENDING, bool? onlyWithInvoice = null)
         {
             var expressions = new List<IMongoQuery>
             {
@@ -587,7 +587,7 @@ namespace _torveRen.Data.Proxies.General
         public List<Bill> GetAllAwaitingToBeSent(Interval interval)
         {
             return this.MongoSelect(x =>
-                x.Status == EnumBillStatus.Open &&
+                x.Status == EnumBillStatus.PENDING &&
                 x.DueTime >= interval.Start && x.DueTime <= interval.End &&
                 x.DoNotSend == false &&
                 x.NumberSentEmails == 0,
@@ -606,7 +606,7 @@ namespace _torveRen.Data.Proxies.General
             return this.MongoSelect(
                 Query.And(
                     Query.In(PropertyName((Bill x) => x.ID_User), usersId.Select(x => BsonValue.Create(ObjectId.Parse(x)))),
-                    Query.EQ(PropertyName((Bill x) => x.Status), EnumBillStatus.Paid.ToInt()),
+                    Query.EQ(PropertyName((Bill x) => x.Status), EnumBillStatus.ACCEPTED.ToInt()),
                     Query.GTE(PropertyName((Bill x) => x.PaidTime), interval.Start),
                     Query.LTE(PropertyName((Bill x) => x.PaidTime), interval.End)
                     ),
@@ -619,7 +619,7 @@ namespace _torveRen.Data.Proxies.General
             return this.MongoSelect(
                 Query.And(
                     Query.EQ(PropertyName((Bill x) => x.ID_User), ObjectId.Parse(userId)),
-                    Query.EQ(PropertyName((Bill x) => x.Status), EnumBillStatus.Paid.ToInt()),
+                    Query.EQ(PropertyName((Bill x) => x.Status), EnumBillStatus.ACCEPTED.ToInt()),
                     Query.GTE(PropertyName((Bill x) => x.PaidTime), interval.Start),
                     Query.LTE(PropertyName((Bill x) => x.PaidTime), interval.End)
                     ),
@@ -631,7 +631,7 @@ namespace _torveRen.Data.Proxies.General
         {
             return this.MongoSelect(
                 Query.And(
-                    Query.EQ(PropertyName((Bill x) => x.Status), EnumBillStatus.Paid.ToInt()),
+                    Query.EQ(PropertyName((Bill x) => x.Status), EnumBillStatus.ACCEPTED.ToInt()),
                     Query.GTE(PropertyName((Bill x) => x.PaidTime), interval.Start),
                     Query.LTE(PropertyName((Bill x) => x.PaidTime), interval.End)
                     ),
@@ -654,8 +654,8 @@ namespace _torveRen.Data.Proxies.General
         {
             return this.MongoSelect(
                 Query.Or(
-                    Query.EQ(PropertyName((Bill x) => x.Status), EnumBillStatus.RegistryError.ToInt()),
-                    Query.EQ(PropertyName((Bill x) => x.Status), EnumBillStatus.RegistryPending.ToInt())
+                    Query.EQ(PropertyName((Bill x) => x.Status), EnumBillStatus.AWAITING_BULK_RETURN.ToInt()),
+                    Query.EQ(PropertyName((Bill x) => x.Status), EnumBillStatus.AWAITING_BULK_SENDING.ToInt())
                     ), 
                 SortBy.Ascending(PropertyName((Bill x) => x.DueTime))
                 ).ToList();
@@ -678,7 +678,7 @@ namespace _torveRen.Data.Proxies.General
         /// </summary>
         public List<Bill> GetAllToBePaidExcludingSubscription()
         {
-            return this.MongoSelect(x => x.Status == EnumBillStatus.Open && !x.Plans.Any()).ToList();
+            return this.MongoSelect(x => x.Status == EnumBillStatus.PENDING && !x.Plans.Any()).ToList();
         }
 
         /// <summary>
@@ -731,7 +731,7 @@ namespace _torveRen.Data.Proxies.General
                         Content = x.Description,
                         CreationTime = x.CreationTime,
                         CreationTime2 = x.DueTime,
-                        SearchType = EnumSearchType.Bill
+                        SearchType = EnumSearchType.BILL
                     }
                 ).ToList();
         }
@@ -782,9 +782,9 @@ namespace _torveRen.Data.Proxies.General
                 new BsonJavaScript(map.ToString()),
                 new BsonJavaScript(reduce.ToString()),
                 Query.And(
-                        Query.EQ(PropertyName((Bill x) => x.Status), EnumBillStatus.Open.ToInt()),
+                        Query.EQ(PropertyName((Bill x) => x.Status), EnumBillStatus.PENDING.ToInt()),
                         Query.GTE(PropertyName((Bill x) => x.DueTime), start),
-                        Query.NE(PropertyName((Bill x) => x.Type), EnumBillType.TrackingService.ToInt())
+                        Query.NE(PropertyName((Bill x) => x.Type), EnumBillType.TRACKING_SERVICE.ToInt())
                      )
                      ).GetResultsAs<IncomeData>()
                       .OrderByDescending(x => x.Values.Count)
@@ -829,9 +829,9 @@ namespace _torveRen.Data.Proxies.General
                 new BsonJavaScript(map.ToString()),
                 new BsonJavaScript(reduce.ToString()),
                 Query.And(
-                        Query.EQ(PropertyName((Bill x) => x.Status), EnumBillStatus.Open.ToInt()),
+                        Query.EQ(PropertyName((Bill x) => x.Status), EnumBillStatus.PENDING.ToInt()),
                         Query.GTE(PropertyName((Bill x) => x.DueTime), start),
-                        Query.EQ(PropertyName((Bill x) => x.Type), EnumBillType.TrackingService.ToInt())
+                        Query.EQ(PropertyName((Bill x) => x.Type), EnumBillType.TRACKING_SERVICE.ToInt())
                      )
                      ).GetResultsAs<IncomeData>()
                       .OrderByDescending(x => x.Values.Count)
@@ -877,7 +877,7 @@ namespace _torveRen.Data.Proxies.General
                 new BsonJavaScript(map.ToString()),
                 new BsonJavaScript(reduce.ToString()),
                 Query.And(
-                        Query.EQ(PropertyName((Bill x) => x.Status), EnumBillStatus.Open.ToInt()),
+                        Query.EQ(PropertyName((Bill x) => x.Status), EnumBillStatus.PENDING.ToInt()),
                         Query.GTE(PropertyName((Bill x) => x.DueTime), start),
                         Query.And(
                             Query.Exists(PropertyName((Bill x) => x.IsDiscounted)),
@@ -949,7 +949,7 @@ namespace _torveRen.Data.Proxies.General
             // A null DiscountValue counts as 0. The assignment changes only the loaded object, and
             // the $set below writes the new total.
             var discountValue = bill.DiscountValue ?? (bill.DiscountValue = 0).Value;
-            discountValue += value.ToMoney();
+            discountValue += Common.Utilities.Convert.ToMoney(value);
 
             // The note is written in Portuguese, like other user-facing text, and goes before the
             // old description. Repeated calls stack notes, newest first.

@@ -110,13 +110,13 @@ namespace _torveRen.Data.Proxies.General
             };
 
             // Shifts each date by the UTC offset in milliseconds before $year and $month group it,
-            // so months follow local time. For an offset of -3 this subtracts -10,800,000 ms, i.e.
-            // adds three hours.
+            // so months follow local time. For an offset of -3 this adds -10,800,000 ms, i.e.
+            // takes three hours off.
             var project = new BsonDocument
             {
                 { "$project", new BsonDocument
                     {
-                        { nameof(CompanyConciliation.Value), $"${nameof(CompanyConciliation.Value)}" }, { nameof(CompanyConciliation.ID_Category), $"${nameof(CompanyConciliation.ID_Category)}" },  { nameof(CompanyConciliation.IsDebit), $"${nameof(CompanyConciliation.IsDebit)}" }, { nameof(CompanyConciliation.DoNotAccount), $"${nameof(CompanyConciliation.DoNotAccount)}" }, { nameof(CompanyConciliation.Date), new BsonDocument { {"$subtract", BsonValue.Create(new object[] { $"${nameof(CompanyConciliation.Date)}", DateTimeUtil.GetUtcOffSet(interval.Start) * 1000 * 60 * 60 })}}},
+                        { nameof(CompanyConciliation.Value), $"${nameof(CompanyConciliation.Value)}" }, { nameof(CompanyConciliation.ID_Category), $"${nameof(CompanyConciliation.ID_Category)}" },  { nameof(CompanyConciliation.IsDebit), $"${nameof(CompanyConciliation.IsDebit)}" }, { nameof(CompanyConciliation.DoNotAccount), $"${nameof(CompanyConciliation.DoNotAccount)}" }, { nameof(CompanyConciliation.Date), new BsonDocument { {"$add", BsonValue.Create(new object[] { $"${nameof(CompanyConciliation.Date)}", DateTimeUtil.GetUtcOffSet(interval.Start) * 1000 * 60 * 60 })}}},
                     }
                 }
             };

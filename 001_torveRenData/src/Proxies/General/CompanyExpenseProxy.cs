@@ -118,7 +118,7 @@ namespace _torveRen.Data.Proxies.General
         public List<CompanyExpense> GetAllDue()
         {
             // Only Waiting and Scheduled count as due; the ordering by due date happens in memory.
-            return MongoSelect(x => x.Status == EnumExpenseStatus.Waiting.ToInt() || x.Status == EnumExpenseStatus.Scheduled.ToInt()).OrderBy(x => x.DueDate).ToList();
+            return MongoSelect(x => x.Status == EnumExpenseStatus.OPENED.ToInt() || x.Status == EnumExpenseStatus.PAID_WAITING_RECEIPT.ToInt()).OrderBy(x => x.DueDate).ToList();
         }
 
         #region Create Index

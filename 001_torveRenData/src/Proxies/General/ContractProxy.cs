@@ -15,7 +15,7 @@ namespace _torveRen.Data.Proxies.General
 {
     public class ContractProxy : MongoBaseNew<Contract>, IContract
     {
-        public ContractProxy() : base(true, false, true, enable_client_v2: true)
+        public ContractProxy() : base(true, false, true)
         {
         }
 
@@ -51,7 +51,7 @@ namespace _torveRen.Data.Proxies.General
                 CreationTime = DateTimeUtil.UtcNow,
                 Type = type,
                 Content = content,
-                Status = EnumContractStatus.RascunhoMinuta,
+                Status = EnumContractStatus.AWAITING_SIGNATURE,
                 TimeLine = new List<ContractTimeLine>() {
                     new ContractTimeLine() {
                         UserId = ObjectId.Parse(userId),
@@ -98,10 +98,10 @@ namespace _torveRen.Data.Proxies.General
             var term = new ContractTerm()
             {
                 Code = Generator.UniqueNumber(),
-                CreationTime = DateTimeUtil.ToUtc(date, EnumTimeZone.SaoPaulo),
+                CreationTime = DateTimeUtil.ToUtc(date, EnumTimeZone.E_SOUTH_AMERICA_STANDARD_TIME),
                 Number = contract.Terms.Count + 1,
-                Status = EnumContractStatus.RascunhoMinuta,
-                BillType = EnumContractTermBillType.DoisBoletos,
+                Status = EnumContractStatus.AWAITING_SIGNATURE,
+                BillType = EnumContractTermBillType.INSTALLMENT,
                 CreatorId = ObjectId.Parse(creatorId),
                 CreatorName = creatorName,
                 UpdaterId = ObjectId.Parse(creatorId),
@@ -147,10 +147,10 @@ namespace _torveRen.Data.Proxies.General
             var term = new ContractTerm()
             {
                 Code = Generator.UniqueNumber(),
-                CreationTime = DateTimeUtil.ToUtc(termDate, EnumTimeZone.SaoPaulo),
+                CreationTime = DateTimeUtil.ToUtc(termDate, EnumTimeZone.E_SOUTH_AMERICA_STANDARD_TIME),
                 Number = contract.Terms.Count + 1,
                 Observation = observation,
-                Status = EnumContractStatus.RascunhoMinuta,
+                Status = EnumContractStatus.AWAITING_SIGNATURE,
                 Type = type,
                 BillType = billType,
                 CreatorId = ObjectId.Parse(creatorId),
@@ -191,7 +191,7 @@ namespace _torveRen.Data.Proxies.General
             mongoBucket.UploadFromStream(fileId, "contract", stream);
 
             MongoUpdate(mongoFilter.Eq(x => x.Id, ObjectId.Parse(contractId)), mongoUpdate.Combine(new UpdateDefinition<Contract>[] {
-                mongoUpdate.Set(x => x.Status, EnumContractStatus.AssinaturaContratante),
+                mongoUpdate.Set(x => x.Status, EnumContractStatus.AWAITING_SIGNATURE_REVIEW),
                 mongoUpdate.Set(x => x.FileId, fileId),
                 mongoUpdate.Set(x => x.UpdaterId, ObjectId.Parse(updaterId)),
                 mongoUpdate.Set(x => x.UpdaterName, updaterName),
@@ -217,7 +217,7 @@ namespace _torveRen.Data.Proxies.General
                 mongoFilter.Eq(x => x.Id, ObjectId.Parse(contractId)),
                 mongoFilter.Eq("Terms.Code", termCode)
             }), mongoUpdate.Combine(new UpdateDefinition<Contract>[] {
-                mongoUpdate.Set("Terms.$.Status", EnumContractStatus.AssinaturaContratante),
+                mongoUpdate.Set("Terms.$.Status", EnumContractStatus.AWAITING_SIGNATURE_REVIEW),
                 mongoUpdate.Set("Terms.$.FileId", fileId),
                 mongoUpdate.Set("Terms.$.UpdaterId", ObjectId.Parse(updaterId)),
                 mongoUpdate.Set("Terms.$.UpdaterName", updaterName),
@@ -237,7 +237,7 @@ namespace _torveRen.Data.Proxies.General
             // "$[]" applies to every element of Terms, so archiving a contract also archives all
             // of its terms and adds one timeline entry to each.
             MongoUpdate(mongoFilter.And(new FilterDefinition<Contract>[] { mongoFilter.Eq(x => x.Id, ObjectId.Parse(contractId)) }), mongoUpdate.Combine(new UpdateDefinition<Contract>[] {
-                mongoUpdate.Set(x => x.Status, EnumContractStatus.Baixa),
+                mongoUpdate.Set(x => x.Status, EnumContractStatus.ARCHIVED),
                 mongoUpdate.Set(x => x.UpdaterId, ObjectId.Parse(updaterId)),
                 mongoUpdate.Set(x => x.UpdaterName, updaterName),
                 mongoUpdate.AddToSet(x => x.TimeLine, new ContractTimeLine() {
@@ -246,7 +246,7 @@ namespace _torveRen.Data.Proxies.General
                     DateTime = DateTimeUtil.UtcNow,
                     Description = "Contrato Arquivado."
                 }),
-                mongoUpdate.Set("Terms.$[].Status", EnumContractStatus.Baixa),
+                mongoUpdate.Set("Terms.$[].Status", EnumContractStatus.ARCHIVED),
                 mongoUpdate.Set("Terms.$[].UpdaterId", ObjectId.Parse(updaterId)),
                 mongoUpdate.Set("Terms.$[].UpdaterName", updaterName),
                 mongoUpdate.AddToSet("Terms.$[].TimeLine", new ContractTimeLine() {
@@ -264,7 +264,7 @@ namespace _torveRen.Data.Proxies.General
                 mongoFilter.Eq(x => x.Id, ObjectId.Parse(contractId)),
                 mongoFilter.Eq("Terms.Code", termCode)
             }), mongoUpdate.Combine(new UpdateDefinition<Contract>[] {
-                mongoUpdate.Set("Terms.$.Status", EnumContractStatus.Ativo),
+                mongoUpdate.Set("Terms.$.Status", EnumContractStatus.ACTIVE),
                 mongoUpdate.Set("Terms.$.UpdaterId", ObjectId.Parse(updaterId)),
                 mongoUpdate.Set("Terms.$.UpdaterName", updaterName),
                 mongoUpdate.AddToSet("Terms.$.TimeLine", new ContractTimeLine() {
@@ -300,7 +300,7 @@ namespace _torveRen.Data.Proxies.General
                 mongoFilter.Eq(x => x.Id, ObjectId.Parse(contractId)),
                 mongoFilter.Eq("Terms.Code", termCode)
             }), mongoUpdate.Combine(new UpdateDefinition<Contract>[] {
-                mongoUpdate.Set("Terms.$.Status", EnumContractStatus.Baixa),
+                mongoUpdate.Set("Terms.$.Status", EnumContractStatus.ARCHIVED),
                 mongoUpdate.Set("Terms.$.UpdaterId", ObjectId.Parse(updaterId)),
                 mongoUpdate.Set("Terms.$.UpdaterName", updaterName),
                 mongoUpdate.AddToSet("Terms.$.TimeLine", new ContractTimeLine() {
@@ -320,7 +320,7 @@ namespace _torveRen.Data.Proxies.General
                 mongoFilter.Eq(x => x.Id, ObjectId.Parse(contractId)),
                 mongoFilter.Eq("Terms.Code", termCode)
             }), mongoUpdate.Combine(new UpdateDefinition<Contract>[] {
-                mongoUpdate.Set(x => x.Status, EnumContractStatus.Ativo),
+                mongoUpdate.Set(x => x.Status, EnumContractStatus.ACTIVE),
                 mongoUpdate.Set("Terms.$.Status", status),
                 mongoUpdate.Set("Terms.$.UpdaterId", ObjectId.Parse(updaterId)),
                 mongoUpdate.Set("Terms.$.UpdaterName", updaterName),
@@ -342,7 +342,7 @@ namespace _torveRen.Data.Proxies.General
                 mongoFilter.Eq(x => x.Id, ObjectId.Parse(contractId)),
                 mongoFilter.Eq("Terms.Code", termCode)
             }), mongoUpdate.Combine(new UpdateDefinition<Contract>[] {
-                mongoUpdate.Set(x => x.Status, EnumContractStatus.RascunhoMinuta),
+                mongoUpdate.Set(x => x.Status, EnumContractStatus.AWAITING_SIGNATURE),
                 mongoUpdate.Set(x => x.UpdaterId, ObjectId.Parse(updaterId)),
                 mongoUpdate.Set(x => x.UpdaterName, updaterName),
                 mongoUpdate.Set(x => x.FileId, null),
@@ -352,7 +352,7 @@ namespace _torveRen.Data.Proxies.General
                     DateTime = DateTimeUtil.UtcNow,
                     Description = "Assinatura rejeitada."
                 }),
-                   mongoUpdate.Set("Terms.$.Status", EnumContractStatus.RascunhoMinuta),
+                   mongoUpdate.Set("Terms.$.Status", EnumContractStatus.AWAITING_SIGNATURE),
                 mongoUpdate.Set("Terms.$.UpdaterId", ObjectId.Parse(updaterId)),
                 mongoUpdate.Set("Terms.$.UpdaterName", updaterName),
                 mongoUpdate.Set<ObjectId?>("Terms.$.FileId", null),
@@ -371,7 +371,7 @@ namespace _torveRen.Data.Proxies.General
                 mongoFilter.Eq(x => x.Id, ObjectId.Parse(contractId)),
                 mongoFilter.Eq("Terms.Code", termCode)
             }), mongoUpdate.Combine(new UpdateDefinition<Contract>[] {
-                mongoUpdate.Set("Terms.$.Status", EnumContractStatus.RascunhoMinuta),
+                mongoUpdate.Set("Terms.$.Status", EnumContractStatus.AWAITING_SIGNATURE),
                 mongoUpdate.Set("Terms.$.UpdaterId", ObjectId.Parse(updaterId)),
                 mongoUpdate.Set("Terms.$.UpdaterName", updaterName),
                 mongoUpdate.Set<ObjectId?>("Terms.$.FileId", null),
@@ -410,7 +410,7 @@ namespace _torveRen.Data.Proxies.General
                 mongoFilter.Eq(x => x.Id, ObjectId.Parse(contractId)),
                 mongoFilter.Eq("Terms.Code", termCode)
             }), mongoUpdate.Combine(new UpdateDefinition<Contract>[] {
-                mongoUpdate.Set("Terms.$.Status", EnumContractStatus.Faturado),
+                mongoUpdate.Set("Terms.$.Status", EnumContractStatus.CREATE_SERVICE_ORDER),
                 mongoUpdate.Set("Terms.$.BillsId", billsId),
                 mongoUpdate.Set("Terms.$.UpdaterId", ObjectId.Parse(updaterId)),
                 mongoUpdate.Set("Terms.$.UpdaterName", updaterName),

@@ -13,7 +13,7 @@ namespace _torveRen.Data.Proxies.General
 {
 	public sealed class DeviceAndTcuDiagnosticsProxy : MongoBaseNew<DeviceAndTcuDiagnostics>, IDeviceAndTcuDiagnostics
 	{
-		public DeviceAndTcuDiagnosticsProxy() : base(company: true, device: true, watchdog: true, unitType: true, _torverenLog: false)
+		public DeviceAndTcuDiagnosticsProxy() : base()
 		{
 			// The unique index on DeviceId keeps one summary per device. Two concurrent first
 			// upserts for the same device can still race, and the losing insert fails on this

@@ -25,7 +25,7 @@ namespace _torveRen.Data.Proxies.General
                 ID_User = ObjectId.Parse(userId),
                 Name = name,
                 Description = description,
-                Date = DateTimeUtil.ToUtc(date.AddHours(6), EnumTimeZone.LOCALTIMEZONE),
+                Date = DateTimeUtil.ToUtc(date.AddHours(6), EnumTimeZone.E_SOUTH_AMERICA_STANDARD_TIME),
                 OptionalHoliday = optionalHoliday
             };
 
@@ -44,7 +44,7 @@ namespace _torveRen.Data.Proxies.General
             _holiday.Description = description;
             // Twelve hours are added before converting to UTC. Only the date part is used when
             // holidays are merged.
-            _holiday.Date = DateTimeUtil.ToUtc(date.AddHours(12), EnumTimeZone.LOCALTIMEZONE); ;
+            _holiday.Date = DateTimeUtil.ToUtc(date.AddHours(12), EnumTimeZone.E_SOUTH_AMERICA_STANDARD_TIME); ;
             _holiday.OptionalHoliday = optionalHoliday;
 
             MongoSave(_holiday);

@@ -45,7 +45,7 @@ namespace _torveRen.Data.Proxies.General
                 County = county,
                 CreationTime = DateTimeUtil.UtcNow,
                 Document = !string.IsNullOrEmpty(document) ? Text.OnlyNumbers(document) : string.Empty,
-                IsCompany = Validator.IsCnpj(document),
+                IsCompany = Validate.IsCnpj(document),
                 Email = email,
                 History = new List<LeadHistory>() { new LeadHistory() { Comment = comment, DateTime = DateTimeUtil.UtcNow, ID_User = ObjectId.Parse(userId), Status = status.ToInt() } },
                 Landline = landline,
@@ -87,7 +87,7 @@ namespace _torveRen.Data.Proxies.General
             lead.Name = name;
             lead.Document = !string.IsNullOrEmpty(document) ? Text.OnlyNumbers(document) : string.Empty;
             // Checked against the raw document, not the digits-only value stored above.
-            lead.IsCompany = Validator.IsCnpj(document);
+            lead.IsCompany = Validate.IsCnpj(document);
             lead.Email = email;
             lead.Mobile = mobile;
             lead.Landline = landline;
@@ -185,12 +185,12 @@ namespace _torveRen.Data.Proxies.General
             // update
             lead.ID_User = ObjectId.Parse(userId);
             // Assignment always reopens the lead, whatever its previous status.
-            lead.Status = EnumLeadStatus.Open.ToInt();
+            lead.Status = EnumLeadStatus.OPENNED.ToInt();
             lead.UpdatedTime = DateTimeUtil.UtcNow;
             lead.IsReminderAlertSent = false;
 
             // add to history
-            lead.History.Add(new LeadHistory() { Comment = string.Empty, DateTime = DateTimeUtil.UtcNow, ID_User = ObjectId.Parse(userId), Status = EnumLeadStatus.Open.ToInt() });
+            lead.History.Add(new LeadHistory() { Comment = string.Empty, DateTime = DateTimeUtil.UtcNow, ID_User = ObjectId.Parse(userId), Status = EnumLeadStatus.OPENNED.ToInt() });
 
             // save to mongo
             MongoSave(lead);
@@ -365,7 +365,7 @@ namespace _torveRen.Data.Proxies.General
             _reduce.Append("}");
 
             // build query
-            var _query = Query.And(Query.EQ(PropertyName<Lead>(x => x.ID_User), ObjectId.Parse(userId)), Query.In(PropertyName<Lead>(x => x.Status), new List<BsonValue> { EnumLeadStatus.Open.ToInt(), EnumLeadStatus.InProgress.ToInt(), EnumLeadStatus.WaitingResponse.ToInt(), EnumLeadStatus.NoContact.ToInt(), EnumLeadStatus.Lost.ToInt(), EnumLeadStatus.Won.ToInt() }));
+            var _query = Query.And(Query.EQ(PropertyName<Lead>(x => x.ID_User), ObjectId.Parse(userId)), Query.In(PropertyName<Lead>(x => x.Status), new List<BsonValue> { EnumLeadStatus.OPENNED.ToInt(), EnumLeadStatus.CONTACTED.ToInt(), EnumLeadStatus.PROPOSAL_SENT.ToInt(), EnumLeadStatus.STAND_BY.ToInt(), EnumLeadStatus.PROPOSAL_NOT_ACCEPTED.ToInt(), EnumLeadStatus.CONVERTED.ToInt() }));
 
             // execute query
             return MongoMapReduce(BsonJavaScript.Create(_map.ToString()), BsonJavaScript.Create(_reduce.ToString()), _query).GetResultsAs<LeadStatData>().ToList();
@@ -455,7 +455,7 @@ namespace _torveRen.Data.Proxies.General
             var _landline = Query.Matches(PropertyName<Lead>(x => x.Landline), BsonRegularExpression.Create(new Regex(query, RegexOptions.IgnoreCase)));
             var _email = Query.Matches(PropertyName<Lead>(x => x.Email), BsonRegularExpression.Create(new Regex(query, RegexOptions.IgnoreCase)));
             // Converted leads are excluded from search results whatever field matched.
-            var _status = Query.NE(PropertyName<Lead>(x => x.Status), EnumLeadStatus.Converted.ToInt());
+            var _status = Query.NE(PropertyName<Lead>(x => x.Status), EnumLeadStatus.CONVERTED.ToInt());
 
             var _query = Query.And(Query.Or(_name, _document, _mobile, _landline, _email), _status);
 

@@ -19,14 +19,14 @@ public class ManagementProxy : MongoBaseNew<Management>, IManagement
         {
             // Each member's group reference is cleared before the new group is written, so a
             // member ends up pointing at only this group.
-            new Device.DeviceProxy().UnsetManagement(managementEntity.Devices);
-            new Device.DeviceProxy().UpdateManagement(managementEntity.Devices, managementEntity.Id.ToString(), managementEntity.Name);
+            new Proxies.Device.DeviceProxy().UnsetManagement(managementEntity.Devices);
+            new Proxies.Device.DeviceProxy().UpdateManagement(managementEntity.Devices, managementEntity.Id.ToString(), managementEntity.Name);
         }
 
         if (managementEntity.Drivers.Count > 0)
         {
-            new Device.DriverProxy().UnsetManagement(managementEntity.Drivers);
-            new Device.DriverProxy().UpdateManagement(managementEntity.Drivers, managementEntity.Id.ToString(), managementEntity.Name);
+            new Proxies.Device.DriverProxy().UnsetManagement(managementEntity.Drivers);
+            new Proxies.Device.DriverProxy().UpdateManagement(managementEntity.Drivers, managementEntity.Id.ToString(), managementEntity.Name);
         }
     }
 
@@ -38,16 +38,16 @@ public class ManagementProxy : MongoBaseNew<Management>, IManagement
     {
         MongoUpdate(mongoFilter.Eq(x => x.Id, ObjectId.Parse(id)), mongoUpdate.Combine(mongoUpdate.Set(x => x.Name, name), mongoUpdate.Set(x => x.Devices, devices)));
 
-        new Device.DeviceProxy().UnsetManagement(devices);
-        new Device.DeviceProxy().UpdateManagement(devices, id, name);
+        new Proxies.Device.DeviceProxy().UnsetManagement(devices);
+        new Proxies.Device.DeviceProxy().UpdateManagement(devices, id, name);
     }
 
     public void UpdateDrivers(string id, string name, List<string> drivers)
     {
         MongoUpdate(mongoFilter.Eq(x => x.Id, ObjectId.Parse(id)), mongoUpdate.Combine(mongoUpdate.Set(x => x.Name, name), mongoUpdate.Set(x => x.Drivers, drivers)));
 
-        new Device.DriverProxy().UnsetManagement(drivers);
-        new Device.DriverProxy().UpdateManagement(drivers, id, name);
+        new Proxies.Device.DriverProxy().UnsetManagement(drivers);
+        new Proxies.Device.DriverProxy().UpdateManagement(drivers, id, name);
     }
 
     public void DeleteFromAnyManagement(List<string> deviceIds)
@@ -93,7 +93,7 @@ public class ManagementProxy : MongoBaseNew<Management>, IManagement
         MongoDelete(mongoFilter.Eq(x => x.Id, ObjectId.Parse(id)));
         // Only device references are cleared here; driver references to the deleted group stay as
         // they are.
-        new Device.DeviceProxy().UnsetManagement(devices);
+        new Proxies.Device.DeviceProxy().UnsetManagement(devices);
     }
 
     public Management Get(string id)

@@ -143,7 +143,7 @@ namespace _torveRen.Data.Proxies.General
             return MongoSelect(
                 Query.And(
                     Query.EQ(PropertyName<Message>(x => x.ID_User), MongoDB.Bson.ObjectId.Parse(userId)),
-                    Query.EQ(PropertyName<Message>(x => x.Status), EnumMessageStatus.New.ToInt()),
+                    Query.EQ(PropertyName<Message>(x => x.Status), EnumMessageStatus.UNREAD.ToInt()),
                     Query.GTE(PropertyName<Message>(x => x.CreationTime), utcStartTime)
                 )).ToList();
         }

@@ -39,7 +39,7 @@ namespace _torveRen.Data.Proxies.General
         {
             var update = new List<UpdateDefinition<OperationalInformation>>
             {
-                mongoUpdate.Set(x => x.InformationDate, informationDate.ToUtc(EnumTimeZone.Brasilia)),
+                mongoUpdate.Set(x => x.InformationDate, informationDate.ToUtc(EnumTimeZone.E_SOUTH_AMERICA_STANDARD_TIME)),
                 mongoUpdate.Set(x => x.MonthlyCost, monthlyCost),
                 mongoUpdate.Set(x => x.MonthlyRevenue, monthlyRevenue),
                 mongoUpdate.Set(x => x.UpdateUserID, updateUserId),

@@ -73,7 +73,7 @@ namespace _torveRen.Data.Proxies.General
                 filter1.Add(mongoFilter.Lte(x => x.Attempts, 10));
 
             var filter2 = new List<FilterDefinition<OutgoingEmail>>();
-                filter2.Add(mongoFilter.Eq(x => x.Status, OutgoingEmail.EmailStatus.Retry));
+                filter2.Add(mongoFilter.Eq(x => x.Status, OutgoingEmail.EmailStatus.Error));
                 filter2.Add(mongoFilter.Ne(x => x.NextTryTime, null));
                 filter2.Add(mongoFilter.Lte(x => x.NextTryTime, DateTimeUtil.UtcNow));
                 filter2.Add(mongoFilter.Lte(x => x.Attempts, 10));
@@ -94,7 +94,7 @@ namespace _torveRen.Data.Proxies.General
             filter1.Add(mongoFilter.Lte(x => x.Attempts, 10));
 
             var filter2 = new List<FilterDefinition<OutgoingEmail>>();
-            filter2.Add(mongoFilter.Eq(x => x.Status, OutgoingEmail.EmailStatus.Retry));
+            filter2.Add(mongoFilter.Eq(x => x.Status, OutgoingEmail.EmailStatus.Error));
             filter2.Add(mongoFilter.Lte(x => x.Attempts, 10));
 
             return MongoCount(mongoFilter.Or(mongoFilter.And(filter1), mongoFilter.And(filter2)));

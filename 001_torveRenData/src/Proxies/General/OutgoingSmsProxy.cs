@@ -21,7 +21,7 @@ namespace _torveRen.Data.Proxies.General
 {
     public class OutgoingSmsProxy : MongoBaseNew<OutgoingSms>, IOutgoingSms
     {
-        public OutgoingSmsProxy() : base(noTimeOut: true, whithCompression:true)
+        public OutgoingSmsProxy() : base()
         {
         }
 
@@ -34,7 +34,7 @@ namespace _torveRen.Data.Proxies.General
                                       UpdateTime = DateTimeUtil.UtcNow,
                                       Message = message,
                                       Number = Text.OnlyNumbers(number),
-                                      Status = isEseye ? EnumSmsStatus.Sent : EnumSmsStatus.WantToBeSent,
+                                      Status = isEseye ? EnumSmsStatus.SENT : EnumSmsStatus.TO_BE_SENT,
                                       Attempts = 0,
                                       DoCheckCredit = doCheckCredit,
                                       IsCommandSMS = isCommandSMS,
@@ -52,7 +52,7 @@ namespace _torveRen.Data.Proxies.General
         public void MarkAsSent(string itemId, string messageId)
         {
             MongoUpdate(mongoFilter.Eq(x => x.Id, ObjectId.Parse(itemId)),
-                        mongoUpdate.Combine(mongoUpdate.Set(x => x.Status, EnumSmsStatus.Sent),
+                        mongoUpdate.Combine(mongoUpdate.Set(x => x.Status, EnumSmsStatus.SENT),
                                             mongoUpdate.Inc(x => x.Attempts, 1),
                                             mongoUpdate.Set(x => x.MessageId, messageId)));
         }
@@ -64,7 +64,7 @@ namespace _torveRen.Data.Proxies.General
         public void MarkAsNotSent(string itemId, string messageError)
         {
             MongoUpdate(mongoFilter.Eq(x => x.Id, ObjectId.Parse(itemId)),
-                        mongoUpdate.Combine(mongoUpdate.Set(x => x.Status, EnumSmsStatus.WantToBeSent),
+                        mongoUpdate.Combine(mongoUpdate.Set(x => x.Status, EnumSmsStatus.TO_BE_SENT),
                                             mongoUpdate.Inc(x => x.Attempts, 1),
                                             mongoUpdate.Set(x => x.MessageError, messageError)));
         }
@@ -72,7 +72,7 @@ namespace _torveRen.Data.Proxies.General
         public void MarkAsError(string itemId, string messageError)
         {
             MongoUpdate(mongoFilter.Eq(x => x.Id, ObjectId.Parse(itemId)),
-                        mongoUpdate.Combine(mongoUpdate.Set(x => x.Status, EnumSmsStatus.Error),
+                        mongoUpdate.Combine(mongoUpdate.Set(x => x.Status, EnumSmsStatus.ERROR),
                                             mongoUpdate.Inc(x => x.Attempts, 1),
                                             mongoUpdate.Set(x => x.MessageError, messageError)));
         }
@@ -86,12 +86,12 @@ namespace _torveRen.Data.Proxies.General
         {
             // Messages with more than 3 attempts are no longer counted or fetched, even though
             // their status stays WantToBeSent.
-            return MongoCount(mongoFilter.And(mongoFilter.Eq(x => x.Status, EnumSmsStatus.WantToBeSent), mongoFilter.Lte(x => x.Attempts, 3)));
+            return MongoCount(mongoFilter.And(mongoFilter.Eq(x => x.Status, EnumSmsStatus.TO_BE_SENT), mongoFilter.Lte(x => x.Attempts, 3)));
         }
 
         public List<OutgoingSms> GetAllToBeSent(int take = 500)
         {
-            return MongoList(mongoFilter.And(mongoFilter.Eq(x => x.Status, EnumSmsStatus.WantToBeSent), mongoFilter.Lte(x => x.Attempts, 3)),
+            return MongoList(mongoFilter.And(mongoFilter.Eq(x => x.Status, EnumSmsStatus.TO_BE_SENT), mongoFilter.Lte(x => x.Attempts, 3)),
                              mongoSort.Ascending(x => x.CreationTime), 0, take).ToList();
         }
 

@@ -16,7 +16,7 @@ namespace _torveRen.Data.Proxies.General
 {
     public class PassbookProductProxy : MongoBaseNew<PassbookProduct>, IPassbookProduct
     {
-        public PassbookProductProxy() : base(noTimeOut: true, whithCompression: true)
+        public PassbookProductProxy() : base()
         {
         }
 

@@ -31,10 +31,10 @@ namespace _torveRen.Data.Proxies.General
                 UpdaterId = ObjectId.Parse(updaterId),
                 UpdaterName = updaterName,
                 Area = new PassbookAreaData() { Id = ObjectId.Parse(areaId), Name = areaName, IsPolygon = isPolygon },
-                Status = EnumPassbookStatus.Created,
+                Status = EnumPassbookStatus.ENDURANCE,
                 CreationTime = DateTimeUtil.UtcNow,
                 Product = new PassbookProductData() { Id = ObjectId.Parse(productId), Name = productName, Endurance = endurance },
-                ApplicationEndTime = DateTimeUtil.ToUtc(applicationEndTime, EnumTimeZone.BRAZIL),
+                ApplicationEndTime = DateTimeUtil.ToUtc(applicationEndTime, EnumTimeZone.E_SOUTH_AMERICA_STANDARD_TIME),
                 Description = description,
                 Field = field,
                 History = new List<PassbookHistory>()

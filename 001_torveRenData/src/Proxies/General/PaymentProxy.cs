@@ -43,7 +43,7 @@ namespace _torveRen.Data.Proxies.General
             DateTime paymentDate,
             DateTime? dueDate,
             DateTime? referDate,
-            EnumPaymentStatus status = EnumPaymentStatus.Waiting,
+            EnumPaymentStatus status = EnumPaymentStatus.SUBMITTED,
             String tId = "",
             String? branchDocument = null)
         {
@@ -64,9 +64,9 @@ namespace _torveRen.Data.Proxies.General
                 PaymentFlag = paymentFlag.ToInt(),
                 PaymentType = paymentType.ToInt(),
                 PaymentSection = paymentSection.ToInt(),
-                DueTime = dueDate.HasValue ? (dueDate.Value.Kind == DateTimeKind.Utc ? dueDate : DateTimeUtil.ToUtc(dueDate.Value, EnumTimeZone.BRAZIL)) : null,
-                ReferTime = referDate.HasValue ? (referDate.Value.Kind == DateTimeKind.Utc ? referDate : DateTimeUtil.ToUtc(referDate.Value, EnumTimeZone.BRAZIL)) : null,
-                CreationTime = paymentDate.Kind == DateTimeKind.Utc ? paymentDate : DateTimeUtil.ToUtc(paymentDate, EnumTimeZone.BRAZIL),
+                DueTime = dueDate.HasValue ? (dueDate.Value.Kind == DateTimeKind.Utc ? dueDate : DateTimeUtil.ToUtc(dueDate.Value, EnumTimeZone.E_SOUTH_AMERICA_STANDARD_TIME)) : null,
+                ReferTime = referDate.HasValue ? (referDate.Value.Kind == DateTimeKind.Utc ? referDate : DateTimeUtil.ToUtc(referDate.Value, EnumTimeZone.E_SOUTH_AMERICA_STANDARD_TIME)) : null,
+                CreationTime = paymentDate.Kind == DateTimeKind.Utc ? paymentDate : DateTimeUtil.ToUtc(paymentDate, EnumTimeZone.E_SOUTH_AMERICA_STANDARD_TIME),
                 Status = status.ToInt(),
                 CardNumber = cardNumber,
                 TID = tId,
@@ -123,7 +123,7 @@ namespace _torveRen.Data.Proxies.General
         /// <summary>
         /// Both interval bounds are inclusive; results come back newest first.
         /// </summary>
-        public List<Payment> GetAll(Interval interval, EnumPaymentStatus status = EnumPaymentStatus.Paid)
+        public List<Payment> GetAll(Interval interval, EnumPaymentStatus status = EnumPaymentStatus.ACCEPTED)
         {
             var result = MongoSelect(c =>
                 c.CreationTime >= interval.Start &&
@@ -133,7 +133,7 @@ namespace _torveRen.Data.Proxies.General
             return result.ToList();
         }
 
-        public List<Payment> GetAll(string userId, EnumPaymentStatus status = EnumPaymentStatus.Paid)
+        public List<Payment> GetAll(string userId, EnumPaymentStatus status = EnumPaymentStatus.ACCEPTED)
         {
             var result = MongoSelect(c =>
                 c.ID_User == ObjectId.Parse(userId) &&
@@ -178,7 +178,7 @@ namespace _torveRen.Data.Proxies.General
                 BsonJavaScript.Create(map.ToString()),
                 BsonJavaScript.Create(reduce.ToString()),
                 Query.And(
-                    Query.EQ(PropertyName(x => x.Status), EnumPaymentStatus.Paid.ToInt()),
+                    Query.EQ(PropertyName(x => x.Status), EnumPaymentStatus.ACCEPTED.ToInt()),
                     Query.GTE(PropertyName(x => x.CreationTime), interval.Start),
                     Query.LTE(PropertyName(x => x.CreationTime), interval.End)),
                 SortBy.Ascending(PropertyName(x => x.CreationTime)))
@@ -224,7 +224,7 @@ namespace _torveRen.Data.Proxies.General
                     Value3 = x.TID,
                     Content = x.Description,
                     CreationTime = x.CreationTime,
-                    SearchType = EnumSearchType.Payment,
+                    SearchType = EnumSearchType.PAYMENT,
                 });
 
             return items.ToList();

@@ -2,6 +2,7 @@ using _torveRen.Common.Domain;
 using _torveRen.Data.Framework.Context;
 using _torveRen.Data.Interfaces.General;
 using MongoDB.Bson;
+using MongoDB.Driver;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -113,7 +114,7 @@ namespace _torveRen.Data.Proxies.General
         public ProcessedNotationCycle GetLastInserted()
         {
             var sort = mongoSort.Descending(x => x.EndPositionDateTime);
-            return MongoFirstOrDefault(mongoFilter.Empty, sort, useCache: false, allowDiskUse: true);
+            return MongoFirstOrDefault(mongoFilter.Empty, sort, allowDiskUse: true);
         }
 
         public ProcessedNotationCycle GetLastInsertedByDevice(string deviceId)
@@ -126,7 +127,7 @@ namespace _torveRen.Data.Proxies.General
             var filter = mongoFilter.Eq(x => x.DeviceId, devObjectId);
             var sort = mongoSort.Descending(x => x.EndPositionDateTime);
 
-            return MongoFirstOrDefault(filter, sort, useCache: false, allowDiskUse: true);
+            return MongoFirstOrDefault(filter, sort, allowDiskUse: true);
         }
 
         /// <summary>
@@ -150,7 +151,7 @@ namespace _torveRen.Data.Proxies.General
             var filter = mongoFilter.And(mongoFilter.Eq(x => x.DeviceId, devObjectId), mongoFilter.Eq(x => x.CycleType, cycleType));
             var sort = mongoSort.Descending(x => x.EndPositionDateTime).Descending(x => x.StartPositionDateTime).Descending(x => x.Id);
 
-            return MongoFirstOrDefault(filter, sort, useCache: false, allowDiskUse: true);
+            return MongoFirstOrDefault(filter, sort, allowDiskUse: true);
         }
 
         public List<ProcessedNotationCycle> GetByDevice(string deviceId, DateTime? from = null, DateTime? to = null)

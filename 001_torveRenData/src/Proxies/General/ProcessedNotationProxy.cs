@@ -129,12 +129,11 @@ namespace _torveRen.Data.Proxies.General
         }
 
         /// <summary>
-        /// Newest notation across all devices by position time, not by insertion order, with cab
-        /// presence notations excluded.
+        /// Newest notation across all devices by position time, not by insertion order.
         /// </summary>
         public ProcessedNotation GetLastInserted()
         {
-            return MongoFirstOrDefault(mongoFilter.Empty, mongoSort.Descending(x => x.PositionDateTime), excludeCabPresenceNotations: true);
+            return MongoFirstOrDefault(mongoFilter.Empty, mongoSort.Descending(x => x.PositionDateTime));
         }
 
         public ProcessedNotation GetLastInsertedByDevice(string deviceId)
@@ -147,7 +146,7 @@ namespace _torveRen.Data.Proxies.General
             var filter = mongoFilter.Eq(x => x.DeviceId, objectId);
             var sort = mongoSort.Descending(x => x.PositionDateTime);
 
-            return MongoFirstOrDefault(filter, sort, excludeCabPresenceNotations: true);
+            return MongoFirstOrDefault(filter, sort);
         }
 
         /// <summary>
@@ -194,7 +193,7 @@ namespace _torveRen.Data.Proxies.General
 
             var sort = mongoSort.Ascending(x => x.PositionDateTime);
 
-            return MongoFirstOrDefault(filter, sort, excludeCabPresenceNotations: true);
+            return MongoFirstOrDefault(filter, sort);
         }
 
         public ProcessedNotation GetLastUnfinishedByDevice(string deviceId)
@@ -212,7 +211,7 @@ namespace _torveRen.Data.Proxies.General
 
             var sort = mongoSort.Descending(x => x.PositionDateTime);
 
-            return MongoFirstOrDefault(filter, sort, excludeCabPresenceNotations: true);
+            return MongoFirstOrDefault(filter, sort);
         }
 
         /// <summary>
@@ -305,8 +304,7 @@ namespace _torveRen.Data.Proxies.General
 
             // One more than the maximum is fetched so that a run over the maximum can be told
             // apart from one that exactly fills it.
-            var findFluent = _mongo
-                .GetCollection<ProcessedNotation>(nameof(ProcessedNotation))
+            var findFluent = mongoCollection
                 .WithReadPreference(ReadPreference.PrimaryPreferred)
                 .Find(sortedFilter)
                 .Sort(mongoSort.Descending(x => x.PositionDateTime))
@@ -338,7 +336,7 @@ namespace _torveRen.Data.Proxies.General
                         if (idsToUpdate.Count > maximumConsecutiveAutomaticNotationsToReplace)
                         {
                             return new ProcessedNotationReplacementResult(
-                                ProcessedNotationReplacementStatus.SkippedBecauseMaximumConsecutiveAutomaticNotationsExceeded,
+                                ProcessedNotationReplacementStatus.SafetyLimitExceeded,
                                 idsToUpdate.Count,
                                 maximumConsecutiveAutomaticNotationsToReplace);
                         }
@@ -349,7 +347,7 @@ namespace _torveRen.Data.Proxies.General
             if (!idsToUpdate.Any())
             {
                 return new ProcessedNotationReplacementResult(
-                    ProcessedNotationReplacementStatus.NoCandidatesFound,
+                    ProcessedNotationReplacementStatus.NothingToReplace,
                     0,
                     maximumConsecutiveAutomaticNotationsToReplace);
             }

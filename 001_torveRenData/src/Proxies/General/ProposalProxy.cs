@@ -55,7 +55,7 @@ namespace _torveRen.Data.Proxies.General
                 Email = email,
                 Message = message,
                 FileName = fileName,
-                Status = (int)EnumProposalStatus.Pending,
+                Status = (int)EnumProposalStatus.SUBMITTED,
                 Subject = subject,
                 Products = products,
                 Comment = comment,

@@ -77,7 +77,7 @@ namespace _torveRen.Data.Proxies.General
             {
                 mongoUpdate.Unset(x => x.ProductionOrder),
                 mongoUpdate.Unset(x => x.SlaStops),
-                mongoUpdate.Set(x => x.Status, EnumServiceOrderStatus.Created),
+                mongoUpdate.Set(x => x.Status, EnumServiceOrderStatus.NEW_REQUEST),
                 mongoUpdate.AddToSet(x => x.TimeLine, new ServiceOrderTimeLine {
                     UserId = ObjectId.Parse(creatorId),
                     UserName = creatorName,
@@ -89,7 +89,7 @@ namespace _torveRen.Data.Proxies.General
             MongoUpdate(mongoFilter.And(
                 mongoFilter.Eq(x => x.ProductionOrder.Id, ObjectId.Parse(productionOrderId)),
                 mongoFilter.Eq(x => x.ProductionOrder.Version, version),
-                mongoFilter.Eq(x => x.Status, EnumServiceOrderStatus.Done)),
+                mongoFilter.Eq(x => x.Status, EnumServiceOrderStatus.IN_PRODUCTION)),
                 mongoUpdate.Combine(updates));
         }
 
@@ -101,7 +101,7 @@ namespace _torveRen.Data.Proxies.General
             {
                 mongoUpdate.Unset(x => x.ProductionOrder),
                 mongoUpdate.Unset(x => x.SlaStops),
-                mongoUpdate.Set(x => x.Status, EnumServiceOrderStatus.Created)
+                mongoUpdate.Set(x => x.Status, EnumServiceOrderStatus.NEW_REQUEST)
             };
 
             MongoUpdate(mongoFilter.And(

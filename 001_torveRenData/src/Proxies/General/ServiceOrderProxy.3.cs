@@ -87,7 +87,7 @@ namespace _torveRen.Data.Proxies.General
             var reasonMessage = reason.HasValue ? $"Motivo: {reason.GetDescription()}" : string.Empty;
             // Only cancellation stamps ReviewStockDate; both branches otherwise write the same
             // status, reason and timeline entry.
-            var field = status == EnumServiceOrderStatus.Canceled
+            var field = status == EnumServiceOrderStatus.CANCELLED
               ? new List<UpdateDefinition<ServiceOrder>> {
                 mongoUpdate.Set(x => x.Status, status),
                 mongoUpdate.Set(x => x.ReviewStockDate, DateTimeUtil.UtcNow),
@@ -130,7 +130,7 @@ namespace _torveRen.Data.Proxies.General
             // Entering SlaStop or Suspended restarts the pause clock at the current time even if
             // the order was already paused; an earlier open start is overwritten without being
             // recorded.
-            if (status == EnumServiceOrderStatus.SlaStop || status == EnumServiceOrderStatus.Suspended)
+            if (status == EnumServiceOrderStatus.WITHOUT_PREDICTION || status == EnumServiceOrderStatus.WITHOUT_PREDICTION)
             {
                 updates.Add(mongoUpdate.Set(x => x.StartSlaStop, DateTimeUtil.UtcNow));
             }
@@ -159,7 +159,7 @@ namespace _torveRen.Data.Proxies.General
 
             // A null status is equal to neither pause status, so it takes the else branch and
             // closes any open pause.
-            if (status == EnumServiceOrderStatus.SlaStop || status == EnumServiceOrderStatus.Suspended)
+            if (status == EnumServiceOrderStatus.WITHOUT_PREDICTION || status == EnumServiceOrderStatus.WITHOUT_PREDICTION)
             {
                 updates.Add(mongoUpdate.Set(x => x.StartSlaStop, DateTimeUtil.UtcNow));
             }
@@ -263,13 +263,13 @@ namespace _torveRen.Data.Proxies.General
         public void Cancel(string updaterId, string updaterName, string serviceOrderId)
         {
             var serviceOrder = Get(serviceOrderId);
-            var status = EnumServiceOrderStatus.Canceled;
+            var status = EnumServiceOrderStatus.CANCELLED;
 
             // An order still in Created or CreatedAuto moves to ReadyToUninstall rather than
             // Canceled; DoCancel is set in both cases so the cancellation stays recorded.
-            if (serviceOrder.Status == EnumServiceOrderStatus.Created || serviceOrder.Status == EnumServiceOrderStatus.CreatedAuto)
+            if (serviceOrder.Status == EnumServiceOrderStatus.NEW_REQUEST || serviceOrder.Status == EnumServiceOrderStatus.NEW_REQUEST)
             {
-                status = EnumServiceOrderStatus.ReadyToUninstall;
+                status = EnumServiceOrderStatus.READY_TO_UNINSTALL;
             }
 
             // The SLA pause is closed or opened for the status actually written, not always for
@@ -287,7 +287,7 @@ namespace _torveRen.Data.Proxies.General
             // visit is stored as a separate finalized document.
             serviceOrder.Id = ObjectId.GenerateNewId();
             serviceOrder.Unproductive = true;
-            serviceOrder.Status = EnumServiceOrderStatus.Finalized;
+            serviceOrder.Status = EnumServiceOrderStatus.FINISH;
             serviceOrder.EndTime = DateTimeUtil.UtcNow;
             // The copy is detached from its production order, so it is not matched by
             // UpdateSlaStopListByProductOrderId or other filters on ProductionOrder.Id.

@@ -159,13 +159,13 @@ namespace _torveRen.Data.Proxies.General
             // expected start, so the order has to be confirmed and scheduled again. It also
             // increments the production order version by one, so each return yields a new version
             // number.
-            UpdateSlaStopList(new List<string> { serviceOrderId }, EnumServiceOrderStatus.AskProductionOrder);
+            UpdateSlaStopList(new List<string> { serviceOrderId }, EnumServiceOrderStatus.IN_PRODUCTION);
             Update(updaterId, updaterName, serviceOrderId, $"Retornado para ordem de produção",
                 mongoUpdate.Set(x => x.ClientConfirmed, false),
                 mongoUpdate.Set(x => x.InstallerConfirmed, false),
                 mongoUpdate.Set(x => x.InstallerConfirmed2, false),
                 mongoUpdate.Set(x => x.ExpectedStartTime, null),
-                mongoUpdate.Set(x => x.Status, EnumServiceOrderStatus.AskProductionOrder),
+                mongoUpdate.Set(x => x.Status, EnumServiceOrderStatus.IN_PRODUCTION),
                 mongoUpdate.Set(x => x.ProductionOrder.Status, (EnumProductOrderStatus)(-1)),
                 mongoUpdate.Inc(x => x.ProductionOrder.Version, 1));
         }
@@ -177,7 +177,7 @@ namespace _torveRen.Data.Proxies.General
             // is in UTC. A null value clears the field and leaves the quoted part of the note
             // empty.
             Update(updaterId, updaterName, serviceOrderId, $"Data prevista atualizada '{(expectedStartTime.HasValue ? expectedStartTime.Value.ToString("dd/MM/yyyy HH:mm") : "")}'",
-                mongoUpdate.Set(x => x.ExpectedStartTime, expectedStartTime.HasValue ? DateTimeUtil.ToUtc(expectedStartTime.Value, EnumTimeZone.Brasilia) : null));
+                mongoUpdate.Set(x => x.ExpectedStartTime, expectedStartTime.HasValue ? DateTimeUtil.ToUtc(expectedStartTime.Value, EnumTimeZone.E_SOUTH_AMERICA_STANDARD_TIME) : null));
         }
 
         public void UpdateExpectedStartTime(string updaterId, string updaterName, List<string> serviceOrdersId, DateTime startTime, EnumServiceOrderReschedulingReasons reason)
@@ -185,7 +185,7 @@ namespace _torveRen.Data.Proxies.General
             // Every listed order gets the same date and reschedule reason, and the reason's
             // description is written into the note.
             Update(updaterId, updaterName, serviceOrdersId, $"Data prevista atualizada {startTime:dd/MM/yyyy HH:mm}: {reason.GetDescription()}",
-                mongoUpdate.Set(x => x.ExpectedStartTime, DateTimeUtil.ToUtc(startTime, EnumTimeZone.Brasilia)),
+                mongoUpdate.Set(x => x.ExpectedStartTime, DateTimeUtil.ToUtc(startTime, EnumTimeZone.E_SOUTH_AMERICA_STANDARD_TIME)),
                 mongoUpdate.Set(x => x.ExpectedStartTimeUpdateReasons, reason));
         }
 
@@ -195,11 +195,11 @@ namespace _torveRen.Data.Proxies.General
             // changes. Start and end times are removed with Unset rather than set to null, so the
             // fields disappear from the stored document. All three confirmations are set to true,
             // since the order goes back to an already confirmed schedule.
-            UpdateSlaStopList(serviceOrdersId, EnumServiceOrderStatus.Scheduled);
+            UpdateSlaStopList(serviceOrdersId, EnumServiceOrderStatus.SCHEDULED);
             Update(updaterId, updaterName, serviceOrdersId, $"Retornado para agendado",
                 mongoUpdate.Unset(x => x.StartTime),
                 mongoUpdate.Unset(x => x.EndTime),
-                mongoUpdate.Set(x => x.Status, EnumServiceOrderStatus.Scheduled),
+                mongoUpdate.Set(x => x.Status, EnumServiceOrderStatus.SCHEDULED),
                 mongoUpdate.Set(x => x.ClientConfirmed, true),
                 mongoUpdate.Set(x => x.InstallerConfirmed, true),
                 mongoUpdate.Set(x => x.InstallerConfirmed2, true));
@@ -210,9 +210,9 @@ namespace _torveRen.Data.Proxies.General
             // Expected start, start and end all receive the same converted instant, so the service
             // appears to take zero time.
             Update(updaterId, updaterName, serviceOrderId, $"Data atualizada '{time:dd/MM/yyyy HH:mm}'",
-                mongoUpdate.Set(x => x.ExpectedStartTime, DateTimeUtil.ToUtc(time, EnumTimeZone.Brasilia)),
-                mongoUpdate.Set(x => x.StartTime, DateTimeUtil.ToUtc(time, EnumTimeZone.Brasilia)),
-                mongoUpdate.Set(x => x.EndTime, DateTimeUtil.ToUtc(time, EnumTimeZone.Brasilia)));
+                mongoUpdate.Set(x => x.ExpectedStartTime, DateTimeUtil.ToUtc(time, EnumTimeZone.E_SOUTH_AMERICA_STANDARD_TIME)),
+                mongoUpdate.Set(x => x.StartTime, DateTimeUtil.ToUtc(time, EnumTimeZone.E_SOUTH_AMERICA_STANDARD_TIME)),
+                mongoUpdate.Set(x => x.EndTime, DateTimeUtil.ToUtc(time, EnumTimeZone.E_SOUTH_AMERICA_STANDARD_TIME)));
         }
 
         public void UpdateCurrentProduct(string updaterId, string updaterName, string serviceOrderId, EnumServiceOrderReturnStatus status, bool excludeDevice, bool excludeIccid, List<KeyValuePair<string, string>> excludeAccessories)
@@ -248,19 +248,19 @@ namespace _torveRen.Data.Proxies.General
         public void ServiceStart(string updaterId, string updaterName, string serviceOrderId, DateTime startTime)
         {
             // Timing is updated for InProgress before the start time and status are written.
-            UpdateSlaStopList(new List<string> { serviceOrderId }, EnumServiceOrderStatus.InProgress);
+            UpdateSlaStopList(new List<string> { serviceOrderId }, EnumServiceOrderStatus.TEST_STARTED);
             Update(updaterId, updaterName, serviceOrderId, $"Serviço iniciado {startTime:dd/MM/yyyy HH:mm}",
-                mongoUpdate.Set(x => x.StartTime, DateTimeUtil.ToUtc(startTime, EnumTimeZone.Brasilia)),
-                mongoUpdate.Set(x => x.Status, EnumServiceOrderStatus.InProgress));
+                mongoUpdate.Set(x => x.StartTime, DateTimeUtil.ToUtc(startTime, EnumTimeZone.E_SOUTH_AMERICA_STANDARD_TIME)),
+                mongoUpdate.Set(x => x.Status, EnumServiceOrderStatus.TEST_STARTED));
         }
 
         public void ServiceStart(string updaterId, string updaterName, List<string> serviceOrdersId, DateTime startTime)
         {
             // Every id in the list gets the same start time and the same history note.
-            UpdateSlaStopList(serviceOrdersId, EnumServiceOrderStatus.InProgress);
+            UpdateSlaStopList(serviceOrdersId, EnumServiceOrderStatus.TEST_STARTED);
             Update(updaterId, updaterName, serviceOrdersId, $"Serviço iniciado {startTime:dd/MM/yyyy HH:mm}",
-                mongoUpdate.Set(x => x.StartTime, DateTimeUtil.ToUtc(startTime, EnumTimeZone.Brasilia)),
-                mongoUpdate.Set(x => x.Status, EnumServiceOrderStatus.InProgress));
+                mongoUpdate.Set(x => x.StartTime, DateTimeUtil.ToUtc(startTime, EnumTimeZone.E_SOUTH_AMERICA_STANDARD_TIME)),
+                mongoUpdate.Set(x => x.Status, EnumServiceOrderStatus.TEST_STARTED));
         }
 
         public void ServiceFinish(string updaterId, string updaterName, string serviceOrderId, DateTime endTime, int? value)
@@ -268,10 +268,10 @@ namespace _torveRen.Data.Proxies.General
             // Finishing stores the amount as the service expense, and a null amount stores 0. The
             // updater becomes the tester. new ObjectId throws on a string that is not a valid
             // 24-digit hex id, so updaterId must be a real id here.
-            UpdateSlaStopList(new List<string> { serviceOrderId }, EnumServiceOrderStatus.Finalized);
+            UpdateSlaStopList(new List<string> { serviceOrderId }, EnumServiceOrderStatus.FINISH);
             Update(updaterId, updaterName, serviceOrderId, $"Serviço finalizado {endTime:dd/MM/yyyy HH:mm}",
-                mongoUpdate.Set(x => x.EndTime, DateTimeUtil.ToUtc(endTime, EnumTimeZone.Brasilia)),
-                mongoUpdate.Set(x => x.Status, EnumServiceOrderStatus.Finalized),
+                mongoUpdate.Set(x => x.EndTime, DateTimeUtil.ToUtc(endTime, EnumTimeZone.E_SOUTH_AMERICA_STANDARD_TIME)),
+                mongoUpdate.Set(x => x.Status, EnumServiceOrderStatus.FINISH),
                 mongoUpdate.Set(x => x.Expense.Service, value.GetValueOrDefault()),
                 mongoUpdate.Set(x => x.TesterId, new ObjectId(updaterId)),
                 mongoUpdate.Set(x => x.TesterName, updaterName));
@@ -281,10 +281,10 @@ namespace _torveRen.Data.Proxies.General
         {
             // The list version of finishing changes only the end time and status. It leaves the
             // service expense and the tester untouched.
-            UpdateSlaStopList(serviceOrdersId, EnumServiceOrderStatus.Finalized);
+            UpdateSlaStopList(serviceOrdersId, EnumServiceOrderStatus.FINISH);
             Update(updaterId, updaterName, serviceOrdersId, $"Serviço finalizado {endTime:dd/MM/yyyy HH:mm}",
-                mongoUpdate.Set(x => x.EndTime, DateTimeUtil.ToUtc(endTime, EnumTimeZone.Brasilia)),
-                mongoUpdate.Set(x => x.Status, EnumServiceOrderStatus.Finalized));
+                mongoUpdate.Set(x => x.EndTime, DateTimeUtil.ToUtc(endTime, EnumTimeZone.E_SOUTH_AMERICA_STANDARD_TIME)),
+                mongoUpdate.Set(x => x.Status, EnumServiceOrderStatus.FINISH));
         }
     }
 }

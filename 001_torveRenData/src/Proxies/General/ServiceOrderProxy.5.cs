@@ -203,7 +203,7 @@ namespace _torveRen.Data.Proxies.General
 
             if (fromInTransit)
             {
-                filters.Add(mongoFilter.Eq(x => x.ProductionOrder.Status, EnumProductOrderStatus.WaitingTransporter));
+                filters.Add(mongoFilter.Eq(x => x.ProductionOrder.Status, EnumProductOrderStatus.IN_TRANSIT));
             }
             
             return MongoCount(mongoFilter.And(filters));
@@ -219,8 +219,8 @@ namespace _torveRen.Data.Proxies.General
             var filters = new List<FilterDefinition<ServiceOrder>>
             {
                 mongoFilter.Eq(x => x.CompanyId, ObjectId.Parse(companyId)),
-                mongoFilter.Eq(x => x.Status, EnumServiceOrderStatus.Versioned),
-                mongoFilter.Ne(x => x.ProductionOrder.Status, EnumProductOrderStatus.WaitingTransporter),
+                mongoFilter.Eq(x => x.Status, EnumServiceOrderStatus.SCHEDULED),
+                mongoFilter.Ne(x => x.ProductionOrder.Status, EnumProductOrderStatus.IN_TRANSIT),
                 mongoFilter.Or(
                     mongoFilter.Ne(x => x.ClientConfirmed, true),
                     mongoFilter.Ne(x => x.InstallerConfirmed, true),
@@ -248,8 +248,8 @@ namespace _torveRen.Data.Proxies.General
             var filters = new List<FilterDefinition<ServiceOrder>>
             {
                 mongoFilter.Eq(x => x.CompanyId, ObjectId.Parse(companyId)),
-                mongoFilter.Eq(x => x.Status, EnumServiceOrderStatus.Versioned),
-                mongoFilter.Ne(x => x.ProductionOrder.Status, EnumProductOrderStatus.WaitingTransporter),
+                mongoFilter.Eq(x => x.Status, EnumServiceOrderStatus.SCHEDULED),
+                mongoFilter.Ne(x => x.ProductionOrder.Status, EnumProductOrderStatus.IN_TRANSIT),
                 mongoFilter.Ne(x => x.ExpectedStartTime, null),
                 mongoFilter.Or(
                     mongoFilter.Ne(x => x.ClientConfirmed, true),
@@ -274,7 +274,7 @@ namespace _torveRen.Data.Proxies.General
             var filters = new List<FilterDefinition<ServiceOrder>>
             {
                 mongoFilter.Eq(x => x.CompanyId, ObjectId.Parse(companyId)),
-                mongoFilter.Eq(x => x.Status, EnumServiceOrderStatus.Versioned),
+                mongoFilter.Eq(x => x.Status, EnumServiceOrderStatus.SCHEDULED),
                 mongoFilter.Eq(x => x.ClientConfirmed, true),
                 mongoFilter.Eq(x => x.InstallerConfirmed, true),
                 mongoFilter.Eq(x => x.InstallerConfirmed2, true),

@@ -27,11 +27,11 @@ namespace _torveRen.Data.Proxies.General
             // a valid id.
             return MongoCount(mongoFilter.And(mongoFilter.Eq(x => x.CompanyId, ObjectId.Parse(companyId)),
                                               mongoFilter.Exists(x => x.PaymentOrder),
-                                              mongoFilter.Or(mongoFilter.Eq(x => x.PaymentOrder.Status, EnumPaymentOrderStatus.EmReterencia),
-                                                             mongoFilter.Eq(x => x.PaymentOrder.Status, EnumPaymentOrderStatus.PorPagar),
-                                                             mongoFilter.Eq(x => x.PaymentOrder.Status, EnumPaymentOrderStatus.EmReprogramacao),
-                                                             mongoFilter.Eq(x => x.PaymentOrder.Status, EnumPaymentOrderStatus.CreditoComDebito),
-                                                             mongoFilter.Eq(x => x.PaymentOrder.Status, EnumPaymentOrderStatus.CreditoSemDebito)))
+                                              mongoFilter.Or(mongoFilter.Eq(x => x.PaymentOrder.Status, EnumPaymentOrderStatus.OPENED),
+                                                             mongoFilter.Eq(x => x.PaymentOrder.Status, EnumPaymentOrderStatus.AWAITING_PAYMENT),
+                                                             mongoFilter.Eq(x => x.PaymentOrder.Status, EnumPaymentOrderStatus.SERVICE_VALIDATED),
+                                                             mongoFilter.Eq(x => x.PaymentOrder.Status, EnumPaymentOrderStatus.DEVICE_VALIDATED),
+                                                             mongoFilter.Eq(x => x.PaymentOrder.Status, EnumPaymentOrderStatus.INVOICE_RECEIVED)))
                                              );
         }
         #endregion
@@ -151,11 +151,11 @@ namespace _torveRen.Data.Proxies.General
             // PaymentOrder.Status already matches only documents that carry a payment order with
             // one of the five pending statuses, so the count and this list select the same orders.
             return MongoList(mongoFilter.And(mongoFilter.Eq(x => x.CompanyId, ObjectId.Parse(companyId)),
-                                             mongoFilter.Or(mongoFilter.Eq(x => x.PaymentOrder.Status, EnumPaymentOrderStatus.EmReterencia),
-                                                            mongoFilter.Eq(x => x.PaymentOrder.Status, EnumPaymentOrderStatus.PorPagar),
-                                                            mongoFilter.Eq(x => x.PaymentOrder.Status, EnumPaymentOrderStatus.EmReprogramacao),
-                                                            mongoFilter.Eq(x => x.PaymentOrder.Status, EnumPaymentOrderStatus.CreditoComDebito),
-                                                            mongoFilter.Eq(x => x.PaymentOrder.Status, EnumPaymentOrderStatus.CreditoSemDebito)))
+                                             mongoFilter.Or(mongoFilter.Eq(x => x.PaymentOrder.Status, EnumPaymentOrderStatus.OPENED),
+                                                            mongoFilter.Eq(x => x.PaymentOrder.Status, EnumPaymentOrderStatus.AWAITING_PAYMENT),
+                                                            mongoFilter.Eq(x => x.PaymentOrder.Status, EnumPaymentOrderStatus.SERVICE_VALIDATED),
+                                                            mongoFilter.Eq(x => x.PaymentOrder.Status, EnumPaymentOrderStatus.DEVICE_VALIDATED),
+                                                            mongoFilter.Eq(x => x.PaymentOrder.Status, EnumPaymentOrderStatus.INVOICE_RECEIVED)))
                                              , projection: mongoProjection.Combine(
                                                                             mongoProjection.Exclude(p => p.CommissionValue),
                                                                             mongoProjection.Exclude(p => p.ResponsibleDocument),
@@ -164,12 +164,12 @@ namespace _torveRen.Data.Proxies.General
                                                                             mongoProjection.Exclude(p => p.Observations),
                                                                             mongoProjection.Exclude(p => p.TimeLine),
                                                                             mongoProjection.Exclude(p => p.Checklist)))
-                                                            .OrderByDescending(x => x.PaymentOrder.Status == EnumPaymentOrderStatus.EmReterencia)
-                                                            .ThenByDescending(x => x.PaymentOrder.Status == EnumPaymentOrderStatus.PorPagar)
-                                                            .ThenByDescending(x => x.PaymentOrder.Status == EnumPaymentOrderStatus.EmReprogramacao)
-                                                            .ThenByDescending(x => x.PaymentOrder.Status == EnumPaymentOrderStatus.CreditoComDebito)
-                                                            .ThenByDescending(x => x.PaymentOrder.Status == EnumPaymentOrderStatus.CreditoSemDebito)
-                                                            .ThenByDescending(x => x.PaymentOrder.Status == EnumPaymentOrderStatus.EmPagamento)
+                                                            .OrderByDescending(x => x.PaymentOrder.Status == EnumPaymentOrderStatus.OPENED)
+                                                            .ThenByDescending(x => x.PaymentOrder.Status == EnumPaymentOrderStatus.AWAITING_PAYMENT)
+                                                            .ThenByDescending(x => x.PaymentOrder.Status == EnumPaymentOrderStatus.SERVICE_VALIDATED)
+                                                            .ThenByDescending(x => x.PaymentOrder.Status == EnumPaymentOrderStatus.DEVICE_VALIDATED)
+                                                            .ThenByDescending(x => x.PaymentOrder.Status == EnumPaymentOrderStatus.INVOICE_RECEIVED)
+                                                            .ThenByDescending(x => x.PaymentOrder.Status == EnumPaymentOrderStatus.PAID)
                                                             .ThenBy(x => x.PaymentOrder.ExpectedPayment)
                                                             .ThenBy(x => x.InstallerName).ToList();
         }
@@ -217,15 +217,15 @@ namespace _torveRen.Data.Proxies.General
 
             // Only corrective, withdrawal and maintenance orders can leave equipment to be
             // returned.
-            filters.Add(mongoFilter.Or(mongoFilter.Eq(x => x.Type, EnumServiceOrderType.Corretiva),
-                                       mongoFilter.Eq(x => x.Type, EnumServiceOrderType.Retirada),
-                                       mongoFilter.Eq(x => x.Type, EnumServiceOrderType.Manutencao)));
+            filters.Add(mongoFilter.Or(mongoFilter.Eq(x => x.Type, EnumServiceOrderType.MAINTENANCE),
+                                       mongoFilter.Eq(x => x.Type, EnumServiceOrderType.UNINSTALL),
+                                       mongoFilter.Eq(x => x.Type, EnumServiceOrderType.MAINTENANCE)));
 
             // The order must be closed, whether finished, cancelled or not carried out, before its
             // products are expected back.
-            filters.Add(mongoFilter.Or(mongoFilter.Eq(x => x.Status, EnumServiceOrderStatus.Finalizado),
-                                       mongoFilter.Eq(x => x.Status, EnumServiceOrderStatus.Cancelado),
-                                       mongoFilter.Eq(x => x.Status, EnumServiceOrderStatus.NaoConcretizada)));
+            filters.Add(mongoFilter.Or(mongoFilter.Eq(x => x.Status, EnumServiceOrderStatus.FINISH),
+                                       mongoFilter.Eq(x => x.Status, EnumServiceOrderStatus.CANCELLED),
+                                       mongoFilter.Eq(x => x.Status, EnumServiceOrderStatus.UNPRODUCTIVE)));
 
             // This excludes documents without CurrentProducts, so orders that never recorded
             // products are not matched on a missing status.
@@ -273,7 +273,7 @@ namespace _torveRen.Data.Proxies.General
             // This filters by user only, with no company filter, so it spans every company the
             // user has orders in. A null or malformed userId throws.
             filters.Add(mongoFilter.Eq(x => x.UserId, ObjectId.Parse(userId)));
-            filters.Add(mongoFilter.Eq(x => x.Type, EnumServiceOrderType.Implantacao));
+            filters.Add(mongoFilter.Eq(x => x.Type, EnumServiceOrderType.NEW_INSTALL));
 
             // Besides the fields hidden elsewhere, this list also hides ServiceValue and Products,
             // so the returned orders carry neither price nor product list.

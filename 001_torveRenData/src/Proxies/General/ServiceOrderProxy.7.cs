@@ -25,10 +25,7 @@ namespace _torveRen.Data.Proxies.General
                 filter: mongoFilter.Eq(x => x.Year, year),
                 sort: mongoSort.Descending(x => x.Number),
                 skip: 0,
-                limit: 1,
-                includeDeleted:
-                false,
-                partition: null
+                limit: 1
             ).FirstOrDefault();
         }
 
@@ -39,7 +36,7 @@ namespace _torveRen.Data.Proxies.General
             var filter = mongoFilter.And
             (
                 mongoFilter.Eq(x => x.DeviceId, ObjectId.Parse(deviceId)),
-                mongoFilter.Ne(x => x.Status, EnumServiceOrderStatus.Cancelled)
+                mongoFilter.Ne(x => x.Status, EnumServiceOrderStatus.CANCELLED)
             );
 
             // Sorting by Id descending picks the most recently created order, since ObjectIds grow
@@ -58,9 +55,7 @@ namespace _torveRen.Data.Proxies.General
                 filter: mongoFilter.Eq(x => x.ProductionOrder.Year, year),
                 sort: mongoSort.Descending(x => x.ProductionOrder.Number),
                 skip: 0,
-                limit: 1,
-                includeDeleted: false,
-                partition: null
+                limit: 1
             ).FirstOrDefault();
         }
 
@@ -74,9 +69,7 @@ namespace _torveRen.Data.Proxies.General
                 filter: mongoFilter.Eq(x => x.PaymentOrder.Year, year),
                 sort: mongoSort.Descending(x => x.PaymentOrder.Number),
                 skip: 0,
-                limit: 1,
-                includeDeleted: false,
-                partition: null
+                limit: 1
             ).FirstOrDefault();
         }
 
@@ -228,7 +221,7 @@ namespace _torveRen.Data.Proxies.General
 
             switch (filter)
             {
-                case EnumServiceOrderReportFilter.DateExecute:
+                case EnumServiceOrderReportFilter.CREATION_TIME:
 
                     // An ObjectId's leading four bytes are its creation time in seconds, so ids
                     // generated from the interval bounds bracket the documents created in that
@@ -241,17 +234,17 @@ namespace _torveRen.Data.Proxies.General
                     filters.Add(mongoFilter.Lte(x => x.Id, endExecute));
                     break;
 
-                case EnumServiceOrderReportFilter.DateTerminated:
+                case EnumServiceOrderReportFilter.END_TIME:
                     filters.Add(mongoFilter.Gte(x => x.EndTime, interval.Start));
                     filters.Add(mongoFilter.Lte(x => x.EndTime, interval.End));
                     break;
 
-                case EnumServiceOrderReportFilter.DateBegin:
+                case EnumServiceOrderReportFilter.START_TIME:
                     filters.Add(mongoFilter.Gte(x => x.StartTime, interval.Start));
                     filters.Add(mongoFilter.Lte(x => x.StartTime, interval.End));
                     break;
 
-                case EnumServiceOrderReportFilter.DateForecast:
+                case EnumServiceOrderReportFilter.EXPECTED_START_TIME:
                     filters.Add(mongoFilter.Gte(x => x.ExpectedStartTime, interval.Start));
                     filters.Add(mongoFilter.Lte(x => x.ExpectedStartTime, interval.End));
                     break;
@@ -292,7 +285,7 @@ namespace _torveRen.Data.Proxies.General
 
             switch (filter)
             {
-                case EnumServiceOrderReportFilter.DateExecute:
+                case EnumServiceOrderReportFilter.CREATION_TIME:
 
                     // Same id-as-timestamp trick as the company report: "execute" here means when
                     // the order document was created, not a stored date field.
@@ -303,17 +296,17 @@ namespace _torveRen.Data.Proxies.General
                     filters.Add(mongoFilter.Lte(x => x.Id, endExecute));
                     break;
 
-                case EnumServiceOrderReportFilter.DateTerminated:
+                case EnumServiceOrderReportFilter.END_TIME:
                     filters.Add(mongoFilter.Gte(x => x.EndTime, interval.Start));
                     filters.Add(mongoFilter.Lte(x => x.EndTime, interval.End));
                     break;
 
-                case EnumServiceOrderReportFilter.DateBegin:
+                case EnumServiceOrderReportFilter.START_TIME:
                     filters.Add(mongoFilter.Gte(x => x.StartTime, interval.Start));
                     filters.Add(mongoFilter.Lte(x => x.StartTime, interval.End));
                     break;
 
-                case EnumServiceOrderReportFilter.DateForecast:
+                case EnumServiceOrderReportFilter.EXPECTED_START_TIME:
                     filters.Add(mongoFilter.Gte(x => x.ExpectedStartTime, interval.Start));
                     filters.Add(mongoFilter.Lte(x => x.ExpectedStartTime, interval.End));
                     break;

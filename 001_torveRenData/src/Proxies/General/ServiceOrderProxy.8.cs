@@ -46,11 +46,11 @@ namespace _torveRen.Data.Proxies.General
 			if (doFinish)
 			{
 				key = key.Set(x => x.EndTime, DateTimeUtil.UtcNow);
-				key = key.Set(x => x.Status, EnumServiceOrderStatus.IsFinished);
+				key = key.Set(x => x.Status, EnumServiceOrderStatus.FINISH);
 				// Keeps SLA pause tracking in step with the new finished status. It runs before
 				// the order document is written, so if the write below fails, the SLA list already
 				// reflects the finish.
-				UpdateSlaStopList([serviceOrderId], EnumServiceOrderStatus.IsFinished);
+				UpdateSlaStopList([serviceOrderId], EnumServiceOrderStatus.FINISH);
 			}
 			MongoUpdate(mongoFilter.Eq(x => x.Id, ObjectId.Parse(serviceOrderId)), key);
 		}
@@ -121,7 +121,7 @@ namespace _torveRen.Data.Proxies.General
 				mongoFilter.And([
 					mongoFilter.Eq(x => x.InstallerId, ObjectId.Parse(installerId)),
 					mongoFilter.Nin(x => x.DeviceId, excludeIds.Select(ObjectId.Parse)),
-					mongoFilter.Eq(x => x.Status, EnumServiceOrderStatus.IsPending)
+					mongoFilter.Eq(x => x.Status, EnumServiceOrderStatus.NEW_REQUEST)
 				]),
 				mongoProjection.Combine(
 					mongoProjection.Exclude(p => p.StartTime),
@@ -170,7 +170,7 @@ namespace _torveRen.Data.Proxies.General
 		{
 			// Only maintenance orders can carry a reason; for any other type nothing is written
 			// and false is returned. A null reason is stored as null.
-			if (order.Type != EnumServiceOrderType.IsMaintenance) return false;
+			if (order.Type != EnumServiceOrderType.MAINTENANCE) return false;
 			return MongoUpdate(
 				mongoFilter.Eq(x => x.Id, order.Id),
 				mongoUpdate.Set(x => x.MaintenanceReason, maintenanceReason),
@@ -196,7 +196,7 @@ namespace _torveRen.Data.Proxies.General
 		{
 			// The SLA stop list is moved to the new stage before the order itself is reset, the
 			// same order of steps as the other status changes here.
-			UpdateSlaStopList([serviceOrderId], EnumServiceOrderStatus.IsPending);
+			UpdateSlaStopList([serviceOrderId], EnumServiceOrderStatus.NEW_REQUEST);
 			// The shared overload receives the updater and a fixed description text along with the
 			// field resets. Clearing ProductionOrder and DoCancel lets the order go through
 			// scheduling again from a clean state.
@@ -204,31 +204,31 @@ namespace _torveRen.Data.Proxies.General
 			[
 				mongoUpdate.Set(x => x.ProductionOrder, null),
                 mongoUpdate.Set(x => x.DoCancel, false),
-                mongoUpdate.Set(x => x.Status, EnumServiceOrderStatus.IsPending)
+                mongoUpdate.Set(x => x.Status, EnumServiceOrderStatus.NEW_REQUEST)
 			]);
 		}
 
 		public void UpdateReturnToScheduled(string updaterId, string updaterName, string orderId)
 		{
-			UpdateSlaStopList([orderId], EnumServiceOrderStatus.IsScheduled);
+			UpdateSlaStopList([orderId], EnumServiceOrderStatus.SCHEDULED);
 			Update(updaterId, updaterName, orderId, "Retornado para Agendado",
 			[
 				mongoUpdate.Set(x => x.StartTime, (DateTime?)null),
 				mongoUpdate.Set(x => x.EndTime, (DateTime?)null),
 				mongoUpdate.Set(x => x.Expense.Service, 0),
-				mongoUpdate.Set(x => x.Status, EnumServiceOrderStatus.IsScheduled)
+				mongoUpdate.Set(x => x.Status, EnumServiceOrderStatus.SCHEDULED)
 			]);
 		}
 
 		public void UpdateReturnToScheduledBulk(string updaterId, string updaterName, List<string> ordersId)
 		{
-			UpdateSlaStopList(ordersId, EnumServiceOrderStatus.IsScheduled);
+			UpdateSlaStopList(ordersId, EnumServiceOrderStatus.SCHEDULED);
 			Update(updaterId, updaterName, ordersId, "Retornado para Agendado",
 			[
 				mongoUpdate.Set(x => x.StartTime, (DateTime?)null),
 				mongoUpdate.Set(x => x.EndTime, (DateTime?)null),
 				mongoUpdate.Set(x => x.Expense.Service, 0),
-				mongoUpdate.Set(x => x.Status, EnumServiceOrderStatus.IsScheduled)
+				mongoUpdate.Set(x => x.Status, EnumServiceOrderStatus.SCHEDULED)
 			]);
 		}
 

@@ -65,7 +65,7 @@ namespace _torveRen.Data.Proxies.General
             string creatorId, string creatorName, string installerId, string installerName, string assignedToId, string assignedToName,
             string address, EnumServiceOrderType type, EnumServiceOrderUninstallReason? uninstallReason, EnumServiceOrderMaintenanceReason? maintenanceReason,
             DateTime? expectedStartTime, ServiceOrderContract contract, List<KeyValueData<string, string>> products, string observation, string responsible,
-            string? ticketId = null, EnumServiceOrderStatus status = EnumServiceOrderStatus.DataFiling, ServiceOrderCurrentProducts? currentProducts = null,
+            string? ticketId = null, EnumServiceOrderStatus status = EnumServiceOrderStatus.NEW_REQUEST, ServiceOrderCurrentProducts? currentProducts = null,
             DateTime? creationTimeUtc = null)
         {
             // The id is built from creationTimeUtc when it is given, so CreationTime below (read
@@ -159,7 +159,7 @@ namespace _torveRen.Data.Proxies.General
             var obj = new ServiceOrderPayment
             {
                 Id = id,
-                Status = EnumPaymentOrderStatus.OnQueue,
+                Status = EnumPaymentOrderStatus.OPENED,
                 Year = year,
                 Number = number,
                 ExpectedPayment = expectedPayment.HasValue ? expectedPayment.Value.ToUtc() : null
@@ -261,7 +261,7 @@ namespace _torveRen.Data.Proxies.General
             var obj = new ServiceOrderProduction
             {
                 Id = id,
-                Status = EnumProductOrderStatus.OnQueue,
+                Status = EnumProductOrderStatus.SEPARATE_PRODUCT,
                 Year = year,
                 Number = number,
                 ShipmentType = shippingType,
@@ -282,7 +282,7 @@ namespace _torveRen.Data.Proxies.General
                 // so they must hold valid ids.
                 var allUpdates = new List<UpdateDefinition<ServiceOrder>>
                 {
-                    mongoUpdate.Set(x => x.Status, EnumServiceOrderStatus.SendToProduction),
+                    mongoUpdate.Set(x => x.Status, EnumServiceOrderStatus.IN_PRODUCTION),
                     mongoUpdate.Set(x => x.InstallerId, ObjectId.Parse(installerId)),
                     mongoUpdate.Set(x => x.InstallerName, installerName),
                     mongoUpdate.Set(x => x.AssignedToId, ObjectId.Parse(assignedToId)),
@@ -307,7 +307,7 @@ namespace _torveRen.Data.Proxies.General
             }
 
             //Atualiza os ids no slastopcontrol com nova etapa
-            UpdateSlaStopList(ordersId, EnumServiceOrderStatus.SendToProduction);
+            UpdateSlaStopList(ordersId, EnumServiceOrderStatus.IN_PRODUCTION);
         }
 
         /// <summary>

@@ -1,5 +1,6 @@
 using _torveRen.Common;
 using _torveRen.Data.Framework.Context;
+using _torveRen.Data.Interfaces.General;
 using MongoDB.Bson;
 using MongoDB.Bson.Serialization.Attributes;
 using MongoDB.Driver;

@@ -19,11 +19,11 @@ public class WeatherStationProxy : MongoBaseNew<WeatherStation>, IWeatherStation
     public const int OpenWeatherDefaultCityId = -1;
 
     public WeatherStationProxy()
-        :base(createSubscriptionField:true,createPointsField:true,createEditionAndCreationTime:true,createUltimateEditionAndCreationTime:true)
+        :base()
     {
     }
     #region  CRUD
-    public WeatherStation Insert(string userId, int cityId, string city, string state,float latitude,float longitude, EWeatherStationType type = EWeatherStationType.Default)
+    public WeatherStation Insert(string userId, int cityId, string city, string state,float latitude,float longitude, EWeatherStationType type = EWeatherStationType.CLOUD)
     {
         var weatherStation = new WeatherStation
         {
@@ -63,7 +63,7 @@ public class WeatherStationProxy : MongoBaseNew<WeatherStation>, IWeatherStation
                 Longitude = longitude,
                 Latitude = latitude,
             },
-            Type = EWeatherStationType.Default
+            Type = EWeatherStationType.CLOUD
         };
         base.MongoInsert(weatherStation);
         Task.Run(async () => { await WeatherCache.RemoveWeatherStationsForUser(userId); }).Wait();
@@ -87,7 +87,7 @@ public class WeatherStationProxy : MongoBaseNew<WeatherStation>, IWeatherStation
     /// A null type lists all of the user's stations with the given active flag, whatever their
     /// type.
     /// </summary>
-    public List<WeatherStation> GetAll(string userId,bool isActive=true,EWeatherStationType? type=EWeatherStationType.Default )
+    public List<WeatherStation> GetAll(string userId,bool isActive=true,EWeatherStationType? type=EWeatherStationType.CLOUD )
     {
         // An empty or null user gives an empty list instead of a Parse error; the city and state
         // overload below has no such check.
@@ -96,9 +96,9 @@ public class WeatherStationProxy : MongoBaseNew<WeatherStation>, IWeatherStation
         if (type == null)
             return MongoList(mongoFilter.And(mongoFilter.Eq(x => x.UserId, ObjectId.Parse(userId)),
                 mongoFilter.Eq(x => x.IsActive, isActive)));
-        else if (type == EWeatherStationType.Default)
+        else if (type == EWeatherStationType.CLOUD)
             return MongoList(mongoFilter.And(mongoFilter.Eq(x => x.UserId, ObjectId.Parse(userId)),
-                mongoFilter.Eq(x => x.IsActive, isActive),mongoFilter.Or(mongoFilter.Not(mongoFilter.Exists(x=>x.Type)),mongoFilter.Eq(x=>x.Type,EWeatherStationType.Default))));
+                mongoFilter.Eq(x => x.IsActive, isActive),mongoFilter.Or(mongoFilter.Not(mongoFilter.Exists(x=>x.Type)),mongoFilter.Eq(x=>x.Type,EWeatherStationType.CLOUD))));
         else
             return MongoList(mongoFilter.And(mongoFilter.Eq(x => x.UserId, ObjectId.Parse(userId)),
                 mongoFilter.Eq(x => x.IsActive, isActive), mongoFilter.Exists(x => x.Type), mongoFilter.Eq(x => x.Type, type.Value)));
@@ -114,8 +114,8 @@ public class WeatherStationProxy : MongoBaseNew<WeatherStation>, IWeatherStation
     {
         if (type == null)
             return MongoList(mongoFilter.Eq(x => x.IsActive, true));
-        else if(type==EWeatherStationType.Default)
-            return MongoList(mongoFilter.And(mongoFilter.Eq(x => x.IsActive, true), mongoFilter.Or(mongoFilter.Not(mongoFilter.Exists(x => x.Type)), mongoFilter.Eq(x => x.Type, EWeatherStationType.Default))));
+        else if(type==EWeatherStationType.CLOUD)
+            return MongoList(mongoFilter.And(mongoFilter.Eq(x => x.IsActive, true), mongoFilter.Or(mongoFilter.Not(mongoFilter.Exists(x => x.Type)), mongoFilter.Eq(x => x.Type, EWeatherStationType.CLOUD))));
         else
             return MongoList(mongoFilter.And(mongoFilter.Eq(x => x.IsActive, true), mongoFilter.Exists(x => x.Type), mongoFilter.Eq(x => x.Type, type.Value)));
     }

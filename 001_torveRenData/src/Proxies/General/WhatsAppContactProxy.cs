@@ -49,8 +49,8 @@ namespace _torveRen.Data.Proxies.General
                 ReceiveMaintenanceMessages = receiveMaintenanceMessages,
                 ReceiveAlertsMessages = receiveAlertsMessages,
                 IsLastMessageProcessed = false,
-                ReportPeriodicity = EnumReportPeriodicity.Daily,
-                Type = EnumTypeWhatsAppContact.Internal,
+                ReportPeriodicity = EnumReportPeriodicity.DAILY,
+                Type = EnumTypeWhatsAppContact.USER,
                 LastCommunicatedPhoneNumber = phoneNumbers[0].Number,
                 IsContactValidated = false,
                 CodeToValidate = GenerateRandomNumericString(4),
@@ -94,7 +94,7 @@ namespace _torveRen.Data.Proxies.General
             // Residential contacts are excluded even when they opted in to reports.
             var filter = mongoFilter.And(
                 mongoFilter.Eq(m => m.ReceiveReportMessages, true),
-                mongoFilter.Ne(m => m.Type, EnumTypeWhatsAppContact.Residential)
+                mongoFilter.Ne(m => m.Type, EnumTypeWhatsAppContact.NOTCLIENT)
             );
 
             return MongoList(filter).ToList();
@@ -113,7 +113,7 @@ namespace _torveRen.Data.Proxies.General
                     mongoFilter.Eq(m => m.ReceiveMaintenanceMessages, true),
                     mongoFilter.Eq(m => m.ReceiveAlertsMessages, true)
                 ),
-                 mongoFilter.Ne(m => m.Type, EnumTypeWhatsAppContact.Residential)
+                 mongoFilter.Ne(m => m.Type, EnumTypeWhatsAppContact.NOTCLIENT)
             );
 
             return MongoList(filter).ToList();
@@ -443,7 +443,7 @@ namespace _torveRen.Data.Proxies.General
             // Sending the code also counts as a report send for date purposes, and marks the code
             // as sent.
             var updateDef = mongoUpdate.Combine(
-                mongoUpdate.Set(m => m.LastSentType, EnumLastSentType.CodeToValidateSent),
+                mongoUpdate.Set(m => m.LastSentType, EnumLastSentType.CODE_WAS_SENT),
                 mongoUpdate.Set(m => m.LastReportSentDate, DateTimeUtil.UtcNow),
                 mongoUpdate.Set(m => m.LastSentDate, DateTimeUtil.UtcNow),
                 mongoUpdate.Set(m => m.CodeWasSent, true),
@@ -624,7 +624,7 @@ namespace _torveRen.Data.Proxies.General
 
             var filter = mongoFilter.And(
                 mongoFilter.Eq(x=> x.CompanyName, companyLabel),
-                mongoFilter.Eq(x => x.Type, EnumTypeWhatsAppContact.Manufacturer)
+                mongoFilter.Eq(x => x.Type, EnumTypeWhatsAppContact.MANUFACTURER)
             );
 
             var result = MongoFirstOrDefault(filter);

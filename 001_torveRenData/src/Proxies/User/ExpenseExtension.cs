@@ -77,7 +77,7 @@ namespace _torveRen.Data.Proxies.User
                 {
                     CategoryId = ObjectId.Empty,
                     Category = "Outros",
-                    Type = Common.Enumerator.EnumExpenseType.Manual
+                    Type = Common.Enumerator.EnumExpenseType.VARIABLE
                 };
                 statistics.Devices = new List<ExpenseStatisticDevice>();
                 foreach (var typeGroup in groupedExpenses)

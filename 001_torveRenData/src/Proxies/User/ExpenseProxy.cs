@@ -98,7 +98,7 @@ namespace _torveRen.Data.Proxies.User
             };
             // A traffic fine expense must carry fine data. A claim expense is not checked here, so
             // it may be saved with a null Claim.
-            if (categoryType == EnumExpenseCategory.TrafficFine)
+            if (categoryType == EnumExpenseCategory.TRAFFIC_FINE)
             {
                 if (trafficFine == null)
                 {
@@ -106,7 +106,7 @@ namespace _torveRen.Data.Proxies.User
                 }
                 expense.TrafficFine = trafficFine;
             }
-            if (categoryType == EnumExpenseCategory.ClaimOccurrence)
+            if (categoryType == EnumExpenseCategory.CLAIM)
             {
                 expense.Claim = claim;
             }
@@ -191,7 +191,7 @@ namespace _torveRen.Data.Proxies.User
             };
             // Other categories unset TrafficFine and Claim, so changing the category removes the
             // data left from the old one.
-            if (categoryType == EnumExpenseCategory.TrafficFine)
+            if (categoryType == EnumExpenseCategory.TRAFFIC_FINE)
             {
                 if (trafficFine == null)
                 {
@@ -203,7 +203,7 @@ namespace _torveRen.Data.Proxies.User
             {
                 listUpdate.Add(mongoUpdate.Unset(x => x.TrafficFine));
             }
-            if (categoryType == EnumExpenseCategory.ClaimOccurrence)
+            if (categoryType == EnumExpenseCategory.CLAIM)
             {
                 if (claim == null)
                 {
@@ -501,7 +501,7 @@ namespace _torveRen.Data.Proxies.User
                     { "$match", new BsonDocument {
                         { "DeviceId", new ObjectId(deviceId??"") },
                         { "TypeId", new ObjectId(typeId??"") }, { "$nor", new BsonArray{
-                            new BsonDocument("CategoryType", $"{EnumExpenseCategory.Abastecimento.ToInt()}"),
+                            new BsonDocument("CategoryType", $"{EnumExpenseCategory.FUEL.ToInt()}"),
                             new BsonDocument("SubCategory", new BsonRegularExpression("arla","i")) }
                         }}
                     }
@@ -656,7 +656,7 @@ namespace _torveRen.Data.Proxies.User
             {
                 switch (dateFilter)
                 {
-                    case EnumExpenseDateFilter.DateOfExpense:
+                    case EnumExpenseDateFilter.REGISTRATION_DATE:
                         {
                             filters.Add(
                                 mongoFilter.And(
@@ -666,7 +666,7 @@ namespace _torveRen.Data.Proxies.User
                             );
                             break;
                         }
-                    case EnumExpenseDateFilter.AppelDate:
+                    case EnumExpenseDateFilter.APPEAL_DATE:
                         {
                             filters.Add(
                                 mongoFilter.And(
@@ -676,7 +676,7 @@ namespace _torveRen.Data.Proxies.User
                             );
                             break;
                         }
-                    case EnumExpenseDateFilter.DriverChargedDate:
+                    case EnumExpenseDateFilter.DRIVER_CHARGED_DATE:
                         {
                             filters.Add(
                                 mongoFilter.And(
@@ -686,7 +686,7 @@ namespace _torveRen.Data.Proxies.User
                             );
                             break;
                         }
-                    case EnumExpenseDateFilter.DriverPresentedDate:
+                    case EnumExpenseDateFilter.DRIVER_PRESENTED_DATE:
                         {
                             filters.Add(
                                 mongoFilter.And(
@@ -696,7 +696,7 @@ namespace _torveRen.Data.Proxies.User
                             );
                             break;
                         }
-                    case EnumExpenseDateFilter.PaymentDate:
+                    case EnumExpenseDateFilter.PAYMENT_DATE:
                         {
                             filters.Add(
                                 mongoFilter.And(
@@ -706,7 +706,7 @@ namespace _torveRen.Data.Proxies.User
                             );
                             break;
                         }
-                    case EnumExpenseDateFilter.DueDate:
+                    case EnumExpenseDateFilter.DUE_DATE:
                         {
                             filters.Add(
                                 mongoFilter.And(
@@ -716,7 +716,7 @@ namespace _torveRen.Data.Proxies.User
                             );
                             break;
                         }
-                    case EnumExpenseDateFilter.CreationTime:
+                    case EnumExpenseDateFilter.CREATION_TIME:
                         {
                             filters.Add(
                                 mongoFilter.And(

@@ -19,7 +19,7 @@ namespace _torveRen.Data.Proxies.User
         /// creatorId may be null or empty and is then stored as null; userId must be a valid
         /// ObjectId or Parse throws.
         /// </summary>
-        public ExpenseType Add(string userId, string creatorId, string category, List<string> subCategory, EnumExpenseType type, EnumExpenseUnitOfMeasurement unitOfMeasurement, EnumExpenseCategory categoryType = EnumExpenseCategory.Ignore)
+        public ExpenseType Add(string userId, string creatorId, string category, List<string> subCategory, EnumExpenseType type, EnumExpenseUnitOfMeasurement unitOfMeasurement, EnumExpenseCategory categoryType = EnumExpenseCategory.OTHERS)
         {
             var expenseType = new ExpenseType
             {
@@ -37,7 +37,7 @@ namespace _torveRen.Data.Proxies.User
             return expenseType;
         }
 
-        public ExpenseType Update(string typeId, string category, List<string> subCategory, EnumExpenseType type, EnumExpenseUnitOfMeasurement unitOfMeasurement, EnumExpenseCategory categoryType = EnumExpenseCategory.Ignore)
+        public ExpenseType Update(string typeId, string category, List<string> subCategory, EnumExpenseType type, EnumExpenseUnitOfMeasurement unitOfMeasurement, EnumExpenseCategory categoryType = EnumExpenseCategory.OTHERS)
         {
             // Overwrites all editable fields at once; UserId, CreatorId and CreationTime are left
             // unchanged.

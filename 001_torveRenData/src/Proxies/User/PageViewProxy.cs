@@ -72,7 +72,7 @@ namespace _torveRen.Data.Proxies.User
             return
                 MongoList(mongoFilter.And(mongoFilter.Eq(x => x.ID_User, ObjectId.Parse(userId)),
                     mongoFilter.Exists(x => x.SimulationUserId, false)),
-                    mongoSort.Descending(x => x.ID), 0, 1, false, null).FirstOrDefault();
+                    mongoSort.Descending(x => x.ID), 0, 1, false).FirstOrDefault();
         }
 
         /// <summary>

@@ -23,7 +23,7 @@ namespace _torveRen.Data.Proxies.User
         }
 
         public UserPlan Add(string creatorId, string userId, string deviceId, DateTime startIn, int value, int validity, UserPlanContract contract,
-            string referencedPlanId = null, EnumUserPlanType type = EnumUserPlanType.Proof)
+            string referencedPlanId = null, EnumUserPlanType type = EnumUserPlanType.TELEMETRY)
         {
             // New plans always start Active, with LastCheck equal to the start date; an empty or
             // null referencedPlanId is stored as no reference.
@@ -36,7 +36,7 @@ namespace _torveRen.Data.Proxies.User
                 StartedIn = startIn,
                 LastCheck = startIn,
                 CreationTime = DateTimeUtil.UtcNow,
-                Status = EnumPlanStatus.Active,
+                Status = EnumPlanStatus.ACTIVE,
                 Value = value,
                 Contract = contract,
                 Validity = validity,
@@ -90,12 +90,12 @@ namespace _torveRen.Data.Proxies.User
         public void UpdateStatus(string planId, string updaterId, string updaterName, EnumPlanStatus status)
         {
             // The plan is read first so that CancelledIn can be written unchanged for statuses
-            // other than Inactive; a missing planId makes this throw on a null plan.
+            // other than CANCELLED; a missing planId makes this throw on a null plan.
             var plan = Get(planId);
             // Only deactivation stamps a cancel time; any other status writes back whatever
             // CancelledIn the stored plan already had, so reactivating a plan keeps its old cancel
             // date.
-            if (status == EnumPlanStatus.Inactive)
+            if (status == EnumPlanStatus.CANCELLED)
                 plan.CancelledIn = DateTimeUtil.UtcNow;
 
             MongoUpdate(
@@ -161,7 +161,7 @@ namespace _torveRen.Data.Proxies.User
             var filters = new List<FilterDefinition<UserPlan>>
             {
                 mongoFilter.Eq(x => x.ID_Device, ObjectId.Parse(deviceId)),
-                mongoFilter.Eq(x => x.Status, EnumPlanStatus.Active)
+                mongoFilter.Eq(x => x.Status, EnumPlanStatus.ACTIVE)
             };
 
             if (type != null)
@@ -193,7 +193,7 @@ namespace _torveRen.Data.Proxies.User
             return MongoList(
                 mongoFilter.And(
                     mongoFilter.In(x => x.ID_Device, devicesId.Select(ObjectId.Parse)),
-                    mongoFilter.Eq(x => x.Status, EnumPlanStatus.Active)));
+                    mongoFilter.Eq(x => x.Status, EnumPlanStatus.ACTIVE)));
         }
 
         public bool HasPlan(string deviceId, EnumUserPlanType type)
@@ -209,7 +209,7 @@ namespace _torveRen.Data.Proxies.User
             return MongoList(
                     mongoFilter.And(
                         mongoFilter.Eq(x => x.ID_User, ObjectId.Parse(userId)),
-                        mongoFilter.Eq(x => x.Status, EnumPlanStatus.Active)))
+                        mongoFilter.Eq(x => x.Status, EnumPlanStatus.ACTIVE)))
                 .OrderBy(x => x.CreationTime)
                 .ToList()
                 .FirstOrDefault();
@@ -219,7 +219,7 @@ namespace _torveRen.Data.Proxies.User
         {
             return MongoList(
                 mongoFilter.And(
-                    mongoFilter.Eq(x => x.Status, EnumPlanStatus.Active),
+                    mongoFilter.Eq(x => x.Status, EnumPlanStatus.ACTIVE),
                     mongoFilter.Ne(x => x.IsRenew, true),
                     mongoFilter.Gte(x => x.StartedIn, interval.Start),
                     mongoFilter.Lte(x => x.StartedIn, interval.End)));
@@ -229,7 +229,7 @@ namespace _torveRen.Data.Proxies.User
         {
             return MongoList(
                 mongoFilter.And(
-                    mongoFilter.Eq(x => x.Status, EnumPlanStatus.Active),
+                    mongoFilter.Eq(x => x.Status, EnumPlanStatus.ACTIVE),
                     mongoFilter.Eq(x => x.IsRenew, true),
                     mongoFilter.Gte(x => x.StartedIn, interval.Start),
                     mongoFilter.Lte(x => x.StartedIn, interval.End)));
@@ -237,11 +237,11 @@ namespace _torveRen.Data.Proxies.User
 
         public List<UserPlan> GetAllCancelled(Interval interval)
         {
-            // Only plans currently Inactive are counted; a plan cancelled in the interval and
+            // Only plans currently CANCELLED are counted; a plan cancelled in the interval and
             // later reactivated is not listed.
             return MongoList(
                 mongoFilter.And(
-                    mongoFilter.Eq(x => x.Status, EnumPlanStatus.Inactive),
+                    mongoFilter.Eq(x => x.Status, EnumPlanStatus.CANCELLED),
                     mongoFilter.Gte(x => x.CancelledIn, interval.Start),
                     mongoFilter.Lte(x => x.CancelledIn, interval.End)));
         }
@@ -297,18 +297,18 @@ namespace _torveRen.Data.Proxies.User
             return MongoList(
                 mongoFilter.And(
                     mongoFilter.Eq(x => x.ID_User, ObjectId.Parse(userId)),
-                    mongoFilter.Eq(x => x.Status, EnumPlanStatus.Active)));
+                    mongoFilter.Eq(x => x.Status, EnumPlanStatus.ACTIVE)));
         }
 
         public List<UserPlanTotalData> GetTotal(List<string> usersId)
         {
             var filters = new List<FilterDefinition<UserPlan>>
             {
-                mongoFilter.Eq(x => x.Status, EnumPlanStatus.Active),
+                mongoFilter.Eq(x => x.Status, EnumPlanStatus.ACTIVE),
                 mongoFilter.In("ID_User", usersId.Select(ObjectId.Parse))
             };
 
-            // Grouping runs in memory on the active plans. A user with two Proof plans worth 100
+            // Grouping runs in memory on the active plans. A user with two TELEMETRY plans worth 100
             // and 250 yields one row with SumOfPlans 350 and NumberOfPlans 2; users with no active
             // plans yield no row at all.
             return MongoList(mongoFilter.And(filters))

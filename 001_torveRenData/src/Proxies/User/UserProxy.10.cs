@@ -16,10 +16,10 @@ namespace _torveRen.Data.Proxies.User
         public List<Common.Domain.User> GetAllInstallers()
         {
             return MongoList(mongoFilter.And([
-                mongoFilter.Eq(x => x.Privileges, EnumPrivilege.Installer),
+                mongoFilter.Eq(x => x.Privileges, EnumPrivilege.INSTALLER),
                 mongoFilter.Or([
-                    mongoFilter.Eq(x => x.Status, EnumUserStatus.Actived.ToInt()),
-                    mongoFilter.Eq(x => x.Status, EnumUserStatus.Unlimited.ToInt())
+                    mongoFilter.Eq(x => x.Status, EnumUserStatus.ACTIVE.ToInt()),
+                    mongoFilter.Eq(x => x.Status, EnumUserStatus.UNLIMITED.ToInt())
                 ])
             ])).OrderBy(x => x.Name).ToList();
         }
@@ -29,8 +29,8 @@ namespace _torveRen.Data.Proxies.User
             return MongoList(mongoFilter.And([
                 mongoFilter.Eq(x => x.CompanyId, ObjectId.Parse(companyId)),
                 mongoFilter.Or([
-                    mongoFilter.Eq(x => x.Status, EnumUserStatus.Actived.ToInt()),
-                    mongoFilter.Eq(x => x.Status, EnumUserStatus.Unlimited.ToInt())
+                    mongoFilter.Eq(x => x.Status, EnumUserStatus.ACTIVE.ToInt()),
+                    mongoFilter.Eq(x => x.Status, EnumUserStatus.UNLIMITED.ToInt())
                 ])
             ])).OrderBy(x => x.CreationTime).ToList();
         }
@@ -38,8 +38,8 @@ namespace _torveRen.Data.Proxies.User
         public List<Common.Domain.User> GetAllActive()
         {
             return MongoList(mongoFilter.Or([
-                mongoFilter.Eq(x => x.Status, EnumUserStatus.Actived.ToInt()),
-                mongoFilter.Eq(x => x.Status, EnumUserStatus.Unlimited.ToInt())
+                mongoFilter.Eq(x => x.Status, EnumUserStatus.ACTIVE.ToInt()),
+                mongoFilter.Eq(x => x.Status, EnumUserStatus.UNLIMITED.ToInt())
             ])).OrderBy(x => x.CreationTime).ToList();
         }
 
@@ -50,8 +50,8 @@ namespace _torveRen.Data.Proxies.User
         public List<Common.Domain.User> GetAllActive(System.Linq.Expressions.Expression<Func<Common.Domain.User, bool>>? extraFilter = null)
         {
             var filter = mongoFilter.Or([
-                mongoFilter.Eq(x => x.Status, EnumUserStatus.Actived.ToInt()),
-                mongoFilter.Eq(x => x.Status, EnumUserStatus.Unlimited.ToInt())
+                mongoFilter.Eq(x => x.Status, EnumUserStatus.ACTIVE.ToInt()),
+                mongoFilter.Eq(x => x.Status, EnumUserStatus.UNLIMITED.ToInt())
             ]);
 
             var combinedFilter = extraFilter != null
@@ -71,7 +71,7 @@ namespace _torveRen.Data.Proxies.User
         {
             return MongoList(mongoFilter.And([
                 mongoFilter.Eq(x => x.CompanyId, ObjectId.Parse(companyId)),
-                mongoFilter.Eq(x => x.Privileges, EnumPrivilege.Manufacturer)
+                mongoFilter.Eq(x => x.Privileges, EnumPrivilege.MANUFACTURER)
             ])).OrderBy(x => x.CreationTime).ToList();
         }
 
@@ -99,17 +99,17 @@ namespace _torveRen.Data.Proxies.User
 
         public List<Common.Domain.User> GetAllJudicial()
         {
-            return MongoList(mongoFilter.Eq(x => x.Status, EnumUserStatus.InCourt.ToInt())).OrderBy(x => x.CreationTime).ToList();
+            return MongoList(mongoFilter.Eq(x => x.Status, EnumUserStatus.JUDICIAL.ToInt())).OrderBy(x => x.CreationTime).ToList();
         }
 
         public List<Common.Domain.User> GetAllJudicialReturned()
         {
-            return MongoList(mongoFilter.Eq(x => x.Status, EnumUserStatus.ReturnedFromCourt.ToInt())).OrderBy(x => x.CreationTime).ToList();
+            return MongoList(mongoFilter.Eq(x => x.Status, EnumUserStatus.JUDICIAL_RETURN.ToInt())).OrderBy(x => x.CreationTime).ToList();
         }
 
         public List<Common.Domain.User> GetAllDeleted()
         {
-            return MongoList(mongoFilter.Eq(x => x.Status, EnumUserStatus.Deleted.ToInt())).OrderBy(x => x.Name).ToList();
+            return MongoList(mongoFilter.Eq(x => x.Status, EnumUserStatus.DELETED.ToInt())).OrderBy(x => x.Name).ToList();
         }
 
         public List<Common.Domain.User> GetAllMonitoringActive()
@@ -152,19 +152,19 @@ namespace _torveRen.Data.Proxies.User
         {
             return MongoList(mongoFilter.And([
                 mongoFilter.Or([
-                    mongoFilter.Eq("Privileges", EnumPrivilege.Driver.ToInt()),
-                    mongoFilter.Eq("Privileges", EnumPrivilege.Operator.ToInt())
+                    mongoFilter.Eq("Privileges", EnumPrivilege.EMPLOYEE.ToInt()),
+                    mongoFilter.Eq("Privileges", EnumPrivilege.EMPLOYEE.ToInt())
                 ]),
                 mongoFilter.Ne(x => x.ID, ObjectId.Empty),
-                mongoFilter.Eq(x => x.Status, EnumUserStatus.Actived.ToInt())
+                mongoFilter.Eq(x => x.Status, EnumUserStatus.ACTIVE.ToInt())
             ])).OrderBy(x => x.Name).ToList();
         }
 
         public List<Common.Domain.User> GetAllRiskManagement()
         {
             return MongoList(mongoFilter.And([
-                mongoFilter.Eq("BusinessType", EnumBusinessType.RiskManagement.ToInt()),
-                mongoFilter.Eq(x => x.Status, EnumUserStatus.Actived.ToInt())
+                mongoFilter.Eq("BusinessType", EnumBusinessType.RISK_MANAGER.ToInt()),
+                mongoFilter.Eq(x => x.Status, EnumUserStatus.ACTIVE.ToInt())
             ])).OrderBy(x => x.Name).ToList();
         }
 

@@ -32,11 +32,11 @@ namespace _torveRen.Data.Proxies.User
                 mongoUpdate.Set(x => x.Permissions, permissions),
                 mongoUpdate.Set(x => x.Status, status),
 
-                mongoUpdate.Set(x => x.ActivationTime, status == ((int)_torveRen.Common.Domain.Enums.EnumUserStatus.Active)
+                mongoUpdate.Set(x => x.ActivationTime, status == ((int)_torveRen.Common.Enumerator.EnumUserStatus.ACTIVE)
                                     ? (currentUser.ActivationTime ?? DateTimeUtil.UtcNow)
                                     : currentUser.ActivationTime),
 
-                mongoUpdate.Set(x => x.BlockingTime, status == ((int)_torveRen.Common.Domain.Enums.EnumUserStatus.Blocked)
+                mongoUpdate.Set(x => x.BlockingTime, status == ((int)_torveRen.Common.Enumerator.EnumUserStatus.BLOCKED)
                     ? (currentUser.BlockingTime ?? DateTimeUtil.UtcNow)
                     : null),
 
@@ -96,8 +96,8 @@ namespace _torveRen.Data.Proxies.User
                 mongoUpdate.Set(x => x.Telephone, phone),
                 mongoUpdate.Set(x => x.Permissions, permissions),
                 mongoUpdate.Set(x => x.Status, status),
-                mongoUpdate.Set(x => x.ActivationTime, status == ((int)_torveRen.Common.Domain.Enums.EnumUserStatus.Active) ? (currentUser.ActivationTime ?? DateTimeUtil.UtcNow) : currentUser.ActivationTime),
-                mongoUpdate.Set(x => x.BlockingTime, status == ((int)_torveRen.Common.Domain.Enums.EnumUserStatus.Blocked) ? (currentUser.BlockingTime ?? DateTimeUtil.UtcNow) : null),
+                mongoUpdate.Set(x => x.ActivationTime, status == ((int)_torveRen.Common.Enumerator.EnumUserStatus.ACTIVE) ? (currentUser.ActivationTime ?? DateTimeUtil.UtcNow) : currentUser.ActivationTime),
+                mongoUpdate.Set(x => x.BlockingTime, status == ((int)_torveRen.Common.Enumerator.EnumUserStatus.BLOCKED) ? (currentUser.BlockingTime ?? DateTimeUtil.UtcNow) : null),
                 mongoUpdate.Set(x => x.Timestamp, timestamp),
                 mongoUpdate.Set(x => x.Document, document),
                 mongoUpdate.Set(x => x.CountryId, countryId),
@@ -154,8 +154,8 @@ namespace _torveRen.Data.Proxies.User
                     mongoUpdate.Set(x => x.Telephone, phone),
                     mongoUpdate.Set(x => x.Document2, document2),
                     mongoUpdate.Set(x => x.Status, status),
-                    mongoUpdate.Set(x => x.ActivationTime, status == ((int)_torveRen.Common.Domain.Enums.EnumUserStatus.Active) ? (currentUser.ActivationTime ?? DateTimeUtil.UtcNow) : currentUser.ActivationTime),
-                    mongoUpdate.Set(x => x.BlockingTime, status == ((int)_torveRen.Common.Domain.Enums.EnumUserStatus.Blocked) ? (currentUser.BlockingTime ?? DateTimeUtil.UtcNow) : null),
+                    mongoUpdate.Set(x => x.ActivationTime, status == ((int)_torveRen.Common.Enumerator.EnumUserStatus.ACTIVE) ? (currentUser.ActivationTime ?? DateTimeUtil.UtcNow) : currentUser.ActivationTime),
+                    mongoUpdate.Set(x => x.BlockingTime, status == ((int)_torveRen.Common.Enumerator.EnumUserStatus.BLOCKED) ? (currentUser.BlockingTime ?? DateTimeUtil.UtcNow) : null),
                     mongoUpdate.Set(x => x.CountryId, countryId),
                     mongoUpdate.Set(x => x.TimeZoneInfoId, timeZoneInfoId)
                 )

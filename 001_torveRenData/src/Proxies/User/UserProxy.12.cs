@@ -65,11 +65,11 @@ namespace _torveRen.Data.Proxies.User
                     {
                         mongoFilter.Or(new[]
                         {
-                            mongoFilter.Eq("Privileges", EnumPrivilege.Admin.ToInt()),
-                            mongoFilter.Eq("Privileges", EnumPrivilege.Provider.ToInt())
+                            mongoFilter.Eq("Privileges", EnumPrivilege.USER.ToInt()),
+                            mongoFilter.Eq("Privileges", EnumPrivilege.PROVIDER.ToInt())
                         }),
                         mongoFilter.Ne(x => x.ID, ObjectId.Empty),
-                        mongoFilter.Eq(x => x.Status, Common.Enumerator.EnumUserStatus.Active.ToInt())
+                        mongoFilter.Eq(x => x.Status, Common.Enumerator.EnumUserStatus.ACTIVE.ToInt())
                     })).OrderBy(x => x.Name).ToList();
 
             // Sorting by Name happens in memory after the whole matching set is loaded.

@@ -146,11 +146,11 @@ namespace _torveRen.Data.Proxies.User
 
             user.BankOfHourSetting ??= new();
 
-            // A disabled bank of hours is always stored as MINUTE with value 0, whatever the
-            // caller sent. For example, (false, HOUR, 40) is saved as (false, MINUTE, 0).
+            // A disabled bank of hours is always stored as NONE with value 0, whatever the
+            // caller sent. For example, (false, CONSIDER_FIRST_HOURS, 40) is saved as (false, NONE, 0).
             if (!enabled)
             {
-                type = EnumBankOfHoursType.MINUTE;
+                type = EnumBankOfHoursType.NONE;
                 value = 0;
             }
 

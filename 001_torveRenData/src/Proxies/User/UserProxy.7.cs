@@ -53,8 +53,8 @@ public partial class UserProxy : MongoBaseNew<_torveRen.Common.Domain.User>, IUs
             this.mongoFilter.Eq(x => x.ID, ObjectId.Parse(userId)),
             this.mongoUpdate.Combine(
                 this.mongoUpdate.Set(x => x.Status, userStatus.ToInt()),
-                this.mongoUpdate.Set(x => x.ActivationTime, userStatus == EnumUserStatus.Active ? DateTimeUtil.UtcNow : user.ActivationTime),
-                this.mongoUpdate.Set(x => x.BlockingTime, userStatus == EnumUserStatus.Blocked ? DateTimeUtil.UtcNow : user.BlockingTime),
+                this.mongoUpdate.Set(x => x.ActivationTime, userStatus == EnumUserStatus.ACTIVE ? DateTimeUtil.UtcNow : user.ActivationTime),
+                this.mongoUpdate.Set(x => x.BlockingTime, userStatus == EnumUserStatus.BLOCKED ? DateTimeUtil.UtcNow : user.BlockingTime),
                 this.mongoUpdate.Set(x => x.UpdateUserId, updateUserId),
                 this.mongoUpdate.Set(x => x.UpdateUserName, updateUserName),
                 this.mongoUpdate.Set(x => x.BlockingObservation, blockingObservation)

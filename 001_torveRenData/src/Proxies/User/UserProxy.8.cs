@@ -106,7 +106,7 @@ namespace _torveRen.Data.Proxies.User
                     return (WriteModel<Common.Domain.User>)new UpdateOneModel<Common.Domain.User>(updateFilter, update);
                 });
 
-                bmg.GetCollection<Common.Domain.User>("User").BulkWrite(updateModels, new BulkWriteOptions
+                mongoCollection.BulkWrite(updateModels, new BulkWriteOptions
                 {
                     IsOrdered = true
                 });
@@ -157,7 +157,7 @@ namespace _torveRen.Data.Proxies.User
 
         public bool IsActive(string userId)
         {
-            return MongoCount(mongoFilter.And(mongoFilter.Eq(x => x.ID, ObjectId.Parse(userId)), mongoFilter.Eq(x => x.Status, EnumUserStatus.Active.ToInt()))) > 0;
+            return MongoCount(mongoFilter.And(mongoFilter.Eq(x => x.ID, ObjectId.Parse(userId)), mongoFilter.Eq(x => x.Status, EnumUserStatus.ACTIVE.ToInt()))) > 0;
         }
 
         [Obsolete]
@@ -177,8 +177,8 @@ namespace _torveRen.Data.Proxies.User
                 mongoFilter.And(
                     mongoFilter.Or(
                         mongoFilter.Eq(x => x.CompanyId, ObjectId.Parse(companyId)),
-                        mongoFilter.Eq(x => x.Privileges, EnumPrivilege.Master),
-                        mongoFilter.Eq(x => x.Privileges, EnumPrivilege.Superadmin)),
+                        mongoFilter.Eq(x => x.Privileges, EnumPrivilege.EMPLOYEE),
+                        mongoFilter.Eq(x => x.Privileges, EnumPrivilege.ADMINISTRATOR)),
                     mongoFilter.Regex(x => x.Email, BsonRegularExpression.Create(new Regex($"^{Regex.Escape(email ?? string.Empty)}$", RegexOptions.IgnoreCase)))));
         }
 
@@ -236,7 +236,7 @@ namespace _torveRen.Data.Proxies.User
                 mongoFilter.And(
                     mongoFilter.Or(
                         mongoFilter.Eq(x => x.CompanyId, ObjectId.Parse(companyId)),
-                        mongoFilter.In(x => x.Privileges, new List<EnumPrivilege> { EnumPrivilege.Master, EnumPrivilege.Superadmin })),
+                        mongoFilter.In(x => x.Privileges, new List<EnumPrivilege> { EnumPrivilege.EMPLOYEE, EnumPrivilege.ADMINISTRATOR })),
                     mongoFilter.Eq(x => x.Email, email.ToLower()),
                     mongoFilter.Eq(x => x.Password, Cryptography.Encrypt(password.Trim()))));
         }
@@ -261,7 +261,7 @@ namespace _torveRen.Data.Proxies.User
         public List<Common.Domain.User> GetAll()
         {
             var usersDto = MongoList(
-                mongoFilter.Ne(x => x.Status, EnumUserStatus.Deleted.ToInt()),
+                mongoFilter.Ne(x => x.Status, EnumUserStatus.DELETED.ToInt()),
                 projection: mongoProjection.Exclude(p => p.Permissions));
 
             return usersDto.OrderBy(x => x.Name).ToList();
@@ -281,7 +281,7 @@ namespace _torveRen.Data.Proxies.User
                 filters.Add(mongoFilter.Eq(x => x.CompanyId, parsedCompanyId));
             }
 
-            filters.Add(mongoFilter.Ne(x => x.Status, EnumUserStatus.Deleted.ToInt()));
+            filters.Add(mongoFilter.Ne(x => x.Status, EnumUserStatus.DELETED.ToInt()));
 
             if (!includeSubUsers)
             {

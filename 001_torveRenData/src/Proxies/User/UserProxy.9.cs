@@ -144,10 +144,10 @@ namespace _torveRen.Data.Proxies.User
             var mongoFilters = new List<FilterDefinition<Common.Domain.User>>();
             mongoFilters.Add(mongoFilter.Eq(x => x.CompanyId, ObjectId.Parse(companyId)));
             
-            // Asking for Enabled also returns Disabled masters, so both show together; any other
+            // Asking for ACTIVE also returns BLOCKED masters, so both show together; any other
             // status matches exactly.
-            if (status == EnumUserStatus.Enabled)
-                mongoFilters.Add(mongoFilter.Or(mongoFilter.Eq(x => x.Status, EnumUserStatus.Enabled.ToInt()), mongoFilter.Eq(x => x.Status, EnumUserStatus.Disabled.ToInt())));
+            if (status == EnumUserStatus.ACTIVE)
+                mongoFilters.Add(mongoFilter.Or(mongoFilter.Eq(x => x.Status, EnumUserStatus.ACTIVE.ToInt()), mongoFilter.Eq(x => x.Status, EnumUserStatus.BLOCKED.ToInt())));
             else
                 mongoFilters.Add(mongoFilter.Eq(x => x.Status, status.ToInt()));
 
@@ -164,32 +164,32 @@ namespace _torveRen.Data.Proxies.User
 
         public List<Common.Domain.User> GetAllForBilling(string companyId)
         {
-            // The company filter binds only to the Enabled branch of the Or; users in
-            // ForValidation, ApprovalPending, OnTrial or Disabled status match from any company.
+            // The company filter binds only to the ACTIVE branch of the Or; users in
+            // NOT_VERIFIED, ON_TRIAL or BLOCKED status match from any company.
             return MongoList(mongoFilter.Or(
-                                    mongoFilter.And(mongoFilter.Eq(x => x.Status, EnumUserStatus.Enabled.ToInt()), mongoFilter.Eq(x => x.CompanyId, ObjectId.Parse(companyId))),
-                                    mongoFilter.Eq(x => x.Status, EnumUserStatus.ForValidation.ToInt()),
-                                    mongoFilter.Eq(x => x.Status, EnumUserStatus.ApprovalPending.ToInt()),
-                                    mongoFilter.Eq(x => x.Status, EnumUserStatus.OnTrial.ToInt()),
-                                    mongoFilter.Eq(x => x.Status, EnumUserStatus.Disabled.ToInt())),
+                                    mongoFilter.And(mongoFilter.Eq(x => x.Status, EnumUserStatus.ACTIVE.ToInt()), mongoFilter.Eq(x => x.CompanyId, ObjectId.Parse(companyId))),
+                                    mongoFilter.Eq(x => x.Status, EnumUserStatus.NOT_VERIFIED.ToInt()),
+                                    mongoFilter.Eq(x => x.Status, EnumUserStatus.NOT_VERIFIED.ToInt()),
+                                    mongoFilter.Eq(x => x.Status, EnumUserStatus.ON_TRIAL.ToInt()),
+                                    mongoFilter.Eq(x => x.Status, EnumUserStatus.BLOCKED.ToInt())),
                                mongoSort.Ascending(x => x.Name)).ToList();
         }
         public List<Common.Domain.User> GetAllForBilling()
         {
             return MongoList(mongoFilter.Or(
-                                    mongoFilter.Eq(x => x.Status, EnumUserStatus.Enabled.ToInt()),
-                                    mongoFilter.Eq(x => x.Status, EnumUserStatus.ForValidation.ToInt()),
-                                    mongoFilter.Eq(x => x.Status, EnumUserStatus.ApprovalPending.ToInt()),
-                                    mongoFilter.Eq(x => x.Status, EnumUserStatus.OnTrial.ToInt()),
-                                    mongoFilter.Eq(x => x.Status, EnumUserStatus.Disabled.ToInt())),
+                                    mongoFilter.Eq(x => x.Status, EnumUserStatus.ACTIVE.ToInt()),
+                                    mongoFilter.Eq(x => x.Status, EnumUserStatus.NOT_VERIFIED.ToInt()),
+                                    mongoFilter.Eq(x => x.Status, EnumUserStatus.NOT_VERIFIED.ToInt()),
+                                    mongoFilter.Eq(x => x.Status, EnumUserStatus.ON_TRIAL.ToInt()),
+                                    mongoFilter.Eq(x => x.Status, EnumUserStatus.BLOCKED.ToInt())),
                                mongoSort.Ascending(x => x.Name)).ToList();
         }
 
         public List<Common.Domain.User> GetAll(Paging paging, Sorting<Common.Domain.User> sorting)
         {
-            // Paging and sorting are not applied; every user whose status is not Invalid is
+            // Paging and sorting are not applied; every user whose status is not DELETED is
             // returned in store order.
-            return MongoList(mongoFilter.Ne(x => x.Status, EnumUserStatus.Invalid.ToInt())).ToList();
+            return MongoList(mongoFilter.Ne(x => x.Status, EnumUserStatus.DELETED.ToInt())).ToList();
         }
 
         public List<Common.Domain.User> GetUsersAfterSales(Paging paging)
@@ -197,7 +197,7 @@ namespace _torveRen.Data.Proxies.User
             // Users with no LastCampaignDate, oldest account first; paging is not applied, so
             // every match is returned.
             return MongoList(mongoFilter.And(
-                                                    mongoFilter.Eq(x => x.Status, EnumUserStatus.Enabled.ToInt()),
+                                                    mongoFilter.Eq(x => x.Status, EnumUserStatus.ACTIVE.ToInt()),
                                                     mongoFilter.Eq(x => x.LastCampaignDate, null)))
                         .OrderBy(x => x.CreationTime).ToList();
         }
@@ -220,7 +220,7 @@ namespace _torveRen.Data.Proxies.User
             // The server rejects a null Integrations; the in-memory Any then drops users whose
             // list is empty.
             return MongoList(mongoFilter.And(
-               mongoFilter.Eq(x => x.Status, EnumUserStatus.Enabled.ToInt()),
+               mongoFilter.Eq(x => x.Status, EnumUserStatus.ACTIVE.ToInt()),
                mongoFilter.Ne(x => x.Integrations, null))).Where(x => x.Integrations.Any()).OrderBy(x => x.Name).ToList();
         }
         /// <summary>
@@ -232,7 +232,7 @@ namespace _torveRen.Data.Proxies.User
             // DebitIntegration; only those whose Enabled is true are kept, and a null Enabled
             // counts as false.
             return MongoList(mongoFilter.And(
-               mongoFilter.Eq(x => x.Status, EnumUserStatus.Enabled.ToInt()),
+               mongoFilter.Eq(x => x.Status, EnumUserStatus.ACTIVE.ToInt()),
                mongoFilter.Ne(x => x.SaaSSetting, null),
                mongoFilter.Ne(x => x.SaaSSetting.DebitIntegration, null))).Where(x => x.SaaSSetting.DebitIntegration.Enabled.GetValueOrDefault()).OrderBy(x => x.Name).ToList();
         }

@@ -48,11 +48,11 @@ namespace _torveRen.Data.Proxies.User
                 Telephone = phone,
                 Password = Cryptography.Encrypt(password.Trim()),
                 PaymentDay = paymentDay,
-                Status = EnumUserStatus.Block.ToInt(),
+                Status = EnumUserStatus.BLOCKED.ToInt(),
                 CreationTime = DateTimeUtil.UtcNow,
                 LastCheckPayment = DateTime.MinValue,
                 Timestamp = DateTimeUtil.UtcNow.Ticks,
-                Privileges = userId != null ? EnumPrivilege.BranchUser : EnumPrivilege.Admin,
+                Privileges = userId != null ? EnumPrivilege.SUB_USER : EnumPrivilege.USER,
                 Permissions = permissions,
                 ID_User = userId != null ? ObjectId.Parse(userId) : ObjectId.Empty,
                 BranchId = branchId != null ? ObjectId.Parse(branchId) : ObjectId.Empty,
@@ -87,7 +87,7 @@ namespace _torveRen.Data.Proxies.User
         }
 
         public _torveRen.Common.Domain.User Add(string companyId, string name, string fantasyName, bool isCompany, string document, string document2, string email, string phone, string password, string updateUserId, string updateUserName, bool billByBranch, bool oneBillPerBranch, int paymentDay = 5,
-                                            EnumUserStatus status = EnumUserStatus.Block, EnumPrivilege privilege = EnumPrivilege.BranchUser, string branchId = null, string countryId = null, string responsible = null, string responsibleName = null, string timeZoneInfoId = null, int numberSentRegistrationEmails = 0, string uf = null, string cityCode = null)
+                                            EnumUserStatus status = EnumUserStatus.BLOCKED, EnumPrivilege privilege = EnumPrivilege.SUB_USER, string branchId = null, string countryId = null, string responsible = null, string responsibleName = null, string timeZoneInfoId = null, int numberSentRegistrationEmails = 0, string uf = null, string cityCode = null)
         {
             email = email.Trim().ToLower();
             document = document.OnlyNumbersAnLetters("").ToLower();
@@ -112,7 +112,7 @@ namespace _torveRen.Data.Proxies.User
                 PaymentDay = paymentDay,
                 Status = status.ToInt(),
                 CreationTime = DateTimeUtil.UtcNow,
-                ActivationTime = status == EnumUserStatus.Active ? DateTimeUtil.UtcNow : null,
+                ActivationTime = status == EnumUserStatus.ACTIVE ? DateTimeUtil.UtcNow : null,
                 LastCheckPayment = DateTime.MinValue,
                 Timestamp = DateTimeUtil.UtcNow.Ticks,
                 DoNotIncludeProtestInformation = true,
@@ -169,11 +169,11 @@ namespace _torveRen.Data.Proxies.User
                 Telephone = phone,
                 Password = Cryptography.Encrypt(password.Trim()),
                 PaymentDay = paymentDay,
-                Status = EnumUserStatus.Block.ToInt(),
+                Status = EnumUserStatus.BLOCKED.ToInt(),
                 CreationTime = DateTimeUtil.UtcNow,
                 LastCheckPayment = DateTime.MinValue,
                 Timestamp = DateTimeUtil.UtcNow.Ticks,
-                Privileges = userId != null ? EnumPrivilege.BranchUser : EnumPrivilege.Admin,
+                Privileges = userId != null ? EnumPrivilege.SUB_USER : EnumPrivilege.USER,
                 Permissions = permissions,
                 ID_User = userId != null ? ObjectId.Parse(userId) : ObjectId.Empty,
                 BranchId = branchId != null ? ObjectId.Parse(branchId) : ObjectId.Empty,
@@ -359,12 +359,12 @@ namespace _torveRen.Data.Proxies.User
             updates.Add(mongoUpdate.Set(x => x.Timestamp, DateTimeUtil.UtcNow.Ticks));
             updates.Add(mongoUpdate.Set(x => x.Document, !string.IsNullOrEmpty(document) ? document : user.Document));
 
-            if (status == EnumUserStatus.Active && user.ActivationTime == null)
+            if (status == EnumUserStatus.ACTIVE && user.ActivationTime == null)
             {
                 updates.Add(mongoUpdate.Set(x => x.ActivationTime, DateTimeUtil.UtcNow));
             }
 
-            if (status == EnumUserStatus.Blocked)
+            if (status == EnumUserStatus.BLOCKED)
             {
                 if (user.BlockingTime == null)
                 {

@@ -154,11 +154,11 @@ public class UserStockProxy : MongoBaseNew<UserStock>, IUserStock
 
     public void Delete(string id, string updatedId, string updatedName)
     {
-        // Soft delete: the document remains, its status becomes Deleted and its device link is
+        // Soft delete: the document remains, its status becomes DISCARDED and its device link is
         // cleared to ObjectId.Empty.
         MongoUpdate(mongoFilter.Eq(x => x.Id, ObjectId.Parse(id)),
             mongoUpdate.Combine(
-                mongoUpdate.Set(x => x.Status, EnumUserStockStatus.Deleted),
+                mongoUpdate.Set(x => x.Status, EnumUserStockStatus.DISCARDED),
                 mongoUpdate.Set(x => x.DeviceId, ObjectId.Empty),
                 mongoUpdate.AddToSet(x => x.TimeLine, new UserStockTimeLine
                 {

@@ -18,7 +18,7 @@ namespace _torveRen.Data.Proxies.User
 		public UserTelephone Save(string userId, string number, EnumTelephoneType telephoneType)
 		{
 			// Numbers longer than 25 characters are rejected before any read or write.
-			Asserter.Check(number, minLenght: 0, maxLenght: 25);
+			Asserter.Check(number, minLength: 0, maxLength: 25);
 
 			UserTelephone userTel = Get(userId, telephoneType);
 			if (userTel == null)

@@ -44,7 +44,7 @@ public class UserPlatformMembershipService : _torveRen.Data.Services.Abstraction
 		if (_featureFlagPrx.Get(FeatureFlagEnabled)?.Flag?.ToUpper() != "TRUE") return false;
 		// All three conditions must hold: a master user, Portuguese language, and a Rendavio
 		// client user.
-		if (!user.IsMasterUser || user.Language != EnumLanguage.PT || !user.IsRendavioClientUser) return false;
+		if (!user.IsMasterUser || user.Language != EnumLanguage.PT_BR || !user.IsRendavioClientUser) return false;
 		return true;
 	}
 
@@ -134,8 +134,8 @@ public class UserPlatformMembershipService : _torveRen.Data.Services.Abstraction
 			CivilState = string.Empty,
 			Rg = user.Document2,
 			Cpf = user.Document,
-			Phone = telephones.FirstOrDefault(p => p.Type == EnumTelephoneType.Phone.ToInt() && !string.IsNullOrEmpty(p.Number))?.Number,
-			Cellphone = telephones.FirstOrDefault(p => p.Type == EnumTelephoneType.Cellphone.ToInt() && !string.IsNullOrEmpty(p.Number))?.Number,
+			Phone = telephones.FirstOrDefault(p => p.Type == EnumTelephoneType.HOME.ToInt() && !string.IsNullOrEmpty(p.Number))?.Number,
+			Cellphone = telephones.FirstOrDefault(p => p.Type == EnumTelephoneType.MOBILE.ToInt() && !string.IsNullOrEmpty(p.Number))?.Number,
 			Email = user.Email,
 			AddressPostcode = address?.Postcode,
 			AddressState = address?.State,
@@ -251,7 +251,7 @@ public class UserPlatformMembershipService : _torveRen.Data.Services.Abstraction
 		templateHeader.Save();
 		var attHeaders = new UserPlatformMembershipAttachment
 		{
-			Type = UserPlatformMembershipAttachment.EType.Registered,
+			Type = UserPlatformMembershipAttachment.EType.CONTRACT,
 			WhenUtc = DateTimeUtil.ToUtc(DateTimeUtil.Now),
 			Name = $"Contrato_Telemetria_[{info.FullName}].docx",
 			MimeType = "application/docx",
@@ -291,7 +291,7 @@ public class UserPlatformMembershipService : _torveRen.Data.Services.Abstraction
 		template.MainDocumentPart.Document.Save();
 		templateStream.Position = 0;
 		var fileName = allow ? "Autorização" : "Revogação_Autorização";
-		var fileType = allow ? UserPlatformMembershipAttachment.EType.AuthorizeShareData : UserPlatformMembershipAttachment.EType.RevokeShareData;
+		var fileType = allow ? UserPlatformMembershipAttachment.EType.MACHINE_DATA_SHARE_ENABLED : UserPlatformMembershipAttachment.EType.MACHINE_DATA_SHARE_DISABLED;
 		var attHeaders = new UserPlatformMembershipAttachment
 		{
 			UserId = user.ID,
@@ -317,7 +317,8 @@ public class UserPlatformMembershipService : _torveRen.Data.Services.Abstraction
 		foreach (var p in pdfByteContent)
 		{
 			using var reader = new iTextSharp.text.pdf.PdfReader(p);
-			pdfSmartCopy.AddDocument(reader);
+			for (var page = 1; page <= reader.NumberOfPages; page++)
+				pdfSmartCopy.AddPage(pdfSmartCopy.GetImportedPage(reader, page));
 		}
 		// The document must be closed before ToArray so the finished PDF is written to the stream.
 		document.Close();

@@ -24,7 +24,7 @@ public class UserPushNotificationService : IUserPushNotificationService
     public IDictionary<User, List<Device>> GetUsersWithDevicesVisibility(List<string> devicesIds)
     {
         var devices = _deviceProxy.Get(devicesIds);
-        var masters = _userProxy.GetMastersWithPrivilege(EnumPrivilege.AI_MapView);
+        var masters = _userProxy.GetMastersWithPrivilege(EnumPrivilege.AI_MAP_VIEW);
 
         var mappers = new Dictionary<Device, HashSet<ObjectId>>();
         devices.ForEach(device =>

@@ -98,7 +98,6 @@ namespace _torveRen.Common.Domain
         /// </summary>
         [BsonIgnoreIfNull()]
         [Description("Manufacturer do device onde a Tcu se encontra")]
-        [JsonConverter(typeof(ObjectIdConverter))]
         public int? DeviceManufacturer { get; set; }
 
         /// <summary>
