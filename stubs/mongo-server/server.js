@@ -55,8 +55,27 @@ function coll(db, name, create) {
   return d.get(name) ?? null;
 }
 const splitNs = (ns) => [ns.slice(0, ns.indexOf('.')), ns.slice(ns.indexOf('.') + 1)];
+// $geoWithin with $center (flat) or $centerSphere (radians) around legacy coordinate pairs, [x, y] or an embedded
+// document whose first two fields are x and y; an array of pairs matches when any pair lies within.
+const pair = (v) => (Array.isArray(v) ? v : Object.values(v ?? {})).slice(0, 2).map(Number);
+const rad = (d) => (d * Math.PI) / 180;
+const within = ([x, y], [[cx, cy], r], sphere) => sphere
+  ? 2 * Math.asin(Math.sqrt(Math.sin(rad(y - cy) / 2) ** 2 + Math.cos(rad(cy)) * Math.cos(rad(y)) * Math.sin(rad(x - cx) / 2) ** 2)) <= r
+  : Math.hypot(x - cx, y - cy) <= r;
+const geo = mingo.Context.init().addQueryOps({
+  $geoWithin: (selector, value) => (o) => {
+    const v = resolve(o, selector), c = value.$centerSphere ?? value.$center;
+    const pts = Array.isArray(v) && typeof v[0] === 'object' ? v : v == null ? [] : [v];
+    return pts.some((p) => within(pair(p), c, !!value.$centerSphere));
+  },
+});
+// $where given as JavaScript text (BSON Code or a string, an expression or a function) becomes the function that
+// mingo calls with the document as this.
+const js = (v) => String(v.code ?? v);
+const where = (q) => !isDoc(q) ? q : Array.isArray(q) ? q.map(where) : Object.fromEntries(Object.entries(q).map(([k, v]) => [k,
+  k === '$where' && typeof v !== 'function' ? vm.runInNewContext(`(function () { return ${/^\s*function\b/.test(js(v)) ? `(${js(v)}).call(this)` : `(${js(v)})`}; })`) : where(v)]));
 function query(docs, q, sort) {
-  const cur = mingo.find(docs, q ?? {});
+  const cur = mingo.find(docs, where(q ?? {}), undefined, { context: geo });
   return (sort && Object.keys(sort).length ? cur.sort(sort) : cur).all();
 }
 function project(d, proj, q) { // mingo's projection, in the stored document's field order

@@ -1321,7 +1321,6 @@ namespace _torveRen.Common.Domain
         public bool CanEnabled { get; set; }
 
         [BsonIgnoreIfNull]
-        [BsonRepresentation(BsonType.Array)]
         public HashSet<Information> TelemetryInformation { get; set; }
 
         [BsonIgnoreIfNull][Obsolete]

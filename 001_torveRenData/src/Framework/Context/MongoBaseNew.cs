@@ -235,7 +235,8 @@ namespace _torveRen.Data.Framework.Context
 
         internal List<T> MongoList(FilterDefinition<T> filter, ProjectionDefinition<T> projection)
         {
-            return ReadCollection(filter).Find(filter).Project<T>(projection).ToList();
+            var find = ReadCollection(filter).Find(filter);
+            return projection == null ? find.ToList() : find.Project<T>(projection).ToList();
         }
 
         internal List<T> MongoList(FilterDefinition<T> filter, Paging paging, SortDefinition<T> sort = null, ProjectionDefinition<T> projection = null)
@@ -268,7 +269,8 @@ namespace _torveRen.Data.Framework.Context
 
         internal T MongoFirstOrDefault(FilterDefinition<T> filter, ProjectionDefinition<T> projection, SortDefinition<T> sort = null)
         {
-            return ReadCollection(filter).Find(filter).Sort(sort).Project<T>(projection).FirstOrDefault();
+            var find = ReadCollection(filter).Find(filter).Sort(sort);
+            return projection == null ? find.FirstOrDefault() : find.Project<T>(projection).FirstOrDefault();
         }
 
         internal T MongoFirstOrDefault(FilterDefinition<T> filter, FindOptions options)

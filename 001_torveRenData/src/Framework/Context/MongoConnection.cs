@@ -1,5 +1,7 @@
 using MongoDB.Bson;
+using MongoDB.Bson.Serialization;
 using MongoDB.Bson.Serialization.Conventions;
+using MongoDB.Bson.Serialization.Serializers;
 using MongoDB.Driver;
 using MongoDB.Driver.Core.Compression;
 using MongoDB.Driver.Core.Configuration;
@@ -37,6 +39,8 @@ namespace _torveRen.Data.Framework.Context
             // Registers a convention for all types that ignores unknown stored fields when
             // deserialising instead of throwing.
             ConventionRegistry.Register("MongoDB Conventions for MongoConnection", pack, t => true);
+            // Guids as the driver of this code stored them (C# legacy binary), which the current driver no longer assumes.
+            BsonSerializer.TryRegisterSerializer(new GuidSerializer(GuidRepresentation.CSharpLegacy));
 
             var builder = new MongoUrlBuilder();
             if (!doUseOnlineArchive)
@@ -112,6 +116,8 @@ namespace _torveRen.Data.Framework.Context
             ];
 
             ConventionRegistry.Register("MongoDB Conventions for MongoConnectionNew", pack, t => true);
+            // Guids as the driver of this code stored them (C# legacy binary), which the current driver no longer assumes.
+            BsonSerializer.TryRegisterSerializer(new GuidSerializer(GuidRepresentation.CSharpLegacy));
 
             var builder = new MongoUrlBuilder();
             // Jimi connects without TLS settings, pool sizing or a default database, unlike the

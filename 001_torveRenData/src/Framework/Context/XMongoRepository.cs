@@ -47,6 +47,7 @@ namespace _torveRen.Data.Framework.Context
             // process, not just this repository.
             MongoDefaults.MaxConnectionIdleTime = TimeSpan.FromSeconds(30);
             MongoDefaults.ServerSelectionTimeout = TimeSpan.FromSeconds(10);
+            MongoDB.Bson.Serialization.BsonSerializer.TryRegisterSerializer(new MongoDB.Bson.Serialization.Serializers.GuidSerializer(GuidRepresentation.CSharpLegacy));
             // The configured scheme (SRV by default) with TLS. The host, database and credentials
             // all come from the X3 settings.
             _defaultUrlBuilder = new MongoUrlBuilder

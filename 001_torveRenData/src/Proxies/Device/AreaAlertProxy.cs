@@ -103,10 +103,9 @@ namespace _torveRen.Data.Proxies.Device
         public List<AreaAlert> GetAll() => MongoList(mongoFilter.Empty).ToList();
 
         /// <summary>
-        /// Intended to return alerts whose area list holds an entry with the given area id, oldest
-        /// first.
+        /// Returns alerts whose area list holds an entry with the given area id, oldest first.
         /// </summary>
-        public List<AreaAlert> GetAllByArea(string areaId) => MongoList(mongoFilter.Exists(x=> x.Areas.Any(z => z.Id == areaId), true)).OrderBy(x => x.CreationTime).ToList();
+        public List<AreaAlert> GetAllByArea(string areaId) => MongoList(mongoFilter.ElemMatch(x => x.Areas, z => z.Id == areaId)).OrderBy(x => x.CreationTime).ToList();
 
         public AreaAlert Get(string alertId) => MongoFirstOrDefault(mongoFilter.Eq(x => x.Id, ObjectId.Parse(alertId)));
         internal override void CreateIndexes()

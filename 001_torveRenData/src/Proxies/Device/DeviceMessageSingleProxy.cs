@@ -35,6 +35,8 @@ namespace _torveRen.Data.Proxies.Device
                 mongoUpdate.Set(x => x.DeviceId, deviceMessage.DeviceId),
                 mongoUpdate.Set(x => x.DeviceMessageId, deviceMessage.Id),
                 mongoUpdate.Set(x => x.Gps, deviceMessage.Gps),
+                mongoUpdate.Set(x => x.Info, deviceMessage.Info),
+                mongoUpdate.Set(x => x.Network, deviceMessage.Network),
                 mongoUpdate.Set(x => x.PositionDateTime, deviceMessage.PositionDateTime),
                 mongoUpdate.Set(x => x.Location, deviceMessage.Location),
                 mongoUpdate.Set(x => x.Events, deviceMessage.Events),

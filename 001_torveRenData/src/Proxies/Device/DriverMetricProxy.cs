@@ -95,7 +95,7 @@ namespace _torveRen.Data.Proxies.Device
         /// </summary>
         public List<DriverMetric> GetAll(string driverId, Interval interval)
         {
-            return this.MongoSelect().AsQueryable().Where(x => x.DriverId == ObjectId.Parse(driverId) && x.Date >= interval.Start && x.Date <= interval.End).OrderBy(x => x.Date).ToList();
+            return this.MongoSelect(x => x.DriverId == ObjectId.Parse(driverId) && x.Date >= interval.Start && x.Date <= interval.End).OrderBy(x => x.Date).ToList();
         }
 
         public List<DriverMetric> GetAllMultiple(List<string> driversId, Interval interval)
@@ -103,7 +103,7 @@ namespace _torveRen.Data.Proxies.Device
             // Ids are parsed once before the query; any invalid id throws, and an empty list
             // matches nothing.
             var drivers = driversId.Select(ObjectId.Parse).ToList();
-            return this.MongoSelect().AsQueryable().Where(x => drivers.Contains(x.DriverId) && x.Date >= interval.Start && x.Date <= interval.End).OrderBy(x => x.Date).ToList();
+            return this.MongoSelect(x => drivers.Contains(x.DriverId) && x.Date >= interval.Start && x.Date <= interval.End).OrderBy(x => x.Date).ToList();
         }
 
         /// <summary>

@@ -344,7 +344,7 @@ namespace _torveRen.Data.Proxies.Device
 
         public bool UpdateAlertSettings(string imei, EnumAlertTypes type, int maxValue, int? minValue, int? timer, bool isCabinAlertEnabled)
         {
-            return this.UpdateByImei(imei, this.mongoUpdate.Set($"{nameof(Common.Domain.TcuManagement.Alerts)}.{type.ToInt()}", new AlertSetting
+            return this.UpdateByImei(imei, this.mongoUpdate.Set($"{nameof(Common.Domain.TcuManagement.Alerts)}.{type}", new AlertSetting
             {
                 MaxValue = maxValue,
                 MinValue = minValue,
@@ -355,7 +355,7 @@ namespace _torveRen.Data.Proxies.Device
 
         public bool DeleteAlertSetting(string imei, EnumAlertTypes type)
         {
-            return this.UpdateByImei(imei, this.mongoUpdate.Unset($"{nameof(Common.Domain.TcuManagement.Alerts)}.{type.ToInt()}"));
+            return this.UpdateByImei(imei, this.mongoUpdate.Unset($"{nameof(Common.Domain.TcuManagement.Alerts)}.{type}"));
         }
 
         public bool ResetAlertSettings(string imei)

@@ -1,5 +1,8 @@
 using MongoDB.Bson;
+using MongoDB.Bson.Serialization;
 using MongoDB.Bson.Serialization.Attributes;
+using MongoDB.Bson.Serialization.Options;
+using MongoDB.Bson.Serialization.Serializers;
 using Newtonsoft.Json;
 using System;
 using System.Collections.Generic;
@@ -53,6 +56,7 @@ namespace _torveRen.Common.Domain
         /// </summary>
         [BsonIgnoreIfNull()]
         [Description("Configurações de alerta")]
+        [BsonSerializer(typeof(AlertSettingsSerializer))]
         public Dictionary<EnumAlertTypes, AlertSetting> Alerts { get; set; }
 
         /// <summary>
@@ -155,6 +159,14 @@ namespace _torveRen.Common.Domain
         /// </summary>
         [BsonIgnoreIfNull()]
         public List<TCURequest> RequestHistory { get; set; }
+    }
+
+    /// <summary>
+    /// Stores the alerts as a document keyed by the alert type's name (a document's keys are text).
+    /// </summary>
+    public class AlertSettingsSerializer : DictionaryInterfaceImplementerSerializer<Dictionary<EnumAlertTypes, AlertSetting>, EnumAlertTypes, AlertSetting>
+    {
+        public AlertSettingsSerializer() : base(DictionaryRepresentation.Document, new EnumSerializer<EnumAlertTypes>(BsonType.String), BsonSerializer.LookupSerializer<AlertSetting>()) { }
     }
 
     public class AlertSetting

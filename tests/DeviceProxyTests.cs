@@ -1,0 +1,205 @@
+using _torveRen.Common.Data.Device;
+using _torveRen.Common.Domain;
+using _torveRen.Common.Enumerator;
+using _torveRen.Common.Utilities;
+using _torveRen.Data.Caching;
+using _torveRen.Data.Proxies.Device;
+using _torveRen.Data.Services.Devices;
+using MongoDB.Bson;
+using Xunit;
+using static _torveRen.Common.Enumerator.Telemetry;
+
+namespace _torveRen.Tests;
+
+/// <summary>
+/// The device registry, GPS history, latest state and device message stores of Proxies/Device
+/// against the local MongoDB and Redis, then the rules they rest on.
+/// </summary>
+public class DeviceProxyTests
+{
+    // 08:00 in Brasília (UTC-3).
+    private static readonly DateTime T0 = new(2024, 3, 5, 11, 0, 0, DateTimeKind.Utc);
+
+    private static string NewId() => ObjectId.GenerateNewId().ToString();
+
+    private static T Eventually<T>(Func<T> read, Func<T, bool> done)
+    {
+        // The latest-state stores write unacknowledged: wait until the stand-in has applied them.
+        for (var i = 0; ; i++)
+        {
+            var value = read();
+            if (done(value) || i == 50) return value;
+            Thread.Sleep(20);
+        }
+    }
+
+    private static DeviceGps Gps(ObjectId deviceId, int minute, double latitude, double odometer) => new()
+    {
+        ID = ObjectId.GenerateNewId(), ID_Device = deviceId, CreationTime = T0.AddMinutes(minute), Latitude = latitude, Longitude = -49.27,
+        Speed = 40, DeviceInput = new DeviceInput { Ignition = EnumEventType.ON.ToInt() }, DeviceLinearInput = new DeviceLinearInput(),
+        DeviceCanBus = new DeviceCanBus { Odometer = odometer },
+    };
+
+    private static DeviceMessageNew Message(ObjectId deviceId, int minute, double? hourmeter = null) => new()
+    {
+        Id = ObjectId.GenerateNewId(), DeviceId = deviceId, PositionDateTime = T0.AddMinutes(minute), TransmissionReason = TransmissionReason.POSITION_TIME_MOVING,
+        Flag = new DeviceMessageNew.FlagData { Ignition = true }, Gps = new DeviceMessageNew.GpsData { Latitude = -25.43, Longitude = -49.27, Hourmeter = hourmeter },
+        Telemetry = new DeviceMessageNew.TelemetryData(),
+    };
+
+    [Fact]
+    public void A_device_is_registered_found_by_search_updated_and_listed_by_company()
+    {
+        var companyId = NewId();
+        var tag = ObjectId.GenerateNewId().ToString()[^8..];
+        var proxy = new DeviceProxy();
+
+        var device = proxy.Add(companyId, EnumManufacturer._TORVEREN, 1, "SN" + tag, "(41) 99999-0000", "8955", "vivo", EnumDeviceStatus.ACTIVE, plate: "abc-1d23", name: "Caminhão " + tag);
+        // A deleted unit with the same name is not found.
+        proxy.Add(companyId, EnumManufacturer._TORVEREN, 1, "SX" + tag, "", "", "", name: "Caminhão " + tag);
+
+        Assert.Equal(("ABC1D23", "41999990000"), (device.Plate, device.TelephoneNumber));
+        Assert.Equal(device.ID, Assert.Single(proxy.Search("caminhao " + tag)).ID);
+
+        proxy.UpdateMaxTimeUninterruptedDriving(device.ID_String, 330);
+
+        Assert.Equal(330, proxy.Get(device.ID_String).MaxTimeInUninterruptedDriving);
+        // The write waited for the cache, so the cached copy already holds the new value.
+        Assert.Equal(330, DeviceCache.Get(device.ID_String).Result.MaxTimeInUninterruptedDriving);
+        Assert.Equal(2, proxy.GetAllByCompany(companyId).Count);
+        Assert.Equal(device.ID, Assert.Single(proxy.GetAllByCompany(companyId, EnumDeviceStatus.ACTIVE)).ID);
+    }
+
+    [Fact]
+    public void Gps_history_lists_one_devices_positions_in_an_interval()
+    {
+        ObjectId first = ObjectId.GenerateNewId(), second = ObjectId.GenerateNewId();
+        var proxy = new DeviceGpsProxy();
+        proxy.Add([Gps(first, 30, -25.43, 1030), Gps(first, 0, -25.40, 1000), Gps(first, 10, -25.41, 1010), Gps(second, 10, -23.55, 7000), Gps(first, 20, -25.42, 1020)]);
+
+        var positions = proxy.GetAll(first.ToString(), true, new Interval(T0.AddMinutes(5), T0.AddMinutes(20)));
+
+        Assert.Equal([1010d, 1020d], positions.OrderBy(x => x.CreationTime).Select(x => x.Odometer));
+        Assert.All(positions, x => Assert.Equal(first.ToString(), x.ID_Device));
+    }
+
+    [Fact]
+    public void The_latest_position_of_a_device_replaces_the_older_one()
+    {
+        var deviceId = ObjectId.GenerateNewId();
+        var proxy = new DeviceGpsSingleProxy();
+
+        proxy.Save(deviceId.ToString(), Gps(deviceId, 0, -25.40, 1000));
+        Eventually(() => proxy.Get(deviceId.ToString()), x => x != null);
+        proxy.Save(deviceId.ToString(), Gps(deviceId, 10, -25.41, 1010));
+        proxy.UpdateObservation(deviceId.ToString(), "pneu furado");
+
+        var last = Eventually(() => proxy.Get(deviceId.ToString()), x => x?.Observation != null && x.CreationTime == T0.AddMinutes(10));
+        Assert.Equal((-25.41, 1010d, "pneu furado"), (last.Latitude, last.DeviceCanBus.Odometer.Value, last.Observation));
+        Assert.Equal(-25.41, Assert.Single(proxy.GetSimple([deviceId.ToString()])).Latitude);
+    }
+
+    [Fact]
+    public void The_latest_message_of_a_device_takes_status_driver_area_and_observation()
+    {
+        var deviceId = ObjectId.GenerateNewId();
+        var proxy = new DeviceMessageSingleProxy();
+        var message = new DeviceMessage
+        {
+            Id = ObjectId.GenerateNewId(), DeviceId = deviceId, PositionDateTime = T0, Events = [], Flag = new DeviceMessageFlag(),
+            Gps = new DeviceMessageGps { Latitude = -25.43 }, Telemetry = new DeviceMessageTelemetry(), Driver = new DeviceMessageDriver(),
+            Info = new DeviceMessageInfo(), Network = new DeviceMessageNetwork { Online = true },
+        };
+
+        proxy.Save(deviceId.ToString(), message);
+        proxy.Save(deviceId.ToString(), new BelbeVikStatus { DateTime = T0.AddMinutes(5), Speed = 30, Igntion = true, Latitude = -25.5f, Network = EnumNetwork.WIFI });
+        proxy.UpdateDriver([message.Id.ToString()], NewId(), "00-AB12");
+        proxy.UpdateLastPosition(message.Id.ToString(), new DevicePointOfInterest { Id = NewId(), Name = "Pátio" }, null, null, null, 7);
+        proxy.UpdateObservation(deviceId.ToString(), "revisão");
+
+        var single = proxy.Get(deviceId.ToString());
+        Assert.Equal((T0.AddMinutes(5), 30f, -25.5, true, Network.WIFI), (single.PositionDateTime, single.Gps.Speed, single.Gps.Latitude, single.Flag.Ignition, single.Network.Source));
+        Assert.Equal(("00AB12", "Pátio", 7u, "revisão"), (single.Driver.Code, Assert.Single(single.Area).Name, single.SequenceNumber, single.Observation));
+    }
+
+    [Fact]
+    public void Device_messages_are_read_back_by_time_hourmeter_and_in_parallel_parts()
+    {
+        ObjectId deviceId = ObjectId.GenerateNewId(), other = ObjectId.GenerateNewId();
+        var proxy = new DeviceMessageNewProxy(false);
+        proxy.Insert([Message(deviceId, 0, hourmeter: 1200), Message(deviceId, 10), Message(deviceId, 20), Message(other, 10, hourmeter: 99)]);
+
+        Assert.Equal(T0.AddMinutes(10), proxy.GetLast(deviceId.ToString(), T0.AddMinutes(20)).PositionDateTime);
+        Assert.Equal(T0.AddMinutes(20), proxy.GetLast(deviceId.ToString(), T0.AddMinutes(20), includeTimeEqual: true).PositionDateTime);
+
+        // The position service falls back to the last message that carries an hourmeter.
+        var position = new DevicePositionService(proxy).GetDevicePositionWithHourmeter(deviceId.ToString(), null, T0.AddMinutes(30));
+        Assert.Equal((1200d, T0), (position.Hourmeter.Value, position.PositionDateTime));
+
+        var interval = new Interval(T0, T0.AddMinutes(20));
+        var parts = proxy.GetAllParallelAsync([deviceId.ToString()], interval, 4).Result;
+        Assert.Equal(proxy.GetAll([deviceId.ToString()], interval).Select(x => x.Id).Order(), parts.Select(x => x.Id).Order());
+        Assert.Equal(3, parts.Count);
+
+        proxy.UpdateOdometer(parts.Select(x => x.Id.ToString()).ToList(), 5000);
+        proxy.DeleteByDevices([deviceId], new Interval(T0, T0.AddMinutes(10)));
+        Assert.Equal(5000, Assert.Single(proxy.GetAll([deviceId.ToString()], interval)).Gps.Odometer);
+    }
+
+    [Fact]
+    public void Unlicensed_messages_and_the_submitted_event_queue_keep_their_own_collections()
+    {
+        var deviceId = ObjectId.GenerateNewId();
+        var noLicense = new DeviceMessageNewNoLicenseProxy();
+        noLicense.Insert(new DeviceMessageNewNoLicense { Id = ObjectId.GenerateNewId(), DeviceId = deviceId, PositionDateTime = T0, TransmissionReason = TransmissionReason.IGNITION_ON, Flag = new(), Gps = new() });
+        var queue = new DeviceMessageNewSubmittedEventProxy();
+        queue.Insert([Message(deviceId, 5), Message(deviceId, 1)]);
+
+        Assert.Equal(TransmissionReason.IGNITION_ON, noLicense.GetLast(deviceId.ToString(), T0.AddMinutes(1)).TransmissionReason);
+        Assert.Null(new DeviceMessageNewProxy().GetLast(deviceId.ToString(), T0.AddMinutes(1)));
+
+        var queued = queue.GetAll(int.MaxValue).Where(x => x.DeviceId == deviceId).ToList();
+        Assert.Equal([T0.AddMinutes(1), T0.AddMinutes(5)], queued.Select(x => x.PositionDateTime));
+        queue.Remove(queued.Select(x => x.Id.ToString()).ToList());
+        Assert.DoesNotContain(queue.GetAll(int.MaxValue), x => x.DeviceId == deviceId);
+    }
+
+    [Fact]
+    public void Odometer_and_consumption_normalising_drops_backward_runs_and_outliers()
+    {
+        DeviceGpsData Reading(double? odometer, int? fuel) => new() { ID = NewId(), DeviceCanBus = new DeviceCanBus { Odometer = odometer, FuelConsumption = fuel } };
+        var proxy = new DeviceGpsProxy();
+
+        // 90 and 95 fall back from 100 and take the next good reading; 900 is far off the pattern.
+        var odometers = proxy.NormalizeOdometer([.. new double[] { 100, 90, 95, 101, 102, 103, 900 }.Select(x => Reading(x, null))]);
+        Assert.Equal([100d, 101, 101, 101, 102, 103, 0], odometers.Select(x => x.Odometer.Value));
+
+        var fuel = proxy.NormalizeConsumption([.. new int[] { 10, 12, 11, 14, 16, 50 }.Select(x => Reading(null, x))]);
+        Assert.Equal([10, 12, 0, 14, 16, 0], fuel.Select(x => x.DeviceCanBus.FuelConsumption.Value));
+    }
+
+    [Fact]
+    public void Trips_split_at_ignition_changes_and_hourmeter_sessions_skip_long_gaps()
+    {
+        DeviceGpsSimpleData Point(int minute, bool on, double speed, double latitude) => new()
+        {
+            Id = NewId(), CreationTime = T0.AddMinutes(minute), Ignition = (on ? EnumEventType.ON : EnumEventType.OFF).ToInt(), Speed = speed, Latitude = latitude, Longitude = -49.27,
+        };
+        var device = new Device { ID = ObjectId.GenerateNewId() };
+
+        var trips = new[] { Point(0, false, 0, -25.40), Point(10, true, 0, -25.40), Point(12, true, 60, -25.41), Point(14, true, 80, -25.42), Point(16, false, 0, -25.42) }
+            .Trip(device, false);
+
+        // The opening stop reaches back to local midnight; each trip ends where the next begins.
+        Assert.Equal([(false, "00:00", "08:10"), (true, "08:10", "08:16"), (false, "08:16", "08:16")], trips.Select(x => (x.IgnitionOn, x.Start.ToString("HH:mm"), x.End.ToString("HH:mm"))));
+        Assert.Equal((80d, 35, 2.22), (trips[1].MaxSpeed, trips[1].AverageSpeed, trips[1].Distance));
+
+        DeviceGpsData Position(int minute, bool on, double speed) => new()
+        {
+            CreationTime = T0.AddMinutes(minute), Ignition = (on ? EnumEventType.ON : EnumEventType.OFF).ToInt(), Speed = speed, Latitude = -25.43, Longitude = -49.27,
+        };
+        // The 16-minute gap between 11:04 and 11:20 is missing data and adds nothing.
+        var session = Assert.Single(new[] { Position(0, true, 0), Position(2, true, 50), Position(4, true, 0), Position(20, true, 0), Position(22, false, 0) }.Materialize(device));
+        Assert.Equal((T0, T0.AddMinutes(22), 6d, 2d, 50d), (session.StartTime, session.EndTime, session.TotalIgnitionOn.TotalMinutes, session.TotalMoving.TotalMinutes, session.AverageSpeed));
+    }
+}
