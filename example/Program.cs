@@ -4,6 +4,7 @@ using Microsoft.Extensions.Hosting;
 
 var builder = Host.CreateApplicationBuilder(args);
 builder.AddNorvelixCore();
+_torveRen.Data.Caching.CacheConnection.Environment = _torveRen.Data.Caching.CacheConnection.CacheEnvironment.Development;
 
 using var host = builder.Build();
 var options = NorvelixCoreConfiguration.Current;

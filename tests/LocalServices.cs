@@ -24,5 +24,6 @@ public static class LocalServices
         var options = new NorvelixCoreOptions();
         configuration.GetSection(NorvelixCoreOptions.SectionName).Bind(options);
         NorvelixCoreConfiguration.Configure(options);
+        _torveRen.Data.Caching.CacheConnection.Environment = _torveRen.Data.Caching.CacheConnection.CacheEnvironment.Development;
     }
 }

@@ -58,7 +58,7 @@ namespace _torveRen.Data.Framework.Email
         }
 
         public static void SendDevicesWithoutSignal(Company company, string userId, string userName, string to, List<string> cc, string message, string content,
-            EnumReportPeriodicity periodicity = EnumReportPeriodicity.Daily)
+            EnumReportPeriodicity periodicity = EnumReportPeriodicity.DAILY)
         {
             var data = new Dictionary<string, string>
             {

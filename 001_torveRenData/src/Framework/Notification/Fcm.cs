@@ -35,7 +35,7 @@ namespace _torveRen.Data.Framework.Notification
             return await Notify(clientToken, title, body, messageId, null);
         }
 
-        public static async Task<BatchResponse> Notify(List<string> clientToken, string title, string body, string messageId, Company company, EnumAppType appType = EnumAppType.FleetApp, string deviceId = null, EnumDriverAppModules? module = null)
+        public static async Task<BatchResponse> Notify(List<string> clientToken, string title, string body, string messageId, Company company, EnumAppType appType = EnumAppType.FLEET_APP, string deviceId = null, EnumDriverAppModules? module = null)
         {
             string formatedModuleName = module.HasValue ? module.ToString().ToLower() : string.Empty;
             string device = !string.IsNullOrEmpty(deviceId) ? $"/{deviceId}" : string.Empty;
@@ -50,7 +50,7 @@ namespace _torveRen.Data.Framework.Notification
                 },
                 Data = new Dictionary<string, string>
                 {
-                    { "link", appType == EnumAppType.FleetApp ? $"fleetApp://mensagens/{messageId}" : $"driverApp://{formatedModuleName}{device}" }
+                    { "link", appType == EnumAppType.FLEET_APP ? $"fleetApp://mensagens/{messageId}" : $"driverApp://{formatedModuleName}{device}" }
                 }
             };
 
@@ -84,7 +84,7 @@ namespace _torveRen.Data.Framework.Notification
                 // A null company or the "torveren" label picks "firebase-api" for the fleet app
                 // and "firebase-api-driver" for the driver app. Any other label picks
                 // "firebase-api-norvelix", whatever the app type.
-                string embededFile = TemplateManager.GetEmbeddedFile($"{jsonFile}{((company == null || company.Label == "torveren") ? appType == EnumAppType.DriverApp ? "-driver" : string.Empty : "-norvelix")}", TemplateManager.EnumAssemblyFileType.dll, "_torveRen.Common.License");
+                string embededFile = TemplateManager.GetEmbeddedFile($"{jsonFile}{((company == null || company.Label == "torveren") ? appType == EnumAppType.DRIVER_APP ? "-driver" : string.Empty : "-norvelix")}", TemplateManager.EnumAssemblyFileType.dll, "_torveRen.Common.License");
                 config = NewtonsoftJsonSerializer.Instance.Deserialize<JsonCredentialParameters>(embededFile);
                 var credential = GoogleCredential.FromServiceAccountCredential(new ServiceAccountCredential(
                   new ServiceAccountCredential

@@ -111,6 +111,9 @@ namespace _torveRen.Data.Proxies.Device
                     x => x.DeviceId,
                     x => x.DateTime
                 ];
+            // Without a field list every parameter field is read.
+            if (parametersFields == null)
+                telemetryFields.Add(x => x.Parameters);
 
             var parameters = new List<DeviceMetricTelemetryParameter>();
 

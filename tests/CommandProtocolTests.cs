@@ -1,0 +1,72 @@
+using System.Text;
+using System.Text.RegularExpressions;
+using _torveRen.Common.Domain;
+using _torveRen.Common.Enumerator;
+using _torveRen.Common.Tracking.Command;
+using _torveRen.Common.Tracking.Command.Protocols.Maxtrack;
+using MongoDB.Bson;
+using Xunit;
+
+namespace _torveRen.Tests;
+
+public class CommandProtocolTests
+{
+    private static Device MadeUpDevice(int manufacturer, int product, string serial) =>
+        new() { ID = ObjectId.GenerateNewId(), Manufacturer = manufacturer, ID_Product = product, SerialNumber = serial };
+
+    [Theory]
+    [InlineData(5, 1, "907000001", "SuntechProtocol", @"^ST300CMD;907000001;02;Reboot$", @"^reboot_907000001_\d+$")]
+    [InlineData(5, 84, "907000001", "Suntech4315Protocol", @"^CMD;907000001;03;03$", @"^03;03_907000001_\d+$")]
+    [InlineData(9, 0, "1301234", "MaxpbProtocol", @"""serial"":""1301234"",""value"": 4}$", null)]
+    [InlineData(4, 57, "1301234", "MaxpbProtocol", @"""serial"":""1301234"",""value"": 4}$", null)]
+    [InlineData(4, 167, "1671234", "MaxtrackProtocol", @"<PROTOCOL>167</PROTOCOL>\s*<SERIAL>1671234</SERIAL>\s*<ID_COMMAND>RESET\d{8}</ID_COMMAND>\s*<TYPE>53</TYPE>", @"^RESET\d{8}$")]
+    [InlineData(3, 920, "356307042441013", "TeltonikaProtocol", @"^cpureset$", @"^cpureset_356307042441013_\d+$")]
+    [InlineData(12, 0x68, "4001", "XirgoProtocol", @"^1B00$", null)]
+    [InlineData(15, 1, "868120000000001", "JimiProtocol", @"^REBOOT$", null)]
+    [InlineData(17, 2, "862000000000001", "x3Protocol", @"^RESET#$", @"^[0-9A-F]{8}$")]
+    public void Each_protocol_builds_a_reboot_packet_for_its_device(int manufacturer, int product, string serial, string protocol, string content, string? ticket)
+    {
+        var device = MadeUpDevice(manufacturer, product, serial);
+
+        var builder = new CommandProtocolFactory(device).GetProtocol();
+        var packet = builder.Reboot();
+
+        Assert.Equal(protocol, builder.GetType().Name);
+        Assert.Equal(CommandType.REBOOT, packet.Type);
+        Assert.Matches(content, Encoding.UTF8.GetString(packet.Content));
+        if (ticket != null) Assert.Matches(ticket, packet.Ticket);
+        Assert.Equal(serial, packet.SerialNumber);
+        Assert.Equal(device.ID.ToString(), packet.DeviceId);
+        Assert.True(packet.Tag > 0);
+    }
+
+    [Fact]
+    public void Unknown_or_unsupported_makers_get_no_protocol_and_older_suntech_headers_no_reboot()
+    {
+        Assert.Null(new CommandProtocolFactory(null).GetProtocol());
+        Assert.Null(new CommandProtocolFactory(MadeUpDevice(13, 1, "1")).GetProtocol());
+        Assert.Null(new CommandProtocolFactory(MadeUpDevice(99, 1, "1")).GetProtocol());
+
+        // ST419 (product 41) has its own header, and only ST300 frames carry a reboot.
+        var packet = new CommandProtocolFactory(MadeUpDevice(5, (int)EnumProductIdSuntech.ST419, "907000001")).GetProtocol().Reboot();
+        Assert.Null(packet.Content);
+    }
+
+    [Theory]
+    [InlineData(true, true, 2, 1)]
+    [InlineData(true, false, 1, 2)]
+    [InlineData(false, true, 5, 1)]
+    public void Maxpb_block_and_unblock_drive_output_1_by_the_blocker_kind(bool notProgressive, bool electronic, int blockState, int unblockState)
+    {
+        var device = MadeUpDevice(9, 0, "1601234");
+        device.BlockerNotProgressive = notProgressive;
+        device.IsElectronicBlocker = electronic;
+
+        var block = new MaxpbProtocol(device).Block();
+        var unblock = new MaxpbProtocol(device).Unblock();
+
+        Assert.Equal(("cmd/max_pb/set_output", blockState, CommandType.BLOCK), (Encoding.UTF8.GetString(block.Header), (int)block.Value, block.Type));
+        Assert.Contains($"\"index\":1,\"isAccessory\":false,\"serial\":\"1601234\",\"timerOff\":0,\"timerOn\":0,\"value\":{blockState}}}", Encoding.UTF8.GetString(block.Content));
+        Assert.Equal((unblockState, CommandType.UNBLOCK), ((int)unblock.Value, unblock.Type));
+    }
+}

@@ -1,0 +1,66 @@
+using _torveRen.Common.Device;
+using _torveRen.Common.Domain;
+using _torveRen.Common.Enumerator;
+using MongoDB.Bson;
+using Xunit;
+using static _torveRen.Common.Enumerator.Telemetry;
+
+namespace _torveRen.Tests;
+
+public class DeviceMessageTests
+{
+    private static readonly Device device = new() { ID = ObjectId.GenerateNewId(), Manufacturer = 5, SerialNumber = "907000001", MaxSpeed = 80, MaxSpeedTolerance = 10 };
+
+    private static DeviceMessage Old(TransmissionReason reason, float? canSpeed, bool working, bool maneuvering) => new()
+    {
+        Id = ObjectId.GenerateNewId(), DeviceId = device.ID, PositionDateTime = new DateTime(2024, 3, 4, 8, 0, 0, DateTimeKind.Utc), Events = [reason],
+        Gps = new DeviceMessageGps { Latitude = -25.43, Longitude = -49.27, Speed = 10, Odometer = 5000 },
+        Flag = new DeviceMessageFlag { Ignition = true, Moving = true, Working = working, Maneuvering = maneuvering },
+        Info = new DeviceMessageInfo { DeviceBattery = 80 },
+        Network = new DeviceMessageNetwork { Online = true, Gsm = new DeviceMessageGsm { CellMcc = 724, CellMnc = 5 } },
+        Telemetry = new DeviceMessageTelemetry { Speed = 70 },
+        CanOne = canSpeed == null ? null : new DeviceMessageCanOne { Speed = canSpeed },
+    };
+
+    [Fact]
+    public void A_device_message_is_translated_and_its_alert_logged_once()
+    {
+        var message = Old(TransmissionReason.JAMMING_ON, 90, false, false).TranslateToNew();
+
+        var log = Gateway.VerifyAlerts(device, new User(), null, ref message);
+
+        Assert.Equal((EnumEventLogType.JAMMER, device.ID, 90d, true, message.PositionDateTime), (log.Type, log.DeviceId, log.Speed, log.IgnitionOn, log.CreationTime));
+        var repeat = Old(TransmissionReason.JAMMING_ON, 90, false, false).TranslateToNew();
+        Assert.Null(Gateway.VerifyAlerts(device, new User(), null, ref repeat, message));
+    }
+
+    [Theory]
+    [InlineData(95f, false, false, 95d, false, true)]
+    [InlineData(null, true, true, 70d, false, false)]
+    [InlineData(null, false, true, 70d, true, false)]
+    public void Translation_prefers_bus_speed_and_splits_moving_into_working_maneuvering_or_dislocating(float? canSpeed, bool working, bool maneuvering, double speed, bool isManeuvering, bool isDislocating)
+    {
+        var message = Old(TransmissionReason.NONE, canSpeed, working, maneuvering).TranslateToNew();
+
+        Assert.Equal((speed, isManeuvering, isDislocating, 5000d), (message.Telemetry.Speed, message.Flag.Maneuvering, message.Flag.Dislocating, message.Telemetry.Odometer));
+    }
+
+    [Theory]
+    [InlineData(TransmissionReason.MAX_SPEED_EXCEEDED, 5_000ul, 80d, null)]
+    [InlineData(TransmissionReason.MAX_SPEED_EXCEEDED, 20_000ul, 80d, EnumEventLogType.SPEED_EXCEED)]
+    [InlineData(TransmissionReason.JAMMING_ON, null, 15d, EnumEventLogType.BATTERY_INTERNAL_LOW)]
+    public void Overspeed_under_the_device_tolerance_is_dropped_and_a_low_internal_battery_wins(TransmissionReason reason, ulong? durationMs, double battery, EnumEventLogType? expected)
+    {
+        var message = Old(reason, null, false, false).TranslateToNew();
+        message.Info.Battery = battery;
+        message.Flag.OverSpeed = true;
+        if (durationMs != null)
+            message.EventDetail = new DeviceMessageNew.EventDetailData { Type = EnumEventLogType.SPEED_EXCEED, Duration = durationMs, MaximumValue = 97 };
+
+        var log = Gateway.VerifyAlerts(device, new User(), null, ref message);
+
+        Assert.Equal(expected, log?.Type);
+        if (expected == EnumEventLogType.SPEED_EXCEED) Assert.Equal((97d, 20, 80), (log.Speed, log.TotalTime, log.DeviceMaxSpeed));
+        Assert.Equal(expected != null || durationMs == null, message.Flag.OverSpeed);
+    }
+}

@@ -1,0 +1,200 @@
+using _torveRen.Common.Data.Device;
+using _torveRen.Common.Domain;
+using _torveRen.Common.Enumerator;
+using _torveRen.Common.Tracking.Command;
+using _torveRen.Common.Utilities;
+using _torveRen.Data.Caching;
+using _torveRen.Data.Proxies.Device;
+using MongoDB.Bson;
+using Xunit;
+
+namespace _torveRen.Tests;
+
+/// <summary>
+/// Machine telemetry and macros, diagnostics and dashboards, trips, and device commands, alerts
+/// and groups of Proxies/Device against the local MongoDB and Redis, then the rules they rest on.
+/// </summary>
+public class DeviceTelemetryTests
+{
+    static DeviceTelemetryTests() => CacheConnection.Environment = CacheConnection.CacheEnvironment.Development;
+
+    // 08:00 in Brasília (UTC-3).
+    private static readonly DateTime T0 = new(2024, 4, 2, 11, 0, 0, DateTimeKind.Utc);
+    private static readonly Interval Hour = new(T0, T0.AddHours(1));
+
+    private static string NewId() => ObjectId.GenerateNewId().ToString();
+
+    private static DeviceMetricTelemetryParameter Reading(int minute, int hourmeter, double odometer, double fuel, EnumPositionStatus status) => new()
+    {
+        DateTime = T0.AddMinutes(minute), Hourmeter = hourmeter, Odometer = odometer, FuelConsumptionRelative = fuel, TotalArea = 1000, TimeElapsed = 600, Status = status,
+    };
+
+    [Fact]
+    public void Telemetry_readings_are_summed_per_device_and_their_parameters_cut_to_a_window()
+    {
+        var deviceId = ObjectId.GenerateNewId();
+        var proxy = new DeviceMetricTelemetryProxy();
+        proxy.Insert(
+        [
+            new DeviceMetricTelemetry { DeviceId = deviceId, DateTime = T0, Parameters = [Reading(0, 600, 1000, 2, EnumPositionStatus.OPERATION), Reading(10, 610, 3000, 3, EnumPositionStatus.DISPLACEMENT)] },
+            // The same reading twice and one past the window.
+            new DeviceMetricTelemetry { DeviceId = deviceId, DateTime = T0.AddMinutes(20), Parameters = [Reading(55, 690, 9000, 1, EnumPositionStatus.STOPPED), Reading(55, 690, 9000, 1, EnumPositionStatus.STOPPED)] },
+        ]);
+
+        var total = Assert.Single(proxy.GetTotals([deviceId.ToString()], [], Hour));
+        Assert.Equal((deviceId, 10d, 11.5d, 1d, 9d, 7d, 4000d), (total.Id, total.HourmeterInitial, total.HourmeterFinal, total.OdometerInitial, total.OdometerFinal, total.TotalFuelConsumption, total.TotalArea));
+        Assert.Null(proxy.GetTotals([], [], Hour));
+
+        var window = proxy.GetAllParametersIn(deviceId, new Interval(T0, T0.AddMinutes(58)));
+        Assert.Equal([T0, T0.AddMinutes(10), T0.AddMinutes(55)], window.Select(x => x.DateTime));
+        // The last value ends at the window's end.
+        Assert.Equal(180d, window.Last().TimeElapsed);
+    }
+
+    private static DeviceMacro Macro(ObjectId deviceId, int minute, int code, string group) => new()
+    {
+        DeviceId = deviceId, DateTime = T0.AddMinutes(minute), Code = code, Name = "Macro " + code, GroupId = group == null ? null : ObjectId.GenerateNewId(), GroupName = group,
+    };
+
+    [Fact]
+    public void Macros_of_a_device_are_timed_filtered_by_group_and_summed_by_group_overview()
+    {
+        var device = new DeviceProxy().Add(NewId(), EnumManufacturer._TORVEREN, 1, "MC" + NewId()[^8..], "", "", "", EnumDeviceStatus.ACTIVE, name: "Trator 7");
+        var other = ObjectId.GenerateNewId();
+        var proxy = new DeviceMacroProxy();
+        proxy.Insert([Macro(device.ID, -30, 1, "Plantio"), Macro(device.ID, 10, 2, "Parada"), Macro(device.ID, 40, 3, "Plantio"), Macro(device.ID, 90, 4, "Parada"),
+            Macro(other, 5, 1, "Plantio"), new DeviceMacro { DeviceId = other, DateTime = T0.AddMinutes(6), Code = 9, Name = "Alerta", IsAlert = true }]);
+
+        var timed = proxy.GetAllIn(device.ID_String, Hour);
+        // The macro running before the window opens it; the next one after the window closes it.
+        Assert.Equal([(1, 10d), (2, 30d), (3, 20d), (3, 0d)], timed.Select(x => (x.Code, x.ActivatedTime.TotalMinutes)));
+        Assert.All(timed, x => Assert.Equal("Trator 7", x.DeviceName));
+
+        Assert.Equal([(other, 1), (device.ID, 3)], proxy.GetAll([device.ID_String, other.ToString()], Hour, "Plantio").Select(x => (x.DeviceId, x.Code)));
+
+        var overview = proxy.GetAllOverview([device.ID_String, other.ToString()], Hour).OrderBy(x => x.Macros.Count).ToList();
+        Assert.Equal([(other, 1), (device.ID, 2)], overview.Select(x => (x.DeviceId, x.Macros.Count)));
+    }
+
+    private static DeviceReportStatisticsData Day(int idlingAlerts, int speedExceed) => new() { Points = [], NumberIdlingTimeAlerts = idlingAlerts, NumberOfSpeedExceed = speedExceed };
+
+    [Fact]
+    public void The_fleet_dashboard_adds_the_devices_days_and_red_lamp_faults_are_listed()
+    {
+        var (a, b) = (NewId(), NewId());
+        var day = new DateTime(2024, 4, 2);
+        var metrics = new DeviceMetricProxy();
+        metrics.Save(a, Day(120, 2), null, day, null, null);
+        metrics.Save(b, Day(30, 1), null, day, null, null);
+        // A second save of the same day replaces the first.
+        metrics.Save(b, Day(80, 3), null, day, null, null);
+        metrics.Save(a, Day(50, 0), null, day.AddDays(1), null, null);
+
+        var dashboard = metrics.GetDashboard([a, b], new Interval(day.ToUtc(), day.AddDays(2).ToUtc())).ToList();
+        Assert.Equal([(day.ToUtc(), 200, 5), (day.AddDays(1).ToUtc(), 50, 0)], dashboard.Select(x => (x.Date, x.NumberIdlingTimeAlerts, x.NumberOfSpeedExceed)));
+
+        var errors = new DeviceErrorCodeProxy();
+        var gpsId = NewId();
+        errors.Insert(a, gpsId, 100, new DeviceErrorCodeDm1 { Spn = 110, Fmi = 0, Source = 1, RedLampOn = true }, T0);
+        errors.Insert(a, gpsId, 101, new DeviceErrorCodeDm1 { Spn = 110, Fmi = 0, Source = 2, AmberLampOn = true }, T0.AddMinutes(5));
+        Assert.Equal(100, Assert.Single(errors.GetAllWithRedStopOn(Hour), x => x.DeviceId.ToString() == a).Hourmeter);
+        Assert.Equal(101, errors.GetLastForCharacteristics(a, 0, 110, 0).Hourmeter);
+    }
+
+    private static DeviceCanBusTrip CanTrip(ObjectId deviceId, ObjectId? driverId, int minute, double km, double liters, double engineOn = 30) => new()
+    {
+        DeviceId = deviceId, DriverId = driverId, CreationTime = T0.AddMinutes(minute), StartOdometer = 1000, EndOdometer = 1000 + km, TotalConsumption = liters, EngineOn = engineOn,
+    };
+
+    [Fact]
+    public void Bus_trips_give_kilometres_per_litre_per_device_and_per_driver_and_trips_give_engine_hours()
+    {
+        var (truck, van, driver) = (ObjectId.GenerateNewId(), ObjectId.GenerateNewId(), ObjectId.GenerateNewId());
+        var canBus = new DeviceCanBusTripProxy();
+        // A trip under 20 minutes of engine is too short to count.
+        canBus.Insert([CanTrip(truck, driver, 0, 120, 10), CanTrip(truck, null, 10, 80, 6), CanTrip(van, driver, 20, 60, 12), CanTrip(van, driver, 30, 500, 40, engineOn: 10)]);
+
+        var byDevice = canBus.GetDeviceAverageKilometersPerLiters([truck.ToString(), van.ToString()], Hour).OrderByDescending(x => x.KilometersPerLiter).ToList();
+        Assert.Equal([(truck, 12.5), (van, 5d)], byDevice.Select(x => (x.Id, x.KilometersPerLiter.Value)));
+        var byDriver = Assert.Single(canBus.GetDriverAverageKilometersPerLiters([driver.ToString()], Hour));
+        Assert.Equal((driver, 180d, 22d), (byDriver.Id, byDriver.Distance, byDriver.Consumption));
+
+        var trips = new DeviceTripProxy();
+        trips.Insert(
+        [
+            new DeviceTrip { DeviceId = truck, StartTime = T0, EndTime = T0.AddMinutes(30), Duration = new DeviceTrip.DurationData { Ignition = 1_800_000, StartHourmeter = 1200.5 } },
+            new DeviceTrip { DeviceId = truck, StartTime = T0.AddMinutes(40), EndTime = T0.AddMinutes(55), Duration = new DeviceTrip.DurationData { Ignition = 900_000, EndHourmeter = 1201.5 } },
+            new DeviceTrip { DeviceId = van, StartTime = T0, EndTime = T0.AddMinutes(90), Duration = new DeviceTrip.DurationData { Ignition = 5_400_000 } },
+        ]);
+        var stored = trips.GetAll([truck.ToString(), van.ToString()], null, Hour).OrderBy(x => x.StartTime).ToList();
+
+        // The hourmeter difference wins; without readings the ignition time counts.
+        Assert.Equal(1d, trips.CalculateHourmeter(stored.Where(x => x.DeviceId == truck).ToList()));
+        Assert.Equal(1.5, trips.CalculateHourmeter(stored.Where(x => x.DeviceId == van).ToList()));
+        Assert.Throws<Exception>(() => trips.GetAll([], [], Hour));
+    }
+
+    [Fact]
+    public void A_command_waits_is_sent_and_confirmed_and_serial_commands_go_one_at_a_time()
+    {
+        var (userId, serial) = (NewId(), "CMD" + NewId()[^8..]);
+        var commands = new DeviceCommandProxy();
+        commands.Add(userId, EnumManufacturer.SUNTECH, "c1", serial, 1, "", "", new CommandPacket { Type = CommandType.SET_ODOMETER });
+        commands.Add(userId, EnumManufacturer.SUNTECH, "c2", serial, 1, "", "", null);
+
+        Assert.Equal(["c2", "c1"], commands.GetAllWaiting(EnumManufacturer.SUNTECH, serial).Select(x => x.CommandId));
+        Assert.Equal("c1", commands.GetFirstWaiting(EnumManufacturer.SUNTECH, serial, DateTime.UtcNow.AddMinutes(-1)).CommandId);
+
+        commands.Update(EnumManufacturer.SUNTECH, serial, "c1", EnumCommandStatus.COMMAND_SENT, 1, new CommandPacket { Type = CommandType.SET_ODOMETER });
+        Assert.Equal("c1", Assert.Single(commands.GetAllToBeConfirmed(EnumManufacturer.SUNTECH, serial)).CommandId);
+        commands.ConfirmCommand(EnumManufacturer.SUNTECH, serial, "c1", 2, new CommandPacket { Type = CommandType.SET_ODOMETER });
+
+        Assert.Equal("c2", Assert.Single(commands.GetPendingCommands(userId, new Interval(DateTime.UtcNow.AddHours(-1), DateTime.UtcNow.AddHours(1)))).CommandId);
+        var confirmed = Assert.Single(commands.GetAllConfirmedSetOdometer(EnumManufacturer.SUNTECH, serial, new Interval(DateTime.UtcNow.AddHours(-1), DateTime.UtcNow.AddHours(1))));
+        Assert.Equal((EnumCommandStatus.COMMAND_CONFIRMED, 2L, false), (confirmed.Status, confirmed.Attempts, confirmed.IsWaitingToProcessed));
+
+        var serials = new DeviceCommandSerialProxy();
+        serials.Add(NewId(), "first", serial, EnumCommandStatus.WAITING_IGNITION);
+        serials.Add(NewId(), "second", serial, EnumCommandStatus.WAITING_IGNITION);
+        Assert.True(serials.IsThereACommandSerialSentOrReadyToBeSentOrWaitingForIgnition(serial));
+        // The head waiting for ignition is dropped and the next one is marked ready.
+        var next = serials.GetCommandSerialAndDoTheLogic(serial);
+        Assert.Equal(("second", EnumCommandStatus.READY_TO_BE_SENT), (next.Command, next.Status));
+        Assert.Null(serials.GetCommandSerialAndDoTheLogic(serial));
+        Assert.False(serials.IsThereACommandSerialSentOrReadyToBeSentOrWaitingForIgnition(serial));
+    }
+
+    [Fact]
+    public void A_device_joins_an_alert_and_a_group_and_leaving_one_user_clears_both()
+    {
+        var userId = NewId();
+        var device = new DeviceProxy().Add(NewId(), EnumManufacturer._TORVEREN, 1, "GR" + NewId()[^8..], "", "", "", EnumDeviceStatus.ACTIVE, name: "Van 3");
+        var alerts = new DeviceAlertProxy();
+        alerts.Add(userId, "Velocidade", null, [device.ID_String], [], [], [EnumEventLogType.SPEED_EXCEED]);
+        Assert.Equal("Velocidade", Assert.Single(alerts.GetAllWithSelectedEvents([device.ID_String], [EnumEventLogType.SPEED_EXCEED])).Name);
+        Assert.Empty(alerts.GetAllWithSelectedEvents([device.ID_String], [EnumEventLogType.JAMMER]));
+        Assert.Throws<ArgumentException>(() => alerts.Add(userId, "", null, [], [], [], []));
+
+        var groups = new DeviceGroupProxy();
+        var group = groups.Add(userId, " Frota Sul ", "#fff", [device.ID_String], NewId(), "Ana");
+        Assert.Equal(("Frota Sul", group.ID, "Frota Sul"), (group.Name, new DeviceProxy().Get(device.ID_String).DeviceGroupId, new DeviceProxy().Get(device.ID_String).DeviceGroupName));
+        Assert.True(groups.DoesDeviceBelongToAnyGroup(userId, device.ID_String));
+
+        groups.DeleteFromAnyGroup(device.ID_String, userId, NewId(), "Ana");
+        alerts.CleanDevice(device.ID_String, userId);
+        Assert.Empty(groups.Get(group.ID_String).Devices);
+        Assert.Equal(ObjectId.Empty, new DeviceProxy().Get(device.ID_String).DeviceGroupId);
+        Assert.Empty(alerts.GetAll(device.ID_String));
+    }
+}
+public class Dev6bScratch
+{
+    [Fact]
+    public void Scratch()
+    {
+        BsonValue v = EnumCommandStatus.COMMAND_SENT;
+        var q = MongoDB.Driver.Builders.Query.And(MongoDB.Driver.Builders.Query.EQ("Status", EnumCommandStatus.WAITTING_RESPONSE), MongoDB.Driver.Builders.Query.GTE("CreationTime", new DateTime(2022, 1, 26, 10, 0, 0).ToUtc()));
+        var c = new DeviceCommand { Status = EnumCommandStatus.COMMAND_SENT, Manufacturer = EnumManufacturer.SUNTECH };
+        throw new Exception(v.ToJson() + " | " + q.ToJson() + " | " + c.ToBsonDocument().ToJson());
+    }
+}

@@ -1,0 +1,70 @@
+using System.Xml.Linq;
+using _torveRen.Common.Data.Device;
+using _torveRen.Common.Data.General;
+using _torveRen.Common.Domain;
+using _torveRen.Common.Enumerator;
+using _torveRen.Common.Maps;
+using Newtonsoft.Json;
+using Newtonsoft.Json.Linq;
+using Xunit;
+using static _torveRen.Common.Enumerator.Telemetry;
+
+namespace _torveRen.Tests;
+
+public class MapsTests
+{
+    /// <summary>The KML builders return the stream where the writer left it; a caller reads its bytes.</summary>
+    static XDocument Read(MemoryStream kml) => XDocument.Load(new MemoryStream(kml.ToArray()));
+    static IEnumerable<XElement> All(XContainer kml, string name) => kml.Descendants().Where(e => e.Name.LocalName == name);
+    static string Text(XElement element, string name) => ((string)element.Elements().First(e => e.Name.LocalName == name)).Trim();
+
+    /// <summary>A sprayer working a straight strip northwards, ~11 m a step, then moved and keyed.</summary>
+    static List<PropertyLatLngData> Track() => Enumerable.Range(0, 9).Select(i => new PropertyLatLngData
+    {
+        Lat = -23.30 + i * 0.0001, Lng = -51.10 + i * 0.00002, TimeElapsed = 10, Speed = 8, Sections = [true],
+        TransmissionReason = i switch { 5 => TransmissionReason.MACHINE_DISLOCATING_EVENT, 6 => TransmissionReason.MACHINE_ACCESSORY_KEY_EVENT, _ => TransmissionReason.MACHINE_WORKING_EVENT },
+    }).ToList();
+
+    [Fact]
+    public void PathBuilder_turns_a_short_track_into_worked_strips_a_displacement_line_and_a_key_point()
+    {
+        var json = JObject.Parse(PathBuilder.Generate(Track(), "Genérico", EVehicleTypeBehavior.NONE, EnumManufacturer.NONE, 1, 12).ToJson());
+
+        var types = json["features"]!.Select(f => (string)f["geometry"]!["type"]).ToList();
+        Assert.Contains("Polygon", types);
+        Assert.Contains("LineString", types);
+        Assert.Equal(1, types.Count(t => t == "Point"));
+        var ring = json["features"]!.First(f => (string)f["geometry"]!["type"] == "Polygon")["geometry"]!["coordinates"]![0]!;
+        Assert.Equal(ring.First().ToString(), ring.Last().ToString());
+    }
+
+    [Fact]
+    public void Kml_writes_the_positions_the_route_and_the_areas_of_a_trip()
+    {
+        var trip = JsonConvert.DeserializeObject<KmlResult>(
+            "{name:'Viagem',deviceName:'ABC1D23',features:[{adress:'Rua Um',latitude:'-23.30',longitude:'-51.10',speed:'40'},{adress:'Rua Dois',latitude:'-23.31',longitude:'-51.11',speed:'0'}]," +
+            "Areas:[{Name:'Pátio',Point:{Latitude:-23.32,Longitude:-51.12}}]}");
+
+        var full = Read(GenerateKml.Kml(trip));
+        Assert.Equal(["Rua Um", "Rua Dois"], All(full, "Point").Select(p => Text(p.Parent!, "name")));
+        Assert.Equal("-51.10,-23.30,0 -51.11,-23.31,0", Text(All(full, "LineString").Single(), "coordinates"));
+
+        var route = Read(GenerateKml.KmlOnlyRoute(trip));
+        Assert.Contains("Pátio", All(route, "name").Select(n => (string)n));
+        Assert.Equal("-51.10,-23.30,0 -51.11,-23.31,0", Text(All(route, "LineString").Single(), "coordinates"));
+    }
+
+    [Fact]
+    public void KmlPoints_writes_points_of_interest_and_fences_and_CreateCircle_closes_its_ring()
+    {
+        var kml = Read(GenerateKml.KmlPoints(
+            [new PointOfInterestData { Name = "Posto", Latitude = -23.3, Longitude = -51.1 }],
+            [new GeoFenceData { Name = "Fazenda", Points = [new() { Latitude = -23.3, Longitude = -51.1 }, new() { Latitude = -23.4, Longitude = -51.1 }, new() { Latitude = -23.4, Longitude = -51.2 }] }]));
+        Assert.Equal(["Fazenda", "Posto"], All(kml, "Placemark").Select(p => Text(p, "name")));
+        Assert.Contains("-51.1,-23.3,0", All(kml, "coordinates").Select(c => ((string)c).Trim()));
+
+        var circle = GenerateKml.CreateCircle(new NetTopologySuite.Geometries.Coordinate(-51.1, -23.3), 100, 20);
+        Assert.Equal(21, circle.Count);
+        Assert.Equal(circle[0], circle[^1]);
+    }
+}
