@@ -16,10 +16,9 @@ namespace _torveRen.Common.Domain
         public ObjectId ID { get; set; }
 
         /// <summary>
-        /// Stored as the member name, so renaming an EnumManufacturer member stops existing
-        /// documents from loading.
+        /// Stored as its number, as DeviceCommandProxy queries it.
         /// </summary>
-        [BsonRepresentation(BsonType.String), BsonRequired]
+        [BsonRequired]
         public EnumManufacturer Manufacturer { get; set; }
         [BsonIgnoreIfNull]
         public ObjectId? UserId { get; set; }
@@ -50,7 +49,7 @@ namespace _torveRen.Common.Domain
         /// <summary>
         /// E_ALA = 0, E_ACK = 1, E_NAK = 2, E_PAK = 3;
         /// </summary>
-        [BsonRepresentation(BsonType.String), BsonRequired]
+        [BsonRequired]
         public EnumCommandStatus Status { get; set; }
         [BsonIgnoreIfNull]
         public string Xml { get; set; }
