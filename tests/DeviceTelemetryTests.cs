@@ -149,7 +149,7 @@ public class DeviceTelemetryTests
         Assert.Equal("c1", Assert.Single(commands.GetAllToBeConfirmed(EnumManufacturer.SUNTECH, serial)).CommandId);
         commands.ConfirmCommand(EnumManufacturer.SUNTECH, serial, "c1", 2, new CommandPacket { Type = CommandType.SET_ODOMETER });
 
-        Assert.Equal("c2", Assert.Single(commands.GetPendingCommands(userId, new Interval(DateTime.UtcNow.AddHours(-1), DateTime.UtcNow.AddHours(1)))).CommandId);
+        Assert.Equal("c2", Assert.Single(commands.GetAllPedingsCommands(EnumManufacturer.SUNTECH, serial)).CommandId);
         var confirmed = Assert.Single(commands.GetAllConfirmedSetOdometer(EnumManufacturer.SUNTECH, serial, new Interval(DateTime.UtcNow.AddHours(-1), DateTime.UtcNow.AddHours(1))));
         Assert.Equal((EnumCommandStatus.COMMAND_CONFIRMED, 2L, false), (confirmed.Status, confirmed.Attempts, confirmed.IsWaitingToProcessed));
 
@@ -185,16 +185,5 @@ public class DeviceTelemetryTests
         Assert.Empty(groups.Get(group.ID_String).Devices);
         Assert.Equal(ObjectId.Empty, new DeviceProxy().Get(device.ID_String).DeviceGroupId);
         Assert.Empty(alerts.GetAll(device.ID_String));
-    }
-}
-public class Dev6bScratch
-{
-    [Fact]
-    public void Scratch()
-    {
-        BsonValue v = EnumCommandStatus.COMMAND_SENT;
-        var q = MongoDB.Driver.Builders.Query.And(MongoDB.Driver.Builders.Query.EQ("Status", EnumCommandStatus.WAITTING_RESPONSE), MongoDB.Driver.Builders.Query.GTE("CreationTime", new DateTime(2022, 1, 26, 10, 0, 0).ToUtc()));
-        var c = new DeviceCommand { Status = EnumCommandStatus.COMMAND_SENT, Manufacturer = EnumManufacturer.SUNTECH };
-        throw new Exception(v.ToJson() + " | " + q.ToJson() + " | " + c.ToBsonDocument().ToJson());
     }
 }
