@@ -187,3 +187,120 @@ public class DeviceTelemetryTests
         Assert.Empty(alerts.GetAll(device.ID_String));
     }
 }
+
+/// <summary>
+/// The rules the telemetry, macro, point, event file and terminal jobs rest on.
+/// </summary>
+public class DeviceTelemetryRuleTests
+{
+    // 08:00 in Brasília (UTC-3).
+    private static readonly DateTime T0 = new(2024, 4, 2, 11, 0, 0, DateTimeKind.Utc);
+
+    private static DeviceMetricTelemetryParameter P(EnumPositionStatus? status, double minutes, double fuel, double? rpm = 1500) => new()
+    {
+        DateTime = T0.AddMinutes(fuel), Status = status, TimeElapsed = minutes * 60, FuelConsumptionRelative = fuel, Rpm = rpm, Speed = 10,
+    };
+
+    [Fact]
+    public void Telemetry_time_and_fuel_go_to_the_bucket_of_each_status_and_a_rewrite_keeps_the_reading()
+    {
+        var deviceId = ObjectId.GenerateNewId();
+        var proxy = new DeviceMetricTelemetryProxy();
+        proxy.Insert([new DeviceMetricTelemetry
+        {
+            DeviceId = deviceId, DateTime = T0,
+            Parameters = [P(EnumPositionStatus.OPERATION, 60, 1), P(EnumPositionStatus.DISPLACEMENT, 30, 2), P(EnumPositionStatus.DISPLACEMENT, 90, 3),
+                P(EnumPositionStatus.MANEUVER, 12, 4), P(EnumPositionStatus.STOPPED, 6, 5, rpm: 0), P(EnumPositionStatus.STOPPED_OFF, 120, 6), P(EnumPositionStatus.SYRUP_SUPPLY, 18, 7)],
+        }]);
+        var window = new Interval(T0, T0.AddHours(1));
+
+        var summary = proxy.GetAllParameters(deviceId.ToString(), window);
+        // Minutes; engine moving time leaves out stopped, stopped-off and supply time.
+        Assert.Equal((192d, 6d, 120d, 12d, 120d, 18d), (summary.HourmeterEngineMoving, summary.HourmeterEngineStopped, summary.HourmeterDisplacement,
+            summary.HourmeterManeuver, summary.HourmeterStoppedOff, summary.HourmeterSyrupSupply));
+
+        var mobile = proxy.GetDataForMobileApi(deviceId.ToString(), window, out _);
+        // Idling fuel is the engine-on stop; a zero rpm is no reading.
+        Assert.Equal((1d, 5d, 5d, (int?)null), (mobile.FuelConsumptionOperation, mobile.FuelConsumptionStopped, mobile.FuelConsumptionDisplacement, mobile.AvgRpmStopped));
+
+        var stored = proxy.GetAll(deviceId.ToString(), window).Single();
+        stored.HourmeterWorked = 42;
+        proxy.Update([stored]);
+        var rewritten = proxy.GetAll(deviceId.ToString(), window).Single();
+        Assert.Equal((stored.Id, 42d, 7), (rewritten.Id, rewritten.HourmeterWorked.Value, rewritten.Parameters.Count));
+        Assert.Throws<Exception>(() => proxy.Update([new DeviceMetricTelemetry { DeviceId = deviceId, DateTime = DateTime.Now }]));
+    }
+
+    private static DeviceMacro M(int minute, string name, ObjectId? group) => new() { DateTime = T0.AddMinutes(minute), Name = name, Code = minute, GroupId = group, GroupName = group?.ToString() };
+
+    [Fact]
+    public void Macro_times_run_to_the_next_named_macro_and_the_overview_shares_time_by_group_without_excluded_codes()
+    {
+        var timed = new List<DeviceMacro> { M(30, "B", null), M(0, "A", null), M(10, null, null) }.ComputeElapsedTime(T0.AddMinutes(60), out var total);
+        // A nameless entry is dropped and its time goes to the entry before it.
+        Assert.Equal([("A", 30d, 50d), ("B", 30d, 50d)], timed.Select(x => (x.Name, x.ActivatedTime.TotalMinutes, x.ActivatedPercentage)));
+        Assert.Equal((60d, 60d), (total.TotalMinutes, timed.Last().ActivatedHourMotorTime.TotalMinutes));
+
+        var (work, stop) = (ObjectId.GenerateNewId(), ObjectId.GenerateNewId());
+        var deviceId = ObjectId.GenerateNewId();
+        var items = new List<Common.Data.Device.DeviceMacroItems> { new() { DeviceId = deviceId, Macros =
+        [
+            new() { DateTime = T0, Code = 1, Name = "Plantio", GroupId = work },
+            new() { DateTime = T0.AddMinutes(45), Code = 2, Name = "Almoço", GroupId = stop },
+            new() { DateTime = T0.AddMinutes(60), Code = 3, Name = "Banheiro", GroupId = stop },
+            new() { DateTime = T0.AddMinutes(75), Code = 1, Name = "Plantio", GroupId = work },
+        ] } };
+        var overview = items.Overview([deviceId.ToString()], new Interval(T0, T0.AddMinutes(120)), [3]);
+        Assert.Equal([(work, 90d, 85.71), (stop, 15d, 14.29)], overview.Select(x => (x.GroupId.Value, x.Time.TotalMinutes, Math.Round(x.Total, 2))));
+    }
+
+    [Fact]
+    public void A_stay_past_midnight_counts_on_each_day_and_weeks_start_on_mondays()
+    {
+        var device = new Device { ID = ObjectId.GenerateNewId(), Name = "Van" };
+        DevicePointMetric Stay(DateTime inUtc, DateTime outUtc) => new()
+        {
+            DeviceId = device.ID, PointId = ObjectId.GenerateNewId(), AreaTypeId = ObjectId.GenerateNewId(), PointName = "Doca", TimeIn = inUtc, TimeOut = outUtc, TotalIn = (outUtc - inUtc).TotalSeconds,
+        };
+        // 23:00 to 02:00 local, and 17:00 to 20:00 local on the next day.
+        var metrics = new List<DevicePointMetric> { Stay(new(2024, 4, 3, 2, 0, 0, DateTimeKind.Utc), new(2024, 4, 3, 5, 0, 0, DateTimeKind.Utc)), Stay(new(2024, 4, 3, 20, 0, 0, DateTimeKind.Utc), new(2024, 4, 3, 23, 0, 0, DateTimeKind.Utc)) };
+
+        var rows = metrics.MaterializeNew([device], new DateTime(2024, 4, 2), new DateTime(2024, 4, 3), [], [], [], 8, 18, true, true, true);
+        // The night stay ends after 18:00 of its first day, so only the next day counts it as inside.
+        Assert.Equal([(new DateTime(2024, 4, 3), 10800d), (new DateTime(2024, 4, 3), 10800d)], rows.Select(x => (x.Date, x.TotalTime)));
+        Assert.All(rows, x => Assert.Equal("Van", x.DeviceName));
+
+        var weeks = DevicePointMetricExtension.GetWeeklyIntervals(new Interval(new DateTime(2024, 4, 1, 3, 0, 0, DateTimeKind.Utc), new DateTime(2024, 4, 21, 3, 0, 0, DateTimeKind.Utc)));
+        Assert.Equal([1, 8, 15], weeks.Select(x => x.Start.ToLocal().Day));
+    }
+
+    [Fact]
+    public void Event_files_match_by_part_of_the_name_only_for_the_nano_and_terminal_messages_walk_their_statuses()
+    {
+        var deviceId = ObjectId.GenerateNewId();
+        var events = new DeviceEventLogProxy();
+        var log = new DeviceEventLog { Id = ObjectId.GenerateNewId(), DeviceId = deviceId, CreationTime = T0, Files = [new() { FileName = "CH1_a.MP4" }, new() { FileName = "ch2_b.mp4", Uploaded = true }] };
+        events.Insert([log]);
+        var (positron, nano) = ((int)EnumManufacturer.Positron, (int)EnumProductIdJimi.Nano);
+
+        Assert.Equal(log.Id, events.GetByFile(deviceId.ToString(), positron, nano, "a.mp4", false).Id);
+        Assert.Null(events.GetByFile(deviceId.ToString(), positron, 1, "a.mp4", false));
+        Assert.Equal(log.Id, events.GetByFile(deviceId.ToString(), positron, 1, "CH1_a.MP4", false).Id);
+        Assert.Null(events.GetByFile(deviceId.ToString(), (int)EnumManufacturer.JIMI, nano, "CH1_a.MP4", false));
+        events.UpdateFileUploadStatus(log.Id.ToString(), "CH1_a.MP4", true);
+        Assert.All(events.Get(log.Id.ToString()).Files, x => Assert.True(x.Uploaded));
+
+        var terminal = new DeviceTerminalProxy();
+        terminal.Add(deviceId.ToString(), ObjectId.GenerateNewId().ToString(), "Ana", 7, "Bom dia", false, false);
+        Assert.Equal((EnumTerminalStatus.CREATED, EnumTerminalStatus.UNKNOWN), Status(terminal.GetByCommandId(deviceId.ToString(), 7)));
+        terminal.Sent(deviceId.ToString(), 7);
+        Assert.Equal((EnumTerminalStatus.SENT, EnumTerminalStatus.WAITING), Status(terminal.GetByCommandId(deviceId.ToString(), 7)));
+        terminal.Answered(deviceId.ToString(), 7, T0, "Ok");
+        // An answered message gives its command number free.
+        Assert.Null(terminal.GetByCommandId(deviceId.ToString(), 7));
+        var answered = Assert.Single(terminal.GetAll(deviceId.ToString()));
+        Assert.Equal((EnumTerminalStatus.SUCCEEDED, EnumTerminalStatus.SUCCEEDED, "Ok"), (answered.RequisitionStatus, answered.AnswerStatus, answered.Answer));
+
+        static (EnumTerminalStatus, EnumTerminalStatus) Status(DeviceTerminal t) => (t.RequisitionStatus, t.AnswerStatus);
+    }
+}

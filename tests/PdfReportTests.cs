@@ -160,7 +160,7 @@ public class PdfReportTests
         ["ServiceOrder"] = (() => _torveRen.Common.Pdf.ServiceOrder.Create(C, Fill<_torveRen.Common.Domain.ServiceOrder>(), Fill<User>()), "Name1", "Ordem de Serviço"),
         ["ProductionOrder"] = (() =>
         {
-            var contract = Fill<Contract>();
+            var contract = Fill<_torveRen.Common.Domain.Contract>();
             var order = Fill<_torveRen.Common.Domain.ServiceOrder>(o => (o.Contract.ContractId, o.Contract.Term) = (contract.Id, null));
             return _torveRen.Common.Pdf.ServiceOrder.ProductionOrder(C, Fill<User>(), [order], [contract], true);
         }, "Name1", "ORDEM DE PRODUÇÃO"),

@@ -14,6 +14,8 @@ namespace _torveRen.Common.Enumerator
         [Description("Trabalho")]
         WORK        = 3,
         [Description("Contato crítico")]
-        CriticalContact = 4
+        CriticalContact = 4,
+        [Description("Expiração de licença de telemetria")]
+        TelemetryLicenseExpiration = 5
     }
 }

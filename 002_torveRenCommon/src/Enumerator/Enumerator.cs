@@ -189,7 +189,8 @@ namespace _torveRen.Common.Enumerator
     {
         ANNUAL = 0,
         MONTHLY = 1,
-        TEST = 2
+        TEST = 2,
+        Active = 3
     }
 
     public enum EnumMacroActivity
@@ -299,6 +300,7 @@ namespace _torveRen.Common.Enumerator
         Skypatrol = 26,
         // Maker of the video devices whose event files DeviceEventLogProxy.GetByFile looks up.
         Positron = 27,
+        Queclink = 28,
     }
 
     public enum EnumMessageStatus
