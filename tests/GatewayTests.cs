@@ -76,7 +76,8 @@ public class GatewayTests
         var gateway = new Transvale("user", "secret");
         gateway.Authenticate();
 
-        Assert.Equal((Run, "Motorista " + Run), (gateway.GetDevice(plate).Id, gateway.GetDevice(plate).DriverName));
+        var truckSet = gateway.GetDevice(plate);
+        Assert.Equal((Run, "Motorista " + Run), (truckSet.Id, truckSet.DriverName));
         Assert.Null(gateway.GetDevice("ZZZ0Z00"));
         var expenses = gateway.GetExpenses(new DateTime(2024, 3, 1), new DateTime(2024, 3, 31)).Records.Where(r => r.Plate == plate).ToList();
         Assert.Equal([("TV" + Run, new DateTime(2024, 3, 12, 12, 30, 0))], expenses.Select(r => (r.RecordId, r.ExpenseDateUTC)));
@@ -172,7 +173,7 @@ public class GatewayTests
     }
 
     [Fact]
-    public async Task SemParar_signs_in_and_pulls_the_approved_fuelings_of_its_client()
+    public async Task SemParar_signs_in_when_its_token_is_refused_and_pulls_the_approved_fuelings_of_its_client()
     {
         var client = "SP" + Run;
         OutsideWeb.Seed("semparar",
@@ -181,7 +182,6 @@ public class GatewayTests
             new { IdCliente = client, IdOperacao = "OP" + Run + "-cancelled", TipoUtilizacao = "ABT", TipoTransacao = "CAN", ValorOperacao = "1", DataOperacao = "2024-03-11T08:00:00" });
 
         var gateway = new SemParar("user", "secret", client);
-        await gateway.Auth();
         var usage = await gateway.GetFleetUsageAsync(new DateTime(2024, 3, 1), new DateTime(2024, 3, 31));
 
         Assert.Null(gateway.ExceptionResponse);
@@ -365,10 +365,11 @@ public class GatewayTests
     {
         var api = new DebitoDireto();
 
-        Assert.Equal(("9BM958074LB000045", 2020), (api.GetVehicleData("RIO3F45").Data.Chassis, api.GetVehicleData("RIO3F45").Data.ModelYear));
-        var debits = api.GetVehicleDebits("BRA2E19");
-        Assert.Equal([("IPVA-2024-BRA2E19", 182350), ("MULTA-7455-BRA2E19", 13016)], debits.Debits.Select(d => (d.Identifier, d.Total ?? 0)));
-        Assert.Equal((true, "RESTRICAO JUDICIAL RENAJUD"), (api.GetVehicleDebits("RIO3F45").Restrictions.RenajudRestrictionIndicator ?? false, api.GetVehicleDebits("RIO3F45").Restrictions.Occurrence));
+        var truck = api.GetVehicleData("RIO3F45").Data;
+        Assert.Equal(("9BM958074LB000045", 2020), (truck.Chassis, truck.ModelYear));
+        Assert.Equal([("IPVA-2024-BRA2E19", 182350), ("MULTA-7455-BRA2E19", 13016)], api.GetVehicleDebits("BRA2E19").Debits.Select(d => (d.Identifier, d.Total ?? 0)));
+        var restrictions = api.GetVehicleDebits("RIO3F45").Restrictions;
+        Assert.Equal((true, "RESTRICAO JUDICIAL RENAJUD"), (restrictions.RenajudRestrictionIndicator, restrictions.Occurrence));
 
         Assert.Null(api.GetVehicleData("ZZZ9Z99").Data);
         Assert.NotNull(api.Exception);
@@ -458,6 +459,18 @@ public class GatewayTests
         var account = new Frota162("token", "secret").GetAll().Single(a => a.Id == Run);
 
         Assert.Equal(("1234", "5678" + Run, "9"), (account.AgencyNumber, account.AccountNumber, account.AccountDigit));
+        Assert.Equal("5678" + Run, new Kobana().GetBankBilletAccounts().Single(a => a.Id == Run).AccountNumber);
+    }
+
+    [Fact]
+    public void KobanaBankBilletAccountsProxy_keeps_the_accounts_and_lists_them_for_a_new_billet()
+    {
+        var proxy = new KobanaBankBilletAccountsProxy();
+        proxy.Insert(new KobanaBankBilletAccounts { Id = Run + 1, AccountNumber = "kobana" + Run });
+
+        var accounts = (List<KobanaBankBilletAccounts>)proxy.NewKobanaBillet(new KobanaBillet());
+
+        Assert.Contains(accounts, a => a.AccountNumber == "kobana" + Run);
     }
 
     // ---- storage ----

@@ -298,6 +298,9 @@ module.exports = ({ list, tokens, issue, bearer, authed, nextId, hash, when, wit
       if (c.path !== '/webhooks-errors') return;
       return c.headers.authorization && c.headers.key ? [200, list('kobana')] : [401, { error: 'Unauthorized' }];
     },
+    'api.kobana.com.br'(c) { // seed: kobana (KobanaBankBilletAccounts)
+      if (c.path === '/v1/bank_billet_accounts') return [200, list('kobana')];
+    },
     'api.gasola.net'(c) { // seed: gasola (GasolaData, dataConclusao "dd/MM/yyyy HH:mm")
       if (c.path !== '/v1/integration/report/supply') return;
       if (!c.headers.authorization) return [401, { message: 'Unauthorized' }];

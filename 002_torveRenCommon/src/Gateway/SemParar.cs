@@ -206,8 +206,8 @@ public class SemParar
             var response = await MakeSoapRequestAsync(soapEnvelope, soapAction);
             var fleetUsageResponse = ParseFleetUsageResponse(response);
 
-            if (!string.IsNullOrEmpty(fleetUsageResponse.ExceptionCode) && fleetUsageResponse.ExceptionCode != InvalidToken)
-                throw new Exception($"Erro na consulta SemParar: {fleetUsageResponse.ExceptionCode}");
+            if (!string.IsNullOrEmpty(fleetUsageResponse.ExceptionCode))
+                throw new Exception(fleetUsageResponse.ExceptionCode == InvalidToken ? InvalidToken : $"Erro na consulta SemParar: {fleetUsageResponse.ExceptionCode}");
 
             return fleetUsageResponse.UsageList;
         });
