@@ -35,7 +35,8 @@ namespace _torveRen.Data.Proxies.General
                 Email = email,
                 Telephones = telephones,
                 Domain = domain,
-                MainColor = mainColor
+                MainColor = mainColor,
+                BankAccount = string.Empty
             };
 
             MongoInsert(company);
