@@ -65,7 +65,7 @@ namespace _torveRen.Data.Framework.Email
                     Subject = "Relatório de " + report.Type.GetDescription(),
                     IsBodyHtml = true,
                     Body = GetGenericTemplate(company, "Relatório de " + report.Type.GetDescription(), "", content, templatePlaceholders),
-                    From = new System.Net.Mail.MailAddress(Configuration.Sections.EmailSettings.Attendance)
+                    From = new System.Net.Mail.MailAddress(Setup.Configuration.Sections.EmailSettings.Attendance)
                 };
                 SendReportMailNow(company, mailMessage, report.TypeFormatted, company.Name, email, zipStream: zipStream);
             }
@@ -85,7 +85,7 @@ namespace _torveRen.Data.Framework.Email
                     Subject = "Relatório Diário",
                     IsBodyHtml = true,
                     Body = GetGenericTemplate(company, "Relatório Diário", string.Empty, content, templatePlaceholders),
-                    From = new System.Net.Mail.MailAddress(Configuration.Sections.EmailSettings.Attendance)
+                    From = new System.Net.Mail.MailAddress(Setup.Configuration.Sections.EmailSettings.Attendance)
                 };
                 SendReportMailNow(company, mailMessage, "Relatório Diário", company.Name, email, listCsv);
             }
@@ -498,6 +498,27 @@ namespace _torveRen.Data.Framework.Email
                 Body = GetGenericTemplate(company, "Solicitação de Renovação", string.Empty, file, keys),
                 Cc = new List<string>() { user.Email },
                 Bcc = new List<string>() { company.Email }
+            };
+
+            AddToTheQueue(company, user.ID.ToString(), message);
+        }
+
+        public static void SendUserDeviceLicenseRequireRenewToAdm(User user, Company company, List<Device> devices, UserPlatformMembershipInfo requester)
+        {
+            Dictionary<string, string> keys = new Dictionary<string, string>()
+              {
+                  { "<%user_name%>", System.Net.WebUtility.HtmlEncode(user.Name) },
+                  { "<%machines%>", devices.Select(d => $"<li>{d.NameFormatted} ({d.Chassi} / {d.IMEI})</li>").Aggregate((s1, s2) => s1 + s2) },
+                  { "<%registre_properties%>", requester.GetProperties().Select(pair => $"<li><strong>{System.Net.WebUtility.HtmlEncode($"{pair.Key}")}:</strong> {System.Net.WebUtility.HtmlEncode($"{pair.Value}")}</li>").Aggregate((s, s1) => s + s1) }
+              };
+
+            string file = TemplateManager.GetEmbeddedFile("UserDeviceLicenseRequireRenewToAdm", TemplateManager.EnumAssemblyFileType.EmailTemplate, "_torveRen.Common.Templates");
+
+            EmailMessage message = new EmailMessage()
+            {
+                Subject = $"TELEMETRIA – {user.Name} – Solicitação de Renovação",
+                Body = GetGenericTemplate(company, "Solicitação de Renovação", string.Empty, file, keys),
+                Cc = new List<string>() { company.Email }
             };
 
             AddToTheQueue(company, user.ID.ToString(), message);

@@ -136,7 +136,7 @@ namespace _torveRen.Data.Framework.Email
         {
             IDictionary<string, string> keyValues = new Dictionary<string, string>();
             keyValues.Add("<%deviceName%>", deviceName);
-            keyValues.Add("<%time%>", DateTimeUtil.ToLocal(dateTime, EnumTimeZone.BrazilianStandard).ToString("dd/MM/yyyy HH:mm"));
+            keyValues.Add("<%time%>", DateTimeUtil.ToLocal(dateTime, EnumTimeZone.E_SOUTH_AMERICA_STANDARD_TIME).ToString("dd/MM/yyyy HH:mm"));
             // These coordinates are non-nullable doubles, so the link always holds two numbers;
             // InvariantCulture keeps the dot as the decimal separator.
             keyValues.Add("<%map%>", Button(company.MainColor, "http://www.google.com/maps/place/" + latitude.ToString(CultureInfo.InvariantCulture) + "," + longitude.ToString(CultureInfo.InvariantCulture), "Visualizar no Google Maps", 13, 8, 20, 10, 0));
@@ -191,7 +191,7 @@ namespace _torveRen.Data.Framework.Email
         {
             IDictionary<string, string> keyValues = new Dictionary<string, string>();
             keyValues.Add("<%deviceName%>", deviceName);
-            keyValues.Add("<%time%>", DateTimeUtil.ToLocal(dateTime, EnumTimeZone.BrazilianStandard).ToString("dd/MM/yyyy HH:mm"));
+            keyValues.Add("<%time%>", DateTimeUtil.ToLocal(dateTime, EnumTimeZone.E_SOUTH_AMERICA_STANDARD_TIME).ToString("dd/MM/yyyy HH:mm"));
             keyValues.Add("<%map%>", Button(company.MainColor, "http://www.google.com/maps/place/" + latitude.ToString(CultureInfo.InvariantCulture) + "," + longitude.ToString(CultureInfo.InvariantCulture), "Visualizar no Google Maps", 13, 8, 20, 10, 0));
 
             // Conteúdo do corpo do email
@@ -241,7 +241,7 @@ namespace _torveRen.Data.Framework.Email
         {
             IDictionary<string, string> keyValues = new Dictionary<string, string>();
             keyValues.Add("<%deviceName%>", deviceName);
-            keyValues.Add("<%time%>", DateTimeUtil.ToLocal(dateTime, EnumTimeZone.BrazilianStandard).ToString("dd/MM/yyyy HH:mm"));
+            keyValues.Add("<%time%>", DateTimeUtil.ToLocal(dateTime, EnumTimeZone.E_SOUTH_AMERICA_STANDARD_TIME).ToString("dd/MM/yyyy HH:mm"));
             keyValues.Add("<%map%>", Button(company.MainColor, "http://www.google.com/maps/place/" + latitude.ToString(CultureInfo.InvariantCulture) + "," + longitude.ToString(CultureInfo.InvariantCulture), "Visualizar no Google Maps", 13, 8, 20, 10, 0));
 
             // Conteúdo do corpo do email
@@ -291,7 +291,7 @@ namespace _torveRen.Data.Framework.Email
         {
             IDictionary<string, string> keyValues = new Dictionary<string, string>();
             keyValues.Add("<%deviceName%>", deviceName);
-            keyValues.Add("<%time%>", DateTimeUtil.ToLocal(dateTime, EnumTimeZone.BrazilianStandard).ToString("dd/MM/yyyy HH:mm"));
+            keyValues.Add("<%time%>", DateTimeUtil.ToLocal(dateTime, EnumTimeZone.E_SOUTH_AMERICA_STANDARD_TIME).ToString("dd/MM/yyyy HH:mm"));
             keyValues.Add("<%map%>", Button(company.MainColor, "http://www.google.com/maps/place/" + latitude.ToString(CultureInfo.InvariantCulture) + "," + longitude.ToString(CultureInfo.InvariantCulture), "Visualizar no Google Maps", 13, 8, 20, 10, 0));
 
             // Conteúdo do corpo do email
@@ -346,7 +346,7 @@ namespace _torveRen.Data.Framework.Email
             // <%areaName%> is only used by the area and fence templates; templates without that
             // token leave it unused.
             keyValues.Add("<%areaName%>", areaName);
-            keyValues.Add("<%time%>", DateTimeUtil.ToLocal(dateTime, EnumTimeZone.BrazilianStandard).ToString("dd/MM/yyyy HH:mm"));
+            keyValues.Add("<%time%>", DateTimeUtil.ToLocal(dateTime, EnumTimeZone.E_SOUTH_AMERICA_STANDARD_TIME).ToString("dd/MM/yyyy HH:mm"));
             keyValues.Add("<%map%>", Button(company.MainColor, "http://www.google.com/maps/place/" + latitude.ToString(CultureInfo.InvariantCulture) + "," + longitude.ToString(CultureInfo.InvariantCulture), "Visualizar no Google Maps", 13, 8, 20, 10, 0));
 
             // The empty defaults are only reached through the switch cases, because the default
@@ -394,7 +394,7 @@ namespace _torveRen.Data.Framework.Email
             IDictionary<string, string> keyValues = new Dictionary<string, string>();
             keyValues.Add("<%deviceName%>", deviceName);
             keyValues.Add("<%areaName%>", areaName);
-            keyValues.Add("<%time%>", DateTimeUtil.ToLocal(dateTime, EnumTimeZone.BrazilianStandard).ToString("dd/MM/yyyy HH:mm"));
+            keyValues.Add("<%time%>", DateTimeUtil.ToLocal(dateTime, EnumTimeZone.E_SOUTH_AMERICA_STANDARD_TIME).ToString("dd/MM/yyyy HH:mm"));
             keyValues.Add("<%map%>", Button(company.MainColor, "http://www.google.com/maps/place/" + latitude.ToString(CultureInfo.InvariantCulture) + "," + longitude.ToString(CultureInfo.InvariantCulture), "Visualizar no Google Maps", 13, 8, 20, 10, 0));
 
             // Conteúdo do corpo do email
@@ -447,7 +447,7 @@ namespace _torveRen.Data.Framework.Email
             IDictionary<string, string> keyValues = new Dictionary<string, string>();
             keyValues.Add("<%deviceName%>", deviceName);
             keyValues.Add("<%areaName%>", areaName);
-            keyValues.Add("<%time%>", DateTimeUtil.ToLocal(dateTime, EnumTimeZone.BrazilianStandard).ToString("dd/MM/yyyy HH:mm"));
+            keyValues.Add("<%time%>", DateTimeUtil.ToLocal(dateTime, EnumTimeZone.E_SOUTH_AMERICA_STANDARD_TIME).ToString("dd/MM/yyyy HH:mm"));
             keyValues.Add("<%map%>", Button(company.MainColor, "http://www.google.com/maps/place/" + latitude.ToString(CultureInfo.InvariantCulture) + "," + longitude.ToString(CultureInfo.InvariantCulture), "Visualizar no Google Maps", 13, 8, 20, 10, 0));
 
             // Conteúdo do corpo do email

@@ -264,7 +264,7 @@ namespace _torveRen.Data.Framework.Email
             };
             // Any event type other than LostSignal is treated as signal recovery, so the subject
             // and title then say the vehicle "voltou a ter sinal".
-            var hasLostSignal = eventLog.Type == EnumEventLogType.LostSignal;
+            var hasLostSignal = eventLog.Type == EnumEventLogType.WITHOUT_SIGNAL;
 
             var body = TemplateManager.GetEmbeddedFile("SignalAlert");
             // The elapsed time is shown only for the lost-signal case. The recovery message has no

@@ -31,16 +31,16 @@ namespace _torveRen.Data.Framework.Email
 			string text;
 			switch (type)
 			{
-				case EnumMaintenancePreventiveType.Kms:
+				case EnumMaintenancePreventiveType.KM:
 					text = user.IsInBrazil ? "Km para manutenção" : "Km for maintenance";
 					break;
-				case EnumMaintenancePreventiveType.Date:
+				case EnumMaintenancePreventiveType.DATE:
 					text = user.IsInBrazil ? "Data para manutenção" : "Maintenance date";
 					break;
-				case EnumMaintenancePreventiveType.EngineHour:
+				case EnumMaintenancePreventiveType.HOURMETER_ENGINE:
 					text = user.IsInBrazil ? "Hora motor para manutenção" : "Engine time for maintenance";
 					break;
-				case EnumMaintenancePreventiveType.IndustrialHour:
+				case EnumMaintenancePreventiveType.HOURMETER_INDUSTRIAL:
 					text = user.IsInBrazil ? "Hora industrial/elevador para manutenção" : "Industrial time / maintenance lift";
 					break;
 				default:
@@ -80,7 +80,7 @@ namespace _torveRen.Data.Framework.Email
 				To = to,
 				Cc = recipients,
 			};
-			AddToTheQueue(company, user.ID_String, message, EmailPriority.Hight);
+			AddToTheQueue(company, user.ID_String, message, EmailPriority.High);
 		}
 
 		public static void SendBasicMessage(Company company, string userId, string to, string message, string subject)
@@ -91,7 +91,7 @@ namespace _torveRen.Data.Framework.Email
 				Body = GetGenericTemplate(company, subject, string.Empty, message, new Dictionary<string, string>(), true),
 				To = to
 			};
-			AddToTheQueue(company, userId, objMessage, EmailPriority.Hight);
+			AddToTheQueue(company, userId, objMessage, EmailPriority.High);
 		}
 
 		public static void SendBasicMessageWithCc(Company company, string userId, string to, List<string> cc, string message, string subject)
@@ -103,7 +103,7 @@ namespace _torveRen.Data.Framework.Email
 				To = to,
 				Cc = cc
 			};
-			AddToTheQueue(company, userId, objMessage, EmailPriority.Hight);
+			AddToTheQueue(company, userId, objMessage, EmailPriority.High);
 		}
 
 		public static void SendServiceIsDown(Company company, string serverName, string serviceName)
@@ -151,7 +151,7 @@ namespace _torveRen.Data.Framework.Email
 				To = device.IsTracer ? "contact@tracer-vendor.example" : "licenses@device-vendor.example",
 			};
 			message.Cc.Add(company.Email);
-			AddToTheQueue(company, null, message, EmailPriority.Exclusive);
+			AddToTheQueue(company, null, message, EmailPriority.High);
 		}
 
 		#region GENERIC 
@@ -200,7 +200,7 @@ namespace _torveRen.Data.Framework.Email
 				Name = $"{Text.CleanupMapNames(client.Name)}-{contract.NumberFormatted}-{term.Number}.pdf",
 				Content = _torveRen.Common.Pdf.Contract.TermV3(company, contract, term, branch, client, clientAddress).ToArray()
 			});
-			AddToTheQueue(company, userId, objEmail, EmailPriority.Hight);
+			AddToTheQueue(company, userId, objEmail, EmailPriority.High);
 		}
 
 		public static void SendServiceOrderFinished(Company company, User user, ServiceOrder serviceOrder, List<string> cc)
@@ -222,7 +222,7 @@ namespace _torveRen.Data.Framework.Email
 				Body = GetGenericTemplate(company, $"Ordem de Serviço nº {serviceOrder.NumberFormatted} Finalizada", "", templateServiceDown, dictionary),
 				Cc = cc
 			};
-			AddToTheQueue(company, user.ID.ToString(), message, EmailPriority.Hight);
+			AddToTheQueue(company, user.ID.ToString(), message, EmailPriority.High);
 		}
 
 		public static void SendAutomaticReport(Company company, User user, System.IO.MemoryStream stream, EnumReportPeriodicity periodicity)
@@ -230,13 +230,13 @@ namespace _torveRen.Data.Framework.Email
 			string periodicityText;
 			switch (periodicity)
 			{
-				case EnumReportPeriodicity.Diary:
+				case EnumReportPeriodicity.DAILY:
 					periodicityText = "Diário";
 					break;
-				case EnumReportPeriodicity.Weekly:
+				case EnumReportPeriodicity.WEEKLY:
 					periodicityText = "Semanal";
 					break;
-				case EnumReportPeriodicity.Monthly:
+				case EnumReportPeriodicity.MONTHLY:
 					periodicityText = "Mensal";
 					break;
 				default:
@@ -263,7 +263,7 @@ namespace _torveRen.Data.Framework.Email
 				Name = $"[{company.Name}] Relatório Automático {periodicityText}.pdf",
 				Content = stream.ToArray()
 			});
-			AddToTheQueue(company, user.ID.ToString(), message, EmailPriority.Hight);
+			AddToTheQueue(company, user.ID.ToString(), message, EmailPriority.High);
 		}
 
 		public static void SendRfidCodesList(Company company, User user, MemoryStream content)
@@ -279,34 +279,7 @@ namespace _torveRen.Data.Framework.Email
 				Name = $"rfid-list-{user.ID}.txt",
 				Content = content.ToArray()
 			});
-			AddToTheQueue(company, user.ID.ToString(), objMessage, EmailPriority.Hight);
-		}
-
-		public static void SendReportOnDemand(Company company, List<Device> devices, ReportOnDemand report, List<User> users = null, MemoryStream zipStream = null)
-		{
-			var startDate = report.PeriodStartDate.ToLocal(EnumTimeZone.Brasil).ToString("dd/MM/yyyy HH:mm:ss");
-			var endDate = report.PeriodEndDate.ToLocal(EnumTimeZone.Brasil).ToString("dd/MM/yyyy HH:mm:ss");
-			var emails = report.HasDynamicEmail ? report.Emails.ToList() : users.Select(x => x.Email).ToList();
-			foreach (var email in emails)
-			{
-				IDictionary<string, string> dictionary = new Dictionary<string, string>();
-				dictionary.Add("<%company%>", company.Name);
-				dictionary.Add("<%periodStartDate%>", startDate);
-				dictionary.Add("<%periodEndDate%>", endDate);
-				dictionary.Add("<%type%>", report.Type.GetDescription());
-				dictionary.Add("<%devices%>", string.Join("<br>", devices.Select(x => x.NameFormatted).ToList()));
-
-				var template = TemplateManager.GetEmbeddedFile("ReportOnDemand", TemplateManager.EnumAssemblyFileType.Template);
-
-				var objMessage = new MailMessage
-				{
-					Subject = "Relatório de " + report.Type.GetDescription(),
-					IsBodyHtml = true,
-					Body = GetGenericTemplate(company, "Relatório de " + report.Type.GetDescription(), "", template, dictionary),
-					From = new MailAddress(EmailSettings.Attendance),
-				};
-				SendReportMailNow(company, objMessage, report.TypeFormatted, company.Name, email, zipStream: zipStream);
-			}
+			AddToTheQueue(company, user.ID.ToString(), objMessage, EmailPriority.High);
 		}
 
 		public static void SendAutomaticReportWithLink(Company company, User user, EnumReportPeriodicity periodicity, List<KeyValuePair<string, string>> resourceLinks = null)
@@ -339,7 +312,7 @@ namespace _torveRen.Data.Framework.Email
 				To = user.Email
 			};
 
-			AddToTheQueue(company, user.ID.ToString(), message, EmailPriority.Hight);
+			AddToTheQueue(company, user.ID.ToString(), message, EmailPriority.High);
 		}
 
 		public static MemoryStream CreateReportZipFile(Company? company, List<KeyValuePair<string, MemoryStream>> streams)
@@ -410,7 +383,7 @@ namespace _torveRen.Data.Framework.Email
 						});
 					}
 				}
-				AddToTheQueue(company, null, message, EmailPriority.Hight);
+				AddToTheQueue(company, null, message, EmailPriority.High);
 			}
 		}
 
@@ -444,7 +417,7 @@ namespace _torveRen.Data.Framework.Email
 					To = email
 				};
 
-				AddToTheQueue(company, null, message, EmailPriority.Hight);
+				AddToTheQueue(company, null, message, EmailPriority.High);
 			}
 		}
 	}

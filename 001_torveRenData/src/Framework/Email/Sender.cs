@@ -28,11 +28,11 @@ namespace _torveRen.Data.Framework.Email
 
             string paymentHtml = $"<span style=\"color: #ed4031\">*****MÉTODO DE PAGAMENTO: DEPÓSITO.</span><div>{company.BankAccountHtml}<br>CNPJ:{company.DocumentFormatted}</div>";
 
-            if (paymentType == EnumBillPaymentType.Boleto)
+            if (paymentType == EnumBillPaymentType.BILLET)
             {
                 paymentHtml = "Para imprimir o boleto bancário " + Button(company.MainColor, "https://www." + company.Domain + $"/boleto/{billId}", "Clique Aqui", 13, 8, 20, 10, 0);
             }
-            else if (paymentType == EnumBillPaymentType.CreditCard)
+            else if (paymentType == EnumBillPaymentType.CREDIT_CARD)
             {
                 paymentHtml = "Para fazer o pagamento " + Button(company.MainColor, "https://www." + company.Domain + $"/tracking/payments/?id={billId}", "Clique Aqui", 13, 8, 20, 10, 0);
             }
@@ -322,7 +322,7 @@ namespace _torveRen.Data.Framework.Email
 
             email.Bcc.Add(EmailSettings.Attendance);
 
-            AddToTheQueue(company, userId, email, EmailPriority.Normal);
+            AddToTheQueue(company, userId, email, EmailPriority.Medium);
         }
 
         public static void SendCalendarInvite(Common.Domain.Company company, string userId, string from, string to, Google.Apis.Calendar.v3.Data.Event calendar)
@@ -369,7 +369,7 @@ namespace _torveRen.Data.Framework.Email
                 }
             };
 
-            AddToTheQueue(company, userId, email, EmailPriority.Normal);
+            AddToTheQueue(company, userId, email, EmailPriority.Medium);
         }
 
         public static void SendCalendarInviteCancellation(Common.Domain.Company company, string userId, string from, string to, Google.Apis.Calendar.v3.Data.Event calendar)
@@ -416,7 +416,7 @@ namespace _torveRen.Data.Framework.Email
                 }
             };
 
-            AddToTheQueue(company, userId, email, EmailPriority.Normal);
+            AddToTheQueue(company, userId, email, EmailPriority.Medium);
         }
 
         public static void SendRegistration(Common.Domain.Company company, bool isInBrazil, string userId, string to, string name, Guid guid, string password)
@@ -463,7 +463,7 @@ namespace _torveRen.Data.Framework.Email
                 }
             };
 
-            AddToTheQueue(company, userId, email, EmailPriority.Normal);
+            AddToTheQueue(company, userId, email, EmailPriority.Medium);
         }
 
         public static void SendEseyeSimcardCancellation(Common.Domain.Company company, string userId, string from, List<string> simcards)
@@ -487,7 +487,7 @@ namespace _torveRen.Data.Framework.Email
                 }
             };
 
-            AddToTheQueue(company, userId, email, EmailPriority.Normal);
+            AddToTheQueue(company, userId, email, EmailPriority.Medium);
         }
 
         public static void SendTransitTimeNotification(Common.Domain.Company company, string userId, string userName, string to, string cc, string name, DateTime creationTime, DateTime expectedDeparture)
@@ -513,7 +513,7 @@ namespace _torveRen.Data.Framework.Email
                 }
             };
 
-            AddToTheQueue(company, userId, email, EmailPriority.Normal);
+            AddToTheQueue(company, userId, email, EmailPriority.Medium);
         }
     }
 }

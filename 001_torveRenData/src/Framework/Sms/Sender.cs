@@ -233,7 +233,7 @@ namespace _torveRen.Data.Framework.Sms
         /// </summary>
         public static async Task<List<string>> ResetDevice(Device device, string simCardMsisdn, string messageId)
         {
-            return await SendSMS(device, GetSMSCommands(device, EnumSendCommandsForTheDevice.Reinicializar, simCardMsisdn), simCardMsisdn, messageId);
+            return await SendSMS(device, GetSMSCommands(device, EnumSendCommandsForTheDevice.RESET, simCardMsisdn), simCardMsisdn, messageId);
         }
 
         /// <summary>
@@ -246,19 +246,19 @@ namespace _torveRen.Data.Framework.Sms
 
             switch (type)
             {
-                case EnumSendCommandsForTheDevice.AutoCalibrate:
+                case EnumSendCommandsForTheDevice.ACC_RESET:
                     switch (device.Manufacturer)
                     {
-                        case (int)EnumManufacturer.Teltonika:
+                        case (int)EnumManufacturer.TELTONIKA:
                             commands.Add("user pass auto_calibrate:set");
                             break;
                     }
                     break;
 
-                case EnumSendCommandsForTheDevice.Reinicializar:
+                case EnumSendCommandsForTheDevice.RESET:
                     switch (device.Manufacturer)
                     {
-                        case (int)EnumManufacturer.MXT:
+                        case (int)EnumManufacturer.MAXTRACK:
                             // MaxPb units take the short "output"/"reset" syntax. Other MXT units
                             // take the serial-addressed form.
                             if (device.IsMaxPb)
@@ -273,7 +273,7 @@ namespace _torveRen.Data.Framework.Sms
                             }
                             break;
 
-                        case (int)EnumManufacturer.Suntech:
+                        case (int)EnumManufacturer.SUNTECH:
                             // STV300UMTS takes numeric codes and no model header. Other Suntech
                             // models get GetSTHeader's prefix and named actions.
                             if (device.ID_Product.Equals((int)EnumProduct.STV300UMTS))
@@ -286,7 +286,7 @@ namespace _torveRen.Data.Framework.Sms
                             }
                             break;
 
-                        case (int)EnumManufacturer.Teltonika:
+                        case (int)EnumManufacturer.TELTONIKA:
                             commands.Add("user pass cpureset");
                             break;
 
@@ -300,10 +300,10 @@ namespace _torveRen.Data.Framework.Sms
                     }
                     break;
 
-                case EnumSendCommandsForTheDevice.EnableOutput1:
+                case EnumSendCommandsForTheDevice.OUTPUT1_HIGH:
                     switch (device.Manufacturer)
                     {
-                        case (int)EnumManufacturer.MXT:
+                        case (int)EnumManufacturer.MAXTRACK:
                             if (device.IsMaxPb)
                             {
                                 commands.Add("0000,output 1 1");
@@ -314,7 +314,7 @@ namespace _torveRen.Data.Framework.Sms
                             }
                             break;
 
-                        case (int)EnumManufacturer.Suntech:
+                        case (int)EnumManufacturer.SUNTECH:
                             if (device.ID_Product.Equals((int)EnumProduct.STV300UMTS))
                             {
                                 commands.Add("CMD;" + device.SerialNumber + ";04;01");
@@ -325,7 +325,7 @@ namespace _torveRen.Data.Framework.Sms
                             }
                             break;
 
-                        case (int)EnumManufacturer.Teltonika:
+                        case (int)EnumManufacturer.TELTONIKA:
                             // For FMx 1xx units the string has one character per output: the first
                             // position is output 1, the second output 2 and the third the block
                             // output. Every '?' stands in the positions this command does not set.
@@ -341,10 +341,10 @@ namespace _torveRen.Data.Framework.Sms
                     }
                     break;
 
-                case EnumSendCommandsForTheDevice.DisableOutput1:
+                case EnumSendCommandsForTheDevice.OUTPUT1_LOW:
                     switch (device.Manufacturer)
                     {
-                        case (int)EnumManufacturer.MXT:
+                        case (int)EnumManufacturer.MAXTRACK:
                             if (device.IsMaxPb)
                             {
                                 // In the MaxPb form, disabling sends 2, while the serial form
@@ -357,7 +357,7 @@ namespace _torveRen.Data.Framework.Sms
                             }
                             break;
 
-                        case (int)EnumManufacturer.Suntech:
+                        case (int)EnumManufacturer.SUNTECH:
                             if (device.ID_Product.Equals((int)EnumProduct.STV300UMTS))
                             {
                                 commands.Add("CMD;" + device.SerialNumber + ";04;02");
@@ -368,7 +368,7 @@ namespace _torveRen.Data.Framework.Sms
                             }
                             break;
 
-                        case (int)EnumManufacturer.Teltonika:
+                        case (int)EnumManufacturer.TELTONIKA:
                             if (device.IsTeltonika_FMx_1xx)
                             {
                                 commands.Add("user pass setdigout 0??");
@@ -381,10 +381,10 @@ namespace _torveRen.Data.Framework.Sms
                     }
                     break;
 
-                case EnumSendCommandsForTheDevice.EnableOutput2:
+                case EnumSendCommandsForTheDevice.OUTPUT2_HIGH:
                     switch (device.Manufacturer)
                     {
-                        case (int)EnumManufacturer.MXT:
+                        case (int)EnumManufacturer.MAXTRACK:
                             // The short MaxPb syntax is used for output 2 only on MXT141. Other
                             // MaxPb products fall back to the serial form, whose fourth field is
                             // left empty, e.g. "0000,SERIAL,5,,1".
@@ -398,11 +398,11 @@ namespace _torveRen.Data.Framework.Sms
                             }
                             break;
 
-                        case (int)EnumManufacturer.Suntech:
+                        case (int)EnumManufacturer.SUNTECH:
                             commands.Add(GetSTHeader(device) + "CMD;" + device.SerialNumber + ";02;Enable2");
                             break;
 
-                        case (int)EnumManufacturer.Teltonika:
+                        case (int)EnumManufacturer.TELTONIKA:
                             // Non-FMx 1xx Teltonika units get no command for output 2.
                             if (device.IsTeltonika_FMx_1xx)
                             {
@@ -412,10 +412,10 @@ namespace _torveRen.Data.Framework.Sms
                     }
                     break;
 
-                case EnumSendCommandsForTheDevice.DisableOutput2:
+                case EnumSendCommandsForTheDevice.OUTPUT2_LOW:
                     switch (device.Manufacturer)
                     {
-                        case (int)EnumManufacturer.MXT:
+                        case (int)EnumManufacturer.MAXTRACK:
                             if (device.IsMaxPb && device.ID_Product == (int)EnumProduct.MXT141)
                             {
                                 commands.Add("0000,output 2 2");
@@ -426,11 +426,11 @@ namespace _torveRen.Data.Framework.Sms
                             }
                             break;
 
-                        case (int)EnumManufacturer.Suntech:
+                        case (int)EnumManufacturer.SUNTECH:
                             commands.Add(GetSTHeader(device) + "CMD;" + device.SerialNumber + ";02;Disable2");
                             break;
 
-                        case (int)EnumManufacturer.Teltonika:
+                        case (int)EnumManufacturer.TELTONIKA:
                             if (device.IsTeltonika_FMx_1xx)
                             {
                                 commands.Add("user pass setdigout ?0?");
@@ -441,10 +441,10 @@ namespace _torveRen.Data.Framework.Sms
 
                 // Both block commands exist only for Teltonika FMx 1xx. Every other device gets an
                 // empty list.
-                case EnumSendCommandsForTheDevice.BlockTeltonikaOutput2_on:
+                case EnumSendCommandsForTheDevice.OUTPUT3_HIGH:
                     switch (device.Manufacturer)
                     {
-                        case (int)EnumManufacturer.Teltonika:
+                        case (int)EnumManufacturer.TELTONIKA:
                             if (device.IsTeltonika_FMx_1xx)
                             {
                                 commands.Add("user pass setdigout ??1");
@@ -453,10 +453,10 @@ namespace _torveRen.Data.Framework.Sms
                     }
                     break;
 
-                case EnumSendCommandsForTheDevice.BlockTeltonikaOutput2_off:
+                case EnumSendCommandsForTheDevice.OUTPUT3_LOW:
                     switch (device.Manufacturer)
                     {
-                        case (int)EnumManufacturer.Teltonika:
+                        case (int)EnumManufacturer.TELTONIKA:
                             if (device.IsTeltonika_FMx_1xx)
                             {
                                 commands.Add("user pass setdigout ??0");
@@ -507,11 +507,11 @@ namespace _torveRen.Data.Framework.Sms
 
             switch (manufacturer)
             {
-                case EnumManufacturer.MXT:
+                case EnumManufacturer.MAXTRACK:
                     msg = "0000," + serial + ",2,1,m2m.vodafone.br,,,ip1.tracking.example,4001,ip1.tracking.example,4001";
                     break;
 
-                case EnumManufacturer.Suntech:
+                case EnumManufacturer.SUNTECH:
                     msg = "ST300NTW;" + serial + ";02;1;m2m.vodafone.br;;;ip1.tracking.example;4003;ip1.tracking.example;4003;;";
                     break;
 

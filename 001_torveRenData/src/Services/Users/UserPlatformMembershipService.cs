@@ -286,10 +286,11 @@ public class UserPlatformMembershipService : _torveRen.Data.Services.Abstraction
 		template.ReplaceMergeField("Today", DateTime.Today.ToString("dd/MM/yyyy"));
 		template.ReplaceMergeField("Time", DateTimeUtil.Now.ToString("HH:mm:ss"));
 		template.ReplaceMergeField("Now", DateTimeUtil.Now.ToString("dd/MM/yyyy HH:mm:ss"));
-		// The main part must be saved and the stream rewound before ToArray, or the merge-field
-		// changes may not be in the bytes.
+		// The main part is saved and the filled package cloned into its own stream, as for the
+		// contract header: the template's stream gets the changes only when its package is closed.
 		template.MainDocumentPart.Document.Save();
-		templateStream.Position = 0;
+		using var documentStream = new MemoryStream();
+		template.Clone(documentStream);
 		var fileName = allow ? "Autorização" : "Revogação_Autorização";
 		var fileType = allow ? UserPlatformMembershipAttachment.EType.MACHINE_DATA_SHARE_ENABLED : UserPlatformMembershipAttachment.EType.MACHINE_DATA_SHARE_DISABLED;
 		var attHeaders = new UserPlatformMembershipAttachment
@@ -300,7 +301,7 @@ public class UserPlatformMembershipService : _torveRen.Data.Services.Abstraction
 			WhenUtc = DateTimeUtil.ToUtc(DateTimeUtil.Now),
 			Name = $"{fileName}_[{info.FullName}]_[{device.Chassi}].docx",
 			MimeType = "application/docx",
-			Content = templateStream.ToArray()
+			Content = documentStream.ToArray()
 		};
 		var attHeadersPdf = InternalConvertToPdf(attHeaders);
 		return attHeadersPdf;
