@@ -5,6 +5,7 @@ using _torveRen.Common.Gateway;
 using _torveRen.Common.Pdf;
 using _torveRen.Common.Tracking.Command;
 using _torveRen.Data.Caching;
+using _torveRen.Data.Framework.Email;
 using _torveRen.Data.Proxies.General;
 using Microsoft.Extensions.Hosting;
 using MongoDB.Bson;
@@ -35,3 +36,7 @@ Console.WriteLine($"Reboot command queued: {queued}");
 // Gateways: a postcode look-up (through the outside-web stand-in here).
 var address = await Correios.GetAddress("01310-200");
 Console.WriteLine($"Postcode 01310-200: {address?.Street}, {address?.City}");
+
+// E-mail: a notice queued in MongoDB for the mail service.
+Sender.SendServiceIsUp(company, Environment.MachineName, "example");
+Console.WriteLine("E-mail queued");
