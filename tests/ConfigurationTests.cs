@@ -35,6 +35,26 @@ public class ConfigurationTests
     }
 
     [Fact]
+    public void AddNorvelixCore_with_a_delegate_starts_from_fresh_options()
+    {
+        var builder = Host.CreateApplicationBuilder(new HostApplicationBuilderSettings { DisableDefaults = true });
+
+        builder.AddNorvelixCore(options => options.Denox.AppId = "from-code");
+        using var host = builder.Build();
+        try
+        {
+            var current = NorvelixCoreConfiguration.Current;
+            Assert.Equal("from-code", current.Denox.AppId);
+            Assert.Null(current.Mongo.DevelopmentNorvelix.Database);
+            Assert.Same(current, host.Services.GetRequiredService<NorvelixCoreOptions>());
+        }
+        finally
+        {
+            LocalServices.Configure();
+        }
+    }
+
+    [Fact]
     public void Current_before_any_configuration_throws_its_message()
     {
         // A fresh load of the library, as a host sees it before it starts.
