@@ -463,6 +463,33 @@ public class GatewayTests
     }
 
     [Fact]
+    public void BoletoBradesco_issues_the_slip_to_the_bill_payer_with_fine_and_interest()
+    {
+        var user = new User { Name = "Cliente Ação", Document = "11222333000181" };
+        var address = new UserAddress { Street = "Rua A, 10", City = "Londrina", State = "Paraná", Postcode = "86010-000", County = "Centro" };
+        var bill = new Bill { Code = 42, Value = 12345, CreationTime = new DateTime(2024, 3, 1, 15, 0, 0, DateTimeKind.Utc), DueTime = new DateTime(2024, 3, 10, 15, 0, 0, DateTimeKind.Utc) };
+        var states = new List<StateData> { new() { Name = "paraná", Code = "PR" }, new() { Name = "São Paulo", Code = "SP" } };
+
+        var slip = BoletoBradesco.Get(user, [], new UserTelephone { Number = "43999990000" }, address, bill, states).Boleto;
+
+        Assert.Equal((123.45m, "00000000042", "86010000", "PR", "1234", "0067890"), (slip.ValorTitulo, slip.NossoNumero, slip.Sacado.Endereco.CEP, slip.Sacado.Endereco.UF, slip.Banco.Cedente.ContaBancaria.Agencia, slip.Banco.Cedente.ContaBancaria.Conta));
+        Assert.Contains("multa de R$ 2,47", slip.MensagemInstrucoesCaixa);
+        Assert.Throws<Exception>(() => BoletoBradesco.Get(user, [], new UserTelephone(), address, new Bill { Code = 1, DueTime = bill.DueTime, CreationTime = bill.CreationTime }, states));
+    }
+
+    [Theory]
+    [InlineData("1n", "ic-new-moon gray-moon")]
+    [InlineData("OW_01D", "sunny")]
+    [InlineData("unknown", null)]
+    public void WeatherProvider_draws_the_icon_of_either_provider_code(string code, string expected)
+    {
+        var classes = WeatherProvider.GetIconClasses(code);
+
+        if (expected == null) Assert.Empty(classes);
+        else Assert.Contains(expected, classes);
+    }
+
+    [Fact]
     public void KobanaBankBilletAccountsProxy_keeps_the_accounts_and_lists_them_for_a_new_billet()
     {
         var proxy = new KobanaBankBilletAccountsProxy();
