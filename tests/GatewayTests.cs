@@ -473,7 +473,8 @@ public class GatewayTests
         var slip = BoletoBradesco.Get(user, [], new UserTelephone { Number = "43999990000" }, address, bill, states).Boleto;
 
         Assert.Equal((123.45m, "00000000042", "86010000", "PR", "1234", "0067890"), (slip.ValorTitulo, slip.NossoNumero, slip.Sacado.Endereco.CEP, slip.Sacado.Endereco.UF, slip.Banco.Cedente.ContaBancaria.Agencia, slip.Banco.Cedente.ContaBancaria.Conta));
-        Assert.Contains("multa de R$ 2,47", slip.MensagemInstrucoesCaixa);
+        Assert.Equal((2.469m, 0.037035m), (slip.ValorMulta, slip.ValorJurosDia));
+        Assert.Contains("Cobrar multa de R$ 2", slip.MensagemInstrucoesCaixa);
         Assert.Throws<Exception>(() => BoletoBradesco.Get(user, [], new UserTelephone(), address, new Bill { Code = 1, DueTime = bill.DueTime, CreationTime = bill.CreationTime }, states));
     }
 
