@@ -160,9 +160,9 @@ namespace _torveRen.Common.Text
                     , driver.PIS.PadLeft(12, '0')); // PIS do Colaborador
 
                 w.WriteLine(type3Row);
-                // counter adds 2 per non-fault item here and 1 per meal interval below. It is
+                // counter adds 2 per non-fault item here and 2 per meal interval below. It is
                 // written into the trailer as the type-3 total, so one item with one interval
-                // gives 000000003.
+                // gives 000000004.
                 counter = counter + 2;
 
                 if (item.MealIntervals != null)
@@ -186,7 +186,7 @@ namespace _torveRen.Common.Text
                                                                     , driver.PIS.PadLeft(12, '0')); // PIS
 
                         w.WriteLine(type3RowMealIntervalEnd);
-                        counter++;
+                        counter = counter + 2;
                     }
                 }
 
