@@ -3,12 +3,15 @@ using _torveRen.Common.Configuration;
 using _torveRen.Common.Domain;
 using _torveRen.Common.Gateway;
 using _torveRen.Common.Pdf;
+using _torveRen.Common.RabbitMQ;
 using _torveRen.Common.Tracking.Command;
 using _torveRen.Data.Caching;
 using _torveRen.Data.Framework.Email;
 using _torveRen.Data.Proxies.General;
 using Microsoft.Extensions.Hosting;
 using MongoDB.Bson;
+using Newtonsoft.Json;
+using System.Text;
 
 var builder = Host.CreateApplicationBuilder(args);
 builder.AddNorvelixCore();
@@ -28,10 +31,22 @@ Console.WriteLine($"Company stored and read back: {company.Name}");
 var pdf = Basic.Create(company, "Relatório", ["<p>Frota ativa</p>"]);
 Console.WriteLine($"PDF report: {pdf.Length} bytes");
 
-// Commands: a reboot packet for a tracker, published to the command queue.
+// Commands: the library's consumer declares the configured command queue (bound to a topic exchange) as a command
+// service does; a reboot packet for a tracker is published to it and consumed back.
+var userId = ObjectId.GenerateNewId().ToString();
+var received = new TaskCompletionSource<CommandPacket>(TaskCreationOptions.RunContinuationsAsynchronously);
+var consumer = new RabbitMqConsumer(new _torveRen.Common.RabbitMQ.RabbitMqData { Host = options.CommandQueue.Server, Port = options.CommandQueue.QueuePort, Queue = options.CommandQueue.Queue, User = options.CommandQueue.User, Password = options.CommandQueue.Password },
+    e =>
+    {
+        var packet = JsonConvert.DeserializeObject<CommandPacket>(Encoding.UTF8.GetString(e.Body.Span));
+        if (packet.UserId == userId) received.TrySetResult(packet);
+    }, 1, 1, topicExchange: "example.commands");
+consumer.Start();
 var device = new Device { ID = ObjectId.GenerateNewId(), Manufacturer = 3, SerialNumber = "356307042441013" };
-var queued = new CommandManager().Create(new CommandProtocolFactory(device).GetProtocol().Reboot(), ObjectId.GenerateNewId().ToString());
-Console.WriteLine($"Reboot command queued: {queued}");
+var queued = new CommandManager().Create(new CommandProtocolFactory(device).GetProtocol().Reboot(), userId);
+var command = await received.Task.WaitAsync(TimeSpan.FromSeconds(30));
+consumer.Stop();
+Console.WriteLine($"Reboot command queued: {queued}; consumed: {Encoding.ASCII.GetString(command.Content)} for {command.SerialNumber} ({command.Source})");
 
 // Gateways: a postcode look-up (through the outside-web stand-in here).
 var address = await Correios.GetAddress("01310-200");

@@ -52,6 +52,17 @@ public class CommandProtocolTests
         Assert.Null(packet.Content);
     }
 
+    [Fact]
+    public void Suntech_ignition_on_interval_resends_the_stored_ignition_off_interval()
+    {
+        var device = MadeUpDevice(5, 1, "907000001");
+        device.DeviceConfig = new DeviceConfig { IgOnReportInterval = 60, IgOffReportInterval = 1800 };
+
+        var packet = new CommandProtocolFactory(device).GetProtocol().SetIgnitionOnReportInterval(90);
+
+        Assert.Equal("ST300RPT;907000001;02;1800;90;90;3;0;0;0;0;0", Encoding.UTF8.GetString(packet.Content));
+    }
+
     [Theory]
     [InlineData(true, true, 2, 1)]
     [InlineData(true, false, 1, 2)]

@@ -1,6 +1,8 @@
 using _torveRen.Common.Device;
 using _torveRen.Common.Domain;
 using _torveRen.Common.Enumerator;
+using _torveRen.Common.Utilities;
+using _torveRen.Data.Proxies.Device;
 using MongoDB.Bson;
 using Xunit;
 using static _torveRen.Common.Enumerator.Telemetry;
@@ -62,5 +64,19 @@ public class DeviceMessageTests
         Assert.Equal(expected, log?.Type);
         if (expected == EnumEventLogType.SPEED_EXCEED) Assert.Equal((97d, 20, 80), (log.Speed, log.TotalTime, log.DeviceMaxSpeed));
         Assert.Equal(expected != null || durationMs == null, message.Flag.OverSpeed);
+    }
+
+    [Fact]
+    public async Task Telemetry_read_with_an_include_list_comes_back_with_the_required_members()
+    {
+        var message = Old(TransmissionReason.NONE, 95, false, false).TranslateToNew();
+        message.DeviceId = ObjectId.GenerateNewId();
+        var proxy = new DeviceMessageNewProxy();
+        proxy.Insert(message);
+        var (deviceId, hour) = (message.DeviceId.ToString(), new Interval(message.PositionDateTime.AddMinutes(-30), message.PositionDateTime.AddMinutes(30)));
+
+        var read = Assert.Single(proxy.GetAllTelemetry(deviceId, hour, x => x.Telemetry.Speed, x => x.DeviceName));
+        Assert.Equal((message.PositionDateTime, 95d, -25.43, true), (read.PositionDateTime, read.Telemetry.Speed, read.Gps.Latitude, read.Network.Online));
+        Assert.Equal(message.Id, Assert.Single(await proxy.GetAllTelemetryParallelAsync(deviceId, hour, 2, x => x.Telemetry.Speed)).Id);
     }
 }

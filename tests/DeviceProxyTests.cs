@@ -4,6 +4,8 @@ using _torveRen.Common.Enumerator;
 using _torveRen.Common.Utilities;
 using _torveRen.Data.Caching;
 using _torveRen.Data.Proxies.Device;
+using _torveRen.Data.Proxies.User;
+using _torveRen.Data.Services;
 using _torveRen.Data.Services.Devices;
 using MongoDB.Bson;
 using Xunit;
@@ -68,6 +70,44 @@ public class DeviceProxyTests
         Assert.Equal(330, DeviceCache.Get(device.ID_String).Result.MaxTimeInUninterruptedDriving);
         Assert.Equal(2, proxy.GetAllByCompany(companyId).Count);
         Assert.Equal(device.ID, Assert.Single(proxy.GetAllByCompany(companyId, EnumDeviceStatus.ACTIVE)).ID);
+    }
+
+    [Fact]
+    public void A_Rendavio_device_of_the_Signal_user_given_to_a_client_changes_owner_and_is_replicated_to_Signal()
+    {
+        const string signalUserId = "5b040d92151d810d70d6181d";
+        var users = new UserProxy();
+        User NewUser(string name) => users.Add(NewId(), name, false, "123", "", Guid.NewGuid().ToString("N") + "@example.com", "", "secret1", [], null, null, null);
+        var (acting, client) = (NewUser("Ana"), NewUser("Cliente"));
+        var devices = new DeviceProxy();
+        var device = devices.Add("5e6bc2b87fbbec3c117687a7", EnumManufacturer._TORVEREN, 1, "RS" + NewId()[^8..], "", "", "", EnumDeviceStatus.ACTIVE, name: "Plantadeira");
+        devices.AssignToUser(signalUserId, device.ID_String, acting.ID_String, acting.Name);
+        var replications = new DeviceReplicationProxy();
+
+        new DeviceManagerService(devices, users, replications).AssignToUserAndSetAutoReplication(client.ID_String, device.ID_String, acting.ID_String, acting.Name, out _);
+
+        Assert.Equal((client.ID, acting.ID_String), (devices.Get(device.ID_String).ID_User.Value, devices.Get(device.ID_String).UpdateUserID));
+        var replication = replications.GetByDevice(device.ID_String);
+        Assert.Equal((client.ID, signalUserId), (replication.ID_Owner, Assert.Single(replication.Users).ID_User.ToString()));
+    }
+
+    [Fact]
+    public void A_licence_update_replaces_the_stored_licence()
+    {
+        var proxy = new DeviceLicensesProxy();
+        var license = new DeviceLicenses
+        {
+            _id = ObjectId.GenerateNewId(), DeviceId = ObjectId.GenerateNewId(), SerialNumber = "LC" + NewId()[^8..], RequestUserId = null, Type = EnumLicenseType.TEST,
+            PayMode = EnumPaymentMode.Tef, DueDate = T0.AddDays(30), PayDay = null,
+        };
+        proxy.Insert(license);
+
+        license.Type = EnumLicenseType.ANNUAL;
+        license.DueDate = T0.AddDays(365);
+        proxy.Update(license);
+
+        var stored = proxy.Get(license._id.ToString());
+        Assert.Equal((EnumLicenseType.ANNUAL, T0.AddDays(365)), (stored.Type, stored.DueDate.Value));
     }
 
     [Fact]

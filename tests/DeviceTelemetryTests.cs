@@ -101,6 +101,20 @@ public class DeviceTelemetryTests
         Assert.Equal(101, errors.GetLastForCharacteristics(a, 0, 110, 0).Hourmeter);
     }
 
+    [Fact]
+    public void Travelled_miles_give_one_row_per_device_and_day_with_its_figures()
+    {
+        var (a, b) = (NewId(), NewId());
+        var day = new DateTime(2024, 4, 2);
+        var metrics = new DeviceMetricProxy();
+        metrics.Save(a, Day(120, 2), null, day, null, null);
+        metrics.Save(a, Day(50, 0), null, day.AddDays(1), null, null);
+        metrics.Save(b, Day(30, 1), null, day, null, null);
+
+        var rows = metrics.GetDevicesTravelledMiles([a], new Interval(day.ToUtc(), day.AddDays(2).ToUtc())).ToList();
+        Assert.Equal([(a, day.ToUtc(), 120, 2), (a, day.AddDays(1).ToUtc(), 50, 0)], rows.Select(x => (x.DeviceId.ToString(), x.Date, x.NumberIdlingTimeAlerts, x.NumberOfSpeedExceed)));
+    }
+
     private static DeviceCanBusTrip CanTrip(ObjectId deviceId, ObjectId? driverId, int minute, double km, double liters, double engineOn = 30) => new()
     {
         DeviceId = deviceId, DriverId = driverId, CreationTime = T0.AddMinutes(minute), StartOdometer = 1000, EndOdometer = 1000 + km, TotalConsumption = liters, EngineOn = engineOn,
@@ -272,6 +286,18 @@ public class DeviceTelemetryRuleTests
 
         var weeks = DevicePointMetricExtension.GetWeeklyIntervals(new Interval(new DateTime(2024, 4, 1, 3, 0, 0, DateTimeKind.Utc), new DateTime(2024, 4, 21, 3, 0, 0, DateTimeKind.Utc)));
         Assert.Equal([1, 8, 15], weeks.Select(x => x.Start.ToLocal().Day));
+    }
+
+    [Fact]
+    public void The_area_dashboard_groups_stays_by_local_day_with_their_travel_time()
+    {
+        var (deviceId, areaType) = (ObjectId.GenerateNewId(), ObjectId.GenerateNewId());
+        var proxy = new DevicePointMetricProxy();
+        foreach (var (timeIn, travel) in new[] { (new DateTime(2024, 4, 2, 12, 0, 0, DateTimeKind.Utc), 300), (new DateTime(2024, 4, 3, 12, 0, 0, DateTimeKind.Utc), 600) })
+            proxy.Add(new DevicePointMetric { DeviceId = deviceId, PointId = ObjectId.GenerateNewId(), AreaTypeId = areaType, PointName = "Doca", TimeIn = timeIn, TimeOut = timeIn.AddHours(1), TotalIn = 3600, TravelTimeOut = travel });
+
+        var days = proxy.GetDashboard([deviceId.ToString()], new Interval(new DateTime(2024, 4, 2, 3, 0, 0, DateTimeKind.Utc), new DateTime(2024, 4, 4, 3, 0, 0, DateTimeKind.Utc)));
+        Assert.Equal([(2, 300), (3, 600)], days.OrderBy(x => x.Key.Day).Select(x => (x.Key.Day, Assert.Single(x.Areas).TravelTime)));
     }
 
     [Fact]

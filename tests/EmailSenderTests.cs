@@ -75,6 +75,43 @@ public class EmailSenderTests
         Assert.Contains(new OutgoingEmailProxy().GetAllToBeSent(100000), x => x.Id == queued.Id);
     }
 
+    // A template shared by several builders holds every placeholder any of them fills; what one
+    // builder leaves unfilled does not reach the queue.
+    private static readonly Dictionary<string, (Action<string> send, string holds)> SharedTemplates = new()
+    {
+        ["panic"] = (to => Sender.SendPanicMessage(C, null, to, NewDevice(ObjectId.GenerateNewId()), When, -23.5, -46.6), "href=\"http://www.google.com/maps/place/-23.5,-46.6\""),
+        ["area outside allowed period"] = (to => Sender.SendAreaOutsideAllowedPeriodMessage(C, null, to, "Truck 7", When, -23.5, -46.6), "href=\"http://www.google.com/maps/place/-23.5,-46.6\""),
+        ["edn"] = (to => Sender.SendEdnMessage(C, null, to, "Truck 7", "Porta", "aberta", When, -23.5, -46.6, "Rua A, 100"), "Rua A, 100"),
+        ["temperature"] = (to => Sender.SendTemperatureMessage(C, null, to, "Truck 7", When, -23.5, -46.6, "Baú", "acima do limite"), "acima do limite"),
+        ["automatic report"] = (to => Sender.SendAutomaticReportWithLink(C, new User { ID = ObjectId.GenerateNewId(), Name = "Fulano", Email = to }, EnumReportPeriodicity.DAILY, [new("pdf", "https://files.acme.example/r1.pdf")]), "https://files.acme.example/r1.pdf"),
+    };
+
+    public static TheoryData<string> SharedTemplateNames => new(SharedTemplates.Keys);
+
+    [Theory]
+    [MemberData(nameof(SharedTemplateNames))]
+    public void A_shared_template_carries_what_its_builder_fills_and_no_unfilled_placeholder(string builder)
+    {
+        var (send, holds) = SharedTemplates[builder];
+        var to = To();
+
+        send(to);
+
+        var body = Assert.Single(QueuedFor(to)).Mail.Body;
+        Assert.Contains(holds, body);
+        Assert.DoesNotContain("<%", body);
+    }
+
+    [Fact]
+    public void The_panic_and_ignition_messages_built_from_an_event_name_its_driver()
+    {
+        var device = NewDevice(ObjectId.GenerateNewId());
+        var eventLog = new DeviceEventLog { DriverName = "Fulano de Tal", PanicName = "Pânico 1", CreationTime = When };
+
+        Assert.Contains("Fulano de Tal", Sender.GetPanicMessage(C, null, device, null, eventLog, []).Body);
+        Assert.Contains("Fulano de Tal", Sender.GetIgnitionOnMessage(C, device, eventLog, []).Body);
+    }
+
     [Fact]
     public void Attachments_and_senders_come_through_the_queue()
     {

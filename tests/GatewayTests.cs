@@ -13,6 +13,7 @@ using _torveRen.Data.Proxies.Device;
 using Amazon;
 using Amazon.SecretsManager;
 using Amazon.SecretsManager.Model;
+using Google.Apis.Calendar.v3.Data;
 using Microsoft.Extensions.DependencyInjection;
 using MongoDB.Bson;
 using Newtonsoft.Json;
@@ -560,6 +561,54 @@ public class GatewayTests
         var found = await OpenCage.Get("Rodovia Presidente Dutra, Guarulhos");
         Assert.Equal(("BR-116", -23.41976), (found.FirstAddress.StreetNumber, found.FirstAddress.Point.Latitude));
         Assert.Empty((await OpenCage.Get("Rua Inexistente " + Run)).Results);
+    }
+
+    // ---- Google Calendar and Gmail (the service account embedded from Common's License/) ----
+
+    [Fact]
+    public void GoogleApi_inserts_reads_updates_and_removes_a_calendar_event()
+    {
+        var user = $"agenda{Run}@torveren.example";
+        var calendar = new GoogleApi(GoogleApi.Service.Calendar, user);
+        var start = new DateTime(2031, 3, 10, 13, 0, 0, DateTimeKind.Utc);
+
+        var id = calendar.InsertCalendarEvent(new Event { Summary = "Revisão " + Run, Start = new() { DateTime = start }, End = new() { DateTime = start.AddHours(1) }, Attendees = [new() { Email = "cliente@example.com" }] }).Id;
+        var read = calendar.GetCalendarEvent(id);
+        Assert.Equal(("Revisão " + Run, start), (read.Summary, read.Start.DateTime.Value.ToUniversalTime()));
+        Assert.Equal(["cliente@example.com", user], read.Attendees.Select(a => a.Email));
+
+        read.Summary = "Revisão adiada";
+        read.Start.DateTime = start.AddDays(1);
+        read.End.DateTime = start.AddDays(1).AddHours(1);
+        calendar.UpdateCalendarEvent(read);
+        var updated = calendar.GetCalendarEvent(id);
+        Assert.Equal(("Revisão adiada", start.AddDays(1)), (updated.Summary, updated.Start.DateTime.Value.ToUniversalTime()));
+
+        calendar.RemoveCalendarEvent(id);
+        Assert.Null(calendar.GetCalendarEvent(id));
+    }
+
+    [Fact]
+    public void GoogleApi_reads_the_unread_gmail_messages_with_their_attachments_and_marks_one_read()
+    {
+        var user = $"caixa{Run}@torveren.example";
+        var logo = System.Convert.ToBase64String(Encoding.UTF8.GetBytes("logo " + Run));
+        OutsideWeb.Seed("gmail",
+            new { to = user, from = "Fornecedor <nf@fornecedor.example>", subject = "Nota " + Run, text = "Segue a nota", html = "<p>Segue a nota</p><img src=\"cid:logo1\">",
+                attachments = new[] { new { filename = "logo.png", mimeType = "image/png", contentId = "logo1", data = logo } } },
+            new { to = user, from = "avisos@example.com", subject = "Aviso " + Run, html = "<p>Aviso</p>" },
+            new { to = "outro@torveren.example", from = "avisos@example.com", subject = "Outra caixa " + Run, html = "<p>Aviso</p>" });
+        var gmail = new GoogleApi(GoogleApi.Service.Gmail, user);
+
+        var messages = gmail.GetGmailMessages();
+        Assert.Equal(["Aviso " + Run, "Nota " + Run], messages.Select(m => m.Subject).Order());
+        var nota = messages.Single(m => m.Subject == "Nota " + Run);
+        Assert.Equal(("nf@fornecedor.example", $"<p>Segue a nota</p><img src=\"data:image/png;base64, {logo}\">"), (nota.From, nota.Body));
+        var attachment = Assert.Single(nota.Attachments);
+        Assert.Equal(("logo1", "image/png", logo), (attachment.Id, attachment.MimeType, attachment.Data));
+
+        gmail.MarkGmailMessageAsRead(nota.Id);
+        Assert.Equal(["Aviso " + Run], gmail.GetGmailMessages().Select(m => m.Subject));
     }
 
     // ---- messages and commands ----

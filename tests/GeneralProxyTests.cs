@@ -514,4 +514,31 @@ public class GeneralProxyTests
     }
 
     #endregion
+
+    #region Processed notations
+
+    [Fact]
+    public void A_manual_notation_replaces_the_run_of_automatic_stops_and_moves_before_it_up_to_the_limit()
+    {
+        var deviceId = NewId();
+        var t0 = new DateTime(2031, 3, 4, 11, 0, 0, DateTimeKind.Utc);
+        var proxy = new ProcessedNotationProxy();
+        // Oldest first: a manual notation, then Parado (10003), Deslocando/Manobra (10002), Parado.
+        foreach (var (minute, code) in new[] { (0, 7), (10, 10003), (20, 10002), (30, 10003) })
+            proxy.Insert(new ProcessedNotation
+            {
+                Id = ObjectId.GenerateNewId(), DeviceId = ObjectId.Parse(deviceId), Flag = new DeviceMessageNew.FlagData(), PositionDateTime = t0.AddMinutes(minute),
+                NextPositionDateTime = t0.AddMinutes(minute + 10), ProcessingIntervalStart = t0, ProcessingIntervalEnd = t0.AddHours(1),
+                Telemetry = new NotationTelemetryData { Latitude = -25.43, Longitude = -49.27, Notation = new Notation { Code = code, Name = "n" + code } },
+            });
+        var lunch = new Notation { Code = 42, Name = "Almoço" };
+
+        Assert.Equal(ProcessedNotationReplacementStatus.SafetyLimitExceeded, proxy.ReplaceConsecutiveWithoutSpecificNotationsBeforeManualStop(deviceId, t0.AddMinutes(40), lunch, 2).Status);
+        var replaced = proxy.ReplaceConsecutiveWithoutSpecificNotationsBeforeManualStop(deviceId, t0.AddMinutes(40), lunch, 3);
+
+        Assert.Equal((ProcessedNotationReplacementStatus.Replaced, 3), (replaced.Status, replaced.CandidateCount));
+        Assert.Equal([7, 42, 42, 42], proxy.GetByDevice(deviceId).OrderBy(x => x.PositionDateTime).Select(x => x.Telemetry.Notation.Code));
+    }
+
+    #endregion
 }

@@ -69,6 +69,15 @@ public class ModelTests
     }
 
     [Fact]
+    public void ToUtc_undoes_ToLocal_for_a_zone_in_summer_time()
+    {
+        var utc = new DateTime(2026, 6, 1, 15, 0, 0, DateTimeKind.Utc);
+
+        Assert.Equal(new DateTime(2026, 6, 1, 17, 0, 0), utc.ToLocal(EnumTimeZone.Italy));
+        Assert.Equal(utc, new DateTime(2026, 6, 1, 17, 0, 0).ToUtc(EnumTimeZone.Italy));
+    }
+
+    [Fact]
     public void Distances_between_two_cities_come_out_in_the_unit_asked_for()
     {
         var saoPaulo = new PointData { Latitude = -23.5505, Longitude = -46.6333 };

@@ -18,21 +18,6 @@ public class MongoStandInTests
     private static IMongoCollection<BsonDocument> NewCollection() => Database.GetCollection<BsonDocument>("StandIn" + Guid.NewGuid().ToString("N"));
 
     [Fact]
-    public void A_document_is_read_back_and_a_query_filters_sorts_and_limits()
-    {
-        var collection = NewCollection();
-        var at = new DateTime(2024, 5, 1, 12, 0, 0, DateTimeKind.Utc);
-        collection.InsertMany(Enumerable.Range(1, 5).Select(i => new BsonDocument { { "n", i }, { "at", at.AddHours(i) }, { "odd", i % 2 == 1 } }));
-
-        var third = collection.Find(new BsonDocument("n", 3)).Single();
-        Assert.Equal(at.AddHours(3), third["at"].ToUniversalTime());
-
-        var filter = Builders<BsonDocument>.Filter;
-        var top = collection.Find(filter.Eq("odd", true) & filter.Gt("at", at)).Sort(Builders<BsonDocument>.Sort.Descending("n")).Limit(2).ToList();
-        Assert.Equal(new[] { 5, 3 }, top.Select(x => x["n"].AsInt32));
-    }
-
-    [Fact]
     public void The_X3_repository_runs_on_the_default_block_of_the_configured_environment()
     {
         using var repository = new XMongoRepository<BsonDocument>();

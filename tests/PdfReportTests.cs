@@ -182,6 +182,17 @@ public class PdfReportTests
     }
 
     [Fact]
+    public void StatisticsPerArea_keeps_its_last_column_headers_on_the_landscape_page()
+    {
+        using var document = UglyToad.PdfPig.PdfDocument.Open(Cases["StatisticsPerArea"].Render().ToArray());
+        var page = document.GetPage(1);
+        var onPage = page.GetWords().Where(w => w.BoundingBox.Right <= page.Width).Select(w => w.Text).ToList();
+
+        Assert.Contains("(ha)", onPage);
+        Assert.Contains("aplicação", onPage);
+    }
+
+    [Fact]
     public void Image_documents_hold_the_picture_and_only_landscape_reports_read_as_not_portrait()
     {
         var image = System.Convert.FromBase64String(Png);

@@ -1,15 +1,9 @@
-using System.Security.Cryptography;
 using _torveRen.Common.Domain;
 using _torveRen.Common.Enumerator;
 using _torveRen.Data.Framework.Notification;
 using _torveRen.Data.Proxies.User;
-using FirebaseAdmin;
-using FirebaseAdmin.Messaging;
-using Google.Apis.Auth.OAuth2;
-using LazyCache;
 using MongoDB.Bson;
 using MongoDB.Driver;
-using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using Xunit;
 using Device = _torveRen.Common.Domain.Device;
@@ -76,49 +70,34 @@ public class SmsPushTests
     }
 
     /// <summary>
-    /// The test's own service account (a generated key) for a new company label: Fcm keeps one
-    /// messaging client per label and app in the library's shared cache, where this puts it, so
-    /// Fcm reads no embedded credentials for the label.
+    /// Fcm signs in with the service accounts embedded from Common's License/ (stubs/up writes local
+    /// ones): torveren's fleet and driver apps and any other label each reach their own Firebase project.
     /// </summary>
-    private static Company PushCompany(params EnumAppType[] apps)
-    {
-        var company = new Company { Label = "push" + Guid.NewGuid().ToString("N") };
-        using var key = RSA.Create(2048);
-        var account = JsonConvert.SerializeObject(new
-        {
-            type = "service_account", project_id = "torveren-test", private_key_id = "k1", private_key = key.ExportPkcs8PrivateKeyPem(),
-            client_email = "push@torveren-test.iam.gserviceaccount.com", client_id = "1", token_uri = "https://oauth2.googleapis.com/token"
-        });
-        foreach (var app in apps)
-        {
-            var firebase = FirebaseApp.Create(new AppOptions { Credential = GoogleCredential.FromJson(account) }, $"{company.Label}-{app}");
-            new CachingService().Add($"fcm-instance-{company.Label}-{app}", FirebaseMessaging.GetMessaging(firebase));
-        }
-        return company;
-    }
-
     private static List<JToken> Pushed(string token) => Recorded("fcm").Where(x => (string)x["token"] == token).ToList();
+    private static string Project(JToken push) => ((string)push["name"]).Split('/')[1];
 
     [Fact]
     public async Task A_push_is_sent_through_firebase_with_the_app_link()
     {
-        var company = PushCompany(EnumAppType.FLEET_APP, EnumAppType.DRIVER_APP);
-        var (fleet, driver) = (Guid.NewGuid().ToString("N"), Guid.NewGuid().ToString("N"));
+        var company = new Company { Label = "torveren" };
+        var (fleet, tablet, driver) = (Guid.NewGuid().ToString("N"), Guid.NewGuid().ToString("N"), Guid.NewGuid().ToString("N"));
 
-        var response = await Fcm.Notify([fleet], "Alerta", "Pânico acionado", "m1", company);
+        var response = await Fcm.Notify([fleet, tablet], "Alerta", "Pânico acionado", "m1", company);
         await Fcm.Notify([driver], "Checklist", "Novo checklist", "m2", company, EnumAppType.DRIVER_APP, "d1", EnumDriverAppModules.CHECKLIST);
 
-        Assert.Equal(1, response.SuccessCount);
+        Assert.Equal(2, response.SuccessCount);
         var push = Assert.Single(Pushed(fleet));
         Assert.Equal(("Alerta", "Pânico acionado", "fleetApp://mensagens/m1"), ((string)push["notification"]["title"], (string)push["notification"]["body"], (string)push["data"]["link"]));
         Assert.Equal($"https://cloud.tracking.example/label/{company.Label}/notification.png", (string)push["notification"]["image"]);
-        Assert.Equal("driverApp://checklist/d1", (string)Assert.Single(Pushed(driver))["data"]["link"]);
+        Assert.Equal(["local-firebase-api", "local-firebase-api"], new[] { push, Assert.Single(Pushed(tablet)) }.Select(Project));
+        var driverPush = Assert.Single(Pushed(driver));
+        Assert.Equal(("driverApp://checklist/d1", "local-firebase-api-driver"), ((string)driverPush["data"]["link"], Project(driverPush)));
     }
 
     [Fact]
     public async Task Can_alerts_are_pushed_in_order_of_occurrence_and_kept_in_the_history()
     {
-        var company = PushCompany(EnumAppType.FLEET_APP);
+        var company = new Company { Label = "acme" };
         var user = new User { ID = ObjectId.GenerateNewId(), FcmToken = Guid.NewGuid().ToString("N") };
         DeviceErrorCode Error(int minute, string spn) => new() { Id = ObjectId.GenerateNewId(new DateTime(2031, 1, 1, 10, minute, 0, DateTimeKind.Utc)), Dm1 = new DeviceErrorCodeDm1 { SpnDescription = spn } };
         var errors = new Dictionary<Device, DeviceErrorCode[]>
@@ -131,6 +110,7 @@ public class SmsPushTests
 
         Assert.Equal(["Trator A - Temperatura - ver detalhes", "Trator B - Rotação - ver detalhes", "Trator A - Pressão do óleo - ver detalhes"],
             Pushed(user.FcmToken).Select(x => (string)x["notification"]["body"]));
+        Assert.All(Pushed(user.FcmToken), x => Assert.Equal("local-firebase-api-norvelix", Project(x)));
         var history = MongoStandInTests.Database.GetCollection<UserPushNotificationHistory>(nameof(UserPushNotificationHistory)).Find(x => x.UserId == user.ID).ToList();
         Assert.Equal(3, history.Count);
         Assert.All(history, x => Assert.True(x.Success && x.Type == "can-alert"));
@@ -142,7 +122,7 @@ public class SmsPushTests
     [InlineData("a|b|c|d", "A máquina Trator tem 4 novas manutenções iniciadas")]
     public async Task A_started_maintenance_is_pushed_in_one_sentence(string maintenances, string body)
     {
-        var company = PushCompany(EnumAppType.FLEET_APP);
+        var company = new Company { Label = "acme" };
         var user = new User { FcmToken = Guid.NewGuid().ToString("N") };
 
         Assert.True(await new FcmSender(null).NotifyAboutMaintenanceStarted(company, user, new Device { Name = "Trator" }, new Maintenance { Maintenances = [.. maintenances.Split('|')] }));

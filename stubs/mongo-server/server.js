@@ -69,6 +69,14 @@ const geo = mingo.Context.init().addQueryOps({
     return pts.some((p) => within(pair(p), c, !!value.$centerSphere));
   },
 });
+// MongoDB's $sum in $project/$addFields takes one numeric operand as that number (a non-number as 0), and sums an
+// array operand or a list of operands; mingo's asks for an array. In $group (a list of documents) mingo's own.
+const { evalExpr } = require('mingo/core');
+const { $sum: sumOf } = require('mingo/operators/accumulator');
+const sumOps = mingo.Context.init().addExpressionOps({
+  $sum: (o, e, opts) => Array.isArray(o) ? sumOf(o, e, opts)
+    : [evalExpr(o, e, opts)].flat().reduce((s, x) => typeof x === 'number' ? s + x : s, 0),
+});
 // $where given as JavaScript text (BSON Code or a string, an expression or a function) becomes the function that
 // mingo calls with the document as this.
 const js = (v) => String(v.code ?? v);
@@ -321,7 +329,7 @@ const handlers = {
       return { cursor: { firstBatch, postBatchResumeToken: token(c.pos - 1), id: Long.fromNumber(lastCursor), ns }, ok: 1 };
     }
     const c = typeof name === 'string' ? coll(db, name) : null;
-    const docs = mingo.aggregate(c?.docs ?? [], p, { processingMode: 1 /* CLONE_INPUT */, collectionResolver: (n) => coll(db, n)?.docs ?? [] });
+    const docs = mingo.aggregate(c?.docs ?? [], p, { processingMode: 1 /* CLONE_INPUT */, context: sumOps, collectionResolver: (n) => coll(db, n)?.docs ?? [] });
     return cursorReply(ns, docs, cmd.cursor?.batchSize, c?.types);
   },
   count(cmd, db) {

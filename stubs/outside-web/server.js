@@ -1,8 +1,9 @@
 // Stand-in for the outside web services (fuel cards, partner telematics, look-ups, payments, maps, logo CDN,
-// PDF service, AWS S3 and Secrets Manager, Firebase messaging, ESEYE SMS, Denox), for the tests and the
-// example on this machine, which reach no outside host. It is an HTTP proxy on 127.0.0.1:3128: the .NET code
-// keeps its hard-coded https addresses and reaches this proxy through HTTPS_PROXY/HTTP_PROXY. For the hosts
-// of services.js it answers CONNECT itself, with a certificate for the host signed by the local CA of
+// PDF service, AWS S3 and Secrets Manager, Google's service-account sign-in, Firebase messaging, Google
+// Calendar and Gmail, ESEYE SMS, Denox), for the tests and the example on this machine, which reach no
+// outside host. It is an HTTP proxy on 127.0.0.1:3128: the .NET code keeps its hard-coded https addresses
+// and reaches this proxy through HTTPS_PROXY/HTTP_PROXY. For the hosts of services.js it answers CONNECT
+// itself, with a certificate for the host signed by the local CA of
 // stubs/up (made with openssl on demand, kept in stubs/.run/web-certs), and answers plain-HTTP requests too;
 // any other host is tunnelled through unchanged.
 // State lives in memory. A test stores what a partner holds, and reads what the code sent, at

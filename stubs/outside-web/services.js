@@ -3,7 +3,7 @@
 // (named in each handler) or from the data files beside this one; what the code posts is kept under a
 // service name too, readable with GET /__seed/<service>. A handler returns [status, body, type, headers].
 'use strict';
-const crypto = require('crypto');
+const crypto = require('crypto'), fs = require('fs'), path = require('path');
 const data = name => require(`./data/${name}.json`);
 const BLANK_PNG = Buffer.from('iVBORw0KGgoAAAANSUhEUgAAAHgAAAAoCAIAAAC6iKlyAAAAS0lEQVR42u3QQREAAAwCIPuX1ha7PSACKSeiQLRoRIsWjWjRiBYtGtGiES1aNKJFI1q0aESLRrRo0YgWjWjRohEtGtGiRSNaNKL/GWhBCwnyJFj8AAAAAElFTkSuQmCC', 'base64');
 
@@ -202,6 +202,125 @@ module.exports = ({ list, tokens, issue, bearer, authed, nextId, hash, when, wit
     }
     return erro(1, 'Mensagem invalida');
   };
+
+  // ---- Google: service-account sign-in, Calendar, Gmail ----
+  const ACCOUNTS = path.join(__dirname, '..', '.run', 'service-accounts'); // <client e-mail>.pem, written by stubs/up
+  const grants = new Map(); // access token -> { user (the impersonated one, else the account), scopes }
+  const gerr = (code, status, message, reason) => [code, { error: { code, message, status, ...(reason && { errors: [{ domain: 'global', reason, message }] }) } }];
+  function signIn(c) { // a JWT bearer grant signed with a service account's key
+    const f = c.form(), [head, body, sig] = String(f.assertion ?? '').split('.'), bad = d => [400, { error: 'invalid_grant', error_description: d }];
+    if (f.grant_type !== 'urn:ietf:params:oauth:grant-type:jwt-bearer') return [400, { error: 'unsupported_grant_type', error_description: `Invalid grant_type: ${f.grant_type ?? ''}` }];
+    const part = s => { try { return JSON.parse(Buffer.from(s, 'base64url')); } catch { return {}; } }, [alg, claims] = [part(head).alg, part(body)];
+    const pem = path.join(ACCOUNTS, path.basename(String(claims.iss ?? '')) + '.pem');
+    if (!claims.iss || !fs.existsSync(pem)) return bad('Invalid grant: account not found');
+    if (alg !== 'RS256' || !crypto.verify('RSA-SHA256', Buffer.from(`${head}.${body}`), fs.readFileSync(pem), Buffer.from(sig ?? '', 'base64url'))) return bad('Invalid JWT Signature.');
+    if (claims.aud !== 'https://oauth2.googleapis.com/token') return bad('Invalid JWT: Failed audience check.');
+    const now = Date.now() / 1000;
+    if (!(claims.iat <= now + 300 && claims.exp > now && claims.exp - claims.iat <= 3600)) return bad('Invalid JWT: Token must be a short-lived token (60 minutes) and in a reasonable timeframe. Check your iat and exp values in the JWT claim.');
+    if (!claims.scope) return [400, { error: 'invalid_scope', error_description: 'Empty or missing scope not allowed.' }];
+    const token = issue();
+    grants.set(token, { user: claims.sub ?? claims.iss, scopes: claims.scope.split(' ') });
+    return [200, { access_token: token, expires_in: 3599, token_type: 'Bearer' }];
+  }
+  const grant = (c, ok) => { // [the grant] or [, an error reply]
+    const g = grants.get(bearer(c));
+    if (!g) return [, gerr(401, 'UNAUTHENTICATED', 'Request had invalid authentication credentials. Expected OAuth 2 access token, login cookie or other valid authentication credential.', 'authError')];
+    return g.scopes.some(ok) ? [g] : [, gerr(403, 'PERMISSION_DENIED', 'Request had insufficient authentication scopes.', 'insufficientPermissions')];
+  };
+  const CAL = 'https://www.googleapis.com/auth/calendar';
+  function calendar(c) { // events of any calendar the code names, kept under calendar-events ({ calendarId, ...event })
+    const m = /^\/calendar\/v3\/calendars\/([^/]+)\/events(?:\/([^/]+))?$/.exec(c.rawPath);
+    if (!m) return;
+    const write = c.method !== 'GET', [g, denied] = grant(c, s => write ? [CAL, CAL + '.events'].includes(s) : s.startsWith(CAL));
+    if (denied) return denied;
+    const calendarId = decodeURIComponent(m[1]), id = m[2] && decodeURIComponent(m[2]), all = list('calendar-events');
+    const i = id ? all.findIndex(e => e.calendarId === calendarId && e.id === id) : -1, found = all[i];
+    const reply = ({ calendarId, ...e }) => [200, e], notFound = gerr(404, undefined, 'Not Found', 'notFound');
+    const times = b => { // start and end: both a date or both a dateTime with its zone
+      for (const k of ['start', 'end']) {
+        if (!b[k]?.date && !b[k]?.dateTime) return `Missing ${k} time.`;
+        if (b[k].dateTime && !b[k].timeZone && !/(Z|[+-]\d\d:\d\d)$/i.test(b[k].dateTime)) return `Missing time zone definition for ${k} time.`;
+      }
+      if (!b.start.date !== !b.end.date) return 'Start and end times must either both be date or both be dateTime.';
+    };
+    if (c.method === 'GET' && id) return found ? reply(found) : notFound;
+    if (c.method === 'DELETE' && id) return found ? (all.splice(i, 1), [204, '']) : notFound;
+    if (!['POST', 'PUT'].includes(c.method) || !id !== (c.method === 'POST')) return;
+    const b = c.json(), invalid = times(b), now = new Date().toISOString();
+    if (invalid) return gerr(400, undefined, invalid, 'required');
+    if (c.method === 'PUT') {
+      if (!found) return notFound;
+      all[i] = { ...b, calendarId, id, kind: 'calendar#event', etag: `"${nextId()}"`, status: b.status ?? 'confirmed', created: found.created, updated: now, creator: found.creator, organizer: found.organizer, sequence: (found.sequence ?? 0) + 1 };
+      return reply(all[i]);
+    }
+    if (b.id != null && !/^[a-v0-9]{5,1024}$/.test(b.id)) return gerr(400, undefined, 'Invalid resource id value.', 'invalid');
+    if (b.id != null && all.some(e => e.calendarId === calendarId && e.id === b.id)) return gerr(409, undefined, 'The requested identifier already exists.', 'duplicate');
+    const e = { ...b, calendarId, id: b.id ?? crypto.randomBytes(13).toString('hex'), kind: 'calendar#event', etag: `"${nextId()}"`, status: b.status ?? 'confirmed', created: now, updated: now, creator: { email: g.user }, organizer: { email: calendarId }, sequence: 0 };
+    all.push(e);
+    return reply(e);
+  }
+  // Gmail: the inbox of each address is what a test stored under gmail as mail that arrived:
+  // { to, from, subject, text, html, attachments: [{ filename, mimeType, contentId, data (base64) }], labelIds, date };
+  // the stand-in gives each its id, labels (INBOX, UNREAD) and date when first read.
+  const emails = s => (String(s ?? '').match(/[\w.+-]+@[\w-]+(\.[\w-]+)+/g) || []).map(x => x.toLowerCase());
+  const b64 = s => Buffer.from(s).toString('base64url');
+  const attachmentId = (m, i) => hash('sha256', `${m.id}/${i}`, 'base64url');
+  function mailbox(user) {
+    const mine = list('gmail').filter(m => emails(m.to).includes(user.toLowerCase()));
+    for (const m of mine) { m.id ??= crypto.randomBytes(8).toString('hex'); m.threadId ??= m.id; m.labelIds ??= ['INBOX', 'UNREAD']; m.internalDate ??= String(Date.parse(m.date) || Date.now()); }
+    return mine.reverse(); // the newest first
+  }
+  const searched = (m, q) => String(q ?? '').split(/\s+/).filter(Boolean).every(t => { // is:, in:, label:, from:, to:, subject: and words
+    const [, k, v] = /^(?:(\w+):)?(.*)$/.exec(t.toLowerCase()), has = l => m.labelIds.some(x => x.toLowerCase() === l);
+    if (k === 'is') return v === 'read' ? !has('unread') : has(v);
+    if (k === 'in' || k === 'label') return has(v);
+    return String(k ? m[k] : [m.from, m.to, m.subject, m.text, m.html].join(' ')).toLowerCase().includes(v);
+  });
+  function payload(m) { // the MIME tree Gmail gives: mixed(alternative(plain, html), attachments), or less as the mail has
+    const leaf = (mimeType, data, headers = []) => ({ mimeType, filename: '', headers: [{ name: 'Content-Type', value: `${mimeType}; charset="UTF-8"` }, ...headers], body: { size: Buffer.byteLength(data), data: b64(data) } });
+    const multi = (mimeType, parts) => parts.length === 1 ? parts[0] : { mimeType, filename: '', headers: [{ name: 'Content-Type', value: `${mimeType}; boundary="${m.id}"` }], body: { size: 0 }, parts };
+    const bodies = [m.text != null && leaf('text/plain', m.text), m.html != null && leaf('text/html', m.html)].filter(Boolean);
+    const files = (m.attachments || []).map((a, i) => {
+      const cid = a.contentId ?? `f_${m.id}${i}`, size = Buffer.from(a.data ?? '', 'base64').length;
+      return { mimeType: a.mimeType, filename: a.filename, body: { attachmentId: attachmentId(m, i), size }, headers: [{ name: 'Content-Type', value: `${a.mimeType}; name="${a.filename}"` },
+        { name: 'Content-Disposition', value: `${a.contentId ? 'inline' : 'attachment'}; filename="${a.filename}"` }, { name: 'Content-Transfer-Encoding', value: 'base64' }, { name: 'Content-ID', value: `<${cid}>` }, { name: 'X-Attachment-Id', value: cid }] };
+    });
+    const top = multi('multipart/mixed', [multi('multipart/alternative', bodies.length ? bodies : [leaf('text/plain', '')]), ...files]);
+    const number = (p, id) => { p.partId = id; p.parts?.forEach((x, i) => number(x, id === '' ? String(i) : `${id}.${i}`)); };
+    number(top, '');
+    top.headers = [{ name: 'Return-Path', value: `<${emails(m.from)[0] ?? ''}>` }, { name: 'Date', value: new Date(+m.internalDate).toUTCString().replace('GMT', '+0000') }, { name: 'From', value: m.from ?? '' },
+      { name: 'To', value: m.to }, { name: 'Subject', value: m.subject ?? '' }, { name: 'Message-ID', value: `<${m.id}@mail.example>` }, { name: 'MIME-Version', value: '1.0' }, ...top.headers];
+    return top;
+  }
+  function gmail(c) {
+    const m = /^\/gmail\/v1\/users\/([^/]+)\/messages(?:\/([^/]+)(?:\/(modify|attachments\/([^/]+)))?)?$/.exec(c.rawPath);
+    if (!m) return;
+    const [g, denied] = grant(c, s => s === 'https://mail.google.com/' || s.startsWith('https://www.googleapis.com/auth/gmail.'));
+    if (denied) return denied;
+    const userId = decodeURIComponent(m[1]);
+    if (userId !== 'me' && userId.toLowerCase() !== g.user.toLowerCase()) return gerr(403, 'PERMISSION_DENIED', `Delegation denied for ${g.user}`, 'forbidden');
+    const box = mailbox(g.user), id = m[2] && decodeURIComponent(m[2]), msg = id && box.find(x => x.id === id);
+    if (!id) {
+      if (c.method !== 'GET') return;
+      const per = Math.min(+c.q.get('maxResults') || 100, 500), from = +c.q.get('pageToken') || 0;
+      const hits = box.filter(x => (c.q.get('includeSpamTrash') === 'true' || !x.labelIds.some(l => ['SPAM', 'TRASH'].includes(l))) && searched(x, c.q.get('q')));
+      const got = hits.slice(from, from + per).map(x => ({ id: x.id, threadId: x.threadId }));
+      return [200, { ...(got.length && { messages: got }), ...(from + per < hits.length && { nextPageToken: String(from + per) }), resultSizeEstimate: hits.length }];
+    }
+    if (!msg) return gerr(404, 'NOT_FOUND', 'Requested entity was not found.', 'notFound');
+    if (m[3] === 'modify' && c.method === 'POST') {
+      const b = c.json();
+      msg.labelIds = [...new Set([...msg.labelIds, ...(b.addLabelIds || [])])].filter(l => !(b.removeLabelIds || []).includes(l));
+      return [200, { id: msg.id, threadId: msg.threadId, labelIds: msg.labelIds }];
+    }
+    if (m[4] && c.method === 'GET') {
+      const i = (msg.attachments || []).findIndex((_, i) => attachmentId(msg, i) === decodeURIComponent(m[4])), data = Buffer.from(msg.attachments?.[i]?.data ?? '', 'base64');
+      return i < 0 ? gerr(400, 'INVALID_ARGUMENT', 'Invalid attachment token', 'invalidArgument') : [200, { size: data.length, data: data.toString('base64url') }];
+    }
+    if (m[3] || c.method !== 'GET') return;
+    const p = payload(msg), snippet = String(msg.text ?? String(msg.html ?? '').replace(/<[^>]*>/g, ' ')).replace(/\s+/g, ' ').trim().slice(0, 200);
+    return [200, { id: msg.id, threadId: msg.threadId, labelIds: msg.labelIds, snippet, internalDate: msg.internalDate, sizeEstimate: JSON.stringify(p).length, payload: p }];
+  }
 
   const hosts = {
     'api.platform.brobot.com.br'(c) { // seeds: brobot-fines, brobot-documents (owner_id = fine id, url); companies and vehicles are created by the code
@@ -506,16 +625,12 @@ module.exports = ({ list, tokens, issue, bearer, authed, nextId, hash, when, wit
       list('pdfshift').push({ ...b, at: new Date().toISOString() });
       return [200, pdf(['Converted by the outside-web stand-in', `source: ${b.source}`, `zoom: ${b.zoom ?? ''}  format: ${b.format ?? ''}`]), 'application/pdf'];
     },
-    'oauth2.googleapis.com'(c) {
-      if (c.path !== '/token') return;
-      const f = c.form(), claims = (() => { try { return JSON.parse(Buffer.from(f.assertion.split('.')[1], 'base64url')); } catch { return {}; } })();
-      if (f.grant_type !== 'urn:ietf:params:oauth:grant-type:jwt-bearer' || !claims.iss) return [400, { error: 'invalid_grant', error_description: 'Invalid JWT assertion' }];
-      return [200, { access_token: issue(), expires_in: 3599, token_type: 'Bearer' }];
-    },
+    'oauth2.googleapis.com'(c) { if (c.path === '/token') return signIn(c); },
+    'www.googleapis.com': calendar,
+    'gmail.googleapis.com': gmail,
     'fcm.googleapis.com'(c) { // messages sent by the code, kept under fcm
       const m = /^\/v1\/projects\/([^/]+)\/messages:send$/.exec(c.path);
       if (!m) return;
-      const gerr = (code, status, message) => [code, { error: { code, message, status } }];
       if (!authed(c)) return gerr(401, 'UNAUTHENTICATED', 'Request had invalid authentication credentials.');
       const b = c.json(), msg = b.message;
       if (!msg || !(msg.token || msg.topic || msg.condition)) return gerr(400, 'INVALID_ARGUMENT', 'Recipient of the message is not set.');

@@ -38,7 +38,7 @@ namespace _torveRen.Data.Services
 
             var isRendavioSignal = device.ID_User?.ToString() == rendavioUserId;
 
-            this._deviceProxy.AssignToUser(userId, deviceId, null, null);
+            this._deviceProxy.AssignToUser(userId, deviceId, updateUserId, updateUserName);
 
             if (isRendavioSignal && userId != rendavioUserId)
             {

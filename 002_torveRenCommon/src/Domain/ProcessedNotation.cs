@@ -65,6 +65,12 @@ namespace _torveRen.Common.Domain
         public bool TrimmedNotation { get; set; }
         [BsonIgnoreIfNull]
         public bool? WasReplacedFromPrevious { get; set; }
+        [BsonIgnoreIfNull]
+        public TransmissionReason? CabAppDisconnectedAlertLastTransmissionReason { get; set; }
+        [BsonIgnoreIfNull]
+        public int? CabAppDisconnectedAlertQualifiedStateChangesCount { get; set; }
+        [BsonIgnoreIfNull]
+        public bool? CabAppDisconnectedAlertAlreadyGenerated { get; set; }
 
     }
     public class NotationTelemetryData

@@ -54,9 +54,9 @@ namespace _torveRen.Common.Pdf
             //Valores
             PdfPTable table = new PdfPTable(10);
             // SetWidths treats these values as proportions of TotalWidth. They add up to 970, so
-            // each one is stretched to fit 1010. For example, the first column becomes about
-            // 200/970 × 1010 ≈ 208 points.
-            table.LockedWidth = true; table.TotalWidth = 1010f; float[] widths = new float[] { 200f, 115f, 115f, 60f, 60f, 60f, 90f, 90f, 90f, 90f };
+            // each one is scaled to fit 780. For example, the first column becomes about
+            // 200/970 × 780 ≈ 161 points.
+            table.LockedWidth = true; table.TotalWidth = 780f; float[] widths = new float[] { 200f, 115f, 115f, 60f, 60f, 60f, 90f, 90f, 90f, 90f };
             table.SetWidths(widths);
             table.HorizontalAlignment = 0;
             table.SpacingBefore = 10f;

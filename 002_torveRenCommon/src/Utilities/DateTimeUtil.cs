@@ -115,9 +115,9 @@ namespace _torveRen.Common.Utilities
 
             dateTime = DateTime.SpecifyKind(dateTime, DateTimeKind.Unspecified);
 
-            // Uses only the base offset, with no daylight-saving hour, so it is not the exact
-            // inverse of ToLocal(EnumTimeZone) for dates that fall in daylight saving.
-            TimeSpan tSpan = TimeZoneInfo.FindSystemTimeZoneById(GetTimeZoneName(timeZone)).BaseUtcOffset;
+            // Uses the zone's offset at that date, daylight-saving hour included, so it reverses
+            // ToLocal(EnumTimeZone).
+            TimeSpan tSpan = TimeZoneInfo.FindSystemTimeZoneById(GetTimeZoneName(timeZone)).GetUtcOffset(dateTime);
             return DateTime.SpecifyKind(dateTime.Subtract(tSpan), DateTimeKind.Utc);
         }
 

@@ -10,6 +10,7 @@ using _torveRen.Data.Proxies.Device;
 using _torveRen.Data.Proxies.General;
 using MongoDB.Bson;
 using System.Net.Mail;
+using System.Text.RegularExpressions;
 using static _torveRen.Common.Domain.OutgoingEmail;
 
 namespace _torveRen.Data.Framework.Email
@@ -22,6 +23,10 @@ namespace _torveRen.Data.Framework.Email
         private static void AddToTheQueue(Company company, string userId, EmailMessage email, EmailPriority priority = EmailPriority.Medium)
         {
             email.From ??= company.NoReplyEmail;
+            // A template shared by several builders holds the placeholders of all of them; the ones
+            // this builder left unfilled are dropped.
+            if (email.Body != null)
+                email.Body = Regex.Replace(email.Body, "<%[^%]*%>", string.Empty);
             ObjectId.TryParse(userId, out var id);
             var now = DateTimeUtil.UtcNow;
 

@@ -87,8 +87,7 @@ namespace _torveRen.Data.Proxies.Device
         {
             // The filter matches on the licence's own _id, so a license whose _id is unset matches
             // no document and nothing is updated.
-            MongoUpdate(mongoFilter.Eq(x => x._id, license._id),
-                mongoUpdate.Set(x => x, license));
+            MongoReplace(mongoFilter.Eq(x => x._id, license._id), license);
         }
 
         /// <summary>

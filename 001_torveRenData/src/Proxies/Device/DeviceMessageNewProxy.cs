@@ -271,8 +271,28 @@ namespace _torveRen.Data.Proxies.Device
         private ProjectionDefinition<DeviceMessageNew> Exclude(Expression<Func<DeviceMessageNew, object>>[] exclude)
             => exclude?.Length > 0 ? mongoProjection.Combine(exclude.Select(expression => mongoProjection.Exclude(expression))) : null;
 
+        /// <summary>
+        /// The members DeviceMessageNew marks [BsonRequired], read whole with every include list (a
+        /// document without them can't be read back, and their own classes have required members
+        /// too). A requested path inside one of them comes with it and is not asked for again:
+        /// MongoDB refuses a path together with a path inside it.
+        /// </summary>
+        private static readonly string[] Required = [nameof(DeviceMessageNew.DeviceId), nameof(DeviceMessageNew.PositionDateTime), nameof(DeviceMessageNew.TransmissionReason),
+            nameof(DeviceMessageNew.Info), nameof(DeviceMessageNew.Flag), nameof(DeviceMessageNew.Gps), nameof(DeviceMessageNew.Telemetry), nameof(DeviceMessageNew.Network)];
+
         private ProjectionDefinition<DeviceMessageNew> Include(Expression<Func<DeviceMessageNew, object>>[] include)
-            => include?.Length > 0 ? mongoProjection.Combine(include.Select(expression => mongoProjection.Include(expression))) : null;
+            => include?.Length > 0 ? mongoProjection.Combine(Required.Select(name => mongoProjection.Include(name))
+                .Concat(include.Where(expression => !Required.Contains(Root(expression))).Select(expression => mongoProjection.Include(expression)))) : null;
+
+        /// <summary>
+        /// The member of the message an include path starts from (Telemetry for x => x.Telemetry.Speed).
+        /// </summary>
+        private static string Root(Expression<Func<DeviceMessageNew, object>> expression)
+        {
+            var member = (expression.Body as UnaryExpression)?.Operand as MemberExpression ?? expression.Body as MemberExpression;
+            while (member?.Expression is MemberExpression parent) member = parent;
+            return member?.Member.Name;
+        }
 
         private UpdateDefinition<DeviceMessageNew> PostProcessingUpdate(AreaData newArea, ClimateData newClimate, Notation newNotation)
         {

@@ -741,18 +741,18 @@ namespace _torveRen.Data.Proxies.Device
                 {
                     "$project", new BsonDocument
                         {
-                            { nameof(DeviceMetric.ID_Device), $"${nameof(DeviceMetric.ID_Device)}" },
-                            { nameof(DeviceMetric.Distance), $"${nameof(DeviceMetric.Distance)}" },
-                            { nameof(DeviceMetric.DistanceOutOfAllowedPeriod), $"${nameof(DeviceMetric.DistanceOutOfAllowedPeriod)}" },
-                            { nameof(DeviceMetric.NumberOfSpeedExceed), $"${nameof(DeviceMetric.NumberOfSpeedExceed)}" },
-                            { nameof(DeviceMetric.NumberOfRpmMovingExceed), $"${nameof(DeviceMetric.NumberOfRpmMovingExceed)}" },
-                            { nameof(DeviceMetric.NumberOfRpmStoppedExceed), $"${nameof(DeviceMetric.NumberOfRpmStoppedExceed)}" },
-                            { nameof(DeviceMetric.NumberOfSpeedRpmExceed), $"${nameof(DeviceMetric.NumberOfSpeedRpmExceed)}" },
-                            { nameof(DeviceMetric.NumberIdlingTimeAlerts), $"${nameof(DeviceMetric.NumberIdlingTimeAlerts)}" },
-                            { nameof(DeviceMetric.TotalTimeInSeconds), $"${nameof(DeviceMetric.TotalTimeInSeconds)}" },
-                            { nameof(DeviceMetric.TotalTimOnMovingInSeconds), $"${nameof(DeviceMetric.TotalTimOnMovingInSeconds)}" },
-                            { nameof(DeviceMetric.TotalTimeEngineOnInSeconds), $"${nameof(DeviceMetric.TotalTimeEngineOnInSeconds)}" },
-                            { nameof(DeviceMetric.Date), $"${nameof(DeviceMetric.Date)}" }
+                            { "id_device", $"${nameof(DeviceMetric.ID_Device)}" },
+                            { "distance", $"${nameof(DeviceMetric.Distance)}" },
+                            { "distanceOutOfAllowedPeriod", $"${nameof(DeviceMetric.DistanceOutOfAllowedPeriod)}" },
+                            { "numberOfSpeedExceed", $"${nameof(DeviceMetric.NumberOfSpeedExceed)}" },
+                            { "numberOfRpmMovingExceed", $"${nameof(DeviceMetric.NumberOfRpmMovingExceed)}" },
+                            { "numberOfRpmStoppedExceed", $"${nameof(DeviceMetric.NumberOfRpmStoppedExceed)}" },
+                            { "numberOfSpeedRpmExceed", $"${nameof(DeviceMetric.NumberOfSpeedRpmExceed)}" },
+                            { "numberIdlingTimeAlerts", $"${nameof(DeviceMetric.NumberIdlingTimeAlerts)}" },
+                            { "totalTimeInSeconds", $"${nameof(DeviceMetric.TotalTimeInSeconds)}" },
+                            { "totalTimOnMovingInSeconds", $"${nameof(DeviceMetric.TotalTimOnMovingInSeconds)}" },
+                            { "totalTimeEngineOnInSeconds", $"${nameof(DeviceMetric.TotalTimeEngineOnInSeconds)}" },
+                            { "date", $"${nameof(DeviceMetric.Date)}" }
                         }
                 }
             };

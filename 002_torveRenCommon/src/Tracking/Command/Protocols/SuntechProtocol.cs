@@ -428,7 +428,7 @@ namespace _torveRen.Common.Tracking.Command.Protocols
             // Falls back to the ignition-off default of 3600 when the device has no stored
             // configuration; the ignition-on value passed in fills both ignition-on slots of the
             // ST300 form.
-            var igOffReportInterval = this.device?.DeviceConfig?.IgOnReportInterval ?? DEFAULT_IG_OFF_REPORT_INTERVAL;
+            var igOffReportInterval = this.device?.DeviceConfig?.IgOffReportInterval ?? DEFAULT_IG_OFF_REPORT_INTERVAL;
             byte[] payload = System.Text.Encoding.UTF8.GetBytes($"ST300RPT;{this.serialNumber};02;{igOffReportInterval};{igOnReportInterval};{igOnReportInterval};3;0;0;0;0;0");
 
             if (this.product == EnumProductIdSuntech.ST410.ToInt())
