@@ -270,11 +270,9 @@ module.exports = ({ list, tokens, issue, bearer, authed, nextId, hash, when, wit
     for (const m of mine) { m.id ??= crypto.randomBytes(8).toString('hex'); m.threadId ??= m.id; m.labelIds ??= ['INBOX', 'UNREAD']; m.internalDate ??= String(Date.parse(m.date) || Date.now()); }
     return mine.reverse(); // the newest first
   }
-  const searched = (m, q) => String(q ?? '').split(/\s+/).filter(Boolean).every(t => { // is:, in:, label:, from:, to:, subject: and words
-    const [, k, v] = /^(?:(\w+):)?(.*)$/.exec(t.toLowerCase()), has = l => m.labelIds.some(x => x.toLowerCase() === l);
-    if (k === 'is') return v === 'read' ? !has('unread') : has(v);
-    if (k === 'in' || k === 'label') return has(v);
-    return String(k ? m[k] : [m.from, m.to, m.subject, m.text, m.html].join(' ')).toLowerCase().includes(v);
+  const searched = (m, q) => String(q ?? '').split(/\s+/).filter(Boolean).every(t => { // label terms (is:unread, in:inbox, label:x)
+    const l = t.toLowerCase().replace(/^(is|in|label):/, ''), has = x => m.labelIds.some(y => y.toLowerCase() === x);
+    return l === 'read' ? !has('unread') : has(l);
   });
   function payload(m) { // the MIME tree Gmail gives: mixed(alternative(plain, html), attachments), or less as the mail has
     const leaf = (mimeType, data, headers = []) => ({ mimeType, filename: '', headers: [{ name: 'Content-Type', value: `${mimeType}; charset="UTF-8"` }, ...headers], body: { size: Buffer.byteLength(data), data: b64(data) } });
