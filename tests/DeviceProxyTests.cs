@@ -77,16 +77,22 @@ public class DeviceProxyTests
     {
         const string signalUserId = "5b040d92151d810d70d6181d";
         var users = new UserProxy();
-        User NewUser(string name) => users.Add(NewId(), name, false, "123", "", Guid.NewGuid().ToString("N") + "@example.com", "", "secret1", [], null, null, null);
-        var (acting, client) = (NewUser("Ana"), NewUser("Cliente"));
+        User NewUser(string name, bool? allDevices = null) => users.Add(NewId(), name, false, "123", "", Guid.NewGuid().ToString("N") + "@example.com", "", "secret1", [], null, null, null,
+            userId: allDevices == null ? null : signalUserId, hasPermissionForAllDevices: allDevices);
+        var (acting, client, withAll, withoutAll) = (NewUser("Ana"), NewUser("Cliente"), NewUser("Todos", true), NewUser("Alguns", false));
         var devices = new DeviceProxy();
         var device = devices.Add("5e6bc2b87fbbec3c117687a7", EnumManufacturer._TORVEREN, 1, "RS" + NewId()[^8..], "", "", "", EnumDeviceStatus.ACTIVE, name: "Plantadeira");
         devices.AssignToUser(signalUserId, device.ID_String, acting.ID_String, acting.Name);
+        devices.AddSubUser(device.ID_String, withAll.ID_String);
+        devices.AddSubUser(device.ID_String, withoutAll.ID_String);
         var replications = new DeviceReplicationProxy();
 
-        new DeviceManagerService(devices, users, replications).AssignToUserAndSetAutoReplication(client.ID_String, device.ID_String, acting.ID_String, acting.Name, out _);
+        new DeviceManagerService(devices, users, replications).AssignToUserAndSetAutoReplication(client.ID_String, device.ID_String, acting.ID_String, acting.Name, out var usersChanged);
 
         Assert.Equal((client.ID, acting.ID_String), (devices.Get(device.ID_String).ID_User.Value, devices.Get(device.ID_String).UpdateUserID));
+        // The Signal sub-user with all devices gets the device back; the other one does not.
+        Assert.Equal([withAll.ID_String], usersChanged);
+        Assert.Equal([withAll.ID_String], devices.Get(device.ID_String).SubUserdId.Keys);
         var replication = replications.GetByDevice(device.ID_String);
         Assert.Equal((client.ID, signalUserId), (replication.ID_Owner, Assert.Single(replication.Users).ID_User.ToString()));
     }

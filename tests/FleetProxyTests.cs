@@ -388,4 +388,16 @@ public class FleetProxyTests
         Assert.True(NotationGroupGeoFenceIdsValidator.HasConflict(group, [ObjectId.Parse(b)]));
         Assert.False(NotationGroupGeoFenceIdsValidator.HasConflict(group, [ObjectId.Parse(b)], ignoredNotationCode: 2));
     }
+
+    [Fact]
+    public void A_driver_expense_type_is_in_use_while_a_stored_expense_refers_to_it()
+    {
+        string fuel = NewId(), meal = NewId();
+        var proxy = new DriverExpenseProxy();
+        DriverExpenseValue Value(bool isCredit) => new() { IsCredit = isCredit, Expense = new DriverExpenseValueExpense { DriverExpenseId = fuel, Name = "Combustível", Value = 100, Quantity = 1 } };
+        proxy.Add(NewId(), "Matriz", NewId(), NewId(), NewId(), null, [Value(true), Value(false)]);
+
+        Assert.True(proxy.IsTypeBeingUsed(fuel));
+        Assert.False(proxy.IsTypeBeingUsed(meal));
+    }
 }

@@ -134,22 +134,26 @@ public class UserProxyTests
         var shared = NewUser(NewId()).ID_String;
         var mapViewer = NewUser(companyId).ID_String;
         var withoutToken = NewUser(companyId).ID_String;
-        foreach (var id in new[] { owner, shared, mapViewer })
+        var subUser = NewUser(NewId()).ID_String;
+        foreach (var id in new[] { owner, shared, mapViewer, subUser })
             users.UpdateFcmToken(id, "fcm-" + id);
         users.UpdatePermissions(mapViewer, EnumPrivilege.AI_MAP_VIEW, []);
         var devices = new DeviceProxy();
         var device = devices.Add(companyId, EnumManufacturer.QUANTA, 1, NewId(), "", "", "", EnumDeviceStatus.ACTIVE, userId: owner);
         var other = devices.Add(companyId, EnumManufacturer.QUANTA, 1, NewId(), "", "", "", EnumDeviceStatus.ACTIVE, userId: withoutToken);
+        // Nobody shared this one: it has no replication record, and reaches its owner, the map viewer and its sub-user.
+        var unshared = devices.Add(companyId, EnumManufacturer.QUANTA, 1, NewId(), "", "", "", EnumDeviceStatus.ACTIVE, userId: owner);
+        devices.AddSubUser(unshared.ID_String, subUser);
         var replications = new DeviceReplicationProxy();
         replications.Add(device.ID_String, owner, shared, false);
         replications.Add(other.ID_String, withoutToken, owner, false);
         var service = new UserPushNotificationService(users, devices, replications);
 
-        var visible = service.GetUsersWithDevicesVisibility([device.ID_String, other.ID_String])
+        var visible = service.GetUsersWithDevicesVisibility([device.ID_String, other.ID_String, unshared.ID_String])
             .ToDictionary(x => x.Key.ID_String, x => x.Value.Select(d => d.ID_String).OrderBy(d => d).ToList());
 
-        var both = new[] { device.ID_String, other.ID_String }.OrderBy(d => d).ToList();
-        Assert.Equal(new Dictionary<string, List<string>> { [owner] = both, [shared] = [device.ID_String], [mapViewer] = both }, visible);
+        var all = new[] { device.ID_String, other.ID_String, unshared.ID_String }.OrderBy(d => d).ToList();
+        Assert.Equal(new Dictionary<string, List<string>> { [owner] = all, [shared] = [device.ID_String], [mapViewer] = all, [subUser] = [unshared.ID_String] }, visible);
         var forced = Assert.Single(service.ForcesAllDevicesVisibilityForAnUser(withoutToken, [device.ID_String]));
         Assert.Equal((withoutToken, device.ID_String), (forced.Key.ID_String, Assert.Single(forced.Value).ID_String));
     }

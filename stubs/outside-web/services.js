@@ -498,12 +498,12 @@ module.exports = ({ list, tokens, issue, bearer, authed, nextId, hash, when, wit
     'auth.api.eu1.scalar.zf.com'(c) { if (c.path === '/v1/integrators/token') return [200, { accessToken: issue(), expiresIn: unix(3600) }]; },
     'alarms.api.eu1.scalar.zf.com'(c) { // seed: zf-alarms (AlarmItem)
       if (c.path !== '/v1/alarms') return;
-      if (!bearer(c)) return [403, { message: 'Forbidden' }];
+      if (!authed(c)) return [403, { message: 'Forbidden' }];
       const ids = zfIds(c, 'assetIds');
       return zfPage(c, list('zf-alarms').filter(a => within(a.createdOn, c.q.get('createdSince')) && (!ids.length || ids.includes(a.assetId))));
     },
     'sensor.api.eu1.scalar.zf.com'(c) { // seed: zf-sensors (SensorItem); the feed hands each item once per subscription
-      if (!bearer(c)) return [403, { message: 'Forbidden' }];
+      if (!authed(c)) return [403, { message: 'Forbidden' }];
       if (c.path === '/v1/sensors/feed') {
         const [fresh, mark] = unread('zf:' + c.q.get('subscriptionId'), list('zf-sensors')), got = fresh.slice(0, +c.q.get('limit') || 1000);
         mark(got);

@@ -34,7 +34,7 @@ namespace _torveRen.Data.Services
             
             usersChanged = new List<string>();
             //we are keeping the list of all users that has direct permissions to the device, getting it prior the update here
-            var usersOldIds = device.SubUserdId?.Values.ToArray() ?? new string[0];
+            var usersOldIds = device.SubUserdId?.Keys.ToArray() ?? new string[0];
 
             var isRendavioSignal = device.ID_User?.ToString() == rendavioUserId;
 
@@ -45,6 +45,7 @@ namespace _torveRen.Data.Services
                 this._deviceProxy.RemoveSubUser(deviceId, rendavioUserId);
                 CreateRendavioSignalPrivilege(userId, device);
                 
+                device = this._deviceProxy.Get(deviceId);
                 device.SubUserdId ??= new Dictionary<string, string>();
 
                 var allSubUsers = this._userProxy.GetAllSubUsers(rendavioUserId).ToList();

@@ -46,9 +46,8 @@ namespace _torveRen.Common.Gateway
                     Logger.CaptureMessage("[ZF] Erro ao identificar usuário", Logger.LogLevel.ERROR, Logger.Application.ALIVE);
                     return;
                 }
-                // The deserialized tokens are only local values. tokenAlarm and tokenSensor are
-                // not assigned anywhere in this method.
                 var alarmToken = JsonConvert.DeserializeObject<ZFAuthReturnData>(alarmResponse.Content);
+                this.tokenAlarm = alarmToken.Token;
 
                 var alarmRequest2 = new RestRequest();
                 alarmRequest2.Method = global::RestSharp.Method.Post;
@@ -61,6 +60,7 @@ namespace _torveRen.Common.Gateway
                     return;
                 }
                 var alarmToken2 = JsonConvert.DeserializeObject<ZFAuthReturnData>(alarmResponse2.Content);
+                this.tokenSensor = alarmToken2.Token;
             }
             catch (Exception e)
             {

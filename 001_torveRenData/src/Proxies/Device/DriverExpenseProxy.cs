@@ -76,7 +76,7 @@ namespace _torveRen.Data.Proxies.Device
 
         public bool IsTypeBeingUsed(string driverExpenseTypeId)
         {
-            return false;
+            return MongoCount(mongoFilter.ElemMatch(x => x.Value, v => v.Expense.DriverExpenseId == driverExpenseTypeId)) > 0;
         }
 
         public DriverExpense Get(string expenseId)

@@ -37,11 +37,12 @@ public class UserPushNotificationService : IUserPushNotificationService
             .ForEach(m => {
                 usersIds.Add(m.ID);
             });
-            device.SubUserdId?.Values.ForEach(s => {
+            device.SubUserdId?.Keys.ForEach(s => {
                 // Sub-user ids that do not parse become Empty and are dropped at the Remove below.
                 usersIds.Add(ObjectId.TryParse(s, out var sid) ? sid : ObjectId.Empty);
             });
-            _deviceReplicationProxy.GetByDevice(device.ID_String).Users.ForEach(dur => {
+            // A device that nobody shared has no replication record and adds no users.
+            _deviceReplicationProxy.GetByDevice(device.ID_String)?.Users.ForEach(dur => {
                 usersIds.Add(dur.ID_User); 
             });
             // A set removes duplicates, so a user reached in several ways appears once per device.
