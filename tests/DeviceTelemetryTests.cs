@@ -293,11 +293,12 @@ public class DeviceTelemetryRuleTests
     {
         var (deviceId, areaType) = (ObjectId.GenerateNewId(), ObjectId.GenerateNewId());
         var proxy = new DevicePointMetricProxy();
-        foreach (var (timeIn, travel) in new[] { (new DateTime(2024, 4, 2, 12, 0, 0, DateTimeKind.Utc), 300), (new DateTime(2024, 4, 3, 12, 0, 0, DateTimeKind.Utc), 600) })
+        // 22:30 UTC is 19:30 in São Paulo (UTC-3): that stay belongs to the 2nd.
+        foreach (var (timeIn, travel) in new[] { (new DateTime(2024, 4, 2, 12, 0, 0, DateTimeKind.Utc), 300), (new DateTime(2024, 4, 2, 22, 30, 0, DateTimeKind.Utc), 120), (new DateTime(2024, 4, 3, 12, 0, 0, DateTimeKind.Utc), 600) })
             proxy.Add(new DevicePointMetric { DeviceId = deviceId, PointId = ObjectId.GenerateNewId(), AreaTypeId = areaType, PointName = "Doca", TimeIn = timeIn, TimeOut = timeIn.AddHours(1), TotalIn = 3600, TravelTimeOut = travel });
 
         var days = proxy.GetDashboard([deviceId.ToString()], new Interval(new DateTime(2024, 4, 2, 3, 0, 0, DateTimeKind.Utc), new DateTime(2024, 4, 4, 3, 0, 0, DateTimeKind.Utc)));
-        Assert.Equal([(2, 300), (3, 600)], days.OrderBy(x => x.Key.Day).Select(x => (x.Key.Day, Assert.Single(x.Areas).TravelTime)));
+        Assert.Equal([(2, 420), (3, 600)], days.OrderBy(x => x.Key.Day).Select(x => (x.Key.Day, x.Areas.Sum(a => a.TravelTime))));
     }
 
     [Fact]

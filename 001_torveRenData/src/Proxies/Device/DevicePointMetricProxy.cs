@@ -550,7 +550,7 @@ namespace _torveRen.Data.Proxies.Device
 
         public IEnumerable<DeviceAreaGroupDashboardData> GetDashboard(List<string> devices, Interval interval)
         {
-            // The offset is converted from hours to milliseconds, because $subtract on a date
+            // The offset is converted from hours to milliseconds, because $add on a date
             // takes a number in milliseconds. One hour is 3,600,000.
             var utcOffset = DateTimeUtil.GetUtcOffSet(interval.Start) * 1000 * 60 * 60;
             // TimeIn is shifted by the offset in the projection so that $year, $month and
@@ -568,7 +568,7 @@ namespace _torveRen.Data.Proxies.Device
                         { "AreaTypeId", "$AreaTypeId" },
                         { "TotalIn", "$TotalIn" },
                         { "TravelTimeOut", "$TravelTimeOut" },
-                        { "TimeIn", new BsonDocument { { "$subtract", BsonValue.Create(subList) } } }
+                        { "TimeIn", new BsonDocument { { "$add", BsonValue.Create(subList) } } }
                     }
                 }
             };
