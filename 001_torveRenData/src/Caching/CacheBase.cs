@@ -153,9 +153,9 @@ namespace _torveRen.Data.Caching
                 // untouched.
                 var server = connection.Database.Multiplexer.GetServer(connection.Database.Multiplexer.GetEndPoints().First());
 
-                // Built the same way as the plain branch of GetRealRedisKey; pointer types whose
-                // name holds '_' produce a different key shape and would not match this prefix.
-                var keyPrefix = CacheConnection.Environment.GetDescription().Replace("_", "-") + ":" + type.ToString().ToLower() + ":";
+                // Built through GetRealRedisKey with an empty key core, so pointer types whose
+                // name holds '_' get the same key shape as their stored keys.
+                var keyPrefix = GetRealRedisKey(type, string.Empty);
                 int pageSize = 500;
 
                 // KeysAsync scans in pages of 500 rather than issuing one blocking KEYS call, and
