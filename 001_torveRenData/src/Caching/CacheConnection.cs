@@ -18,10 +18,10 @@ namespace _torveRen.Data.Caching
             Development
         }
 
-        private static readonly Lazy<ConnectionMultiplexer> _lazyConnection = new(() =>
+        private static readonly Func<ConnectionMultiplexer> _connectionFactory = () =>
         {
-            // Environment is read once, on first use of the multiplexer; changing it later alters
-            // key prefixes but not the server chosen.
+            // Environment is read when the multiplexer is built (first use, or first use after
+            // Reset); changing it in between alters key prefixes but not the server chosen.
             var config = ConfigurationOptions.Parse(Environment == CacheEnvironment.Production ? "redis.internal.example:6379" : "127.0.0.1:6379");
 
             config.ClientName = Assembly.GetExecutingAssembly().FullName;
@@ -38,7 +38,9 @@ namespace _torveRen.Data.Caching
             config.KeepAlive = 60;
 
             return ConnectionMultiplexer.Connect(config);
-        });
+        };
+
+        private static Lazy<ConnectionMultiplexer> _lazyConnection = new(_connectionFactory);
 
         public IDatabase Database { get; }
         private ConnectionMultiplexer Redis { get; }
@@ -61,11 +63,11 @@ namespace _torveRen.Data.Caching
 
         public static void Reset()
         {
-            if (_lazyConnection.IsValueCreated)
+            var old = Interlocked.Exchange(ref _lazyConnection, new Lazy<ConnectionMultiplexer>(_connectionFactory));
+            if (old.IsValueCreated)
             {
-                // After Dispose the Lazy keeps returning the disposed multiplexer; it is never
-                // rebuilt.
-                _lazyConnection.Value.Dispose();
+                // A fresh Lazy is installed first, so the next access builds a new multiplexer.
+                old.Value.Dispose();
             }
         }
 
