@@ -278,7 +278,7 @@ namespace _torveRen.Data.Caching
             foreach (var id in devicesId)
             {
                 var device = await Get(id);
-                deviceList.Add(device);
+                if (device != null) deviceList.Add(device);
             }
 
             // The result is sorted by NameFormatted, not kept in the order of devicesId.
@@ -342,7 +342,12 @@ namespace _torveRen.Data.Caching
             // are dropped, and replicated devices are kept.
             foreach (var group in await GetAllWithGroups(companyId, masterId, userId, false, true, false, false, false, isUserMaster, false, isManufacturerSubUser))
                 foreach (var device in group.DevicesList)
+                {
+                    if (doExcludeHasNoRpm && !device.RpmEnabled) continue;
+                    if (doExcludeHasNoKeyboard && !device.KeyboardEnabled) continue;
+                    if (doHaveSensors && (device.Sensors == null || !device.Sensors.Where(a => a != EnumSensorType.TEMPERATURE).Any())) continue;
                     devices.Add(device);
+                }
 
             return devices;
         }
@@ -358,7 +363,7 @@ namespace _torveRen.Data.Caching
             bool isUserMasterCheck = user.Privileges == EnumPrivilege.MANUFACTURER_SUB_USER;
             bool isManufacturerSubUserCheck = master.Privileges == EnumPrivilege.MANUFACTURER_SUB_USER;
 
-            foreach (var group in await GetAllWithGroups(companyId, masterId, userId, false, true, false, false, false, isUserMasterCheck, false, isManufacturerSubUserCheck))
+            foreach (var group in await GetAllWithGroups(companyId, masterId, userId, false, !doIncludeDeleted, doIncludeNoDevice, doIncludeDeleted, false, isUserMaster || isUserMasterCheck, false, isManufacturerSubUser || isManufacturerSubUserCheck))
                 foreach (var device in group.DevicesList)
                     devices.Add(device);
 

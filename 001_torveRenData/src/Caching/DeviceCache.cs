@@ -379,7 +379,7 @@ namespace _torveRen.Data.Caching
             foreach (var deviceId in devicesId)
             {
                 var device = await Get(deviceId);
-                deviceList.Add(device);
+                if (device != null) deviceList.Add(device);
             }
 
             return deviceList.OrderBy(x => x.NameFormatted).ToList();
@@ -483,6 +483,10 @@ namespace _torveRen.Data.Caching
             {
                 foreach (var device in group.DevicesList)
                 {
+                    if (doExcludeHasNoRpm && device.RpmEnabled == false) continue;
+                    if (doExcludeHasNoKeyboard && device.KeyboardEnabled == false) continue;
+                    if (doHaveSensors && (device.Sensors == null ||
+                                          !device.Sensors.Where(a => a != EnumSensorType.TEMPERATURE).Any())) continue;
                     devices.Add(device);
                 }
             }
@@ -510,13 +514,13 @@ namespace _torveRen.Data.Caching
                 masterId,
                 userId,
                 false,
-                true,
+                !doIncludeDeleted,
+                doIncludeNoDevice,
+                doIncludeDeleted,
                 false,
+                isUserMaster || privilege,
                 false,
-                false,
-                privilege,
-                false,
-                masterPrivilege,
+                isManufacturerSubUser || masterPrivilege,
                 false
             );
 
