@@ -35,8 +35,8 @@ public class FipeCache
             Console.WriteLine("Stack: " + ex.StackTrace);
         }
 
-        // On a failure before the cache read finishes, this is the empty list made at the start.
-        return brands;
+        // On a failure after a cache miss, an empty list is returned.
+        return brands ?? new List<Fipe>();
     }
 
     public static async Task RemoveAllFipe()
