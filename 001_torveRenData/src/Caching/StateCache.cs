@@ -53,9 +53,9 @@ public class StateCache
             Console.WriteLine("Stack: " + ex.StackTrace);
         }
 
-        // Failures are only logged, leaving the empty list made at the start or whatever was
+        // Failures are only logged, leaving an empty list or whatever was
         // assigned before the error.
-        return states;
+        return states ?? new List<StateData>();
     }
 
     public static async Task RemoveAllStates()
