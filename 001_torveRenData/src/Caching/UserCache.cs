@@ -203,7 +203,10 @@ public class UserCache
         foreach (string item in userList)
         {
             // A duplicate id adds the same user twice.
-            retorno.Add(await Get(item));
+            User? found = await Get(item);
+
+            if (found != null)
+                retorno.Add(found);
         }
 
         // The result is sorted by Name, so it does not follow the order of userList.
@@ -241,7 +244,7 @@ public class UserCache
         User usuario = await Get(userId);
         // A user who is not a master is replaced by the user whose id is in ID_User. A master user
         // is returned as is.
-        return usuario.IsMasterUser ? usuario : await Get(usuario.ID_User.ToString());
+        return usuario == null || usuario.IsMasterUser ? usuario : await Get(usuario.ID_User.ToString());
     }
 
     /// <summary>
@@ -275,6 +278,9 @@ public class UserCache
     public static async Task<UserAddress> GetAddress(string userId)
     {
         User userData = await Get(userId);
+
+        if (userData == null)
+            return null;
 
         // The billing address is loaded only once. The whole user is then stored again, so later
         // calls read the address from the cache.
