@@ -23,20 +23,20 @@ public class WkMovDayCache
 
         if (!string.IsNullOrEmpty(lastPointerKey))
         {
-            var historyPart = await CacheBase<List<DeviceWorkingMovingDay>>.GetAsync(EnumCacheType.WK_MOV_DAY_HISTORY, lastPointerKey) ?? [];
+            var historyPart = await CacheBase<List<DeviceWorkingMovingDay>>.GetAsync(EnumCacheType.WK_MOV_DAY_HISTORY, lastPointerKey);
 
             var keyPart = lastPointerKey.Split(':').Last();
-            if (DateTime.TryParseExact(keyPart, "yyyyMMdd", CultureInfo.InvariantCulture, DateTimeStyles.None, out var oldDate))
+            if (historyPart != null && DateTime.TryParseExact(keyPart, "yyyyMMdd", CultureInfo.InvariantCulture, DateTimeStyles.AssumeUniversal | DateTimeStyles.AdjustToUniversal, out var oldDate))
             {
-                // Today's data is reloaded unless its last entry for today says "working". While
-                // working, the cached history is returned as it is.
+                // Data from the pointer's day on is reloaded unless the last entry for today says
+                // "working". While working, the cached history is returned as it is.
                 var status = historyPart.LastOrDefault(x => x.Key.Date == today)?.Status?.ToLowerInvariant();
                 if(status != "working")
                 {
-                    var loadAll = deviceTripProxy.GetWorkingAndMovingDays(deviceId, today, DateTime.UtcNow);
-                    // Drops cached entries for today before appending the fresh load, so today is
-                    // never counted twice.
-                    historyPart = historyPart.Where(x => x.Key.Date != today).ToList();
+                    var loadAll = deviceTripProxy.GetWorkingAndMovingDays(deviceId, oldDate, DateTime.UtcNow);
+                    // Drops cached entries from the pointer's day on before appending the fresh
+                    // load, so no day is counted twice.
+                    historyPart = historyPart.Where(x => x.Key.Date < oldDate).ToList();
                     var result = historyPart.Concat(loadAll).ToList();
 
                     if (result.Count > 0)
@@ -52,8 +52,8 @@ public class WkMovDayCache
 
                     return result;
                 }
-                // A pointer whose last segment is not yyyyMMdd falls through to the full reload
-                // below.
+                // A missing history, or a pointer whose last segment is not yyyyMMdd, falls
+                // through to the full reload below.
                 return historyPart;               
             }
         }
