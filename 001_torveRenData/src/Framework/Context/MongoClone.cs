@@ -97,6 +97,11 @@ namespace _torveRen.Data.Framework.Context
                 toUpdate.Add(mongoUpdate.Set(element.Name, element.Value));
             }
 
+            if (toUpdate.Count == 0)
+            {
+                return;
+            }
+
             // Upsert creates the document when it was never copied, but then it holds only the
             // changed fields plus _id.
             databaseDev.GetCollection<BsonDocument>(collectionName).UpdateOne(mongoFilter.Eq("_id", id), mongoUpdate.Combine(toUpdate), new UpdateOptions { IsUpsert = true });
