@@ -300,10 +300,18 @@ namespace _torveRen.Data.Framework.Context
             try
             {
                 var filter = func(Filter);
-                // Only the main collection is replaced, so the temporary copies keep the old
-                // document. The result is not inspected, so true means no exception was thrown,
-                // not that a document matched.
+                // The main collection is replaced first, then every active copy. The result is
+                // not inspected, so true means no exception was thrown, not that a document
+                // matched.
                 var result = Collection.ReplaceOne(filter, document, options);
+                if (doUseTempCollection)
+                {
+                    CollectionTemp.ReplaceOne(filter, document, options);
+                }
+                if (doUseTempCollection48Hr)
+                {
+                    CollectionTemp48Hr.ReplaceOne(filter, document, options);
+                }
                 return true;
             }
             catch (Exception ex)
