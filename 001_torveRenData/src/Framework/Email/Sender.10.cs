@@ -159,7 +159,7 @@ namespace _torveRen.Data.Framework.Email
                 { "<%deviceName%>", device.Name },
                 { "<%chassi%>", device.Chassi },
                 { "<%expiration%>", expirationDate },
-                { "<%companyOperationalEmail%>", company.OperationalEmails.First() },
+                { "<%companyOperationalEmail%>", company.OperationalEmails?.FirstOrDefault() ?? "" },
                 { "<%companyOperationalPhone%>", formattedPhone }
             };
 
