@@ -334,8 +334,8 @@ namespace _torveRen.Data.Framework.Email
             invite.AppendLine($"METHOD:PUBLISH");
             invite.AppendLine($"X-WR-RELCALID:{calendar.Id}");
             invite.AppendLine($"BEGIN:VEVENT");
-            invite.AppendLine($"DTSTART:{calendar.Start.DateTime?.ToString("yyyyMMdd\\THHmmss\\Z")}");
-            invite.AppendLine($"DTEND:{calendar.End.DateTime?.ToString("yyyyMMdd\\THHmmss\\Z")}");
+            invite.AppendLine($"DTSTART:{calendar.Start.DateTime?.ToUniversalTime().ToString("yyyyMMdd\\THHmmss\\Z")}");
+            invite.AppendLine($"DTEND:{calendar.End.DateTime?.ToUniversalTime().ToString("yyyyMMdd\\THHmmss\\Z")}");
             invite.AppendLine($"LOCATION:{calendar.Location}");
             invite.AppendLine($"DESCRIPTION;ENCODING=QUOTED-PRINTABLE:{calendar.Description}");
             invite.AppendLine($"UID:{calendar.Id}");
@@ -381,8 +381,8 @@ namespace _torveRen.Data.Framework.Email
             cancellation.AppendLine($"METHOD:CANCEL");
             cancellation.AppendLine($"X-WR-RELCALID:{calendar.Id}");
             cancellation.AppendLine($"BEGIN:VEVENT");
-            cancellation.AppendLine($"DTSTART:{calendar.Start.DateTime?.ToString("yyyyMMdd\\THHmmss\\Z")}");
-            cancellation.AppendLine($"DTEND:{calendar.End.DateTime?.ToString("yyyyMMdd\\THHmmss\\Z")}");
+            cancellation.AppendLine($"DTSTART:{calendar.Start.DateTime?.ToUniversalTime().ToString("yyyyMMdd\\THHmmss\\Z")}");
+            cancellation.AppendLine($"DTEND:{calendar.End.DateTime?.ToUniversalTime().ToString("yyyyMMdd\\THHmmss\\Z")}");
             cancellation.AppendLine($"LOCATION:{calendar.Location}");
             cancellation.AppendLine($"DESCRIPTION;ENCODING=QUOTED-PRINTABLE:{calendar.Description}");
             cancellation.AppendLine($"UID:{calendar.Id}");
