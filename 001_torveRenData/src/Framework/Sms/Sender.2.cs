@@ -25,18 +25,18 @@ namespace _torveRen.Data.Framework.Sms
         public static void SendPanicMessage(Company company, string userId, string mobileNumber, DateTime dateTime, string serial = null)
         {
             var device = deviceProxy.GetBySerialNumber(serial);
-            var lastData = deviceMessageNewProxy.GetLast(device.ID_String, dateTime,false,true);
+            var lastData = device != null ? deviceMessageNewProxy.GetLast(device.ID_String, dateTime,false,true) : null;
 
             var panicIdentifier = lastData?.PanicName??string.Empty;
-            var message = $"Botão Pânico {panicIdentifier} acionado no veículo {device.Name} em {DateTimeUtil.ToLocal(dateTime).ToString("dd/MM/yyyy HH:mm")}";
-            AddToTheQueue(company, userId, mobileNumber, message, true, false, false, device.ProviderName);
+            var message = $"Botão Pânico {panicIdentifier} acionado no veículo {device?.Name} em {DateTimeUtil.ToLocal(dateTime).ToString("dd/MM/yyyy HH:mm")}";
+            AddToTheQueue(company, userId, mobileNumber, message, true, false, false, device?.ProviderName);
         }
 
         public static void SendIgnitionOnMessage(Company company, string userId, string mobileNumber, DateTime dateTime, string serial = null)
         {
             var device = deviceProxy.GetBySerialNumber(serial);
-            var message = $"Seu veículo {device.Name??"-"} pode estar em movimento, favor verificar.";
-            AddToTheQueue(company, userId, mobileNumber, message, true, false, false, device.ProviderName);
+            var message = $"Seu veículo {device?.Name??"-"} pode estar em movimento, favor verificar.";
+            AddToTheQueue(company, userId, mobileNumber, message, true, false, false, device?.ProviderName);
         }
 
         public static void SendEdnMessage(Company company, string userId, string mobileNumber, string deviceName, string ednName, string ednStatusName,  DateTime dateTime, string address, string serial = null)
@@ -45,21 +45,21 @@ namespace _torveRen.Data.Framework.Sms
                 DateTimeUtil.ToLocal(dateTime).ToString("dd/MM/yyyy HH:mm"),
                 address,ednStatusName);
             var device = deviceProxy.GetBySerialNumber(serial);
-            AddToTheQueue(company, userId, mobileNumber, message, true, false, false, device.ProviderName);
+            AddToTheQueue(company, userId, mobileNumber, message, true, false, false, device?.ProviderName);
         }
 
         public static void SendMovementMessage(Company company, string userId, string mobileNumber, string deviceName, DateTime dateTime, string serial = null)
         {
             var message = "Movimento indevido detectado no veículo " + deviceName + " em " + DateTimeUtil.ToLocal(dateTime).ToString("dd/MM/yyyy HH:mm");
             var device = deviceProxy.GetBySerialNumber(serial);
-            AddToTheQueue(company, userId, mobileNumber, message, true, false, false, device.ProviderName);
+            AddToTheQueue(company, userId, mobileNumber, message, true, false, false, device?.ProviderName);
         }
 
         public static void SendBatteryMessage(Company company, string userId, string mobileNumber, string deviceName, DateTime dateTime, string serial = null)
         {
             var message = "Bateria do veículo " + deviceName + " foi desconectada em " + DateTimeUtil.ToLocal(dateTime).ToString("dd/MM/yyyy HH:mm");
             var device = deviceProxy.GetBySerialNumber(serial);
-            AddToTheQueue(company, userId, mobileNumber, message, true, false, false, device.ProviderName);
+            AddToTheQueue(company, userId, mobileNumber, message, true, false, false, device?.ProviderName);
         }
 
         public static void SendRequestContact(Company company, string userId, string mobileNumber)
@@ -72,83 +72,83 @@ namespace _torveRen.Data.Framework.Sms
         {
             var message = "Possível Jammer (Queda brusca de sinal) detectado no veículo " + deviceName + " em " + DateTimeUtil.ToLocal(dateTime).ToString("dd/MM/yyyy HH:mm");
             var device = deviceProxy.GetBySerialNumber(serial);
-            AddToTheQueue(company, userId, mobileNumber, message, true, false, false, device.ProviderName);
+            AddToTheQueue(company, userId, mobileNumber, message, true, false, false, device?.ProviderName);
         }
 
         public static void SendGpsAnntenaMessage(Company company, string userId, string mobileNumber, string deviceName, DateTime dateTime, string serial = null)
         {
             var message = "Antena gps do veículo " + deviceName + " foi desconectada em " + DateTimeUtil.ToLocal(dateTime).ToString("dd/MM/yyyy HH:mm");
             var device = deviceProxy.GetBySerialNumber(serial);
-            AddToTheQueue(company, userId, mobileNumber, message, true, false, false, device.ProviderName);
+            AddToTheQueue(company, userId, mobileNumber, message, true, false, false, device?.ProviderName);
         }
        
         public static void SendAreaInsideMessage(Company company, string userId, string mobileNumber, string deviceName, string areaName, DateTime dateTime, string serial = null)
         {
             var message = $"Veículo {deviceName} está dentro da área de controle {areaName} em {DateTimeUtil.ToLocal(dateTime).ToString("dd/MM/yyyy HH:mm")}";
             var device = deviceProxy.GetBySerialNumber(serial);
-            AddToTheQueue(company, userId, mobileNumber, message, true, false, false, device.ProviderName);
+            AddToTheQueue(company, userId, mobileNumber, message, true, false, false, device?.ProviderName);
         }
 
         public static void SendAreaOutsideMessage(Company company, string userId, string mobileNumber, string deviceName, string areaName, DateTime dateTime, string serial = null)
         {
             var message = $"Veículo {deviceName} está fora da área de controle {areaName} em {DateTimeUtil.ToLocal(dateTime).ToString("dd/MM/yyyy HH:mm")}";
             var device = deviceProxy.GetBySerialNumber(serial);
-            AddToTheQueue(company, userId, mobileNumber, message, true, false, false, device.ProviderName);
+            AddToTheQueue(company, userId, mobileNumber, message, true, false, false, device?.ProviderName);
         }
 
         public static void SendMaxIdlingTimeMessage(Company company, string userId, string mobileNumber, string deviceName, string idlingTime, string serial = null)
         {
             var message = $"Veículo {deviceName} excedeu tempo máximo com o motor ocioso {idlingTime}";
             var device = deviceProxy.GetBySerialNumber(serial);
-            AddToTheQueue(company, userId, mobileNumber, message, true, false, false, device.ProviderName);
+            AddToTheQueue(company, userId, mobileNumber, message, true, false, false, device?.ProviderName);
         }
 
         public static void SendSpeedExceedMessage(Company company, string userId, string mobileNumber, string deviceName, int maxSpeed, DateTime dateTime, string serial = null)
         {
             var message = $"Veículo {deviceName} atingiu a velocidade máxima de {maxSpeed}Km/h em {DateTimeUtil.ToLocal(dateTime).ToString("dd/MM/yyyy HH:mm")}";
             var device = deviceProxy.GetBySerialNumber(serial);
-            AddToTheQueue(company, userId, mobileNumber, message, true, false, false, device.ProviderName);
+            AddToTheQueue(company, userId, mobileNumber, message, true, false, false, device?.ProviderName);
         }
 
         public static void SendRpmMovingExceedMessage(Company company, string userId, string mobileNumber, string deviceName, int rpm, DateTime dateTime, string serial = null)
         {
             var message = $"Veículo {deviceName} atingiu alta rotação em movimento ({rpm}Rpm) em {DateTimeUtil.ToLocal(dateTime).ToString("dd/MM/yyyy HH:mm")}";
             var device = deviceProxy.GetBySerialNumber(serial);
-            AddToTheQueue(company, userId, mobileNumber, message, true, false, false, device.ProviderName);
+            AddToTheQueue(company, userId, mobileNumber, message, true, false, false, device?.ProviderName);
         }
 
         public static void SendRpmStoppedExceedMessage(Company company, string userId, string mobileNumber, string deviceName, int rpm, DateTime dateTime, string serial = null)
         {
             var message = $"Veículo {deviceName} atingiu alta rotação em ponto neutro ({rpm}Rpm) em {DateTimeUtil.ToLocal(dateTime).ToString("dd/MM/yyyy HH:mm")}";
             var device = deviceProxy.GetBySerialNumber(serial);
-            AddToTheQueue(company, userId, mobileNumber, message, true, false, false, device.ProviderName);
+            AddToTheQueue(company, userId, mobileNumber, message, true, false, false, device?.ProviderName);
         }
          
         public static void SendSpeedRpmExceedMessage(Company company, string userId, string mobileNumber, string deviceName, int speed, DateTime dateTime, string serial = null)
         {
             var message = "Detecção de velocidade em ponto neutro (banguela) no veículo " + deviceName + " em " + DateTimeUtil.ToLocal(dateTime).ToString("dd/MM/yyyy HH:mm");
             var device = deviceProxy.GetBySerialNumber(serial);
-            AddToTheQueue(company, userId, mobileNumber, message, true, false, false, device.ProviderName);
+            AddToTheQueue(company, userId, mobileNumber, message, true, false, false, device?.ProviderName);
         }
         public static void SendOutsideAllowedPeriod(Company company, string userId, string mobileNumber, string deviceName, DateTime dateTime, string serial = null)
         {
             var message = $"Veículo {deviceName} está ligado fora do período permitido em {DateTimeUtil.ToLocal(dateTime):dd/MM/yyyy HH:mm}";
             var device = deviceProxy.GetBySerialNumber(serial);
-            AddToTheQueue(company, userId, mobileNumber, message, true, false, false, device.ProviderName);
+            AddToTheQueue(company, userId, mobileNumber, message, true, false, false, device?.ProviderName);
         }
 
         public static void SendAcceleration(Company company, string userId, string mobileNumber, string deviceName, DateTime dateTime, string serial = null)
         {
             var message = $"Veículo {deviceName} excedeu limite de aceleração em {DateTimeUtil.ToLocal(dateTime):dd/MM/yyyy HH:mm}";
             var device = deviceProxy.GetBySerialNumber(serial);
-            AddToTheQueue(company, userId, mobileNumber, message, true, false, false, device.ProviderName);
+            AddToTheQueue(company, userId, mobileNumber, message, true, false, false, device?.ProviderName);
         }
 
         public static void SendDeceleration(Company company, string userId, string mobileNumber, string deviceName, DateTime dateTime, string serial = null)
         {
             var message = $"Veículo {deviceName} excedeu limite de freada em {DateTimeUtil.ToLocal(dateTime):dd/MM/yyyy HH:mm}";
             var device = deviceProxy.GetBySerialNumber(serial);
-            AddToTheQueue(company, userId, mobileNumber, message, true, false, false, device.ProviderName);
+            AddToTheQueue(company, userId, mobileNumber, message, true, false, false, device?.ProviderName);
         }
 
 
@@ -157,7 +157,7 @@ namespace _torveRen.Data.Framework.Sms
         {
             var message = "Veículo " + deviceName + " excedeu limite de temperatura max/min da camara fria em " + DateTimeUtil.ToLocal(dateTime).ToString("dd/MM/yyyy HH:mm");
             var device = deviceProxy.GetBySerialNumber(serial);
-            AddToTheQueue(company, userId, mobileNumber, message, true, false, false, device.ProviderName);
+            AddToTheQueue(company, userId, mobileNumber, message, true, false, false, device?.ProviderName);
         }
 
         public static void SendBill(Company company, string userId, string mobileNumber, DateTime due, string value, string billetString)

@@ -31,25 +31,25 @@ namespace _torveRen.Data.Framework.Sms
 
         public static void SendPanicMessage(Company company, string userId, string mobileNumber, DateTime dateTime, string serial = null)
         {
-            // The result is dereferenced below without a check, so serial must name an existing
-            // device. The alert methods below depend on this in the same way.
+            // With no serial, or one no device holds, the device is null and the text goes out
+            // without its name and provider, as in the alert methods below.
             Device device = deviceProxy.GetBySerialNumber(serial);
 
             // If no last message is found, the panic name is left out of the text rather than
             // failing.
-            string panicName = deviceMessageNewProxy.GetLast(device.ID_String, dateTime, false, true)?.PanicName ?? string.Empty;
+            string panicName = (device != null ? deviceMessageNewProxy.GetLast(device.ID_String, dateTime, false, true) : null)?.PanicName ?? string.Empty;
 
-            string message = $"Botão Pânico {panicName} acionado no veículo {device.Name} em {dateTime.ToLocal().ToString("dd/MM/yyyy HH:mm")}";
+            string message = $"Botão Pânico {panicName} acionado no veículo {device?.Name} em {dateTime.ToLocal().ToString("dd/MM/yyyy HH:mm")}";
             // Alerts pass doCheckCredit true. Contact, billing, PIN and password texts pass false.
-            AddToTheQueue(company, userId, mobileNumber, message, true, false, false, device.ProviderName);
+            AddToTheQueue(company, userId, mobileNumber, message, true, false, false, device?.ProviderName);
         }
 
         public static void SendIgnitionOnMessage(Company company, string userId, string mobileNumber, DateTime dateTime, string serial = null)
         {
             Device device = deviceProxy.GetBySerialNumber(serial);
 
-            string message = $"Seu veículo {device.Name ?? "-"} pode estar em movimento, favor verificar.";
-            AddToTheQueue(company, userId, mobileNumber, message, true, false, false, device.ProviderName);
+            string message = $"Seu veículo {device?.Name ?? "-"} pode estar em movimento, favor verificar.";
+            AddToTheQueue(company, userId, mobileNumber, message, true, false, false, device?.ProviderName);
         }
 
         public static void SendEdnMessage(Company company, string userId, string mobileNumber, string deviceName, string ednName, string ednStatusName, DateTime dateTime, string address, string serial = null)
@@ -65,7 +65,7 @@ namespace _torveRen.Data.Framework.Sms
                                             ednStatusName);
 
             Device device = deviceProxy.GetBySerialNumber(serial);
-            AddToTheQueue(company, userId, mobileNumber, message, true, false, false, device.ProviderName);
+            AddToTheQueue(company, userId, mobileNumber, message, true, false, false, device?.ProviderName);
         }
 
         public static void SendMovementMessage(Company company, string userId, string mobileNumber, string deviceName, DateTime dateTime, string serial = null)
@@ -73,14 +73,14 @@ namespace _torveRen.Data.Framework.Sms
             string message = "Movimento indevido detectado no veículo " + deviceName + " em " +
                              dateTime.ToLocal().ToString("dd/MM/yyyy HH:mm");
             Device device = deviceProxy.GetBySerialNumber(serial);
-            AddToTheQueue(company, userId, mobileNumber, message, true, false, false, device.ProviderName);
+            AddToTheQueue(company, userId, mobileNumber, message, true, false, false, device?.ProviderName);
         }
 
         public static void SendBatteryMessage(Company company, string userId, string mobileNumber, string deviceName, DateTime dateTime, string serial = null)
         {
             string message = "Bateria do veículo " + deviceName + " foi desconectada em " + dateTime.ToLocal().ToString("dd/MM/yyyy HH:mm");
             Device device = deviceProxy.GetBySerialNumber(serial);
-            AddToTheQueue(company, userId, mobileNumber, message, true, false, false, device.ProviderName);
+            AddToTheQueue(company, userId, mobileNumber, message, true, false, false, device?.ProviderName);
         }
 
         public static void SendRequestContact(Company company, string userId, string mobileNumber)
@@ -94,7 +94,7 @@ namespace _torveRen.Data.Framework.Sms
             string message = "Possível Jammer (Queda brusca de sinal) detectado no veículo " + deviceName + " em " +
                              dateTime.ToLocal().ToString("dd/MM/yyyy HH:mm");
             Device device = deviceProxy.GetBySerialNumber(serial);
-            AddToTheQueue(company, userId, mobileNumber, message, true, false, false, device.ProviderName);
+            AddToTheQueue(company, userId, mobileNumber, message, true, false, false, device?.ProviderName);
         }
 
         public static void SendGpsAnntenaMessage(Company company, string userId, string mobileNumber, string deviceName, DateTime dateTime, string serial = null)
@@ -102,7 +102,7 @@ namespace _torveRen.Data.Framework.Sms
             string message = "Antena gps do veículo " + deviceName + " foi desconectada em " +
                              dateTime.ToLocal().ToString("dd/MM/yyyy HH:mm");
             Device device = deviceProxy.GetBySerialNumber(serial);
-            AddToTheQueue(company, userId, mobileNumber, message, true, false, false, device.ProviderName);
+            AddToTheQueue(company, userId, mobileNumber, message, true, false, false, device?.ProviderName);
         }
 
         public static void SendAreaInsideMessage(Company company, string userId, string mobileNumber, string deviceName, string areaName, DateTime dateTime, string serial = null)
@@ -110,7 +110,7 @@ namespace _torveRen.Data.Framework.Sms
             string message = "Veículo " + deviceName + " está dentro da área de controle "
                              + areaName + " em " + dateTime.ToLocal().ToString("dd/MM/yyyy HH:mm");
             Device device = deviceProxy.GetBySerialNumber(serial);
-            AddToTheQueue(company, userId, mobileNumber, message, true, false, false, device.ProviderName);
+            AddToTheQueue(company, userId, mobileNumber, message, true, false, false, device?.ProviderName);
         }
 
         public static void SendAreaOutsideMessage(Company company, string userId, string mobileNumber, string deviceName, string areaName, DateTime dateTime, string serial = null)
@@ -118,63 +118,63 @@ namespace _torveRen.Data.Framework.Sms
             string message = "Veículo " + deviceName + " está fora da área de controle "
                              + areaName + " em " + dateTime.ToLocal().ToString("dd/MM/yyyy HH:mm");
             Device device = deviceProxy.GetBySerialNumber(serial);
-            AddToTheQueue(company, userId, mobileNumber, message, true, false, false, device.ProviderName);
+            AddToTheQueue(company, userId, mobileNumber, message, true, false, false, device?.ProviderName);
         }
 
         public static void SendMaxIdlingTimeMessage(Company company, string userId, string mobileNumber, string deviceName, string idlingTime, string serial = null)
         {
             string message = "Veículo " + deviceName + " excedeu tempo máximo com o motor ocioso " + idlingTime;
             Device device = deviceProxy.GetBySerialNumber(serial);
-            AddToTheQueue(company, userId, mobileNumber, message, true, false, false, device.ProviderName);
+            AddToTheQueue(company, userId, mobileNumber, message, true, false, false, device?.ProviderName);
         }
 
         public static void SendSpeedExceedMessage(Company company, string userId, string mobileNumber, string deviceName, int maxSpeed, DateTime dateTime, string serial = null)
         {
             string message = string.Format("Veículo {0} atingiu a velocidade máxima de {1}Km/h em {2}", deviceName, maxSpeed, dateTime.ToLocal().ToString("dd/MM/yyyy HH:mm"));
             Device device = deviceProxy.GetBySerialNumber(serial);
-            AddToTheQueue(company, userId, mobileNumber, message, true, false, false, device.ProviderName);
+            AddToTheQueue(company, userId, mobileNumber, message, true, false, false, device?.ProviderName);
         }
 
         public static void SendRpmMovingExceedMessage(Company company, string userId, string mobileNumber, string deviceName, int rpm, DateTime dateTime, string serial = null)
         {
             string message = string.Format("Veículo {0} atingiu alta rotação em movimento ({1}Rpm) em {2}", deviceName, rpm, dateTime.ToLocal().ToString("dd/MM/yyyy HH:mm"));
             Device device = deviceProxy.GetBySerialNumber(serial);
-            AddToTheQueue(company, userId, mobileNumber, message, true, false, false, device.ProviderName);
+            AddToTheQueue(company, userId, mobileNumber, message, true, false, false, device?.ProviderName);
         }
 
         public static void SendRpmStoppedExceedMessage(Company company, string userId, string mobileNumber, string deviceName, int rpm, DateTime dateTime, string serial = null)
         {
             string message = string.Format("Veículo {0} atingiu alta rotação em ponto neutro ({1}Rpm) em {2}", deviceName, rpm, dateTime.ToLocal().ToString("dd/MM/yyyy HH:mm"));
             Device device = deviceProxy.GetBySerialNumber(serial);
-            AddToTheQueue(company, userId, mobileNumber, message, true, false, false, device.ProviderName);
+            AddToTheQueue(company, userId, mobileNumber, message, true, false, false, device?.ProviderName);
         }
 
         public static void SendSpeedRpmExceedMessage(Company company, string userId, string mobileNumber, string deviceName, int speed, DateTime dateTime, string serial = null)
         {
             string message = "Detecção de velocidade em ponto neutro (banguela) no veículo " + deviceName + " em " + dateTime.ToLocal().ToString("dd/MM/yyyy HH:mm");
             Device device = deviceProxy.GetBySerialNumber(serial);
-            AddToTheQueue(company, userId, mobileNumber, message, true, false, false, device.ProviderName);
+            AddToTheQueue(company, userId, mobileNumber, message, true, false, false, device?.ProviderName);
         }
 
         public static void SendOutsideAllowedPeriod(Company company, string userId, string mobileNumber, string deviceName, DateTime dateTime, string serial = null)
         {
             string message = string.Format("Veículo {0} está ligado fora do período permitido em {1:dd/MM/yyyy HH:mm}", deviceName, dateTime.ToLocal());
             Device device = deviceProxy.GetBySerialNumber(serial);
-            AddToTheQueue(company, userId, mobileNumber, message, true, false, false, device.ProviderName);
+            AddToTheQueue(company, userId, mobileNumber, message, true, false, false, device?.ProviderName);
         }
 
         public static void SendAcceleration(Company company, string userId, string mobileNumber, string deviceName, DateTime dateTime, string serial = null)
         {
             string message = string.Format("Veículo {0} excedeu limite de aceleração em {1:dd/MM/yyyy HH:mm}", deviceName, dateTime.ToLocal());
             Device device = deviceProxy.GetBySerialNumber(serial);
-            AddToTheQueue(company, userId, mobileNumber, message, true, false, false, device.ProviderName);
+            AddToTheQueue(company, userId, mobileNumber, message, true, false, false, device?.ProviderName);
         }
 
         public static void SendDeceleration(Company company, string userId, string mobileNumber, string deviceName, DateTime dateTime, string serial = null)
         {
             string message = string.Format("Veículo {0} excedeu limite de freada em {1:dd/MM/yyyy HH:mm}", deviceName, dateTime.ToLocal());
             Device device = deviceProxy.GetBySerialNumber(serial);
-            AddToTheQueue(company, userId, mobileNumber, message, true, false, false, device.ProviderName);
+            AddToTheQueue(company, userId, mobileNumber, message, true, false, false, device?.ProviderName);
         }
 
         public static void SendTemperature(Company company, string userId, string mobileNumber, string deviceName, DateTime dateTime, string serial = null)
@@ -182,7 +182,7 @@ namespace _torveRen.Data.Framework.Sms
             string message = "Veículo " + deviceName + " excedeu limite de temperatura max/min da camara fria em " +
                              dateTime.ToLocal().ToString("dd/MM/yyyy HH:mm");
             Device device = deviceProxy.GetBySerialNumber(serial);
-            AddToTheQueue(company, userId, mobileNumber, message, true, false, false, device.ProviderName);
+            AddToTheQueue(company, userId, mobileNumber, message, true, false, false, device?.ProviderName);
         }
 
         /// <summary>
