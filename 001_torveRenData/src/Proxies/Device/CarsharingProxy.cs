@@ -102,7 +102,7 @@ namespace _torveRen.Data.Proxies.Device
 
         /// <summary>
         /// Returns true when a Scheduled or InProgress booking of the same user and device matches
-        /// both period conditions below. It returns false when no such booking is found.
+        /// either period condition below. It returns false when no such booking is found.
         /// </summary>
         public bool IsAvailable(string userId, string deviceId, DateTime startTime, DateTime endTime)
         {
@@ -114,16 +114,17 @@ namespace _torveRen.Data.Proxies.Device
             // Rn A: start date net de la nuova presa è dentro la presa di una carsharing già esistente
             // Rn B: end date nuova presa è dentro la presa di una carsharing già esistente
 
-            filters.Add(mongoFilter.And(
-                            mongoFilter.Lte(x => x.StartTime, startTime.ToUtc()),
-                            mongoFilter.Gte(x => x.EndTime, startTime.ToUtc())));
-            // Both period conditions are combined with And, so a booking counts only if it covers
-            // the new start and the new end at once. The bounds are inclusive. For example, an
-            // existing booking from 10:00 to 12:00 matches a request from 10:30 to 11:30, but not
-            // one from 11:00 to 13:00.
-            filters.Add(mongoFilter.And(
-                            mongoFilter.Lte(x => x.StartTime, endTime.ToUtc()),
-                            mongoFilter.Gte(x => x.EndTime, endTime.ToUtc())));            
+            filters.Add(mongoFilter.Or(
+                            mongoFilter.And(
+                                mongoFilter.Lte(x => x.StartTime, startTime.ToUtc()),
+                                mongoFilter.Gte(x => x.EndTime, startTime.ToUtc())),
+            // The period conditions are combined with Or, so a booking counts if it covers the
+            // new start or the new end. The bounds are inclusive. For example, an existing
+            // booking from 10:00 to 12:00 matches a request from 10:30 to 11:30, and also one
+            // from 11:00 to 13:00.
+                            mongoFilter.And(
+                                mongoFilter.Lte(x => x.StartTime, endTime.ToUtc()),
+                                mongoFilter.Gte(x => x.EndTime, endTime.ToUtc()))));
 
             return MongoCount(mongoFilter.And(filters)) > 0;
         }
