@@ -206,12 +206,11 @@ namespace _torveRen.Data.Proxies.Device
 
 				if (!string.IsNullOrEmpty(comment))
 				{
-					// Unlike the single-event update, these comments get no generated Id and take
-					// their time from a local clock shifted back three hours before conversion.
+					// Unlike the single-event update, these comments get no generated Id.
 					var riskManagementComment = new DeviceEventLog.RiskManagementComment()
 					{
 						Comment = comment,
-						CreationTime = DateTimeUtil.Now.AddHours(-3).ToUtc(),
+						CreationTime = DateTimeUtil.UtcNow,
 						UserId = userId,
 						DriverId = driverId
 					};
