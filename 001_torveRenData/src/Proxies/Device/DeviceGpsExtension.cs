@@ -64,9 +64,9 @@ public static class DeviceGpsExtension
 
                var diff = nextTime.Subtract(itemTime);
 
-                // TimeSpan.Minutes is only the minutes component (0 to 59) of the gap, not its
-                // total length, so this test reads that component only.
-                if (diff.Minutes > TimeInMinutesDeviceIsOutOfArea || diff.Minutes < -TimeInMinutesDeviceIsOutOfArea)
+                // TimeSpan.TotalMinutes is the total length of the gap, so this test compares the
+                // whole gap with the limit.
+                if (diff.TotalMinutes > TimeInMinutesDeviceIsOutOfArea || diff.TotalMinutes < -TimeInMinutesDeviceIsOutOfArea)
                 {
                     // When both ends of a long gap are ignition-on, two zero-speed points are
                     // added one second inside the gap. A chart then drops to zero across the gap.
@@ -164,9 +164,9 @@ public static class DeviceGpsExtension
 
                 if (doCheckIfLostConnection)
                 {
-                    // TimeSpan.Minutes is the minutes component of the gap, not TotalMinutes, so
-                    // only that component is compared with the five-minute limit.
-                    if (diff.Minutes > TimeInMinutesDeviceIsOutOfArea || diff.Minutes < -TimeInMinutesDeviceIsOutOfArea)
+                    // TimeSpan.TotalMinutes is the whole length of the gap, so the full gap is
+                    // compared with the five-minute limit.
+                    if (diff.TotalMinutes > TimeInMinutesDeviceIsOutOfArea || diff.TotalMinutes < -TimeInMinutesDeviceIsOutOfArea)
                     {
                         if (item.Ignition == EnumEventType.ON.ToInt() && next.Ignition == EnumEventType.ON.ToInt())
                         {
@@ -260,10 +260,6 @@ public static class DeviceGpsExtension
                         condition = currentPosition.Rpm > 100 || currentPosition.IsMoving;
 
                         if (condition)
-                        {
-                            rpmHourmeterTotalTime += TimeSpan.FromSeconds(ignitionHourmeterDiff);
-                        }
-                        else
                         {
                             rpmHourmeterTotalTime += TimeSpan.FromSeconds(ignitionHourmeterDiff);
                         }
@@ -800,13 +796,13 @@ public static class DeviceGpsExtension
                         Start = new UtilizationTrip()
                         {
                             PointOfInterest = start.Name,
-                            Odometer = startOdometer.Value,
+                            Odometer = startOdometer ?? 0,
                             Date = startDate.Value,
                         },
                         End = new UtilizationTrip()
                         {
                             PointOfInterest = item.PointOfInterest,
-                            Odometer = item.Odometer.Value,
+                            Odometer = item.Odometer ?? 0,
                             Date = item.LocalCreationTime,
                         },
                         Driver = new DriverUtilization()
@@ -820,7 +816,7 @@ public static class DeviceGpsExtension
                         Name = item.PointOfInterest,
                         Id = item.PointOfInterestId
                     };
-                    startOdometer = item.Odometer.Value;
+                    startOdometer = item.Odometer;
                     startDate = item.LocalCreationTime;
                 }
             }
@@ -988,9 +984,9 @@ public static class DeviceGpsExtension
 
             var itemList = orderList.TakeWhile(x =>
             {
-                // TimeSpan.Minutes is the minutes component, so a point joins the current block
-                // when that component of its distance from the previous point is under 3.
-                var result = x.LocalCreationTime.Subtract(current.LocalCreationTime).Minutes < 3;
+                // A point joins the current block when its total distance in time from the
+                // previous point is under 3 minutes.
+                var result = x.LocalCreationTime.Subtract(current.LocalCreationTime).TotalMinutes < 3;
                 // The lambda changes the captured current on every call, so each point is compared
                 // with the point before it, not with the block's first point.
                 current = x;
@@ -1022,7 +1018,7 @@ public static class DeviceGpsExtension
 
             // Distance is also summed for an off block when it comes from a different device than
             // the previous block.
-            if (ignitionOn || previousItem != null && previousItem.DeviceId != current.DeviceId)
+            if (ignitionOn || previousItem != null && previousItem.DeviceId != first.DeviceId)
             {
                 for (int i = 0; i < itemList.Count; i++)
                 {
