@@ -269,7 +269,7 @@ namespace _torveRen.Data.Proxies.Device
                                     {
                                         { "Id", "$_id" },
                                         { nameof(DeviceTracerData.Speed),"$Speed" },
-                                        { nameof(DeviceTracerData.Rpm),"$Rpm" },
+                                        { nameof(DeviceTracerData.Rpm),"$DeviceLinearInput.Rpm" },
                                         { nameof(DeviceTracerData.Ign),"$DeviceInput.Ignition" },
                                         { nameof(DeviceTracerData.Time),"$CreationTime"},
                                         { nameof(DeviceTracerData.Lat),"$Latitude" },
