@@ -219,10 +219,10 @@ namespace _torveRen.Data.Proxies.Device
                 }
             };
 
-            // Stage order is match, project, group, sort. Group reads the projected names DeviceId
+            // Stage order is match, project, sort, group. Group reads the projected names DeviceId
             // and GpsId, so project has to run before it.
             var result = MongoAggregate(matchPipelineStageDefinition, projectPipelineStageDefinition,
-                groupPipelineStageDefinition, sortPipelineStageDefinition);
+                sortPipelineStageDefinition, groupPipelineStageDefinition);
 
             return BsonSerializer.Deserialize<List<DeviceReportSpeedRpmDataNew>>(result.ToJson());
         }
