@@ -122,7 +122,8 @@ namespace _torveRen.Data.Proxies.Device
             {
                 DeviceGpsData current = positions[i];
                 DeviceGpsData nextItem = positions[i + 1];
-                if (current.DeviceCanBus?.FuelConsumption != null && current.DeviceCanBus.FuelConsumption != 0)
+                if (current.DeviceCanBus?.FuelConsumption != null && current.DeviceCanBus.FuelConsumption != 0
+                    && nextItem.DeviceCanBus != null)
                 {
                     // Unlike the odometer pass, a zero next reading counts here as a drop and is
                     // kept in the removal list.
@@ -156,7 +157,7 @@ namespace _torveRen.Data.Proxies.Device
             // The same tolerance applies as for the odometer.
             var normalizedValues = NormalizeValues(positions.Where(x => x.DeviceCanBus?.FuelConsumption > 0).Select(x => (double)x.DeviceCanBus.FuelConsumption.Value).ToList(), 2.5);
 
-            positions.Where(x => !normalizedValues.Contains(x.DeviceCanBus.FuelConsumption ?? 0) && x.DeviceCanBus.FuelConsumption != null).ToList().ForEach(c =>
+            positions.Where(x => !normalizedValues.Contains(x.DeviceCanBus?.FuelConsumption ?? 0) && x.DeviceCanBus?.FuelConsumption != null).ToList().ForEach(c =>
             {
                 c.DeviceCanBus.FuelConsumption = 0;
             });
@@ -184,8 +185,9 @@ namespace _torveRen.Data.Proxies.Device
             // reading cannot widen its own limit.
             var removed = values.Where(x => x != min && x != max).ToList();
 
-            // When all values equal the min or the max, nothing is filtered.
-            if (removed.Count == 0)
+            // When fewer than two distinct values lie between the min and the max, nothing is
+            // filtered.
+            if (removed.Distinct().Count() < 2)
             {
                 return values;
             }
