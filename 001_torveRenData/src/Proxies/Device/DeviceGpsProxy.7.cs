@@ -115,7 +115,7 @@ namespace _torveRen.Data.Proxies.Device
                     TransmissionReason = x.DeviceComm?.TransmissionReason,
                     DriverCode = x.DeviceComm?.IButton?.TrimStart('0')
                 })
-                .OrderBy(x => x.DateTime)
+                .OrderBy(x => DateTime.ParseExact(x.DateTime, "dd/MM/yyyy HH:mm:ss", System.Globalization.CultureInfo.CurrentCulture))
                 .ToList();
 
             // Holds the last driver seen while the ignition was on. It is never cleared, so it
