@@ -176,7 +176,7 @@ public partial class DeviceGpsProxy : MongoBase<DeviceGps, MongoSecondary>, IDev
                             { "$lte", interval.End }
                         }
                     },
-                    { "DeviceEvent.IsGprsConnectionValid", new BsonDocument { { "$eq", false } } }
+                    { "DeviceEvent.IsLoRaConnectionValid", new BsonDocument { { "$eq", false } } }
                 }
             }
         };
