@@ -132,8 +132,12 @@ namespace _torveRen.Data.Proxies.Device
             if (after)
             {
                 queries.Add(Query.GTE(PropertyName<DeviceGps>(x => x.CreationTime), date));
-                // This path takes any one matching document with no explicit sort.
-                return MongoSingleFindOne(Query.And(queries));
+                // This path takes the earliest matching document.
+                return MongoSingle(
+                    Query.And(queries),
+                    SortBy.Ascending(PropertyName<DeviceGps>(x => x.CreationTime)),
+                    fieldsBuilder,
+                    false);
             }
 
             queries.Add(Query.LTE(PropertyName<DeviceGps>(x => x.CreationTime), date));
