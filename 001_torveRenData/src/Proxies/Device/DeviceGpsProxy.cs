@@ -141,7 +141,7 @@ public partial class DeviceGpsProxy : MongoBase<DeviceGps, MongoSecondary>, IDev
 	public void UpdateCanOdometerBulk(List<string> deviceGpsId, int? odometer)
 	{
 		MongoUpdate(Query.In(PropertyName<DeviceGps>((DeviceGps x) => x.ID, false), from x in deviceGpsId
-																					select BsonValue.Create(ObjectId.Parse(x))), Update.SetWrapped(PropertyName<DeviceGps>((DeviceGps x) => x.DeviceCanBus.Odometer, false), odometer));
+																					select BsonValue.Create(ObjectId.Parse(x))), Update.SetWrapped(PropertyName<DeviceGps>((DeviceGps x) => x.DeviceCanBus.Odometer, false), odometer), UpdateFlags.Multi);
 	}
 
 	public void UpdateGpsOdometer(string deviceGpsId, DeviceLinearInput input)
