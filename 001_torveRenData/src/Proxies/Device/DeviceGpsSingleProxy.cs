@@ -299,7 +299,7 @@ namespace _torveRen.Data.Proxies.Device
         public void UpdateRemovingValuesWhenLostSignal(string deviceId)
         {
             var builder = new UpdateBuilder();
-            builder.Set(PropertyName<DeviceGpsSingle>(x => x.Speed), null);
+            builder.Set(PropertyName<DeviceGpsSingle>(x => x.Speed), BsonNull.Value);
 
             builder.SetWrapped<int?>(PropertyName<DeviceGpsSingle>(x => x.DeviceCanBus.Rpm), null);
             builder.SetWrapped<int?>(PropertyName<DeviceGpsSingle>(x => x.DeviceCanBus.RpmAverage), null);
@@ -495,14 +495,14 @@ namespace _torveRen.Data.Proxies.Device
 
             if (deviceGps == null) return null;
 
-            // DeviceComm and DeviceLinearInput are dereferenced directly here, so a stored
-            // document without them throws.
+            // A stored document without DeviceComm or DeviceLinearInput gives an empty comm block
+            // and null temperatures.
             var obj = new DeviceGpsData
             {
                 ID = deviceGps.ID_DeviceGps.ToString(),
                 ID_Device = deviceGps.ID_Device.ToString(),
                 PositionNotValid = deviceGps.PositionNotValid,
-                DeviceComm = new DeviceComm
+                DeviceComm = deviceGps.DeviceComm == null ? new DeviceComm() : new DeviceComm
                 {
                     Network = deviceGps.DeviceComm.Network,
                     NetworkStrength = deviceGps.DeviceComm.NetworkStrength,
@@ -521,8 +521,8 @@ namespace _torveRen.Data.Proxies.Device
                 Buzzer = deviceGps.DeviceOutput?.Buzzer ?? (int)EnumEventType.OFF,
                 Ignition = deviceGps.DeviceInput?.Ignition ?? (int)EnumEventType.OFF,
                 Location = deviceGps.Location,
-                Temperature1 = deviceGps.DeviceLinearInput.Temperature1,
-                Temperature2 = deviceGps.DeviceLinearInput.Temperature2,
+                Temperature1 = deviceGps.DeviceLinearInput?.Temperature1,
+                Temperature2 = deviceGps.DeviceLinearInput?.Temperature2,
                 DevicePointOfInterest = deviceGps.PointOfInterest,
                 DeviceGeoFence = deviceGps.GeoFence,
                 IsReconstruction = deviceGps.IsReconstruction,
@@ -613,7 +613,7 @@ namespace _torveRen.Data.Proxies.Device
                 ID = gps.ID_DeviceGps.ToString(),
                 ID_Device = gps.ID_Device.ToString(),
                 PositionNotValid = gps.PositionNotValid,
-                DeviceComm = new DeviceComm
+                DeviceComm = gps.DeviceComm == null ? new DeviceComm() : new DeviceComm
                 {
                     Network = gps.DeviceComm.Network,
                     NetworkStrength = gps.DeviceComm.NetworkStrength,
@@ -633,8 +633,8 @@ namespace _torveRen.Data.Proxies.Device
                 Buzzer = gps.DeviceOutput?.Buzzer ?? (int)EnumEventType.OFF,
                 Ignition = gps.DeviceInput?.Ignition ?? (int)EnumEventType.OFF,
                 Location = gps.Location,
-                Temperature1 = gps.DeviceLinearInput.Temperature1,
-                Temperature2 = gps.DeviceLinearInput.Temperature2,
+                Temperature1 = gps.DeviceLinearInput?.Temperature1,
+                Temperature2 = gps.DeviceLinearInput?.Temperature2,
                 DevicePointOfInterest = gps.PointOfInterest,
                 DeviceGeoFence = gps.GeoFence,
                 Edn2 = gps.DeviceInput != null && gps.DeviceInput.Edn2 == (int)EnumEventType.ON,
