@@ -124,6 +124,8 @@ namespace _torveRen.Data.Proxies.Device
             if (devicesId == null)
                 devicesId = new List<string>();
 
+            DeviceGroup previous = Get(groupId);
+
             // Devices is replaced as a whole, not merged with the old list.
             MongoUpdate(
                         mongoFilter.Eq(x => x.ID, ObjectId.Parse(groupId)),
@@ -135,8 +137,14 @@ namespace _torveRen.Data.Proxies.Device
                         )
                        );
 
-            // Only the devices in the new list are tagged with the group. Devices dropped from the
-            // list are not touched here, and an empty list updates no device.
+            // The devices in the new list are tagged with the group. Devices dropped from the
+            // list are left with no group.
+            if (previous != null && previous.Devices != null)
+            {
+                var removed = previous.Devices.Except(devicesId).ToList();
+                if (removed.Count > 0)
+                    new DeviceProxy().UpdateGroup(removed, null, null, updateUserID, updateUserName);
+            }
             if (devicesId.Count > 0)
                 new DeviceProxy().UpdateGroup(devicesId, groupId, name, updateUserID, updateUserName);
 
@@ -230,13 +238,13 @@ namespace _torveRen.Data.Proxies.Device
             // Get returns null for an unknown id, and item.Devices then throws after the delete
             // has already run.
             DeviceGroup item = Get(groupId);
-            // The group is read before it is deleted so that its device list and name are still at
-            // hand afterwards.
+            // The group is read before it is deleted so that its device list is still at hand
+            // afterwards.
             MongoDelete(mongoFilter.Eq(x => x.ID, ObjectId.Parse(groupId)));
 
             var devices = item.Devices;
             if (devices != null && devices.Count > 0)
-                new DeviceProxy().UpdateGroup(item.Devices, groupId, item.Name, updateUserID, updateUserName);
+                new DeviceProxy().UpdateGroup(item.Devices, null, null, updateUserID, updateUserName);
 
             Task.Run(async () => await DeviceCache.RemoveAllDeviceGroups()).Wait();
             Task.Run(async () => await DriverCache.RemoveAllDriverGroups()).Wait();
@@ -267,12 +275,11 @@ namespace _torveRen.Data.Proxies.Device
         /// <returns></returns>
         public bool IsGroup(string userId, string name)
         {
-            // Regex.Escape makes the name a literal, but without anchors this is a
-            // case-insensitive substring match. For example, "van" matches a group named "Vans
-            // North".
+            // Regex.Escape makes the name a literal, and the anchors make this a
+            // case-insensitive exact match.
             return MongoSingle(mongoFilter.And(
                                                     mongoFilter.Eq(x => x.ID_User, ObjectId.Parse(userId)),
-                                                    mongoFilter.Regex(x => x.Name, new BsonRegularExpression(new System.Text.RegularExpressions.Regex(System.Text.RegularExpressions.Regex.Escape(name), System.Text.RegularExpressions.RegexOptions.IgnoreCase)))
+                                                    mongoFilter.Regex(x => x.Name, new BsonRegularExpression(new System.Text.RegularExpressions.Regex("^" + System.Text.RegularExpressions.Regex.Escape(name) + "$", System.Text.RegularExpressions.RegexOptions.IgnoreCase)))
                                                     ),
                                false) != null;
         }
