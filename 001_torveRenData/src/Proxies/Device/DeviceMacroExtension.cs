@@ -38,9 +38,9 @@ namespace _torveRen.Data.Proxies.Device
 
                 var priorDeviceMacroStart = deviceMacroProxy.GetPrior(item.DeviceId.ToString(), interval.Start);
 
-                // The start entry is only added when the prior macro's time is not before
+                // The start entry is only added when the prior macro's time is before
                 // interval.Start.
-                if (priorDeviceMacroStart is not null && interval.Start <= priorDeviceMacroStart.DateTime)
+                if (priorDeviceMacroStart is not null && interval.Start > priorDeviceMacroStart.DateTime)
                 {
                     item.Macros.Add(new DeviceMacroItem
                     {
@@ -172,6 +172,8 @@ namespace _torveRen.Data.Proxies.Device
                     var next = macrosToSum[i + 1];
 
                     var macroOverview = deviceMacroOverview.FirstOrDefault(x => x.GroupId == current.GroupId);
+
+                    if (macrosToExclude.Contains(current.Code)) continue;
 
                     if (macroOverview is not null)
                     {
