@@ -47,8 +47,8 @@ namespace _torveRen.Data.Proxies.Device
         /// <returns>Sem retorno de dados</returns>
         public void Update(_torveRen.Common.Domain.DeviceMacro item)
         {
-            // Despite the name this inserts the item as a new document; it does not replace an
-            // existing one by id.
+            // Removes any stored document with the same id, then inserts the item in its place.
+            MongoDelete(mongoFilter.Eq(x => x.Id, item.Id));
             MongoInsert(item);
         }
 
