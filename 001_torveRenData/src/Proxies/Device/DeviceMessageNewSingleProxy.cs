@@ -1165,7 +1165,7 @@ namespace _torveRen.Data.Proxies.Device
                 message.Telemetry.Notation = pDevice?.Telemetry.Notation;
 
             // Unlike Save, PositionDateTime is not in this base list. It is added below only when
-            // the message is newer, yet all other fields are written even for late packets.
+            // the message is newer, and late packets are not written at all.
             var update = new List<UpdateDefinition<DeviceMessageNewSingle>>
             {
                 mongoUpdate.Set(x => x.DeviceMessageId, message.Id),
@@ -1200,8 +1200,8 @@ namespace _torveRen.Data.Proxies.Device
                 update.Add(mongoUpdate.Set(x => x.EventIgnitonTime, message.PositionDateTime));
             }
 
-            // A late packet does not move PositionDateTime backwards, although its other fields
-            // are still written.
+            // A late packet does not move PositionDateTime backwards, and its other fields are
+            // not written either.
             if (message.PositionDateTime > pDevice.PositionDateTime)
             {
                 update.Add(mongoUpdate.Set(x => x.PositionDateTime, message.PositionDateTime));
@@ -1214,9 +1214,9 @@ namespace _torveRen.Data.Proxies.Device
                 update.Add(mongoUpdate.Set(x => x.Area, message.Area));
             }
 
-            // The base list is never empty, so this always runs. The two Sets below repeat ones
-            // already in the list.
-            if (update.Count > 0)
+            // The base list is never empty, so this runs unless the packet is older than the
+            // stored position time. The two Sets below repeat ones already in the list.
+            if (update.Count > 0 && message.PositionDateTime >= pDevice.PositionDateTime)
             {
                 update.Add(mongoUpdate.Set(x => x.DeviceShortId, deviceShortId));
                 update.Add(mongoUpdate.Set(x => x.DeviceMessageId, message.Id));
@@ -1284,8 +1284,8 @@ namespace _torveRen.Data.Proxies.Device
         /// <param name="liveLeadTime">Objeto DeviceSummaryLeadTime com informações de Live LeadTime.</param>
         public void UpdateLiveLeadTime(List<string> devicesId, DeviceSummaryLeadTime liveLeadTime)
         {
-            // UpdateOne changes only the first matching device, even when several ids are given.
-            MongoUpdateOne(
+            // Every device whose id is in the list is updated.
+            MongoUpdate(
                 mongoFilter.In(x => x.DeviceId, devicesId.Select(x => ObjectId.Parse(x))),
                 mongoUpdate.
                     Set(x => x.LiveLeadTime, liveLeadTime)
