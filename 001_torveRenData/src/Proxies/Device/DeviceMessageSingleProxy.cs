@@ -85,9 +85,10 @@ namespace _torveRen.Data.Proxies.Device
                 filters.Add(mongoFilter.Lt(x => x.PositionDateTime, deviceMessage.PositionDateTime));
             }
 
-            // Upsert pairs with the date filter: when a document exists but is newer, the filter
-            // misses and the upsert may try to insert a second document for the same DeviceId.
-            MongoUpdate(mongoFilter.And(filters), mongoUpdate.Combine(updates), new UpdateOptions { IsUpsert = true });
+            // With the date filter, upsert is used only when no document exists for the DeviceId, so a
+            // newer stored document makes the filter miss without inserting a second one.
+            bool isUpsert = filters.Count == 1 || Get(deviceId) == null;
+            MongoUpdate(mongoFilter.And(filters), mongoUpdate.Combine(updates), new UpdateOptions { IsUpsert = isUpsert });
         }
 
         /// <summary>
