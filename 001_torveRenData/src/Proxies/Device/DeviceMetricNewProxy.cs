@@ -124,7 +124,7 @@ namespace _torveRen.Data.Proxies.Device
                         EngineTime = group.Sum(x => x.EngineTime),
                         IdlingTime = group.Sum(x => x.IdlingTime),
                         MovingTime = group.Sum(x => x.MovingTime),
-                        Parameters = group.Any(x => x.Parameters != null) ? group.SelectMany(x => x.Parameters) : null
+                        Parameters = group.Any(x => x.Parameters != null) ? group.Where(x => x.Parameters != null).SelectMany(x => x.Parameters) : null
                     });
                 }
                 else
