@@ -994,7 +994,7 @@ namespace _torveRen.Data.Proxies.Device
             reduceSb.Append(" function(key, values) { ");
             reduceSb.Append(" var data = { deviceId: key, items: [] }; ");
             reduceSb.Append(" values.forEach(function (value) { ");
-            reduceSb.Append(" data.items.push({ datetime: value.datetime, point: value.point }); ");
+            reduceSb.Append(" value.items.forEach(function (item) { data.items.push({ datetime: item.datetime, point: item.point }); }); ");
             reduceSb.Append(" }); ");
             reduceSb.Append(" return data; ");
             reduceSb.Append(" } ");
