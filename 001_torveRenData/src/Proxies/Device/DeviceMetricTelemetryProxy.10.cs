@@ -25,7 +25,7 @@ public partial class DeviceMetricTelemetryProxy : MongoBase<DeviceMetricTelemetr
         // otherwise.
         var deviceIds = new BsonArray().AddRange(devicesList.Select(u => new BsonObjectId(new ObjectId(u))));
         // Both the document time and each reading time must fall inside the window. The array
-        // condition only selects documents; the unwind below yields all their readings.
+        // condition only selects documents; readings outside the window are dropped after the unwind.
         var deviceMatch = new BsonDocument {
             {"DeviceId", new BsonDocument { { "$in", deviceIds } } },
             { "DateTime", new BsonDocument { { "$gte", interval.Start }, { "$lte", interval.End }  } },
@@ -252,6 +252,10 @@ public partial class DeviceMetricTelemetryProxy : MongoBase<DeviceMetricTelemetr
             new BsonDocument
             {
                 {"$unwind", deviceUnwind},
+            },
+            new BsonDocument
+            {
+                {"$match", new BsonDocument { { "Parameters.DateTime", new BsonDocument { { "$gte", interval.Start }, { "$lte", interval.End } } } } },
             },
             new BsonDocument
             {
