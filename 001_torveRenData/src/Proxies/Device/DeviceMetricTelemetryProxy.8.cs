@@ -23,7 +23,8 @@ namespace _torveRen.Data.Proxies.Device
                 DeviceMetricTelemetry.Fields.DeviceId, DeviceMetricTelemetry.Fields.AreaId, DeviceMetricTelemetry.Fields.AreaName, DeviceMetricTelemetry.Fields.DateTime,
                 DeviceMetricTelemetry.Fields.SpeedWorking, DeviceMetricTelemetry.Fields.RpmWorking, DeviceMetricTelemetry.Fields.Odometer, DeviceMetricTelemetry.Fields.FuelConsumption,
                 DeviceMetricTelemetry.Fields.HourmeterEngine, DeviceMetricTelemetry.Fields.HourmeterWorked, DeviceMetricTelemetry.Fields.HourmeterEngineMoving, DeviceMetricTelemetry.Fields.HourmeterEngineStopped,
-                DeviceMetricTelemetry.Fields.WeightTotal, DeviceMetricTelemetry.Fields.SprayTotal, DeviceMetricTelemetry.Fields.TotalArea
+                DeviceMetricTelemetry.Fields.WeightTotal, DeviceMetricTelemetry.Fields.SprayTotal, DeviceMetricTelemetry.Fields.TotalArea,
+                PropertyName(x => x.HourmeterStoppedOff), PropertyName(x => x.HourmeterManeuver), PropertyName(x => x.HourmeterDisplacement)
             };
 
             List<IMongoQuery> queries = new List<IMongoQuery>();
