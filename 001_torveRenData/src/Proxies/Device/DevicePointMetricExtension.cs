@@ -204,12 +204,12 @@ namespace _torveRen.Data.Proxies.Device
                 {
                     var daysToConsiderInWeek = 5;
                     double dateDiff = (interval.End.Date).Subtract(date.Date).TotalDays;
-                    // Near the end of the range the span is shortened to one day less than the
-                    // days left; with 3 days left it ends 2 days after Monday, and with 0 days
-                    // left the end falls before the start.
+                    // Near the end of the range the span is shortened to end at the midnight after
+                    // the last day; with 3 days left it ends 4 days after Monday, and with 0 days
+                    // left it covers the Monday alone.
                     if (dateDiff < daysToConsiderInWeek)
                     {
-                        daysToConsiderInWeek = (int)dateDiff - 1;
+                        daysToConsiderInWeek = (int)dateDiff + 1;
                     }
 
                     list.Add(new Interval(DateTimeUtil.ToUtc(date.Date), DateTimeUtil.ToUtc(date.Date.AddDays(daysToConsiderInWeek))));
