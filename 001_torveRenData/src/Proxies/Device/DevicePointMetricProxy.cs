@@ -247,11 +247,11 @@ namespace _torveRen.Data.Proxies.Device
                         && current.TimeOut.AddMinutes(10) >= next?.TimeIn)
                     {
                         // The merged visit keeps the earlier TimeIn and takes the later TimeOut.
-                        // Only the following record is absorbed per step, and the loop then moves
-                        // on to it, so a run of three short visits is not folded into one record
-                        // here.
+                        // The merged record takes the following record's place, so the next step
+                        // keeps extending it and a run of short visits folds into one record.
                         current.TimeOut = next.TimeOut;
                         groupedToRemove.Add(next.Id.ToString());
+                        metrics[i + 1] = current;
                     }
 
                     // TotalIn is recomputed in seconds for every record, merged or not. For
@@ -304,7 +304,7 @@ namespace _torveRen.Data.Proxies.Device
                     }
                     else
                     {
-                        current = currentElement;
+                        current = null;
                     }
 
                     // Sino hay una macro se establece la observaciones de un equivalente a una macro.
