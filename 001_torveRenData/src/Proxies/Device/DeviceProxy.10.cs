@@ -174,12 +174,12 @@ namespace _torveRen.Data.Proxies.Device
             string updateUserID,
             string updateUserName)
         {
-            // Writes MaxRpmMovingValue together with the updating user and the timestamp in one
+            // Writes MaxRpmStoppedValue together with the updating user and the timestamp in one
             // combined update.
             this.MongoUpdate((FilterDefinition<_torveRen.Common.Domain.Device>) this.mongoFilter.Eq<ObjectId>((Expression<Func<_torveRen.Common.Domain.Device, ObjectId>>) (x => x.ID), ObjectId.Parse(deviceId)), (UpdateDefinition<_torveRen.Common.Domain.Device>) this.mongoUpdate.Combine(new UpdateDefinition<_torveRen.Common.Domain.Device>[4]
             {
                 this.mongoUpdate.Set<DateTime?>((Expression<Func<_torveRen.Common.Domain.Device, DateTime?>>) (x => x.LastUpdatedTime), new DateTime?(DateTimeUtil.UtcNow)),
-                this.mongoUpdate.Set<int>((Expression<Func<_torveRen.Common.Domain.Device, int>>) (x => x.MaxRpmMovingValue), value),
+                this.mongoUpdate.Set<int>((Expression<Func<_torveRen.Common.Domain.Device, int>>) (x => x.MaxRpmStoppedValue), value),
                 this.mongoUpdate.Set<string>((Expression<Func<_torveRen.Common.Domain.Device, string>>) (x => x.UpdateUserID), updateUserID),
                 this.mongoUpdate.Set<string>((Expression<Func<_torveRen.Common.Domain.Device, string>>) (x => x.UpdateUserName), updateUserName)
             }), (IClientSessionHandle) null);
