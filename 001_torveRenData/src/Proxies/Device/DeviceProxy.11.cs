@@ -256,7 +256,8 @@ namespace _torveRen.Data.Proxies.Device
 				mongoFilter.Or(
 					mongoFilter.Regex(x => x.Plate, new BsonRegularExpression(new Regex(plate, RegexOptions.IgnoreCase))),
 					mongoFilter.Regex(x => x.Plate, new BsonRegularExpression(new Regex(Text.OnlyNumbersAnLetters(plate), RegexOptions.IgnoreCase)))
-				)
+				),
+				mongoFilter.Ne(x => x.Status, EnumDeviceStatus.DELETED.ToInt())
 			));
 		}
 
