@@ -256,9 +256,9 @@ public partial class DeviceProxy
             {
                 _torveRen.Common.Domain.Device device = Get(replication.ID_Device.ToString())!;
 
-                // Get may return null for a replication whose device no longer exists; the
-                // dereference assumes it does not.
-                if (device!.Status == status)
+                // Get may return null for a replication whose device no longer exists; such
+                // entries are skipped.
+                if (device != null && device.Status == status)
                 {
                     if (device!.KeyboardEnabled)
                     {
