@@ -177,7 +177,7 @@ namespace _torveRen.Data.Proxies.Device
         }
         public List<Common.Domain.Device> GetAllFirst(int number)
         {
-            var devices = MongoList(mongoFilter.Empty, new Paging(1, 50), mongoSort.Descending(x => x.ID));
+            var devices = MongoList(mongoFilter.Empty, new Paging(1, number), mongoSort.Descending(x => x.ID));
 
             return devices;
         }
