@@ -107,8 +107,7 @@ namespace _torveRen.Data.Proxies.Device
                 {
                     // A device listed in several groups is placed only in the first one, because
                     // it is removed from devices after its first match. Devices that match no
-                    // group are removed from nowhere and are left out of the result entirely,
-                    // since only groups are returned.
+                    // group stay in devices and are returned afterwards as an ungrouped entry.
                     var d = devices.FirstOrDefault(x => x.ID_String == deviceId);
 
                     //Verifica se o device está na listagem de todos os devices do usuario (devices que tenham subusuario ou compartilhados não aparecem se estiver sem licença)
@@ -154,6 +153,23 @@ namespace _torveRen.Data.Proxies.Device
                 {
                     NomeGrupo = group.Name,
                     Tipos = tipos
+                });
+            }
+
+            // Devices left in the list belong to no group and are returned as one ungrouped entry.
+            if (devices.Any())
+            {
+                all.Add(new Common.Domain.Device.DevicesByGroup
+                {
+                    NomeGrupo = string.Empty,
+                    Tipos = devices
+                        .GroupBy(d => d.VehicleInfo?.Type?.Key ?? "unknown")
+                        .Select(g => new Common.Domain.Device.DevicesByVehicleType
+                        {
+                            Tipo = g.Key,
+                            Devices = g.ToList()
+                        })
+                        .ToList()
                 });
             }
 
