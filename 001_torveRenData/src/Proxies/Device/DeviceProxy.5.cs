@@ -281,9 +281,12 @@ namespace _torveRen.Data.Proxies.Device
         public void UpdateTracer(string deviceId, double? seedFreqFactor)
         {
             var filter = mongoFilter.Eq(x => x.ID, MongoDB.Bson.ObjectId.Parse(deviceId));
+            // A Tracer left null by RemoveTracerValue cannot take a nested field, so it gets an
+            // empty one first.
+            MongoUpdate(mongoFilter.And(filter, mongoFilter.Eq(x => x.Tracer, null)), mongoUpdate.Set(x => x.Tracer, new DeviceTracer()));
             var update = mongoUpdate.Combine(
                 mongoUpdate.Set(x => x.LastUpdatedTime, DateTimeUtil.UtcNow),
-                mongoUpdate.Set(x => x.Tracer, new DeviceTracer { SeedFreqFactor = seedFreqFactor })
+                mongoUpdate.Set(x => x.Tracer.SeedFreqFactor, seedFreqFactor)
                 );
 
             MongoUpdate(filter, update);
