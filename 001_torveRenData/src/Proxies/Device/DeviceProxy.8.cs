@@ -133,8 +133,7 @@ namespace _torveRen.Data.Proxies.Device
                     mongoUpdate.Set(x => x.ModemDate, modemDate),
                     mongoUpdate.Set(x => x.LastSetupRequest, requestDate),
                     mongoUpdate.Set(x => x.IMEI, imei.Replace(" ", string.Empty).Trim()),
-                    mongoUpdate.Set(x => x.IMSI, imsi.Replace(" ", string.Empty).Trim()),
-                    mongoUpdate.Set(x => x.ModemVersion, 0)
+                    mongoUpdate.Set(x => x.IMSI, imsi.Replace(" ", string.Empty).Trim())
                     ));
 
             Task.Run(async () => { await DeviceCache.Update(Get(deviceId)); }).Wait();
@@ -203,7 +202,6 @@ namespace _torveRen.Data.Proxies.Device
                     mongoUpdate.Set(x => x.ManagementId, ObjectId.Empty),
                     mongoUpdate.Set(x => x.ManagementName, null),
                     mongoUpdate.Set(x => x.CostCenter, null),
-                    mongoUpdate.Set(x => x.SubUserdId, null),
                     mongoUpdate.Set(x => x.ImplementsId, null)
                     ));
 
@@ -278,6 +276,9 @@ namespace _torveRen.Data.Proxies.Device
 
             if (objectIds.Count == 0)
                 return;
+
+            MongoUpdate(mongoFilter.And(mongoFilter.In(x => x.ID, objectIds), mongoFilter.Eq(x => x.SubUserdId, null)),
+                mongoUpdate.Set(x => x.SubUserdId, new Dictionary<string, string>()));
 
             MongoUpdate(mongoFilter.In(x => x.ID, objectIds),
                 mongoUpdate.Combine(
