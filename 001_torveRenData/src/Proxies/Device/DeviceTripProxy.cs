@@ -520,10 +520,21 @@ namespace _torveRen.Data.Proxies.Device
                                 "moving",
                                 "unknown"
                             })
+                        }))
+                        .Add("statusRank", new BsonDocument("$cond", new BsonArray
+                        {
+                            new BsonDocument("$gt", new BsonArray { "$Duration.Working", 0 }),
+                            2,
+                            new BsonDocument("$cond", new BsonArray
+                            {
+                                new BsonDocument("$gt", new BsonArray { "$Duration.Moving", 0 }),
+                                1,
+                                0
+                            })
                         }))),
                     new BsonDocument("$sort", new BsonDocument()
                         .Add("FormattedStartTime", 1)
-                        .Add("status", -1)),
+                        .Add("statusRank", -1)),
                     new BsonDocument("$group", new BsonDocument()
                         .Add("_id", "$FormattedStartTime")
                         .Add("status", new BsonDocument("$first", "$status"))
