@@ -257,8 +257,8 @@ namespace _torveRen.Data.Proxies.Device
                 {
                     foreach (var area in expense?.Areas)
                     {
-                        // This assumes that debit entries always carry a non-null Areas list.
-                        if (!validation.Any(x => x.Areas.Any(y => y.AreaId == area.AreaId)))
+                        // Debit entries without an Areas list do not count as a match.
+                        if (!validation.Any(x => x.Areas != null && x.Areas.Any(y => y.AreaId == area.AreaId)))
                         {
                             alerts.Add($"Veículo não entrou na área '{area.AreaName}' informado no adiantamento");
                         }
@@ -280,7 +280,7 @@ namespace _torveRen.Data.Proxies.Device
 
                         // Debit areas must also appear in some advance entry, which is the reverse
                         // of the check above.
-                        if (!value.Where(x => x.IsCredit).Any(x => x.Areas.Any(y => y.AreaId == area.AreaId)))
+                        if (!value.Where(x => x.IsCredit).Any(x => x.Areas != null && x.Areas.Any(y => y.AreaId == area.AreaId)))
                         {
                             alerts.Add($"Área '{area.AreaName}' não informada no adiantamento");
                         }
