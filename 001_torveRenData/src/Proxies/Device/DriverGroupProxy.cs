@@ -74,10 +74,9 @@ namespace _torveRen.Data.Proxies.Device
 
 		public bool IsGroup( string userId, string name )
 		{
-			// The name is used as a regular expression pattern without anchors, so "Van" also
-			// matches "Vans" and regex metacharacters in the name change the match.
+			// The name is matched whole and case-insensitively.
 			var query = Query.And(Query.EQ(PropertyName<DriverGroup>(x => x.ID_User), ObjectId.Parse(userId)),
-								  Query.Matches(PropertyName<DriverGroup>(x => x.Name), BsonRegularExpression.Create(new Regex(name, RegexOptions.IgnoreCase))));
+								  Query.Matches(PropertyName<DriverGroup>(x => x.Name), BsonRegularExpression.Create(new Regex("^" + Regex.Escape(name) + "$", RegexOptions.IgnoreCase))));
 
 			var mongoResult = MongoSingle(query);
 
