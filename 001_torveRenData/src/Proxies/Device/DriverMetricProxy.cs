@@ -123,7 +123,7 @@ namespace _torveRen.Data.Proxies.Device
 
             // One query for all drivers over the whole year, then filtered in memory per driver
             // and device.
-            var allDevicesDriverMetrics = this.GetAllMultiple(driversId, new Interval(startDate, new DateTime(year, 12, 31).ToUtc()));
+            var allDevicesDriverMetrics = this.GetAllMultiple(driversId, new Interval(startDate, new DateTime(year + 1, 1, 1).AddTicks(-1).ToUtc()));
             // Stepping back one month here lets the loop add 1..12 and land on January..December.
             // The fetch above must use the unshifted start, so this line has to stay after it.
             startDate = startDate.AddMonths(-1);
@@ -145,9 +145,9 @@ namespace _torveRen.Data.Proxies.Device
                         // day of that month: with month = 1 it lands on 1 January of the requested
                         // year.
                         var start = startDate.AddMonths(month).ToLocal();
-                        // The end bound is the last day of the month at midnight, so a record
-                        // dated later on that day falls outside both this month and the next.
-                        var end = startDate.AddMonths(month + 1).AddDays(-1).ToLocal();
+                        // The end bound is the last instant of the month, so every record dated
+                        // on its last day falls within this month.
+                        var end = startDate.AddMonths(month + 1).AddTicks(-1).ToLocal();
 
                         // Each daily record's distance is split across the devices in its
                         // directions list by share of entries, e.g. 90 km with 3 directions of
@@ -189,6 +189,7 @@ namespace _torveRen.Data.Proxies.Device
             var project = new BsonDocument { { "$project",
                 new BsonDocument
                    {
+                                { "DriverId", "$DriverId" },
                                 { "ID_Device",  "$ID_Device"}, {"AverageSpeed",  "$AverageSpeed"},  { "MaxSpeed", "$MaxSpeed" } ,
                                 { "Distance", "$Distance" }, { "NumberOfSpeedExceed",  "$NumberOfSpeedExceed"}  ,{ "NumberOfRpmMovingExceed", "$NumberOfRpmMovingExceed" }  ,
                                 { "NumberOfRpmStoppedExceed",  "$NumberOfRpmStoppedExceed" }, {"NumberOfSpeedRpmExceed", "$NumberOfSpeedRpmExceed" } ,
