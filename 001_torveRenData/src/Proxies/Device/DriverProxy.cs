@@ -139,7 +139,10 @@ namespace _torveRen.Data.Proxies.Device
 
             driver.History ??= new List<DriverHistory>();
             DriverHistory history = _torveRen.Common.Utilities.Convert.Cast<DriverHistory>(driver);
-            history.UpdaterId = ObjectId.Parse(updaterId);
+            if (!string.IsNullOrEmpty(updaterId))
+            {
+                history.UpdaterId = ObjectId.Parse(updaterId);
+            }
             driver.History.Add(history);
 
             string iButtonHex = ConvertIbuttonToHex(iButton);
