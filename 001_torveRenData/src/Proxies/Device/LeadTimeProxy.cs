@@ -324,9 +324,9 @@ namespace _torveRen.Data.Proxies.Device
 
             // Only non-Ended trips of this device and user are loaded, and overlap is tested here
             // in memory. A hit is either a trip that covers the whole interval or one whose
-            // expected arrival falls inside it.
+            // expected departure or arrival falls inside it.
             var inicio = list.Any(x => x.Expected.Departure <= interval.Start && x.Expected.Arrival >= interval.End);
-            var fim = list.Any(x => x.Expected.Arrival >= interval.Start && x.Expected.Arrival <= interval.End);
+            var fim = list.Any(x => (x.Expected.Arrival >= interval.Start && x.Expected.Arrival <= interval.End) || (x.Expected.Departure >= interval.Start && x.Expected.Departure <= interval.End));
 
             return inicio || fim;
         }
