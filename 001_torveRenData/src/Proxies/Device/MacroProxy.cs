@@ -159,6 +159,9 @@ public class MacroProxy : MongoBaseNew<Macro>, IMacro
         if (group == null)
             return;
 
+        if (macros.All(x => x.Id.ToString() != newGroupId))
+            return;
+
         var item = group?.Items.FirstOrDefault(x => x.Code == macroCode);
         group?.Items.RemoveAll(x => x.Code == macroCode);
         // Saving the source before adding to the target keeps the moved code from counting as a
