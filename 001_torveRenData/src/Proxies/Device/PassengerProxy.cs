@@ -83,9 +83,9 @@ namespace _torveRen.Data.Proxies.Device
             }
             if (!string.IsNullOrEmpty(document))
             {
-                // The document is compared as passed, but Add and Update store only its digits, so
-                // a formatted document will not match.
-                filters.Add(mongoFilter.Eq(x => x.Document, document));
+                // The document is reduced to its digits before comparing, as Add and Update store
+                // only its digits.
+                filters.Add(mongoFilter.Eq(x => x.Document, Text.OnlyNumbers(document, string.Empty)));
             }
 
 
