@@ -88,7 +88,7 @@ namespace _torveRen.Data.Proxies.Device
             var filters = new List<FilterDefinition<PercentageOnlineByState>>
             {
                 mongoFilter.In(x => x.DeviceId, devicesId.Select(ObjectId.Parse)),
-                mongoFilter.Gte(x => x.Date, interval.Start.AddDays(-3).Date),
+                mongoFilter.Gte(x => x.Date, interval.Start.Date),
                 mongoFilter.Lte(x => x.Date, interval.End.Date)
             };
 
