@@ -108,9 +108,8 @@ namespace _torveRen.Data.Proxies.Device
 
             parameters.Add(mongoUpdate.Set(i => i.Name, name));
             parameters.Add(mongoUpdate.Set(i => i.Code, code));
-            // typeId must be a valid ObjectId here. Unlike Add, an empty value is not allowed and
-            // throws.
-            parameters.Add(mongoUpdate.Set(i => i.AreaTypeId, ObjectId.Parse(typeId)));
+            // As in Add, an empty typeId stores ObjectId.Empty.
+            parameters.Add(mongoUpdate.Set(i => i.AreaTypeId, !string.IsNullOrEmpty(typeId) ? ObjectId.Parse(typeId) : ObjectId.Empty));
             parameters.Add(mongoUpdate.Set(i => i.MaxTimeInMinutes, maxTimeIn));
             parameters.Add(mongoUpdate.Set(i => i.SpeedControl, speedControl));
             parameters.Add(mongoUpdate.Set(i => i.RpmControl, rpmControl));

@@ -131,7 +131,7 @@ namespace _torveRen.Data.Proxies.Device
                 mongoUpdate.Set(x => x.Name, name),
                 mongoUpdate.Set(x => x.Code, code),
                 mongoUpdate.Set(x => x.Description, description),
-                mongoUpdate.Set(x => x.AreaTypeId, ObjectId.Parse(typeId)),
+                mongoUpdate.Set(x => x.AreaTypeId, !String.IsNullOrEmpty(typeId) ? ObjectId.Parse(typeId) : ObjectId.Empty),
                 mongoUpdate.Set(x => x.AreaAlert, alertArea),
                 mongoUpdate.Set(x => x.TypeArea, typeArea.ToInt()),
                 mongoUpdate.Set(x => x.Radius, radius),
