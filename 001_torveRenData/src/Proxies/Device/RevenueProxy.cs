@@ -32,11 +32,12 @@ namespace _torveRen.Data.Proxies.Device
                 ProrateRevenue(revenue, 0);
             }
 
-            // Both branches can run for one entry; the repeat then gets a new AssignmentId, so the
-            // split copies no longer share the original's id.
+            // Both branches can run for one entry; the repeat then keeps the split's AssignmentId, so
+            // all copies share the original's id.
             if (revenue.RepeatMonths != null && revenue.RepeatMonths != 0)
             {
-                revenue.AssignmentId = ObjectId.GenerateNewId();
+                if (revenue.ProratedMonths == null || revenue.ProratedMonths == 0)
+                    revenue.AssignmentId = ObjectId.GenerateNewId();
                 ProrateRevenue(revenue, 1);
             }
 
