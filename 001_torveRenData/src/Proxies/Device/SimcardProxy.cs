@@ -161,8 +161,8 @@ namespace _torveRen.Data.Proxies.Device
             return MongoUpdate(mongoFilter.Eq(x => x.Msisdn, msisdn),
             mongoUpdate.Combine(
             mongoUpdate.Set(x => x.LastChargingAmount, lastChargingAmount),
-            mongoUpdate.Set(x => x.LastChargingTime, lastChargingTime == null ? null : lastChargingTime.Value.AddHours(12.0).ToUtc()),
-            mongoUpdate.Set(x => x.CancelledTime, cancelledTime == null ? null : cancelledTime.Value.AddHours(12.0).ToUtc())));
+            mongoUpdate.Set(x => x.LastChargingTime, lastChargingTime == null ? null : lastChargingTime.Value.Date.AddHours(12.0).ToUtc()),
+            mongoUpdate.Set(x => x.CancelledTime, cancelledTime == null ? null : cancelledTime.Value.Date.AddHours(12.0).ToUtc())));
         }
 
         public bool Save(string iccid,
