@@ -144,14 +144,14 @@ namespace _torveRen.Data.Proxies.Device
         /// <returns>Retorna true se existir</returns>
         public bool Exists(string key, string brand, string model)
         {
-            // Each value is escaped and matched case-insensitively. Because the pattern has no
-            // anchors, it matches any substring, so "AB" is found inside "CABO". A null key, brand
+            // Each value is escaped and matched case-insensitively. Because the pattern is
+            // anchored, it matches only the whole stored value, so "AB" is not found inside "CABO". A null key, brand
             // or model throws in Regex.Escape.
             return MongoFirstOrDefault(
                 mongoFilter.And(
-                    mongoFilter.Regex(x => x.Type.Key, BsonRegularExpression.Create(new Regex(Regex.Escape(key), RegexOptions.IgnoreCase))),
-                    mongoFilter.Regex(x => x.Brand, BsonRegularExpression.Create(new Regex(Regex.Escape(brand), RegexOptions.IgnoreCase))),
-                    mongoFilter.Regex(x => x.Model, BsonRegularExpression.Create(new Regex(Regex.Escape(model), RegexOptions.IgnoreCase))))) != null;
+                    mongoFilter.Regex(x => x.Type.Key, BsonRegularExpression.Create(new Regex("^" + Regex.Escape(key) + "$", RegexOptions.IgnoreCase))),
+                    mongoFilter.Regex(x => x.Brand, BsonRegularExpression.Create(new Regex("^" + Regex.Escape(brand) + "$", RegexOptions.IgnoreCase))),
+                    mongoFilter.Regex(x => x.Model, BsonRegularExpression.Create(new Regex("^" + Regex.Escape(model) + "$", RegexOptions.IgnoreCase))))) != null;
         }
         /// <summary>
         /// Recupera todas as informações de veículo
