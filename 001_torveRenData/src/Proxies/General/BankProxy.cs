@@ -29,10 +29,9 @@ namespace _torveRen.Data.Proxies.General
         /// <param name="lastSendingTime">Ultima vez que foi enviado</param>
         public void Save(EnumBank bank, int bulkNumber, int numberOfSends, DateTime lastSendingTime)
         {
-            // Only the calendar day is kept, converted to UTC, so any time of day passed in is
-            // dropped. For example, a send at 15:40 is stored as that day at midnight, before the
-            // UTC conversion.
-            lastSendingTime = DateTimeUtil.ToUtc(lastSendingTime.Date);
+            // The full date and time passed in is kept, converted to UTC. For example, a send at
+            // 15:40 is stored as 15:40 of that day, before the UTC conversion.
+            lastSendingTime = DateTimeUtil.ToUtc(lastSendingTime);
             
             // Upsert with a filter on Type keeps one document per bank: the first Save creates it
             // and later calls overwrite it. The Set on Type is what gives an inserted document its
