@@ -488,10 +488,10 @@ namespace _torveRen.Data.Proxies.General
             var exp = Query.And(
                     Query.EQ(PropertyName((Bill x) => x.Status), EnumBillStatus.PENDING.ToInt()),
                     Query.Or(
-                        Query.LT(PropertyName((Bill x) => x.DueTime), DateTimeUtil.UtcNow.AddDays(-20))
-                        ),
-                    Query.ElemMatch(PropertyName((Bill x) => x.History), 
-                        Query.LT(PropertyName((Bill x) => x.DueTime), DateTimeUtil.UtcNow.AddDays(-20))
+                        Query.LT(PropertyName((Bill x) => x.DueTime), DateTimeUtil.UtcNow.AddDays(-20)),
+                        Query.ElemMatch(PropertyName((Bill x) => x.History), 
+                            Query.LT(PropertyName((Bill x) => x.DueTime), DateTimeUtil.UtcNow.AddDays(-20))
+                            )
                         )
                     );
 
