@@ -6,6 +6,7 @@ using _torveRen.Data.Framework.Context;
 using _torveRen.Data.Interfaces.General;
 using MongoDB.Bson;
 using MongoDB.Driver.Builders;
+using System.Text.RegularExpressions;
 
 namespace _torveRen.Data.Proxies.General
 {
@@ -49,9 +50,7 @@ namespace _torveRen.Data.Proxies.General
             item.History.Add(_torveRen.Common.Utilities.Convert.Cast<CompanyExpenseHistory>(item));
 
             item.ID_User = new ObjectId(userId);
-            // Every update detaches the receipt file and resets RecurringCode to 0, whatever they
-            // held before.
-            item.ID_ReceiptFile = null;
+            // Every update resets RecurringCode to 0, whatever it held before.
             item.ID_ExpenseType = new ObjectId(expenseTypeId);
             item.ID_Provider = new ObjectId(providerId);
             item.ReceiptNumber = receiptNumber;
@@ -77,9 +76,9 @@ namespace _torveRen.Data.Proxies.General
         }
 
         /// <summary>
-        /// Lower-cases only the searched number, so it matches stored numbers only if they were
-        /// saved in lower case. An empty expenseId becomes ObjectId.Empty, so a new expense is
-        /// checked against every expense of the provider.
+        /// Compares the searched number with the stored numbers ignoring case. An empty expenseId
+        /// becomes ObjectId.Empty, so a new expense is checked against every expense of the
+        /// provider.
         /// </summary>
         public bool DoesReceiptNumberExist(string expenseId, string providerId, string receiptNumber)
         {
@@ -88,7 +87,7 @@ namespace _torveRen.Data.Proxies.General
             return MongoCount(Query.And(
                 Query.EQ(PropertyName(x => x.ID_Provider), new ObjectId(providerId)),
                 Query.NE(PropertyName(x => x.ID), id),
-                Query.EQ(PropertyName(x => x.ReceiptNumber), receiptNumber.ToLower()))) > 0;
+                Query.Matches(PropertyName(x => x.ReceiptNumber), new BsonRegularExpression("^" + Regex.Escape(receiptNumber) + "$", "i")))) > 0;
         }
 
         /// <summary>
