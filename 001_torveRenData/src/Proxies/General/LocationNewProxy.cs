@@ -74,7 +74,7 @@ public class LocationNewProxy : MongoBaseNew<LocationNew>, ILocationNew
     public LocationNew GetNear(double latitude, double longitude)
     {
         // Returns any cached address within about 300 metres, not only an exact coordinate match.
-        var response = MongoFirstOrDefault(mongoFilter.Near(x => x.Point, latitude, longitude, maxDistanceInMeters));
+        var response = MongoFirstOrDefault(mongoFilter.NearSphere(x => x.Point, latitude, longitude, maxDistanceInMeters));
 
         // Names are cleaned again on read, so records that were stored before cleanup still come
         // back normalised.
