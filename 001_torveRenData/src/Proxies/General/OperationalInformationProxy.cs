@@ -24,14 +24,13 @@ namespace _torveRen.Data.Proxies.General
                 Id = ObjectId.GenerateNewId(),
                 MonthlyCost = monthlyCost,
                 MonthlyRevenue = monthlyRevenue,
-                InformationDate = informationDate,
+                InformationDate = informationDate.ToUtc(EnumTimeZone.E_SOUTH_AMERICA_STANDARD_TIME),
                 CreatorId = ObjectId.Parse(creatorId),
                 UpdateUserID = updateUserId,
                 UpdateUserName = updateUserName
             };
 
-            // Add stores informationDate as given, while Update converts it from Brasilia time to
-            // UTC; callers of Add must pass a date already in the form they want stored.
+            // Add converts informationDate from Brasilia time to UTC, the same as Update.
             MongoInsert(operationalInformation, (InsertOneOptions)null);
         }
 
