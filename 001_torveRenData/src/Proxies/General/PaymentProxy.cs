@@ -156,9 +156,9 @@ namespace _torveRen.Data.Proxies.General
             // Time of day is dropped so all payments from one day share a key; the date parts are
             // read in the server's local time zone.
             map.Append("var date = new Date(this.CreationTime.getFullYear(), this.CreationTime.getMonth(), this.CreationTime.getDate());");
-            // Records without NetValue count as 0 here, which the reduce then replaces with the
-            // gross value.
-            map.Append("var netValue = this.NetValue !== undefined ? this.NetValue : 0;");
+            // Records without a positive NetValue use the gross value here, as the reduce does,
+            // since a day with a single value is not reduced.
+            map.Append("var netValue = this.NetValue !== undefined && this.NetValue > 0 ? this.NetValue : this.Value;");
             map.Append("emit(date, { value: this.Value, netValue: netValue }); ");
             map.Append("}");
 
