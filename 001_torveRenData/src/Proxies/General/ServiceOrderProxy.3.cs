@@ -141,11 +141,10 @@ namespace _torveRen.Data.Proxies.General
                 updates.Add(mongoUpdate.Unset(x => x.StartSlaStop));
 
                 // Each order that was paused gets one SlaStop interval closing its pause at the
-                // current time. All intervals go into one combined update applied to every id in
-                // the list, so each matched order receives the intervals built for the others too.
+                // current time. Each interval is written to its own order only.
                 foreach (var serviceOrder in orders.Where(w => w.StartSlaStop.HasValue).ToList())
                 {
-                    updates.Add(mongoUpdate.AddToSet(x => x.SlaStops, new ServiceOrder.SlaStop { Start = serviceOrder.StartSlaStop!.Value, End = DateTimeUtil.UtcNow }));
+                    MongoUpdate(mongoFilter.Eq(x => x.Id, serviceOrder.Id), mongoUpdate.AddToSet(x => x.SlaStops, new ServiceOrder.SlaStop { Start = serviceOrder.StartSlaStop!.Value, End = DateTimeUtil.UtcNow }));
                 }
             }
 
@@ -169,7 +168,7 @@ namespace _torveRen.Data.Proxies.General
 
                 foreach (var serviceOrder in orders.Where(w => w.StartSlaStop.HasValue).ToList())
                 {
-                    updates.Add(mongoUpdate.AddToSet(x => x.SlaStops, new ServiceOrder.SlaStop { Start = serviceOrder.StartSlaStop!.Value, End = DateTimeUtil.UtcNow }));
+                    MongoUpdate(mongoFilter.Eq(x => x.Id, serviceOrder.Id), mongoUpdate.AddToSet(x => x.SlaStops, new ServiceOrder.SlaStop { Start = serviceOrder.StartSlaStop!.Value, End = DateTimeUtil.UtcNow }));
                 }
             }
 
