@@ -124,8 +124,8 @@ namespace _torveRen.Data.Proxies.General
             // Creation time is read from the ObjectId timestamp, which has one-second precision,
             // so orders created within the same second as a bound are all included. Unlike GetAll,
             // the interval is required here; a null interval throws.
-            filters.Add(mongoFilter.Gte(x => x.Id.CreationTime, interval.Start));
-            filters.Add(mongoFilter.Lte(x => x.Id.CreationTime, interval.End));
+            filters.Add(mongoFilter.Gte(x => x.Id, ObjectIdFromTime(interval.Start, 0x00)));
+            filters.Add(mongoFilter.Lte(x => x.Id, ObjectIdFromTime(interval.End, 0xFF)));
 
             return MongoList(mongoFilter.And(filters), projection: mongoProjection.Combine(
                                                                             mongoProjection.Exclude(p => p.CommissionValue),
@@ -289,6 +289,17 @@ namespace _torveRen.Data.Proxies.General
                                                                             mongoProjection.Exclude(p => p.Products)));
         }
         #endregion
+
+        private static ObjectId ObjectIdFromTime(DateTime? time, byte fill)
+        {
+            var seconds = (long)Math.Floor((time.Value.ToUniversalTime() - BsonConstants.UnixEpoch).TotalSeconds);
+            var bytes = Enumerable.Repeat(fill, 12).ToArray();
+            bytes[0] = (byte)(seconds >> 24);
+            bytes[1] = (byte)(seconds >> 16);
+            bytes[2] = (byte)(seconds >> 8);
+            bytes[3] = (byte)seconds;
+            return new ObjectId(bytes);
+        }
 
 
     }
