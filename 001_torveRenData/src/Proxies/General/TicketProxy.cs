@@ -233,7 +233,7 @@ namespace _torveRen.Data.Proxies.General
 			query.Add(Query.EQ(PropertyName(x => x.IsOpen), true));
 
 			var fields = new FieldsBuilder();
-			if (!excludeComments)
+			if (excludeComments)
 			{
                 fields = Fields.Exclude(PropertyName(x => x.Comments));
 			}
