@@ -38,12 +38,11 @@ namespace _torveRen.Data.Proxies.General
 
         /// <summary>
         /// The name is regex-escaped, so characters like "." match literally, and matched ignoring
-        /// case. The pattern is not anchored, so "Food" also matches "Fast Food"; MongoSingle then
-        /// decides what happens with several hits.
+        /// case. The pattern is anchored to the whole name, so "Food" does not match "Fast Food".
         /// </summary>
         public TransactionCategory GetByName(string name)
         {
-            return MongoSingle(Query.Matches(PropertyName(x => x.Name), BsonRegularExpression.Create(new Regex(Regex.Escape(name), RegexOptions.IgnoreCase))));
+            return MongoSingle(Query.Matches(PropertyName(x => x.Name), BsonRegularExpression.Create(new Regex("^" + Regex.Escape(name) + "$", RegexOptions.IgnoreCase))));
         }
 
         /// <summary>
