@@ -59,7 +59,9 @@ public class DataCoreTests
 
         var updated = proxy.Update(fuel.Id.ToString(), "c-fuel", ["gas"], EnumExpenseType.FIXED, EnumExpenseUnitOfMeasurement.L, EnumExpenseCategory.FUEL);
         Assert.Equal(("c-fuel", EnumExpenseType.FIXED), (updated.Category, updated.Type));
-        Assert.True(proxy.Exists(userId, "FUEL"));
+        Assert.True(proxy.Exists(userId, "C-FUEL"));
+        Assert.False(proxy.Exists(userId, "fuel"));
+
 
         proxy.Delete(fuel.Id.ToString());
         Assert.Null(proxy.Get(fuel.Id.ToString()));

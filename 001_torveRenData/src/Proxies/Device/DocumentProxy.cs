@@ -232,10 +232,10 @@ public class DocumentProxy : MongoBaseNew<Document>, IDocument
 
     public bool Exists(string userId, string name)
     {
-        // A substring match, so "Ins" counts as existing when "Insurance" is stored, and deleted
-        // documents still count.
+        // A case-insensitive match of the whole name, so "Ins" does not count as existing when
+        // "Insurance" is stored; deleted documents still count.
         return MongoCount(mongoFilter.And(mongoFilter.Eq(x => x.UserId, ObjectId.Parse(userId)),
-            mongoFilter.Regex(x => x.Name, BsonRegularExpression.Create(new Regex(Regex.Escape(name), RegexOptions.IgnoreCase))))) > 0;
+            mongoFilter.Regex(x => x.Name, BsonRegularExpression.Create(new Regex("^" + Regex.Escape(name) + "$", RegexOptions.IgnoreCase))))) > 0;
     }
 
     public void DeleteFile(string id, string url)

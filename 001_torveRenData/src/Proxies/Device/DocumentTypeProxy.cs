@@ -66,10 +66,9 @@ namespace _torveRen.Data.Proxies.Device
         
         public bool Exists(string userId, string name)
         {
-            // Case-insensitive substring match, so a new name that contains or equals part of an
-            // existing name is reported as existing.
+            // Case-insensitive match of the whole name, so "Ins" does not match "Insurance".
             return MongoCount(mongoFilter.And(mongoFilter.Eq(x => x.UserId, ObjectId.Parse(userId)), 
-                mongoFilter.Regex(x => x.Name, BsonRegularExpression.Create(new Regex(Regex.Escape(name), RegexOptions.IgnoreCase))))) > 0;
+                mongoFilter.Regex(x => x.Name, BsonRegularExpression.Create(new Regex("^" + Regex.Escape(name) + "$", RegexOptions.IgnoreCase))))) > 0;
         }
     }
 }

@@ -53,9 +53,9 @@ namespace _torveRen.Data.Proxies.User
 
         public bool Exists(string userId, string name)
         {
-            // Escaped case-insensitive regex with no anchors, so it matches any category
-            // containing name, e.g. "oil" matches "Engine Oil".
-            return MongoCount(mongoFilter.And(mongoFilter.Eq(x => x.UserId, ObjectId.Parse(userId)), mongoFilter.Regex(x => x.Category, BsonRegularExpression.Create(new Regex(Regex.Escape(name), RegexOptions.IgnoreCase)))), false) > 0;
+            // Escaped case-insensitive regex anchored at both ends, so it matches only a category
+            // equal to name ignoring case, e.g. "oil" matches "Oil" but not "Engine Oil".
+            return MongoCount(mongoFilter.And(mongoFilter.Eq(x => x.UserId, ObjectId.Parse(userId)), mongoFilter.Regex(x => x.Category, BsonRegularExpression.Create(new Regex("^" + Regex.Escape(name) + "$", RegexOptions.IgnoreCase)))), false) > 0;
         }
 
         public ExpenseType GetByCategory(string userId, string category)
