@@ -129,6 +129,7 @@ namespace _torveRen.Data.Proxies.User
             using (var mongoFile = database.GridFS.FindOneById(ObjectId.Parse(gridfsId)).OpenWrite())
             {
                 mongoFile.Write(buffer, 0, buffer.Length);
+                mongoFile.SetLength(buffer.Length);
             }
         }
 
