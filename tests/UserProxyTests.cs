@@ -220,7 +220,10 @@ public class UserProxyTests
         Assert.Equal(new[] { "Drivers", "Night shift" }, groups.GetAll(owner).Select(x => x.Name));
         Assert.True(groups.DoesUserBelongToAnyGroup(owner, member));
         Assert.False(groups.DoesUserBelongToAnyGroup(owner, stranger));
-        Assert.True(groups.IsGroup(owner, "night"));
+        // The whole name is matched, ignoring case; a part of it is not a group.
+        Assert.True(groups.IsGroup(owner, "NIGHT shift"));
+        Assert.False(groups.IsGroup(owner, "night"));
+
 
         groups.DeleteFromAnyGroup(member, owner);
         Assert.False(groups.DoesUserBelongToAnyGroup(owner, member));

@@ -117,11 +117,10 @@ namespace _torveRen.Data.Proxies.User
         /// <returns>Boolean.</returns>
         public bool IsGroup(string userId, string name)
         {
-            // The name is used as a raw, unanchored regex. "ab" matches "Cab", and regex
-            // metacharacters in the name change what matches.
+            // The name is escaped and anchored, so only the whole name matches, ignoring case.
             return MongoSingle(Query.And(
                 Query.EQ(PropertyName<UserGroup>(x => x.Id_User), ObjectId.Parse(userId)),
-                Query.Matches(PropertyName<UserGroup>(x => x.Name), BsonRegularExpression.Create(new Regex(name, RegexOptions.IgnoreCase)))), true) != null;
+                Query.Matches(PropertyName<UserGroup>(x => x.Name), BsonRegularExpression.Create(new Regex("^" + Regex.Escape(name) + "$", RegexOptions.IgnoreCase)))), true) != null;
         }
 
         /// <summary>
