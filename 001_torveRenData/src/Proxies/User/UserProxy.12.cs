@@ -195,9 +195,9 @@ namespace _torveRen.Data.Proxies.User
         public void UpdateCabAppUsePasswordOnLogin(string userId, bool enabled)
         {
             var filter = mongoFilter.Eq(x => x.ID, ObjectId.Parse(userId));
-            // The flag is written to CabAppAllowLoginWithoutPassword, the field the enabled value
-            // lands in.
-            MongoUpdate(filter, mongoUpdate.Set(x => x.CabAppAllowLoginWithoutPassword, enabled));
+            // The flag is written to CabAppAllowLoginWithoutPassword, which stores the inverse of
+            // the enabled value.
+            MongoUpdate(filter, mongoUpdate.Set(x => x.CabAppAllowLoginWithoutPassword, !enabled));
             Task.Run(async () =>
             {
                 await UserCache.Update(Get(userId));
