@@ -115,8 +115,7 @@ namespace _torveRen.Data.Proxies.User
         {
             MongoUpdate(mongoFilter.And(
                                         mongoFilter.Eq(x => x.ID, ObjectId.Parse(userId)),
-                                        mongoFilter.Eq("Integrations.Partner", partner),
-                                        mongoFilter.Eq("Integrations.Id", ObjectId.Parse(integrationId))
+                                        mongoFilter.ElemMatch(x => x.Integrations, i => i.Partner == partner && i.Id == ObjectId.Parse(integrationId))
                                         ),
                         mongoUpdate.Combine(mongoUpdate.Set("Integrations.$.Enabled", false),
                                             mongoUpdate.Set("Integrations.$.LastExcepetion", exception)));
@@ -134,8 +133,7 @@ namespace _torveRen.Data.Proxies.User
         {
             MongoUpdate(mongoFilter.And(
                             mongoFilter.Eq(x => x.ID, ObjectId.Parse(userId)),
-                            mongoFilter.Eq("Integrations.Partner", partner),
-                            mongoFilter.Eq("Integrations.Id", ObjectId.Parse(integrationId))
+                            mongoFilter.ElemMatch(x => x.Integrations, i => i.Partner == partner && i.Id == ObjectId.Parse(integrationId))
                         ),
             mongoUpdate.Combine(mongoUpdate.Set("Integrations.$.Index", index)));
 
