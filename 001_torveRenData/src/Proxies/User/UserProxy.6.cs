@@ -239,7 +239,7 @@ public partial class UserProxy: MongoBaseNew<Common.Domain.User>, IUser
             }
         }
 
-        justification.Order = order ?? list.ToList().Count;
+        justification.Order = order ?? justification.Order;
 
         MongoUpdate(mongoFilter.Eq(x => x.ID, ObjectId.Parse(user.ID_String)),
             mongoUpdate.Set(x => x.LeadTimeJustifications,
