@@ -160,9 +160,9 @@ public partial class UserProxy : MongoBaseNew<_torveRen.Common.Domain.User>, IUs
         }
         else
         {
-            // Removes both the entry being replaced and any "default" entry, so saving any setting
-            // discards the default one; the new entry is then appended at the end of the list.
-            user.DriverJourney.RemoveAll(x => (x.Code == code || x.Code == "default"));
+            // Removes only the entry being replaced; the new entry is then appended at the end of
+            // the list.
+            user.DriverJourney.RemoveAll(x => x.Code == code);
         }
 
         // An empty or null code gets a freshly generated ObjectId string, so each call without a
