@@ -22,6 +22,11 @@ namespace _torveRen.Data.Proxies.User
 
             var userDto = MongoFirstOrDefault(filter, projection);
 
+            if (userDto == null)
+            {
+                return null;
+            }
+
             userDto.DriverJourney ??= new List<DriverJourneySetting>();
 
             if (!userDto.DriverJourney.Any())
@@ -48,6 +53,11 @@ namespace _torveRen.Data.Proxies.User
             var filter = mongoFilter.Eq(x => x.ID, ObjectId.Parse(userId));
 
             var userDto = MongoFirstOrDefault(filter, projection);
+
+            if (userDto == null)
+            {
+                return null;
+            }
 
             userDto.DriverJourney ??= new List<DriverJourneySetting>();
 
