@@ -108,6 +108,7 @@ namespace _torveRen.Data.Proxies.User
                 Document = document,
                 Document2 = document2,
                 Email = email,
+                Telephone = phone,
                 Password = Cryptography.Encrypt(password.Trim()),
                 PaymentDay = paymentDay,
                 Status = status.ToInt(),
