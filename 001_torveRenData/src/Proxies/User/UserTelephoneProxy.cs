@@ -49,7 +49,7 @@ namespace _torveRen.Data.Proxies.User
 			// JavaScript predicate is evaluated per document and cannot use an index.
 			return MongoSelect(Query.Where(MongoDB.Bson.BsonJavaScript.Create(
 				$"this.Number.replace(/[^\\d]/g, '') == " +
-				$"{Text.OnlyNumbers(telephoneNumber, "")}"
+				$"'{Text.OnlyNumbers(telephoneNumber, "")}'"
 			))).ToList();
 		}
 
