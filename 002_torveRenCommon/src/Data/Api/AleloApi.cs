@@ -1,4 +1,5 @@
 using System.ComponentModel.DataAnnotations;
+using System.Globalization;
 using _torveRen.Common.Utilities;
 
 namespace _torveRen.Common.Data.Api
@@ -34,7 +35,7 @@ namespace _torveRen.Common.Data.Api
             DS_MCRIA = splitCsv[18];
             // A comma decimal separator becomes a dot before parsing, and the result is rounded to
             // 2 places; for example "3,456" becomes 3.46. Empty or non-numeric text throws.
-            QT_MCRIA_UND_MCRIA = Math.Round(double.Parse(splitCsv[19].Contains(",") ? splitCsv[19].Replace(',', '.') : splitCsv[19]), 2);
+            QT_MCRIA_UND_MCRIA = Math.Round(double.Parse(splitCsv[19].Contains(",") ? splitCsv[19].Replace(',', '.') : splitCsv[19], CultureInfo.InvariantCulture), 2);
             NU_PLACA = splitCsv[20];
             NM_MOD_VEIC = splitCsv[21];
             NU_CPF_MTRTA = splitCsv[22];
@@ -50,7 +51,7 @@ namespace _torveRen.Common.Data.Api
             NU_HORMT_ANTER = splitCsv[32];
             NU_KM_PCRDO = splitCsv[33];
             // Parsed and rounded the same way as column 19.
-            NU_MEDIA_EFETV = Math.Round(double.Parse(splitCsv[34].Contains(",") ? splitCsv[34].Replace(',', '.') : splitCsv[34]), 2);
+            NU_MEDIA_EFETV = Math.Round(double.Parse(splitCsv[34].Contains(",") ? splitCsv[34].Replace(',', '.') : splitCsv[34], CultureInfo.InvariantCulture), 2);
             NU_MEDIA_PDRAO = splitCsv[35];
             VR_CUSTO_KM_PCRDO = splitCsv[36];
             PC_TOLRC_RENDM = splitCsv[37];
