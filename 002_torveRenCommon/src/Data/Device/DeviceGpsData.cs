@@ -471,9 +471,8 @@ namespace _torveRen.Common.Data.Device
                 if (string.IsNullOrEmpty(onlyNumberAndLetters) || isOnlyZero)
                 {
                     // With no usable card, a driver still counts as present when DriverId holds
-                    // anything other than the empty ObjectId text, including null, so a null
-                    // DriverId gives true here.
-                    return this.DriverId != ObjectId.Empty.ToString();
+                    // a non-empty value other than the empty ObjectId text.
+                    return !string.IsNullOrEmpty(this.DriverId) && this.DriverId != ObjectId.Empty.ToString();
                 }
 
                 return true;
