@@ -10,7 +10,7 @@ public static class DeviceGpsTranslator
     /// <summary>
     /// Maps one decoded tracker message onto a stored position for the given device. Gps,
     /// Telemetry, Network, Flag and Info are read without null checks and must be present. Driver
-    /// is read with both ?. and a plain access, so it must be non-null here too. The manufacturer
+    /// is read with ?. only, so it may be null. The manufacturer
     /// id is always MAXPB, whatever the device.
     /// </summary>
     public static DeviceGps TranslateToGps(this DeviceMessageNew message, Domain.Device device)
@@ -58,7 +58,7 @@ public static class DeviceGpsTranslator
                 Duration = message.EventDetail.Duration == null ? null : TimeSpan.FromMilliseconds((double)message.EventDetail.Duration),
                 TimeToMax = message.EventDetail.MaximumValue == null ? null : TimeSpan.FromMilliseconds(message.EventDetail.MaximumValue.Value)
             },
-            DriverId = message.Driver.Id ?? ObjectId.Empty,
+            DriverId = message.Driver?.Id ?? ObjectId.Empty,
             IsLoraMessage = message.Network.Lora != null,
             DeviceCanBus = new DeviceCanBus()
             {
@@ -117,7 +117,7 @@ public static class DeviceGpsTranslator
         var comm = new DeviceComm()
         {
             TransmissionReason = (short)deviceMessage.TransmissionReason,
-            IButton = deviceMessage.Driver.Code,
+            IButton = deviceMessage.Driver?.Code,
             IsBatteryDisconnected = deviceMessage.Info.InputVoltage <= 0,
             IsIdling = false,
             JourneyType = GetJourneyEvent(deviceMessage, device)
@@ -161,8 +161,8 @@ public static class DeviceGpsTranslator
 
     /// <summary>
     /// Temperature1 and Temperature2 are filled only when the device reports at least one or two
-    /// sensors and the message carries a sensor list. The list is indexed without a length check,
-    /// so a count larger than the list throws. Temperature3 and Temperature4 are always null.
+    /// sensors and the message carries a sensor list. A reading stays null when the list has too
+    /// few entries. Temperature3 and Temperature4 are always null.
     /// Voltage and sensor temperatures pass through a string round-trip under the current culture
     /// before parsing.
     /// </summary>
@@ -177,8 +177,8 @@ public static class DeviceGpsTranslator
             Rpm = deviceMessage.Telemetry.Rpm,
             PowerSupply = double.Parse(deviceMessage.Info.InputVoltage.ToString()),
             Temperature = (long)deviceMessage.Info.Temperature.GetValueOrDefault(),
-            Temperature1 = qntTemperatureSensor > 0 && deviceMessage.Sensors != null ? double.Parse(deviceMessage.Sensors[0].Temperature.ToString()) : null,
-            Temperature2 = qntTemperatureSensor > 1 && deviceMessage.Sensors != null ? double.Parse(deviceMessage.Sensors[1].Temperature.ToString()) : null,
+            Temperature1 = qntTemperatureSensor > 0 && deviceMessage.Sensors != null && deviceMessage.Sensors.Count > 0 ? double.Parse(deviceMessage.Sensors[0].Temperature.ToString()) : null,
+            Temperature2 = qntTemperatureSensor > 1 && deviceMessage.Sensors != null && deviceMessage.Sensors.Count > 1 ? double.Parse(deviceMessage.Sensors[1].Temperature.ToString()) : null,
             Temperature3 = null,
             Temperature4 = null,
             DoHaveTemperature = deviceMessage.Sensors != null && deviceMessage.Sensors.Count > 0,
