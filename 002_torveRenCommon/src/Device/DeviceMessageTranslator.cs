@@ -790,7 +790,7 @@ namespace _torveRen.Common.Device
                 // point, multiplied by 100 and never below 0. For example, a counter going from
                 // 12.40 to 12.45 gives 5, and a counter that goes backwards gives 0.
                 if (device.CanInformation.ContainsFlag(new List<Enum> { EnumCanInformation.PVAT }))
-                    p.Telemetry.WorkedArea = Math.Max((to.DeviceCanBus.TotalArea.GetValueOrDefault() - canbus.TotalArea.GetValueOrDefault()) * 100, 0);
+                    p.Telemetry.WorkedArea = Math.Max(((to.DeviceCanBus?.TotalArea).GetValueOrDefault() - canbus.TotalArea.GetValueOrDefault()) * 100, 0);
                 else
                 {
                     if (averageSpeed > 0)
@@ -807,14 +807,14 @@ namespace _torveRen.Common.Device
                 // clamping, so a counter reset yields a negative volume.
                 if (device.CanInformation.ContainsFlag(new List<Enum> { EnumCanInformation.PVVT }))
                 {
-                    p.Telemetry.ApplicationTotalVolume = to.DeviceCanBus.SprayTotalVolume - canbus.SprayTotalVolume;
+                    p.Telemetry.ApplicationTotalVolume = to.DeviceCanBus?.SprayTotalVolume - canbus.SprayTotalVolume;
                 }
                 else
                 {
-                    // Without PVVT, the volume is derived from the flow rate and the worked area
+                    // Without PVVT, the volume is derived from the application rate and the worked area
                     // only when both are positive. Otherwise ApplicationTotalVolume stays unset.
-                    if (p.Telemetry.ApplicationFlowRate > 0 && p.Telemetry.WorkedArea > 0)
-                        p.Telemetry.ApplicationTotalVolume = Calculator.LiterHectareToLiterSquareMeter(p.Telemetry.ApplicationFlowRate) * p.Telemetry.WorkedArea;
+                    if (p.Telemetry.ActualApplicationRate > 0 && p.Telemetry.WorkedArea > 0)
+                        p.Telemetry.ApplicationTotalVolume = Calculator.LiterHectareToLiterSquareMeter(p.Telemetry.ActualApplicationRate) * p.Telemetry.WorkedArea;
                 }
             }
         }
