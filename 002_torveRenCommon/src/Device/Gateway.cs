@@ -354,7 +354,7 @@ namespace _torveRen.Common.Device
             }
             else
             {
-                message.Flag.Engine = BatteryVoltage.IsEngineRunning(message.Info.InputVoltage.GetValueOrDefault(), (double)message.Telemetry.Speed, message.Flag.Ignition == true);
+                message.Flag.Engine = BatteryVoltage.IsEngineRunning(message.Info.InputVoltage.GetValueOrDefault(), (double)message.Telemetry.Speed.GetValueOrDefault(), message.Flag.Ignition == true);
             }
 
             message.Flag.Idling = message.Flag.Engine == true && message.Flag.Moving == false;
