@@ -1121,12 +1121,10 @@ namespace _torveRen.Common.Device
             TimeSpan somatoryWorkTime = TimeSpan.FromHours(24);
             TimeSpan somatoryOutWorkTime = TimeSpan.FromHours(0);
             var firstDate = positions.Count > 0 ? positions.First().LocalCreationTime.Date : DateTimeUtil.Now.Date;
-            if (device.PeriodOfMovement?.Any() == true)
+            // When no period matches the weekday, the defaults above are kept.
+            period = device.PeriodOfMovement?.FirstOrDefault(x => x.DayOfWeek == firstDate.DayOfWeek);
+            if (period != null)
             {
-                // First throws when no period matches the weekday. That happens outside the try
-                // block, so the exception reaches the caller.
-                period = device.PeriodOfMovement.First(x => x.DayOfWeek == firstDate.DayOfWeek);
-
                 if (period.Enabled)
                 {
                     somatoryWorkTime = TimeSpan.FromHours(period.PeriodOfMovimentInHours);
@@ -1373,6 +1371,9 @@ namespace _torveRen.Common.Device
                 separatedList.Add(eventInfoOnRoad);
                 eventInfoOnRoad = new List<DeviceMetricRoadEventInfo>();
             }
+
+            if (eventInfoOnRoad.Any())
+                separatedList.Add(eventInfoOnRoad);
 
             foreach (var group in separatedList)
             {
