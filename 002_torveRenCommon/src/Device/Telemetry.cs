@@ -246,8 +246,8 @@ namespace _torveRen.Common.Device
             var implementWidth = (device.ImplementLength.HasValue && device.ImplementLength > 0) ? device.ImplementLength.Value : 1;
             // For seeders, width is multiplied by the largest seed-line count seen. For example,
             // 0.5 × 12 lines gives 6.
-            if (device.IsSeeder && positions.Max(x => x.DeviceCanBus.Seed?.Count ?? 0) > 0)
-                implementWidth *= positions.Max(x => x.DeviceCanBus.Seed?.Count ?? 0);
+            if (device.IsSeeder && positions.Max(x => x.DeviceCanBus?.Seed?.Count ?? 0) > 0)
+                implementWidth *= positions.Max(x => x.DeviceCanBus?.Seed?.Count ?? 0);
 
             IDevicePosition from = null;
             IDevicePosition to = null;
@@ -342,8 +342,8 @@ namespace _torveRen.Common.Device
                                     parameter.Distance = parameter.Distance.HasValue ? parameter.Distance + metersOperation : metersOperation;
 
                                     // When the device reports its own odometer, the GPS-based
-                                    // figure is set to 0. The odometer block below then overwrites
-                                    // it anyway.
+                                    // figure is set to 0. The odometer block below overwrites it
+                                    // when both bus readings are present.
                                     parameter.OdometerRelative = device.CanInformation.ContainsFlag(EnumCanInformation.ODO) ? 0 : (int)parameter.Distance.Value;
                                 }
 
@@ -366,11 +366,11 @@ namespace _torveRen.Common.Device
 
                         parameter.Odometer = from.DeviceCanBus.Odometer;
 
-                        // A zero on either end means no reading, and a negative difference (a
-                        // counter reset) is clamped to 0 on the next line. For example, 15 230 −
-                        // 15 100 gives 130.
+                        // A zero on either end means no reading: 0 with ODO, else the GPS figure
+                        // above is kept. A negative difference (a counter reset) is clamped to 0
+                        // on the next line. For example, 15 230 − 15 100 gives 130.
                         parameter.OdometerRelative = (to.DeviceCanBus.Odometer == 0 || from.DeviceCanBus.Odometer == 0)
-                            ? 0
+                            ? (device.CanInformation.ContainsFlag(EnumCanInformation.ODO) ? 0 : parameter.OdometerRelative)
                             : to.DeviceCanBus.Odometer - from.DeviceCanBus.Odometer;
 
                         parameter.OdometerRelative = parameter.OdometerRelative < 0 ? 0 : parameter.OdometerRelative;                        
