@@ -250,7 +250,8 @@ namespace _torveRen.Common.Device
                     }
 
                     //Consulta o percentual limitado
-                    var speedGroup = gpsDataTripList.GroupBy(x => speedRanges.FirstOrDefault(r => r > x.DeviceCanBus.Speed))
+                    var speedGroup = gpsDataTripList.Where(x => x.DeviceCanBus.Speed != null)
+                        .GroupBy(x => speedRanges.LastOrDefault(r => r <= x.DeviceCanBus.Speed))
                         .OrderBy(x => x.Key).ToList();
                     if (speedGroup.Any())
                     {
@@ -276,7 +277,8 @@ namespace _torveRen.Common.Device
                     }
 
                     //Consulta o percentual limitado
-                    var rpmGroup = gpsDataTripList.GroupBy(x => rpmRanges.FirstOrDefault(r => r > x.DeviceCanBus.Rpm))
+                    var rpmGroup = gpsDataTripList.Where(x => x.DeviceCanBus.Rpm != null)
+                        .GroupBy(x => rpmRanges.LastOrDefault(r => r <= x.DeviceCanBus.Rpm))
                         .OrderBy(x => x.Key).ToList();
                     if (rpmGroup.Any())
                     {
@@ -371,7 +373,7 @@ namespace _torveRen.Common.Device
                 // Null positions are skipped and do not break the current group.
                 if (position != null)
                 {
-                    if (position.DeviceGeoFence != null)
+                    if (!string.IsNullOrEmpty(position.DeviceGeoFence?.Id))
                     {
                         areaId = ObjectId.Parse(position.DeviceGeoFence.Id);
                     }
