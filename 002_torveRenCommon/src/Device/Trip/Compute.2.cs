@@ -87,6 +87,7 @@ namespace _torveRen.Common.Device.Trip
                     // This filter runs again on every pass, after the check above, so the report
                     // at index 0 can change after that check.
                     messages = messages.Where(x => x.TransmissionReason != Enumerator.Telemetry.TransmissionReason.GALILEO_HEAD_PACK_EVENT).ToList();
+                    if (messages.Count == 0 || messages[0].Flag.Ignition == false) continue;
                 }
 
                 var packs = messages.TakeWhile(x => x.Flag.Ignition == true).ToList();
