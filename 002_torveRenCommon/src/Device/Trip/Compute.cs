@@ -92,6 +92,7 @@ namespace _torveRen.Common.Device.Trip
                     messages = messages
                         .Where(x => x.TransmissionReason != TransmissionReason.GALILEO_HEAD_PACK_EVENT)
                         .ToList();
+                    if (messages.Count == 0 || messages[0].Flag.Ignition == false) continue;
                 }
 
                 var today = messages.First().LocalPositionDateTime.Date;
