@@ -137,10 +137,10 @@ namespace _torveRen.Common.Device.Trip
                                         false));
                                 }
 
-                                // The reference moves to the previous reading, so each reading is
+                                // The reference moves to the current reading, so each reading is
                                 // compared with the one just before it, not with the level at
                                 // ignition.
-                                fuelLevelBeforeIgnition = positionFrom?.Telemetry?.FuelLevelOne ?? fuelLevelBeforeIgnition;
+                                fuelLevelBeforeIgnition = positionTo.Telemetry?.FuelLevelOne ?? fuelLevelBeforeIgnition;
                             }
 
                             positionFrom = positionTo;
