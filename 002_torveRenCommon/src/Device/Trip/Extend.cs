@@ -611,8 +611,8 @@ public static class Extend
                 }
 
                 // A single entry is emitted at once. On a break the visit built so far is emitted,
-                // then the entry that broke the chain starts the next visit. Its driver name is
-                // not added at this point.
+                // then the entry that broke the chain starts the next visit with its own driver
+                // name and id.
                 if (areaE.Count == 1 || hasDayChanged)
                 {
                     toResult.Add(CreateAreaDto(groupedTripsByArea, previousGroupedTripsByArea, periods, areasType,
@@ -625,6 +625,11 @@ public static class Extend
                     driverNames.Clear();
                     driverId = null;
                     groupedTripsByArea.Add(areaE[i].Area);
+                    if (areaE[i].driverName != null)
+                    {
+                        driverNames.Add(areaE[i].driverName);
+                    }
+                    driverId = areaE[i].driverid.ToString();
                 }
             }
 
