@@ -42,12 +42,12 @@ internal class Common
 
                 switch (dictionaryItem.Key)
                 {
-                    // The Working guard accepts any non-null fuel counter, Dislocating needs one
-                    // above zero, and Idling has no guard at all. Segments without readings
+                    // The Working and Dislocating guards need a fuel counter above zero, and
+                    // Idling has no guard at all. Segments without readings
                     // therefore add nothing to the other two states but still turn idle fuel from
                     // null to zero.
                     case Compute.TripState.Working when index.packs.Any(x =>
-                        x.Telemetry?.EngineTotalFuelUsed != null
+                        x.Telemetry?.EngineTotalFuelUsed is > 0
                     ):
                         var fuelWorked = (double?)(
                             index
@@ -91,7 +91,7 @@ internal class Common
                                 ?.Telemetry.EngineTotalFuelUsed
                         );
                         idlingIndex.fuelConsumption ??= 0;
-                        idlingIndex.fuelConsumption += fuelIdlling;
+                        idlingIndex.fuelConsumption += fuelIdlling ?? 0;
                         break;
                     case Compute.TripState.Dislocating when index.packs.Any(x =>
                         x.Telemetry?.EngineTotalFuelUsed is > 0
@@ -176,7 +176,8 @@ internal class Common
                     .Average(x => x.Telemetry.Rpm),
             FuelConsumption =
                 messages.LastOrDefault(x => x.Telemetry.EngineTotalFuelUsed is > 0)?.Telemetry.EngineTotalFuelUsed
-                - messages.FirstOrDefault(x => x.Telemetry.EngineTotalFuelUsed is > 0)?.Telemetry.EngineTotalFuelUsed,
+                - messages.FirstOrDefault(x => x.Telemetry.EngineTotalFuelUsed is > 0)?.Telemetry.EngineTotalFuelUsed
+                ?? fuelConsumed,
             IdlingFuelConsumption = idlingIndex.fuelConsumption,
             WorkingFuelConsumption = workingIndex.fuelConsumption,
             DislocatingFuelConsumption = dislocatingIndex.fuelConsumption,
