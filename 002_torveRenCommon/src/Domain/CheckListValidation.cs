@@ -43,12 +43,10 @@ namespace _torveRen.Common.Domain
         public List<DeviceDriver>? Drivers { get; set; }
 
         /// <summary>
-        /// Gives an empty string when CheckListId is null, because null.ToString() on a nullable
-        /// string reference is not called here; the interpolation-free ToString is on the string
-        /// itself and would throw, so callers need CheckListId set.
+        /// Gives an empty string when CheckListId is null, so callers need not have CheckListId set.
         /// </summary>
         [BsonIgnore]
-        public string CheckListId_String => CheckListId.ToString();
+        public string CheckListId_String => CheckListId ?? "";
 
         [BsonIgnoreIfNull]
         public EnumStatusCheckList Status { get; set; }
