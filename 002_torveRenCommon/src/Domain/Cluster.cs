@@ -19,9 +19,9 @@ namespace _torveRen.Common.Domain
 
         /// <summary>
         /// Flattens the areas of all clusters; duplicates remain, and a null Areas inner list
-        /// throws.
+        /// is skipped.
         /// </summary>
-        [BsonIgnore] public List<string>? StringAreasClustered => AreasClustered?.SelectMany(x => x.Areas)?.ToList();
+        [BsonIgnore] public List<string>? StringAreasClustered => AreasClustered?.SelectMany(x => x.Areas ?? Enumerable.Empty<string>())?.ToList();
     }
 
     public class AreasClustered
