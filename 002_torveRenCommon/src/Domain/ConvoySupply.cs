@@ -80,8 +80,8 @@ namespace _torveRen.Common.Domain{
         /// Obtém a quantidade entregue (diesel inicial menos diesel final)
         /// </summary>
         [BsonIgnore]
-        public double Amount { get => ( Items.FirstOrDefault( x => x.ItemType == EnumConvoyItemType.InitialDiesel )?.Value ?? 0 )
-                                - ( Items.FirstOrDefault( x => x.ItemType == EnumConvoyItemType.FinalDiesel )?.Value ?? 0 ); }
+        public double Amount { get => ( Items?.FirstOrDefault( x => x.ItemType == EnumConvoyItemType.InitialDiesel )?.Value ?? 0 )
+                                - ( Items?.FirstOrDefault( x => x.ItemType == EnumConvoyItemType.FinalDiesel )?.Value ?? 0 ); }
 
         /// <summary>
         /// Obtém ou define o endereço de origem do suprimento
