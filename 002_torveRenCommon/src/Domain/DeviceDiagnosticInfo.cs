@@ -71,8 +71,9 @@ namespace _torveRen.Common.Domain
                             !Battery ||
                             Ignition == false ||
                             Gps == false ||
-                            Rfid == false &&
-                            Lora == false;
+                            Rfid == false ||
+                            Lora == false ||
+                            Blocker == false;
 
                 // The CAN flags are read only when the basic flags found nothing, since one
                 // failure already settles the result.
