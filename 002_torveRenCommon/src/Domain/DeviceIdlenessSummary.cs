@@ -47,12 +47,12 @@ namespace _torveRen.Common.Domain
                 };
 
 
-                if (WorkingPeriod?.DeviceIdlenessMetrics.Count > 0)
+                if (WorkingPeriod?.DeviceIdlenessMetrics?.Count > 0)
                 {
                     deviceIdlenessToReturn.DeviceIdlenessMetrics.AddRange(WorkingPeriod.DeviceIdlenessMetrics);
                 }
 
-                if (OutsideWorkingPeriod?.DeviceIdlenessMetrics.Count > 0)
+                if (OutsideWorkingPeriod?.DeviceIdlenessMetrics?.Count > 0)
                 {
                     deviceIdlenessToReturn.DeviceIdlenessMetrics.AddRange(OutsideWorkingPeriod
                         .DeviceIdlenessMetrics);
