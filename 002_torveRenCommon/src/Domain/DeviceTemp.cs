@@ -4,7 +4,7 @@ using MongoDB.Bson;
 using MongoDB.Bson.Serialization.Attributes;
 using System.Collections.Generic;
 using System.Linq;
-using System.Text.Json.Serialization;
+using Newtonsoft.Json;
 using _torveRen.Resources.Tracking.Live;
 using static _torveRen.Common.Enumerator.EnumExtention;
 
