@@ -168,13 +168,13 @@ namespace _torveRen.Common.Domain
         {
             get
             {
-                // A list holding only nulls is caught here, because the ordering below would
-                // otherwise read StatusCreationTime on a null entry.
+                // A list holding only nulls is caught here, and null entries are skipped
+                // before the ordering below reads StatusCreationTime.
                 if (StatusByDate == null || StatusByDate.All(x => x == null))
                 {
                     return new DriverStatusByDate();
                 }
-                return StatusByDate.OrderByDescending(x => x.StatusCreationTime ?? DateTime.MinValue).FirstOrDefault() ?? new DriverStatusByDate();
+                return StatusByDate.Where(x => x != null).OrderByDescending(x => x.StatusCreationTime ?? DateTime.MinValue).FirstOrDefault() ?? new DriverStatusByDate();
             }
         }
 
