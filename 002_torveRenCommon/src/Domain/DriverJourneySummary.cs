@@ -117,7 +117,7 @@ namespace _torveRen.Common.Domain
         /// A count of trips, not a number of minutes like the other totals. It isn't required, so
         /// it loads as 0 when absent.
         /// </summary>
-        [BsonIgnore]
+        [BsonElement]
         /// <summary>
         /// Number of trips
         /// </summary>
