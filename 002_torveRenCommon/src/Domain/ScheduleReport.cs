@@ -56,10 +56,10 @@ namespace _torveRen.Common.Domain
         [BsonIgnore]
         public TimeSpan TimeZone { get { return TimeZoneInfo.FindSystemTimeZoneById(TimeZoneInfoId ?? "E. South America Standard Time").BaseUtcOffset; } }
         /// <summary>
-        /// Always converts with the Brazilian zone, not with TimeZoneInfoId.
+        /// Converts with TimeZoneInfoId, or with the Brazilian zone when it is not set.
         /// </summary>
         [BsonIgnore]
-        public DateTime PeriodStartTimeLocal { get { return this.PeriodStartTime.ToLocal(EnumTimeZone.E_SOUTH_AMERICA_STANDARD_TIME); } }
+        public DateTime PeriodStartTimeLocal { get { return TimeZoneInfoId == null ? this.PeriodStartTime.ToLocal(EnumTimeZone.E_SOUTH_AMERICA_STANDARD_TIME) : TimeZoneInfo.ConvertTimeFromUtc(DateTime.SpecifyKind(this.PeriodStartTime, DateTimeKind.Utc), TimeZoneInfo.FindSystemTimeZoneById(TimeZoneInfoId)); } }
         /// <summary>
         /// When true, the Devices list is not needed to choose devices.
         /// </summary>
