@@ -82,14 +82,14 @@ namespace _torveRen.Common.Domain
             {
                 List<string> modules = new List<string>();
 
-                foreach( var module in Modules)
+                foreach( var module in Modules ?? new List<EnumDriverAppModules>())
                 {
                     modules.Add(module.GetDescription());
                 }
 
               // ModulesNames is built from the descriptions of Modules and sorted alphabetically,
-              // so its order does not follow the stored module order. It reads Modules directly,
-              // so a record whose Modules is null throws when this property is read.
+              // so its order does not follow the stored module order. A record whose Modules is
+              // null gives an empty list.
               return  modules.OrderBy(x => x).ToList();
             }
         }
@@ -448,7 +448,7 @@ namespace _torveRen.Common.Domain
         /// When a stored document has no DateTimeIndexFormat, it is read with the format
         /// "dd/MM/yyyy HH:mm:ss".
         /// </summary>
-        [BsonRequired, BsonDefaultValue("dd/MM/yyyy HH:mm:ss")]
+        [BsonDefaultValue("dd/MM/yyyy HH:mm:ss")]
         public string DateTimeIndexFormat { get; set; }
 
         /// <summary>
