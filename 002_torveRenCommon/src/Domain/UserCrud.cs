@@ -1,7 +1,7 @@
 using MongoDB.Bson;
 using MongoDB.Bson.Serialization.Attributes;
 using System;
-using System.Text.Json.Serialization;
+using Newtonsoft.Json;
 using _torveRen.Common.NewtonsoftConverter;
 
 namespace _torveRen.Common.Domain
