@@ -96,11 +96,11 @@ namespace _torveRen.Data.Proxies.Device
             [JsonProperty(NullValueHandling = NullValueHandling.Ignore)]
             public double? TotalHourWork => HourWorkWorked;
             /// <summary>
-            /// Time in operation adds HourEngineSyrupSupply to the three work hours. It is null if
+            /// Time in operation adds HourWorkSyrupSupply to the three work hours. It is null if
             /// any of those four values is null.
             /// </summary>
             [JsonProperty(NullValueHandling = NullValueHandling.Ignore)]
-            public double? TotalHourWorkInOp => HourWorkWorked + HourWorkManeuver + HourWorkDisplacement + HourEngineSyrupSupply;
+            public double? TotalHourWorkInOp => HourWorkWorked + HourWorkManeuver + HourWorkDisplacement + HourWorkSyrupSupply;
             [JsonProperty(NullValueHandling = NullValueHandling.Ignore)]
             public double? TotalFuelConsumption => FuelConsumptionOperation + FuelConsumptionStopped + FuelConsumptionDisplacement;
             [JsonProperty(NullValueHandling = NullValueHandling.Ignore)]

@@ -221,10 +221,10 @@ public class DeviceTripMetricView2
     {
         get
         {
-            // Any null part makes the total null. This sum adds HourEngineSyrupSupply, not
-            // HourWorkSyrupSupply, and its result is the divisor of AvgFuelConsumptionPerHour.
+            // Any null part makes the total null. This sum adds HourWorkSyrupSupply, and its
+            // result is the divisor of AvgFuelConsumptionPerHour.
             var a = HourWorkWorked + HourWorkManeuver + HourWorkDisplacement;
-            return a + HourEngineSyrupSupply;
+            return a + HourWorkSyrupSupply;
         }
     }
 
