@@ -497,9 +497,10 @@ namespace _torveRen.Common.Excel
 
                     // Distance and quantity are both in hundredths, so the scaling cancels.
                     // Example: totalValue 52000 with quantity 4000 gives 13.00. The result is 0
-                    // when no quantity was recorded.
-                    double averageTotal = totalQuantityResume > 0
-                        ? Math.Round((double)totalValue / totalQuantityResume, 2)
+                    // when no fuel quantity was recorded.
+                    var fuelQuantityResume = expenses.Where(x => x.CategoryType == EnumExpenseCategory.FUEL).Sum(x => x.Quantity);
+                    double averageTotal = fuelQuantityResume > 0
+                        ? Math.Round((double)totalValue / fuelQuantityResume, 2)
                         : 0;
 
                     // Categories are split further by subcategory and sorted by both, so the

@@ -378,9 +378,9 @@ namespace _torveRen.Common.Pdf
                 if (fieldsTotal.avg)
                 {
                     // Left blank when no expense has a positive average consumption. Otherwise
-                    // hundredths of distance over hundredths of quantity, so the scales cancel:
-                    // 66750 / 5000 = 13.35.
-                    var strTotalAvg = !device.expenses.Any(x => x.AverageConsumption > 0) ? "" : Math.Round(totalDistance / device.expenses.Sum(x => x.Quantity), 2).ToString("0.00", CultureInfo.InvariantCulture);
+                    // hundredths of distance over hundredths of fuel quantity, so the scales
+                    // cancel: 66750 / 5000 = 13.35.
+                    var strTotalAvg = !device.expenses.Any(x => x.AverageConsumption > 0) ? "" : Math.Round(totalDistance / device.expenses.Where(x => x.CategoryType == EnumExpenseCategory.FUEL).Sum(x => x.Quantity), 2).ToString("0.00", CultureInfo.InvariantCulture);
                     tableCategoryGroup.AddCell(new PdfPCell(new Phrase(strTotalAvg, tableContentFont)) { BorderWidthLeft = 0, BorderWidthBottom = 0, BorderWidthTop = 0, HorizontalAlignment = 2, PaddingTop = 5 });
                 }
 
@@ -426,9 +426,10 @@ namespace _torveRen.Common.Pdf
 
                 var valueTotalAccumulatedStr = valueFormatted.ToString("C", CultureInfo.GetCultureInfo("pt-BR").NumberFormat).Replace("R$", string.Empty).Trim();
 
-                // Both operands are in hundredths, so the scale cancels. A zero total quantity
+                // Both operands are in hundredths, so the scale cancels. A zero fuel quantity
                 // gives 0, which the totals row then shows as blank.
-                double? totalAvg = quantityTotal > 0 ? Math.Round((double)valueTotalAccumulated / quantityTotal, 2) : 0;
+                var fuelQuantityTotal = expenses.Where(x => x.CategoryType == EnumExpenseCategory.FUEL).Sum(x => x.Quantity);
+                double? totalAvg = fuelQuantityTotal > 0 ? Math.Round((double)valueTotalAccumulated / fuelQuantityTotal, 2) : 0;
 
                 // CUSTO POR TIPO DE DESPESA
                 var resumeByExpenseTypeGroup = expenses.GroupBy(x => new { x.Category, x.SubCategory }).Select(x => new
