@@ -103,7 +103,6 @@ namespace _torveRen.Common.Excel
                         worksheet.Cells[row, col].Value = item[col - 1];
                         col++;
                         worksheet.Cells[row, col].Value = item[col - 1];
-                        col++;
                     }
                     catch (Exception) { }
                     worksheet.Cells[row, col].Value = item[col - 1];
