@@ -115,14 +115,17 @@ namespace _torveRen.Common.Excel
                 c = 1;
                 worksheet.Cells[i, c++].Value = string.Empty;
                 worksheet.Cells[i, c++].Value = string.Empty;
-                worksheet.Cells[i, c++].Value = total[0];
-                worksheet.Cells[i, c++].Value = total[1];
-                worksheet.Cells[i, c++].Value = total[2];
-                worksheet.Cells[i, c++].Value = total[3];
-                worksheet.Cells[i, c++].Value = total[4];
-                worksheet.Cells[i, c++].Value = string.Empty;
-                worksheet.Cells[i, c++].Value = string.Empty;
-                worksheet.Cells[i, c++].Value = total[5];
+                if (!simplified)
+                {
+                    worksheet.Cells[i, c++].Value = total[0];
+                    worksheet.Cells[i, c++].Value = total[1];
+                    worksheet.Cells[i, c++].Value = total[2];
+                    worksheet.Cells[i, c++].Value = total[3];
+                    worksheet.Cells[i, c++].Value = total[4];
+                    worksheet.Cells[i, c++].Value = string.Empty;
+                    worksheet.Cells[i, c++].Value = string.Empty;
+                    worksheet.Cells[i, c++].Value = total[5];
+                }
                 worksheet.Cells[i, c++].Value = total[6];
                 if (complete)
                 {
