@@ -351,7 +351,7 @@ namespace _torveRen.Common.Excel
                 worksheet.Cells[5, 6].Value = "Área de Controle";
                 worksheet.Cells[5, 7].Value = "Tipo";
                 worksheet.Cells[5, 8].Value = "Tipo Via";
-                worksheet.Cells[5, 9].Value = "Excesso";
+                worksheet.Cells[5, 9].Value = "Comentários";
                 worksheet.Cells[5, 10].Value = "Tempo Total";
                 worksheet.Cells[5, 11].Value = "Data";
                 worksheet.Cells[5, 12].Value = "Latitude";
@@ -378,7 +378,7 @@ namespace _torveRen.Common.Excel
                     worksheet.Cells[i, 6].Value = v.AreaName;
                     worksheet.Cells[i, 7].Value = v.TypeName;
                     worksheet.Cells[i, 8].Value = v.RoadTypeName;
-                    // Column 9 is headed "Excesso" but holds the history's comment count; when
+                    // Column 9 is headed "Comentários" and holds the history's comment count; when
                     // History is null the cell shows 0 rather than staying empty.
                     worksheet.Cells[i, 9].Value = v.History?.NumberOfComments ?? 0;
                     // If this is a TimeSpan, the cell shows it with whatever number format EPPlus
