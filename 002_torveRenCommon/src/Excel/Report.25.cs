@@ -53,8 +53,8 @@ namespace _torveRen.Common.Excel
                 worksheet.Cells[6, 10].Value = "Distância";
                 // The hour-meter flag decides whether columns 11 and 12 are labelled as hour-meter
                 // or odometer readings; the row values are written the same way in both cases.
-                worksheet.Cells[6, 11].Value = device.HourmeterEnabled ? "Hor. Inicial" : "Odo. Inicial";
-                worksheet.Cells[6, 12].Value = device.HourmeterEnabled ? "Hor. Final" : "Odo. Final";
+                worksheet.Cells[6, 11].Value = device?.HourmeterEnabled == true ? "Hor. Inicial" : "Odo. Inicial";
+                worksheet.Cells[6, 12].Value = device?.HourmeterEnabled == true ? "Hor. Final" : "Odo. Final";
                 worksheet.Cells[6, 13].Value = "Área de Controle";
                 worksheet.Cells[6, 14].Value = "Tempo movendo";
 
