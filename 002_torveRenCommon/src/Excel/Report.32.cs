@@ -278,6 +278,7 @@ namespace _torveRen.Common.Excel
                 excel.Save();
                 excel.Stream.Position = 0;
                 excel.Stream.CopyTo(ms);
+                ms.Position = 0;
             }
 
             return ms;
