@@ -252,14 +252,13 @@ namespace _torveRen.Common.Excel
                     workSheet.Cells[row, 17].Value = (tracker.CommentsList != null && tracker.CommentsList.Count > 0) ? string.Join(", ", tracker.CommentsList.Select(x => x.DescriptionDecoded)) : string.Empty;
                     workSheet.Cells[row, 17].Style.Font.Size = fontSizeReportTitle - 1;
 
-                    // The total is summed from the already rounded, invariant-formatted string, so
+                    // The total is summed from the already rounded, current-culture-formatted string, so
                     // each trip counts as its 2-decimal value. For example 10.004 + 10.004 gives
-                    // 20.00, not 20.008. The parse needs InvariantCulture because kmStr comes from
-                    // ToString() under the current culture. Under a culture that uses a comma
-                    // decimal separator, parsing "10,5" with the invariant culture reads it as
-                    // 105.
+                    // 20.00, not 20.008. The parse uses CurrentCulture because kmStr comes from
+                    // ToString() under the current culture, so a comma decimal separator is read
+                    // back as a decimal separator.
                     if (!string.IsNullOrEmpty(kmStr))
-                        kmTotal += double.Parse(kmStr, System.Globalization.CultureInfo.InvariantCulture);
+                        kmTotal += double.Parse(kmStr, System.Globalization.CultureInfo.CurrentCulture);
                 }
 
                 // linha vazia
@@ -298,7 +297,7 @@ namespace _torveRen.Common.Excel
 
 
                 // linha vazia
-                workSheet.Cells[row + 1, 1, row + 3, mergeColumnsTo].Merge = true;
+                workSheet.Cells[row + 2, 1, row + 3, mergeColumnsTo].Merge = true;
                 workSheet.Cells[row + 1, 1, row + 3, mergeColumnsTo].Style.Fill.PatternType = ExcelFillStyle.Solid;
                 workSheet.Cells[row + 1, 1, row + 3, mergeColumnsTo].Style.Fill.BackgroundColor.SetColor(Color.White);
 
