@@ -243,7 +243,7 @@ namespace _torveRen.Common.Excel
                 workSheet.Cells[row + 1, 7, row + 1, 7].Style.Border.Top.Color.SetColor(System.Drawing.Color.LightGray);
                 workSheet.Cells[row + 1, 7, row + 1, 7].Style.HorizontalAlignment = ExcelHorizontalAlignment.Right;
 
-                workSheet.Cells[row + 1, 1, row + 3, lastCol].Merge = true;
+                workSheet.Cells[row + 2, 1, row + 3, lastCol].Merge = true;
                 workSheet.Cells[row + 1, 1, row + 3, lastCol].Style.Fill.PatternType = ExcelFillStyle.Solid;
                 workSheet.Cells[row + 1, 1, row + 3, lastCol].Style.Fill.BackgroundColor.SetColor(Color.White);
                 workSheet.Cells[row + 1, 1, row + 8, lastCol].Style.Border.Right.Style = ExcelBorderStyle.Thin;
