@@ -156,9 +156,9 @@ namespace _torveRen.Common.Excel
                 }
 
 
-                worksheet.Cells[conter, 1, conter + 1, spaceBetweenColsIni].Merge = true;
-                worksheet.Cells[conter, 1, conter + 1, spaceBetweenColsIni].Style.Fill.PatternType = ExcelFillStyle.Solid;
-                worksheet.Cells[conter, 1, conter + 1, spaceBetweenColsIni].Style.Fill.BackgroundColor.SetColor(Color.White);
+                worksheet.Cells[conter + 1, 1, conter + 1, spaceBetweenColsIni].Merge = true;
+                worksheet.Cells[conter + 1, 1, conter + 1, spaceBetweenColsIni].Style.Fill.PatternType = ExcelFillStyle.Solid;
+                worksheet.Cells[conter + 1, 1, conter + 1, spaceBetweenColsIni].Style.Fill.BackgroundColor.SetColor(Color.White);
 
                 worksheet.Cells[conter + 2, 1, conter + 4, spaceBetweenColsIni].Merge = true;
                 worksheet.Cells[conter + 2, 1, conter + 4, spaceBetweenColsIni].Style.Fill.PatternType = ExcelFillStyle.Solid;
@@ -452,6 +452,9 @@ namespace _torveRen.Common.Excel
 
                 conter++;
 
+                // Last row of the orange calculation block in columns 10 to 14.
+                int calcEndRow = conter + 2;
+
                 // VALUES
 
                 foreach (var itemScoreMesure in data.RankingScore.EventsRankingDetails)
@@ -479,9 +482,9 @@ namespace _torveRen.Common.Excel
 
                     cell = cell + 1;
 
-                    // Up to row 27, only column 9 is filled white. After row 27, the white fill
-                    // runs from column 9 to column 14.
-                    var cellAux = conter > 27 ? 14 : cell;
+                    // Beside the calculation block, only column 9 is filled white. Below it, the
+                    // white fill runs from column 9 to column 14.
+                    var cellAux = conter > calcEndRow ? 14 : cell;
 
                     worksheet.Cells[conter, cell, conter, cellAux].Merge = true;
                     worksheet.Cells[conter, cell, conter, cellAux].Style.Fill.PatternType = ExcelFillStyle.Solid;
