@@ -206,9 +206,9 @@ namespace _torveRen.Common.Excel
 				plan.Cells[row, col].Style.Font.Color.SetColor(Color.White);
 				plan.Cells[row, col, row, col + subColWidth + 1].Merge = true;
 
-				// The year's accumulated average falls back to 10 when there is no earlier data at
-				// all, either null or empty, matching the per-driver fallback below.
-				plan.Cells[row + 1, col].Value = oldData?.Count > 0
+				// The year's accumulated average falls back to 10 when no earlier entry has a
+				// score, including null or empty data, matching the per-driver fallback below.
+				plan.Cells[row + 1, col].Value = oldData != null && oldData.Any(x => x.RankingScore != null)
 					? Math.Round(oldData?.Where(x => x.RankingScore != null).Average(x => x.RankingScore.Score) ?? 0, 2)
 					: 10;
 				plan.Cells[row + 1, col].Style.Font.Size = fontSizeTitle;
@@ -307,7 +307,7 @@ namespace _torveRen.Common.Excel
 					plan.Cells[row, col, row, col + 1].Merge = true;
 
 					col += 2;
-					plan.Cells[row, col].Value = driverRanking.RankingScore.Score;
+					plan.Cells[row, col].Value = driverRanking.RankingScore?.Score;
 					plan.Cells[row, col].Style.HorizontalAlignment = ExcelHorizontalAlignment.Right;
 					plan.Cells[row, col].Style.Font.Size = fontSize;
 					plan.Cells[row, col, row, col + 1].Merge = true;
