@@ -196,16 +196,15 @@ namespace _torveRen.Common.Excel
                         sh.Cells[hrow, col].Value = dateTimeUntil; sh.Cells[hrow, col].Style.HorizontalAlignment = ExcelHorizontalAlignment.Center; col++;
                         sh.Cells[hrow, col].Value = areaName; sh.Cells[hrow, col].Style.HorizontalAlignment = ExcelHorizontalAlignment.Left; col++;
                         sh.Cells[hrow, col].Value = name; sh.Cells[hrow, col].Style.HorizontalAlignment = ExcelHorizontalAlignment.Left; col++;
-                        // Raw subtotal and total go into the cells unscaled, while the sums below
-                        // divide by 100, so the rows and the TOTAL row are on different scales:
-                        // e.g. entries of 1500 and 250 show as such, but the TOTAL row shows 17.5.
+                        // Raw subtotal and total go into the cells unscaled, and the sums below
+                        // use the same scale, so the TOTAL row matches the listed entries.
                         sh.Cells[hrow, col].Value = subtotal; sh.Cells[hrow, col].Style.HorizontalAlignment = ExcelHorizontalAlignment.Right; col++;
                         sh.Cells[hrow, col].Value = total; sh.Cells[hrow, col].Style.HorizontalAlignment = ExcelHorizontalAlignment.Right; col++;
                         sh.Cells[hrow, col].Value = alertsQuantity; sh.Cells[hrow, col].Style.HorizontalAlignment = ExcelHorizontalAlignment.Right;
                         hrow++;
 
-                        subtotalSum = subtotalSum + Convert.ToDecimal(subtotal) / 100;
-                        totalSum = totalSum + Convert.ToDecimal(total) / 100;
+                        subtotalSum = subtotalSum + Convert.ToDecimal(subtotal);
+                        totalSum = totalSum + Convert.ToDecimal(total);
                     }
                     col = 1;
                     // Leaves one blank row between the last entry and the TOTAL row.
