@@ -81,7 +81,7 @@ namespace _torveRen.Common.Excel
 
                         linha++;
                         planilha.Cells[linha, 1].RichText.Add("Dias Operação: ").Bold = true; planilha.Cells[linha, 1].RichText.Add(item.TotalDays.Value.ToString() ?? "-").Bold = false;
-                        planilha.Cells[linha, 4].RichText.Add("Motor Movendo: ").Bold = true; planilha.Cells[linha, 4].RichText.Add(item.MovingFormatted.Value.ToString() ?? "-").Bold = false;
+                        planilha.Cells[linha, 4].RichText.Add("Motor Movendo: ").Bold = true; planilha.Cells[linha, 4].RichText.Add(item.MovingFormatted.Value ?? "-").Bold = false;
                         // The average is rounded to 2 decimals the same way as the score, with "-"
                         // when it is null.
                         planilha.Cells[linha, 7].RichText.Add("Média: ").Bold = true; planilha.Cells[linha, 7].RichText.Add(item.AKilometersPerLiterverage.Value != null ? Math.Round((Double)item.AKilometersPerLiterverage.Value, 2).ToString() : "-").Bold = false;
@@ -128,7 +128,7 @@ namespace _torveRen.Common.Excel
                         planilha.Cells[linha, coluna].Value = "Velocidade"; planilha.Cells[linha, coluna, linha, coluna + 1].Merge = true; coluna += 2;
                         planilha.Cells[linha, coluna].Value = item.NumberSpeedExceed.Value.ToString() ?? "-"; planilha.Cells[linha, coluna, linha, coluna + 1].Merge = true; coluna += 2;
                         planilha.Cells[linha, coluna].Value = "-"; planilha.Cells[linha, coluna, linha, coluna + 1].Merge = true; coluna += 2;
-                        planilha.Cells[linha, coluna].Value = item.NumberIdlingTime.Value.ToString() ?? "-"; planilha.Cells[linha, coluna, linha, coluna + 1].Merge = true;
+                        planilha.Cells[linha, coluna].Value = "-"; planilha.Cells[linha, coluna, linha, coluna + 1].Merge = true;
 
                         linha++;
                         coluna = 1;
