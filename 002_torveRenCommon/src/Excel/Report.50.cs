@@ -248,17 +248,17 @@ namespace _torveRen.Common.Excel
                 worksheet.Cells[row, col].Value = "Horas em porcentagem";
                 worksheet.Cells[row, col].Style.Font.Bold = true;
                 row++;
-                worksheet.Cells[row, col].Value = listPercentages.Select(x => x.IgnitionOffPercent);
+                worksheet.Cells[row, col].Value = string.Join(", ", listPercentages.Select(x => x.IgnitionOffPercent));
                 row++;
-                worksheet.Cells[row, col].Value = listPercentages.Select(x => x.IgnitionOnPercent);
+                worksheet.Cells[row, col].Value = string.Join(", ", listPercentages.Select(x => x.IgnitionOnPercent));
                 row++;
-                worksheet.Cells[row, col].Value = listPercentages.Select(x => x.WorkPercent);
+                worksheet.Cells[row, col].Value = string.Join(", ", listPercentages.Select(x => x.WorkPercent));
                 row++;
-                worksheet.Cells[row, col].Value = listPercentages.Select(x => x.ManeuverPercent);
+                worksheet.Cells[row, col].Value = string.Join(", ", listPercentages.Select(x => x.ManeuverPercent));
                 row++;
-                worksheet.Cells[row, col].Value = listPercentages.Select(x => x.MovingPercent);
+                worksheet.Cells[row, col].Value = string.Join(", ", listPercentages.Select(x => x.MovingPercent));
                 row++;
-                worksheet.Cells[row, col].Value = listPercentages.Select(x => x.EngineIdlePercent);
+                worksheet.Cells[row, col].Value = string.Join(", ", listPercentages.Select(x => x.EngineIdlePercent));
 
                 col++;
 
@@ -271,29 +271,29 @@ namespace _torveRen.Common.Excel
                     worksheet.Cells[row, col].Value = "Média";
                     worksheet.Cells[row, col].Style.Font.Bold = true;
                     row++;
-                    worksheet.Cells[row, col].Value = listAverages.Select(x => x.IgnitionOffAverages);
+                    worksheet.Cells[row, col].Value = string.Join(", ", listAverages.Select(x => x.IgnitionOffAverages));
                     row++;
-                    worksheet.Cells[row, col].Value = listAverages.Select(x => x.IgnitionOnAverages);
+                    worksheet.Cells[row, col].Value = string.Join(", ", listAverages.Select(x => x.IgnitionOnAverages));
                     row++;
-                    worksheet.Cells[row, col].Value = listAverages.Select(x => x.WorkAverages);
+                    worksheet.Cells[row, col].Value = string.Join(", ", listAverages.Select(x => x.WorkAverages));
                     row++;
-                    worksheet.Cells[row, col].Value = listAverages.Select(x => x.ManeuverAverages);
+                    worksheet.Cells[row, col].Value = string.Join(", ", listAverages.Select(x => x.ManeuverAverages));
                     row++;
-                    worksheet.Cells[row, col].Value = listAverages.Select(x => x.MovingAverages);
+                    worksheet.Cells[row, col].Value = string.Join(", ", listAverages.Select(x => x.MovingAverages));
                     row++;
-                    worksheet.Cells[row, col].Value = listAverages.Select(x => x.EngineIdleAverages);
+                    worksheet.Cells[row, col].Value = string.Join(", ", listAverages.Select(x => x.EngineIdleAverages));
                     row++;
-                    worksheet.Cells[row, col].Value = listAverages.Select(x => x.SpeedWorkAverages);
+                    worksheet.Cells[row, col].Value = string.Join(", ", listAverages.Select(x => x.SpeedWorkAverages));
                     row++;
-                    worksheet.Cells[row, col].Value = listAverages.Select(x => x.RpmWorkAverages);
+                    worksheet.Cells[row, col].Value = string.Join(", ", listAverages.Select(x => x.RpmWorkAverages));
                     row++;
-                    worksheet.Cells[row, col].Value = listAverages.Select(x => x.FuelAverages);
+                    worksheet.Cells[row, col].Value = string.Join(", ", listAverages.Select(x => x.FuelAverages));
                     row++;
-                    worksheet.Cells[row, col].Value = listAverages.Select(x => x.ApplicationLKGAverages);
+                    worksheet.Cells[row, col].Value = string.Join(", ", listAverages.Select(x => x.ApplicationLKGAverages));
                     row++;
-                    worksheet.Cells[row, col].Value = listAverages.Select(x => x.OdometerAverages);
+                    worksheet.Cells[row, col].Value = string.Join(", ", listAverages.Select(x => x.OdometerAverages));
                     row++;
-                    worksheet.Cells[row, col].Value = listAverages.Select(x => x.AreaAverages);
+                    worksheet.Cells[row, col].Value = string.Join(", ", listAverages.Select(x => x.AreaAverages));
 
                     col++;
 
@@ -302,29 +302,29 @@ namespace _torveRen.Common.Excel
                     worksheet.Cells[row, col].Value = "Totais";
                     worksheet.Cells[row, col].Style.Font.Bold = true;
                     row++;
-                    worksheet.Cells[row, col].Value = listTotals.Select(x => x.IgnitionOffTotals);
+                    worksheet.Cells[row, col].Value = string.Join(", ", listTotals.Select(x => x.IgnitionOffTotals));
                     row++;
-                    worksheet.Cells[row, col].Value = listTotals.Select(x => x.IgnitionOnTotals);
+                    worksheet.Cells[row, col].Value = string.Join(", ", listTotals.Select(x => x.IgnitionOnTotals));
                     row++;
-                    worksheet.Cells[row, col].Value = listTotals.Select(x => x.WorkTotals);
+                    worksheet.Cells[row, col].Value = string.Join(", ", listTotals.Select(x => x.WorkTotals));
                     row++;
-                    worksheet.Cells[row, col].Value = listTotals.Select(x => x.ManeuverTotals);
+                    worksheet.Cells[row, col].Value = string.Join(", ", listTotals.Select(x => x.ManeuverTotals));
                     row++;
-                    worksheet.Cells[row, col].Value = listTotals.Select(x => x.MovingTotals);
+                    worksheet.Cells[row, col].Value = string.Join(", ", listTotals.Select(x => x.MovingTotals));
                     row++;
-                    worksheet.Cells[row, col].Value = listTotals.Select(x => x.EngineIdleTotals);
+                    worksheet.Cells[row, col].Value = string.Join(", ", listTotals.Select(x => x.EngineIdleTotals));
                     row++;
-                    worksheet.Cells[row, col].Value = listTotals.Select(x => x.SpeedWorkTotals);
+                    worksheet.Cells[row, col].Value = string.Join(", ", listTotals.Select(x => x.SpeedWorkTotals));
                     row++;
-                    worksheet.Cells[row, col].Value = listTotals.Select(x => x.RpmWorkTotals);
+                    worksheet.Cells[row, col].Value = string.Join(", ", listTotals.Select(x => x.RpmWorkTotals));
                     row++;
-                    worksheet.Cells[row, col].Value = listTotals.Select(x => x.FuelTotals);
+                    worksheet.Cells[row, col].Value = string.Join(", ", listTotals.Select(x => x.FuelTotals));
                     row++;
-                    worksheet.Cells[row, col].Value = listTotals.Select(x => x.ApplicationLKGTotals);
+                    worksheet.Cells[row, col].Value = string.Join(", ", listTotals.Select(x => x.ApplicationLKGTotals));
                     row++;
-                    worksheet.Cells[row, col].Value = listTotals.Select(x => x.OdometerTotals);
+                    worksheet.Cells[row, col].Value = string.Join(", ", listTotals.Select(x => x.OdometerTotals));
                     row++;
-                    worksheet.Cells[row, col].Value = listTotals.Select(x => x.AreaTotals);
+                    worksheet.Cells[row, col].Value = string.Join(", ", listTotals.Select(x => x.AreaTotals));
                 }
 
                 // The activity block is optional. Without entries, col is left one past the last
