@@ -159,7 +159,13 @@ public class CCOVMais
             if (response.StatusCode == HttpStatusCode.Unauthorized)
             {
                 Authenticate();
-                return GetAll(plates, startDate, endDate);
+                options = new RestClientOptions(Url + "monitoringRequest/getAll")
+                {
+                    Authenticator = new RestSharp.Authenticators.OAuth2.OAuth2AuthorizationRequestHeaderAuthenticator(
+                        Token!, "Bearer")
+                };
+                client = new RestClient(options);
+                response = client.Execute(request);
             }
 
             if (response.StatusCode != HttpStatusCode.OK)
