@@ -77,7 +77,7 @@ public class Cielo
     {
         if (!Validate.IsCreditCard(CardNumber!))
         {
-            throw new ArgumentException("Credit card not valid: " + CardNumber);
+            throw new ArgumentException("Credit card not valid");
         }
 
         if (CardValidity!.Length != 6)
@@ -94,7 +94,7 @@ public class Cielo
 
         if (CardCode!.Length is < 3 or > 4)
         {
-            throw new ArgumentException("Credit card code not valid (3..4): " + CardCode);
+            throw new ArgumentException("Credit card code not valid (3..4)");
         }
 
         if (RequestNumber!.Length is < 1 or > 20)
@@ -107,7 +107,7 @@ public class Cielo
             throw new ArgumentException("Request value not valid (1..20): " + RequestValue);
         }
 
-        if (RequestDescription!.Length is < 0 or > 1024)
+        if (RequestDescription?.Length is < 0 or > 1024)
         {
             throw new ArgumentException("Request value not valid (0..1024): " + RequestDescription);
         }
