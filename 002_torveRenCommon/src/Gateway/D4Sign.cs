@@ -101,9 +101,9 @@ namespace _torveRen.Common.Gateway
             var client = new RestClient($"{url}{endpoint}?tokenAPI={tokenAPI}&cryptKey={cryptKey}");
             request.AlwaysMultipartFormData = alwaysMultipartFormData;
             var result = client.Execute(request);
-            // Content is returned as is; a failed call that returns no body gives null, and each
-            // caller then deserializes that into null.
-            return result.Content!;
+            // Content is returned as is; a failed call that returns no body gives an empty string,
+            // and each caller then deserializes that into null.
+            return result.Content ?? "";
         }
     }
 
@@ -166,7 +166,7 @@ namespace _torveRen.Common.Gateway
         [JsonProperty("certificadoicpbr")]
         public int CertificadoIcpbr { get; set; }
 
-        [JsonProperty("assinatura_presencial ")]
+        [JsonProperty("assinatura_presencial")]
         public int AssinaturaPresencial { get; set; }
     }
 
