@@ -159,9 +159,17 @@ namespace _torveRen.Common.Gateway
                 request.ContentLength = jsonRequest.Length;
 
                 // Write JSON
-                using (var stream = request.GetRequestStream())
+                try
                 {
-                    stream.Write(jsonRequest, 0, jsonRequest.Length);
+                    using (var stream = request.GetRequestStream())
+                    {
+                        stream.Write(jsonRequest, 0, jsonRequest.Length);
+                    }
+                }
+                catch (Exception ex)
+                {
+                    this.Exception = ex;
+                    return string.Empty;
                 }
             }
 
