@@ -32,7 +32,15 @@ namespace _torveRen.Common.Gateway
             RestResponse response = Request("/placas/" + Text.Text.OnlyNumbersAnLetters(placa, "").ToUpper());
             // Never returns null once past validation. Missing or unparsable parts are replaced
             // with empty objects, so callers check StatusCode and Message instead of null.
-            var body = JsonConvert.DeserializeObject<FipeApiRoot>(response.Content ?? string.Empty) ?? new FipeApiRoot();
+            FipeApiRoot body;
+            try
+            {
+                body = JsonConvert.DeserializeObject<FipeApiRoot>(response.Content ?? string.Empty) ?? new FipeApiRoot();
+            }
+            catch (JsonException)
+            {
+                body = new FipeApiRoot();
+            }
             body.Data ??= new FipeApiData();
             body.Data.Veiculo ??= new FipeApiVeiculo();
             body.Data.Veiculo.StatusCode = response.StatusCode;
