@@ -13,8 +13,8 @@ namespace _torveRen.Common.Gateway
     public class Frota162
     {
         #region Variables
-        private const string urlAuthentication = " http://autenticacao.api.fabrika162.com.br";
-        private const string url = " http://autenticacao.api.fabrika162.com.br";
+        private const string urlAuthentication = " https://autenticacao.api.fabrika162.com.br";
+        private const string url = " https://autenticacao.api.fabrika162.com.br";
 
         public Exception? Exception { get; set; }
         private readonly string Token;
