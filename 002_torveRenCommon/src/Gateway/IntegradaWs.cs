@@ -9,14 +9,14 @@ namespace _torveRen.Common.Gateway
     {
         #region Private Vars
 
-        private const string linkLogin = "http://ws.farmcoop.example/WS3SAT/ws/usuario/login";
-        private const string linkSafras = "http://ws.farmcoop.example/WS3SAT/ws/safra/buscar";
-        private const string linkPerimetros = " http://ws.farmcoop.example/WS3SAT/ws/perimetro_imovel/buscar";
-        private const string linkImovel = "http://ws.farmcoop.example/WS3SAT/ws/imovel/buscar";
-        private const string linkPontoCentral = "http://ws.farmcoop.example/WS3SAT/ws/ponto_central/buscar";
-        private const string linkPontoSede = "http://ws.farmcoop.example/WS3SAT/ws/ponto_sede/buscar";
-        private const string linkProdutorImovel = "http://ws.farmcoop.example/WS3SAT/ws/produtor_imovel/buscar";
-        private const string linkProdutorGrupo = "http://ws.farmcoop.example/WS3SAT/ws/produtor_grupo/buscar";
+        private const string linkLogin = "https://ws.farmcoop.example/WS3SAT/ws/usuario/login";
+        private const string linkSafras = "https://ws.farmcoop.example/WS3SAT/ws/safra/buscar";
+        private const string linkPerimetros = " https://ws.farmcoop.example/WS3SAT/ws/perimetro_imovel/buscar";
+        private const string linkImovel = "https://ws.farmcoop.example/WS3SAT/ws/imovel/buscar";
+        private const string linkPontoCentral = "https://ws.farmcoop.example/WS3SAT/ws/ponto_central/buscar";
+        private const string linkPontoSede = "https://ws.farmcoop.example/WS3SAT/ws/ponto_sede/buscar";
+        private const string linkProdutorImovel = "https://ws.farmcoop.example/WS3SAT/ws/produtor_imovel/buscar";
+        private const string linkProdutorGrupo = "https://ws.farmcoop.example/WS3SAT/ws/produtor_grupo/buscar";
 
         #endregion Private Vars
 
