@@ -10,8 +10,8 @@ using RestSharp.Authenticators.OAuth2;
 namespace _torveRen.Common.Gateway;
 
 /// <summary>
-/// Gateway that reads employees and expenses from the travel platform. The token is static, so
-/// every instance shares it, and the last authentication from any instance wins.
+/// Gateway that reads employees and expenses from the travel platform. Each instance holds its
+/// own token, obtained with its own credentials.
 /// </summary>
 public class OnFly
 {
@@ -20,9 +20,9 @@ public class OnFly
     private readonly string userName;
     private readonly string password;
 
-    private static string? token;
+    private string? token;
 
-    private static readonly RestRequest defaultRequest = new()
+    private readonly RestRequest defaultRequest = new()
     {
         Method = Method.Get,
         RequestFormat = DataFormat.Json
@@ -51,8 +51,7 @@ public class OnFly
     {
         this.userName = userName;
         this.password = password;
-        // A token obtained by an earlier instance is reused, so credentials passed here are not
-        // used until a 401 forces re-authentication.
+        // Authenticates with the credentials passed here when no token is held yet.
         if (string.IsNullOrEmpty(token))
             AuthenticateWithCredentials();
     }
@@ -86,8 +85,8 @@ public class OnFly
             }
 
 
-            // On failure the static token is left untouched.
-            OnFly.token = token.Parent?["access_token"]?.ToString();
+            // On failure the token is left untouched.
+            this.token = token.Parent?["access_token"]?.ToString();
         }
         catch (Exception ex)
         {
@@ -95,7 +94,9 @@ public class OnFly
         }
     }
 
-    public List<EmployeesData>? GetAllEmployees()
+    public List<EmployeesData>? GetAllEmployees() => GetAllEmployees(true);
+
+    private List<EmployeesData>? GetAllEmployees(bool retry)
     {
         try
         {
@@ -108,12 +109,11 @@ public class OnFly
 
             var response = client.Execute(defaultRequest);
 
-            if (response.StatusCode == HttpStatusCode.Unauthorized)
+            if (retry && response.StatusCode == HttpStatusCode.Unauthorized)
             {
                 AuthenticateWithCredentials();
-                // The retry recurses with no limit, so a persistent 401 keeps re-authenticating
-                // and calling again.
-                return GetAllEmployees();
+                // The call is retried once; a second 401 is reported as a failed status.
+                return GetAllEmployees(false);
             }
 
             if (response.StatusCode != HttpStatusCode.OK)
@@ -136,7 +136,9 @@ public class OnFly
         }
     }
 
-    public object? GetAll(DateTime startDate, DateTime endDate)
+    public object? GetAll(DateTime startDate, DateTime endDate) => GetAll(startDate, endDate, true);
+
+    private object? GetAll(DateTime startDate, DateTime endDate, bool retry)
     {
         try
         {
@@ -149,10 +151,10 @@ public class OnFly
                     });
             var response = client.Execute(defaultRequest);
 
-            if (response.StatusCode == HttpStatusCode.Unauthorized)
+            if (retry && response.StatusCode == HttpStatusCode.Unauthorized)
             {
                 AuthenticateWithCredentials();
-                return GetAll(startDate, endDate);
+                return GetAll(startDate, endDate, false);
             }
 
             if (response.StatusCode != HttpStatusCode.OK)
@@ -165,9 +167,9 @@ public class OnFly
             // Page 1 is copied first; the loop then requests the remaining pages.
             var expenditure = new List<OnFlyDtoData>(onFly!.Data);
 
-            // With i starting at 1 and the page at i + 1, the loop requests pages 2 to TotalPages
-            // + 1. For TotalPages = 3 that is pages 2, 3 and 4.
-            for (int i = 1; i <= onFly.Meta.Pagination.TotalPages; i++)
+            // With i starting at 1 and the page at i + 1, the loop requests pages 2 to TotalPages.
+            // For TotalPages = 3 that is pages 2 and 3.
+            for (int i = 1; i < onFly.Meta.Pagination.TotalPages; i++)
             {
                 var newUrl =
                     $"{url}expense/expenditure?sortBy=id&sortOrder=DESC&paginate=true&page={i + 1}&perPage=200&startOccurrenceDate={startDate:yyyy-MM-dd}&endOccurrenceDate={endDate:yyyy-MM-dd}&include=permissions,expenditureType,rdv,user,fieldsUsed,fieldsUsed.field";
@@ -189,7 +191,9 @@ public class OnFly
     /// Fetches one page by full URL. startDate and endDate are passed only to the retry call and
     /// are not otherwise used.
     /// </summary>
-    public List<OnFlyDtoData>? ProcessOnFlyRequest (string url, DateTime startDate, DateTime endDate)
+    public List<OnFlyDtoData>? ProcessOnFlyRequest (string url, DateTime startDate, DateTime endDate) => ProcessOnFlyRequest(url, startDate, endDate, true);
+
+    private List<OnFlyDtoData>? ProcessOnFlyRequest (string url, DateTime startDate, DateTime endDate, bool retry)
     {
         try
         {
@@ -199,11 +203,11 @@ public class OnFly
             });
             var response = client.Execute(defaultRequest);
 
-            if (response.StatusCode == HttpStatusCode.Unauthorized)
+            if (retry && response.StatusCode == HttpStatusCode.Unauthorized)
             {
                 AuthenticateWithCredentials();
-                // The retry recurses with no limit, as in the other getters.
-                return ProcessOnFlyRequest(url, startDate, endDate);
+                // The call is retried once, as in the other getters.
+                return ProcessOnFlyRequest(url, startDate, endDate, false);
             }
 
             if (response.StatusCode != HttpStatusCode.OK)
