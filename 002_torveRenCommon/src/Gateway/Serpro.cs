@@ -60,7 +60,7 @@ namespace _torveRen.Common.Gateway
 
         public static SerproInfoCnpj GetCnpjInfo(string userId, string cnpj)
         {
-            if (SerproAuthCnpj is null)
+            if (SerproAuthCnpj is null || SerproAuthCnpj.ValidUntil < DateTimeUtil.Now)
                 GetBearerToken(userId, TipoConsulta.CNPJ);
 
             var request = new RestRequest { Method = Method.Get };
@@ -83,7 +83,7 @@ namespace _torveRen.Common.Gateway
 
         public static SerproInfoCpf GetCpfInfo(string userId, string cpf)
         {
-            if (SerproAuthCpf is null)
+            if (SerproAuthCpf is null || SerproAuthCpf.ValidUntil < DateTimeUtil.Now)
                 GetBearerToken(userId, TipoConsulta.CPF);
 
             var request = new RestRequest { Method = Method.Get };
