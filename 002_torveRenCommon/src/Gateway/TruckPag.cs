@@ -125,7 +125,7 @@ namespace _torveRen.Common.Gateway
 
             // A failed request leaves Content empty or null and Exception is not set here, so
             // callers get no error message from this method.
-            var models = client.Execute(request).Content;
+            var models = client.Execute(request).Content ?? string.Empty;
             return JsonConvert.DeserializeObject<TruckPagAccreditedNetworksDto>(models);
         }
 
