@@ -63,10 +63,10 @@ namespace _torveRen.Common.Gateway
             // The login sends Basic with the plain credentials and also the 2FA header built from
             // the MD5 hash.
             var response = await RequestAsync(url + "auth/login", true, false);
-            // If the login fails RequestAsync returns null; deserializing null gives a null token,
+            // If the login fails RequestAsync returns null and the token is set to null,
             // and later calls then fail inside their try, leaving a NullReferenceException in
             // Exception.
-            this.token = JsonConvert.DeserializeObject<TruckPagAuthReturnData>(response);
+            this.token = response == null ? null : JsonConvert.DeserializeObject<TruckPagAuthReturnData>(response);
         }
 
         /// <summary>
@@ -76,6 +76,10 @@ namespace _torveRen.Common.Gateway
         public async Task<TruckPagBankCollaboratorsData> GetCollaboratorsAsync()
         {
             var models = await RequestAsync(url + "colaborador/listar");
+            if(models == null)
+            {
+                return null;
+            }
             return JsonConvert.DeserializeObject<TruckPagBankCollaboratorsData>(models, new JsonSerializerSettings
             {
                 NullValueHandling = NullValueHandling.Ignore,
@@ -94,6 +98,10 @@ namespace _torveRen.Common.Gateway
             // This is a GET that carries a JSON body, which HttpClient sends; an intermediary that
             // drops bodies on GET would lose the date range.
             var models = await RequestAsync(url + $"extratos/conta/{account}", requestBody: requestBody, isGetTransactions: true);
+            if(models == null)
+            {
+                return null;
+            }
 
             return JsonConvert.DeserializeObject<TruckPagBankTransactionsData>(models, new JsonSerializerSettings
             {
@@ -149,8 +157,8 @@ namespace _torveRen.Common.Gateway
             catch(Exception exception)
             {
                 this.Exception = exception;
-                // Unlike TruckPag, a failure returns null, not an empty string; JsonConvert then
-                // returns null, so the Get methods hand null back to the caller.
+                // Unlike TruckPag, a failure returns null, not an empty string; the Get methods
+                // then hand null back to the caller.
                 return null;
             }
         }
