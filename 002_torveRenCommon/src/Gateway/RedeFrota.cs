@@ -53,6 +53,8 @@ namespace _torveRen.Common.Gateway
         /// </summary>
         public List<RedeFrotaExpense> GetAll(DateTime startDate, DateTime endDate)
         {
+            Exception = null;
+            WebException = null;
             try
             {
                 RestClient client = new RestClient(url + "FormatoGestranTransacao");

@@ -146,9 +146,9 @@ namespace _torveRen.Common.Gateway
         /// </summary>
         private string Request(string endpoint, string body)
         {
-            // Only Exception is cleared here. WebException keeps its value from an earlier failed
-            // call, so ExceptionResponse can still report it after a later successful call.
+            // Both recorded errors are cleared, so ExceptionResponse reflects only this call.
             Exception = null;
+            WebException = null;
             //Transforma o envelope em bytes para agregar ao FormContent da requisição posteriormente
             byte[] bytes = Encoding.UTF8.GetBytes(body);
 

@@ -20,8 +20,7 @@ namespace _torveRen.Common.Gateway
 
         public Exception? Exception { get; set; }
         /// <summary>
-        /// Reset by nothing in this class, so once set it keeps affecting ExceptionResponse on
-        /// later calls.
+        /// Cleared at the start of each request, like Exception.
         /// </summary>
         private WebException WebException { get; set; }
 
@@ -84,11 +83,12 @@ namespace _torveRen.Common.Gateway
 
         /// <summary>
         /// POSTs a JSON body with Basic auth and returns the response text, or an empty string on
-        /// failure. Only Exception is cleared at the start.
+        /// failure. Exception and WebException are cleared at the start.
         /// </summary>
         private string Request(string endpoint, string body)
         {
             this.Exception = null;
+            this.WebException = null;
             var bytes = Encoding.UTF8.GetBytes(body);
 
             // Opening the request stream happens outside the try, so connection errors there

@@ -88,9 +88,9 @@ namespace _torveRen.Common.Gateway
 		/// <returns>Retorna o models à requisição</returns>
 		private string Request(string endpoint, string body)
 		{
-			// WebException is not cleared, so an error from an earlier call stays in
-			// ExceptionResponse.
+			// Both recorded errors are cleared, so ExceptionResponse reflects only this call.
 			this.Exception = null;
+			this.WebException = null;
 			var data = Encoding.UTF8.GetBytes(body);
 
 			var request = (HttpWebRequest)WebRequest.Create(endpoint);
