@@ -15,7 +15,7 @@ namespace _torveRen.Common.Maps
     {
         private const String xmlns = "http://www.opengis.net/kml/2.2/";
         private const String xmlns_gx = "http://www.w3.org/2001/XMLSchema-instance/";
-        private const String xmlns_kml = "http://www.opengis.net/kml/2.2/";
+        private const String xmlns_kml = "http://www.opengis.net/kml/2.2";
         private const String xmlns_atom = "http://www.w3.org/2005/Atom/";
 
         private const string image = "http://www.gstatic.com/mapspro/images/stock/503-wht-blank_maps.png";
@@ -413,7 +413,7 @@ namespace _torveRen.Common.Maps
                 // pins are written.
                 foreach (var item in kml.PlaceMark)
                 {
-                    routeCoordinates += item.Longitude + "," + item.Latitude + ",0 ";
+                    routeCoordinates += item.Longitude.Replace(",", ".") + "," + item.Latitude.Replace(",", ".") + ",0 ";
                 }
                 writer.WriteEndElement();
                 writer.WriteStartElement("Placemark");
