@@ -211,7 +211,7 @@ public class GeoJson
         }
         // Offsetting at heading minus 90 degrees puts polygon1 on the left of travel and heading
         // plus 90 on the right; for a heading of 0, these are 270 and 90.
-        if (prioAngle == null)
+        if (prioAngle == null || i > 0)
         {
           Point.AddNoDuplicate(polygon1, Geo.SetOffset(point, innerWidth, angle.Value - 90.0));
           Point.AddNoDuplicate(polygon2, Geo.SetOffset(point, externalWidth, angle.Value + 90.0));
