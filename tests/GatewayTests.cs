@@ -556,10 +556,11 @@ public class GatewayTests
     public async Task OpenCage_reverse_geocodes_and_geocodes()
     {
         var reverse = (await OpenCage.Get(-25.429596, -49.271272)).FirstAddress;
-        Assert.Equal(("Rua XV de Novembro", "Curitiba", "80020-310"), (reverse.Street, reverse.City, reverse.Postcode));
+        Assert.Equal(("Rua XV de Novembro", "300", "Curitiba", "80020-310"), (reverse.Street, reverse.StreetNumber, reverse.City, reverse.Postcode));
 
         var found = await OpenCage.Get("Rodovia Presidente Dutra, Guarulhos");
-        Assert.Equal(("BR-116", -23.41976), (found.FirstAddress.StreetNumber, found.FirstAddress.Point.Latitude));
+        Assert.Equal(((string)null, -23.41976), (found.FirstAddress.StreetNumber, found.FirstAddress.Point.Latitude));
+
         Assert.Empty((await OpenCage.Get("Rua Inexistente " + Run)).Results);
     }
 

@@ -26,7 +26,7 @@ namespace _torveRen.Common.Maps
                 // Components and Geometry, since both are read without null checks.
                 var firstAddressWithResults = Results?.OrderByDescending(x => x.Confidence).FirstOrDefault();
                 // Street is taken from Road, and StreetNumber from Number, which is read from
-                // road_reference.
+                // house_number.
                 return firstAddressWithResults == null ? null : new AddressData()
                 {
                     City = firstAddressWithResults.Components.City!,
@@ -134,7 +134,7 @@ namespace _torveRen.Common.Maps
         public string? County { get; set; }
         [JsonProperty("Road")]
         public string? Road { get; set; }
-        [JsonProperty("road_reference")]
+        [JsonProperty("house_number")]
         public string? Number { get; set; }
         [JsonProperty("Postcode")]
         public string? Postcode { get; set; }
