@@ -72,9 +72,8 @@ public static class PathBuilder
 
         #endregion
 
-        // Stops two short of the end so that points[i + 1] and points[i + 2] can be read without
-        // bounds checks. Because of this, the last-point tests inside the loop never fire.
-        for (int i = 0; i < points.Count - 2; i++)
+        // Visits every sample; reads of points[i + 1] and points[i + 2] are guarded near the end.
+        for (int i = 0; i < points.Count; i++)
         {
 
             PropertyLatLngData currentPoint = points[i];
@@ -149,7 +148,7 @@ public static class PathBuilder
                 // Accessory-key points build up until the next sample is a displacement event. The
                 // line is drawn once two or more have accumulated.
                 if (i != points.Count - 1 &&
-                    IsDisplacementEvent(points[i + 1].TransmissionReason.Value))
+                    !IsDisplacementEvent(points[i + 1].TransmissionReason.Value))
                     continue;
 
                 if (maneuveringPoints.Count >= curveCounter + 1)
@@ -338,7 +337,7 @@ public static class PathBuilder
                     Lng = currentPoint?.Lng ?? 0
                 }, currentPoint);
             }
-            else if (currentPoint != null && currentPoint.TimeElapsed != 0)
+            else if (currentPoint != null && currentPoint.TimeElapsed != 0 && isNotLastPoint)
             {
                 // needDobleCompare carries a one-step delay: a smoothing pass sets it, and the
                 // next processed point resets the turn counter.
@@ -348,10 +347,10 @@ public static class PathBuilder
                     needDobleCompare = false;
                 }
 
-                // The i < points.Count guard always holds, so next is never null here. nextOfNeel
-                // can be null on the second-to-last loop index; missing neighbours become (0,0)
-                // locations below.
-                PropertyLatLngData? back = i > 0 ? points[i - 1] : null, next = i < points.Count ? points[i + 1] : null, nextOfNext = i < points.Count - 2 ? points[i + 2] : null, nextOfNeel = i < points.Count - 3 ? points[i + 3] : null;
+                // The last sample has no step to draw and does not reach here, so next is set;
+                // nextOfNext and nextOfNeel can be null near the end, and missing neighbours become
+                // (0,0) locations below.
+                PropertyLatLngData? back = i > 0 ? points[i - 1] : null, next = i < points.Count - 1 ? points[i + 1] : null, nextOfNext = i < points.Count - 2 ? points[i + 2] : null, nextOfNeel = i < points.Count - 3 ? points[i + 3] : null;
 
                 //GALILEO EVENT + WORKING EVENT = event that is both happening at the same time
                 if (nextOfNext != null && nextOfNeel != null && (nextOfNext.TransmissionReason == TransmissionReason.GALILEO_HEAD_PACK_EVENT && nextOfNeel != null && nextOfNeel.TransmissionReason == TransmissionReason.MACHINE_WORKING_EVENT))
@@ -413,7 +412,7 @@ public static class PathBuilder
                 // location, so no long polygon is drawn across the gap.
                 bool isStoppedInPlace = distanceNextLocation > 400 && currentPoint.Speed == 0;
 
-                bool transitionPoint = distanceNextLocation > 300 &&
+                bool transitionPoint = distanceNextLocation > 300 && nextOfNext != null &&
                                        nextToLocation.Lat == nextOfNext.Lat && nextToLocation.Lng == nextOfNext.Lng;
 
                 double xCurrent = (nextToLocation.Lat + nextNextToLocation.Lat) / 2,
@@ -451,7 +450,8 @@ public static class PathBuilder
                     // the altitude change is at least 1.5 and the step is under 3 m, points are
                     // skipped. The running base altitude is held in accumAltIdle and both values
                     // reset once movement resumes.
-                    if (currentPoint.Alt.HasValue && next.Alt.HasValue && nextOfNext.Alt.HasValue)
+                    if (next != null && nextOfNext != null &&
+                        currentPoint.Alt.HasValue && next.Alt.HasValue && nextOfNext.Alt.HasValue)
                     {
                         if (deltaAlt == 0)
                             deltaAlt = Math.Abs((double)(currentPoint.Alt - nextOfNext.Alt));
@@ -725,8 +725,8 @@ public static class PathBuilder
                                     propertiesOfWork.Add(currentPoint);
                                 }
 
-                                // Because of the loop bound, points[i + 1] always exists here; the
-                                // strip flushes as soon as the next reason is not working.
+                                // The strip flushes as soon as the next reason is not working; a
+                                // strip still open at the end is flushed after the loop.
                                 if ((i == points.Count - 1 ||
                                      points[i + 1].TransmissionReason != TransmissionReason.MACHINE_WORKING_EVENT) &&
                                     areasOfWork.Count > 0)
@@ -804,8 +804,7 @@ public static class PathBuilder
             }
         }
 
-        // Flushes any strip still open after the last processed sample, since the loop never
-        // reaches the final points.
+        // Flushes any strip still open after the last processed sample.
         if (areasOfWork.Count > 0)
         {
             foreach (List<LatLngData> workArea in areasOfWork)
