@@ -277,10 +277,11 @@ public static class PathBuilder
             var evaluationThree = distanceCenterPointTwoCurved > deltaCurveRadius && azimuthPointThree != 0;
             var evaluationFour = distancePointTwoCenterLeftNextNextNextNext > deltaCurveRadius && azimuthPointFour != 0;
 
-            // Compares absolute bearings in [0, 180], so headings mirrored about north-south
-            // compare equal. For example, 30 and 330 both give 30.
-            var angleRotationCenter = Math.Abs(NormalizedAngleDirection(pointOne, pointTwo, true) - NormalizedAngleDirection(centerPointLeftNextNext, centerPointLeftNextNextNext, true));
+            // Compares full-circle bearings and keeps the smaller turn, in [0, 180]. For example,
+            // 30 and 330 give 60.
+            var angleRotationCenter = Math.Abs(NormalizedAngleDirection(pointOne, pointTwo, false) - NormalizedAngleDirection(centerPointLeftNextNext, centerPointLeftNextNextNext, false));
             angleRotationCenter = (angleRotationCenter + 3600) % 360;
+            angleRotationCenter = Math.Min(angleRotationCenter, 360 - angleRotationCenter);
 
             // This is the straight branch. The heading change is below the current threshold, or
             // more than seven curved steps in a row force it.
@@ -467,9 +468,9 @@ public static class PathBuilder
 
             if (point.TransmissionReason == TransmissionReason.MACHINE_WORKING_EVENT)
             {
-                // A polygon is drawn only when at least one section is on. Working events must
-                // carry Sections here.
-                if (!point.Sections!.All(x => !x))
+                // A polygon is drawn only when at least one section is on. A working event
+                // without Sections draws nothing.
+                if (point.Sections is not null && !point.Sections.All(x => !x))
                 {
                     geoJson.AppendPolygon(newPolyLine, point);
                 }
