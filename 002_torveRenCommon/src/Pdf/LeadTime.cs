@@ -83,11 +83,10 @@ namespace _torveRen.Common.Pdf
                     var imagePdf = Image.GetInstance(stream);
                     imagePdf.Alignment = Element.ALIGN_CENTER;
                     imagePdf.SpacingAfter = 15f;
-                    // A scale of 530/width times 155 percent gives a display width of 530 × 1.55 ≈
-                    // 821pt, whatever the source width. That is wider than the 535pt usable width,
-                    // so the image depends on iText's fit-to-page handling.
+                    // A scale of 530/width times 100 percent gives a display width of 530pt,
+                    // whatever the source width, which fits within the 535pt usable width.
                     float newScale = (530 / imagePdf.Width);
-                    imagePdf.ScalePercent(newScale * 155f);
+                    imagePdf.ScalePercent(newScale * 100f);
                     document.Add(imagePdf);
                 }
 
