@@ -352,45 +352,48 @@ namespace _torveRen.Common.Pdf
             cellTotalEmpty.Border = 0;
             table.AddCell(cellTotalEmpty);
 
-            PdfPCell cellTotalOn = new PdfPCell(new Phrase(total[0], fontHeadLeft));
-            cellTotalOn.Border = 0;
-            cellTotalOn.PaddingTop = 5;
-            cellTotalOn.HorizontalAlignment = 2;
-            table.AddCell(cellTotalOn);
+            if (!simplified)
+            {
+                PdfPCell cellTotalOn = new PdfPCell(new Phrase(total[0], fontHeadLeft));
+                cellTotalOn.Border = 0;
+                cellTotalOn.PaddingTop = 5;
+                cellTotalOn.HorizontalAlignment = 2;
+                table.AddCell(cellTotalOn);
 
-            PdfPCell cellTotalMotorOn = new PdfPCell(new Phrase(total[1], fontHeadLeft));
-            cellTotalMotorOn.Border = 0;
-            cellTotalMotorOn.PaddingTop = 5;
-            cellTotalMotorOn.HorizontalAlignment = 2;
-            table.AddCell(cellTotalMotorOn);
+                PdfPCell cellTotalMotorOn = new PdfPCell(new Phrase(total[1], fontHeadLeft));
+                cellTotalMotorOn.Border = 0;
+                cellTotalMotorOn.PaddingTop = 5;
+                cellTotalMotorOn.HorizontalAlignment = 2;
+                table.AddCell(cellTotalMotorOn);
 
-            PdfPCell cellTotalMotorIdle = new PdfPCell(new Phrase(total[2], fontHeadLeft));
-            cellTotalMotorIdle.Border = 0;
-            cellTotalMotorIdle.PaddingTop = 5;
-            cellTotalMotorIdle.HorizontalAlignment = 2;
-            table.AddCell(cellTotalMotorIdle);
+                PdfPCell cellTotalMotorIdle = new PdfPCell(new Phrase(total[2], fontHeadLeft));
+                cellTotalMotorIdle.Border = 0;
+                cellTotalMotorIdle.PaddingTop = 5;
+                cellTotalMotorIdle.HorizontalAlignment = 2;
+                table.AddCell(cellTotalMotorIdle);
 
-            PdfPCell cellTotalMoving = new PdfPCell(new Phrase(total[3], fontHeadLeft));
-            cellTotalMoving.Border = 0;
-            cellTotalMoving.PaddingTop = 5;
-            cellTotalMoving.HorizontalAlignment = 2;
-            table.AddCell(cellTotalMoving);
+                PdfPCell cellTotalMoving = new PdfPCell(new Phrase(total[3], fontHeadLeft));
+                cellTotalMoving.Border = 0;
+                cellTotalMoving.PaddingTop = 5;
+                cellTotalMoving.HorizontalAlignment = 2;
+                table.AddCell(cellTotalMoving);
 
-            PdfPCell cellTotalDistance = new PdfPCell(new Phrase(total[4], fontHeadLeft));
-            cellTotalDistance.Border = 0;
-            cellTotalDistance.PaddingTop = 5;
-            cellTotalDistance.HorizontalAlignment = 2;
-            table.AddCell(cellTotalDistance);
+                PdfPCell cellTotalDistance = new PdfPCell(new Phrase(total[4], fontHeadLeft));
+                cellTotalDistance.Border = 0;
+                cellTotalDistance.PaddingTop = 5;
+                cellTotalDistance.HorizontalAlignment = 2;
+                table.AddCell(cellTotalDistance);
 
-            // The odometer and hour-meter columns get empty cells, because end readings are not
-            // summed. That is why total[5] lines up with data slot 8, max speed.
-            PdfPCell cellTotalOdometer = new PdfPCell();
-            cellTotalOdometer.Border = 0;
-            table.AddCell(cellTotalOdometer);
+                // The odometer and hour-meter columns get empty cells, because end readings are not
+                // summed. That is why total[5] lines up with data slot 8, max speed.
+                PdfPCell cellTotalOdometer = new PdfPCell();
+                cellTotalOdometer.Border = 0;
+                table.AddCell(cellTotalOdometer);
 
-            PdfPCell cellTotalHourMeter = new PdfPCell();
-            cellTotalHourMeter.Border = 0;
-            table.AddCell(cellTotalHourMeter);
+                PdfPCell cellTotalHourMeter = new PdfPCell();
+                cellTotalHourMeter.Border = 0;
+                table.AddCell(cellTotalHourMeter);
+            }
 
             // From here, the total slots are offset by 3 from the data slots. For example,
             // total[6] is under slot 9, and total[12] is under slot 15, visits.
@@ -400,11 +403,14 @@ namespace _torveRen.Common.Pdf
             cellTotalMaxSpeed.HorizontalAlignment = 2;
             table.AddCell(cellTotalMaxSpeed);
 
-            PdfPCell cellTotalOverspeed = new PdfPCell(new Phrase(total[6], fontHeadLeft));
-            cellTotalOverspeed.Border = 0;
-            cellTotalOverspeed.PaddingTop = 5;
-            cellTotalOverspeed.HorizontalAlignment = 2;
-            table.AddCell(cellTotalOverspeed);
+            if (!simplified)
+            {
+                PdfPCell cellTotalOverspeed = new PdfPCell(new Phrase(total[6], fontHeadLeft));
+                cellTotalOverspeed.Border = 0;
+                cellTotalOverspeed.PaddingTop = 5;
+                cellTotalOverspeed.HorizontalAlignment = 2;
+                table.AddCell(cellTotalOverspeed);
+            }
 
             // Slots 7..11 fill the five complete-only columns. Without complete, the row goes
             // straight on to visits and alerts.
