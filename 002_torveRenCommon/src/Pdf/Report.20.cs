@@ -38,8 +38,8 @@ namespace _torveRen.Common.Pdf
 
             // Only the exact empty string selects the vehicle report; null does not.
             var isDriverReport = driverName != "";
-            // In a driver report the device may be null here. device is still dereferenced
-            // unconditionally further down when the odometer or hourmeter headers are chosen.
+            // In a driver report the device may be null here. A null device gets the odometer
+            // headers further down.
             var deviceIdentification = isDriverReport ? driverName : device?.NameFormatted;
 
             document.Open();
@@ -110,7 +110,7 @@ namespace _torveRen.Common.Pdf
 
             // Only the header labels for columns 10 and 11 change. The data rows always print
             // StartOdometer and EndOdometer whichever label is shown.
-            if (device.HourmeterEnabled)
+            if (device?.HourmeterEnabled == true)
             {
                 innerTable.AddCell(new PdfPCell(new Phrase("Hor. Inicial", titleFont))
                 { BorderWidthLeft = 0, BorderWidthTop = 0, PaddingBottom = 5f, PaddingLeft = 5f, HorizontalAlignment = Element.ALIGN_CENTER });
