@@ -28,7 +28,7 @@ namespace _torveRen.Common.Pdf
 
             {
                 // This table has two columns but receives a single cell. The date range sits in
-                // the 100-point column, and the row stays incomplete.
+                // the 100-point column, and the row is completed with an empty cell.
                 var GridCorpHeader = new PdfPTable(2)
                 {
                     TotalWidth = 500,
@@ -45,6 +45,7 @@ namespace _torveRen.Common.Pdf
                 c1.Add(new Phrase(" " + endDate, font));
                 var cell = c1;
                 GridCorpHeader.AddCell(cell);
+                GridCorpHeader.CompleteRow();
                 document.Add(GridCorpHeader);
             }
 
