@@ -65,10 +65,11 @@ namespace _torveRen.Common.Pdf
                     iTextSharp.text.Image itextsharpMap = iTextSharp.text.Image.GetInstance(mapStream);
                     // 1 centers the image on the page.
                     itextsharpMap.Alignment = 1;
-                    // Width is a float, so this is float division. It scales the map to 770 points
-                    // wide to match the detailed table. For example, an image 1540 wide gives 0.5,
-                    // so it is drawn at 50 percent.
-                    float percentage = 770 / itextsharpMap.Width;
+                    // Width is a float, so this is float division. It scales the map to the width of
+                    // the table below: 770 points for the detailed table, 450 for the per-area one.
+                    // For example, an image 1540 wide in the detailed layout gives 0.5, so it is
+                    // drawn at 50 percent.
+                    float percentage = (showByArea ? 450 : 770) / itextsharpMap.Width;
                     itextsharpMap.ScalePercent(percentage * 100);
                     Doc.Add(itextsharpMap);
                 }
