@@ -227,10 +227,10 @@ public partial class Report
                 })
                 { SpacingAfter = 5 });
 
-            // The overtime line appears when either daytime bucket is non-zero, but the shown sum
-            // also adds both nocturne buckets. Nocturne time alone, with zero daytime overtime,
-            // never prints.
-            if (journey.ExtraHourHundred.TotalSeconds > 0 || journey.ExtraHourFifty.TotalSeconds > 0)
+            // The overtime line appears when any daytime or nocturne bucket is non-zero, and the
+            // shown sum adds all four buckets.
+            if (journey.ExtraHourHundred.TotalSeconds > 0 || journey.ExtraHourFifty.TotalSeconds > 0 ||
+                journey.ExtraHourHundredNocturne.TotalSeconds > 0 || journey.ExtraHourFiftyNocturne.TotalSeconds > 0)
                 document.Add(new Paragraph(new Phrase("Extra após (Jornada " + journey.NormalHourFormatted + " e refeição) ", small2)
                 {
                 new Phrase(" " +
