@@ -249,6 +249,11 @@ namespace _torveRen.Common.Pdf
 
             PdfContentByte canvas = writer.DirectContent;
 
+            if (writer.GetVerticalPosition(true) < height)
+            {
+                document.NewPage();
+            }
+
             initialExpirationTable.WriteSelectedRows(0, -1, 30f, height, canvas);
 
             signaturesTable.WriteSelectedRows(0, -1, 30f, height - 50f, canvas);
