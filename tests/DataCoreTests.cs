@@ -62,7 +62,6 @@ public class DataCoreTests
         Assert.True(proxy.Exists(userId, "C-FUEL"));
         Assert.False(proxy.Exists(userId, "fuel"));
 
-
         proxy.Delete(fuel.Id.ToString());
         Assert.Null(proxy.Get(fuel.Id.ToString()));
         Assert.Equal("a-fine", Assert.Single(proxy.GetAll(userId, null)).Category);
@@ -189,6 +188,8 @@ public class DataCoreTests
         Assert.Equal((vehicle.Id, "cached"), await CacheBase<VehicleInfo>.GetAsync(EnumCacheType.VEHICLE_INFO, id) is { } read ? (read.Id, read.Model) : default);
         Assert.Equal("target", await CacheBase<string>.GetPointerAsync(EnumCacheType.WKMOVDAY_DEVICEID, id));
         Assert.Equal($"dev:wkmovday:pointer:deviceid:{id}", CacheBase<string>.GetRealRedisKey(EnumCacheType.WKMOVDAY_DEVICEID, id));
+        await CacheBase<string>.RemoveAllKeysOfType(EnumCacheType.WKMOVDAY_DEVICEID);
+        Assert.Null(await CacheBase<string>.GetPointerAsync(EnumCacheType.WKMOVDAY_DEVICEID, id));
 
         await CacheBase<VehicleInfo>.RemoveAsync(EnumCacheType.VEHICLE_INFO, id);
         Assert.Null(await CacheBase<VehicleInfo>.GetAsync(EnumCacheType.VEHICLE_INFO, id));
@@ -209,6 +210,7 @@ public class DataCoreTests
         var found = await DeviceCache.Get(serial, EnumManufacturer.GLOBALSTAR, 0);
         Assert.Equal(created.ID, found.ID);
         Assert.Equal(created.ID, (await DeviceCache.GetBySerialNumber(serial)).ID);
+        Assert.Equal(created.ID, Assert.Single(await DeviceCache.GetMultipleDevices([created.ID_String, NewId()])).ID);
     }
 
     [Fact]

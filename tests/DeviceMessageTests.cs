@@ -79,4 +79,47 @@ public class DeviceMessageTests
         Assert.Equal((message.PositionDateTime, 95d, -25.43, true), (read.PositionDateTime, read.Telemetry.Speed, read.Gps.Latitude, read.Network.Online));
         Assert.Equal(message.Id, Assert.Single(await proxy.GetAllTelemetryParallelAsync(deviceId, hour, 2, x => x.Telemetry.Speed)).Id);
     }
+
+    [Fact]
+    public void A_late_packet_leaves_the_latest_message_and_live_lead_time_reaches_every_listed_device()
+    {
+        var proxy = new DeviceMessageNewSingleProxy();
+        var latest = Old(TransmissionReason.NONE, 95, false, false).TranslateToNew();
+        latest.DeviceId = ObjectId.GenerateNewId();
+        var late = Old(TransmissionReason.NONE, 40, false, false).TranslateToNew();
+        (late.DeviceId, late.PositionDateTime, late.Gps.Latitude) = (latest.DeviceId, latest.PositionDateTime.AddMinutes(-5), -26.0);
+        proxy.Merge(latest, 1);
+        proxy.Merge(late, 1);
+
+        var stored = proxy.Get(latest.DeviceId.ToString());
+        Assert.Equal((latest.PositionDateTime, -25.43, 95d), (stored.PositionDateTime, stored.Gps.Latitude, stored.Telemetry.Speed));
+
+        var other = ObjectId.GenerateNewId().ToString();
+        proxy.GetOrAdd(other);
+        proxy.UpdateLiveLeadTime([latest.DeviceId.ToString(), other], new DeviceSummaryLeadTime { Name = "Rota 1" });
+        Assert.Equal(["Rota 1", "Rota 1"], proxy.GetList([latest.DeviceId.ToString(), other]).Select(x => x.LiveLeadTime?.Name));
+    }
+
+    [Fact]
+    public void A_message_without_a_driver_is_stored_as_a_position_without_one()
+    {
+        var message = Old(TransmissionReason.NONE, 95, false, false).TranslateToNew();
+        message.Info.InputVoltage = 12.5;
+
+        var gps = message.TranslateToGps(device);
+
+        Assert.Equal((ObjectId.Empty, null, 95d), (gps.DriverId, gps.DeviceComm.IButton, gps.Speed));
+    }
+
+    [Fact]
+    public void A_grouped_company_sprayer_counts_the_bus_area_gained_up_to_the_next_point()
+    {
+        var sprayer = new Device { ID = ObjectId.GenerateNewId(), CompanyId = ObjectId.Parse("588f2e77ba57d02cc837589e"), CanInformation = EnumCanInformation.PVVZ | EnumCanInformation.PVAT };
+        DeviceGps Point(int second, double area) => new() { ID_Device = sprayer.ID, CreationTime = new DateTime(2024, 3, 4, 8, 0, second, DateTimeKind.Utc), DeviceCanBus = new() { TotalArea = area },
+            DeviceEvent = new(), DeviceInput = new(), DeviceOutput = new(), DeviceLinearInput = new(), DeviceComm = new() };
+
+        var message = Point(0, 12.40).TranslateToNew(sprayer, Point(30, 12.45));
+
+        Assert.Equal(5d, Math.Round(message.Telemetry.WorkedArea.Value, 6));
+    }
 }

@@ -68,6 +68,15 @@ public class DeviceProxyTests
         Assert.Equal(330, proxy.Get(device.ID_String).MaxTimeInUninterruptedDriving);
         // The write waited for the cache, so the cached copy already holds the new value.
         Assert.Equal(330, DeviceCache.Get(device.ID_String).Result.MaxTimeInUninterruptedDriving);
+
+        proxy.UpdateMaxRpmMoving(device.ID_String, 2500, NewId(), "Ana");
+        proxy.UpdateMaxRpmStopped(device.ID_String, 1200, NewId(), "Ana");
+        proxy.UpdateSetup(device.ID_String, 2.1, T0, 3.4, T0, T0, "35 1234", "7240");
+        proxy.UpdateTracer(device.ID_String, "1.2", "G1", T0, null);
+        // The seed factor goes into the stored tracer data and keeps its firmware version.
+        proxy.UpdateTracer(device.ID_String, 0.5);
+        var updated = proxy.Get(device.ID_String);
+        Assert.Equal((2500, 1200, 3.4, "1.2", 0.5), (updated.MaxRpmMovingValue, updated.MaxRpmStoppedValue, updated.ModemVersion, updated.Tracer.FirmwareVersion, updated.Tracer.SeedFreqFactor));
         Assert.Equal(2, proxy.GetAllByCompany(companyId).Count);
         Assert.Equal(device.ID, Assert.Single(proxy.GetAllByCompany(companyId, EnumDeviceStatus.ACTIVE)).ID);
     }
@@ -159,6 +168,8 @@ public class DeviceProxyTests
 
         proxy.Save(deviceId.ToString(), message);
         proxy.Save(deviceId.ToString(), new BelbeVikStatus { DateTime = T0.AddMinutes(5), Speed = 30, Igntion = true, Latitude = -25.5f, Network = EnumNetwork.WIFI });
+        // A late report changes nothing and adds no second record.
+        proxy.Save(deviceId.ToString(), message);
         proxy.UpdateDriver([message.Id.ToString()], NewId(), "00-AB12");
         proxy.UpdateLastPosition(message.Id.ToString(), new DevicePointOfInterest { Id = NewId(), Name = "Pátio" }, null, null, null, 7);
         proxy.UpdateObservation(deviceId.ToString(), "revisão");
@@ -166,6 +177,7 @@ public class DeviceProxyTests
         var single = proxy.Get(deviceId.ToString());
         Assert.Equal((T0.AddMinutes(5), 30f, -25.5, true, Network.WIFI), (single.PositionDateTime, single.Gps.Speed, single.Gps.Latitude, single.Flag.Ignition, single.Network.Source));
         Assert.Equal(("00AB12", "Pátio", 7u, "revisão"), (single.Driver.Code, Assert.Single(single.Area).Name, single.SequenceNumber, single.Observation));
+        Assert.Equal(-25.5, Assert.Single(proxy.GetSimple([deviceId.ToString()])).Gps.Latitude);
     }
 
     [Fact]

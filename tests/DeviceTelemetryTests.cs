@@ -36,14 +36,19 @@ public class DeviceTelemetryTests
         var proxy = new DeviceMetricTelemetryProxy();
         proxy.Insert(
         [
-            new DeviceMetricTelemetry { DeviceId = deviceId, DateTime = T0, Parameters = [Reading(0, 600, 1000, 2, EnumPositionStatus.OPERATION), Reading(10, 610, 3000, 3, EnumPositionStatus.DISPLACEMENT)] },
+            new DeviceMetricTelemetry { DeviceId = deviceId, DateTime = T0, HourmeterManeuver = 4, Parameters = [Reading(0, 600, 1000, 2, EnumPositionStatus.OPERATION), Reading(10, 610, 3000, 3, EnumPositionStatus.DISPLACEMENT)] },
             // The same reading twice and one past the window.
-            new DeviceMetricTelemetry { DeviceId = deviceId, DateTime = T0.AddMinutes(20), Parameters = [Reading(55, 690, 9000, 1, EnumPositionStatus.STOPPED), Reading(55, 690, 9000, 1, EnumPositionStatus.STOPPED)] },
+            new DeviceMetricTelemetry { DeviceId = deviceId, DateTime = T0.AddMinutes(20), HourmeterManeuver = 6, Parameters = [Reading(55, 690, 9000, 1, EnumPositionStatus.STOPPED), Reading(55, 690, 9000, 1, EnumPositionStatus.STOPPED)] },
         ]);
 
         var total = Assert.Single(proxy.GetTotals([deviceId.ToString()], [], Hour));
         Assert.Equal((deviceId, 10d, 11.5d, 1d, 9d, 7d, 4000d), (total.Id, total.HourmeterInitial, total.HourmeterFinal, total.OdometerInitial, total.OdometerFinal, total.TotalFuelConsumption, total.TotalArea));
         Assert.Null(proxy.GetTotals([], [], Hour));
+        Assert.Equal(10d, Assert.Single(proxy.GetAllGroupedByArea(deviceId.ToString(), Hour)).HourmeterManeuver);
+
+        // A record's readings past the window's end are left out of the resume.
+        var resume = Assert.Single(proxy.GetResume([deviceId.ToString()], new Interval(T0, T0.AddMinutes(5))));
+        Assert.Equal((600d, 0d, 2d), (resume.Times.WorkedTotal, resume.Times.DisplacementTotal, resume.FuelConsumptionTotal));
 
         var window = proxy.GetAllParametersIn(deviceId, new Interval(T0, T0.AddMinutes(58)));
         Assert.Equal([T0, T0.AddMinutes(10), T0.AddMinutes(55)], window.Select(x => x.DateTime));
@@ -74,6 +79,8 @@ public class DeviceTelemetryTests
 
         var overview = proxy.GetAllOverview([device.ID_String, other.ToString()], Hour).OrderBy(x => x.Macros.Count).ToList();
         Assert.Equal([(other, 1), (device.ID, 2)], overview.Select(x => (x.DeviceId, x.Macros.Count)));
+        // The macro running before the window counts from the window's start.
+        Assert.Equal(115d, proxy.GetAllOverview([device.ID_String, other.ToString()], Hour).Overview([device.ID_String, other.ToString()], Hour, []).Sum(x => x.Time.TotalMinutes));
     }
 
     private static DeviceReportStatisticsData Day(int idlingAlerts, int speedExceed) => new() { Points = [], NumberIdlingTimeAlerts = idlingAlerts, NumberOfSpeedExceed = speedExceed };
@@ -199,6 +206,14 @@ public class DeviceTelemetryTests
         Assert.Empty(groups.Get(group.ID_String).Devices);
         Assert.Equal(ObjectId.Empty, new DeviceProxy().Get(device.ID_String).DeviceGroupId);
         Assert.Empty(alerts.GetAll(device.ID_String));
+
+        // A device dropped from a group on update, and those of a deleted group, are left with no group.
+        var other = new DeviceProxy().Add(NewId(), EnumManufacturer._TORVEREN, 1, "GR" + NewId()[^8..], "", "", "", EnumDeviceStatus.ACTIVE);
+        var north = groups.Add(userId, "Frota Norte", "#000", [device.ID_String, other.ID_String], NewId(), "Ana");
+        groups.Update(north.ID_String, "Frota Norte", "#000", [other.ID_String], NewId(), "Ana");
+        Assert.Equal(ObjectId.Empty, new DeviceProxy().Get(device.ID_String).DeviceGroupId);
+        groups.Delete(north.ID_String, NewId(), "Ana");
+        Assert.Equal(ObjectId.Empty, new DeviceProxy().Get(other.ID_String).DeviceGroupId);
     }
 }
 
@@ -286,10 +301,14 @@ public class DeviceTelemetryRuleTests
 
         var weeks = DevicePointMetricExtension.GetWeeklyIntervals(new Interval(new DateTime(2024, 4, 1, 3, 0, 0, DateTimeKind.Utc), new DateTime(2024, 4, 21, 3, 0, 0, DateTimeKind.Utc)));
         Assert.Equal([1, 8, 15], weeks.Select(x => x.Start.ToLocal().Day));
+        // A range that ends just after a Monday still counts that Monday's visit in its last week.
+        var monday = new List<DevicePointMetric> { Stay(new(2024, 4, 15, 13, 0, 0, DateTimeKind.Utc), new(2024, 4, 15, 14, 0, 0, DateTimeKind.Utc)) }
+            .MaterializeSummary([device.ID_String], new Interval(new DateTime(2024, 4, 8, 3, 0, 0, DateTimeKind.Utc), new DateTime(2024, 4, 16, 3, 0, 0, DateTimeKind.Utc)));
+        Assert.Equal([0, 1], Assert.Single(monday).SummaryByWeek.Select(x => x.Visits));
     }
 
     [Fact]
-    public void The_area_dashboard_groups_stays_by_local_day_with_their_travel_time()
+    public void The_area_dashboard_groups_stays_by_local_day_with_their_travel_time_and_short_revisits_fold_into_one_stay()
     {
         var (deviceId, areaType) = (ObjectId.GenerateNewId(), ObjectId.GenerateNewId());
         var proxy = new DevicePointMetricProxy();
@@ -299,6 +318,12 @@ public class DeviceTelemetryRuleTests
 
         var days = proxy.GetDashboard([deviceId.ToString()], new Interval(new DateTime(2024, 4, 2, 3, 0, 0, DateTimeKind.Utc), new DateTime(2024, 4, 4, 3, 0, 0, DateTimeKind.Utc)));
         Assert.Equal([(2, 420), (3, 600)], days.OrderBy(x => x.Key.Day).Select(x => (x.Key.Day, x.Areas.Sum(a => a.TravelTime))));
+
+        // Three visits of one area, each back within ten minutes, become one stay to the last exit.
+        var point = ObjectId.GenerateNewId();
+        DevicePointMetric Visit(int minuteIn, int minuteOut) => new() { Id = ObjectId.GenerateNewId(), DeviceId = deviceId, PointId = point, TimeIn = T0.AddMinutes(minuteIn), TimeOut = T0.AddMinutes(minuteOut) };
+        var stay = Assert.Single(proxy.GroupSameAreasOccurrences([Visit(0, 30), Visit(35, 60), Visit(65, 90)]));
+        Assert.Equal((T0, T0.AddMinutes(90), 5400d), (stay.TimeIn, stay.TimeOut, stay.TotalIn));
     }
 
     [Fact]

@@ -2,6 +2,7 @@ using _torveRen.Common.Data.Device;
 using _torveRen.Common.Device.Trip.Dto;
 using _torveRen.Common.Domain;
 using _torveRen.Common.Excel;
+using Newtonsoft.Json.Linq;
 using Xunit;
 using static _torveRen.Tests.ReportInputs;
 
@@ -18,6 +19,7 @@ public class ExcelReportTests
     const string S = "01/03/2024", E = "02/03/2024";
     static readonly Device Device = Fill<Device>();
     static DateTime D => When;
+    static JObject Telemetry(string moving = "'00:40'") => J("{DeviceName:'ABC1D23',DriverName:'Ana',LocalStartTime:'2024-03-01T10:00:00',LocalEndTime:'2024-03-01T11:00:00',EngineFormatted:'01:00',MovingFormatted:" + moving + ",IdlingToleranceFormatted:'00:05',FuelConsumption:3,IdlingFuelConsumption:1,AKilometersPerLiterverage:4.5,CO2Emission:7,NumberAccelerationExceed:0,NumberDecelerationExceed:0,NumberCurveExceed:0,NumberSpeedExceed:0,NumberIdlingTime:0,NumberRpmExceed:0,Score:9.5,TotalTimeFormatted:'01:00',TotalDays:1,TotalOdometer:40,RpmDangerFormatted:'',RpmDangerPercent:0,RpmPowerFormatted:'',RpmPowerPercent:0,RpmRetarderFormatted:'',RpmRetarderPercent:0,RpmSlowRunningFormatted:'',RpmSlowRunningPercent:0,RpmTorqueFormatted:'',RpmTorquePercent:0}");
 
     public record LiveRow(DateTime? DateTime, string DeviceGroupName, string DeviceName, string DriverName, string Address, string Branch, string ControlArea,
         string DateTravelStartLocalFormatted, string DestinationCustomer, string OriginCustomer, string FreightIndicatorDescription, string SMNumber, double PercentageOnline);
@@ -46,6 +48,7 @@ public class ExcelReportTests
         ["Work"] = (() => Report.Work(C, "Work", S, E, Rows(J("{DeviceName:'ABC1D23',DataFormatted:'01/03/2024',AreaName:'Talhão 1',IgnitionTimeFormatted:'01:00',EngineTimeFormatted:'00:50',MovingTimeFormatted:'00:40',Distance:12.5}")), Fill<DeviceMetric>()), "Talhão 1", null),
         ["UsageCustomHistory"] = (() => Report.UsageCustomHistory(C, "UsageCustomHistory", S, E, Table(10), Cells(8)), "C1", null),
         ["UsageCustomHistoryGrouppedByWeek"] = (() => Report.UsageCustomHistoryGrouppedByWeek(C, "UsageCustomHistoryGrouppedByWeek", S, E, [Cells(20)], true), "C1", null),
+        ["UsageCustomHistoryGrouppedByWeek.OneValuePerHeader"] = (() => Report.UsageCustomHistoryGrouppedByWeek(C, "UsageCustomHistoryGrouppedByWeek", S, E, [Cells(9)], false), "C8", "UsageCustomHistoryGrouppedByWeek"),
         ["UsageHistoryMultiple"] = (() => Report.UsageHistoryMultiple(C, "UsageHistoryMultiple", S, E, Table(18), Cells(14), false, true), "C1", null),
         ["Delivery"] = (() => Report.Delivery(C, "Delivery", "ABC1D23", S, E, [Fill<Delivery>()]), "ABC1D23", null),
         ["DeviceAlert"] = (() => Report.DeviceAlert(C, "DeviceAlert", [Fill<DeviceAlert>()]), "Description1", null),
@@ -69,9 +72,8 @@ public class ExcelReportTests
         ["WaitingLiberation"] = (() => Report.WaitingLiberation(C, "WaitingLiberation", Table(8)), "C1", null),
         ["Macros"] = (() => Report.Macros(C, "Macros", S, E, Row("C0", "7", "C2", "C3", "01/03/2024 10:00", "01/03/2024 11:00")), "C2", null),
         ["MacrosNorvelix"] = (() => Report.MacrosNorvelix(C, "MacrosNorvelix", S, E, Row("C0", "7", "C2", "C3", "01/03/2024 10:00", "01/03/2024 11:00")), "C2", null),
-        ["Trip"] = (() => Report.Trip(C, "Trip", Device, S, E,
-            Rows(J("{Ignition:'Ligado',Date:'01/03/2024',Start:'10:00',Place:'Rua Um',End:'11:00',EndAddress:'Rua Dois',Total:'01:00',MaxSpeed:80,Distance:30,StartOdometer:100,EndOdometer:130,AreaName:'Pátio',DeviceName:'ABC1D23',DriverName:'Ana',TotalTimeMovingInSeconds:3000}")),
-            Rows(J("{Ignition:'Total',Total:'01:00',Distance:30}")), "Ana"), "Rua Dois", null),
+        ["Trip"] = (() => Report.Trip(C, "Trip", Device, S, E, ReportInputs.Trips(), ReportInputs.TripTotals(), "Ana"), "Rua Dois", null),
+        ["Trip.DriverWithoutDevice"] = (() => Report.Trip(C, "Trip", null, S, E, ReportInputs.Trips(), ReportInputs.TripTotals(), "Ana"), "Rua Dois", "Trip"),
         ["Temperature"] = (() => Report.Temperature(C, "Temperature", [Device], new List<List<DeviceMessageNew>> { new() { Fill<DeviceMessageNew>() } }, S, E, "1"), "Street1", null),
         ["TripForCompute"] = (() => Report.TripForCompute(C, "TripForCompute", Device, S, E, [Fill<DeviceReportTripData>()]), "Place1", null),
         ["MaxSpeed"] = (() => Report.MaxSpeed(C, "MaxSpeed", [Device]), "Name1", null),
@@ -94,13 +96,14 @@ public class ExcelReportTests
         ["VehicleDisplacementIdleness"] = (() => Report.VehicleDisplacement(C, "VehicleDisplacementIdleness", S, E, [Fill<DeviceIdlenessTripMetric>()]), "DeviceName1", null),
         ["DriverRankingSingleMinerel"] = (() => Report.DriverRankingSingleMinerel(C, "DriverRankingSingleMinerel", Fill<DriverRankData>(), S, E), "DriverName1", null),
         ["DriverRankingMultipleMinerel"] = (() => Report.DriverRankingMultipleMinerel(C, "DriverRankingMultipleMinerel", [Fill<DriverRankData>()], [Fill<DriverRankData>()], S, E), "DriverName1", null),
+        ["DriverRankingMultipleMinerel.NoScore"] = (() => Report.DriverRankingMultipleMinerel(C, "DriverRankingMultipleMinerel", [Fill<DriverRankData>(d => d.User = null)], [Fill<DriverRankData>(d => d.User = null)], S, E), "DriverName1", "DriverRankingMultipleMinerel"),
         ["DriverYearlyOwnFleetSummary"] = (() => Report.DriverYearlyOwnFleetSummary(C, "DriverYearlyOwnFleetSummary", [Fill<DriverDataSummary>()], "2024"), "DriverName1", null),
         ["LeadTimeReport"] = (() => Report.LeadTimeReport(C, "LeadTimeReport", D, D.AddDays(1), Table(10)), "C1", null),
         ["DriverExpense"] = (() => Report.DriverExpense(C, "DriverExpense", D, D.AddDays(1), Row("ABC1D23", "Ana", 10, 2, "Atraso", "01/03/2024")), "Atraso", null),
         ["DriverExpenseAnalytic"] = (() => Report.DriverExpenseAnalytic(C, "DriverExpenseAnalytic", D, D.AddDays(1), new[] { Fill<DriverExpense>(x => (x.AlertsQuantity, x.Value[0].Expense.Subtotal, x.Value[0].Expense.Total) = ("2", "10", "20")) }.GroupBy(x => "Ana").ToList()), "DriverName1", null),
         ["DriverExpenseSynthetic"] = (() => Report.DriverExpenseSynthetic(C, "DriverExpenseSynthetic", D, D.AddDays(1), []), "DriverExpenseSynthetic", null),
-        ["ReportTelemetryTripForExcel"] = (() => Report.ReportTelemetryTripForExcel(C, "ReportTelemetryTripForExcel",
-            [J("{DeviceName:'ABC1D23',DriverName:'Ana',LocalStartTime:'2024-03-01T10:00:00',LocalEndTime:'2024-03-01T11:00:00',EngineFormatted:'01:00',MovingFormatted:'00:40',IdlingToleranceFormatted:'00:05',FuelConsumption:3,IdlingFuelConsumption:1,AKilometersPerLiterverage:4.5,CO2Emission:7,NumberAccelerationExceed:0,NumberDecelerationExceed:0,NumberCurveExceed:0,NumberSpeedExceed:0,NumberIdlingTime:0,NumberRpmExceed:0,Score:9.5,TotalTimeFormatted:'01:00',TotalDays:1,TotalOdometer:40,RpmDangerFormatted:'',RpmDangerPercent:0,RpmPowerFormatted:'',RpmPowerPercent:0,RpmRetarderFormatted:'',RpmRetarderPercent:0,RpmSlowRunningFormatted:'',RpmSlowRunningPercent:0,RpmTorqueFormatted:'',RpmTorquePercent:0}")], false), "ABC1D23", null),
+        ["ReportTelemetryTripForExcel"] = (() => Report.ReportTelemetryTripForExcel(C, "ReportTelemetryTripForExcel", [Telemetry()], false), "ABC1D23", null),
+        ["ReportTelemetryTripForExcel.NoMovingTime"] = (() => Report.ReportTelemetryTripForExcel(C, "ReportTelemetryTripForExcel", [Telemetry("null")], false), "ABC1D23", "ReportTelemetryTripForExcel"),
         ["StatisticsPerArea"] = (() => Report.StatisticsPerArea(C, "StatisticsPerArea", S, E,
             [J("{AreaName:'Talhão 1',DeviceName:'ABC1D23',DataFormatted:'01/03/2024',IgnitionTimeFormatted:'01:00',MovingTimeFormatted:'00:40',WorkingTimeFormatted:'00:30',AverageSpeed:8,AverageRpm:1500,AreaTotal:3.5,ApplicationTotalVolume:100}")]), "Talhão 1", null),
         ["GenericForImportExample"] = (() => Report.GenericForImportExample("GenericForImportExample", new[] { "Placa", "Modelo" }, new[] { "ABC1D23", "Uno" }), "Uno", "Placa"),

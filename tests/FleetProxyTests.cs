@@ -190,6 +190,9 @@ public class FleetProxyTests
         PointData At(double lat, double lng) => new() { Latitude = lat, Longitude = lng };
         var fence = fences.Add(userId, "F1", "Pátio", null, 30, [At(-25.40, -49.30), At(-25.40, -49.30), At(-25.40, -49.20), At(-25.50, -49.20)], [], []);
         Assert.Equal(3, fences.Get(fence.ID.ToString()).Points.Count);
+        // A fence or point saved without an area type, as Add allows, can be edited.
+        fences.Update(fence.ID.ToString(), "F1", "Pátio", null, 45, [At(-25.40, -49.30), At(-25.40, -49.20), At(-25.50, -49.20)], [], []);
+        Assert.Equal(45, fences.Get(fence.ID.ToString()).MaxTimeInMinutes);
         Assert.Throws<ArgumentException>(() => fences.Add(userId, "F2", "Linha", null, 30, [At(-25.4, -49.3), At(-25.5, -49.3)], [], []));
         fences.Delete(fence.ID.ToString());
         fences.Delete(fence.ID.ToString());
@@ -200,9 +203,22 @@ public class FleetProxyTests
         var near = points.Add(userId, "P1", "Cliente", "", 200, At(-25.43, -49.27), null, 15, [], []);
         points.Add(userId, "P2", "Longe", "", 200, At(-23.55, -46.63), null, 15, [], []);
         var gone = points.Add(userId, "P3", "Antigo", "", 200, At(-25.431, -49.271), null, 15, [], []);
+        points.Update(near.ID.ToString(), "P1", "Cliente", "", 300, null, 15, -25.43, -49.27, [], []);
+        Assert.Equal(300, points.Get(near.ID.ToString()).Radius);
         points.Delete(gone.ID.ToString());
         Assert.Equal([near.ID], points.GetAllInRange(userId, At(-25.44, -49.28), 5).Select(x => x.ID));
         Assert.Equal(3, points.GetAll(userId).Count);
+    }
+
+    [Fact]
+    public void A_car_booking_that_overlaps_another_of_the_device_clashes_with_it()
+    {
+        string userId = NewId(), deviceId = NewId();
+        var bookings = new CarsharingProxy();
+        bookings.Add(userId, deviceId, NewId(), Day, Day.AddHours(2), "", [], null, "", "", "Ana");
+        // IsAvailable answers true when a clashing booking exists.
+        Assert.True(bookings.IsAvailable(userId, deviceId, Day.AddHours(1), Day.AddHours(3)));
+        Assert.False(bookings.IsAvailable(userId, deviceId, Day.AddHours(3), Day.AddHours(4)));
     }
 
     [Fact]

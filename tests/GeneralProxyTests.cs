@@ -121,6 +121,10 @@ public class GeneralProxyTests
         Assert.Equal((EnumBillStatus.ACCEPTED, 10000), (paid.Status, paid.PaidValue));
         Assert.Single(paid.History);
         Assert.Equal(bill.ID, proxy.GetLastDueTimeOfTrackingService(userId).ID);
+
+        // An open bill 30 days overdue, with no history yet, counts as expired.
+        var overdue = AddBill(NewId(), due: DateTime.UtcNow.AddDays(-30));
+        Assert.Contains(proxy.GetAllExpired(), x => x.ID == overdue.ID);
     }
 
     [Fact]
@@ -205,6 +209,8 @@ public class GeneralProxyTests
         Assert.Equal(first.Number + 1, second.Number);
         Assert.Equal(EnumServiceOrderStatus.NEW_REQUEST, first.Status);
         Assert.Equal(2, proxy.GetTotal(companyId, EnumServiceOrderStatus.NEW_REQUEST));
+        Assert.Equal(2, proxy.GetAllByCreationTime(companyId, [EnumServiceOrderStatus.NEW_REQUEST], [EnumServiceOrderType.MAINTENANCE],
+            new Interval(DateTime.UtcNow.AddMinutes(-5), DateTime.UtcNow.AddMinutes(5))).Count);
 
         proxy.UpdateStatus(NewId(), "Updater", first.Id.ToString(), EnumServiceOrderStatus.SCHEDULED);
         proxy.ServiceStart(NewId(), "Installer", first.Id.ToString(), DateTime.Now);
@@ -271,6 +277,16 @@ public class GeneralProxyTests
         order = proxy.Get(order.Id.ToString());
         Assert.Null(order.StartSlaStop);
         Assert.Single(order.SlaStops);
+
+        // Orders leaving their pauses together each get only their own interval.
+        var ids = new[] { order.Id.ToString(), AddOrder(proxy, NewId()).Id.ToString() };
+        var starts = ids.Select(id =>
+        {
+            proxy.UpdateStatus(NewId(), "Updater", id, EnumServiceOrderStatus.WITHOUT_PREDICTION);
+            return proxy.Get(id).StartSlaStop.Value;
+        }).ToList();
+        proxy.Update(NewId(), "Updater", ids.ToList(), EnumServiceOrderStatus.SCHEDULED, null);
+        Assert.Equal(starts, ids.Select(id => proxy.Get(id).SlaStops.Last().Start));
     }
 
     #endregion

@@ -28,7 +28,9 @@ public class MapsTests
     [Fact]
     public void PathBuilder_turns_a_short_track_into_worked_strips_a_displacement_line_and_a_key_point()
     {
-        var json = JObject.Parse(PathBuilder.Generate(Track(), "Genérico", EVehicleTypeBehavior.NONE, EnumManufacturer.NONE, 1, 12).ToJson());
+        var track = Track();
+        track[1].Sections = null; // a working sample without section data draws no strip
+        var json = JObject.Parse(PathBuilder.Generate(track, "Genérico", EVehicleTypeBehavior.NONE, EnumManufacturer.NONE, 1, 12).ToJson());
 
         var types = json["features"]!.Select(f => (string)f["geometry"]!["type"]).ToList();
         Assert.Contains("Polygon", types);
@@ -42,10 +44,11 @@ public class MapsTests
     public void Kml_writes_the_positions_the_route_and_the_areas_of_a_trip()
     {
         var trip = JsonConvert.DeserializeObject<KmlResult>(
-            "{name:'Viagem',deviceName:'ABC1D23',features:[{adress:'Rua Um',latitude:'-23.30',longitude:'-51.10',speed:'40'},{adress:'Rua Dois',latitude:'-23.31',longitude:'-51.11',speed:'0'}]," +
+            "{name:'Viagem',deviceName:'ABC1D23',features:[{adress:'Rua Um',latitude:'-23.30',longitude:'-51.10',speed:'40'},{adress:'Rua Dois',latitude:'-23,31',longitude:'-51,11',speed:'0'}]," +
             "Areas:[{Name:'Pátio',Point:{Latitude:-23.32,Longitude:-51.12}}]}");
 
         var full = Read(GenerateKml.Kml(trip));
+        Assert.Equal("http://www.opengis.net/kml/2.2", full.Root!.Name.NamespaceName);
         Assert.Equal(["Rua Um", "Rua Dois"], All(full, "Point").Select(p => Text(p.Parent!, "name")));
         Assert.Equal("-51.10,-23.30,0 -51.11,-23.31,0", Text(All(full, "LineString").Single(), "coordinates"));
 

@@ -45,6 +45,10 @@ public class MongoStandInTests
         collection.UpdateOne(byId, new BsonDocument("$set", new BsonDocument("n", 2)));
         clone.Update(name, id, Next(changes, name, ChangeStreamOperationType.Update).UpdateDescription);
         Assert.Equal(2, DataCoreTests.Until(() => copy.Find(byId).FirstOrDefault(), x => x?["n"] == 2)["n"].AsInt32);
+        // An update that only removes a field sets nothing, and the copy is left as it is.
+        collection.UpdateOne(byId, new BsonDocument("$unset", new BsonDocument("n", "")));
+        clone.Update(name, id, Next(changes, name, ChangeStreamOperationType.Update).UpdateDescription);
+        Assert.Equal(2, copy.Find(byId).First()["n"].AsInt32);
 
         clone.Delete(name, id);
         Assert.Equal(0, DataCoreTests.Until(() => copy.CountDocuments(byId), x => x == 0));

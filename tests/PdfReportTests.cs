@@ -65,6 +65,9 @@ internal static class ReportInputs
     /// <summary>One row of the given cells.</summary>
     public static List<dynamic> Row(params object[] cells) => [cells];
     public static JObject J(string json) => JObject.Parse(json);
+    /// <summary>One trip row and its totals row, as the trip reports' callers pass them.</summary>
+    public static List<dynamic> Trips() => Rows(J("{Ignition:'Ligado',Date:'01/03/2024',Start:'10:00',Place:'Rua Um',End:'11:00',EndAddress:'Rua Dois',Total:'01:00',MaxSpeed:80,Distance:30,StartOdometer:100,EndOdometer:130,AreaName:'Pátio',DeviceName:'ABC1D23',DriverName:'Ana',TotalTimeMovingInSeconds:3000}"));
+    public static List<dynamic> TripTotals() => Rows(J("{Ignition:'Total',Total:'01:00',Distance:30}"));
 }
 
 /// <summary>
@@ -111,12 +114,12 @@ public class PdfReportTests
         ["UsageHistoryMultipleReport"] = (() => Report.UsageHistoryMultipleReport(C, new Interval(ReportInputs.When, ReportInputs.When.AddDays(1)), [Fill<DeviceMetric>()], Fill<DeviceMetric>()), "DeviceName1", "Relatório de Utilização"),
         ["Detailed"] = (() => Report.Detailed(C, "Detailed", Device, S, E, Rows(Cells(3), Cells(3))), "C1", null),
         ["Hourmeter"] = (() => Report.Hourmeter(C, "Hourmeter", "ABC1D23", S, E, [Fill<DeviceReportHourmeterData>()]), "IgnitionOn1", null),
-        ["Trip"] = (() => Report.Trip(C, "Trip", Device, S, E,
-            Rows(J("{Ignition:'Ligado',Date:'01/03/2024',Start:'10:00',Place:'Rua Um',End:'11:00',EndAddress:'Rua Dois',Total:'01:00',MaxSpeed:80,Distance:30,StartOdometer:100,EndOdometer:130,AreaName:'Pátio',DeviceName:'ABC1D23',DriverName:'Ana',TotalTimeMovingInSeconds:3000}")),
-            Rows(J("{Ignition:'Total',Total:'01:00',Distance:30}")), "Ana"), "Rua Dois", null),
+        ["Trip"] = (() => Report.Trip(C, "Trip", Device, S, E, ReportInputs.Trips(), ReportInputs.TripTotals(), "Ana"), "Rua Dois", null),
+        ["Trip.DriverWithoutDevice"] = (() => Report.Trip(C, "Trip", null, S, E, ReportInputs.Trips(), ReportInputs.TripTotals(), "Ana"), "Rua Dois", "Trip"),
         ["Sensor"] = (() => Report.Sensor(C, "Sensor", Device, S, E, [Fill<DeviceSensorReport>()]), "Place1", null),
         ["SensorMultiple"] = (() => Report.SensorMultiple(C, "SensorMultiple", S, E, [Fill<DeviceSensorReport>()]), "PointOfInterest1", null),
         ["Macros"] = (() => Report.Macros(C, "Macros", S, E, Table(6)), "C1", null),
+        ["Macros.Period"] = (() => Report.Macros(C, "Macros", S, E, Table(6)), E, "Macros"),
         ["Visits"] = (() => Report.Visits(C, "Visits", S, E, Png, [Cells(8)], "01:00", false), "C1", null),
         ["VisitsWithStatus"] = (() => Report.VisitsWithStatus(C, "VisitsWithStatus", S, E, Png, Table(7), "01:00"), "C1", null),
         ["Direction"] = (() => Report.Direction(C, "Direction", false, "ABC1D23", S, E, Row("C0", "01/03/2024 10:00", "C2", "C3", "C4", "C5", "C6"), Cells(4)), "01/03/24", null),

@@ -37,6 +37,16 @@ public class SmsPushTests
     }
 
     [Fact]
+    public void A_panic_sms_for_a_serial_of_no_device_is_still_queued()
+    {
+        var userId = ObjectId.GenerateNewId();
+
+        Sms.SendPanicMessage(new Company { Name = "Acme" }, userId.ToString(), "11987654321", DateTime.UtcNow, Guid.NewGuid().ToString("N"));
+
+        Assert.StartsWith("Botão Pânico", Assert.Single(QueuedSms(x => x.UserId == userId)).Message);
+    }
+
+    [Fact]
     public async Task A_reset_goes_straight_to_eseye_sims_and_is_only_queued_for_others()
     {
         Device Teltonika(string iccid) => new() { ID_User = ObjectId.GenerateNewId(), Manufacturer = (int)EnumManufacturer.TELTONIKA, ICCID = iccid };

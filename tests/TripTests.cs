@@ -12,14 +12,14 @@ public class TripTests
     /// <summary>
     /// One report a minute; odometer null leaves the reading out.
     /// </summary>
-    private static DeviceMessageNew Report(ObjectId deviceId, int minute, bool ignition, double speed, double? odometer) => new()
+    private static DeviceMessageNew Report(ObjectId deviceId, int minute, bool ignition, double speed, double? odometer, int? fuel = null) => new()
     {
         Id = ObjectId.GenerateNewId(),
         DeviceId = deviceId,
         PositionDateTime = start.AddMinutes(minute),
         Flag = new DeviceMessageNew.FlagData { Ignition = ignition, Engine = ignition, Moving = speed > 0, Dislocating = speed > 0 },
         Gps = new DeviceMessageNew.GpsData { Latitude = -25.43 - minute / 1000.0, Longitude = -49.27, Speed = speed, Odometer = odometer },
-        Telemetry = new DeviceMessageNew.TelemetryData { Speed = speed, Odometer = odometer },
+        Telemetry = new DeviceMessageNew.TelemetryData { Speed = speed, Odometer = odometer, FuelLevelOne = fuel },
     };
 
     private static (User, Device) Owner() =>
@@ -29,11 +29,12 @@ public class TripTests
     public void A_gps_track_splits_into_trips_at_ignition_off_with_distance_and_duration()
     {
         var (user, device) = Owner();
+        (device.FuelType, device.FuelCapacity) = (3, 200);
         var track = new List<DeviceMessageNew>
         {
             Report(device.ID, 0, false, 0, 1000),
-            // Trip 1: 10 minutes with the odometer from 1000 to 1012 km.
-            Report(device.ID, 1, true, 72, 1000), Report(device.ID, 6, true, 72, 1006), Report(device.ID, 11, true, 72, 1012),
+            // Trip 1: 10 minutes with the odometer from 1000 to 1012 km; the tank of 200 L from 80 % to 65 %.
+            Report(device.ID, 1, true, 72, 1000, 80), Report(device.ID, 6, true, 72, 1006), Report(device.ID, 11, true, 72, 1012, 65),
             Report(device.ID, 12, false, 0, 1012),
             // Trip 2: no odometer; 30 minutes at 36 km/h make 18 km.
             Report(device.ID, 40, true, 36, null), Report(device.ID, 55, true, 36, null), Report(device.ID, 70, true, 36, null),
@@ -48,6 +49,8 @@ public class TripTests
         Assert.Equal((start.AddMinutes(1), start.AddMinutes(12), 11 * 60000d, 12d, true), (trips[0].StartTime, trips[0].EndTime, trips[0].TotalTime, trips[0].Distance.Total, trips[0].Finished));
         Assert.Equal((start.AddMinutes(40), start.AddMinutes(71), 18d), (trips[1].StartTime, trips[1].EndTime, Math.Round(trips[1].Distance.Total.Value, 6)));
         Assert.Equal(trips[0].Distance.EndOdometer, trips[1].Distance.StartOdometer);
+        // Without a fuel counter the tank drop gives 30 L, so 12 km at 0.4 km/l emit 30 L × 3.45 of diesel CO2.
+        Assert.Equal((30d, 103.5), (trips[0].Common.FuelConsumption, Math.Round(trips[0].Common.Co2Emission.Value, 6)));
         Assert.All(trips, t => Assert.Equal(device.ID, t.DeviceId));
     }
 
@@ -59,6 +62,11 @@ public class TripTests
         var trip = Assert.Single(new Compute(user, device, running, new()).Run());
         Assert.False(trip.Finished);
         Assert.Equal(25d, trip.Distance.Total);
+
+        // Galileo head packs are left out, so a track of head packs only gives no trip.
+        var galileo = new Device { ID = device.ID, Manufacturer = 14, SerialNumber = device.SerialNumber };
+        var headPacks = running.Select(x => { x.TransmissionReason = _torveRen.Common.Enumerator.Telemetry.TransmissionReason.GALILEO_HEAD_PACK_EVENT; return x; }).ToList();
+        Assert.Empty(new Compute(user, galileo, headPacks, new()).Run());
 
         var long_ = new List<DeviceMessageNew> { Report(device.ID, 0, true, 50, 10), Report(device.ID, 4 * 24 * 60, false, 0, 900) };
         Assert.Empty(new Compute(user, device, long_, new()).Run());

@@ -63,6 +63,7 @@ public class UserProxyTests
         Assert.Equal(id, users.GetByCredential(credential.Token).ID_String);
         Assert.Empty(credential.Devices);
         Assert.Null(users.GetByRefreshToken(NewId()));
+        Assert.Null(users.Get(NewId()));
     }
 
     [Fact]
@@ -77,6 +78,8 @@ public class UserProxyTests
 
         users.UpdatePassword(id, " newpass1 ", "secret1");
         users.UpdatePin(id, "4321");
+        // Asking for the password on the cab app's login leaves no login without it.
+        users.UpdateCabAppUsePasswordOnLogin(id, true);
 
         Assert.Equal(AuthCode.Success, signIn.TrySignIn(user.Email, "newpass1").Code);
         Assert.Null(users.Get(companyId, user.Email, "secret1"));
@@ -84,6 +87,7 @@ public class UserProxyTests
         Assert.Equal(new[] { Cryptography.Encrypt("secret1") }, stored.PasswordSecurity.History);
         Assert.NotNull(stored.PasswordSecurity.LastChange);
         Assert.Equal("4321", stored.Pin);
+        Assert.False(stored.CabAppAllowLoginWithoutPassword);
     }
 
     [Fact]
@@ -223,7 +227,6 @@ public class UserProxyTests
         // The whole name is matched, ignoring case; a part of it is not a group.
         Assert.True(groups.IsGroup(owner, "NIGHT shift"));
         Assert.False(groups.IsGroup(owner, "night"));
-
 
         groups.DeleteFromAnyGroup(member, owner);
         Assert.False(groups.DoesUserBelongToAnyGroup(owner, member));
