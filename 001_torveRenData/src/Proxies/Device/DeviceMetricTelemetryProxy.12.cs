@@ -82,8 +82,8 @@ namespace _torveRen.Data.Proxies.Device
 
             dynamic returnData = new ExpandoObject();
 
-            // Average throws InvalidOperationException when no record matches, so an empty
-            // interval fails in this branch, while the per-record branch returns an empty list.
+            // When no record matches, the averages are null and the sums 0 in this branch, while
+            // the per-record branch returns an empty list.
             if (doSumData)
             {
                 var propertyValues = new DeviceMetricTelemetry
