@@ -114,14 +114,14 @@ namespace _torveRen.Data.Proxies.Device
             // Rn A: start date net de la nuova presa è dentro la presa di una carsharing già esistente
             // Rn B: end date nuova presa è dentro la presa di una carsharing già esistente
 
-            filters.Add(mongoFilter.Or(
-                            mongoFilter.And(
-                                mongoFilter.Lte(x => x.StartTime, startTime.ToUtc()),
-                                mongoFilter.Gte(x => x.EndTime, startTime.ToUtc())),
             // The period conditions are combined with Or, so a booking counts if it covers the
             // new start or the new end. The bounds are inclusive. For example, an existing
             // booking from 10:00 to 12:00 matches a request from 10:30 to 11:30, and also one
             // from 11:00 to 13:00.
+            filters.Add(mongoFilter.Or(
+                            mongoFilter.And(
+                                mongoFilter.Lte(x => x.StartTime, startTime.ToUtc()),
+                                mongoFilter.Gte(x => x.EndTime, startTime.ToUtc())),
                             mongoFilter.And(
                                 mongoFilter.Lte(x => x.StartTime, endTime.ToUtc()),
                                 mongoFilter.Gte(x => x.EndTime, endTime.ToUtc()))));

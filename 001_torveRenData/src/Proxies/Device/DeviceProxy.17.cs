@@ -132,6 +132,10 @@ namespace _torveRen.Data.Proxies.Device
                 group.DevicesList = group.DevicesList.OrderBy(x => x.NameFormatted).ToList();
             }
 
+            // Devices left in the list belong to no group and are returned as one ungrouped entry.
+            if (devices.Any())
+                deviceGroup.Add(new DeviceGroup { Name = string.Empty, DevicesList = devices });
+
             // formata para agrupar por tipo de veículo
             List<Common.Domain.Device.DevicesByGroup> all = new List<Common.Domain.Device.DevicesByGroup>();
 
@@ -153,23 +157,6 @@ namespace _torveRen.Data.Proxies.Device
                 {
                     NomeGrupo = group.Name,
                     Tipos = tipos
-                });
-            }
-
-            // Devices left in the list belong to no group and are returned as one ungrouped entry.
-            if (devices.Any())
-            {
-                all.Add(new Common.Domain.Device.DevicesByGroup
-                {
-                    NomeGrupo = string.Empty,
-                    Tipos = devices
-                        .GroupBy(d => d.VehicleInfo?.Type?.Key ?? "unknown")
-                        .Select(g => new Common.Domain.Device.DevicesByVehicleType
-                        {
-                            Tipo = g.Key,
-                            Devices = g.ToList()
-                        })
-                        .ToList()
                 });
             }
 

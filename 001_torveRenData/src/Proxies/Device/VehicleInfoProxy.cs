@@ -145,8 +145,8 @@ namespace _torveRen.Data.Proxies.Device
         public bool Exists(string key, string brand, string model)
         {
             // Each value is escaped and matched case-insensitively. Because the pattern is
-            // anchored, it matches only the whole stored value, so "AB" is not found inside "CABO". A null key, brand
-            // or model throws in Regex.Escape.
+            // anchored, it matches only the whole stored value, so "AB" is not found inside
+            // "CABO". A null key, brand or model throws in Regex.Escape.
             return MongoFirstOrDefault(
                 mongoFilter.And(
                     mongoFilter.Regex(x => x.Type.Key, BsonRegularExpression.Create(new Regex("^" + Regex.Escape(key) + "$", RegexOptions.IgnoreCase))),
