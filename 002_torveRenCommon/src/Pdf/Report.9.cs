@@ -165,6 +165,14 @@ public partial class Report
         {
             BorderWidthLeft = 0, BorderWidthTop = 0, BorderWidthBottom = 0, PaddingRight = 5, HorizontalAlignment = Element.ALIGN_CENTER
         }); 
+        table.AddCell(new PdfPCell(new Phrase(string.Empty, titleFont))
+        {
+            BorderWidthLeft = 0, BorderWidthTop = 0, BorderWidthBottom = 0, PaddingRight = 5, HorizontalAlignment = Element.ALIGN_CENTER
+        }); 
+        table.AddCell(new PdfPCell(new Phrase(string.Empty, titleFont))
+        {
+            BorderWidthLeft = 0, BorderWidthTop = 0, BorderWidthBottom = 0, PaddingRight = 5, HorizontalAlignment = Element.ALIGN_CENTER
+        }); 
         // TotalTimeValue is summed as seconds. For example, events of 90 and 30 give
         // TimeSpan.FromSeconds(120), two minutes. Rows whose value is zero or below still go into
         // the sum, as does an empty list, which sums to zero.
@@ -173,7 +181,7 @@ public partial class Report
         {
             BorderWidthLeft = 0, BorderWidthTop = 0, BorderWidthBottom = 0, PaddingRight = 5, HorizontalAlignment = Element.ALIGN_RIGHT
         });
-        // Only four cells are added to the totals row. CompleteRow pads the remaining five columns
+        // Only six cells are added to the totals row. CompleteRow pads the remaining three columns
         // with default cells so the row is emitted; without it iTextSharp drops an incomplete last
         // row.
         table.CompleteRow();
