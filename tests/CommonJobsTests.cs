@@ -110,7 +110,7 @@ public class CommonJobsTests
     [Fact]
     public void Coordinates_and_places_are_written_for_display()
     {
-        Assert.Equal("-23º 30'' 45' S, -51º 10'' 0' W", DataDisplayFormat.FormatCoordinate(new() { Latitude = -23.5125, Longitude = -51.1667 }));
+        Assert.Equal("23º 30'' 45' S, 51º 10'' 0' W", DataDisplayFormat.FormatCoordinate(new() { Latitude = -23.5125, Longitude = -51.1667 }));
         Assert.Equal("Sede, Talhão", DataDisplayFormat.EncodeLocationContext(new() { Name = "Sede" }, new() { Name = "Talhão" }, false));
     }
 

@@ -42,7 +42,7 @@ namespace _torveRen.Common.Presentation
         public static void ParseDecimalGraus(double coord, out int deg, out int min, out int sec)
         {
             sec = (int)Math.Round(coord * 3600);
-            deg = sec / 3600;
+            deg = Math.Abs(sec / 3600);
             sec = Math.Abs(sec % 3600);
             min = sec / 60;
             sec = sec % 60;
