@@ -725,7 +725,7 @@ namespace _torveRen.Common.Tracking.Command.Protocols.Maxtrack
                 }
             };
             string description = $"Enviado para RS232 - Dados = {data}";
-            SetCommand(commandId, data, false, 0, CommandType.SEND_TO_RS232, false, null, description);
+            SetCommand(commandId, data, !isHexadecimal & doWrapCdata, 0, CommandType.SEND_TO_RS232, false, null, description);
             return GetCommand(false);
         }
 
@@ -882,8 +882,9 @@ namespace _torveRen.Common.Tracking.Command.Protocols.Maxtrack
 
         /// <summary>
         /// Serialises data to XML, optionally turns escaped entities back into characters, and
-        /// queues the result as UTF-8 bytes. Every caller in this class passes false for
-        /// doMapReservedChars and 0 for the sender fields, so bySMS stays false.
+        /// queues the result as UTF-8 bytes. Every caller in this class except SendDataToRs232 with
+        /// CDATA-wrapped text passes false for doMapReservedChars, and all pass 0 for the sender
+        /// fields, so bySMS stays false.
         /// </summary>
         private void SetCommand(string commandId, CommandWrapperData data, bool doMapReservedChars, int value, CommandType type, bool bySMS = false, string providerName = null, string description = null)
         {
@@ -930,7 +931,7 @@ namespace _torveRen.Common.Tracking.Command.Protocols.Maxtrack
                     // XmlSerializer.Serialize flushes the writer. Rewinding the stream then lets
                     // the reader read the whole document from the start.
                     m.Position = 0;
-                    xml = new StreamReader(m).ReadToEnd();
+                    xml = new StreamReader(m, settingsXml.Encoding).ReadToEnd();
                 }
             }
 
