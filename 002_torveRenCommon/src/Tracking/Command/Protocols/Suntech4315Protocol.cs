@@ -412,9 +412,8 @@ namespace _torveRen.Common.Tracking.Command.Protocols
         {
             byte[] data = System.Text.Encoding.UTF8.GetBytes($"CMD;{this.serialNumber};02;04;0");
             string commandID = $"{"04;0"}_{this.serialNumber}_{DateTimeUtil.UtcNow.Millisecond}".ToLower();
-            // This is registered as EMERGENCY_ON even though the frame ends in ";0". Anything
-            // telling the two apart by command type sees both as EMERGENCY_ON.
-            SetCommand(data, null, commandID, 1, CommandType.EMERGENCY_ON, manufacturer, device.ID.ToString());
+            // This is registered as EMERGENCY_OFF, matching the frame ending in ";0".
+            SetCommand(data, null, commandID, 1, CommandType.EMERGENCY_OFF, manufacturer, device.ID.ToString());
             return GetCommand();
         }
 
