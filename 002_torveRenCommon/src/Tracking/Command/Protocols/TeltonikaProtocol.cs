@@ -498,7 +498,7 @@ namespace _torveRen.Common.Tracking.Command.Protocols
                 lateral /= 1.5;
             }
 
-            var commandText = string.Format($"setparam 11000:1;11004:{Math.Round(acceleration, 2).ToString()};11005:{Math.Round(braking, 2).ToString()};11006:{Math.Round(lateral, 2).ToString()};11019:1;11008:1;11011:1;11015:1");
+            var commandText = string.Format($"setparam 11000:1;11004:{Math.Round(acceleration, 2).ToString().Replace(',', '.')};11005:{Math.Round(braking, 2).ToString().Replace(',', '.')};11006:{Math.Round(lateral, 2).ToString().Replace(',', '.')};11019:1;11008:1;11011:1;11015:1");
 
             var commandLabel = string.Format("New value 11000_{0}_{1}", serialNumber, DateTimeUtil.UtcNow.Millisecond).ToLower();
 
