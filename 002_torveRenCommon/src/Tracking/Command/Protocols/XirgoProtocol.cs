@@ -501,6 +501,7 @@ public class XirgoProtocol : CommandProtocol
         supplyLimit ??= 0;
         tolerancePedalKickDown ??= 0;
         toleranceToTurnOff ??= 0;
+        fuelLvlDrop ??= 0;
 
         // This command reuses the SET_FLEET_POLICY type with the opcode "11". The RPM is sent in
         // hundreds, and the other fields are one raw byte each, with no clamping.
@@ -512,8 +513,8 @@ public class XirgoProtocol : CommandProtocol
         command += $"{supplyLimit:X2}";
         command += $"{tolerancePedalKickDown:X2}";
         command += $"{toleranceToTurnOff:X2}";
-        // fuelLvlDrop is not defaulted, so a null value formats as an empty string and shortens
-        // the payload by two characters. It is also absent from the description.
+        // fuelLvlDrop is defaulted to 0 like the other fields. It is absent from the
+        // description.
         command += $"{fuelLvlDrop:X2}";
 
         var byteCommand = Encoding.UTF8.GetBytes(command);
