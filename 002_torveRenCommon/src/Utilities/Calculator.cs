@@ -246,7 +246,7 @@ public static class Calculator
     /// </summary>
     /// <param name="values">Lista</param>
     /// <returns>Valor ou 0</returns>
-    public static double MaxZero(this IEnumerable<double?> values) => values.Any() ? (double)values.Max()! : 0D;
+    public static double MaxZero(this IEnumerable<double?> values) => values.Any() ? (values.Max() ?? 0D) : 0D;
 
     /// <summary>
     /// Encontra valor maximo, quando vazio retorna 0;
@@ -387,10 +387,10 @@ public static class Calculator
                 break;
             }
         }
-        // A side with no set bit gets 0 here, which reports that side as fully open and not as
+        // A side with no set bit gets countSectionPerSide here, which reports that side as
         // closed.
-        var countRight = firstBitActiveRight ?? 0;
-        var countLeft = firstBitActiveLeft ?? 0;
+        var countRight = firstBitActiveRight ?? countSectionPerSide;
+        var countLeft = firstBitActiveLeft ?? countSectionPerSide;
         // Example: with 8 sections and mask 0b00110100, the right side first sets bit 2, so it is
         // 2 sections or 6 m. The left side is bits 4-7 shifted down and first sets bit 0, so it is
         // 4 sections or 12 m.
@@ -482,7 +482,7 @@ public static class Calculator
     private static List<double> CalculateSpraySectionsWith9(int? section, double barWidth)
     {
         // todas as secoes abertas
-        var actualFlagAll = section == null || (section.Value & 255) == 255; // 11111111
+        var actualFlagAll = section == null || (section.Value & 511) == 511; // 111111111
         var actualCouplingS1 = section != null && (section.Value & 1) == 1;
         var actualCouplingS2 = section != null && (section.Value & 2) == 2;
         var actualCouplingS3 = section != null && (section.Value & 4) == 4;
