@@ -113,6 +113,7 @@ namespace _torveRen.Common.Utilities
                 using (var fileStream = new FileStream(path, FileMode.Open, FileAccess.Read))
                 {
                     fileStream.CopyTo(buffer);
+                    buffer.Position = 0;
                     return buffer;
                 };
             }
@@ -127,7 +128,7 @@ namespace _torveRen.Common.Utilities
             {
                 FileIOPermission f2 = new FileIOPermission(FileIOPermissionAccess.AllAccess, path);
                 f2.Assert();
-                return File.ReadLines(path, Encoding.UTF7).ToList<string>();
+                return File.ReadLines(path, Encoding.UTF8).ToList<string>();
             }
             catch
             {
@@ -246,7 +247,10 @@ namespace _torveRen.Common.Utilities
                 {
                     using (var stream = response.GetResponseStream())
                     {
-                        img = Image.FromStream(stream);
+                        var memory = new MemoryStream();
+                        stream.CopyTo(memory);
+                        memory.Position = 0;
+                        img = Image.FromStream(memory);
                         stream.Close();
                     }
 
