@@ -34,15 +34,15 @@ namespace _torveRen.Common.Utilities
                 var httpResponseMessage = await _httpClient.SendAsync(httpRequestMessage);
                 
                 // Only 200 returns the body. Any other status returns its name, such as
-                // "NotFound", and exceptions return their message.
+                // "NotFound", and exceptions propagate to the caller.
                 if (!httpResponseMessage.StatusCode.Equals(HttpStatusCode.OK))
                     return httpResponseMessage.StatusCode.ToString();
             
                 return await httpResponseMessage.Content.ReadAsStringAsync();
             }
-            catch (Exception e)
+            catch (Exception)
             {
-                return e.Message;
+                throw;
             }
         }
     }
