@@ -187,12 +187,11 @@ namespace _torveRen.Common.Utilities {
         {
             var service = EnumPositionStatus.STOPPED_OFF;
 
-            // Branch order sets priority: IOP, then elevator on, then speed, then RPM. This method
-            // reads Events and DeviceCanBus without a null check in its first two tests, so both
-            // must be present.
-            if (value.DeviceComm.Events.Contains(EnumBelbeVikEvent.IOP))
+            // Branch order sets priority: IOP, then elevator on, then speed, then RPM. A missing
+            // Events list or DeviceCanBus makes the tests that need it fail.
+            if (value.DeviceComm.Events?.Contains(EnumBelbeVikEvent.IOP) ?? false)
                 service = EnumPositionStatus.SYRUP_SUPPLY;
-            else if (value.DeviceCanBus.ElevatorStatus == 1)
+            else if (value.DeviceCanBus?.ElevatorStatus == 1)
                 service = EnumPositionStatus.OPERATION;
             else if (value.Speed > 0
                 || value.DeviceCanBus?.Speed > 0
@@ -438,7 +437,7 @@ namespace _torveRen.Common.Utilities {
 
                 case EnumMaintenancePreventiveType.DATE:
                     {
-                        var days = new DateTime(Math.Abs(valueUntilReview.Value)).DayOfYear;
+                        var days = TimeSpan.FromTicks(Math.Abs(valueUntilReview.Value)).Days;
 
                         if (days == 0)
                         {
@@ -682,11 +681,11 @@ namespace _torveRen.Common.Utilities {
                 if (day.DayOfWeek == DayOfWeek.Monday)
                 {
                     // A week runs Monday plus 5 days, through Saturday. Near the end of the
-                    // interval it is shortened to the remaining days minus one.
+                    // interval it is shortened to end on the interval's last day.
                     int days = 5;
                     double value = interval.End.Date.Subtract(day.Date).TotalDays;
                     if (value < days)
-                        days = ((int)value) - 1;
+                        days = (int)value;
 
                     weeks.Add(new Interval(DateTimeUtil.ToUtc(day.Date, EnumTimeZone.E_SOUTH_AMERICA_STANDARD_TIME), DateTimeUtil.ToUtc(day.Date.AddDays(days), EnumTimeZone.E_SOUTH_AMERICA_STANDARD_TIME)));
                 }
