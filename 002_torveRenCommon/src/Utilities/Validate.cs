@@ -125,11 +125,11 @@ namespace _torveRen.Common.Utilities
                 return false;
 
             // map wave is egals zero
-            if (latitude >= 0 && latitude <= 1)
+            if (latitude == 0)
                 return false;
 
             // map wave is egals zero
-            if (longitude >= 0 && longitude <= 1)
+            if (longitude == 0)
                 return false;
 
             return true;
