@@ -15,10 +15,10 @@ namespace _torveRen.Common.Xml
         {
             if (node.HasElements)
             {
-                // The node becomes a list when the first child's name repeats. For
+                // The node becomes a list when any child's name repeats. For
                 // <a><b/><b/><c/></a> all three children go into the list, and the attributes of a
                 // are dropped.
-                if (node.Elements(node.Elements().First().Name.LocalName).Count() > 1)
+                if (node.Elements().GroupBy(e => e.Name.LocalName).Any(g => g.Count() > 1))
                 {
                     //list
                     var item = new ExpandoObject();
@@ -63,8 +63,7 @@ namespace _torveRen.Common.Xml
             }
             else if (parent is IDictionary<string, object> dictionary)
             {
-                // A repeated key overwrites the earlier value, so non-first repeated siblings keep
-                // only the last one.
+                // A repeated key overwrites the earlier value.
                 dictionary[name] = value;
             }
         }
