@@ -1,3 +1,4 @@
+using System.Globalization;
 using System.Text;
 using System.Text.RegularExpressions;
 using _torveRen.Common.Domain;
@@ -61,6 +62,27 @@ public class CommandProtocolTests
         var packet = new CommandProtocolFactory(device).GetProtocol().SetIgnitionOnReportInterval(90);
 
         Assert.Equal("ST300RPT;907000001;02;1800;90;90;3;0;0;0;0;0", Encoding.UTF8.GetString(packet.Content));
+    }
+
+    [Fact]
+    public void Maxtrack_sends_rs232_text_inside_its_cdata_with_its_accents()
+    {
+        var packet = new CommandProtocolFactory(MadeUpDevice(4, 167, "1671234")).GetProtocol().SendDataToRs232("Olá <1>");
+
+        Assert.Contains("<![CDATA[Olá <1>]]>", Encoding.UTF8.GetString(packet.Content));
+    }
+
+    [Fact]
+    public void Device_parameters_keep_their_format_whatever_the_culture_or_missing_value()
+    {
+        var culture = CultureInfo.CurrentCulture;
+        CultureInfo.CurrentCulture = new CultureInfo("pt-BR");
+        var teltonika = new CommandProtocolFactory(MadeUpDevice(3, 920, "356307042441013")).GetProtocol().SetAccelerometerFactor(EnumSensibility.HIGH, EnumFleetType.LIGHT);
+        CultureInfo.CurrentCulture = culture;
+        var xirgo = new CommandProtocolFactory(MadeUpDevice(12, 0x68, "4001")).GetProtocol().SetFleetPolicyCan(1500, 5, 10, 10, 20, 3, 4, null);
+
+        Assert.StartsWith("setparam 11000:1;11004:1.7;11005:2.2;11006:2.5;", Encoding.UTF8.GetString(teltonika.Content));
+        Assert.Equal("110F050A0A14030400", Encoding.UTF8.GetString(xirgo.Content));
     }
 
     [Theory]

@@ -102,14 +102,19 @@ public class CommonJobsTests
         Assert.Equal([6.0, 12.0], Calculator.SpraySectionBar(new Device { SpraySectionsMode = "8" }, null, 0b0011_0100, 24000));
         Assert.Equal([6.0, 12.0], Calculator.SpraySectionBar(new Device(), null, 0b1000_0100, 24000));
         Assert.Equal([6.0, 0.0], Calculator.SpraySectionBar(new Device { Manufacturer = (int)M.XIRGO, XirgoProfile = EnumXirgoProfile.KUHN_DISTR_ACCURA }, null, 0b100, 24000));
+        // A side with every section closed is 0 m wide; nine sections with S9 closed are not all open.
+        Assert.Equal([0.0, 12.0], Calculator.SpraySectionBar(new Device { SpraySectionsMode = "8" }, null, 0b0011_0000, 24000));
+        Assert.NotEqual([12.0, 12.0], Calculator.SpraySectionBar(new Device(), EnumBelbeVikEvent.EVNT_KUHN_FT01, 0b0_1111_1111, 24000));
+        Assert.Equal(0D, new double?[] { null }.MaxZero());
 
         var detector = new SpraySectionDetector(null, 0b0001_0010, 24000);
         Assert.Equal((9.0, 3.0, false), (detector.LeftBarWidth, detector.RigthBarWidth, detector.AllSections));
     }
 
     [Fact]
-    public void Coordinates_and_places_are_written_for_display()
+    public void Coordinates_are_checked_and_places_written_for_display()
     {
+        Assert.Equal((true, false), (Validate.IsLatLngValid(0.03, -51.07), Validate.IsLatLngValid(0, -51.07))); // Macapá, just north of the equator
         Assert.Equal("23º 30'' 45' S, 51º 10'' 0' W", DataDisplayFormat.FormatCoordinate(new() { Latitude = -23.5125, Longitude = -51.1667 }));
         Assert.Equal("Sede, Talhão", DataDisplayFormat.EncodeLocationContext(new() { Name = "Sede" }, new() { Name = "Talhão" }, false));
     }
@@ -124,6 +129,10 @@ public class CommonJobsTests
         var urban = new LocationNew { RoadType = EnumRoadType.URBAN_ROAD, RoadInfo = new() { Speed = 0 } };
         Assert.Equal(50.0, Utils.GetMaxSpeedByRoute(new() { SpeedSetting = EnumFleetPolicySpeedSetting.HYBRID, UrbanRoad = 50 }, urban, 90));
         Assert.Equal("Faltam 2 km para a próxima manutenção", Utils.GetMaintenancePendingText(EnumMaintenancePreventiveType.KM, 2500));
+        Assert.Equal("Próxima manutenção em 3 dias", Utils.GetMaintenancePendingText(EnumMaintenancePreventiveType.DATE, TimeSpan.FromDays(3).Ticks));
+        // Weeks run Monday to Saturday; the last one, from Monday the 8th, ends on the interval's last day, Thursday the 11th.
+        var weeks = Utils.WeeklyIntervals(new(new DateTime(2024, 4, 1, 3, 0, 0, DateTimeKind.Utc), new DateTime(2024, 4, 11, 3, 0, 0, DateTimeKind.Utc)));
+        Assert.Equal([(1, 6), (8, 11)], weeks.Select(w => (w.Start.ToLocal().Day, w.End.ToLocal().Day)));
         Assert.Equal(0xA2, Utils.CRCiButton([0x02, 0x1C, 0xB8, 0x01, 0, 0, 0])); // the 1-Wire ROM 02 1C B8 01 and its CRC
     }
 
@@ -137,6 +146,9 @@ public class CommonJobsTests
             Assert.True(FileManager.Write("linha um", a));
             Assert.Equal("linha um" + Environment.NewLine, FileManager.Read(a));
             Assert.Equal(["linha um"], FileManager.Lines(a));
+            Assert.True(FileManager.Write(Encoding.UTF8.GetBytes("Talhão + 1"), b));
+            Assert.Equal(["Talhão + 1"], FileManager.Lines(b));
+            Assert.Equal("Talhão + 1", new StreamReader(FileManager.ReadToStream(b)).ReadToEnd());
             Assert.True(FileManager.Write(Encoding.ASCII.GetBytes("outro"), b));
             Assert.False(FileManager.Move(a, b)); // the target exists
             Assert.True(FileManager.Delete(b) && FileManager.Move(a, b));

@@ -196,6 +196,19 @@ public class PdfReportTests
     }
 
     [Fact]
+    public void FleetIdlenessEvents_writes_the_total_duration_in_the_duration_column()
+    {
+        using var document = UglyToad.PdfPig.PdfDocument.Open(Cases["FleetIdlenessEvents"].Render().ToArray());
+        var words = document.GetPage(1).GetWords().ToList();
+        var header = words.Single(w => w.Text == "Duração").BoundingBox;
+        var (type, date) = (words.Single(w => w.Text == "Tipo").BoundingBox, words.Single(w => w.Text == "Data" && Math.Abs(w.BoundingBox.Bottom - header.Bottom) < 1).BoundingBox);
+        var totals = words.Single(w => w.Text == "eventos:").BoundingBox;
+        var total = words.Where(w => Math.Abs(w.BoundingBox.Bottom - totals.Bottom) < 1).MaxBy(w => w.BoundingBox.Left)!.BoundingBox;
+
+        Assert.True(total.Left > type.Right && total.Right < date.Left, $"{total} not between {type} and {date}");
+    }
+
+    [Fact]
     public void Image_documents_hold_the_picture_and_only_landscape_reports_read_as_not_portrait()
     {
         var image = System.Convert.FromBase64String(Png);
