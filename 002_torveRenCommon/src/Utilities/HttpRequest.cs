@@ -27,23 +27,16 @@ namespace _torveRen.Common.Utilities
         
         public async Task<string> SendHttpClientRequest(HttpMethod method, HttpContent requestContent, string requestUri)
         {
-            try
-            {
-                var httpRequestMessage = new HttpRequestMessage(method, requestUri) { Content = requestContent };
+            var httpRequestMessage = new HttpRequestMessage(method, requestUri) { Content = requestContent };
                 
-                var httpResponseMessage = await _httpClient.SendAsync(httpRequestMessage);
+            var httpResponseMessage = await _httpClient.SendAsync(httpRequestMessage);
                 
-                // Only 200 returns the body. Any other status returns its name, such as
-                // "NotFound", and exceptions propagate to the caller.
-                if (!httpResponseMessage.StatusCode.Equals(HttpStatusCode.OK))
-                    return httpResponseMessage.StatusCode.ToString();
+            // Only 200 returns the body. Any other status returns its name, such as
+            // "NotFound", and exceptions propagate to the caller.
+            if (!httpResponseMessage.StatusCode.Equals(HttpStatusCode.OK))
+                return httpResponseMessage.StatusCode.ToString();
             
-                return await httpResponseMessage.Content.ReadAsStringAsync();
-            }
-            catch (Exception)
-            {
-                throw;
-            }
+            return await httpResponseMessage.Content.ReadAsStringAsync();
         }
     }
 }
