@@ -7,6 +7,8 @@ using MongoDB.Bson;
 using Xunit;
 using static _torveRen.Common.Enumerator.Telemetry;
 
+using static _torveRen.Tests.DataCoreTests;
+
 namespace _torveRen.Tests;
 
 public class DeviceMessageTests
@@ -89,6 +91,7 @@ public class DeviceMessageTests
         var late = Old(TransmissionReason.NONE, 40, false, false).TranslateToNew();
         (late.DeviceId, late.PositionDateTime, late.Gps.Latitude) = (latest.DeviceId, latest.PositionDateTime.AddMinutes(-5), -26.0);
         proxy.Merge(latest, 1);
+        Until(() => proxy.Get(latest.DeviceId.ToString()), x => x?.PositionDateTime == latest.PositionDateTime);
         proxy.Merge(late, 1);
 
         var stored = proxy.Get(latest.DeviceId.ToString());
@@ -96,8 +99,10 @@ public class DeviceMessageTests
 
         var other = ObjectId.GenerateNewId().ToString();
         proxy.GetOrAdd(other);
+        Until(() => proxy.Get(other), x => x != null);
         proxy.UpdateLiveLeadTime([latest.DeviceId.ToString(), other], new DeviceSummaryLeadTime { Name = "Rota 1" });
-        Assert.Equal(["Rota 1", "Rota 1"], proxy.GetList([latest.DeviceId.ToString(), other]).Select(x => x.LiveLeadTime?.Name));
+        var listed = Until(() => proxy.GetList([latest.DeviceId.ToString(), other]), x => x.All(y => y.LiveLeadTime != null));
+        Assert.Equal(["Rota 1", "Rota 1"], listed.Select(x => x.LiveLeadTime?.Name));
     }
 
     [Fact]

@@ -11,6 +11,8 @@ using MongoDB.Bson;
 using Xunit;
 using static _torveRen.Common.Enumerator.Telemetry;
 
+using static _torveRen.Tests.DataCoreTests;
+
 namespace _torveRen.Tests;
 
 /// <summary>
@@ -23,17 +25,6 @@ public class DeviceProxyTests
     private static readonly DateTime T0 = new(2024, 3, 5, 11, 0, 0, DateTimeKind.Utc);
 
     private static string NewId() => ObjectId.GenerateNewId().ToString();
-
-    private static T Eventually<T>(Func<T> read, Func<T, bool> done)
-    {
-        // The latest-state stores write unacknowledged: wait until the stand-in has applied them.
-        for (var i = 0; ; i++)
-        {
-            var value = read();
-            if (done(value) || i == 50) return value;
-            Thread.Sleep(20);
-        }
-    }
 
     private static DeviceGps Gps(ObjectId deviceId, int minute, double latitude, double odometer) => new()
     {
@@ -145,11 +136,11 @@ public class DeviceProxyTests
         var proxy = new DeviceGpsSingleProxy();
 
         proxy.Save(deviceId.ToString(), Gps(deviceId, 0, -25.40, 1000));
-        Eventually(() => proxy.Get(deviceId.ToString()), x => x != null);
+        Until(() => proxy.Get(deviceId.ToString()), x => x != null);
         proxy.Save(deviceId.ToString(), Gps(deviceId, 10, -25.41, 1010));
         proxy.UpdateObservation(deviceId.ToString(), "pneu furado");
 
-        var last = Eventually(() => proxy.Get(deviceId.ToString()), x => x?.Observation != null && x.CreationTime == T0.AddMinutes(10));
+        var last = Until(() => proxy.Get(deviceId.ToString()), x => x?.Observation != null && x.CreationTime == T0.AddMinutes(10));
         Assert.Equal((-25.41, 1010d, "pneu furado"), (last.Latitude, last.DeviceCanBus.Odometer.Value, last.Observation));
         Assert.Equal(-25.41, Assert.Single(proxy.GetSimple([deviceId.ToString()])).Latitude);
     }

@@ -135,7 +135,7 @@ public class DeviceTelemetryTests
         // A trip under 20 minutes of engine is too short to count.
         canBus.Insert([CanTrip(truck, driver, 0, 120, 10), CanTrip(truck, null, 10, 80, 6), CanTrip(van, driver, 20, 60, 12), CanTrip(van, driver, 30, 500, 40, engineOn: 10)]);
 
-        var byDevice = canBus.GetDeviceAverageKilometersPerLiters([truck.ToString(), van.ToString()], Hour).OrderByDescending(x => x.KilometersPerLiter).ToList();
+        var byDevice = DataCoreTests.Until(() => canBus.GetDeviceAverageKilometersPerLiters([truck.ToString(), van.ToString()], Hour), x => x.Count == 2).OrderByDescending(x => x.KilometersPerLiter).ToList();
         Assert.Equal([(truck, 12.5), (van, 5d)], byDevice.Select(x => (x.Id, x.KilometersPerLiter.Value)));
         var byDriver = Assert.Single(canBus.GetDriverAverageKilometersPerLiters([driver.ToString()], Hour));
         Assert.Equal((driver, 180d, 22d), (byDriver.Id, byDriver.Distance, byDriver.Consumption));

@@ -7,6 +7,8 @@ using _torveRen.Data.Proxies.Device;
 using MongoDB.Bson;
 using Xunit;
 
+using static _torveRen.Tests.DataCoreTests;
+
 namespace _torveRen.Tests;
 
 /// <summary>
@@ -19,17 +21,6 @@ public class FleetProxyTests
 
     // 08:00 in Brasília (UTC-3) on a Tuesday.
     private static readonly DateTime Day = new(2024, 3, 5, 11, 0, 0, DateTimeKind.Utc);
-
-    private static T Eventually<T>(Func<T> read, Func<T, bool> done)
-    {
-        // Journey events are written unacknowledged: wait until the stand-in has applied them.
-        for (var i = 0; ; i++)
-        {
-            var value = read();
-            if (done(value) || i == 50) return value;
-            Thread.Sleep(20);
-        }
-    }
 
     [Fact]
     public void A_drivers_journey_events_come_back_cleaned_and_computed_into_hours()
@@ -48,7 +39,7 @@ public class FleetProxyTests
         // The local day (00:00 to 23:59:59 in Brasília).
         var interval = new Interval(Day.AddHours(-8), Day.AddHours(16).AddSeconds(-1));
         var driver = new Driver { ID = ObjectId.Parse(driverId) };
-        var stored = Eventually(() => proxy.GetAll(driverId, interval, null, driver), x => x.Count == events.Length);
+        var stored = Until(() => proxy.GetAll(driverId, interval, null, driver), x => x.Count == events.Length);
         Assert.Equal(events.Select(x => x.Type.ToInt()), stored.Select(x => x.Type));
 
         var day = Assert.Single(stored.MaterializeNew(driver, [], [], null, interval));
