@@ -33,6 +33,7 @@ public class DataCoreTests
 
     internal static T Until<T>(Func<T> read, Func<T, bool> done)
     {
+        // Several stores write unacknowledged: wait until the stand-in has applied their writes.
         for (var i = 0; i < 50; i++, Thread.Sleep(100))
         {
             var value = read();

@@ -10,7 +10,6 @@ using _torveRen.Data.Services.Devices;
 using MongoDB.Bson;
 using Xunit;
 using static _torveRen.Common.Enumerator.Telemetry;
-
 using static _torveRen.Tests.DataCoreTests;
 
 namespace _torveRen.Tests;

@@ -6,7 +6,6 @@ using _torveRen.Common.Utilities;
 using _torveRen.Data.Proxies.Device;
 using MongoDB.Bson;
 using Xunit;
-
 using static _torveRen.Tests.DataCoreTests;
 
 namespace _torveRen.Tests;
