@@ -22,14 +22,14 @@ namespace _torveRen.Data.Proxies.Device
         {
             // Only dates less than 90 whole days before now are kept; older days in the interval
             // are dropped, and an interval lying entirely older adds nothing.
-            List<DateTime> mining = interval.EachInterval().Where(x => DateTimeUtil.Now.Subtract(x).Days < 90).ToList();
+            List<DateTime> recentDays = interval.EachInterval().Where(x => DateTimeUtil.Now.Subtract(x).Days < 90).ToList();
 
-            if (!mining.Any())
+            if (!recentDays.Any())
                 return;
 
             // A set removes duplicate days, and AddToSetEach also skips days already stored, so
             // repeated calls leave each date once.
-            HashSet<DateTime> metrics = new HashSet<DateTime>(mining.ToArray());
+            HashSet<DateTime> metrics = new HashSet<DateTime>(recentDays.ToArray());
 
             // Upsert creates the driver's document on first use; a driver id that is not a valid
             // ObjectId makes Parse throw and stops the remaining drivers.
