@@ -38,7 +38,7 @@ public static class DeviceMetricTelemetryExtension
 
     public static List<DeviceMetricTelemetryResumeByKeys> SetDeviceAreaName(this List<DeviceMetricTelemetryResumeByKeys> list)
     {
-        var pr = new DeviceProxy();
+        var deviceProxy = new DeviceProxy();
 
         var idDispOld = "";
         var nameDispo = "";
@@ -48,13 +48,13 @@ public static class DeviceMetricTelemetryExtension
         {
             if (idDispOld != item.Group.DeviceId.ToString())
             {
-                nameDispo = pr.Get(item.Group.DeviceId.ToString()).Name;
+                nameDispo = deviceProxy.Get(item.Group.DeviceId.ToString()).Name;
                 idDispOld = item.Group.DeviceId.ToString();
             }
             item.DeviceName = nameDispo;
         }
 
-        var pAE = new GeoFenceProxy();
+        var geoFenceProxy = new GeoFenceProxy();
         var oldApreaID = "";
         var apreaName = "Área não cadastrada";
         // Items with no area sort first and receive the default label without a lookup; the cached
@@ -63,7 +63,7 @@ public static class DeviceMetricTelemetryExtension
         {
             if (oldApreaID != item.Group.AreaId.ToString())
             {
-                apreaName = item.Group.AreaId.HasValue ? pAE.Get(item.Group.AreaId.ToString()).Name : "Área não cadastrada";
+                apreaName = item.Group.AreaId.HasValue ? geoFenceProxy.Get(item.Group.AreaId.ToString()).Name : "Área não cadastrada";
                 oldApreaID = item.Group.AreaId.ToString();
             }
             item.AreaName = apreaName;
