@@ -28,7 +28,7 @@ namespace _torveRen.Data.Proxies.Device
         {
             // A single timestamp is used so creation, update and last retry start out identical.
             DateTime now = DateTimeUtil.UtcNow;
-            DeviceCommand item1 = new DeviceCommand
+            DeviceCommand command = new DeviceCommand
             {
                 UserId              = String.IsNullOrEmpty(userId) ? ObjectId.Empty : ObjectId.Parse(userId),
                 Manufacturer        = manufacturer,
@@ -46,7 +46,7 @@ namespace _torveRen.Data.Proxies.Device
                 Packet              = packet
             };
 
-            MongoAdd(item1);
+            MongoAdd(command);
         }
 
         /// <summary>
