@@ -1116,20 +1116,20 @@ public static class DeviceGpsExtension
             var itemList = orderList.TakeWhile(x => (type == EnumSensorType.EDN2 && x.Edn2 == true) || (type == EnumSensorType.EDN3 && x.Edn3 == true)).ToList();
             orderList.RemoveRange(0, itemList.Count);
 
-            var second = itemList.First();
-            var third = itemList.Last();
+            var firstOn = itemList.First();
+            var lastOn = itemList.Last();
 
-            var start = second.LocalCreationTime;
+            var start = firstOn.LocalCreationTime;
 
-            var end = third.LocalCreationTime;
+            var end = lastOn.LocalCreationTime;
             // A period ends at the first reading after it, when there is one, so the time between
             // samples is counted.
             if (orderList.Count > 0)
                 end = orderList.First().LocalCreationTime;
 
-            var place = second.Address;
+            var place = firstOn.Address;
 
-            var poi = second.PointOfInterest;
+            var poi = firstOn.PointOfInterest;
 
             report.Add(new DeviceReportSensorData
             {
