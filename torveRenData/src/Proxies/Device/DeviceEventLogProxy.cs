@@ -121,8 +121,7 @@ namespace _torveRen.Data.Proxies.Device
 				mongoFilter.ElemMatch(x => x.Files, f => f.FileName == fileName)
 			};
 
-			var test = mongoFilter.And(filter);
-			MongoUpdate(test,
+			MongoUpdate(mongoFilter.And(filter),
 				mongoUpdate.Set("Files.$.Uploaded", uploadStatus));
 		}
 
