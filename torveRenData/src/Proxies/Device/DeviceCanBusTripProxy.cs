@@ -25,7 +25,7 @@ public class DeviceCanBusTripProxy : MongoBaseNew<DeviceCanBusTrip>, IDeviceCanB
 	/// <summary>
 	/// Both interval bounds are inclusive, so a trip created exactly at Start or End is removed.
 	/// </summary>
-	public void Delete(string deviceId, Interval interval) => this.MongoDelete(this.mongoFilter.And((FilterDefinition<DeviceCanBusTrip>[]) new FilterDefinition<DeviceCanBusTrip>[3]
+	public void Delete(string deviceId, Interval interval) => this.MongoDelete(this.mongoFilter.And(new FilterDefinition<DeviceCanBusTrip>[3]
   {
     this.mongoFilter.Eq<ObjectId>((Expression<Func<DeviceCanBusTrip, ObjectId>>) (x => x.DeviceId), ObjectId.Parse(deviceId)),
     this.mongoFilter.Gte<DateTime>((Expression<Func<DeviceCanBusTrip, DateTime>>) (x => x.CreationTime), interval.Start),
@@ -82,7 +82,7 @@ public class DeviceCanBusTripProxy : MongoBaseNew<DeviceCanBusTrip>, IDeviceCanB
 		SortDefinitionBuilder<ViewDeviceCanBusTrip> sorts = Builders<ViewDeviceCanBusTrip>.Sort;
 		// Trips with EngineOn below 15 are hidden from the view. Results come back in ascending
 		// creation order for all devices together, not grouped by device.
-		return this.MongoListView<ViewDeviceCanBusTrip>(builders.And(builders.In<ObjectId>((Expression<Func<ViewDeviceCanBusTrip, ObjectId>>)(x => x.DeviceId), Enumerable.Select(devicesId, new Func<string, ObjectId>(x => ObjectId.Parse(x)))), builders.Gte<double>((Expression<Func<ViewDeviceCanBusTrip, double>>)(x => x.EngineOn), 15.0), builders.Gte<DateTime>((Expression<Func<ViewDeviceCanBusTrip, DateTime>>)(x => x.CreationTime), interval.Start), builders.Lte<DateTime>((Expression<Func<ViewDeviceCanBusTrip, DateTime>>)(x => x.CreationTime), interval.End)), (SortDefinition<ViewDeviceCanBusTrip>)sorts.Ascending((Expression<Func<ViewDeviceCanBusTrip, object>>)(x => x.CreationTime)));
+		return this.MongoListView<ViewDeviceCanBusTrip>(builders.And(builders.In<ObjectId>((Expression<Func<ViewDeviceCanBusTrip, ObjectId>>)(x => x.DeviceId), Enumerable.Select(devicesId, new Func<string, ObjectId>(x => ObjectId.Parse(x)))), builders.Gte<double>((Expression<Func<ViewDeviceCanBusTrip, double>>)(x => x.EngineOn), 15.0), builders.Gte<DateTime>((Expression<Func<ViewDeviceCanBusTrip, DateTime>>)(x => x.CreationTime), interval.Start), builders.Lte<DateTime>((Expression<Func<ViewDeviceCanBusTrip, DateTime>>)(x => x.CreationTime), interval.End)), sorts.Ascending((Expression<Func<ViewDeviceCanBusTrip, object>>)(x => x.CreationTime)));
   }
 
 	public List<DeviceCanBusTrip> GetAll(
@@ -91,13 +91,13 @@ public class DeviceCanBusTripProxy : MongoBaseNew<DeviceCanBusTrip>, IDeviceCanB
   {
     // Trips with EngineOn below 15 are left out of this list, although the multi-device GetAll
     // keeps them.
-    return this.MongoList(this.mongoFilter.And((FilterDefinition<DeviceCanBusTrip>[]) new FilterDefinition<DeviceCanBusTrip>[4]
+    return this.MongoList(this.mongoFilter.And(new FilterDefinition<DeviceCanBusTrip>[4]
     {
       this.mongoFilter.Eq<ObjectId>((Expression<Func<DeviceCanBusTrip, ObjectId>>) (x => x.DeviceId), ObjectId.Parse(deviceId)),
       this.mongoFilter.Gte<double?>((Expression<Func<DeviceCanBusTrip, double?>>) (x => x.EngineOn), new double?(15.0)),
       this.mongoFilter.Gte<DateTime>((Expression<Func<DeviceCanBusTrip, DateTime>>) (x => x.CreationTime), interval.Start),
       this.mongoFilter.Lte<DateTime>((Expression<Func<DeviceCanBusTrip, DateTime>>) (x => x.CreationTime), interval.End)
-    }), (SortDefinition<DeviceCanBusTrip>) this.mongoSort.Ascending((Expression<Func<DeviceCanBusTrip, object>>) (x => x.CreationTime)));
+    }), this.mongoSort.Ascending((Expression<Func<DeviceCanBusTrip, object>>) (x => x.CreationTime)));
   }
 
 	public List<DeviceCanBusTrip> GetAll(
@@ -106,7 +106,7 @@ public class DeviceCanBusTripProxy : MongoBaseNew<DeviceCanBusTrip>, IDeviceCanB
   {
     // Sorting by device first and then by time keeps each device's trips together and in order. No
     // EngineOn threshold applies here.
-    return this.MongoList(this.mongoFilter.And((FilterDefinition<DeviceCanBusTrip>[]) new FilterDefinition<DeviceCanBusTrip>[3]
+    return this.MongoList(this.mongoFilter.And(new FilterDefinition<DeviceCanBusTrip>[3]
     {
       this.mongoFilter.In<ObjectId>((Expression<Func<DeviceCanBusTrip, ObjectId>>) (x => x.DeviceId), Enumerable.Select<string, ObjectId>((IEnumerable<string>) devicesId, (Func<string, ObjectId>) (x => ObjectId.Parse(x)))),
       this.mongoFilter.Gte<DateTime>((Expression<Func<DeviceCanBusTrip, DateTime>>) (x => x.CreationTime), interval.Start),
@@ -213,7 +213,7 @@ public class DeviceCanBusTripProxy : MongoBaseNew<DeviceCanBusTrip>, IDeviceCanB
 	/// The unique key on DeviceId plus CreationTime makes a second trip for the same device at the
 	/// same instant fail to insert.
 	/// </summary>
-	public void CreateIndexes() => this.MongoIndex((IndexKeysDefinition<DeviceCanBusTrip>) this.mongoIndexKeys.Ascending((Expression<Func<DeviceCanBusTrip, object>>) (x => x.DeviceId)).Ascending((Expression<Func<DeviceCanBusTrip, object>>) (x => x.CreationTime)), new CreateIndexOptions()
+	public void CreateIndexes() => this.MongoIndex(this.mongoIndexKeys.Ascending((Expression<Func<DeviceCanBusTrip, object>>) (x => x.DeviceId)).Ascending((Expression<Func<DeviceCanBusTrip, object>>) (x => x.CreationTime)), new CreateIndexOptions()
   {
     Unique = new bool?(true)
   });

@@ -49,7 +49,7 @@ public class DeviceCanDiagnosticsProxy :
 	/// a device to one record; one record per device holds only as long as writes go through the
 	/// upsert above.
 	/// </summary>
-	public void CreateIndexes() => this.MongoIndex((IndexKeysDefinition<DeviceCanDiagnostics>) this.mongoIndexKeys.Ascending((Expression<Func<DeviceCanDiagnostics, object>>) (x => x.DeviceId)).Ascending((Expression<Func<DeviceCanDiagnostics, object>>) (x => x.CreationTime)), new CreateIndexOptions()
+	public void CreateIndexes() => this.MongoIndex(this.mongoIndexKeys.Ascending((Expression<Func<DeviceCanDiagnostics, object>>) (x => x.DeviceId)).Ascending((Expression<Func<DeviceCanDiagnostics, object>>) (x => x.CreationTime)), new CreateIndexOptions()
   {
     Unique = new bool?(true)
   });
