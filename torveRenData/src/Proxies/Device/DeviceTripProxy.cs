@@ -904,7 +904,7 @@ namespace _torveRen.Data.Proxies.Device
                 AvgSpeed = trips.Average(x => x.Common.AverageSpeed),
                 AvgSpeedWorked = trips.Average(x => x.Common.AverageWorkingSpeed),
                 AvgSpeedManeuver = null,
-                AvgSpeedDisplacement = trips.Average(x => (double?)x.Common.AverageDislocatingSpeed),
+                AvgSpeedDisplacement = trips.Average(x => x.Common.AverageDislocatingSpeed),
                 AvgRpm = (int?)(trips.Average(x => x.Common.AverageRpm)),
                 AvgRpmWorked = (int?)(trips.Average(x => x.Common.AverageWorkingRpm)),
                 AvgRpmManeuver = null,
@@ -914,7 +914,7 @@ namespace _torveRen.Data.Proxies.Device
                 Spray = trips.Sum(x => x.Agri?.ApplicationVolume),
                 TotalArea = trips.Sum(x => x.Agri?.WorkingArea),
                 TotalAreaOperation = trips.Sum(x => x.Agri?.WorkingArea),
-                TotalOdometer = trips.Sum(x => (double?)(x.Distance?.EndOdometer) - (x.Distance?.StartOdometer)),
+                TotalOdometer = trips.Sum(x => (x.Distance?.EndOdometer) - (x.Distance?.StartOdometer)),
                 TotalWeight = null,
             };
 
