@@ -364,9 +364,9 @@ namespace _torveRen.Common.Device
         /// </summary>
         public static List<DeviceMetricTelemetry> GetMetrics(Domain.Device device,List<Data.Device.DeviceGpsData> positions)
         {
-            var returnDokan = new List<GroupDeviceGpsNew>();
+            var groups = new List<GroupDeviceGpsNew>();
 
-            GroupDeviceGpsNew dokanItem = new GroupDeviceGpsNew();
+            GroupDeviceGpsNew groupItem = new GroupDeviceGpsNew();
             foreach (var position in positions)
             {
                 ObjectId? areaId = null;
@@ -378,15 +378,15 @@ namespace _torveRen.Common.Device
                         areaId = ObjectId.Parse(position.DeviceGeoFence.Id);
                     }
                     
-                    if (dokanItem.ListDeviceGpsData == null || (dokanItem.DateTime.Hour != position.CreationTime.Hour
-                                                                || dokanItem.AreaId != areaId))
+                    if (groupItem.ListDeviceGpsData == null || (groupItem.DateTime.Hour != position.CreationTime.Hour
+                                                                || groupItem.AreaId != areaId))
                     {
-                        if (dokanItem.ListDeviceGpsData != null)
+                        if (groupItem.ListDeviceGpsData != null)
                         {
-                            returnDokan.Add(dokanItem);
+                            groups.Add(groupItem);
                         }
 
-                        dokanItem = new GroupDeviceGpsNew()
+                        groupItem = new GroupDeviceGpsNew()
                         {
                             DateTime = position.CreationTime,
                             AreaId = !string.IsNullOrEmpty(position.DeviceGeoFence?.Id) ? ObjectId.Parse(position.DeviceGeoFence.Id) : null,
@@ -395,20 +395,20 @@ namespace _torveRen.Common.Device
                         };
                     }
 
-                    dokanItem.ListDeviceGpsData.Add(position);
+                    groupItem.ListDeviceGpsData.Add(position);
                 }
             }
 
-            if(dokanItem.ListDeviceGpsData != null)
+            if(groupItem.ListDeviceGpsData != null)
             {
-                returnDokan.Add(dokanItem);
+                groups.Add(groupItem);
             }
 
             //Variável com a última informação do parâmetro
             TelemetryFixDataNew lastValue = new TelemetryFixDataNew();
 
             List<DeviceMetricTelemetry> returnList = new List<DeviceMetricTelemetry>();
-            foreach (var item in returnDokan.OrderBy(x => x.DateTime))
+            foreach (var item in groups.OrderBy(x => x.DateTime))
             {
                 var returnItem = new DeviceMetricTelemetry()
                 {
