@@ -51,8 +51,8 @@ namespace _torveRen.Common.Pdf
             // The two 275-point columns add up to exactly the locked 550 width. Every header cell
             // below spans both columns, so each field takes a full line.
             PdfPTable headerTable = new PdfPTable(2) { TotalWidth = 550, LockedWidth = true };
-            float[] erw = { 275, 275 };
-            headerTable.SetWidths(erw);
+            float[] widths = { 275, 275 };
+            headerTable.SetWidths(widths);
             headerTable.HorizontalAlignment = 0;
             headerTable.SpacingBefore = 5;
             headerTable.SpacingAfter = 10;
@@ -370,8 +370,8 @@ namespace _torveRen.Common.Pdf
             // The widths 100 + 225 + 75 + 150 add up to exactly the locked 550. Each row below
             // pairs a label cell with a value cell, twice.
             PdfPTable headerTable = new PdfPTable(4) { TotalWidth = 550, LockedWidth = true };
-            float[] erw = { 100, 225, 75, 150 };
-            headerTable.SetWidths(erw);
+            float[] widths = { 100, 225, 75, 150 };
+            headerTable.SetWidths(widths);
             headerTable.HorizontalAlignment = 0;
             headerTable.SpacingBefore = 5;
             headerTable.SpacingAfter = 5;
