@@ -153,9 +153,9 @@ namespace _torveRen.Common.Tracking.Command.Protocols.Maxtrack
                 }
 
                 byte[] setOutputCommand = Encoding.UTF8.GetBytes("cmd/max_pb/set_output");
-                var setOutputBuzzerOffparams = SetOutput(accessory, output, HIGH);
+                var setOutputBuzzerOnParams = SetOutput(accessory, output, HIGH);
 
-                base.SetCommand(setOutputBuzzerOffparams, setOutputCommand, null, HIGH, CommandType.BUZZER_ON, manufacturer, device.ID.ToString(), null, false, null, null);
+                base.SetCommand(setOutputBuzzerOnParams, setOutputCommand, null, HIGH, CommandType.BUZZER_ON, manufacturer, device.ID.ToString(), null, false, null, null);
             }
 
             return GetCommand(false);
