@@ -319,7 +319,7 @@ namespace _torveRen.Common.Device
                         }
                         else
                         {
-                            var hexagons = new HashSet<DeviceMetricTelemetryPosition>(new DeviceMetricTelemetryPositionComparer()) { Convert.GetLatLong(from) };
+                            var pathPoints = new HashSet<DeviceMetricTelemetryPosition>(new DeviceMetricTelemetryPositionComparer()) { Convert.GetLatLong(from) };
                             // Any position lying between `from` and `to` in time contributes path
                             // points, sampled speeds and distance. This matters when stopped
                             // positions have been folded into one interval.
@@ -330,7 +330,7 @@ namespace _torveRen.Common.Device
 
                             foreach (var item1 in positionsOperation)
                             {
-                                hexagons.Add(Convert.GetLatLong(item1));
+                                pathPoints.Add(Convert.GetLatLong(item1));
 
                                 speeds.Add(item1.Speed);
 
@@ -350,7 +350,7 @@ namespace _torveRen.Common.Device
                                 previous = Convert.GetLatLong(item1);
                             }
 
-                            parameter.Path = hexagons;
+                            parameter.Path = pathPoints;
                         }
 
                         // Only non-tracer cane devices use the mean of the sampled speeds.
@@ -830,16 +830,16 @@ namespace _torveRen.Common.Device
                             parameter.Status = EnumPositionStatus.OPERATION;
                     }
 
-                    var hexagons = new HashSet<DeviceMetricTelemetryPosition>(new DeviceMetricTelemetryPositionComparer()) { new DeviceMetricTelemetryPosition() { Longitude = positionFrom.Longitude, Latitude = positionFrom.Latitude } };
+                    var pathPoints = new HashSet<DeviceMetricTelemetryPosition>(new DeviceMetricTelemetryPositionComparer()) { new DeviceMetricTelemetryPosition() { Longitude = positionFrom.Longitude, Latitude = positionFrom.Latitude } };
 
                     foreach (var p in positions.Where(x => x.CreationTime >= positionFrom.CreationTime && x.CreationTime <= positionTo.CreationTime))
                     {
-                        hexagons.Add(new DeviceMetricTelemetryPosition() { Longitude = p.Longitude, Latitude = p.Latitude });
+                        pathPoints.Add(new DeviceMetricTelemetryPosition() { Longitude = p.Longitude, Latitude = p.Latitude });
                     }
 
-                    hexagons.Add(new DeviceMetricTelemetryPosition() { Longitude = positionTo.Longitude, Latitude = positionTo.Latitude });
+                    pathPoints.Add(new DeviceMetricTelemetryPosition() { Longitude = positionTo.Longitude, Latitude = positionTo.Latitude });
 
-                    parameter.Path = hexagons;
+                    parameter.Path = pathPoints;
 
                     // Area is computed only for operation. A null ImplementLength leaves the area
                     // null.
