@@ -1166,7 +1166,7 @@ namespace _torveRen.Common.Domain
             {
                 // The monetary value is stored in cents and formatted as pt-BR currency. For
                 // example, 589 gives "R$ 5,89". A null value yields null.
-                var valueFormatted = (decimal?)(ValueFuelPricePerLiter / (decimal)100);
+                var valueFormatted = ValueFuelPricePerLiter / (decimal)100;
                 return valueFormatted?.ToString("C", CultureInfo.GetCultureInfo("pt-BR").NumberFormat);
             }
         }
@@ -1180,7 +1180,7 @@ namespace _torveRen.Common.Domain
             get
             {
                 // The value is in cents, so 125 becomes "R$ 1,25".
-                var valueFormatted = (decimal?)(ValueMaintenanceCostPerKM / (decimal)100);
+                var valueFormatted = ValueMaintenanceCostPerKM / (decimal)100;
                 return valueFormatted?.ToString("C", CultureInfo.GetCultureInfo("pt-BR").NumberFormat);
             }
         }
@@ -1194,7 +1194,7 @@ namespace _torveRen.Common.Domain
             get
             {
                 // The value is in cents, formatted the same way as the other cost fields.
-                var valueFormatted = (decimal?)(ValueUnloadingCost / (decimal)100);
+                var valueFormatted = ValueUnloadingCost / (decimal)100;
                 return valueFormatted?.ToString("C", CultureInfo.GetCultureInfo("pt-BR").NumberFormat);
             }
         }
@@ -1208,7 +1208,7 @@ namespace _torveRen.Common.Domain
             get
             {
                 // The value is in cents, formatted the same way as the other cost fields.
-                var valueFormatted = (decimal?)(ValueAnnualIPVACost / (decimal)100);
+                var valueFormatted = ValueAnnualIPVACost / (decimal)100;
                 return valueFormatted?.ToString("C", CultureInfo.GetCultureInfo("pt-BR").NumberFormat);
             }
         }
@@ -1222,7 +1222,7 @@ namespace _torveRen.Common.Domain
             get
             {
                 // The value is in cents, formatted the same way as the other cost fields.
-                var valueFormatted = (decimal?)(ValueAnnualInsuranceCost / (decimal)100);
+                var valueFormatted = ValueAnnualInsuranceCost / (decimal)100;
                 return valueFormatted?.ToString("C", CultureInfo.GetCultureInfo("pt-BR").NumberFormat);
             }
         }
@@ -1236,7 +1236,7 @@ namespace _torveRen.Common.Domain
             get
             {
                 // The value is in cents, formatted the same way as the other cost fields.
-                var valueFormatted = (decimal?)(ValueAnnualTrackingCost / (decimal)100);
+                var valueFormatted = ValueAnnualTrackingCost / (decimal)100;
                 return valueFormatted?.ToString("C", CultureInfo.GetCultureInfo("pt-BR").NumberFormat);
             }
         }

@@ -58,7 +58,7 @@ public class DeviceProduct
         {
             // Divides by 100 as a decimal to keep cents exact, then formats with the pt-BR
             // currency format: 12990 gives "R$ 129,90". The same rule holds for the getters below.
-            return ((decimal)((decimal)this.Plan1Equipment / new decimal(100))).ToString("C", CultureInfo.GetCultureInfo("pt-BR").NumberFormat);
+            return ((decimal)this.Plan1Equipment / new decimal(100)).ToString("C", CultureInfo.GetCultureInfo("pt-BR").NumberFormat);
         }
     }
 
@@ -70,7 +70,7 @@ public class DeviceProduct
     {
         get
         {
-            return ((decimal)((decimal)this.Plan2Equipment / new decimal(100))).ToString("C", CultureInfo.GetCultureInfo("pt-BR").NumberFormat);
+            return ((decimal)this.Plan2Equipment / new decimal(100)).ToString("C", CultureInfo.GetCultureInfo("pt-BR").NumberFormat);
         }
     }
 
@@ -82,7 +82,7 @@ public class DeviceProduct
     {
         get
         {
-            return ((decimal)((decimal)this.Plan3Equipment / new decimal(100))).ToString("C", CultureInfo.GetCultureInfo("pt-BR").NumberFormat);
+            return ((decimal)this.Plan3Equipment / new decimal(100)).ToString("C", CultureInfo.GetCultureInfo("pt-BR").NumberFormat);
         }
     }
 
@@ -113,7 +113,7 @@ public class DeviceProduct
         get
         {
             // Monthly fee in the same centavos scale: 4990 gives "R$ 49,90".
-            return ((decimal)((decimal)this.Plan1Monthly / new decimal(100))).ToString("C", CultureInfo.GetCultureInfo("pt-BR").NumberFormat);
+            return ((decimal)this.Plan1Monthly / new decimal(100)).ToString("C", CultureInfo.GetCultureInfo("pt-BR").NumberFormat);
         }
     }
 
@@ -125,7 +125,7 @@ public class DeviceProduct
     {
         get
         {
-            return ((decimal)((decimal)this.Plan2Monthly / new decimal(100))).ToString("C", CultureInfo.GetCultureInfo("pt-BR").NumberFormat);
+            return ((decimal)this.Plan2Monthly / new decimal(100)).ToString("C", CultureInfo.GetCultureInfo("pt-BR").NumberFormat);
         }
     }
 
@@ -137,7 +137,7 @@ public class DeviceProduct
     {
         get
         {
-            return ((decimal)((decimal)this.Plan3Monthly / new decimal(100))).ToString("C", CultureInfo.GetCultureInfo("pt-BR").NumberFormat);
+            return ((decimal)this.Plan3Monthly / new decimal(100)).ToString("C", CultureInfo.GetCultureInfo("pt-BR").NumberFormat);
         }
     }
 
