@@ -443,7 +443,7 @@ namespace _torveRen.Common.Excel
                     {
                         // Vehicle-wide average: the odometer-based distance divided by fuel
                         // quantity only. Expenses in other categories add nothing to the divisor.
-                        excelWorksheet.Cells[row, collumn].Value = device.expenses.Any(x => x.AverageConsumption > 0) ? ((decimal)(distance / device.expenses.Where(x => x.CategoryType == EnumExpenseCategory.FUEL).Sum(x => x.Quantity))).ToString("0.00", CultureInfo.InvariantCulture) : string.Empty;
+                        excelWorksheet.Cells[row, collumn].Value = device.expenses.Any(x => x.AverageConsumption > 0) ? (distance / device.expenses.Where(x => x.CategoryType == EnumExpenseCategory.FUEL).Sum(x => x.Quantity)).ToString("0.00", CultureInfo.InvariantCulture) : string.Empty;
                         excelWorksheet.Cells[row, collumn].Style.Font.Bold = true;
                         excelWorksheet.Cells[row, collumn++].Style.HorizontalAlignment = OfficeOpenXml.Style.ExcelHorizontalAlignment.Right;
 
@@ -704,7 +704,7 @@ namespace _torveRen.Common.Excel
                         columnA = 1;
                         excelWorksheetDois.Cells[rowA, columnA++].Value = device.name;
                         excelWorksheetDois.Cells[rowA, columnA++].Value = device.driverName;
-                        excelWorksheetDois.Cells[rowA, columnA++].Value = ((decimal)totalValueDecimal / 100).ToString("C", CultureInfo.GetCultureInfo("pt-BR").NumberFormat).Replace("R$", string.Empty).Trim();
+                        excelWorksheetDois.Cells[rowA, columnA++].Value = (totalValueDecimal / 100).ToString("C", CultureInfo.GetCultureInfo("pt-BR").NumberFormat).Replace("R$", string.Empty).Trim();
                         excelWorksheetDois.Cells[rowA, columnA++].Value = ((decimal)device.quantity / 100).ToString("0.00", CultureInfo.InvariantCulture).Replace("R$", string.Empty).Trim();
                         // Distance and quantity are both in hundredths, so the result is km per
                         // unit, with 3 decimals. It is "0.000" when there is no fuel quantity.

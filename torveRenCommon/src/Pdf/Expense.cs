@@ -422,7 +422,7 @@ namespace _torveRen.Common.Pdf
 
                 var quantityTotalStr = valueFormatted.ToString("C", CultureInfo.GetCultureInfo("pt-BR").NumberFormat).Replace("R$", string.Empty).Trim();
 
-                valueFormatted = (decimal)valueTotalAccumulated / 100;
+                valueFormatted = valueTotalAccumulated / 100;
 
                 var valueTotalAccumulatedStr = valueFormatted.ToString("C", CultureInfo.GetCultureInfo("pt-BR").NumberFormat).Replace("R$", string.Empty).Trim();
 
