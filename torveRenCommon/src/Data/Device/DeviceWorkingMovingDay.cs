@@ -26,7 +26,7 @@ namespace _torveRen.Common.Data.Device
         {
             get
             {
-                return (long)DateTimeUtil.ToUnixTimestamp(DateTimeUtil.ToUtc(new DateTime(Key.Year, Key.Month, Key.Day, 0, 0, 0), EnumTimeZone.E_SOUTH_AMERICA_STANDARD_TIME)) * 1000;
+                return DateTimeUtil.ToUnixTimestamp(DateTimeUtil.ToUtc(new DateTime(Key.Year, Key.Month, Key.Day, 0, 0, 0), EnumTimeZone.E_SOUTH_AMERICA_STANDARD_TIME)) * 1000;
             }
         }
     }

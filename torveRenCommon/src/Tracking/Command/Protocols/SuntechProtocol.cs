@@ -602,7 +602,7 @@ namespace _torveRen.Common.Tracking.Command.Protocols
                 payload,
                 null,
                 key,
-                (uint)odometer,
+                odometer,
                 CommandType.SET_ODOMETER,
                 manufacturer,
                 this.device.ID.ToString(),
