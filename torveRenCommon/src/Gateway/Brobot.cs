@@ -277,8 +277,7 @@ namespace _torveRen.Common.Gateway
             };
 
             // Creation counts as successful only on 201 Created. A 200 is logged as a failure.
-            var requestStatus = ExecuteRequest("api/v2/companies", Method.Post, HttpStatusCode.Created, body: body);
-            return requestStatus;
+            return ExecuteRequest("api/v2/companies", Method.Post, HttpStatusCode.Created, body: body);
         }
         #endregion
 
@@ -313,8 +312,7 @@ namespace _torveRen.Common.Gateway
             };
 
             // Like company creation, only 201 Created returns true.
-            var requestStatus = ExecuteRequest("api/v2/vehicles", Method.Post, HttpStatusCode.Created, body);
-            return requestStatus;
+            return ExecuteRequest("api/v2/vehicles", Method.Post, HttpStatusCode.Created, body);
         }
 
         /// <summary>

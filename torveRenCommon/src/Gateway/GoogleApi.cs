@@ -264,8 +264,7 @@ namespace _torveRen.Common.Gateway
             byte[] FromBase64(string input)
             {
                 var decoded = Decode(input);
-                var retVal = System.Convert.FromBase64String(decoded);
-                return retVal;
+                return System.Convert.FromBase64String(decoded);
             }
 
             static string Encode(string input)
