@@ -2066,8 +2066,7 @@ namespace _torveRen.Common.Domain
                 // 08:00 through 17:59 are allowed, and 18:00 blocks. Minutes are ignored because
                 // only now.Hour is compared. A window with End at or below Start, such as 22 to 6,
                 // always blocks.
-                bool result = !periodOfMovement.Enabled || (now.Hour < periodOfMovement.Start || now.Hour >= periodOfMovement.End);
-                return result;
+                return !periodOfMovement.Enabled || (now.Hour < periodOfMovement.Start || now.Hour >= periodOfMovement.End);
             }
         }
 

@@ -400,8 +400,7 @@ namespace _torveRen.Common.Utilities
         public static Image Base64ToImage(string input)
         {
             var stream = Base64ToStream(input);
-            Image image = Image.FromStream(stream, true);
-            return image;
+            return Image.FromStream(stream, true);
         }
 
         public static List<decimal> ToDecimal(this List<double> list)

@@ -12,7 +12,6 @@ public static class ResourceManager
     {
         var assembly = System.Reflection.Assembly.GetExecutingAssembly();
         var resource = "_torveRen.Common.Resources.Images." + fileName;
-        var stream = assembly.GetManifestResourceStream(resource);
-        return stream;
+        return assembly.GetManifestResourceStream(resource);
     }
 }
