@@ -46,7 +46,7 @@ namespace _torveRen.Common.Data.Device
                 {
                     // Example: 500 s over 1 day gives 0.58, reported as 1 so a nonzero total does
                     // not show as 0%. 43200 s over 1 day gives 50.
-                    var result = (totalOnOnOutOfAllowedPeriod * 100) / (NumberOfDays * System.Convert.ToDouble(60 * 60 * 24));
+                    var result = (totalOnOnOutOfAllowedPeriod * 100) / (NumberOfDays * System.Convert.ToDouble(totalSecondsInDay));
 
                     if (result > 0 && result < 1)
                         return 1;
@@ -79,7 +79,7 @@ namespace _torveRen.Common.Data.Device
                 {
                     // Same rule as TotalOnOutOfAllowedPeriod: a share below 1% is lifted to 1, and
                     // larger shares are truncated.
-                    var result = (totalOnOnMoving * 100) / (NumberOfDays * System.Convert.ToDouble(60 * 60 * 24));
+                    var result = (totalOnOnMoving * 100) / (NumberOfDays * System.Convert.ToDouble(totalSecondsInDay));
 
                     if (result > 0 && result < 1)
                         return 1;
@@ -111,7 +111,7 @@ namespace _torveRen.Common.Data.Device
             {
                 if (totalOn > 0)
                 {
-                    var result = (totalOn * 100) / (NumberOfDays * System.Convert.ToDouble(60 * 60 * 24));
+                    var result = (totalOn * 100) / (NumberOfDays * System.Convert.ToDouble(totalSecondsInDay));
 
                     if (result > 0 && result < 1)
                         return 1;
