@@ -66,12 +66,12 @@ public class SpraySectionDetector
 
         // The bar width is divided by 1000 and split into two sides of four sections each. For
         // example, 24000 gives 3 per section and 12 per side.
-        var oneSectionSize = (barWidth / 1000) / 2 / 4;
+        var oneSectionSize = (barWidth / 1000) / 2 / numberBarSections;
 
         if (AllSections)
         {
-            LeftBarWidth = oneSectionSize * 4;
-            RigthBarWidth = oneSectionSize * 4;
+            LeftBarWidth = oneSectionSize * numberBarSections;
+            RigthBarWidth = oneSectionSize * numberBarSections;
             return;
         }
 
