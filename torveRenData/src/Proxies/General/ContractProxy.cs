@@ -549,7 +549,7 @@ namespace _torveRen.Data.Proxies.General
             // The whole Terms list is read, filtered in memory and written back, replacing the
             // stored array.
             var contract = Get(contractId);
-            contract.Terms.RemoveAll(x => x.Code == termNumber);
+            contract.Terms.RemoveAll(x => x.Number == termNumber);
 
             MongoUpdate(mongoFilter.Eq(x => x.Id, ObjectId.Parse(contractId)), mongoUpdate.Set(x => x.Terms, contract.Terms));
         }
