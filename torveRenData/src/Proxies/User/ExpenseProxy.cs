@@ -148,7 +148,7 @@ namespace _torveRen.Data.Proxies.User
             var flagApportionmentAssign = apportionment != null && apportionment != 0;
             if (flagApportionmentAssign)
             {
-                value = value / apportionment.Value;
+                value = value / repeatValue.Value;
             }
 
             List<UpdateDefinition<Expense>> listUpdate = new List<UpdateDefinition<Expense>>{
