@@ -112,15 +112,16 @@ public class MonitriipProxy : MongoBaseNew<Monitriip>, IMonitriip
 	}
 
 	/// <summary>
-	/// Reads a start or end trip event for this device, with no sort given. It reports being in a
-	/// trip only when that event is a start; with no such event it returns false.
+	/// Reads the latest start or end trip event for this device. It reports being in a trip only
+	/// when that event is a start; with no such event it returns false.
 	/// </summary>
 	public bool InTrip(string deviceId)
 	{
 		var last = MongoFirstOrDefault(
 			mongoFilter.And(
 			mongoFilter.Eq(x=>x.DeviceId, ObjectId.Parse(deviceId)),
-			mongoFilter.Eq(x=>x.Type, EnumMonitriipType.TRIP)));
+			mongoFilter.Eq(x=>x.Type, EnumMonitriipType.TRIP)),
+			mongoSort.Descending(x=>x.CreationTime));
 		if (last is not null && !last.Id.ToString().Equals(""))
 		{
 			return last.EventType == EnumMonitriipEventType.START;
