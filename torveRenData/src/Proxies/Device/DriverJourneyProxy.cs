@@ -409,6 +409,12 @@ namespace _torveRen.Data.Proxies.Device
                     Title = "Descanso Tempo de Direção",
                     Type = EnumDriverJourneyType.START_REST.ToInt(),
                     Periods = new List<JourneyPeriodTimeData>()
+                },
+                new JourneyPeriodData()
+                {
+                    Title = "Repouso",
+                    Type = EnumDriverJourneyType.START_REPOUSE.ToInt(),
+                    Periods = new List<JourneyPeriodTimeData>()
                 }
             };
 
