@@ -260,10 +260,10 @@ namespace _torveRen.Common.Excel
                 wsAnalytic.Cells[currentRow, 4].Value = total.MissingHoursFormatted == "" ? "0.00" : total.MissingHoursDecimal;
                 wsAnalytic.Cells[currentRow, 5].Value = total.ExtraHourFiftyDecimal == "" ? "0.00" : total.ExtraHourFiftyDecimal;
                 wsAnalytic.Cells[currentRow, 6].Value = total.ExtraHourFiftyNocturneDecimal == "" ? "0.00" : total.ExtraHourFiftyNocturneDecimal;
-                wsAnalytic.Cells[currentRow, 7].Value = total.ExtraHourFiftyTotalFormatted == "" ? "0.00" : total.ExtraHourFiftyTotalFormatted;
+                wsAnalytic.Cells[currentRow, 7].Value = total.ExtraHourFiftyTotalFormatted == "" ? "0.00" : total.ExtraHourFiftyNormalAndNocturneDecimal;
                 wsAnalytic.Cells[currentRow, 8].Value = total.ExtraHourHundredDecimal == "" ? "0.00" : total.ExtraHourHundredDecimal;
                 wsAnalytic.Cells[currentRow, 9].Value = total.ExtraHourHundredNocturneDecimal == "" ? "0.00" : total.ExtraHourHundredNocturneDecimal;
-                wsAnalytic.Cells[currentRow, 10].Value = total.ExtraHourHundredTotalFormatted == "" ? "0.00" : total.ExtraHourHundredTotalFormatted;
+                wsAnalytic.Cells[currentRow, 10].Value = total.ExtraHourHundredTotalFormatted == "" ? "0.00" : total.ExtraHourHundredNormalAndNocturneDecimal;
                 wsAnalytic.Cells[currentRow, 11].Value = total.ExtraHourThirtyDecimal == "" ? "0.00" : total.ExtraHourThirtyDecimal;
                 wsAnalytic.Cells[currentRow, 12].Value = total.NightTripDecimal == "" ? "0.00" : total.NightTripDecimal;
                 wsAnalytic.Cells[currentRow, 13].Value = total.MealHourDecimal == "" ? "0.00" : total.MealHourDecimal;
