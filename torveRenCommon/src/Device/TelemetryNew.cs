@@ -226,8 +226,8 @@ namespace _torveRen.Common.Device
                     
                     if (returnItem.TotalOdometer > 0)
                     {
-                        // Fuel type codes are 3 for diesel, 1 for ethanol and 2 for gasoline. Any
-                        // other type leaves CO2Emission unset.
+                        // Fuel type codes are 3 for diesel, 1 for ethanol, 2 for gasoline and 4 for
+                        // flex. Any other type leaves CO2Emission unset.
                         if (device.FuelType == 3)
                         {
                             returnItem.CO2Emission = returnItem.TotalOdometer * device.CO2Emission.DieselValuePerLiter;
@@ -239,6 +239,10 @@ namespace _torveRen.Common.Device
                         else if (device.FuelType == 2)
                         {
                             returnItem.CO2Emission = returnItem.TotalOdometer * device.CO2Emission.GasolineValuePerLiter;
+                        }
+                        else if (device.FuelType == 4)
+                        {
+                            returnItem.CO2Emission = returnItem.TotalOdometer * device.CO2Emission.FlexValuePerLiter;
                         }
                     }
 

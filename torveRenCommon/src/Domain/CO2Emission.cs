@@ -35,13 +35,14 @@ public class CO2Emission {
     public double GasolineValuePerLiter => KilometersPerLiter <= 0 ? 0 : Co2Gasoline / KilometersPerLiter;
 
     /// <summary>
-    /// Flex has a computed value but is not mapped here, so flex and any other fuel type give 0.
+    /// Ethanol, gasoline, diesel and flex map to their values; any other fuel type gives 0.
     /// </summary>
     [BsonIgnore]
     public double ValuePerLiter => FuelType switch {
     EnumFuelType.ETANOL => EtanolValuePerLiter,
     EnumFuelType.GASOLINA => GasolineValuePerLiter,
     EnumFuelType.DIESEL => DieselValuePerLiter,
+    EnumFuelType.FLEX => FlexValuePerLiter,
     _ => 0
     };
 
