@@ -160,12 +160,12 @@ namespace _torveRen.Data.Proxies.Device
                     {
                         { "$in", BsonValue.Create(devices.Select(ObjectId.Parse)) }
                     } },
-                    { "Date", new BsonDocument
+                    { "CreationTime", new BsonDocument
                     {
                         { "$gte", interval.Start },
                         { "$lte", interval.End }
                     } },
-                    { "IsMoving", true }, { "DeviceOutput.Blocker", true }
+                    { "IsMoving", true }, { "DeviceOutput.Blocker", EnumEventType.ON.ToInt() }
                 } } },
 
                 new BsonDocument { { "$group", new BsonDocument
