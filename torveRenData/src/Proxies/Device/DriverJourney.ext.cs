@@ -467,9 +467,8 @@ namespace _torveRen.Data.Proxies.Device
                                 journeys[i].EndTrip = new DateTime(journeys[i].EndTrip.Year, journeys[i].EndTrip.Month,
                                     journeys[i].EndTrip.Day, 23, 59, 59);
                                 journeys[i].Overnight = TimeSpan.FromHours(0);
-                                // After extension, NormalHour is recomputed from the new span. For
-                                // example, a start at 18:00 gives about 6h.
-                                journeys[i].NormalHour = journeys[i].EndTrip.Subtract(journeys[i].StartTrip);
+                                // NormalHour is left to SetJourneyHours, which reads the new span
+                                // and adds its hours to what is stored.
                                 
                                 if (ruleDriver != null && ruleDriver.StartJourneyPeriod.HasValue && ruleDriver.EndJourneyPeriod.HasValue)
                                     journeys[i].NightTrip = GetNightTripTimeOnDirection(journeys[i].DirectionIntervals, journeys[i].StartTrip, journeys[i].EndTrip);
