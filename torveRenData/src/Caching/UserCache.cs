@@ -478,8 +478,7 @@ public class UserCache
     /// <param name="areasTypeFilter">Lista de 'Id' de 'AreaType'.</param>
     public static async Task<List<Common.Data.Device.PointOfInterestData>> GetPointsAndGeo(string userId, List<string>? areasTypeFilter)
     {
-        // The user is used only for the area-type filter. If the user is null, points and fences
-        // are returned without that filter.
+        // If the user is null, points and fences are returned without the area-type filter.
         var user = await Get(userId);
 
         List<PointOfInterest> points = await GetPointsOfInterest(userId);
@@ -491,12 +490,11 @@ public class UserCache
 
         if (user != null)
         {
-            // A non-empty filter list only turns filtering on. Items are kept when their
-            // AreaTypeId is in the user's LeadTimeSetting.AllowedAreasType.
+            // With a non-empty filter list, items are kept when their AreaTypeId is in that list.
             if (areasTypeFilter is { Count: > 0 })
             {
-                points = points.Where(x => user.LeadTimeSetting.AllowedAreasType.Contains(x.AreaTypeId.ToString())).ToList();
-                geo    = geo.Where(x => user.LeadTimeSetting.AllowedAreasType.Contains(x.AreaTypeId.ToString())).ToList();
+                points = points.Where(x => areasTypeFilter.Contains(x.AreaTypeId.ToString())).ToList();
+                geo    = geo.Where(x => areasTypeFilter.Contains(x.AreaTypeId.ToString())).ToList();
             }
         }
 
