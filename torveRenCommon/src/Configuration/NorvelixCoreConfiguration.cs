@@ -66,6 +66,10 @@ public class NorvelixCoreOptions
     public BoletoBradescoOptions BoletoBradesco { get; set; } = new BoletoBradescoOptions();
     public GoogleMapsOptions GoogleMaps { get; set; } = new GoogleMapsOptions();
     public EmailSettingsOptions EmailSettings { get; set; } = new EmailSettingsOptions();
+    /// <summary>
+    /// The 8-character key of Security.Cryptography.
+    /// </summary>
+    public string? CryptographyKey { get; set; }
 }
 
 public enum MongoEnvironment

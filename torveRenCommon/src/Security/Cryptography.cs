@@ -2,13 +2,14 @@ using System;
 using System.IO;
 using System.Security.Cryptography;
 using System.Text;
+using _torveRen.Common.Configuration;
 
 namespace _torveRen.Common.Security;
 
 public static class Cryptography
 {
     private static readonly byte[] rgbIv = { 1, 2, 3, 4, 5, 6, 7, 8 };
-    private static readonly byte[] key = Encoding.UTF8.GetBytes("CHANGEME");
+    private static byte[] key => Encoding.UTF8.GetBytes(NorvelixCoreConfiguration.Require(NorvelixCoreConfiguration.Current.CryptographyKey, "CryptographyKey"));
     
     /// <summary>
     /// Encrypt strings
