@@ -1,4 +1,5 @@
 using _torveRen.Common.Configuration;
+using _torveRen.Common.Security;
 using Microsoft.Extensions.Configuration;
 using Microsoft.Extensions.DependencyInjection;
 using Microsoft.Extensions.Hosting;
@@ -47,6 +48,22 @@ public class ConfigurationTests
             Assert.Equal("from-code", current.Denox.AppId);
             Assert.Null(current.Mongo.DevelopmentNorvelix.Database);
             Assert.Same(current, host.Services.GetRequiredService<NorvelixCoreOptions>());
+        }
+        finally
+        {
+            LocalServices.Configure();
+        }
+    }
+
+    [Fact]
+    public void Passwords_are_encrypted_with_the_configured_key()
+    {
+        var stored = Cryptography.Encrypt("secret1");
+        NorvelixCoreConfiguration.Configure(options => options.CryptographyKey = "OTHERKEY");
+        try
+        {
+            Assert.NotEqual(stored, Cryptography.Encrypt("secret1"));
+            Assert.Equal("secret1", Cryptography.Decrypt(Cryptography.Encrypt("secret1")));
         }
         finally
         {

@@ -129,6 +129,35 @@ public class DeviceProxyTests
     }
 
     [Fact]
+    public void The_blocker_report_lists_a_device_that_moved_with_its_blocker_on_in_the_interval()
+    {
+        var deviceId = ObjectId.GenerateNewId();
+        var blocked = Gps(deviceId, 10, -25.41, 1010);
+        (blocked.IsMoving, blocked.DeviceOutput) = (true, new DeviceOutput { Blocker = EnumEventType.ON.ToInt() });
+        var proxy = new DeviceGpsProxy();
+        proxy.Add([blocked]);
+
+        var report = proxy.GetBlockerReport([deviceId.ToString()], new Interval(T0, T0.AddMinutes(20)));
+
+        Assert.Equal(deviceId, Assert.Single(report).DeviceId);
+    }
+
+    [Fact]
+    public void A_device_is_in_a_trip_until_its_latest_trip_event_ends_it()
+    {
+        string userId = NewId(), deviceId = NewId(), lineId = NewId();
+        var proxy = new MonitriipProxy();
+
+        proxy.AddStartEndTrip(userId, deviceId, "ABC1D23", "3520", T0, lineId, EnumMonitriipEventType.START);
+        Assert.True(proxy.InTrip(deviceId));
+        // The end is created a little later, so it is the latest trip event.
+        Thread.Sleep(20);
+        proxy.AddStartEndTrip(userId, deviceId, "ABC1D23", "3520", T0.AddHours(1), lineId, EnumMonitriipEventType.END);
+
+        Assert.False(proxy.InTrip(deviceId));
+    }
+
+    [Fact]
     public void The_latest_position_of_a_device_replaces_the_older_one()
     {
         var deviceId = ObjectId.GenerateNewId();

@@ -122,4 +122,17 @@ public class ExcelReportTests
         Assert.Contains(cells, c => c.Contains(title ?? name, StringComparison.OrdinalIgnoreCase));
         Assert.Contains(cells, c => c.Contains(row));
     }
+
+    [Fact]
+    public void JourneyAnalytic_writes_the_50_and_100_percent_totals_as_decimal_hours_in_the_decimal_totals_row()
+    {
+        var total = Fill<DriverJourneyDataNew>(t => (t.ExtraHourFifty, t.ExtraHourFiftyNocturne, t.ExtraHourHundred, t.ExtraHourHundredNocturne) = (TimeSpan.FromHours(1), TimeSpan.FromMinutes(15), TimeSpan.FromHours(2), TimeSpan.FromMinutes(30)));
+        var stream = Report.JourneyAnalytic(C, "JourneyAnalytic", S, E, Fill<Driver>(), Fill<User>(), Fill<UserAddress>(), [Fill<DriverJourneyDataNew>()], Fill<DriverJourneySummaryData>(), total, true, Fill<Branch>());
+        using var package = new OfficeOpenXml.ExcelPackage(new MemoryStream(stream.ToArray()));
+        var sheet = package.Workbook.Worksheets.First();
+        // The decimal totals row is the one holding the 50% nocturne total in hours (".25").
+        var decimals = Enumerable.Range(1, sheet.Dimension.End.Row).Single(r => sheet.Cells[r, 6].Text == total.ExtraHourFiftyNocturneDecimal);
+
+        Assert.Equal(("1.25", "2.5"), (sheet.Cells[decimals, 7].Text, sheet.Cells[decimals, 10].Text));
+    }
 }

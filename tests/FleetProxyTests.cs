@@ -4,6 +4,7 @@ using _torveRen.Common.Domain;
 using _torveRen.Common.Enumerator;
 using _torveRen.Common.Utilities;
 using _torveRen.Data.Proxies.Device;
+using _torveRen.Data.Proxies.User;
 using MongoDB.Bson;
 using Xunit;
 using static _torveRen.Tests.DataCoreTests;
@@ -330,6 +331,19 @@ public class FleetProxyTests
             (EnumDriverJourneyType.START_DIRECTION, 5), (EnumDriverJourneyType.END_TRIP, 10)), new Interval(Day.AddHours(-8), Day.AddHours(16)));
         Assert.Equal((10d, 1d), (detail.Total.TotalJourney.TotalHours, detail.Total.TotalMeal.TotalHours));
         Assert.Equal(TimeSpan.FromHours(8.75).Subtract(TimeSpan.FromSeconds(5)), detail.Total.TotalDirection);
+        // A repouse within the workday is listed in its own Repouso row.
+        var repouse = new DriverJourneyProxy().GetJourneyDetail(Events(Day, (EnumDriverJourneyType.START_TRIP, 0), (EnumDriverJourneyType.START_REPOUSE, 4),
+            (EnumDriverJourneyType.END_REPOUSE, 5), (EnumDriverJourneyType.END_TRIP, 10)), new Interval(Day.AddHours(-8), Day.AddHours(16)));
+        var repouseRow = Assert.Single(repouse.Periods, x => x.Type == EnumDriverJourneyType.START_REPOUSE.ToInt());
+        Assert.Equal(("Repouso", "12:00", "13:00"), (repouseRow.Title, Assert.Single(repouseRow.Periods).StartTime, repouseRow.Periods[0].EndTime));
+
+        // 14:00 to 22:30, then 01:00 to 09:00 the next day: less than the default rule's 6 h apart, so the days
+        // merge at midnight. The first runs to 23:59:59 and its span is counted once: 8 h normal, 1 h 59 overtime.
+        var merged = Events(Day, (EnumDriverJourneyType.START_TRIP, 6), (EnumDriverJourneyType.END_TRIP, 14.5),
+                (EnumDriverJourneyType.START_TRIP, 17), (EnumDriverJourneyType.END_TRIP, 25))
+            .MaterializeNew(new Driver(), [], [], null, new Interval(Day.AddHours(-8), Day.AddHours(40).AddSeconds(-1)));
+        Assert.Equal(new DateTime(2024, 3, 5, 23, 59, 59), merged[0].EndTrip);
+        Assert.Equal((TimeSpan.FromHours(8), new TimeSpan(1, 59, 0)), (merged[0].NormalHour, merged[0].ExtraHourFifty + merged[0].ExtraHourThirty));
     }
 
     [Fact]
@@ -405,5 +419,18 @@ public class FleetProxyTests
 
         Assert.True(proxy.IsTypeBeingUsed(fuel));
         Assert.False(proxy.IsTypeBeingUsed(meal));
+    }
+
+    [Fact]
+    public void An_expense_updated_to_three_shares_every_thirty_days_stores_a_third_of_its_value()
+    {
+        string deviceId = NewId(), typeId = NewId();
+        var proxy = new ExpenseProxy();
+        var expense = proxy.Add(NewId(), NewId(), deviceId, "Truck", null, null, 1, typeId, EnumExpenseType.FIXED, EnumExpenseCategory.OTHERS, "Seguro", null,
+            null, null, null, 900, null, null, null, null, null, 1, 0, 0, "insurance", Day, null, null, null, null);
+
+        proxy.Update(expense.Id.ToString(), deviceId, "Truck", null, null, 1, typeId, EnumExpenseType.FIXED, EnumExpenseCategory.OTHERS, "Seguro", null,
+            null, null, null, 900, null, 30, null, 3, null, 1, 0, 0, "insurance", Day, null, null, null, null);
+        Assert.Equal(300, proxy.Get(expense.Id.ToString()).Value);
     }
 }

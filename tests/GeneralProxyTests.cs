@@ -172,6 +172,12 @@ public class GeneralProxyTests
 
         proxy.ArchiveContract(NewId(), "Updater", contract.Id.ToString());
         Assert.Equal(EnumContractStatus.ARCHIVED, proxy.Get(contract.Id.ToString()).Status);
+
+        // Terms are deleted by their sequential Number, not their unique Code.
+        proxy.AddReratification(contract.Id.ToString(), NewId(), "Creator", DateTime.Now, 0, 0, 0, 100, 12, false, "first");
+        proxy.AddReratification(contract.Id.ToString(), NewId(), "Creator", DateTime.Now, 0, 0, 0, 200, 12, false, "second");
+        proxy.DeleteTermOfContract(contract.Id.ToString(), 1);
+        Assert.Equal(2, Assert.Single(proxy.Get(contract.Id.ToString()).Terms).Number);
     }
 
     [Fact]

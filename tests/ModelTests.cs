@@ -91,6 +91,12 @@ public class ModelTests
         Assert.Equal(0, saoPaulo.GetDistance(saoPaulo));
     }
 
+    [Fact]
+    public void A_flex_vehicle_emits_the_flex_CO2_factor_over_its_kilometres_per_litre()
+    {
+        Assert.Equal(0.145, new CO2Emission { FuelType = EnumFuelType.FLEX, KilometersPerLiter = 10 }.ValuePerLiter, 6);
+    }
+
     [Theory]
     [InlineData("11.222.333/0001-81", true)]
     [InlineData("11222333000182", false)]

@@ -209,6 +209,19 @@ public class PdfReportTests
     }
 
     [Fact]
+    public void JourneyAnalytic_writes_the_50_and_100_percent_totals_as_decimal_hours_in_the_decimal_totals_row()
+    {
+        var total = Fill<DriverJourneyDataNew>(t => (t.ExtraHourFifty, t.ExtraHourFiftyNocturne, t.ExtraHourHundred, t.ExtraHourHundredNocturne) = (TimeSpan.FromHours(1), TimeSpan.FromMinutes(15), TimeSpan.FromHours(2), TimeSpan.FromMinutes(30)));
+        var pdf = Report.JourneyAnalytic(C, "JourneyAnalytic", S, E, Fill<Driver>(), Fill<User>(), Fill<UserAddress>(), [Fill<DriverJourneyDataNew>()], Fill<DriverJourneySummaryData>(), total, Fill<Branch>());
+        using var document = UglyToad.PdfPig.PdfDocument.Open(pdf.ToArray());
+        var words = document.GetPages().SelectMany(p => p.GetWords()).Select(w => w.Text).ToList();
+
+        // 1 h + 15 min nocturne and 2 h + 30 min nocturne, in hours.
+        Assert.Contains("1.25", words);
+        Assert.Contains("2.5", words);
+    }
+
+    [Fact]
     public void Image_documents_hold_the_picture_and_only_landscape_reports_read_as_not_portrait()
     {
         var image = System.Convert.FromBase64String(Png);

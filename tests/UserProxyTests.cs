@@ -1,7 +1,9 @@
 using System.Text;
+using _torveRen.Common.Data.General;
 using _torveRen.Common.Domain;
 using _torveRen.Common.Enumerator;
 using _torveRen.Common.Security;
+using _torveRen.Data.Caching;
 using _torveRen.Data.Interfaces.User;
 using _torveRen.Data.Proxies.Device;
 using _torveRen.Data.Proxies.User;
@@ -121,6 +123,11 @@ public class UserProxyTests
         Assert.DoesNotContain(users.GetAllActive(companyId), x => x.ID_String == id);
         Assert.Equal("debt", blocked.BlockingObservation);
         Assert.NotNull(blocked.BlockingTime);
+
+        // The full update without a status keeps the stored status and its BlockingTime.
+        var updated = users.Update(companyId, id, "Ana", "", "", "", blocked.Email, "", null, 1, null, "", DateTime.UtcNow, "", [], false, false, false,
+            default, false, false, "", false, default, 0, 0, false, false, default, false, false, default, false, null, NewId(), "Updater");
+        Assert.Equal((EnumUserStatus.BLOCKED.ToInt(), blocked.BlockingTime), (updated.Status, updated.BlockingTime));
 
         users.UpdateStatus(id, EnumUserStatus.ACTIVE);
         var active = users.Get(id);
@@ -269,5 +276,19 @@ public class UserProxyTests
             return;
         }
         Assert.Fail("the insert of the user was not reported");
+    }
+
+    [Fact]
+    public async Task A_users_points_of_interest_are_filtered_by_the_area_types_asked_for()
+    {
+        var userId = NewUser(NewId()).ID_String;
+        string wanted = NewId(), other = NewId();
+        var points = new PointOfInterestProxy();
+        var kept = points.Add(userId, "P1", "Cliente", "", 200, new PointData { Latitude = -25.43, Longitude = -49.27 }, wanted, 15, [], []);
+        points.Add(userId, "P2", "Oficina", "", 200, new PointData { Latitude = -25.44, Longitude = -49.28 }, other, 15, [], []);
+
+        var found = await UserCache.GetPointsAndGeo(userId, [wanted]);
+
+        Assert.Equal(kept.ID_String, Assert.Single(found).Id);
     }
 }
