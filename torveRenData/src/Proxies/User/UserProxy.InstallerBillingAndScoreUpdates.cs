@@ -90,7 +90,7 @@ namespace _torveRen.Data.Proxies.User
                     mongoUpdate.Set(x => x.Document2, Text.OnlyNumbersAnLetters(document2, "").ToLower()),
                     mongoUpdate.Set(x => x.Status, status == null ? userObject.Status : ((EnumUserStatus)status).ToInt()),
                     mongoUpdate.Set(x => x.ActivationTime, status == EnumUserStatus.ACTIVE && userObject.ActivationTime == null ? DateTimeUtil.UtcNow : userObject.ActivationTime),
-                    mongoUpdate.Set(x => x.BlockingTime, status == null ? userObject.BlockingTime : status == EnumUserStatus.BLOCKED && userObject.BlockingTime == null ? DateTimeUtil.UtcNow : (status == EnumUserStatus.BLOCKED ? userObject.BlockingTime : null)),
+                    mongoUpdate.Set(x => x.BlockingTime, status == EnumUserStatus.BLOCKED ? (userObject.BlockingTime ?? DateTimeUtil.UtcNow) : (status == null ? userObject.BlockingTime : null)),
                     mongoUpdate.Set(x => x.TradeName, tradeName),
                     mongoUpdate.Set(x => x.FantasyName, fantasyName),
                     mongoUpdate.Set(x => x.ContactName, contactName),
