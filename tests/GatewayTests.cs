@@ -456,8 +456,9 @@ public class GatewayTests
     public void Frota162_reads_back_the_Kobana_accounts_stored_for_it()
     {
         OutsideWeb.Seed("kobana", new { id = Run, agency_number = "1234", account_number = "5678" + Run, account_digit = "9" });
+        OutsideWeb.Seed("fabrika162-clients", new { token = "token" + Run, secretKey = "secret" });
 
-        var account = new Frota162("token", "secret").GetAll().Single(a => a.Id == Run);
+        var account = new Frota162("token" + Run, "secret").GetAll().Single(a => a.Id == Run);
 
         Assert.Equal(("1234", "5678" + Run, "9"), (account.AgencyNumber, account.AccountNumber, account.AccountDigit));
         Assert.Equal("5678" + Run, new Kobana().GetBankBilletAccounts().Single(a => a.Id == Run).AccountNumber);

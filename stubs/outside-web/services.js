@@ -411,9 +411,10 @@ module.exports = ({ list, tokens, issue, bearer, authed, nextId, hash, when, wit
       if (!v) return [404, { data: null, status: 404, message: 'Placa nao encontrada' }];
       return [200, { data: { veiculo: { ano: `${v.manufactureYear}/${v.modelYear}`, cor: v.color, chassi: v.chassis, municipio: v.licensePlateCity, uf: v.licensePlateState, combustivel: v.fuel, marca_modelo: v.brandModel, quantidade_de_eixos: v.axles, tipo_de_veiculo: v.vehicleType } }, status: 200, message: 'Placa encontrada com sucesso' }];
     },
-    'autenticacao.api.fabrika162.com.br'(c) { // seed: kobana (KobanaBankBilletAccounts)
+    'autenticacao.api.fabrika162.com.br'(c) { // seed: kobana (KobanaBankBilletAccounts); fabrika162-clients ({ token, secretKey }): Key must be the HMAC-SHA256 of the token keyed with its secret
       if (c.path !== '/webhooks-errors') return;
-      return c.headers.authorization && c.headers.key ? [200, list('kobana')] : [401, { error: 'Unauthorized' }];
+      const client = list('fabrika162-clients').find(x => x.token === c.headers.authorization);
+      return client && c.headers.key === crypto.createHmac('sha256', client.secretKey).update(client.token).digest('base64') ? [200, list('kobana')] : [401, { error: 'Unauthorized' }];
     },
     'api.kobana.com.br'(c) { // seed: kobana (KobanaBankBilletAccounts)
       if (c.path === '/v1/bank_billet_accounts') return [200, list('kobana')];

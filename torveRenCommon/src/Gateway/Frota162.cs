@@ -48,8 +48,8 @@ namespace _torveRen.Common.Gateway
 
         private static string GenerateHMACSHA256(string token, string secretKey)
         {
-            byte[] secretKeyBytes = Encoding.UTF8.GetBytes(token);
-            byte[] tokenBytes = Encoding.UTF8.GetBytes(secretKey);
+            byte[] secretKeyBytes = Encoding.UTF8.GetBytes(secretKey);
+            byte[] tokenBytes = Encoding.UTF8.GetBytes(token);
             using var hmac = new HMACSHA256(secretKeyBytes);
             byte[] hashBytes = hmac.ComputeHash(tokenBytes);
             return Convert.ToBase64String(hashBytes);
