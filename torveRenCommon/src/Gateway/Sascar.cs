@@ -162,16 +162,14 @@ namespace _torveRen.Common.Gateway
             request.Method = "POST";
 
 
-            //Injeta o envelope na requisição
-            using (Stream stream = request.GetRequestStream())
-            {
-                stream.Write(bytes, 0, bytes.Length);
-            }
-
-
             //Submete a requisição
             try
             {
+                //Injeta o envelope na requisição
+                using (Stream stream = request.GetRequestStream())
+                {
+                    stream.Write(bytes, 0, bytes.Length);
+                }
 
                 //Inicia o contexto que guardará a resposta da requisição
                 using HttpWebResponse response = (HttpWebResponse)request.GetResponse();

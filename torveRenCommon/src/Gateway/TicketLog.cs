@@ -91,8 +91,6 @@ namespace _torveRen.Common.Gateway
             this.WebException = null;
             var bytes = Encoding.UTF8.GetBytes(body);
 
-            // Opening the request stream happens outside the try, so connection errors there
-            // propagate to the caller.
             var request = WebRequest.Create(endpoint) as HttpWebRequest;
             // ContentLength must be the UTF-8 byte count, not the string length. For example,
             // "ção" is 3 characters but 5 bytes.
@@ -100,14 +98,14 @@ namespace _torveRen.Common.Gateway
             request.ContentType = "application/json";
             request.Method = "POST";
             request.Headers.Add("Authorization", $"Basic {this.GetAuthCode()}");
-            using (var requestBody = request.GetRequestStream())
-            {
-                requestBody.Write(bytes, 0, bytes.Length);
-            }
 
             string responseString = string.Empty;
             try
             {
+                using (var requestBody = request.GetRequestStream())
+                {
+                    requestBody.Write(bytes, 0, bytes.Length);
+                }
                 using (var response = (HttpWebResponse)request.GetResponse())
                 using (var stream = new StreamReader(response.GetResponseStream()))
                 {
