@@ -548,7 +548,7 @@ module.exports = ({ list, tokens, issue, bearer, authed, nextId, hash, when, wit
     'srv1.ticketlog.com.br'(c) { // seed: ticketlog (TicketLogTransactionData; optional codigoCliente)
       if (c.path !== '/ticketlog-servicos/ebs/transacoes/search') return;
       if (!basic(c)) return [401, ''];
-      const b = c.json(), from = b.dataTransacao, to = b.dataTransacaoInicial; // the code sends the end under dataTransacaoInicial
+      const b = c.json(), from = b.dataTransacaoInicial, to = b.dataTransacaoFinal;
       const items = list('ticketlog').filter(t => (t.codigoCliente == null || String(t.codigoCliente) === String(b.codigoCliente)) && within(t.DataTransacao, from, to)).sort(byDate('DataTransacao'));
       return [200, { Cabecalho: fuelHeader(items, 'DataTransacao', from, to), Transacoes: items }];
     },

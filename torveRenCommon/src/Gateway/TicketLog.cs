@@ -142,10 +142,10 @@ namespace _torveRen.Common.Gateway
         [JsonProperty("codigoTipoCartao")]
         public long? CodigoTipoCartao { get; set; }
 
-        [JsonProperty("dataTransacao")]
+        [JsonProperty("dataTransacaoInicial")]
         public string DataTransacaoInicial { get; set; }
 
-        [JsonProperty("dataTransacaoInicial")]
+        [JsonProperty("dataTransacaoFinal")]
         public string DataTransacaoFinal { get; set; }
 
         [JsonProperty("considerarTransacao")]
