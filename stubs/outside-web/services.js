@@ -171,9 +171,9 @@ module.exports = ({ list, tokens, issue, bearer, authed, nextId, hash, when, wit
     const items = list(svc).filter(x => (x.deviceImei ?? x.imei) === p.deviceImei && within(x.gateTime ?? x.gpsTime, p.startTime, p.endTime) && extra(x, p));
     return [200, { code: 0, msg: 'success', data: wrap ? items.map(x => ({ [wrap]: JSON.stringify(x) })) : items }];
   };
-  const zfPage = (c, items) => { // cursor paging: a page after the last item is empty with no next cursor
+  const zfPage = (c, items) => { // cursor paging: the last page has no next cursor
     const from = +(c.q.get('after') || 0), got = items.slice(from, from + (+c.q.get('limit') || 1000));
-    return [200, { items: got, metadata: { pagination: { nextCursor: got.length ? String(from + got.length) : null } } }];
+    return [200, { items: got, metadata: { pagination: { nextCursor: from + got.length < items.length ? String(from + got.length) : null } } }];
   };
   const zfIds = (c, name) => c.q.getAll(name).flatMap(s => s.split(',')).filter(Boolean);
   const brobotPage = (c, items) => {

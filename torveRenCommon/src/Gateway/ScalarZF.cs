@@ -239,7 +239,7 @@ namespace _torveRen.Common.Gateway
                         after = null;
                         items = new List<SensorItem>();
                     }
-                } while (after is not null || items.Count > 0);
+                } while (after is not null && items.Count > 0);
 
                 return sensorResponses;
             }
