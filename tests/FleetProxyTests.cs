@@ -42,6 +42,21 @@ public class FleetProxyTests
         var stored = Until(() => proxy.GetAll(driverId, interval, null, driver), x => x.Count == events.Length);
         Assert.Equal(events.Select(x => x.Type.ToInt()), stored.Select(x => x.Type));
 
+        // Two automatic starts an hour apart with no end between make one journey: the second start
+        // goes and no end is left between them.
+        string twiceId = NewId(), twiceDeviceId = NewId();
+        var twice = new (EnumDriverJourneyType Type, double Hours)[]
+        {
+            (EnumDriverJourneyType.START_TRIP, 0), (EnumDriverJourneyType.START_DIRECTION, 0.25), (EnumDriverJourneyType.END_DIRECTION, 1),
+            (EnumDriverJourneyType.START_TRIP, 2), (EnumDriverJourneyType.START_DIRECTION, 2.25), (EnumDriverJourneyType.END_DIRECTION, 9.5),
+            (EnumDriverJourneyType.END_TRIP, 10),
+        };
+        foreach (var (type, hours) in twice)
+            proxy.Add(userId, "tester", twiceId, userId, twiceDeviceId, type, Day.AddHours(hours), false, null, null);
+        Until(() => proxy.GetAllForDevice(twiceDeviceId, twice.Length), x => x.Count == twice.Length);
+        Assert.Equal(twice.Where(x => x.Hours != 2).Select(x => x.Type.ToInt()),
+            proxy.GetAll(twiceId, interval, null, new Driver { ID = ObjectId.Parse(twiceId) }).Select(x => x.Type));
+
         var day = Assert.Single(stored.MaterializeNew(driver, [], [], null, interval));
         Assert.Equal((TimeSpan.FromHours(8.25), TimeSpan.FromHours(1)), (day.DirectionHour, day.MealHour));
         // 10 h at work less the 1 h meal: 8 h normal and 1 h overtime (50% and 30%).

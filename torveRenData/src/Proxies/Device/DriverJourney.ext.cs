@@ -128,18 +128,15 @@ namespace _torveRen.Data.Proxies.Device
                         if (next.CreationTime.Subtract(current.CreationTime).TotalHours <=
                             maxHoursToConsiderSameJourney)
                         {
-                            // The synthetic end goes into both lists. sameJourney drives the loop
-                            // below, and journeys is the returned data.
+                            // The same synthetic end object goes into both lists. sameJourney drives
+                            // the loop below, and journeys is the returned data, so a merge there
+                            // removes it from the result.
                             sameJourney.Add(new DriverJourney
                             {
                                 Type = (int)EnumDriverJourneyType.END_TRIP,
                                 CreationTime = next.CreationTime.AddMinutes(-1)
                             });
-                            journeys.Add(new DriverJourney
-                            {
-                                Type = (int)EnumDriverJourneyType.END_TRIP,
-                                CreationTime = next.CreationTime.AddMinutes(-1)
-                            });
+                            journeys.Add(sameJourney[^1]);
                         }
                     }
                 }
@@ -157,10 +154,9 @@ namespace _torveRen.Data.Proxies.Device
                     : rule.MaxHoursBetweenJourneyToConciderSameJourney;
                 if (current.Type == (int)EnumDriverJourneyType.END_TRIP)
                 {
-                    // Synthetic ends have the default ID. FindIndex then matches the first event
-                    // with that ID, so the search for the next start can begin at an earlier
-                    // position.
-                    var nextJourney = journeys.Skip(journeys.FindIndex(a => a.ID == current.ID))
+                    // The end is looked up as an object, not by ID: synthetic ends all have the
+                    // default ID, and the search for the next start begins at this end itself.
+                    var nextJourney = journeys.Skip(journeys.IndexOf(current))
                         .FirstOrDefault(x => x.Type == (int)EnumDriverJourneyType.START_TRIP &&
                                              !x.HumanChanged);
                     // No later start means no later end can be merged either, so the loop stops.
@@ -185,7 +181,7 @@ namespace _torveRen.Data.Proxies.Device
                         }
                         else
                         {
-                            journeys.First(x => x.ID == current.ID).CreationTime = currentEndJourney.Value;
+                            current.CreationTime = currentEndJourney.Value;
                             journeys.First(x => x.ID == nextJourney.ID).CreationTime = nextStartJourney.Value;
                         }
                     }
