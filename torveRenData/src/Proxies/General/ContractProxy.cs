@@ -234,8 +234,6 @@ namespace _torveRen.Data.Proxies.General
 
         public void ArchiveContract(string updaterId, string updaterName, string contractId)
         {
-            // "$[]" applies to every element of Terms, so archiving a contract also archives all
-            // of its terms and adds one timeline entry to each.
             MongoUpdate(mongoFilter.And(new FilterDefinition<Contract>[] { mongoFilter.Eq(x => x.Id, ObjectId.Parse(contractId)) }), mongoUpdate.Combine(new UpdateDefinition<Contract>[] {
                 mongoUpdate.Set(x => x.Status, EnumContractStatus.ARCHIVED),
                 mongoUpdate.Set(x => x.UpdaterId, ObjectId.Parse(updaterId)),
@@ -245,7 +243,12 @@ namespace _torveRen.Data.Proxies.General
                     UserName = updaterName,
                     DateTime = DateTimeUtil.UtcNow,
                     Description = "Contrato Arquivado."
-                }),
+                })
+            }));
+            // "$[]" applies to every element of Terms, so archiving a contract also archives all
+            // of its terms and adds one timeline entry to each. It is a separate update limited to
+            // contracts that have Terms, since MongoDB rejects array updates on a missing Terms.
+            MongoUpdate(mongoFilter.And(new FilterDefinition<Contract>[] { mongoFilter.Eq(x => x.Id, ObjectId.Parse(contractId)), mongoFilter.Ne(x => x.Terms, null) }), mongoUpdate.Combine(new UpdateDefinition<Contract>[] {
                 mongoUpdate.Set("Terms.$[].Status", EnumContractStatus.ARCHIVED),
                 mongoUpdate.Set("Terms.$[].UpdaterId", ObjectId.Parse(updaterId)),
                 mongoUpdate.Set("Terms.$[].UpdaterName", updaterName),
