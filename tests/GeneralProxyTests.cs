@@ -271,6 +271,20 @@ public class GeneralProxyTests
     }
 
     [Fact]
+    public void A_production_order_without_installer_or_assignee_puts_its_orders_in_production()
+    {
+        var proxy = new ServiceOrderProxy();
+        var companyId = NewId();
+        var orders = new[] { AddOrder(proxy, companyId), AddOrder(proxy, companyId) };
+        proxy.AddProductionOrder(NewId(), "Creator", orders.Select(x => x.Id.ToString()).ToList(), "", null, null, null,
+            null, "Rua A", null, default, "Rua B", "resp");
+
+        var stored = orders.Select(x => proxy.Get(x.Id.ToString())).ToList();
+        Assert.All(stored, x => Assert.Equal((EnumServiceOrderStatus.IN_PRODUCTION, null, null), (x.Status, x.InstallerId, x.AssignedToId)));
+        Assert.Single(stored.Select(x => x.ProductionOrder.Id).Distinct());
+    }
+
+    [Fact]
     public void The_sla_leaves_out_the_time_an_order_waits_for_the_client()
     {
         var proxy = new ServiceOrderProxy();

@@ -278,14 +278,13 @@ namespace _torveRen.Data.Proxies.General
                 var order = Get(orderId);
                 obj.ShipmentObservation = order.Observation;
 
-                // Unlike Add, installerId and assignedToId are parsed without an empty check here,
-                // so they must hold valid ids.
+                // As in Add, an empty installerId or assignedToId leaves that id null.
                 var allUpdates = new List<UpdateDefinition<ServiceOrder>>
                 {
                     mongoUpdate.Set(x => x.Status, EnumServiceOrderStatus.IN_PRODUCTION),
-                    mongoUpdate.Set(x => x.InstallerId, ObjectId.Parse(installerId)),
+                    mongoUpdate.Set(x => x.InstallerId, String.IsNullOrEmpty(installerId) ? null : ObjectId.Parse(installerId)),
                     mongoUpdate.Set(x => x.InstallerName, installerName),
-                    mongoUpdate.Set(x => x.AssignedToId, ObjectId.Parse(assignedToId)),
+                    mongoUpdate.Set(x => x.AssignedToId, String.IsNullOrEmpty(assignedToId) ? null : ObjectId.Parse(assignedToId)),
                     mongoUpdate.Set(x => x.AssignedToName, assignedToName),
                     mongoUpdate.Set(x => x.ExpectedStartTime, expectedStartTime.HasValue ? expectedStartTime.Value.ToUtc() : null),
                     mongoUpdate.Set(x => x.Address, address),
