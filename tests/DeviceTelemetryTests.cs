@@ -54,6 +54,14 @@ public class DeviceTelemetryTests
         Assert.Equal([T0, T0.AddMinutes(10), T0.AddMinutes(55)], window.Select(x => x.DateTime));
         // The last value ends at the window's end.
         Assert.Equal(180d, window.Last().TimeElapsed);
+
+        // Without parameter selectors the distance and area totals still come from the readings;
+        // a record without readings adds nothing.
+        var other = ObjectId.GenerateNewId();
+        proxy.Insert([new DeviceMetricTelemetry { DeviceId = other, DateTime = T0, Parameters = [new() { DateTime = T0, OdometerRelative = 2.5, TotalArea = 5000 }, new() { DateTime = T0.AddMinutes(1), OdometerRelative = 1.5, TotalArea = 3000 }] },
+            new DeviceMetricTelemetry { DeviceId = other, DateTime = T0.AddMinutes(2) }]);
+        var summed = proxy.Get(other.ToString(), null, Hour);
+        Assert.Equal((4d, 0.8), (summed.Odometer, summed.TotalArea));
     }
 
     private static DeviceMacro Macro(ObjectId deviceId, int minute, int code, string group) => new()

@@ -42,11 +42,17 @@ namespace _torveRen.Data.Proxies.Device
                 MemberExtractor.GetMemberName<DeviceMetricTelemetry, object>(x => x.SprayTotal),
                 MemberExtractor.GetMemberName<DeviceMetricTelemetry, object>(x => x.TotalArea),
                 MemberExtractor.GetMemberName<DeviceMetricTelemetry, object>(x => x.Weather),
-                MemberExtractor.GetMemberName<DeviceMetricTelemetry, object>(x => x.Altitude)
+                MemberExtractor.GetMemberName<DeviceMetricTelemetry, object>(x => x.Altitude),
+                // The odometer and area totals below are summed from these parameter subfields;
+                // DateTime and Path are required to read a parameter back.
+                string.Format("Parameters.{0}", MemberExtractor.GetMemberName<DeviceMetricTelemetryParameter, object>(x => x.DateTime)),
+                string.Format("Parameters.{0}", MemberExtractor.GetMemberName<DeviceMetricTelemetryParameter, object>(x => x.Path)),
+                string.Format("Parameters.{0}", MemberExtractor.GetMemberName<DeviceMetricTelemetryParameter, object>(x => x.OdometerRelative)),
+                string.Format("Parameters.{0}", MemberExtractor.GetMemberName<DeviceMetricTelemetryParameter, object>(x => x.TotalArea))
             };
 
             // Requested parameter fields are projected as "Parameters.<name>" paths, so only those
-            // subfields are loaded.
+            // subfields and the four above are loaded.
             if (parameters != null)
                 foreach (var param in parameters)
                     lstFields.Add(string.Format("Parameters.{0}", MemberExtractor.GetMemberName<DeviceMetricTelemetryParameter, object>(param)));
@@ -80,7 +86,7 @@ namespace _torveRen.Data.Proxies.Device
                 AreaName = lResult.Max(x => x.AreaName),
                 SpeedWorking = lResult.Average(x => x.SpeedWorking),
                 RpmWorking = lResult.Average(x => x.RpmWorking),
-                Odometer = lResult.Sum(x => x.Parameters.Sum(y => y.OdometerRelative)),
+                Odometer = lResult.Sum(x => x.Parameters?.Sum(y => y.OdometerRelative)),
                 FuelConsumption = lResult.Sum(x => x.FuelConsumption),
                 HourmeterEngine = lResult.Sum(x => x.HourmeterEngine),
                 HourmeterEngineMoving = lResult.Sum(x => x.HourmeterEngineMoving),
@@ -88,7 +94,7 @@ namespace _torveRen.Data.Proxies.Device
                 HourmeterWorked = lResult.Sum(x => x.HourmeterWorked),
                 WeightTotal = lResult.Sum(x => x.WeightTotal),
                 SprayTotal = lResult.Sum(x => x.SprayTotal),
-                TotalArea = lResult.Sum(x => Calculator.SquareMeterToHectare(x.Parameters.Sum(y => y.TotalArea))),
+                TotalArea = lResult.Sum(x => Calculator.SquareMeterToHectare(x.Parameters?.Sum(y => y.TotalArea))),
                 Parameters = new List<DeviceMetricTelemetryParameter>()
             };
 
