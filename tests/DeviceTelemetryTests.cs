@@ -54,6 +54,8 @@ public class DeviceTelemetryTests
         Assert.Equal([T0, T0.AddMinutes(10), T0.AddMinutes(55)], window.Select(x => x.DateTime));
         // The last value ends at the window's end.
         Assert.Equal(180d, window.Last().TimeElapsed);
+        // Fields that leave out TimeElapsed still give the window's values.
+        Assert.Equal([T0, T0.AddMinutes(10), T0.AddMinutes(55)], proxy.GetAllParametersIn(deviceId, new Interval(T0, T0.AddMinutes(58)), [x => x.DateTime, x => x.Path, x => x.Hourmeter]).Select(x => x.DateTime));
 
         // Without parameter selectors the distance and area totals still come from the readings;
         // a record without readings adds nothing.

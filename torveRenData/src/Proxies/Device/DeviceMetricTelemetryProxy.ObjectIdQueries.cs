@@ -167,8 +167,9 @@ namespace _torveRen.Data.Proxies.Device
 
             // Caps the last value so it ends at interval.End; with a following record it is always
             // stretched or cut to the end. Example: starts 10:59:00, End 11:00:00, TimeElapsed 120
-            // gives 60. The check casts TimeElapsed to whole seconds and needs it non-null.
-            if (parameters.Count > 0 && (parameters.Last().DateTime.AddSeconds((int)parameters.Last().TimeElapsed.Value) > interval.End || next != null))
+            // gives 60. The check casts TimeElapsed to whole seconds and takes a missing one as 0,
+            // so a value without a duration is only capped when a following record exists.
+            if (parameters.Count > 0 && (parameters.Last().DateTime.AddSeconds((int)(parameters.Last().TimeElapsed ?? 0)) > interval.End || next != null))
             {
                 parameters.Last().TimeElapsed = interval.End.Subtract(parameters.Last().DateTime).TotalSeconds;
             }
