@@ -242,6 +242,17 @@ public class DeviceProxyTests
     }
 
     [Fact]
+    public void The_latest_udp_tracer_logs_are_those_without_data()
+    {
+        var imei = (ulong)Random.Shared.NextInt64(1, long.MaxValue);
+        var proxy = new BelbeVikTracerLogProxy();
+        proxy.Add(new BelbeVikTracerLog { Id = ObjectId.GenerateNewId(), Imei = imei, DateTime = T0, Package = new BelbeVikPackage { Index = 1, Data = [new BelbeVikData { DateTime = T0 }] } });
+        proxy.Add(new BelbeVikTracerLog { Id = ObjectId.GenerateNewId(), Imei = imei, DateTime = T0.AddMinutes(1), Package = new BelbeVikPackage() });
+
+        Assert.Equal(T0.AddMinutes(1), Assert.Single(proxy.GetLatest(imei, 1, 10, "Udp")).DateTime);
+    }
+
+    [Fact]
     public void Odometer_and_consumption_normalising_drops_backward_runs_and_outliers()
     {
         DeviceGpsData Reading(double? odometer, int? fuel) => new() { ID = NewId(), DeviceCanBus = new DeviceCanBus { Odometer = odometer, FuelConsumption = fuel } };

@@ -129,7 +129,7 @@ public class BelbeVikTracerLogProxy : XMongoRepository<BelbeVikTracerLog>, IBelb
             case "Udp":
                 fil = Filter.And(
                     Filter.Eq(x => x.Imei, imei),
-                    Filter.Exists(x=>x.Package.Data==null));
+                    Filter.Eq(x=>x.Package.Data, null));
                 break;
         }
 
