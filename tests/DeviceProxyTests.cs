@@ -129,6 +129,21 @@ public class DeviceProxyTests
     }
 
     [Fact]
+    public void Positions_by_city_keep_to_the_ignition_state_asked_for()
+    {
+        var deviceId = ObjectId.GenerateNewId();
+        var (on, off) = (Gps(deviceId, 0, -25.40, 1000), Gps(deviceId, 10, -25.41, 1010));
+        off.DeviceInput.Ignition = EnumEventType.OFF.ToInt();
+        on.Location = off.Location = new LocationNew { City = "Curitiba" };
+        var proxy = new DeviceGpsProxy();
+        proxy.Add([on, off]);
+        var interval = new Interval(T0, T0.AddMinutes(20));
+
+        Assert.Equal(-25.40, Assert.Single(proxy.GetAllByAddress(deviceId.ToString(), true, "curitiba", interval)).Latitude);
+        Assert.Equal(-25.41, Assert.Single(proxy.GetAllByAddress(deviceId.ToString(), false, "curitiba", interval)).Latitude);
+    }
+
+    [Fact]
     public void The_blocker_report_lists_a_device_that_moved_with_its_blocker_on_in_the_interval()
     {
         var deviceId = ObjectId.GenerateNewId();

@@ -357,7 +357,7 @@ namespace _torveRen.Data.Proxies.Device
                 Query.EQ(PropertyName<DeviceGps>(x => x.ID_Device), ObjectId.Parse(deviceId)),
                 Query.GTE(PropertyName<DeviceGps>(x => x.CreationTime), interval.Start),
                 Query.LTE(PropertyName<DeviceGps>(x => x.CreationTime), interval.End),
-                Query.LTE(PropertyName<DeviceGps>(x => x.DeviceInput.Ignition), ignitionOn ? EnumEventType.ON.ToInt() : EnumEventType.OFF.ToInt()),
+                Query.EQ(PropertyName<DeviceGps>(x => x.DeviceInput.Ignition), ignitionOn ? EnumEventType.ON.ToInt() : EnumEventType.OFF.ToInt()),
                 Query.Matches(PropertyName<DeviceGps>(x => x.Location.City), BsonRegularExpression.Create(new Regex(Text.MapCharsForRegex(city, false), RegexOptions.IgnoreCase)))
             };
             
