@@ -1,4 +1,5 @@
 using _torveRen.Common.Data.Device;
+using _torveRen.Common.Data.General;
 using _torveRen.Common.Domain;
 using _torveRen.Common.Enumerator;
 using _torveRen.Common.Utilities;
@@ -129,7 +130,7 @@ public class DeviceProxyTests
     }
 
     [Fact]
-    public void Positions_by_city_keep_to_the_ignition_state_asked_for()
+    public void Positions_by_city_and_map_points_keep_to_the_ignition_state_asked_for()
     {
         var deviceId = ObjectId.GenerateNewId();
         var (on, off) = (Gps(deviceId, 0, -25.40, 1000), Gps(deviceId, 10, -25.41, 1010));
@@ -141,6 +142,9 @@ public class DeviceProxyTests
 
         Assert.Equal(-25.40, Assert.Single(proxy.GetAllByAddress(deviceId.ToString(), true, "curitiba", interval)).Latitude);
         Assert.Equal(-25.41, Assert.Single(proxy.GetAllByAddress(deviceId.ToString(), false, "curitiba", interval)).Latitude);
+        // The map points at any hour with the ignition off, then on.
+        Assert.Equal([-25.41], System.Text.Json.JsonSerializer.Deserialize<List<LatLngData>>(proxy.GetLatLngJson([deviceId.ToString()], interval, null, 0, 24, true)).Select(x => x.Lat));
+        Assert.Equal([-25.40], System.Text.Json.JsonSerializer.Deserialize<List<LatLngData>>(proxy.GetLatLngJson([deviceId.ToString()], interval, null, 0, 24, false)).Select(x => x.Lat));
     }
 
     [Fact]

@@ -250,11 +250,12 @@ public partial class DeviceGpsProxy : MongoBase<DeviceGps, MongoSecondary>, IDev
             Query.LTE(PropertyName<DeviceGps>(x => x.CreationTime), interval.End)
         };
         // Any value of ignitionOff, true or false, replaces the event-type filter with the
-        // ignition filter below, so types is ignored whenever ignitionOff is set.
+        // ignition filter below (true: ignition off, false: ignition on), so types is ignored
+        // whenever ignitionOff is set.
         if (types?.Count > 0 && !ignitionOff.HasValue)
             queries.Add(Query.In(PropertyName<DeviceGps>(x => x.EventsType), types.Select(x => (BsonValue)BsonValue.Create(x))));
         if (ignitionOff.HasValue)
-            queries.Add(Query.EQ(PropertyName<DeviceGps>(x => x.DeviceInput.Ignition), EnumEventType.OFF.ToInt()));
+            queries.Add(Query.EQ(PropertyName<DeviceGps>(x => x.DeviceInput.Ignition), ignitionOff.Value ? EnumEventType.OFF.ToInt() : EnumEventType.ON.ToInt()));
       
 
         var fields = Fields
