@@ -236,10 +236,17 @@ public class BelbeVikTracerLogProxy : XMongoRepository<BelbeVikTracerLog>, IBelb
 
     public void CreateIndexes()
     {
-        // Entries expire 90 days after their DateTime. The Imei, DateTime key order also serves
-        // per-device time-range queries.
+        // The Imei, DateTime key order serves per-device time-range queries. Entries expire 90
+        // days after their DateTime through a separate single-field index, since a TTL index
+        // must have a single field.
         CreateIndex(
             IndexKeysBuilder.Ascending(x => x.Imei).Ascending(x => x.DateTime), 
+            new CreateIndexOptions
+            {
+                Background = true
+            });
+        CreateIndex(
+            IndexKeysBuilder.Ascending(x => x.DateTime),
             new CreateIndexOptions
             {
                 Background = true,
