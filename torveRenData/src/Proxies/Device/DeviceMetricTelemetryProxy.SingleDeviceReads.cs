@@ -40,8 +40,8 @@ namespace _torveRen.Data.Proxies.Device
             var parameters = deviceMetricTelemetries.SelectMany(x => x.Parameters)
                 .ToList();
             
-            // Average throws on an empty sequence, so if no reading is OPERATION
-            // with positive Rpm or Speed, building this summary fails.
+            // Rpm and Speed are nullable, so Average gives null on an empty sequence: if no reading
+            // is OPERATION with positive Rpm or Speed, RpmWorking or SpeedWorking is null.
             var response = new DeviceMetricTelemetry
             {
                 Parameters = new List<DeviceMetricTelemetryParameter>(),
