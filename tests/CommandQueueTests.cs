@@ -78,4 +78,31 @@ public class CommandQueueTests
             channel.QueueDelete(name);
         }
     }
+
+    [Fact]
+    public void A_consumer_stopped_and_started_again_receives_a_message_on_a_new_connection()
+    {
+        var name = "tests.restart." + Guid.NewGuid().ToString("N");
+        using (var channel = new RabbitMqConnection(Queue(name)).Connection.CreateModel())
+            channel.QueueDeclare(name, false, false, false);
+        // Vhost "/" gives the consumer its own cached connection, which Stop closes.
+        var data = Queue(name);
+        data.Vhost = "/";
+        var received = new BlockingCollection<string>();
+        var consumer = new RabbitMqConsumer(data, e => received.Add(Encoding.UTF8.GetString(e.Body.Span)), 1, 1);
+        try
+        {
+            consumer.Start();
+            consumer.Stop();
+            consumer.Start();
+            new RabbitMqPublisher(data, true).Publish(new { Id = 8 });
+
+            Assert.Equal("{\"Id\":8}", Next(received, _ => true));
+        }
+        finally
+        {
+            using var channel = new RabbitMqConnection(Queue(name)).Connection.CreateModel();
+            channel.QueueDelete(name);
+        }
+    }
 }

@@ -38,7 +38,12 @@ public class RabbitMqConnection
     {
         get
         {
-            return cache.GetOrAdd($"{rabbitMq.Host}:{rabbitMq.Port}:{rabbitMq.User}:{rabbitMq.Vhost}", CreateConnection, DateTimeOffset.MaxValue);
+            var key = $"{rabbitMq.Host}:{rabbitMq.Port}:{rabbitMq.User}:{rabbitMq.Vhost}";
+            var connection = cache.GetOrAdd(key, CreateConnection, DateTimeOffset.MaxValue);
+            // A connection closed by the application (Stop) is replaced; one recovering from a network failure is kept
+            if (connection.CloseReason?.Initiator != ShutdownInitiator.Application) return connection;
+            cache.Remove(key);
+            return cache.GetOrAdd(key, CreateConnection, DateTimeOffset.MaxValue);
         }
     }
 

@@ -49,6 +49,7 @@ public class RabbitMqConsumer : RabbitMqConnection
 
     public void Start()
     {
+        shouldStop = false;
         InitConnection();
     }
 
