@@ -135,4 +135,17 @@ public class ExcelReportTests
 
         Assert.Equal(("1.25", "2.5"), (sheet.Cells[decimals, 7].Text, sheet.Cells[decimals, 10].Text));
     }
+
+    [Fact]
+    public void Trip_writes_the_summary_row_values_under_the_local_final_total_and_distance_headers()
+    {
+        var stream = Report.Trip(C, "Trip", Device, S, E, ReportInputs.Trips(), ReportInputs.TripTotals(), "Ana");
+        using var package = new OfficeOpenXml.ExcelPackage(new MemoryStream(stream.ToArray()));
+        var sheet = package.Workbook.Worksheets.First();
+        var last = sheet.Dimension.End.Row;
+
+        // The header is on row 7: InsertLogo adds a row above the title.
+        Assert.Equal(("Local Final", "Total", "Distância"), (sheet.Cells[7, 7].Text, sheet.Cells[7, 8].Text, sheet.Cells[7, 10].Text));
+        Assert.Equal(("Total", "01:00", "", "30"), (sheet.Cells[last, 7].Text, sheet.Cells[last, 8].Text, sheet.Cells[last, 9].Text, sheet.Cells[last, 10].Text));
+    }
 }

@@ -92,8 +92,9 @@ namespace _torveRen.Common.Excel
 
                 if (total != null)
                 {
-                    // Summary rows follow the trips directly and fill only columns 6, 7 and 9,
-                    // with every other cell set to an empty string.
+                    // Summary rows follow the trips directly and fill only columns 7, 8 and 10
+                    // (Ignition under "Local Final", Total under "Total", Distance under
+                    // "Distância"), with every other cell set to an empty string.
                     foreach (var linha in total)
                     {
                         worksheet.Cells[row, 1].Value = string.Empty;
@@ -101,11 +102,11 @@ namespace _torveRen.Common.Excel
                         worksheet.Cells[row, 3].Value = string.Empty;
                         worksheet.Cells[row, 4].Value = string.Empty;
                         worksheet.Cells[row, 5].Value = string.Empty;
-                        worksheet.Cells[row, 6].Value = linha.Ignition.Value;
-                        worksheet.Cells[row, 7].Value = linha.Total.Value;
-                        worksheet.Cells[row, 8].Value = string.Empty;
-                        worksheet.Cells[row, 9].Value = linha.Distance.Value;
-                        worksheet.Cells[row, 10].Value = string.Empty;
+                        worksheet.Cells[row, 6].Value = string.Empty;
+                        worksheet.Cells[row, 7].Value = linha.Ignition.Value;
+                        worksheet.Cells[row, 8].Value = linha.Total.Value;
+                        worksheet.Cells[row, 9].Value = string.Empty;
+                        worksheet.Cells[row, 10].Value = linha.Distance.Value;
                         worksheet.Cells[row, 11].Value = string.Empty;
                         worksheet.Cells[row, 12].Value = string.Empty;
                         worksheet.Cells[row, 13].Value = string.Empty;
