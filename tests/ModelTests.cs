@@ -97,6 +97,14 @@ public class ModelTests
         Assert.Equal(0.145, new CO2Emission { FuelType = EnumFuelType.FLEX, KilometersPerLiter = 10 }.ValuePerLiter, 6);
     }
 
+    [Fact]
+    public void A_stationary_message_is_an_idling_engine_with_ignition_on_and_off_without_it()
+    {
+        EnumPositionStatus? Status(bool? ignition) => new DeviceMessageNew { Flag = new DeviceMessageNew.FlagData { Ignition = ignition } }.Status;
+
+        Assert.Equal((EnumPositionStatus.STOPPED, EnumPositionStatus.STOPPED_OFF, EnumPositionStatus.STOPPED_OFF), (Status(true), Status(false), Status(null)));
+    }
+
     [Theory]
     [InlineData("11.222.333/0001-81", true)]
     [InlineData("11222333000182", false)]

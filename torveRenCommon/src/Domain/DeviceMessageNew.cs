@@ -205,9 +205,9 @@ namespace _torveRen.Common.Domain
                     return EnumPositionStatus.MANEUVER;
                 }
 
-                // Ignition exactly false gives STOPPED. Ignition true or null gives STOPPED_OFF,
-                // so a missing ignition flag falls into the second case.
-                return Flag.Ignition == false
+                // Ignition exactly true gives STOPPED (engine idling). Ignition false or null gives
+                // STOPPED_OFF, so a missing ignition flag falls into the second case.
+                return Flag.Ignition == true
                     ? EnumPositionStatus.STOPPED
                     : EnumPositionStatus.STOPPED_OFF;
             }
