@@ -65,6 +65,14 @@ public class CommandProtocolTests
     }
 
     [Fact]
+    public void Suntech4315_hourmeter_frame_carries_the_minutes()
+    {
+        var packet = new CommandProtocolFactory(MadeUpDevice(5, 84, "907000001")).GetProtocol().SetHourmeter(1500);
+
+        Assert.Equal("CMD;907000001;05;05;1500", Encoding.UTF8.GetString(packet.Content));
+    }
+
+    [Fact]
     public void Maxtrack_sends_rs232_text_inside_its_cdata_with_its_accents()
     {
         var packet = new CommandProtocolFactory(MadeUpDevice(4, 167, "1671234")).GetProtocol().SendDataToRs232("Olá <1>");

@@ -258,9 +258,8 @@ namespace _torveRen.Common.Tracking.Command.Protocols
 
         public override CommandPacket SetHourmeter(long minutes)
         {
-            // The minutes value is not part of the frame. It reaches only SetCommand and the
-            // description.
-            byte[] data = System.Text.Encoding.UTF8.GetBytes($"CMD;{this.serialNumber};05;05");
+            // The minutes value follows "05;05" in the frame, as a plain decimal.
+            byte[] data = System.Text.Encoding.UTF8.GetBytes($"CMD;{this.serialNumber};05;05;{minutes}");
             string commandID = $"sethmeter={"05;05"}_{this.serialNumber}_{DateTimeUtil.UtcNow.Millisecond}".ToLower();
             var description = $"Horímetro: {minutes} minutos";
             // Casting from long to uint keeps only the low 32 bits. Values above 4294967295 or
