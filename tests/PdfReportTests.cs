@@ -170,6 +170,7 @@ public class PdfReportTests
         ["PdfPrescription"] = (() => PdfPrescription.GenerateServiceOrder(C, Fill<Prescription>()), "Name1", "Ordem de Aplicação Nº 12"),
         ["Basic.Create"] = (() => Basic.Create(C, "Contrato", ["<p>Cláusula primeira</p>", "<ul><li>Item dois</li></ul>"], "42", new EventsRevision { Number = "3", Date = ReportInputs.When }), "Item dois", "Revisão 3"),
         ["Basic.Convert"] = (() => Basic.Convert("<p>Olá <b>mundo</b><br>fim</p>"), "mundo", "Olá"),
+        ["Basic.Convert.SelfClosedBreaks"] = (() => Basic.Convert("<p>Olá<br/>mundo<br />meio<br>fim</p>"), "fim", "mundo"),
     };
 
     public static TheoryData<string> Names => new(Cases.Keys);

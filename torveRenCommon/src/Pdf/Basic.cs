@@ -42,14 +42,19 @@ namespace _torveRen.Common.Pdf
             }
 
             var breakLineIndexes = AllIndexesOf(text, "<br");
+            var inserted = 0;
             for (var i = 0; i < breakLineIndexes.Count; i++)
             {
-                // Each earlier pass inserted one "/", so the index taken from the original text
-                // moves right by i.
-                var breakLineIndex = breakLineIndexes[i] + i;
-                // Turning each "<br>" into "<br/>" makes the markup well-formed for the parser.
+                // Each "/" inserted so far moves the index taken from the original text right by
+                // one.
+                var breakLineIndex = breakLineIndexes[i] + inserted;
+                // Turning each "<br>" into "<br/>" makes the markup well-formed for the parser. A
+                // tag already self-closed ("<br/>", "<br />") is left as it is.
                 breakLineIndex = text.IndexOf(">", breakLineIndex, StringComparison.Ordinal);
+                if (text[breakLineIndex - 1] == '/')
+                    continue;
                 text = text.Insert(breakLineIndex, "/");
+                inserted++;
             }
 
             var elements = HtmlWorker.ParseToList(new StringReader(text), null);
