@@ -109,9 +109,18 @@ namespace _torveRen.Common.Tracking.Command
             request.AddHeader("Content-Type", "application/json");
             request.AddParameter("application/json", phrase, ParameterType.RequestBody);
 
-            // A reply with null or non-JSON content throws here rather than returning false.
-            var google = JsonConvert.DeserializeObject<ResponseId>(client.Execute(request).Content);
-            if (google.Id != null)
+            // Null or non-JSON content throws and is logged, and empty content deserializes to
+            // null; either way google has no id and the method returns false.
+            ResponseId google = null;
+            try
+            {
+                google = JsonConvert.DeserializeObject<ResponseId>(client.Execute(request).Content);
+            }
+            catch (Exception ex)
+            {
+                Logger.CaptureException(ex, LogLevel.ERROR, Application.WEB_APP);
+            }
+            if (google?.Id != null)
             {
                 var idDriver = google.Id;
                 if (device.ID_Product == (int)EnumProductIdMaxtrack.LITE ||
