@@ -267,7 +267,7 @@ namespace _torveRen.Common.Pdf
                 Args = new[] { "--no-sandbox", "--disable-setuid-sandbox" }
             };
             
-            var browser = await Puppeteer.LaunchAsync(options);
+            await using var browser = await Puppeteer.LaunchAsync(options);
             
             var page = await browser.NewPageAsync();
             
