@@ -187,6 +187,11 @@ function modify(c, db, name, q, u, o) {
     if (!Array.isArray(m) && !Object.keys(m).length) return ds;
     // MongoDB lets $set write _id when the value stays the same (a proxy setting every field): mingo does not.
     if (m.$set && '_id' in m.$set && ds.every((d) => isEqual(d._id, m.$set._id))) { const { _id, ...set } = m.$set, { $set, ...rest } = m; m = Object.keys(set).length ? { ...rest, $set: set } : rest; if (!Object.keys(m).length) return ds; }
+    // As MongoDB, an "a.$[]" or "a.$[x]" update fails on a document whose a is missing or no array (mingo skips it).
+    for (const k of Array.isArray(m) ? [] : Object.values(m).flatMap(Object.keys)) {
+      const a = k.includes('.$[') && k.slice(0, k.indexOf('.$[')), bad = a && ds.find((d) => !Array.isArray(resolve(d, a)));
+      if (bad) throw fail(2, resolve(bad, a) === undefined ? `The path '${a}' must exist in the document in order to apply array updates.` : `Cannot apply array updates to non-array element ${a}: ${resolve(bad, a)}`, 'BadValue');
+    }
     try { mingo.updateMany(ds, cond, m, { arrayFilters: o.arrayFilters }); }
     catch (e) {
       // mingo refuses several fields under one array path ("Terms.$.A" with "Terms.$.B"), which MongoDB
