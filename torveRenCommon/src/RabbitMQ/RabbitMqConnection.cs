@@ -40,7 +40,7 @@ public class RabbitMqConnection
         {
             var key = $"{rabbitMq.Host}:{rabbitMq.Port}:{rabbitMq.User}:{rabbitMq.Vhost}";
             var connection = cache.GetOrAdd(key, CreateConnection, DateTimeOffset.MaxValue);
-            // A connection closed by the application (Stop) is replaced; one recovering from a network failure is kept
+            // A connection closed by the application (Stop) is replaced; one recovering from a network failure is kept.
             if (connection.CloseReason?.Initiator != ShutdownInitiator.Application) return connection;
             cache.Remove(key);
             return cache.GetOrAdd(key, CreateConnection, DateTimeOffset.MaxValue);
