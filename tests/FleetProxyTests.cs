@@ -42,7 +42,7 @@ public class FleetProxyTests
         var stored = Until(() => proxy.GetAll(driverId, interval, null, driver), x => x.Count == events.Length);
         Assert.Equal(events.Select(x => x.Type.ToInt()), stored.Select(x => x.Type));
 
-        // Two automatic starts an hour apart with no end between make one journey: the second start
+        // Two automatic starts two hours apart with no end between make one journey: the second start
         // goes and no end is left between them.
         string twiceId = NewId(), twiceDeviceId = NewId();
         var twice = new (EnumDriverJourneyType Type, double Hours)[]
