@@ -362,6 +362,21 @@ public class FleetProxyTests
     }
 
     [Fact]
+    public void Journey_events_are_normalized_by_their_drives()
+    {
+        // A shunt of over 2 h with no drive end inside it but a journey end: the shunt's start and that
+        // end go, so the journey carries on past it.
+        var shunt = Events(Day, (EnumDriverJourneyType.START_TRIP, 0), (EnumDriverJourneyType.START_DIRECTION, 0.25),
+                (EnumDriverJourneyType.END_DIRECTION, 1), (EnumDriverJourneyType.START_SHUNT, 1.5), (EnumDriverJourneyType.END_TRIP, 2),
+                (EnumDriverJourneyType.END_SHUNT, 4), (EnumDriverJourneyType.START_DIRECTION, 4.25), (EnumDriverJourneyType.END_DIRECTION, 8),
+                (EnumDriverJourneyType.END_TRIP, 9))
+            .NormalizeByDirections([]);
+        Assert.Equal(new[] { EnumDriverJourneyType.START_TRIP, EnumDriverJourneyType.START_DIRECTION, EnumDriverJourneyType.END_DIRECTION,
+                EnumDriverJourneyType.END_SHUNT, EnumDriverJourneyType.START_DIRECTION, EnumDriverJourneyType.END_DIRECTION,
+                EnumDriverJourneyType.END_TRIP }.Select(x => x.ToInt()), shunt.Select(x => x.Type));
+    }
+
+    [Fact]
     public void A_queued_licence_replaces_an_expired_one_and_an_expired_licence_blocks_or_is_revoked()
     {
         string companyId = NewId(), userId = NewId();

@@ -806,7 +806,7 @@ namespace _torveRen.Data.Proxies.Device
                             startDate = current.CreationTime;
                             // A shunt that lasts beyond 120 min is cut at the first code-16 event
                             // inside it. Without one, and with a code-1 event inside, the opening
-                            // event is removed.
+                            // event and that code-1 event are removed.
                             int durationShunt =
                                 120; // Quando TRACKED BACK verifica se tem um shunt, mais do que isso considera que devemos remover o fechamento da jornada e ligar a proxima jornada
                             var endShunt = journeys.FirstOrDefault(x => x.Type == 10 && x.CreationTime >= startDate);
@@ -830,7 +830,7 @@ namespace _torveRen.Data.Proxies.Device
                                     if (endJourneyShunt != null)
                                     {
                                         removeFromJourney.Add(current.ID_String);
-                                        removeFromJourney.Add(current.ID_String);
+                                        removeFromJourney.Add(endJourneyShunt.ID_String);
                                     }
                                 }
                             }
