@@ -374,6 +374,13 @@ public class FleetProxyTests
         Assert.Equal(new[] { EnumDriverJourneyType.START_TRIP, EnumDriverJourneyType.START_DIRECTION, EnumDriverJourneyType.END_DIRECTION,
                 EnumDriverJourneyType.END_SHUNT, EnumDriverJourneyType.START_DIRECTION, EnumDriverJourneyType.END_DIRECTION,
                 EnumDriverJourneyType.END_TRIP }.Select(x => x.ToInt()), shunt.Select(x => x.Type));
+
+        // A journey end at 23:54, 24 min after the last drive, stays; one almost 8 h after it (more than the
+        // default rule's 6 h) is moved back to a minute after that drive.
+        DateTime EndAt(double lastDrive) => Events(Day, (EnumDriverJourneyType.START_TRIP, 6), (EnumDriverJourneyType.START_DIRECTION, 6.25),
+                (EnumDriverJourneyType.END_DIRECTION, lastDrive), (EnumDriverJourneyType.END_TRIP, 15.9))
+            .NormalizeByDirections([]).Last().CreationTime;
+        Assert.Equal((Day.AddHours(15.9), Day.AddHours(8).AddMinutes(1)), (EndAt(15.5), EndAt(8)));
     }
 
     [Fact]

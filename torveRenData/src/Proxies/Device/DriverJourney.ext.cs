@@ -839,8 +839,7 @@ namespace _torveRen.Data.Proxies.Device
                         case 1:
                             // This step only touches code-1 events at 23:50 or later local time.
                             // Such an event is pulled back to a minute after the last code-16
-                            // event when the gap exceeds the threshold. The threshold is compared
-                            // in minutes here, while the setting is named in hours.
+                            // event when the gap exceeds the threshold, which is in hours.
                             if (current.LocalCreationTime.Hour != 23 || current.LocalCreationTime.Minute < 50)
                                 break;
                             var lastDirection = journeys.LastOrDefault(x => x.CreationTime <= current.CreationTime && (x.Type == 16 || x.Type == 15));
@@ -848,7 +847,7 @@ namespace _torveRen.Data.Proxies.Device
                                 break;
                             var rule = settings.FirstOrDefault(x => x.StartFrom.Date <= current.CreationTime) ??
                                        Base.GetDefaultJourney();
-                            if (current.CreationTime.Subtract(lastDirection.CreationTime).TotalMinutes >
+                            if (current.CreationTime.Subtract(lastDirection.CreationTime).TotalHours >
                                 rule.MaxHoursBetweenJourneyToConciderSameJourney)
                             {
                                 current.CreationTime = lastDirection.CreationTime.AddMinutes(1);
