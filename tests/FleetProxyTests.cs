@@ -359,6 +359,16 @@ public class FleetProxyTests
             .MaterializeNew(new Driver(), [], [], null, new Interval(Day.AddHours(-8), Day.AddHours(40).AddSeconds(-1)));
         Assert.Equal(new DateTime(2024, 3, 5, 23, 59, 59), merged[0].EndTrip);
         Assert.Equal((TimeSpan.FromHours(8), new TimeSpan(1, 59, 0)), (merged[0].NormalHour, merged[0].ExtraHourFifty + merged[0].ExtraHourThirty));
+
+        // A driver rule with a journey period counts only night driving as night time: 19:00 to 23:45 with
+        // driving 19:15–21:00 and 23:00–23:30 gives 30 min, not the 1 h 45 from 22:00 to the end.
+        var periodDriver = new Driver { Journey = [new DriverJourneyType { Start = Day.Date.AddDays(-1),
+            StartJourneyPeriod = EnumPeriodOfJourney.Afternoon, EndJourneyPeriod = EnumPeriodOfJourney.Night }] };
+        var night = Assert.Single(Events(Day, (EnumDriverJourneyType.START_TRIP, 11), (EnumDriverJourneyType.START_DIRECTION, 11.25),
+                (EnumDriverJourneyType.END_DIRECTION, 13), (EnumDriverJourneyType.START_DIRECTION, 15), (EnumDriverJourneyType.END_DIRECTION, 15.5),
+                (EnumDriverJourneyType.END_TRIP, 15.75))
+            .MaterializeNew(periodDriver, [], [], null, new Interval(Day.AddHours(-8), Day.AddHours(16).AddSeconds(-1))));
+        Assert.Equal(TimeSpan.FromMinutes(30), night.NightTrip);
     }
 
     [Fact]

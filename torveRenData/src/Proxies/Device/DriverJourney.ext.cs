@@ -2328,7 +2328,8 @@ namespace _torveRen.Data.Proxies.Device
         }
 
         /// <summary>
-        /// Same minute count as GetNightTripTime over start–end. The directions list is not read.
+        /// Same minute count as GetNightTripTime over start–end, but a minute counts only when it
+        /// lies inside one of the directions.
         /// </summary>
         private static TimeSpan GetNightTripTimeOnDirection(List<DriverJourneyInterval> directions, DateTime start, DateTime end)
         {
@@ -2338,7 +2339,7 @@ namespace _torveRen.Data.Proxies.Device
                 if (start.Hour >= 22 || start.Hour < 5)
                 {
                     start = start.AddMinutes(1);
-                    if (start <= end)
+                    if (start <= end && directions.Any(x => x.Start <= start.AddMinutes(-1) && start <= x.End))
                         nightSpan++;
                     continue;
                 }
