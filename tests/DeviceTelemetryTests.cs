@@ -279,6 +279,8 @@ public class DeviceTelemetryRuleTests
         // A nameless entry is dropped and its time goes to the entry before it.
         Assert.Equal([("A", 30d, 50d), ("B", 30d, 50d)], timed.Select(x => (x.Name, x.ActivatedTime.TotalMinutes, x.ActivatedPercentage)));
         Assert.Equal((60d, 60d), (total.TotalMinutes, timed.Last().ActivatedHourMotorTime.TotalMinutes));
+        // A single macro without a finish time lasts nothing, and so has no share.
+        Assert.Equal(0d, Assert.Single(new List<DeviceMacro> { M(0, "A", null) }.ComputeElapsedTime(null, out _)).ActivatedPercentage);
 
         var (work, stop) = (ObjectId.GenerateNewId(), ObjectId.GenerateNewId());
         var deviceId = ObjectId.GenerateNewId();
@@ -291,6 +293,12 @@ public class DeviceTelemetryRuleTests
         ] } };
         var overview = items.Overview([deviceId.ToString()], new Interval(T0, T0.AddMinutes(120)), [3]);
         Assert.Equal([(work, 90d, 85.71), (stop, 15d, 14.29)], overview.Select(x => (x.GroupId.Value, x.Time.TotalMinutes, Math.Round(x.Total, 2))));
+
+        // A device whose only macro falls on the window's end adds no time, and so no share.
+        var lone = ObjectId.GenerateNewId();
+        var edge = new List<Common.Data.Device.DeviceMacroItems> { new() { DeviceId = lone, Macros = [new() { DateTime = T0, Code = 1, Name = "Plantio", GroupId = work }] } }
+            .Overview([lone.ToString()], new Interval(T0.AddMinutes(-60), T0), []);
+        Assert.Equal((work, 0d, 0d), (Assert.Single(edge).GroupId.Value, edge[0].Time.TotalMinutes, edge[0].Total));
     }
 
     [Fact]

@@ -191,14 +191,13 @@ namespace _torveRen.Data.Proxies.Device
             }
 
 
-            // Holds ticks, not milliseconds; when the sum is zero every Total becomes NaN from the
-            // 0/0 division.
+            // Holds ticks, not milliseconds; when the sum is zero every Total is 0.
             var totalMillisecond = TimeSpan.FromTicks(deviceMacroOverview.Sum(x => x.Time.Ticks));
 
             foreach (var instanceMacroOverview in deviceMacroOverview)
             {
                 // Share in percent, e.g. 30 minutes out of a 120-minute total gives 25.
-                instanceMacroOverview.Total = ((double)instanceMacroOverview.Time.Ticks / totalMillisecond.Ticks) * 100;
+                instanceMacroOverview.Total = totalMillisecond.Ticks == 0 ? 0 : ((double)instanceMacroOverview.Time.Ticks / totalMillisecond.Ticks) * 100;
             }
 
             return deviceMacroOverview;
@@ -244,7 +243,7 @@ namespace _torveRen.Data.Proxies.Device
                 accumulateSeconds += macros[i].ActivatedTime.TotalSeconds;
                 // Running total, e.g. durations of 60 s and 30 s give 60 s then 90 s.
                 macros[i].ActivatedHourMotorTime = TimeSpan.FromSeconds(accumulateSeconds);
-                macros[i].ActivatedPercentage = ((double)macros[i].ActivatedTime.Ticks / totalOfTime.Ticks) * 100;
+                macros[i].ActivatedPercentage = totalOfTime.Ticks == 0 ? 0 : ((double)macros[i].ActivatedTime.Ticks / totalOfTime.Ticks) * 100;
             }
 
             return macros;
