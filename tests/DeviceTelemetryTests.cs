@@ -59,11 +59,11 @@ public class DeviceTelemetryTests
 
         // Without parameter selectors the distance and area totals still come from the readings;
         // a record without readings adds nothing.
-        var other = ObjectId.GenerateNewId();
-        proxy.Insert([new DeviceMetricTelemetry { DeviceId = other, DateTime = T0, Parameters = [new() { DateTime = T0, OdometerRelative = 2.5, TotalArea = 5000 }, new() { DateTime = T0.AddMinutes(1), OdometerRelative = 1.5, TotalArea = 3000 }] },
+        var (other, area) = (ObjectId.GenerateNewId(), ObjectId.GenerateNewId());
+        proxy.Insert([new DeviceMetricTelemetry { DeviceId = other, DateTime = T0, AreaId = area, AreaName = "Talhão 3", Parameters = [new() { DateTime = T0, OdometerRelative = 2.5, TotalArea = 5000 }, new() { DateTime = T0.AddMinutes(1), OdometerRelative = 1.5, TotalArea = 3000 }] },
             new DeviceMetricTelemetry { DeviceId = other, DateTime = T0.AddMinutes(2) }]);
         var summed = proxy.Get(other.ToString(), null, Hour);
-        Assert.Equal((4d, 0.8), (summed.Odometer, summed.TotalArea));
+        Assert.Equal((4d, 0.8, area, "Talhão 3"), (summed.Odometer, summed.TotalArea, summed.AreaId, summed.AreaName));
     }
 
     private static DeviceMacro Macro(ObjectId deviceId, int minute, int code, string group) => new()

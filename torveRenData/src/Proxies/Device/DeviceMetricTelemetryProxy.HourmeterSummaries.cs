@@ -30,6 +30,8 @@ namespace _torveRen.Data.Proxies.Device
             {
                 MemberExtractor.GetMemberName<DeviceMetricTelemetry, object>(x => x.DeviceId),
                 MemberExtractor.GetMemberName<DeviceMetricTelemetry, object>(x => x.DateTime),
+                MemberExtractor.GetMemberName<DeviceMetricTelemetry, object>(x => x.AreaId),
+                MemberExtractor.GetMemberName<DeviceMetricTelemetry, object>(x => x.AreaName),
                 MemberExtractor.GetMemberName<DeviceMetricTelemetry, object>(x => x.SpeedWorking),
                 MemberExtractor.GetMemberName<DeviceMetricTelemetry, object>(x => x.RpmWorking),
                 MemberExtractor.GetMemberName<DeviceMetricTelemetry, object>(x => x.Odometer),
