@@ -290,13 +290,19 @@ public class GeneralProxyTests
         var proxy = new ServiceOrderProxy();
         var order = AddOrder(proxy, NewId());
         proxy.UpdateStatus(NewId(), "Updater", order.Id.ToString(), EnumServiceOrderStatus.WITHOUT_PREDICTION);
-        Assert.NotNull(proxy.Get(order.Id.ToString()).StartSlaStop);
+        var start = proxy.Get(order.Id.ToString()).StartSlaStop;
+        Assert.NotNull(start);
+
+        // Pausing the paused order again keeps the pause running from its first start.
+        Thread.Sleep(10);
+        proxy.UpdateStatus(NewId(), "Updater", order.Id.ToString(), EnumServiceOrderStatus.WITHOUT_PREDICTION);
+        Assert.Equal(start, proxy.Get(order.Id.ToString()).StartSlaStop);
 
         proxy.UpdateStatus(NewId(), "Updater", order.Id.ToString(), EnumServiceOrderStatus.SCHEDULED);
 
         order = proxy.Get(order.Id.ToString());
         Assert.Null(order.StartSlaStop);
-        Assert.Single(order.SlaStops);
+        Assert.Equal(start, Assert.Single(order.SlaStops).Start);
 
         // Orders leaving their pauses together each get only their own interval.
         var ids = new[] { order.Id.ToString(), AddOrder(proxy, NewId()).Id.ToString() };

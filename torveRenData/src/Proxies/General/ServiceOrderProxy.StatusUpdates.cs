@@ -127,12 +127,11 @@ namespace _torveRen.Data.Proxies.General
             var orders = GetAllByOrderIds(serviceOrderIds);
             var updates = new List<UpdateDefinition<ServiceOrder>>();
 
-            // Entering SlaStop or Suspended restarts the pause clock at the current time even if
-            // the order was already paused; an earlier open start is overwritten without being
-            // recorded.
+            // Entering SlaStop or Suspended starts the pause clock at the current time; an order
+            // already paused keeps its earlier open start.
             if (status == EnumServiceOrderStatus.WITHOUT_PREDICTION || status == EnumServiceOrderStatus.WITHOUT_PREDICTION)
             {
-                updates.Add(mongoUpdate.Set(x => x.StartSlaStop, DateTimeUtil.UtcNow));
+                updates.Add(mongoUpdate.Min(x => x.StartSlaStop, DateTimeUtil.UtcNow));
             }
             else
             {
@@ -160,7 +159,7 @@ namespace _torveRen.Data.Proxies.General
             // closes any open pause.
             if (status == EnumServiceOrderStatus.WITHOUT_PREDICTION || status == EnumServiceOrderStatus.WITHOUT_PREDICTION)
             {
-                updates.Add(mongoUpdate.Set(x => x.StartSlaStop, DateTimeUtil.UtcNow));
+                updates.Add(mongoUpdate.Min(x => x.StartSlaStop, DateTimeUtil.UtcNow));
             }
             else
             {
