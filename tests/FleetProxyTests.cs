@@ -480,4 +480,19 @@ public class FleetProxyTests
             null, null, null, 900, null, 30, null, 3, null, 1, 0, 0, "insurance", Day, null, null, null, null);
         Assert.Equal(300, proxy.Get(expense.Id.ToString()).Value);
     }
+
+    [Fact]
+    public void The_expense_chain_of_a_device_and_type_skips_its_refuels()
+    {
+        string userId = NewId(), deviceId = NewId(), typeId = NewId();
+        var proxy = new ExpenseProxy();
+        Expense Add(EnumExpenseCategory category, int day) => proxy.Add(userId, NewId(), deviceId, "Truck", null, null, 1, typeId, EnumExpenseType.VARIABLE, category, "Manutenção", null,
+            null, null, null, 100, null, null, null, null, null, 1, 1000 * day, 0, "chain", Day.AddDays(day), null, null, null, null);
+        var first = Add(EnumExpenseCategory.OTHERS, 1);
+        Add(EnumExpenseCategory.FUEL, 2);
+        var last = Add(EnumExpenseCategory.OTHERS, 3);
+
+        proxy.CheckPreviousNext(deviceId, typeId, [last.Id.ToString()], []);
+        Assert.Equal(first.Id, proxy.Get(last.Id.ToString()).Previous.Id);
+    }
 }

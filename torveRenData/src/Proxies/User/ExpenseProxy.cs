@@ -501,7 +501,7 @@ namespace _torveRen.Data.Proxies.User
                     { "$match", new BsonDocument {
                         { "DeviceId", new ObjectId(deviceId??"") },
                         { "TypeId", new ObjectId(typeId??"") }, { "$nor", new BsonArray{
-                            new BsonDocument("CategoryType", $"{EnumExpenseCategory.FUEL.ToInt()}"),
+                            new BsonDocument("CategoryType", EnumExpenseCategory.FUEL.ToInt()),
                             new BsonDocument("SubCategory", new BsonRegularExpression("arla","i")) }
                         }}
                     }
