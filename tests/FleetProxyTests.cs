@@ -3,9 +3,12 @@ using _torveRen.Common.Data.General;
 using _torveRen.Common.Domain;
 using _torveRen.Common.Enumerator;
 using _torveRen.Common.Utilities;
+using _torveRen.Data.Framework.Context;
 using _torveRen.Data.Proxies.Device;
 using _torveRen.Data.Proxies.User;
 using MongoDB.Bson;
+using MongoDB.Driver;
+using System.Reflection;
 using Xunit;
 using static _torveRen.Tests.DataCoreTests;
 
@@ -272,6 +275,22 @@ public class FleetProxyTests
         Assert.Equal([cards[1]], Situation(EnumFilterSimcardSituation.STOCK));
         Assert.Equal([cards[0]], Situation(EnumFilterSimcardSituation.STOCK_DEVICE));
         Assert.Equal(3, simcards.Count(EnumSimcardStatus.ACTIVE, EnumSimcardCompany.ESEYE, null, companyId, null));
+    }
+
+    [Fact]
+    public void Sim_cards_created_without_msisdn_or_imsi_do_not_clash_on_the_proxys_indexes()
+    {
+        // The proxy works on a collection of its own here, so its indexes touch no other test.
+        var name = "Simcard" + Guid.NewGuid().ToString("N");
+        var simcards = new SimcardProxy();
+        typeof(MongoBaseNew<Simcard>).GetField("mongoCollection", BindingFlags.Instance | BindingFlags.NonPublic)!
+            .SetValue(simcards, MongoStandInTests.Database.GetCollection<Simcard>(name));
+        typeof(SimcardProxy).GetMethod("CreateIndexes", BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.DeclaredOnly)!.Invoke(simcards, null);
+
+        var iccids = new[] { "8955170000202" + Random.Shared.NextInt64(1_000_000, 9_999_999), "8955170000203" + Random.Shared.NextInt64(1_000_000, 9_999_999) };
+        foreach (var iccid in iccids) simcards.Update(iccid, EnumSimcardStatus.ACTIVE, EnumSimcardCompany.ESEYE);
+        Assert.Equal(2, simcards.GetAll(iccids.ToList()).Count);
+        MongoStandInTests.Database.DropCollection(name);
     }
 
     [Fact]

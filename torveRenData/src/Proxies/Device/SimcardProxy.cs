@@ -538,12 +538,12 @@ namespace _torveRen.Data.Proxies.Device
 
         internal void CreateIndexes()
         {
-            // Unique indexes on Iccid, Msisdn and Imsi: documents sharing a value, including
-            // sharing a missing one, cannot coexist, so index creation fails if duplicates already
-            // exist.
+            // Unique indexes on Iccid, Msisdn and Imsi: documents sharing a value cannot coexist,
+            // so index creation fails if duplicates already exist. Msisdn and Imsi are sparse, so
+            // any number of cards may lack them.
             MongoIndex(mongoIndexKeys.Ascending(x => x.Iccid), new CreateIndexOptions { Background = true, Unique = true });
-            MongoIndex(mongoIndexKeys.Ascending(x => x.Msisdn), new CreateIndexOptions { Background = true, Unique = true });
-            MongoIndex(mongoIndexKeys.Ascending(x => x.Imsi), new CreateIndexOptions { Background = true, Unique = true });
+            MongoIndex(mongoIndexKeys.Ascending(x => x.Msisdn), new CreateIndexOptions { Background = true, Unique = true, Sparse = true });
+            MongoIndex(mongoIndexKeys.Ascending(x => x.Imsi), new CreateIndexOptions { Background = true, Unique = true, Sparse = true });
             MongoIndex(mongoIndexKeys.Ascending(x => x.Status));
         }
 
