@@ -229,4 +229,25 @@ public class EmailSenderTests
         Assert.Equal(2, mails.First(x => x.Mail.Attachments.Count > 0).Mail.Attachments.Count(x => x.MimeType == "application/pdf"));
         Assert.Contains("Campinas", Assert.Single(mails, x => x.Mail.Attachments.Count == 0).Mail.Body);
     }
+
+    [Fact]
+    public void A_platform_membership_fills_a_long_address_into_its_contracts()
+    {
+        var user = new User { ID = ObjectId.GenerateNewId(), Name = "Fulano", Email = To() };
+        var device = NewDevice(user.ID);
+        MongoStandInTests.Database.GetCollection<Device>(nameof(Device)).InsertOne(device);
+        var info = new UserPlatformMembershipInfo
+        {
+            FullName = "Maria Aparecida dos Santos Oliveira de Albuquerque Cavalcanti", Nationality = "Brasileira", CivilState = "Divorciada", Cpf = "12345678900", Rg = "123456789", RgExpedidor = "SSP/SP",
+            Email = user.Email, AddressStreet = "Rodovia Presidente Dutra, Km 225, Pista Sentido Rio de Janeiro", AddressNumber = "1234", AddressComplement = "Galpão 3, Módulo 14, Condomínio Empresarial Parque das Nações Unidas",
+            AddressNeighborhood = "Jardim Presidente Dutra", AddressCity = "Guarulhos", AddressState = "SP", AddressPostcode = "07034-911", ShareDeviceData = true
+        };
+        var proxy = new UserPlatformMembershipProxy();
+
+        new UserPlatformMembershipService(proxy, new UserProxy(), null, null, new DeviceProxy(), null, null).RegistreEnd(user, C, info);
+
+        string Text(UserPlatformMembershipAttachment x) => string.Concat(UglyToad.PdfPig.PdfDocument.Open(x.Content).GetPages().Select(p => p.Text));
+        Assert.Contains("Jardim Presidente Dutra", Text(proxy.GetContract(user.ID)));
+        Assert.Contains("Jardim Presidente Dutra", Text(proxy.GetDeviceContract(user.ID, device.ID)));
+    }
 }

@@ -226,7 +226,8 @@ public class UserPlatformMembershipService : _torveRen.Data.Services.Abstraction
 
 	private static UserPlatformMembershipAttachment CreateDigitalContractPersonRendavio(UserPlatformMembershipInfo info)
 	{
-		using var templateHeaderStream = new MemoryStream(TemplateManager.GetByteArrayFromEmbeddedFile("DigitalContractPersonRendavioHeader", TemplateManager.EnumAssemblyFileType.Docx, "_torveRen.Common.Templates"));
+		using var templateHeaderStream = new MemoryStream();
+		templateHeaderStream.Write(TemplateManager.GetByteArrayFromEmbeddedFile("DigitalContractPersonRendavioHeader", TemplateManager.EnumAssemblyFileType.Docx, "_torveRen.Common.Templates"));
 		using var templateHeader = DocumentFormat.OpenXml.Packaging.WordprocessingDocument.Open(templateHeaderStream, true);
 		templateHeader.ReplaceMergeField("FullName", info.FullName);
 		templateHeader.ReplaceMergeField("Nationality", info.Nationality);
@@ -267,7 +268,8 @@ public class UserPlatformMembershipService : _torveRen.Data.Services.Abstraction
 
 	private static UserPlatformMembershipAttachment CreateDigitalContractShareData(User user, UserPlatformMembershipInfo info, Device device, bool allow)
 	{
-		using var templateStream = new MemoryStream(TemplateManager.GetByteArrayFromEmbeddedFile(allow ? "DigitalContractEnableShareData" : "DigitalContractDisableShareData", TemplateManager.EnumAssemblyFileType.Docx, "_torveRen.Common.Templates"));
+		using var templateStream = new MemoryStream();
+		templateStream.Write(TemplateManager.GetByteArrayFromEmbeddedFile(allow ? "DigitalContractEnableShareData" : "DigitalContractDisableShareData", TemplateManager.EnumAssemblyFileType.Docx, "_torveRen.Common.Templates"));
 		using var template = DocumentFormat.OpenXml.Packaging.WordprocessingDocument.Open(templateStream, true);
 		template.ReplaceMergeField("FullName", info.FullName);
 		template.ReplaceMergeField("Nationality", info.Nationality);
