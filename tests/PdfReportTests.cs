@@ -243,4 +243,14 @@ public class PdfReportTests
         landscape.Position = 0;
         Assert.False(PdfManager.IsPortrat(landscape));
     }
+
+    [Fact]
+    public async Task FromUrlNorvelix_returns_the_converted_pdf_and_throws_when_the_service_replies_with_an_error()
+    {
+        var url = "https://acme.example/report/" + Guid.NewGuid().ToString("N");
+        Assert.Contains(url, PdfManager.Read(await Basic.FromUrlNorvelix(url)));
+
+        var error = await Assert.ThrowsAsync<Exception>(() => Basic.FromUrlNorvelix(""));
+        Assert.Contains("source is required", error.Message);
+    }
 }

@@ -220,9 +220,11 @@ namespace _torveRen.Common.Pdf
                     { "source", url }
                 }));
                 
-                // The response body is read whatever the status code is, so an error body would be
-                // returned as if it were a PDF.
+                // On failure, the service's response body becomes the exception message, so an
+                // error body is never returned as if it were a PDF.
                 var response = await client.PostAsync("https://api.pdfshift.io/v2/convert/", content);
+                if (!response.IsSuccessStatusCode)
+                    throw new Exception(await response.Content.ReadAsStringAsync());
                 result = new MemoryStream(await response.Content.ReadAsByteArrayAsync());
             }
 
