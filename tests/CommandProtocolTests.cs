@@ -81,6 +81,15 @@ public class CommandProtocolTests
     }
 
     [Fact]
+    public void Xirgo_sends_plain_rs232_text_hex_encoded_and_hex_data_as_given()
+    {
+        var xirgo = new CommandProtocolFactory(MadeUpDevice(12, 0x68, "4001")).GetProtocol();
+
+        Assert.Equal("154F6C61", Encoding.UTF8.GetString(xirgo.SendDataToRs232("Ola").Content));
+        Assert.Equal("150A1B", Encoding.UTF8.GetString(xirgo.SendDataToRs232("0A1B", isHexadecimal: true).Content));
+    }
+
+    [Fact]
     public void Device_parameters_keep_their_format_whatever_the_culture_or_missing_value()
     {
         var culture = CultureInfo.CurrentCulture;

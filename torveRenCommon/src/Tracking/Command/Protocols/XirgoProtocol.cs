@@ -250,9 +250,9 @@ public class XirgoProtocol : CommandProtocol
 
     public override CommandPacket SendDataToRs232(string data, bool isHexadecimal = false, bool doWrapCdata = true)
     {
-        // The data is appended as given, with no hex conversion, so the caller must supply it
-        // already encoded. The isHexadecimal and doWrapCdata arguments are ignored.
-        string command = "15" + data;
+        // Plain data is hex-encoded from its UTF-8 bytes; data flagged isHexadecimal is appended
+        // as given. The doWrapCdata argument is ignored.
+        string command = "15" + (isHexadecimal ? data : System.Convert.ToHexString(Encoding.UTF8.GetBytes(data)));
         var byteCommand = Encoding.UTF8.GetBytes(command);
         var description = "Envio para RS232 - Dados = " + data;
 
