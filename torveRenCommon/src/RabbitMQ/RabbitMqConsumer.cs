@@ -142,6 +142,12 @@ public class RabbitMqConsumer : RabbitMqConnection
 
             await Task.Yield();
         };
+        if (topicExchange != null)
+        {
+            channel.ExchangeDeclare(topicExchange, "topic", true, false);
+            channel.QueueDeclare(RabbitMqData.Queue, true, false, false);
+            channel.QueueBind(RabbitMqData.Queue, topicExchange, RabbitMqData.Queue);
+        }
 
         channel.BasicConsume(RabbitMqData.Queue, autoAck: false, consumer: consumer);
     }
