@@ -101,7 +101,7 @@ public class CommonJobsTests
         // 24000 mm in 8 sections is 3 m each; mode "8": right bits 0-3 first set bit 2 (2 closed), left bits 4-7 bit 0.
         Assert.Equal([6.0, 12.0], Calculator.SpraySectionBar(new Device { SpraySectionsMode = "8" }, null, 0b0011_0100, 24000));
         Assert.Equal([6.0, 12.0], Calculator.SpraySectionBar(new Device(), null, 0b1000_0100, 24000));
-        Assert.Equal([6.0, 0.0], Calculator.SpraySectionBar(new Device { Manufacturer = (int)M.XIRGO, XirgoProfile = EnumXirgoProfile.KUHN_DISTR_ACCURA }, null, 0b100, 24000));
+        Assert.Equal([12.0, 0.0], Calculator.SpraySectionBar(new Device { Manufacturer = (int)M.XIRGO, XirgoProfile = EnumXirgoProfile.KUHN_DISTR_ACCURA }, null, 0b100, 24000));
         // A side with every section closed is 0 m wide; nine sections with S9 closed are not all open.
         Assert.Equal([0.0, 12.0], Calculator.SpraySectionBar(new Device { SpraySectionsMode = "8" }, null, 0b0011_0000, 24000));
         Assert.NotEqual([12.0, 12.0], Calculator.SpraySectionBar(new Device(), EnumBelbeVikEvent.EVNT_KUHN_FT01, 0b0_1111_1111, 24000));

@@ -648,9 +648,8 @@ public static class Calculator
         var left = 0.0;
 
         var spray = 2;
-        // Each side is half the bar divided by 2, so an open side reports only a quarter of the
-        // bar width.
-        var barSize = barWidth / 1000 / 2 / spray;
+        // Each side is one of the 2 sections, so an open side reports half the bar width.
+        var barSize = barWidth / 1000 / spray;
         var result = new List<double>();
         if (actualCouplingR)
         {
