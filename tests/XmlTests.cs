@@ -44,5 +44,10 @@ public class XmlTests
         Assert.Equal("7", root.pedido.id);
         Assert.Equal("Ana", root.pedido.cliente);
         Assert.Equal(new List<dynamic> { "Soja", "Milho" }, root.pedido.itens.item);
+
+        // A repeated first child beside children of other names: each name keeps its own entry, and the attributes stay.
+        XmlToDynamic.Parse(root, XElement.Parse("<nota serie='1'><item>Soja</item><item>Milho</item><total>20</total></nota>"));
+        Assert.Equal(("1", "20"), ((string)root.nota.serie, (string)root.nota.total));
+        Assert.Equal(new List<dynamic> { "Soja", "Milho" }, root.nota.item);
     }
 }

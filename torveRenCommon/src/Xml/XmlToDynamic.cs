@@ -15,22 +15,33 @@ namespace _torveRen.Common.Xml
         {
             if (node.HasElements)
             {
-                // The node becomes a list when any child's name repeats. For
-                // <a><b/><b/><c/></a> all three children go into the list, and the attributes of a
-                // are dropped.
+                // When any child's name repeats, each repeated name becomes a list under that name.
+                // For <a x='1'><b/><b/><c/></a>, a holds x, a list b of two and a single c.
                 if (node.Elements().GroupBy(e => e.Name.LocalName).Any(g => g.Count() > 1))
                 {
                     //list
                     var item = new ExpandoObject();
-                    var list = new List<dynamic>();
-                    foreach (var element in node.Elements())
-                    {
-                        Parse(list, element);
-                    }
 
-                    // The list is keyed by the child's LocalName, while the other keys use
-                    // Name.ToString(), which includes "{namespace}" for namespaced nodes.
-                    AddProperty(item, node.Elements().First().Name.LocalName, list);
+                    foreach (var attribute in node.Attributes()) AddProperty(item, attribute.Name.ToString(), attribute.Value.Trim());
+
+                    foreach (var group in node.Elements().GroupBy(e => e.Name.LocalName))
+                    {
+                        if (group.Count() == 1)
+                        {
+                            Parse(item, group.First());
+                            continue;
+                        }
+
+                        var list = new List<dynamic>();
+                        foreach (var element in group)
+                        {
+                            Parse(list, element);
+                        }
+
+                        // The list is keyed by the children's LocalName, while the other keys use
+                        // Name.ToString(), which includes "{namespace}" for namespaced nodes.
+                        AddProperty(item, group.Key, list);
+                    }
                     AddProperty(parent, node.Name.ToString(), item);
                 }
                 else
