@@ -1,5 +1,6 @@
 using _torveRen.Common.Device.Trip;
 using _torveRen.Common.Domain;
+using _torveRen.Common.Utilities;
 using MongoDB.Bson;
 using Xunit;
 
@@ -74,5 +75,17 @@ public class TripTests
         var mixed = new List<DeviceMessageNew> { Report(device.ID, 0, true, 50, 10), Report(ObjectId.GenerateNewId(), 1, true, 50, 11) };
         Assert.Throws<Exception>(() => new Compute(user, device, mixed, new()));
         Assert.Throws<Exception>(() => new Compute(user, device, running.Take(1).ToList(), new()));
+    }
+
+    [Fact]
+    public void Time_outside_the_movement_period_runs_to_the_next_inside_hour_or_the_interval_end()
+    {
+        // Movement allowed 08:00-17:59 every day; the points are hourly in local time.
+        var device = new Device { PeriodOfMovement = Enum.GetValues<DayOfWeek>().Select(d => new Period { DayOfWeek = d, Enabled = true, Start = 8, End = 18 }).ToList() };
+        var day = new DateTime(2024, 3, 4, 0, 0, 0, DateTimeKind.Local);
+        Interval Local(double from, double to) => new(day.AddHours(from).ToUniversalTime(), day.AddHours(to).ToUniversalTime());
+        // 07:00 is outside and 08:00 inside: one hour. 18:00-18:30 is wholly outside: half an hour.
+        Assert.Equal(TimeSpan.FromHours(1), Extend.GetOutsidePeriod(Local(7, 9), device));
+        Assert.Equal(TimeSpan.FromMinutes(30), Extend.GetOutsidePeriod(Local(18, 18.5), device));
     }
 }

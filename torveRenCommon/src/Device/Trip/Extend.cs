@@ -881,9 +881,9 @@ public static class Extend
     public static TimeSpan GetOutsidePeriod(Interval interval, Domain.Device device)
     {
         // Splits the interval into hourly points and sums each run of consecutive points that fall
-        // outside the device's movement period. A run adds last minus first, so a run of a single
-        // point adds zero, and the time between a run's last point and the next inside point is
-        // not counted. Example: points 18:00, 19:00, 20:00 all outside add 2 hours.
+        // outside the device's movement period. A run adds the time from its first point to the
+        // next inside point, or to the interval's end when none follows. Example: points 17:00,
+        // 18:00, 19:00 with only 17:00 inside and the interval ending at 19:30 add 1.5 hours.
         var allTimes = Utils.EachIntervalByHour(interval).ToList();
         TimeSpan toReturn = TimeSpan.Zero;
         while(allTimes.Count > 0)
@@ -900,7 +900,7 @@ public static class Extend
             else
             {
                 allTimes.RemoveRange(0,toAnalyze.Count);
-                toReturn += (toAnalyze.Last() - toAnalyze.First());
+                toReturn += ((allTimes.Count > 0 ? allTimes[0] : interval.End.ToLocalTime()) - toAnalyze.First());
             }
         }
         return toReturn;
