@@ -41,6 +41,36 @@ public class MapsTests
     }
 
     [Fact]
+    public void PathBuilder_smooths_a_jittery_strip_heading_north_as_it_does_one_heading_east()
+    {
+        // Fixes ~11 m apart swinging about 6 degrees either side of the heading, so near north the
+        // legs' bearings alternate about 6 and 354. GeoJson coordinates are [lng, lat].
+        static List<double> Tilts(double dLat, double dLng)
+        {
+            var track = Enumerable.Range(0, 10).Select(i => new PropertyLatLngData
+            {
+                Lat = i * dLat + i % 2 * dLng / 10, Lng = i * dLng + i % 2 * dLat / 10, TimeElapsed = 10, Speed = 8, Sections = [true],
+                TransmissionReason = TransmissionReason.MACHINE_WORKING_EVENT,
+            }).ToList();
+            var rings = JObject.Parse(PathBuilder.Generate(track, "Genérico", EVehicleTypeBehavior.NONE, EnumManufacturer.NONE, 1, 12).ToJson())["features"]!
+                .Where(f => (string)f["geometry"]!["type"] == "Polygon").Select(f => f["geometry"]!["coordinates"]![0]!).ToList();
+            // Vertices 1 and 2 are the cross line at the leading point; its tilt from the heading's
+            // perpendicular, in degrees. The first and last strips take the raw legs and are skipped.
+            return rings.Skip(1).SkipLast(1).Select(r =>
+            {
+                double x = (double)r[2]![0]! - (double)r[1]![0]!, y = (double)r[2]![1]! - (double)r[1]![1]!;
+                return Math.Asin(Math.Abs(x * dLng + y * dLat) / Math.Sqrt(x * x + y * y) / Math.Sqrt(dLat * dLat + dLng * dLng)) * 180 / Math.PI;
+            }).ToList();
+        }
+
+        var north = Tilts(0.0001, 0);
+        var east = Tilts(0, 0.0001);
+        Assert.Equal(6, north.Count);
+        Assert.All(east, t => Assert.InRange(t, 0, 3));
+        Assert.All(north, t => Assert.InRange(t, 0, 3));
+    }
+
+    [Fact]
     public void Kml_writes_the_positions_the_route_and_the_areas_of_a_trip()
     {
         var trip = JsonConvert.DeserializeObject<KmlResult>(

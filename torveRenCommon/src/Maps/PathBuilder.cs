@@ -294,16 +294,24 @@ public static class PathBuilder
                 else if (azimuthPointTwo != 0 && angleRotationCenter < angleCorrectionThreshold)
                 {
                     // Blends the previous, next and current headings with up to two valid
-                    // look-ahead headings. The blend uses radians of absolute bearings.
-                    currentAzimuth = (Math.Abs(Point.ToRadian(currentAzimuth))
-                                      + Math.Abs(Point.ToRadian(nextAzimuth))
-                                      + Math.Abs(Point.ToRadian(azimuthPointTwo))
-                                      + (evaluationThree ? Math.Abs(Point.ToRadian(azimuthPointThree)) : 0)
-                                      + (evaluationFour ? Math.Abs(Point.ToRadian(azimuthPointFour)) : 0)) / (evaluationThree & evaluationFour ? 5 : 4);
-                    nextAzimuth = (Math.Abs(Point.ToRadian(nextAzimuth))
-                                      + (evaluationThree ? Math.Abs(Point.ToRadian(azimuthPointThree)) : 0)
-                                      + (evaluationFour ? Math.Abs(Point.ToRadian(azimuthPointFour)) : 0)
-                                     ) / (evaluationThree & evaluationFour ? 3 : 2);
+                    // look-ahead headings. Bearings wrap at 360, so the blend is the direction of
+                    // the sum of their unit vectors, in radians: 350 and 10 give 0, not 180.
+                    currentAzimuth = Math.Atan2(Math.Sin(Point.ToRadian(currentAzimuth))
+                                      + Math.Sin(Point.ToRadian(nextAzimuth))
+                                      + Math.Sin(Point.ToRadian(azimuthPointTwo))
+                                      + (evaluationThree ? Math.Sin(Point.ToRadian(azimuthPointThree)) : 0)
+                                      + (evaluationFour ? Math.Sin(Point.ToRadian(azimuthPointFour)) : 0),
+                                      Math.Cos(Point.ToRadian(currentAzimuth))
+                                      + Math.Cos(Point.ToRadian(nextAzimuth))
+                                      + Math.Cos(Point.ToRadian(azimuthPointTwo))
+                                      + (evaluationThree ? Math.Cos(Point.ToRadian(azimuthPointThree)) : 0)
+                                      + (evaluationFour ? Math.Cos(Point.ToRadian(azimuthPointFour)) : 0));
+                    nextAzimuth = Math.Atan2(Math.Sin(Point.ToRadian(nextAzimuth))
+                                      + (evaluationThree ? Math.Sin(Point.ToRadian(azimuthPointThree)) : 0)
+                                      + (evaluationFour ? Math.Sin(Point.ToRadian(azimuthPointFour)) : 0),
+                                      Math.Cos(Point.ToRadian(nextAzimuth))
+                                      + (evaluationThree ? Math.Cos(Point.ToRadian(azimuthPointThree)) : 0)
+                                      + (evaluationFour ? Math.Cos(Point.ToRadian(azimuthPointFour)) : 0));
                     deltaRotation = (Math.Atan((Math.Sin(currentAzimuth) + Math.Sin(nextAzimuth)) / Math.Cos(currentAzimuth) + Math.Cos(nextAzimuth)) + 0) % 360;
                     // Converted back to degrees in [0, 360) for the perpendicular offsets below.
                     currentAzimuth = ((Point.ToDegree(currentAzimuth) + 3600) % 360);
@@ -348,7 +356,7 @@ public static class PathBuilder
 
             // The raw leg headings are used when no smoothing happened. They are also used when
             // the smoothed next heading drifts more than 30 degrees from the raw one.
-            if (generateNewJson || Math.Abs(Math.Abs((nextAzimuth)) - Math.Abs(evaluationThree ? azimuthPointThree : azimuthPointTwo)) > angleCorrectionThreshold)
+            if (generateNewJson || Math.Abs((Math.Abs((nextAzimuth)) - Math.Abs(evaluationThree ? azimuthPointThree : azimuthPointTwo) + 540) % 360 - 180) > angleCorrectionThreshold)
             {
                 currentAzimuth = azimuthPointTwo;
                 nextAzimuth = evaluationThree ? azimuthPointThree : azimuthPointTwo;
