@@ -61,9 +61,8 @@ namespace _torveRen.Data.Proxies.Device
                 // and no flat Parameters.
                 if (doSumHourData)
                 {
-                    // Any Average over an empty working or moving subset throws for non-nullable
-                    // numeric types, so a device with no Working positions fails this whole call
-                    // rather than yielding zero. FuelByHectare is the average working area in
+                    // The averaged values are nullable, so an empty working or moving subset gives
+                    // null rather than zero or an exception. FuelByHectare is the average working area in
                     // hectares divided by the average working relative fuel. For example, an
                     // average area of 20000 m² and an average fuel of 4 gives 2 / 4 = 0.5.
                     result.Add(new
