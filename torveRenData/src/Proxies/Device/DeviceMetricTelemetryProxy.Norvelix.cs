@@ -62,8 +62,8 @@ namespace _torveRen.Data.Proxies.Device
                 if (doSumHourData)
                 {
                     // The averaged values are nullable, so an empty working or moving subset gives
-                    // null rather than zero or an exception. FuelByHectare is the average working area in
-                    // hectares divided by the average working relative fuel. For example, an
+                    // null rather than zero or an exception. FuelByHectare is the average working area
+                    // in hectares divided by the average working relative fuel. For example, an
                     // average area of 20000 m² and an average fuel of 4 gives 2 / 4 = 0.5.
                     result.Add(new
                     {
